@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// ボスのステートのコンテキスト
+/// </summary>
+public class BossStateContext : CharacterStateContext <Monster>
+{
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class BuildingStateBase : StateBase<Building>
+{
+	public BuildingStateBase(Building b) : base(b)
+	{
+	}
+
+	/// <summary>
+	/// Hooks do nothing by default; states override to react to selection.
+	/// </summary>
+	public virtual void OnSelect()
+	{
+	}
+	public virtual void OnUnselect ()
+	{
+	}
+}

@@ -1,0 +1,18 @@
+using System.Text;	//Encode用
+using UnityEngine;
+using Coop_Model_Coorperative;
+
+public class Coop_Model_ClientInfo : Coop_Model_Base
+{
+    //初期
+    public string message;				//ClientInfo内容
+
+    /// <summary>
+    /// Sets the kind to CLIENT_INFO, which GetModelType maps back to this class.
+    /// </summary>
+    public Coop_Model_ClientInfo()                              //コンストラクタ
+        : base()
+    {
+        base.packet_type = PACKET_TYPE.CLIENT_INFO;
+    }
+}

@@ -1,0 +1,18 @@
+using System.Text;	//Encode用
+using UnityEngine;
+using Coop_Model_Coorperative;
+
+public class Coop_Model_ClientStatus : Coop_Model_Base
+{
+    //初期
+    public int status;				//クライアントステータス
+
+    /// <summary>
+    /// Sets the kind to CLIENT_STATE, which GetModelType maps back to this class.
+    /// </summary>
+    public Coop_Model_ClientStatus()                              //コンストラクタ
+        : base()
+    {
+        base.packet_type = PACKET_TYPE.CLIENT_STATE;
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Request body keyed only by the ranking event id.
+/// </summary>
+public class GuildRankingRewardListSendParam
+{
+	public int	rankingId;
+}

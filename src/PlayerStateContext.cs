@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// プレーヤーのステートのコンテキスト
+/// </summary>
+public class PlayerStateContext : CharacterStateContext <Player> {
+}

@@ -1,0 +1,20 @@
+/// <summary>
+/// 回復カプセルのステートのコンテキスト
+/// </summary>
+public partial class RecoverCapsuleStateContext : StateContext <RecoverCapsule>
+{
+	/// <summary>
+	/// 同期対称ステートか？
+	/// </summary>
+	protected override bool isSyncState( IState state )
+	{
+		switch( state.GetID() )
+		{
+		// Only idle is shared.
+		case (int)ID.IDLE:
+			return true;
+		}
+
+		return false;
+	}
+}

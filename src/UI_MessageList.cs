@@ -1,0 +1,58 @@
+/*
+ * Builds a vertical chat list. For each chat entry it creates one message item prefab under a
+ * parent object and stacks the item directly below the one before it. Each item's background
+ * height is recorded so that later items can be offset from earlier ones.
+ */
+using System;
+using System.Collections.Generic;
+using Chat;
+
+public class UI_MessageList : UnityEngine.MonoBehaviour
+{
+	[UnityEngine.SerializeField]
+	private UnityEngine.GameObject m_MessageListItemParent;
+
+	/// <summary>
+	/// Background height of each created item, at the same index as the item in m_MessageList.
+	/// </summary>
+	private System.Collections.Generic.List<int> m_height = new System.Collections.Generic.List<int>();
+
+	private System.Collections.Generic.List<UnityEngine.GameObject> m_MessageList = new System.Collections.Generic.List<UnityEngine.GameObject>();
+
+	public UI_MessageList()
+	{
+	}
+
+	private void Start()
+	{
+	}
+
+	private void Update()
+	{
+	}
+
+	public void MessageListItemCreate(Chat.ChatModel chatModel)
+	{
+		chatModel.param = new Chat.ChatModel.Param();
+		chatModel.param.chatInfo = new System.Collections.Generic.List<Chat.ChatInfo>();
+		for (int i = 0; i < chatModel.param.chatInfo.Count; i++)
+		{
+			UnityEngine.GameObject gameObject = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("UI/Prefabs/UI_MessageListItem"));
+			gameObject.transform.parent = this.m_MessageListItemParent.transform;
+			gameObject.name = i.ToString();
+			gameObject.transform.localScale = UnityEngine.Vector3.one;
+			gameObject.transform.localPosition = UnityEngine.Vector3.zero;
+			this.m_MessageList.Add(gameObject);
+			UI_MessageListItem component = gameObject.GetComponent<UI_MessageListItem>();
+			component.SetUp(chatModel.param.chatInfo[i]);
+			int height = component.ChatBgSprite.height;
+			this.m_height.Add(height);
+			if (i != 0)
+			{
+                // Each item is placed at the previous item's y minus the previous item's height.
+                // With heights 120 then 80, items land at y 0, -120 and -200.
+                gameObject.transform.localPosition = gameObject.transform.localPosition + new UnityEngine.Vector3(0f, (float)(-this.m_height[i - 1]) + this.m_MessageList[i - 1].transform.localPosition.y, 0f);
+			}
+		}
+	}
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class UI_OtherItemTab : UI_ItemTab {
+}
