@@ -1,7 +1,7 @@
 /// <summary>
 ///  IStateに保持されるデータをステートコンテキスト用にまとめたもの
 /// </summary>
-public class CharacterStateContext<T> : StateContext<T> where T: Character
+public class CharacterStateContext<T> : StateContext<Character> where T: Character
 {
 	private const float SYNC_STATE_INTERVAL = 0.2f;
 

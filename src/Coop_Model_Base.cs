@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using JsonFx.Json;
 using Coop_Model_Coorperative;
 
 /// <summary>

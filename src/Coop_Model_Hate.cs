@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Character;
+using static Character;
 
 /// <summary>
 /// Carries an enemy's threat values as three parallel lists, one entry per target, so the message

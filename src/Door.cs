@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using QuestGenerateModel.Stage;
+using static QuestGenerateModel.Stage;
 
 /// <summary>
 /// Open/closed state lives in baseData (InGameManager.Door.isOpen). Each frame Update judges only

@@ -175,7 +175,7 @@ public class ExploreCutScene : MonoBehaviour
         Destroy(m_BgObj);
         
         // The mask closes before the close callback runs.
-        MonoBehaviourSingleton<MaskManager>.I.Close(true);
+        Singleton<MaskManager>.I.Close(true);
         
         Close();
     }

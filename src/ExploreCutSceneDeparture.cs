@@ -90,7 +90,7 @@ public class ExploreCutSceneDeparture : MonoBehaviour
         
         Destroy(m_Cut_Obj);
         
-        MonoBehaviourSingleton<MaskManager>.I.Close(true);
+        Singleton<MaskManager>.I.Close(true);
         
         Close();
     }

@@ -1,4 +1,3 @@
-using HTTP;
 
 	/// <summary>
 	/// Request body for the skill tree list; boardNo is its only field.

@@ -1,11 +1,9 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Carousel;
 using System;
 using System.Linq;
 using Pathfinding;
-using Pathfinding.RVO;
 
 // ゲーム進行管理インスタンス
 public class InGameManager : Singleton<InGameManager>
@@ -360,7 +358,7 @@ public class InGameManager : Singleton<InGameManager>
 			_saveData.helperCardId = Singleton<GlobalDataManager>.I.m_Helper.Card.cardId;
 			_saveData.helperModelId = Singleton<GlobalDataManager>.I.m_Helper.Card.modelId;
 			_saveData.helperWeaponId = Singleton<GlobalDataManager>.I.m_Helper.Weapon.weaponId;
-			_saveData.helperAccessoryId = Singleton<GlobalDataManager>.I.m_Helper.Accessory.acccessoryId;
+			_saveData.helperAccessoryId = Singleton<GlobalDataManager>.I.m_Helper.Accessory.aId;
 			_saveData.helper =  Singleton<GlobalDataManager>.I.m_Helper;// helperPlayer を保持する
 		
 		}

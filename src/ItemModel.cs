@@ -1,5 +1,4 @@
 using System;
-using HTTP;
 using GameParameter;
 
 public class ItemModel : BaseModel

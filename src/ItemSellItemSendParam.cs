@@ -1,5 +1,4 @@
 using UnityEngine;
-using HTTP;
 
 /// <summary>
 /// nowNum carries the client's current count alongside the amount to sell.

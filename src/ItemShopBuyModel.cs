@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using HTTP;
 
 public class ItemShopBuyModel : BaseModel
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using HTTP;
 
 public class ItemShopListModel : BaseModel {
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using HTTP;
 
 public class ItemUseModel : BaseModel
 {

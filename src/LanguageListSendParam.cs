@@ -1,4 +1,3 @@
-using HTTP;
 
 /// <summary>
 /// Carries no fields; the empty constructor is its only member.

@@ -107,7 +107,7 @@ public class Monster_0003 : LowMonster
 		};
 	}
 
-	protected override int CalculateDamage( Character.DamageData damage )
+	protected override int CalculateDamage( DamageData damage )
 	{
 		// 怒りつづらさを適用させる（数値は適当）
 		if( IsAngly() == true )

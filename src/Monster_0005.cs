@@ -236,7 +236,7 @@ public class Monster_0005 : LowMonster
 		}
 	}
 
-	protected override void OnDamageReaction( Character.DamageData damage )
+	protected override void OnDamageReaction( DamageData damage )
 	{
 		// Taking damage breaks stealth and returns the creature to idle before the base reaction.
 		if( isStealth )

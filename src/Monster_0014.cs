@@ -8,7 +8,6 @@
  * ailments break the barrier, rod attackers become the target and axe hits are counted.
  */
 using UnityEngine;
-using Logic;
 
 //! シルヴァービーチ：ブルーシャル
 public class Monster_0014 : LowMonster

@@ -6,7 +6,6 @@
  * any weapon other than axe or glove are zeroed, and axe or glove ailments get a fixed flinch
  * gain. ActionCount counts finished actions since the last guard began.
  */
-using Logic;
 
 //! ラムバレー：フランクキーパー
 public class Monster_0018 : LowMonster

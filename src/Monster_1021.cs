@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Poly2Tri;
 
 /**
  *  プリズナイズ  1021の挙動.

@@ -10,7 +10,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Monster00AI;
 
 public class Monster_1022 : MiddleMonster
 {

@@ -9,7 +9,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Monster00AI;
 
 public class Monster_1023 : MiddleMonster
 {

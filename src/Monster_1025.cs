@@ -12,9 +12,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using AuthData;
 using AISystem;
-using AISystem.ParameterExtensions;
 
 /// <summary>
 /// 地獄ドラゴン

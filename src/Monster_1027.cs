@@ -5,7 +5,6 @@
  * fixed selection weights.
  */
 using UnityEngine;
-using AuthData;
 
 /// <summary>
 /// ブラックドッグ

@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using AISystem;
-using AISystem.Function;
 
 /// <summary>
 /// Monster_2012

@@ -12,7 +12,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Constants;
 using Model = QuestGenerateModel;
 
 /// <summary>

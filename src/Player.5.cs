@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Ellipse;
-using XorShiftUtility;
 
 public partial class Player : Character
 {

@@ -2,9 +2,7 @@ using UnityEngine;
 
 using System.Linq;
 
-using Packet.Core;
 
-using StatusAilments;
 
 public partial class Player : Character
 {
@@ -305,7 +303,6 @@ public partial class Player : Character
 		AttackSpeedRate = DefaultAttackSpeedRate + tmpAttackSpeedUp;
 	}
 
-	protected float tmpAttackSpeedUp;
 	// 攻撃速度
 	private void SetHpEnoughAttackSpeedRate(float atkSpeedRate)
 	{
@@ -1010,7 +1007,6 @@ public partial class Player : Character
 	/// <summary>
 	/// Resolved on first call from the card and weapon action skills, and kept afterwards.
 	/// </summary>
-	private bool? _isHealer = null;
 	public bool IsHealer()
 	{
 		if (_isHealer != null)

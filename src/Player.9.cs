@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using PlayerParameter;
-using live;
 
 public partial class Player : Character
 {

@@ -1,8 +1,4 @@
 using System.Collections.Generic;
-using AIActionobj;
-using ExitGames.Client.Photon;
-using mivolin.Photon.DataType;
-using Photon;
 using UnityEngine;
 
 public partial class Player : Character

@@ -26,8 +26,8 @@ public class StageEditor : Singleton<StageEditor>
             this.StartCoroutine( Singleton<ResourceManager>.I.LoadAsync( WeaponModel.GetModelPath( 10000, false ), this, ( a ) =>
             {
                 isValid = true;
-            }, isForce: true, isNecessity: false, withoutInstance: true ) );
-        }, isForce: false, isNecessity: false, withoutInstance: true );
+            }, true, false, true ) );
+        }, false, false, true );
 
     }
 

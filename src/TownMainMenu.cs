@@ -11,16 +11,10 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using XUI;
 using Town;
 using Master;
 using Message;
 using Model;
-using TownModel;
-using BarrierModel;
-using FriendBarrierModel;
-using FriendBuildingModel;
-using UI.Common;
 
 public class TownMainMenu : UIController {
 	[SerializeField]

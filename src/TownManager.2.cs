@@ -118,7 +118,7 @@ public partial class TownManager : Singleton<TownManager> {
 		ScreenOutUI( 0.0f );
 		MainCamera.SetDefault();
 		MainCamera.SetupEditMode( Vector3.zero );
-		if ( this.NowPlayingMode == PlayingMode.NORMAL )
+		if ( this.NowPlayingMode == PlayingMode.MyHome )
 		{
 			odekakeMenu.Close();
 			MainMenu.Open();
@@ -298,8 +298,8 @@ public partial class TownManager : Singleton<TownManager> {
 		DestroyAllCitizen();
 		foreach (var walker in Data.walkCardArr) {
 			UnitModel.Param unit = null;
-			// In NORMAL mode, walkers whose card is not in any deck are skipped.
-			if (NowPlayingMode == PlayingMode.NORMAL) {
+			// In MyHome mode, walkers whose card is not in any deck are skipped.
+			if (NowPlayingMode == PlayingMode.MyHome) {
 				foreach (var deck in Singleton<GlobalDataManager>.I.m_Player.decks) {
 					unit = deck.units.Find(o => o.Card.UcId == walker.UcId);
 					if (unit != null) {

@@ -1,4 +1,3 @@
-using ClassDefine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,15 +6,6 @@ using UnityEngine;
 
 public partial class TownManager : Singleton<TownManager>
 {
-    public enum NextScene
-    {
-        Battle,
-        Lottery,
-        Shop,
-
-        Max,
-    }
-
     public bool IsValidMoveRoad(int posX, int posZ)
     {
         var data = RoadPosList.Find(o => o.posX == posX && o.posZ == posZ);
@@ -158,7 +148,7 @@ public partial class TownManager : Singleton<TownManager>
             return;
         }
         
-        if (PlayingMode.InOutGame != NowPlayingMode)
+        if (PlayingMode.MyHome != NowPlayingMode)
         {
             return;
         }
@@ -336,7 +326,7 @@ public partial class TownManager : Singleton<TownManager>
             }
         }
 
-        if (PlayingMode.InOutGame != NowPlayingMode)
+        if (PlayingMode.MyHome != NowPlayingMode)
         {
             return;
         }

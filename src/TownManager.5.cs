@@ -548,103 +548,6 @@ public partial class TownManager : Singleton<TownManager>
 		StartCoroutine(CoroutineRequestServerStorageBuilding(target));
 	}
 
-	private IEnumerator CoroutineRequestServerStorageBuilding(Building target)
-	{
-		// デバッグ中は終了
-		InRegulateUI();
-
-		// 通信終了まで待つ
-		yield return StartCoroutine(WaitForRequest());
-
-		// 送信データチェック
-		BuildingStorageModel.RequestStorageBuilding requestData = new BuildingStorageModel.RequestStorageBuilding();
-		requestData.ubId = target.Info.ubId;
-		requestData.bLevel = target.Level;
-
-		SetWaitRequest(true);
-
-		Singleton<NetworkManager>.I.Request<BuildingStorageModel.RequestStorageBuilding, BuildingStorageModel>(BuildingStorageModel.RequestStorageBuilding.path, requestData,
-			(result) =>
-			{
-				// デバッグ中以外解除
-				OutRegulateUI();
-
-				switch(result.Error)
-				{
-					case Error.None:
-
-						// 倉庫にもどす -> 終了処理開始
-						target.isStartup = false;
-
-						// ステータスを変更( 再表示を促すためのフラグ処理 )
-						target.Info.status = ( int )Refer.TownBuildingStatusType.Waste;
-
-						// 振る舞い変更（死亡）
-						target.OnIdle();
-
-						//プレイヤーの建築物データの対応したものを除外する
-						int userCityBuildingArrIndex = Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.FindIndex(o => o.ubId == target.Info.ubId);
-						// The saved count per bId is refreshed only when the entry was found.
-						if(userCityBuildingArrIndex != -1) {
-							Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.RemoveAt(userCityBuildingArrIndex);
-
-							// プレイヤーの建てた建物の再生成
-							int count = Singleton<TownManager>.I.GetBuildingCount(target.Info.bId);
-							Singleton<GlobalDataManager>.I.m_CommonSaveData.SetTownBuildingHaveNum(target.Info.bId, count);
-						}
-
-						//タウン内のキャラクターを破棄する
-						DestroyBuilding(target);
-
-						// 返却時には0で上書きしておく。
-						target.Info.buildRestTime = string.Empty;
-
-						Singleton<GlobalDataManager>.I.m_Player.status = result.result.userStatus;
-
-						Singleton<GlobalDataManager>.I.SaveTownMissionAccessToken();
-
-						// タウン情報更新
-						Singleton<TownManager>.I.RefreshTownInfo();
-
-						// 引継ぎの練習員がいる場合はデフォルト配置に戻す.
-						if(target.Character){
-							// Runs only when a character is attached, checked just above.
-							TownCarpenterController carpenter = (TownCarpenterController)target.Character.controller;
-							carpenter.ReturnBackCityBase();
-							target.SetCharacter(null);
-						}
-
-						// ナビメッシュ更新
-						Singleton<PathFindingManager>.I.Scan();
-
-						SetWaitRequest(false);
-
-						break;
-					default:
-
-						Singleton<UIManager>.I.CommonUI.OpenDialog(
-							Dialog.Type.YesNo,
-							result.Error,
-							(sel) =>
-							{
-								SetWaitRequest(false);
-					
-								if(sel == Dialog.Result.Yes)
-								{
-									// もう一度リクエスト試行
-									RequestServerStorageBuilding(target);
-								}
-									else
-								{
-									// 困った時はリセット
-									SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
-								}
-					        });
-							break;
-				}
-			});
-	}
-
 	/// <summary>
 	/// 建築物の回転
 	/// </summary>
@@ -1099,59 +1002,6 @@ public partial class TownManager : Singleton<TownManager>
 		StartCoroutine(CoroutineRequestCharaGreet(chara, onComplete));
 	}
 
-	private IEnumerator CoroutineRequestCharaGreet(TownCharacter chara, Action onComplete)
-	{
-		// 通信中でないことを確認してから、処理を行う.
-		yield return StartCoroutine(WaitForRequest());
-
-		SetWaitRequest(true);
-
-		TownGreetModel.RequestGreet		requestData = new TownGreetModel.RequestGreet();
-		requestData.ucId.Add(chara.Card.UcId);
-
-		// 通信
-		Singleton<NetworkManager>.I.Request<TownGreetModel.RequestGreet, TownGreetModel>(
-		TownGreetModel.RequestGreet.path, requestData,
-		(arg) =>
-		{
-			// エラーチェック
-			switch (arg.Error)
-			{
-			case Error.None:
-
-				Singleton<GlobalDataManager>.I.m_Player.status = arg.result.userStatus;
-
-				Singleton<GlobalDataManager>.I.SaveTownMissionAccessToken();
-
-				// カードの情報更新
-				foreach (CardModel.Param card in arg.result.cards)
-				{
-					SyncCardInfo(card);
-				}
-
-				// アクティブカードの情報更新
-				for (int i = 0; i < arg.result.activeCards.Count; ++i)
-				{
-					// サーバから渡ってくるindexの数値はすでに-1
-					Singleton<GlobalDataManager>.I.m_Player.activeCards[i] = arg.result.activeCards[i];
-				}
-
-				SetWaitRequest(false);
-
-				if (onComplete != null) onComplete();
-				break;
-
-			// Errors are retried at once without a dialog. onComplete runs only after a success,
-			// so CoroutineRequestGreet keeps waiting meanwhile.
-			default:
-
-				// もう一度リクエスト試行
-				RequestCharaGreet(chara, onComplete);
-				break;
-			}
-		});
-	}
-
 	/// <summary>
 	/// 挨拶イベント終了報告
 	/// </summary>
@@ -1159,40 +1009,6 @@ public partial class TownManager : Singleton<TownManager>
 	public void RequestTalkEnd(TownCharacter chara)
 	{
 		StartCoroutine(CoroutineRequestTalkEnd(chara));
-	}
-
-	private IEnumerator CoroutineRequestTalkEnd(TownCharacter chara)
-	{
-		// 通信中でないことを確認してから、処理を行う.
-		yield return StartCoroutine(WaitForRequest());
-
-    SetWaitRequest(true);
-
-    TownTalkEventModel.RequestTalkEneded requestData = new TownTalkEventModel.RequestTalkEneded();
-    requestData.ucId = chara.Card.UcId;
-
-    Singleton<NetworkManager>.I.Request<TownTalkEventModel.RequestTalkEneded, TownTalkEventModel>(TownTalkEventModel.RequestTalkEneded.path, requestData,
-      (result) =>
-      {
-        switch(result.Error)
-        {
-				  case Error.None:
-
-					  // ユーザーのステータス更新
-					  Singleton<GlobalDataManager>.I.m_Player.status = result.result.userStatus;
-
-					  // タウン情報更新
-					  RefreshTownInfo();
-
-					  SetWaitRequest(false);
-
-					  break;
-
-				  default:
-
-					  break;
-			  }
-      });
 	}
 
 	// ------------------------------------------------------------------------
@@ -1277,73 +1093,6 @@ public partial class TownManager : Singleton<TownManager>
 	private void RequestAwake(TownCharacter chara, Action onComplete)
 	{
 		StartCoroutine(CoroutineRequestAwake(chara, onComplete));
-	}
-
-	private IEnumerator CoroutineRequestAwake(TownCharacter chara, Action onComplete)
-	{
-
-		// 通信中でないことを確認してから、処理を行う.
-		yield return StartCoroutine(WaitForRequest());
-		
-		SetWaitRequest(true);
-		
-		// 送信パラメータを作る。
-		TownEvolutionModel.RequestEvoluCard		requestData = new TownEvolutionModel.RequestEvoluCard();
-
-		requestData.ucId = chara.Card.UcId;
-		requestData.evolutionFlag = chara.Card.evoluFlag ? 1 : 0;
-		// evolutionFlag sends 1 when set and evolutionFlag2 sends 2 when set; both send 0
-		// otherwise.
-		requestData.evolutionFlag2 = chara.Card.evoluFlag2 ? 2 : 0;
-
-		// 通信
-		Singleton<NetworkManager>.I.Request<TownEvolutionModel.RequestEvoluCard, TownEvolutionModel>(
-			TownEvolutionModel.RequestEvoluCard.path, requestData,
-		(arg) =>
-		{
-			// エラーチェック
-			switch (arg.Error)
-			{
-			case Error.None:
-				SyncCardInfo( arg.result.card );
-
-				// アイテムの所持数を更新
-				TownEvolutionModel.ItemInfo[] arrayItems = arg.result.items;
-				// Every stock entry sharing an iId receives the server's count for that iId.
-				for( int i = 0; i < arrayItems.Length; i++ ) {
-					// 同じアイテムIDでリストを取得
-					List<ItemModel.Param> arrayMatchItems =
-					Singleton<GlobalDataManager>.I.m_Player.stockItems.FindAll( 
-						param => param.iId == arrayItems[i].iId );
-
-					// 見つからなかったらDBに無いアイテムIDなので起動時エラー
-					if( arrayMatchItems.Count == 0 ) {
-						// An unknown iId ends in the Fatal scene. Later items are not updated, and
-						// neither SetWaitRequest(false) nor onComplete is reached.
-						SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
-						return;
-					}
-
-					// 見つかった場合はリスト内のアイテムの各レアリティ毎の所持数を更新
-					for( int j = 0; j < arrayMatchItems.Count; j++ ) {
-						arrayMatchItems[j].num = arrayItems[i].num;
-					}
-				}
-
-				Singleton<GlobalDataManager>.I.SaveTownMissionAccessToken();
-
-				SetWaitRequest(false);
-
-				// Called without a null check; both callers in AwakeEvent pass a lambda.
-				onComplete();
-				break;
-			// Retried at once without a dialog, and onComplete still runs only after a success.
-			default:
-				// もう一度リクエスト試行
-				RequestAwake(chara, onComplete);
-				break;
-			}
-		});
 	}
 
 	/// <summary>

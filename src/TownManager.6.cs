@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using App.Network;
-using App.Calc;
 using Message;
 
 public partial class TownManager : Singleton<TownManager>
@@ -192,7 +191,7 @@ public partial class TownManager : Singleton<TownManager>
 
 	// ビル合成
 	//------------------------------------------------------------------------
-	public void ComposeBuilding(Building target, Action oncomplete)
+	public void ComposeBuilding(Building target, Action oncomplete = null)
 	{
 		StartCoroutine(ComposeBuildingRequest(target, oncomplete));
 	}

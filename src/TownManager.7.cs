@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections;
 
-using AssetBundles;
 using App.Network;
-using GameParameter;
 
 public partial class TownManager : Singleton<TownManager>
 {
@@ -82,17 +80,6 @@ public partial class TownManager : Singleton<TownManager>
 
 		Max,
 	}
-
-	/// <summary>
-	/// プレイ中モード
-	/// </summary>
-	public enum PlayingMode : int
-	{
-		MyHome = 0,		//マイホーム
-		Odekake,		//おでかけ
-
-		Max,
-	}
 }
 
 /// <summary>
@@ -154,7 +141,7 @@ public partial class TownManager
 		}
 	}
 
-	public IEnumerator RequestServerStorageBuilding(Building target)
+	private IEnumerator CoroutineRequestServerStorageBuilding(Building target)
 	{
 		TownStorageModel.RequestStorageBuilding param = new TownStorageModel.RequestStorageBuilding();
 		{
@@ -239,7 +226,7 @@ public partial class TownManager
 
 								if( sel == Dialog.Result.Yes )
 								{// リトライ
-									StartCoroutine(RequestServerStorageBuilding(target));
+									StartCoroutine(CoroutineRequestServerStorageBuilding(target));
 								}else {
 									SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
 								}
@@ -253,7 +240,7 @@ public partial class TownManager
 		this.DestroyBuilding(target);
 	}
 
-	public IEnumerator RequestCharaGreet(TownCharacter chara, System.Action onComplete)
+	private IEnumerator CoroutineRequestCharaGreet(TownCharacter chara, System.Action onComplete)
 	{
 		TownCitizenGreetModel.RequestGreet param = new TownCitizenGreetModel.RequestGreet();
 		{
@@ -314,7 +301,7 @@ public partial class TownManager
 								
 								if( sel == Dialog.Result.Yes )
 								{// リトライ
-									StartCoroutine(RequestCharaGreet(chara, onComplete));
+									StartCoroutine(CoroutineRequestCharaGreet(chara, onComplete));
 								}else {
 									SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
 								}
@@ -324,7 +311,7 @@ public partial class TownManager
 		});
 	}
 
-	public IEnumerator RequestTalkEnd(TownCharacter chara)
+	private IEnumerator CoroutineRequestTalkEnd(TownCharacter chara)
 	{
 		TownCitizenGreetModel.RequestTalkEventEnd param = new TownCitizenGreetModel.RequestTalkEventEnd();
 		{
@@ -412,7 +399,7 @@ public partial class TownManager
 							SetWaitRequest(false);						
 							if( sel == Dialog.Result.Yes )
 							{
-								StartCoroutine(RequestTalkEnd(chara));
+								StartCoroutine(CoroutineRequestTalkEnd(chara));
 							}else {
 								SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
 							}
@@ -422,7 +409,7 @@ public partial class TownManager
 			});
 	}
 
-	public IEnumerator RequestAwake(TownCharacter chara, System.Action onComplete)
+	private IEnumerator CoroutineRequestAwake(TownCharacter chara, System.Action onComplete)
 	{
 		TownCitizenAwakeModel.RequestAwake param = new TownCitizenAwakeModel.RequestAwake();
 		{
@@ -488,7 +475,7 @@ public partial class TownManager
 							SetWaitRequest(false);							
 							if( sel == Dialog.Result.Yes )
 							{
-								StartCoroutine(RequestAwake(chara, onComplete));
+								StartCoroutine(CoroutineRequestAwake(chara, onComplete));
 							}else {
 								SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
 							}

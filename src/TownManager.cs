@@ -122,6 +122,7 @@ public partial class TownManager : Singleton<TownManager>
 	private Vector3 walkCharactorScale = new Vector3(2f, 2f, 2f);
 	public Vector3 CharactorScale { get; private set; }
 	private Building tapTarget = null;
+	private Action byk = null;
 
 	/// 集落モードに入っているかどうか
  	public PlayingMode NowPlayingMode = PlayingMode.MyHome;
@@ -130,11 +131,6 @@ public partial class TownManager : Singleton<TownManager>
 		MyHome,   //自分の集落
 		SendGift, //集落モードだけど、プレゼントに移行する状態
 		Odekake,  //おでかけ
-	}
-	public enum NextScene
-	{
-		Mypage,	//マイページ
-		Friend,	//友達一覧
 	}
  	public NextScene nextScene;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ModelUtil;
 
 /// <summary>
 /// Sell picker. Up to MAX_BUY_NUM accessories can be selected. Equipped and favourite ones are

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using App.Network;
-using ex2D;
 using UnityEngine;
 
 public partial class UI_Area : UIController {

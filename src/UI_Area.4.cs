@@ -6,7 +6,7 @@ using UnityEngine;
 /// Area screen controller. It owns the map, event list, location, helper list, deck, coop room,
 /// room-code entry and crusade panels, and switches between them.
 /// </summary>
-public class UI_Area : UIController{
+public partial class UI_Area : UIController{
 	/// <summary>
 	/// Shows `place` after the current one. Each target has a start step (panel setup) and a
 	/// completion step (tutorials, input restore). Which exit and entry animations run between them

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SmartDeviceApp.Controllers.OutGames;
-using SmartDeviceApp.Models;
 
 public partial class UI_Area : UIController
 {

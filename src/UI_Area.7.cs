@@ -655,11 +655,6 @@ public partial class UI_Area : UIController
         }
     }
 
-    public UI_Area.MapInfo m_MapInfo = new UI_Area.MapInfo();
-    public UI_Area.LocationInfo m_LocationInfo = new UI_Area.LocationInfo();
-    public UI_Area.HelperViewInfo m_FriendInfo = new UI_Area.HelperViewInfo();
-    public UI_Area.DeckInfo m_DeckInfo = new UI_Area.DeckInfo();
-
     /// <summary>
     /// ユーザー名入力
     /// </summary>

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using UI.NoticeList;
 using System.Linq;
-using UI.MedalAchievement;
 
 /// <summary>
 /// UI制御：エリア

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DeviceKit;
 using Chanter;
 using Message;
 using App.Network;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DeviceKit;
 using Chanter;
 
 public class UI_BoardNotify : MonoBehaviour {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using App.Result.BattleWin;
 using UnityEngine;
 using App;
 

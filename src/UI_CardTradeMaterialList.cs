@@ -10,8 +10,6 @@ using UnityEngine;
 using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
-using UsefulType;
-using TNetSdk;
 
 public class UI_CardTradeMaterialList :UI_UnitSelectList
 {

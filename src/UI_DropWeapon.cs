@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using DeviceKit;
-using DeviceKit.GDM;
-using DeviceKit.GF;
-using DeviceKit.GNM;
-using UIExtensions;
 
 public class UI_DropWeapon : MonoBehaviour
 {

@@ -7,7 +7,6 @@
  */
 using Generic = System.Collections.Generic;
 using UnityEngine;
-using ObjectExtension;
 
 
 

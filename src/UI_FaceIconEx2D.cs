@@ -8,7 +8,6 @@
 using System;
 using Generic = System.Collections.Generic;
 using UnityEngine;
-using ObjectExtension;
 
 /// <summary>
 /// 2Dオブジェ

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using Mst;
 using Network;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GuildInfoModel;
 
 /// <summary>
 /// Root of the guild screen. It fetches the player's guild, then places the joined page or the

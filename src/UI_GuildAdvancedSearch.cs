@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using GuildInfoModel;
+using static GuildInfoModel;
 
 /// <summary>
 /// isActive is a 0/1 flag. Reset sets levels and ranks to 1 to 100, isActive to 0, acceptType to

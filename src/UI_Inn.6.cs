@@ -2,10 +2,6 @@
 
 using App;
 using App.Network;
-using JsonMapper;
-using SRDebugger.UI.Controls;
-using SRF;
-using SRF.Coroutine;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@
  * with the panels parented beneath it.
  */
 using System;
-using Torvorio.Guild;
 
 public class UI_MyGuild : UnityEngine.MonoBehaviour
 {

@@ -3,7 +3,6 @@
  * 3D camera's view into the 2D UI camera, and it hides itself once the object is inactive.
  */
 using App;
-using Torvorio.Core;
 using UnityEngine;
 
 public class UI_Name : MonoBehaviour

@@ -5,7 +5,6 @@
  * starts on the join tab. Close destroys this object.
  */
 using System;
-using Torvorio.Guild;
 using System.Linq;
 
 public class UI_NewGuild : UnityEngine.MonoBehaviour

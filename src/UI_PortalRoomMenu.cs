@@ -1,5 +1,4 @@
 using UnityEngine;
-using Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;

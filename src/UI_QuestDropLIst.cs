@@ -2,10 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DeviceKit;
-using DeviceKit.GNM;
-using DeviceKit.GF;
-using DeviceKit.GDM;
 
 public class UI_QuestDropLIst : MonoBehaviour {
 	

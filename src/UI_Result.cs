@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Message;
-using CommonLogic;
 
 public class UI_Result : MonoBehaviour
 {

@@ -422,7 +422,7 @@ public class UI_StartupDownload : UIController
 				endLoadCommonAssetBundles();
 			}
 
-		}, autoUnload: true, ignoreUtilizationStatus:false );
+		}, true, false );
 	}
 
 	private void endLoadCommonAssetBundles()

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using User;
 using Refer;
 using System;
 using Message;

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using CountdownUtil;
-using ElementDefine;
-using MagicDefine;
 
 /////////////////////////////////////////////////////////////
 /// <summary>

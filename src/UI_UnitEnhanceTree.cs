@@ -1,7 +1,6 @@
 using App.Network;
 using UnityEngine;
 using System.Collections.Generic;
-using ex2D;
 
 public class UI_UnitEnhanceTree : UIController
 {

@@ -1,0 +1,36 @@
+// The start: does the engine's part with the game's first scene. It creates the scene's root objects (the
+// managers, as far as they are in the build, each a blank prefab carrying its script), runs the given number of
+// frames on the engine stand-in's frame loop and ends. Usage: dotnet run --project host -- [frames]
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Host;
+
+public static class Program
+{
+	// The first scene's root objects, in the order they wake.
+	static readonly string[] SceneRoots =
+	{
+		"GlobalDataManager", "NetworkManager", "MessageManager", "ResourceManager", "TimeManager", "SoundManager",
+		"EffectManager", "CameraManager", "GraphicsManager", "TransitionManager", "UIManager", "OutGameManager",
+	};
+
+	public static int Main(string[] args)
+	{
+		int frames = args.Length > 0 ? int.Parse(args[0]) : 300;
+		Assembly game = Assembly.Load("Game");
+		foreach (string name in SceneRoots)
+		{
+			if (game.GetType(name) == null)
+			{
+				Debug.Log(name + " is not in the build yet");
+				continue;
+			}
+			GameObject root = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(name));
+			root.name = name;
+		}
+		EngineLoop.Run(frames);
+		Debug.Log("ran " + frames + " frames");
+		return 0;
+	}
+}

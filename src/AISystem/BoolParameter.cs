@@ -1,0 +1,8 @@
+namespace AISystem
+{
+	[System.Serializable]
+	public class BoolParameter : NamedParameter
+	{
+		public bool Value;
+	}
+}

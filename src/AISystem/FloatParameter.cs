@@ -1,0 +1,8 @@
+namespace AISystem
+{
+	[System.Serializable]
+	public class FloatParameter : NamedParameter
+	{
+		public float Value;
+	}
+}

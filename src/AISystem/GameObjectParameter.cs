@@ -1,0 +1,8 @@
+namespace AISystem
+{
+	[System.Serializable]
+	public class GameObjectParameter : NamedParameter
+	{
+		public UnityEngine.GameObject Value;
+	}
+}

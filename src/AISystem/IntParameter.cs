@@ -1,0 +1,8 @@
+namespace AISystem
+{
+	[System.Serializable]
+	public class IntParameter : NamedParameter
+	{
+		public int Value;
+	}
+}

@@ -1,0 +1,8 @@
+namespace AISystem
+{
+	[System.Serializable]
+	public class StringParameter : NamedParameter
+	{
+		public string Value;
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class ActionObjectTable : UnityEngine.Object
+{
+}

@@ -1,0 +1,4 @@
+public class BoardGuildPostSendParam
+{
+	public string message = string.Empty;
+}

@@ -1,0 +1,6 @@
+public class BoardListSendParam
+{
+	public int roomType;
+	public int roomId;
+	public long fromTime;
+}

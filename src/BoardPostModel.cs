@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+
+public class BoardPostModel : BaseModel
+{
+	public static string URL = "ajax/board/post";
+
+	public Param result = new Param();
+
+	[Serializable]
+	public class Param
+	{
+		public List<BoardMessageModel.Param> messages = new List<BoardMessageModel.Param>();
+		public int guildUnreadCount;
+		public int partyUnreadCount;
+	}
+}

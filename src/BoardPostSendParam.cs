@@ -1,0 +1,6 @@
+public class BoardPostSendParam
+{
+	public int roomType;
+	public int roomId;
+	public string message = string.Empty;
+}

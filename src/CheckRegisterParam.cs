@@ -1,0 +1,4 @@
+public class CheckRegisterParam
+{
+	public int region;
+}

@@ -1,0 +1,4 @@
+public class CrusadeResetSendModel
+{
+	public int eventId;
+}

@@ -1,0 +1,4 @@
+public class CrusadeRewardModelSendParam
+{
+	public int eventId;
+}

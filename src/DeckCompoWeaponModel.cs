@@ -1,0 +1,18 @@
+/*
+ * Enhancing a weapon: the weapon as it now stands and the money left.
+ */
+using System;
+
+public class DeckCompoWeaponModel : BaseModel
+{
+	public static string URL = "ajax/deck/compoweapon";
+
+	public Param result = new Param();
+
+	[Serializable]
+	public class Param
+	{
+		public WeaponModel.Param weapon = new WeaponModel.Param();
+		public int money;
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Saving an explore deck sends what saving a deck sends: the deck number and its four slots.
+/// </summary>
+public class UpdateExploreDeckSendParam : DeckUpdateDeckSendParam
+{
+}

@@ -1,0 +1,332 @@
+// Stand-in for the game's API server (not the real server): a plain HTTP server on 127.0.0.1 that
+// answers the "ajax/..." requests the game's NetworkManager posts, with JSON in the shape the
+// game's models read: {"error": <code>, "result": {...}}. Each player is kept in a small state
+// file (state.json beside the program) and is found by the "sid" session cookie that register and
+// log-in hand out. A path this stand-in does not know is answered 404, which reaches the game's
+// error path.
+//
+// Run: dotnet run --project stubs/GameServer [port]   (or GAME_SERVER_PORT; default 8780)
+using System.Net;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+int port = args.Length > 0 ? int.Parse(args[0]) : int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out int p) ? p : 8780;
+string statePath = Environment.GetEnvironmentVariable("GAME_SERVER_STATE") ?? Path.Combine(AppContext.BaseDirectory, "state.json");
+var server = new GameServer(statePath);
+var listener = new HttpListener();
+listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+listener.Start();
+Console.WriteLine($"GameServer listening on http://127.0.0.1:{port}/ (state: {statePath})");
+while (true)
+{
+	HttpListenerContext context = await listener.GetContextAsync();
+	try
+	{
+		server.Handle(context);
+	}
+	catch (Exception e)
+	{
+		Console.WriteLine(e.Message);
+		try
+		{
+			context.Response.StatusCode = 500;
+		}
+		catch (ObjectDisposedException)
+		{
+		}
+	}
+	try
+	{
+		context.Response.Close();
+	}
+	catch (ObjectDisposedException)
+	{
+	}
+}
+
+// The numbers behind the game's App.Network.Error names that this stand-in answers.
+static class Errors
+{
+	public const int None = 0;
+	public const int AuthFailed = 100;
+	public const int RegisterRegionInvalid = 105;
+	public const int WcatLoginDifferentEmailOrPassword = 109;
+	public const int WcatNotInputEmail = 110;
+	public const int WcatNotInputPassword = 111;
+	public const int WcatChangePasswordDifferentNewPasswordConfirm = 112;
+	public const int WcatChangePasswordDifferentPassword = 113;
+	public const int WcatChangePasswordTooShort = 118;
+	public const int WcatChangeSecretQuestionNotInputedSecretAnswer = 119;
+	public const int WcatChangeSecretQuestionNotSelected = 120;
+}
+
+class Reply(int error, JsonNode result)
+{
+	public int Error = error;
+	public JsonNode Result = result;
+	public string SetSession;
+}
+
+class GameServer
+{
+	// Weapon types 1..8 in the game's Refer.WeaponType order; a weapon id carries its type in the
+	// ten-thousands digit, a card id in the hundred-thousands digit.
+	static readonly string[] WeaponTypeNames = { "Sword", "Axe", "Bow", "Rod", "Glove", "Spear", "DoubleSword", "RiderLance" };
+
+	readonly string m_StatePath;
+	readonly JsonObject m_State;
+	readonly Dictionary<string, Func<JsonObject, JsonObject, Reply>> m_Routes;
+
+	public GameServer(string statePath)
+	{
+		m_StatePath = statePath;
+		m_State = File.Exists(statePath) ? JsonNode.Parse(File.ReadAllText(statePath)).AsObject() : new JsonObject { ["nextUserId"] = 1, ["users"] = new JsonObject() };
+		m_Routes = new()
+		{
+			["ajax/user/checkregist"] = CheckRegist,
+			["ajax/user/regist"] = Register,
+			["ajax/regist/authwcat"] = AuthWcat,
+			["ajax/regist/authgoogle"] = AuthWcat,
+			["ajax/regist/createwcataccount"] = CreateWcatAccount,
+			["ajax/regist/changepasswordwcat"] = ChangePassword,
+			["ajax/regist/changesecretquestion"] = ChangeSecretQuestion,
+			["ajax/user/tutorialsteplog"] = TutorialStepLog,
+			["ajax/user/getlanguagelist"] = (user, send) => Ok(new JsonObject { ["num"] = 1, ["languages"] = new JsonArray("1") }),
+			["ajax/user/assetbundleversion"] = (user, send) => new Reply(Errors.None, new JsonObject()),
+			["ajax/deck/defaultweapon"] = (user, send) => Ok(new JsonObject { ["weapons"] = DefaultWeapons() }),
+			["ajax/deck/alllist"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(Stock(user)),
+		};
+	}
+
+	public void Handle(HttpListenerContext context)
+	{
+		string path = context.Request.Url.AbsolutePath.Trim('/');
+		string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+		JsonObject send = string.IsNullOrWhiteSpace(body) ? new JsonObject() : JsonNode.Parse(body).AsObject();
+		JsonObject user = FindUser(context.Request.Cookies["sid"]?.Value);
+		Console.WriteLine($"{path} user={(user == null ? "-" : user["userInfo"]["id"])} {body}");
+
+		if (!m_Routes.TryGetValue(path, out var route))
+		{
+			context.Response.StatusCode = 404;
+			return;
+		}
+		Reply reply = route(user, send);
+		Save();
+		if (reply.SetSession != null)
+		{
+			context.Response.Headers.Add("Set-Cookie", "sid=" + reply.SetSession + "; path=/");
+		}
+		var answer = new JsonObject { ["error"] = reply.Error, ["result"] = reply.Result };
+		if (path == "ajax/user/assetbundleversion")
+		{
+			answer["useSplitBundle"] = false;
+		}
+		byte[] bytes = Encoding.UTF8.GetBytes(answer.ToJsonString());
+		context.Response.ContentType = "application/json";
+		context.Response.OutputStream.Write(bytes);
+	}
+
+	static Reply Ok(JsonNode result) => new(Errors.None, result);
+	static Reply Fail(int error) => new(error, new JsonObject());
+
+	JsonObject Users => m_State["users"].AsObject();
+
+	JsonObject FindUser(string session)
+	{
+		if (string.IsNullOrEmpty(session))
+		{
+			return null;
+		}
+		return Users.Select(u => u.Value.AsObject()).FirstOrDefault(u => (string)u["session"] == session);
+	}
+
+	void Save() => File.WriteAllText(m_StatePath, m_State.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
+
+	static string NewToken() => Convert.ToHexString(Guid.NewGuid().ToByteArray()).ToLowerInvariant();
+
+	// The reply of register, check and log-in: the player's info, status and stock.
+	static JsonObject Login(JsonObject user)
+	{
+		JsonObject result = Stock(user);
+		result["userId"] = user["userInfo"]["id"].DeepClone();
+		result["uh"] = user["uh"].DeepClone();
+		result["userInfo"] = user["userInfo"].DeepClone();
+		result["userStatus"] = user["userStatus"].DeepClone();
+		result["isResetUser"] = 0;
+		result["enableFollowMatch"] = 1;
+		result["isExploreOpen"] = false;
+		result["exploreTutorial"] = false;
+		result["recommendUpdate"] = false;
+		result["lKeys"] = new JsonArray();
+		result["achievements"] = new JsonArray();
+		return result;
+	}
+
+	static JsonObject Stock(JsonObject user) => new()
+	{
+		["cards"] = user["cards"].DeepClone(),
+		["weapons"] = user["weapons"].DeepClone(),
+		["accessories"] = user["accessories"].DeepClone(),
+		["items"] = user["items"].DeepClone(),
+		["decks"] = user["decks"].DeepClone(),
+	};
+
+	static JsonArray DefaultWeapons()
+	{
+		var weapons = new JsonArray();
+		for (int type = 1; type <= WeaponTypeNames.Length; type++)
+		{
+			weapons.Add(Weapon(type, "0"));
+		}
+		return weapons;
+	}
+
+	static JsonObject Weapon(int type, string uwId) => new()
+	{
+		["uwId"] = uwId,
+		["wId"] = type * 10000 + 1,
+		["name"] = WeaponTypeNames[type - 1],
+		["rar"] = 1,
+		["level"] = 1,
+		["levelMax"] = 10,
+		["atk"] = 10,
+	};
+
+	Reply CheckRegist(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return new Reply(Errors.AuthFailed, new JsonObject { ["recommendUpdate"] = false });
+		}
+		user["region"] = (int?)send["region"] ?? 0;
+		return Ok(Login(user));
+	}
+
+	Reply Register(JsonObject user, JsonObject send)
+	{
+		if ((int?)send["region"] < 0)
+		{
+			return Fail(Errors.RegisterRegionInvalid);
+		}
+		int id = (int)m_State["nextUserId"];
+		m_State["nextUserId"] = id + 1;
+		string uwId = "1";
+		user = new JsonObject
+		{
+			["session"] = NewToken(),
+			["uh"] = NewToken(),
+			["region"] = (int?)send["region"] ?? 0,
+			["tutorialStep"] = (int?)send["step"] ?? 0,
+			["userInfo"] = new JsonObject { ["id"] = id, ["name"] = string.Empty, ["languageFlag"] = (int?)send["languageId"] ?? 0 },
+			["userStatus"] = new JsonObject { ["level"] = 1, ["gold"] = 0, ["crystal"] = 0, ["soul"] = 0, ["deckNo"] = 0, ["maxCost"] = 20, ["maxWeapon"] = 100, ["maxFollow"] = 20 },
+			["cards"] = new JsonArray(),
+			["weapons"] = new JsonArray(Weapon(1, uwId)),
+			["accessories"] = new JsonArray(),
+			["items"] = new JsonArray(),
+			["decks"] = new JsonArray(new JsonObject { ["deckNo"] = 0, ["units"] = new JsonArray() }),
+		};
+		Users[id.ToString()] = user;
+		return new Reply(Errors.None, Login(user)) { SetSession = (string)user["session"] };
+	}
+
+	Reply AuthWcat(JsonObject user, JsonObject send)
+	{
+		string email = (string)send["email"];
+		string password = (string)send["password"];
+		if (string.IsNullOrEmpty(email))
+		{
+			return Fail(Errors.WcatNotInputEmail);
+		}
+		if (string.IsNullOrEmpty(password))
+		{
+			return Fail(Errors.WcatNotInputPassword);
+		}
+		JsonObject found = Users.Select(u => u.Value.AsObject()).FirstOrDefault(u => (string)u["email"] == email && (string)u["password"] == password);
+		if (found == null)
+		{
+			return Fail(Errors.WcatLoginDifferentEmailOrPassword);
+		}
+		found["session"] = NewToken();
+		return new Reply(Errors.None, Login(found)) { SetSession = (string)found["session"] };
+	}
+
+	Reply CreateWcatAccount(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		string email = (string)send["email"];
+		string password = (string)send["password"];
+		if (string.IsNullOrEmpty(email))
+		{
+			return Fail(Errors.WcatNotInputEmail);
+		}
+		if (string.IsNullOrEmpty(password))
+		{
+			return Fail(Errors.WcatNotInputPassword);
+		}
+		if (password != (string)send["confirmPassword"])
+		{
+			return Fail(Errors.WcatChangePasswordDifferentNewPasswordConfirm);
+		}
+		user["email"] = email;
+		user["password"] = password;
+		user["secretQuestionType"] = (int?)send["secretQuestionType"] ?? 0;
+		user["secretQuestionAnswer"] = (string)send["secretQuestionAnswer"] ?? string.Empty;
+		return Ok(user["userInfo"].DeepClone());
+	}
+
+	Reply ChangePassword(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		string newPassword = (string)send["newPassword"] ?? string.Empty;
+		if ((string)send["currentPassword"] != (string)user["password"])
+		{
+			return Fail(Errors.WcatChangePasswordDifferentPassword);
+		}
+		if (newPassword.Length < 8)
+		{
+			return Fail(Errors.WcatChangePasswordTooShort);
+		}
+		if (newPassword != (string)send["newPasswordConfirm"])
+		{
+			return Fail(Errors.WcatChangePasswordDifferentNewPasswordConfirm);
+		}
+		user["password"] = newPassword;
+		return Ok(new JsonObject { ["success"] = 1 });
+	}
+
+	Reply ChangeSecretQuestion(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		if (((int?)send["secretQuestionType"] ?? 0) <= 0)
+		{
+			return Fail(Errors.WcatChangeSecretQuestionNotSelected);
+		}
+		if (string.IsNullOrEmpty((string)send["secretQuestionAnswer"]))
+		{
+			return Fail(Errors.WcatChangeSecretQuestionNotInputedSecretAnswer);
+		}
+		user["secretQuestionType"] = (int)send["secretQuestionType"];
+		user["secretQuestionAnswer"] = (string)send["secretQuestionAnswer"];
+		return Ok(new JsonObject { ["success"] = 1 });
+	}
+
+	Reply TutorialStepLog(JsonObject user, JsonObject send)
+	{
+		if (user != null)
+		{
+			user["tutorialStep"] = (int?)send["step"] ?? 0;
+		}
+		return Ok(new JsonObject());
+	}
+}

@@ -1,0 +1,41 @@
+// Part of the NGUI stand-in: lays its active children out in cells, row by row (or column by column),
+// in the order they stand in the hierarchy.
+using UnityEngine;
+
+public class UIGrid : MonoBehaviour
+{
+	public enum Arrangement
+	{
+		Horizontal,
+		Vertical,
+	}
+
+	public Arrangement arrangement = Arrangement.Horizontal;
+	// Cells in a line before the next line starts; 0 keeps them all in one line.
+	public int maxPerLine;
+	public float cellWidth = 200f;
+	public float cellHeight = 200f;
+
+	void Start()
+	{
+		Reposition();
+	}
+
+	public void Reposition()
+	{
+		int x = 0;
+		int y = 0;
+		for (int i = 0; i < transform.childCount; i++)
+		{
+			Transform child = transform.GetChild(i);
+			if (!child.gameObject.activeSelf) continue;
+			float depth = child.localPosition.z;
+			child.localPosition = arrangement == Arrangement.Horizontal ? new Vector3(cellWidth * x, -cellHeight * y, depth) : new Vector3(cellWidth * y, -cellHeight * x, depth);
+			if (++x >= maxPerLine && maxPerLine > 0)
+			{
+				x = 0;
+				y++;
+			}
+		}
+	}
+}

@@ -1,0 +1,63 @@
+// Part of the NGUI stand-in: content in a clipped panel that moves under the clipped region. Moving the
+// content moves the panel's clip offset the other way, so the clipped region keeps its place on screen.
+using UnityEngine;
+
+public class UIScrollView : MonoBehaviour
+{
+	UIPanel m_Panel;
+	bool m_Pressed;
+
+	internal UIPanel panel
+	{
+		get
+		{
+			if (m_Panel == null) m_Panel = GetComponent<UIPanel>();
+			return m_Panel;
+		}
+	}
+
+	public void MoveRelative(Vector3 relative)
+	{
+		transform.localPosition += relative;
+		if (panel != null) panel.clipOffset -= new Vector2(relative.x, relative.y);
+	}
+
+	// A released drag brings content that was pulled past an edge back inside.
+	public void Press(bool pressed)
+	{
+		if (m_Pressed && !pressed) RestrictWithinBounds(false);
+		m_Pressed = pressed;
+	}
+
+	// Puts the content's top left corner at the top left of the clipped region.
+	public void ResetPosition()
+	{
+		if (panel == null) return;
+		Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(transform);
+		Vector4 clip = panel.finalClipRegion;
+		Vector3 offset = new Vector3(clip.x - clip.z * 0.5f - bounds.min.x, clip.y + clip.w * 0.5f - bounds.max.y, 0f);
+		if (bounds.size.x <= clip.z) offset.x = 0f;
+		MoveRelative(offset);
+	}
+
+	// Moves the content back inside the clipped region where it shows an empty edge; true when it moved.
+	public bool RestrictWithinBounds(bool instant)
+	{
+		if (panel == null) return false;
+		Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(transform);
+		Vector4 clip = panel.finalClipRegion;
+		Vector3 offset = new Vector3(AxisOffset(bounds.min.x, bounds.max.x, clip.x - clip.z * 0.5f, clip.x + clip.z * 0.5f, true), AxisOffset(bounds.min.y, bounds.max.y, clip.y - clip.w * 0.5f, clip.y + clip.w * 0.5f, false), 0f);
+		if (offset.sqrMagnitude < 0.0001f) return false;
+		MoveRelative(offset);
+		return true;
+	}
+
+	// Content smaller than the region keeps to its start: the left edge across, the top edge down.
+	static float AxisOffset(float contentMin, float contentMax, float regionMin, float regionMax, bool startAtMin)
+	{
+		if (contentMax - contentMin <= regionMax - regionMin) return startAtMin ? regionMin - contentMin : regionMax - contentMax;
+		if (contentMin > regionMin) return regionMin - contentMin;
+		if (contentMax < regionMax) return regionMax - contentMax;
+		return 0f;
+	}
+}

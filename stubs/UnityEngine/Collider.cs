@@ -1,0 +1,31 @@
+// Part of the Unity engine stand-in: the base of the colliders; its world-space shape feeds Physics.
+namespace UnityEngine
+{
+	public abstract class Collider : Component
+	{
+		public bool enabled = true;
+		public bool isTrigger;
+
+		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+
+		public Bounds bounds => GetShape().bounds;
+
+		public Vector3 ClosestPointOnBounds(Vector3 position)
+		{
+			Bounds box = bounds;
+			return Vector3.Min(Vector3.Max(position, box.min), box.max);
+		}
+
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Physics.CastAgainst(this, ray, 0f, maxDistance, out hitInfo);
+
+		// Whether the collider takes part in queries and triggers now.
+		internal bool IsLive => Object.IsAlive(this) && enabled && gameObject != null && gameObject.activeInHierarchy;
+
+		internal abstract PhysicsShape GetShape();
+
+		// The largest scale across the given axes, as the engine swells round shapes.
+		internal static float MaxScale(Vector3 scale) => Mathf.Max(Mathf.Abs(scale.x), Mathf.Max(Mathf.Abs(scale.y), Mathf.Abs(scale.z)));
+
+		internal static Vector3 AbsScale(Vector3 scale) => new Vector3(Mathf.Abs(scale.x), Mathf.Abs(scale.y), Mathf.Abs(scale.z));
+	}
+}
