@@ -1,6 +1,77 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+/// <summary>
+/// アクションスキルテーブル. Built from the action skills of the generated quest.
+/// </summary>
 public class ActionSkillTable
 {
+	public class Data
+	{
+		public int skillId;
+		public string name;
+		public int sp;
+		public float range;
+		public int cancel;
+		public int recast;
+		public int[] attackIds = new int[5];
+		public Refer.ActionSkillCategory category;
+		public int attribute;
+		public int superArmor;
+		public int invincible;
+		public bool Touchable;
+		public int TouchActionLength;
+	}
+
+	public static Dictionary<int, Data> Datas = new Dictionary<int, Data>();
+
+	public static void Setup(QuestGenerateModel.Param quest)
+	{
+		Datas.Clear();
+		foreach (QuestGenerateModel.ActionSkill skill in quest.actionSkills)
+		{
+			Data data = new Data();
+			data.skillId = skill.skillId;
+			data.name = skill.name;
+			data.sp = skill.sp;
+			data.range = skill.range;
+			data.cancel = skill.cancel;
+			data.recast = skill.recast;
+			data.attackIds = new int[] { skill.atkId1, skill.atkId2, skill.atkId3, skill.atkId4, skill.atkId5 };
+			data.category = (Refer.ActionSkillCategory)skill.category;
+			data.attribute = skill.attribute;
+			data.superArmor = skill.superArmor;
+			data.invincible = skill.invincible;
+			data.Touchable = skill.Touchable;
+			data.TouchActionLength = skill.TouchActionLength;
+			Datas[data.skillId] = data;
+		}
+	}
+
+	public static bool IsActionSkill(int skillId)
+	{
+		return Datas.ContainsKey(skillId);
+	}
+
+	/// <summary>
+	/// AIが見積もるスキルの攻撃値. The heal or damage values of every hit of the skill's attacks,
+	/// taken against the character's attack value as SpDamageData does.
+	/// </summary>
+	public static int CalculateAttackValueForAI(Character chara, Data skill)
+	{
+		int total = 0;
+		foreach (int attackId in skill.attackIds)
+		{
+			AttackTable.Data attack;
+			if (attackId == 0 || AttackTable.Datas.TryGetValue(attackId, out attack) == false)
+			{
+				continue;
+			}
+			foreach (AttackTable.HitData hit in attack.hitDatas)
+			{
+				total += SpDamageData.CalculateDamageValue(chara.AttackValue, hit, 0f);
+			}
+		}
+		return total;
+	}
 }

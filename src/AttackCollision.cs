@@ -1,6 +1,154 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+/// <summary>
+/// 攻撃判定. A trigger collider that hurts each character it touches once, with the attack values
+/// of its attacker and one hit of an attack; it removes itself when its life time is over.
+/// </summary>
 public class AttackCollision : MonoBehaviour
 {
+	/// <summary>
+	/// 攻撃値.
+	/// </summary>
+	public class Attack
+	{
+		public int AttackValue;
+		public int ElementAttackValue;
+		public Refer.ElementType Element;
+		public Refer.WeaponAttribute WeaponAttribute;
+		public int CriticalRate;
+		public float SkillDamageUpRate;
+		public float ActionUpRateToTheEnd;
+		public bool IsFlying;
+		public bool IsSurehit;
+		public bool IsIgnoreDamage;
+	}
+
+	public Attack attack = new Attack();
+	public AttackTable.HitData hit;
+	public int skillId = -1;
+	public ActionObjectTable aot;
+	public bool isForcedCutSpAdd;
+	public bool isStatusKnockBack = true;
+	public bool isDistanceAttenator;
+	public bool isBurstCenterAttacker = true;
+	public bool isLifeTimeEndDestroy = true;
+	public float lifeTime = -1f;
+	public System.Action onLifeTimeEnd;
+
+	private StageObject attacker;
+	private List<StageObject> hitObjects = new List<StageObject>();
+
+	public StageObject Attacker
+	{
+		get { return attacker; }
+	}
+
+	/// <summary>
+	/// 箱型の攻撃判定を作る. The box is a child of parent (or of its bone boneName) and carries hit
+	/// hitIndex of attack.
+	/// </summary>
+	public static AttackCollision CreateAttackBoxCollision(Character attacker, GameObject parent, AttackTable.Data attack, int hitIndex,
+		Vector3 center = default(Vector3), Vector3 size = default(Vector3), string boneName = "", float lifeTime = 0.1f)
+	{
+		Transform parentTransform = parent.transform;
+		if (string.IsNullOrEmpty(boneName) == false)
+		{
+			Transform bone = parentTransform.Find(boneName);
+			if (bone != null)
+			{
+				parentTransform = bone;
+			}
+		}
+		GameObject obj = new GameObject("AttackCollision");
+		obj.transform.parent = parentTransform;
+		obj.transform.localPosition = center;
+		obj.transform.localRotation = Quaternion.identity;
+		BoxCollider box = obj.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = (size == Vector3.zero) ? Vector3.one : size;
+
+		AttackCollision collision = obj.AddComponent<AttackCollision>();
+		collision.SetupAttacker(attacker);
+		collision.SetCollisionData(1f, attacker.AttackValue, attacker.Hit);
+		if (attack != null && hitIndex >= 0 && hitIndex < attack.hitDatas.Count)
+		{
+			collision.hit = attack.hitDatas[hitIndex];
+		}
+		collision.lifeTime = lifeTime;
+		return collision;
+	}
+
+	public void SetupAttacker(StageObject attacker)
+	{
+		this.attacker = attacker;
+		hitObjects.Clear();
+	}
+
+	/// <summary>
+	/// rate scales the attack value; hitValue is the attacker's critical rate in percent.
+	/// </summary>
+	public void SetCollisionData(float rate, int attackValue, int hitValue)
+	{
+		attack.AttackValue = (int)(attackValue * rate);
+		attack.CriticalRate = hitValue;
+		Character chara = attacker as Character;
+		if (chara != null && chara.EquipWeapon != null)
+		{
+			attack.WeaponAttribute = (chara.EquipWeapon.param != null) ? chara.EquipWeapon.param.WeaponAttribute : Refer.WeaponAttribute.None;
+			attack.Element = chara.EquipWeapon.Element;
+			attack.ElementAttackValue = chara.EquipWeapon.ElementAttack;
+		}
+	}
+
+	public DamageData CreateDamageData(StageObject.Defence defence, bool isBackAttack)
+	{
+		DamageData damage = new DamageData();
+		bool toUser = attacker != null && attacker.IsEnemy();
+		damage.Setup(attack, hit, skillId, defence, attacker, isBackAttack, false, false,
+			toUser ? DamageFont.ColorType.ToUser : DamageFont.ColorType.ToEnemy, attack.IsSurehit);
+		damage.IsForcedCutSpAdd = isForcedCutSpAdd;
+		return damage;
+	}
+
+	public void Release()
+	{
+		Destroy(gameObject);
+	}
+
+	void Update()
+	{
+		if (lifeTime < 0f)
+		{
+			return;
+		}
+		lifeTime -= Time.deltaTime;
+		if (lifeTime <= 0f)
+		{
+			lifeTime = -1f;
+			if (onLifeTimeEnd != null)
+			{
+				onLifeTimeEnd();
+			}
+			if (isLifeTimeEndDestroy)
+			{
+				Release();
+			}
+		}
+	}
+
+	void OnTriggerEnter(Collider other)
+	{
+		if (hit == null && attack.AttackValue <= 0)
+		{
+			return;
+		}
+		Character chara = other.GetComponentInParent<Character>();
+		if (chara == null || chara == attacker || hitObjects.Contains(chara))
+		{
+			return;
+		}
+		hitObjects.Add(chara);
+		chara.BeHurt(other.gameObject, this);
+	}
 }

@@ -17,18 +17,6 @@ public class BoardMessageModel : BaseModel
 	}
 
 	[Serializable]
-	public class QuestData
-	{
-		public int areaId;
-		public int locationId;
-		public int questId;
-		public int difficulty;
-		public int isHard;
-		public int epicFlag;
-		public int eventFlag;
-	}
-
-	[Serializable]
 	public class Param : FriendInfo
 	{
 		public int type;
@@ -42,7 +30,7 @@ public class BoardMessageModel : BaseModel
 		public string description1 = string.Empty;
 		public string description2 = string.Empty;
 		public string description3 = string.Empty;
-		public QuestData questData = new QuestData();
+		public CoopQuestModel.Quest questData = new CoopQuestModel.Quest();
 
 		/// <summary>
 		/// True for the player's own messages.

@@ -2,6 +2,13 @@ using UnityEngine;
 
 public class BuildingStateBase : StateBase<Building>
 {
+	public enum ID
+	{
+		Idle = 0,
+		Construction,
+		ConstructionComplete,
+	}
+
 	public BuildingStateBase(Building b) : base(b)
 	{
 	}

@@ -25,7 +25,7 @@ public class BuildingComposeModel : BaseModel
 	{
 		public int baseId;
 		public int buildingId;
-		public List<TownModel.MaterialInfo> useKeepBuildingIds = new List<TownModel.MaterialInfo>();
+		public List<int> useKeepBuildingIds = new List<int>();
 		public List<int> materialIds = new List<int>();
 	}
 }

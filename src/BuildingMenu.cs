@@ -80,7 +80,7 @@ public class BuildingMenu : MonoBehaviour
         gameObject.SetActive( true);
 
         // ボタンの有効無効判定
-        if( target.Data.category == Town.Category.Wall)
+        if( target.Data.category == (int)Building.BuildType.WALL)
         {
             // Wall under construction offers only finish-now and cancel. A finished wall offers
             // demolish, plus merge, the time-change button and trade when their checks pass.
@@ -117,7 +117,7 @@ public class BuildingMenu : MonoBehaviour
                 tradeShopButton.gameObject.SetActive( target.IsTradeShop() );
             }
         }
-        else if( target.Data.category == Town.Category.Gate)
+        else if( target.Data.category == (int)Building.BuildType.GATE)
         {
             // Gate under construction offers finish-now, cancel and info. A finished gate offers
             // info, move and rotate, and rotate appears only in this branch.
@@ -254,7 +254,7 @@ public class BuildingMenu : MonoBehaviour
         }
 
         // 解体ボタンの表示
-        if ( target.Data.category == Town.Category.Wall )
+        if ( target.Data.category == (int)Building.BuildType.WALL )
         {
             // Only walls show a demolish value. The label shows the money of the level entry whose
             // bLevel equals the current level, and it expects the ValueItem/ValueLabel children

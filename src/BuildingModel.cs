@@ -92,6 +92,10 @@ public class BuildingModel : BaseModel
 		public int shop;
 		public int gridX;
 		public int gridZ;
+		public int actionMode;					// タップしたときの行動 (TownManager.ActionMode)
+		public int actionParam;					// 行動の引数 (TownManager.InHouseMoveParam)
+		public int move;						// 0: 動かせない
+		public int keep;						// 0: 倉庫にしまえない
 		public List<BuildingInfo> cityBuildlingLevelMasterArr = new List<BuildingInfo>();
 
 		/// <summary>

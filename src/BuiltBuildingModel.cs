@@ -9,10 +9,12 @@ public class BuiltBuildingModel : BaseModel
 {
 	public Param result = new Param();
 
+	/// <summary>
+	/// The placed building as it now stands, with the player's status and items.
+	/// </summary>
 	[Serializable]
-	public class Param
+	public class Param : TownModel.BuiltBuildingInfo
 	{
-		public DateTime updatedTime;
 		public UserStatusModel.Param userStatus = new UserStatusModel.Param();
 		public List<ItemModel.Param> items = new List<ItemModel.Param>();
 		public List<AchievementModel.Param> achievements = new List<AchievementModel.Param>();

@@ -1,5 +1,4 @@
 using System;
-using Coop.Mission.ObjCtrlType;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,1574 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+/// <summary>
+/// キャラクター基底. The base of Player and Monster: parameters, hp and sp, states, statuses,
+/// hate, targets, damage and heal, motions.
+/// </summary>
 public class Character : StageObject
 {
+	/// <summary>
+	/// ステートID. The values of the shared states follow Refer.State.
+	/// </summary>
+	public enum StateID
+	{
+		Idle = Refer.State.Idle,
+		IDLE = Refer.State.Idle,
+		Move = Refer.State.Move,
+		Attack = Refer.State.Attack,
+		Damage = Refer.State.Damage,
+		DamageBlast = Refer.State.DamageBlast,
+		CannonWarp = Refer.State.CannonWarp,
+		Working = Refer.State.Working,
+		DamageUpper = 100,
+		MoveToTarget,
+		MoveToPos,
+		Immobile,
+		Down,
+		Dead,
+		Land,
+		Cliff,
+		Rolling,
+		InCapsule,
+		Predation = StateIndex.Predation,
+		StandbyCannonWarp = StateIndex.ReadyCannonWarp,
+	}
+
+	/// <summary>
+	/// 個別ステートのID.
+	/// </summary>
+	public enum StateIndex
+	{
+		MoveToTargetPaths = 200,
+		Predation,
+		Resurrection,
+		Rotate,
+		ReadyCannonWarp,
+		MonsterAngryExpression,
+		KingCrabAngry,
+		KingCrabKnockDown,
+		JaggerJump,
+		JaggerStateIdleTired,
+		DragonStartFlying,
+		DragonStartLanding,
+		DragonFlyTurning,
+		DragonFlyingFire,
+	}
+
+	public enum MoveStateType
+	{
+		Stop,
+		Walk,
+		Run,
+	}
+
+	/// <summary>
+	/// 実行中アクションの扱い.
+	/// </summary>
+	public enum ActingActionMode
+	{
+		None,
+		Normal,
+		IsCancelable,
+	}
+
+	public delegate void HitDelegate(StageObject other);
+
+	/// <summary>
+	/// ヘイトの対象と値.
+	/// </summary>
+	public class HateWrapper
+	{
+		public StageObject Key;
+		public Hate Value;
+
+		public HateWrapper(StageObject key, Hate value)
+		{
+			Key = key;
+			Value = value;
+		}
+	}
+
+	/// <summary>
+	/// 追加の弱点.
+	/// </summary>
+	public class ExtWeakPointInfo
+	{
+		public Transform transform;
+		public float rate;
+	}
+
+	public ControllerBase controller;
+	public StateContext<Character> StateContext { get; set; }
+
+	public InGameManager.Enemy stageEnemyData;
+	public InGameManager.Enemy baseData;
+	public Weapon EquipWeapon;
+
+	public int Race;
+	public int Race2;
+	public int Race3;
+
+	public float baseAttackValue;
+	public float baseDefenseValue;
+	public float baseHit;
+	public float baseAgi;
+	public int Agi;
+
+	public float Sp;
+	public float MaxSp;
+
+	public List<HateWrapper> HateMap = new List<HateWrapper>();
+	public AngleArea SensorArea;
+
+
+	protected Dictionary<int, int> _cachedSkillAttackValueDic = new Dictionary<int, int>();
+
+	public ActingActionMode ActingAction = ActingActionMode.None;
+	public MoveStateType MoveState = MoveStateType.Stop;
+	public Vector3 MoveDirection = Vector3.zero;
+	public float MoveSpeed = 0f;
+	public Quaternion TargetRotate = Quaternion.identity;
+	public float RotateSpeed = 1f;
+	public bool IsMoveEnd = true;
+	public CharacterController characterController;
+	public string currentAnimationName = string.Empty;
+	public List<GameObject> shadows = new List<GameObject>();
+
+	protected override void Awake()
+	{
+		base.Awake();
+	}
+
+	protected override void Start()
+	{
+		base.Start();
+		SetupSensorArea();
+		SetupShadow();
+	}
+
+	protected override void Update()
+	{
+		base.Update();
+		UpdateParameter();
+		if (controller != null)
+		{
+			controller.Thinking();
+		}
+		if (StateContext != null)
+		{
+			StateContext.Update();
+		}
+		UpdatePosition();
+	}
+
+	protected override void LateUpdate()
+	{
+		base.LateUpdate();
+	}
+
+	protected override void OnDestroy()
+	{
+		if (StateContext != null)
+		{
+			StateContext.OnDestroy();
+		}
+		base.OnDestroy();
+	}
+
+
+	#region Common
+
+	public Transform statusTransform;
+	public float baseScale = 1f;
+	public float MoveSpeedCoefficient = 1f;
+	public float WalkSpeed = 2f;
+	public float RunSpeed = 4f;
+	public float AttackSpeedRate = 1f;
+	public float DefaultAttackSpeedRate = 1f;
+	public float BuffBoostRate = 0f;
+	public float OrchestraBuffBoostRate = 0f;
+	public float BadStatusAddUpRate = 0f;
+	public float AddHatePlus = 0f;
+	public float AddHateRatio = 0f;
+	public bool IsGravity = true;
+	public bool IsNPC = false;
+	public bool IsInvalidDirection = false;
+	public bool IsChatchable = true;
+	public bool IsNowUserTouching = false;
+	public bool IsCanTouchAndLookTarget = false;
+	public bool IsActiveStealthShader { get; private set; }
+	public int TargetId = 0;
+	public float NoDamageTimer = 0f;
+	public bool IsNoDamage = false;
+	public Vector3 InitialTransformScale = Vector3.one;
+	public Color StatusColor = Color.white;
+	public AttackTable.Data currentAttack;
+	public List<Renderer> ToonRenderers = new List<Renderer>();
+	public PacketReceiver PacketReceiver = new PacketReceiver();
+
+	/// <summary>
+	/// 状態ごとの色. The newest status colour is shown; with none the character is white.
+	/// </summary>
+	private List<KeyValuePair<CharacterStatus, Color>> statusColors = new List<KeyValuePair<CharacterStatus, Color>>();
+
+	public List<Renderer> toonRenderers
+	{
+		get { return ToonRenderers; }
+	}
+
+	public void SetStatusColor(CharacterStatus status, Color color)
+	{
+		RemoveStatusColor(status);
+		statusColors.Add(new KeyValuePair<CharacterStatus, Color>(status, color));
+		StatusColor = color;
+		SetMulColor(StatusColor);
+	}
+
+	public void RemoveStatusColor(CharacterStatus status)
+	{
+		statusColors.RemoveAll(pair => pair.Key == status);
+		StatusColor = statusColors.Count > 0 ? statusColors[statusColors.Count - 1].Value : Color.white;
+		SetMulColor(StatusColor);
+	}
+
+	/// <summary>
+	/// 状態の継続時間. Buffs last longer by BuffBoostRate.
+	/// </summary>
+	public float GetBuffTime(float time)
+	{
+		return time * (1f + BuffBoostRate);
+	}
+
+	/// <summary>
+	/// 状態を付けた後の登録. A status made elsewhere is added to this character's list.
+	/// </summary>
+	public void SetStatusList(CharacterStatus status)
+	{
+		if (status != null && statusList.Contains(status) == false)
+		{
+			AddStatus(status);
+		}
+	}
+
+	public float GetStatusUpRate(Refer.Status status)
+	{
+		return GetStatusUpValue(100, status) / 100f;
+	}
+
+	public bool IsActionSkill(int skillId)
+	{
+		return ActionSkillTable.IsActionSkill(skillId);
+	}
+
+	/// <summary>
+	/// 今の攻撃値. A hit of type 1 or 5 scales the attack value by its value in percent.
+	/// </summary>
+	public int GetAttackValue(AttackTable.HitData hit)
+	{
+		if (hit == null)
+		{
+			return AttackValue;
+		}
+		return SpDamageData.CalculateDamageValue(AttackValue, hit, 0f);
+	}
+
+	public int GetHealUpValue()
+	{
+		return (int)(AttackValue * GetHealUpRate());
+	}
+
+	public int GetDamageDataValue(DamageData damage)
+	{
+		return CalculateDamage(damage);
+	}
+
+	public bool IsRolling()
+	{
+		return StateContext != null && StateContext.CurrentState != null && StateContext.CurrentState.GetID() == (int)StateID.Rolling;
+	}
+
+	public bool IsRunning()
+	{
+		return MoveState == MoveStateType.Run;
+	}
+
+	public bool IsPredation()
+	{
+		return StateContext != null && StateContext.CurrentState is CharacterStatePredation;
+	}
+
+	public bool IsActingAction()
+	{
+		return ActingAction != ActingActionMode.None;
+	}
+
+	public bool IsSkillPlaying
+	{
+		get { return StateContext != null && StateContext.CurrentState is CharacterStateAction; }
+	}
+
+	public int GetCurrentSkillId()
+	{
+		CharacterStateAction action = (StateContext != null) ? StateContext.CurrentState as CharacterStateAction : null;
+		return (action != null) ? action.SkillId : -1;
+	}
+
+	public bool IsDeadComplete()
+	{
+		return IsDead() && (StateContext == null || StateContext.CurrentState is CharacterStateDead == false || ((CharacterStateDead)StateContext.CurrentState).IsCompleted);
+	}
+
+	/// <summary>
+	/// 状態異常で考えられない. Stun, sleep, freeze and devil freeze stop thinking.
+	/// </summary>
+	public bool IsDisableThinkingByBadStatus()
+	{
+		return GetStatus(Refer.Status.Stun) != null
+			|| GetStatus(Refer.Status.Sleep) != null
+			|| GetStatus(Refer.Status.Freeze) != null
+			|| GetStatus(Refer.Status.DevilFreeze) != null;
+	}
+
+	public Quaternion GetTargetObjectLookQuaternion()
+	{
+		if (TargetObject == null)
+		{
+			return myTransform.rotation;
+		}
+		Vector3 forward = TargetObject.myTransform.position - myTransform.position;
+		forward.y = 0f;
+		return Util.LookRotation(forward);
+	}
+
+	/// <summary>
+	/// 目標が射線上に見えるか. A ray from the centre to the target's weak point meets nothing of the stage.
+	/// </summary>
+	public bool IsHitRaycastTarget()
+	{
+		if (TargetObject == null)
+		{
+			return false;
+		}
+		Vector3 from = GetCenterPosition();
+		Vector3 to = TargetObject.GetWeakPointTransform().position;
+		return Physics.Raycast(from, to - from, (to - from).magnitude, 1 << LayerMask.NameToLayer("Stage")) == false;
+	}
+
+	public bool ContainsHateMap(StageObject target)
+	{
+		return HateMap.Exists(pair => pair.Key == target);
+	}
+
+	public void RemoveFromHateMap(StageObject target)
+	{
+		HateMap.RemoveAll(pair => pair.Key == target);
+	}
+
+	/// <summary>
+	/// ヘイトの減衰. Each hate fades by its volatilization a second; dead or lost objects drop out.
+	/// </summary>
+	public void UpdateHate()
+	{
+		float deltaTime = Singleton<TimeManager>.I.DeltaTime3D;
+		HateMap.RemoveAll(pair => pair.Key == null || pair.Key.IsDead());
+		foreach (HateWrapper pair in HateMap)
+		{
+			pair.Value.Accumulation = Mathf.Max(0f, pair.Value.Accumulation - pair.Value.Volatilization * deltaTime);
+		}
+	}
+
+	public Animation GetAnimation()
+	{
+		return animation;
+	}
+
+	public void PlayAnime(string animationName)
+	{
+		currentAnimationName = animationName;
+		Motion.CrossFade(animation, animationName);
+	}
+
+	public void PlayMotionDirect(int id)
+	{
+		PlayMotion(id);
+	}
+
+	public bool IsPlaying()
+	{
+		return Motion.IsPlaying(animation, currentAnimationName);
+	}
+
+	public EffectController PlayEffect(int effectId, string parentNodeName, Vector3 offset)
+	{
+		Transform parent = string.IsNullOrEmpty(parentNodeName) ? myTransform : SearchTransform(parentNodeName);
+		EffectController effect = Singleton<EffectManager>.I.Create(effectId, parent != null ? parent : myTransform);
+		if (effect != null)
+		{
+			effect.myTransform.localPosition = offset;
+			playingEffects.Add(new KeyValuePair<int, EffectController>(effectId, effect));
+		}
+		return effect;
+	}
+
+	public EffectController PlayEffect(EffectManager.Effect effect, string parentNodeName, Vector3 offset)
+	{
+		return PlayEffect((int)effect, parentNodeName, offset);
+	}
+
+	public void StopEffect(int effectId)
+	{
+		foreach (KeyValuePair<int, EffectController> pair in playingEffects.FindAll(p => p.Key == effectId))
+		{
+			if (pair.Value != null)
+			{
+				Destroy(pair.Value.gameObject);
+			}
+		}
+		playingEffects.RemoveAll(p => p.Key == effectId);
+	}
+
+	private List<KeyValuePair<int, EffectController>> playingEffects = new List<KeyValuePair<int, EffectController>>();
+
+	/// <summary>
+	/// 扇形の範囲を作る. The area is a child of this character facing its front.
+	/// </summary>
+	public AngleArea CreateAngleArea(float radius, float degree, float width, Color color)
+	{
+		GameObject obj = new GameObject("AngleArea");
+		obj.transform.parent = myTransform;
+		obj.transform.localPosition = Vector3.zero;
+		obj.transform.localRotation = Quaternion.identity;
+		AngleArea area = obj.AddComponent<AngleArea>();
+		area.owner = this;
+		area.radius = radius;
+		area.degree = degree;
+		area.color = color;
+		return area;
+	}
+
+	public void EraseAngleArea(AngleArea area, float time)
+	{
+		if (area != null)
+		{
+			Destroy(area.gameObject, time);
+		}
+	}
+
+	public void SetupStealthShader()
+	{
+		IsActiveStealthShader = true;
+	}
+
+	public void ResetStealthShader()
+	{
+		IsActiveStealthShader = false;
+		SetupDefaultShader();
+	}
+
+	public void CleanupSensorArea()
+	{
+		if (SensorArea != null)
+		{
+			Destroy(SensorArea.gameObject);
+			SensorArea = null;
+		}
+	}
+
+	/// <summary>
+	/// 感知範囲を作る. The sensor is a full circle of the sensor radius, drawn in color.
+	/// </summary>
+	public void SetupSensorArea(Color color, float radius, float degree)
+	{
+		CleanupSensorArea();
+		SensorArea = CreateAngleArea(radius, degree, 0f, color);
+		SensorArea.name = "SensorArea";
+	}
+
+	#endregion Common
+
+	#region Parameter
+
+	/// <summary>
+	/// 毎フレームのパラメータ更新. The base takes the base values as they are.
+	/// </summary>
+	protected virtual void UpdateParameter()
+	{
+		AttackValue = (int)baseAttackValue;
+		defence.DefenseValue = (int)baseDefenseValue;
+		Hit = (int)baseHit;
+		Agi = (int)baseAgi;
+	}
+
+	public virtual void SetupParameterFromEnemyData(InGameManager.Enemy enemy)
+	{
+		stageEnemyData = enemy;
+		baseData = enemy;
+		MaxHp = enemy.questData.maxHp;
+		Hp = enemy.questData.hp;
+	}
+
+	public virtual void SetupWeapon(int id)
+	{
+	}
+
+	public virtual float GetWalkSpeed()
+	{
+		return 2f;
+	}
+
+	public virtual float GetRunSpeed()
+	{
+		return 4f;
+	}
+
+	public virtual float GetHealUpRate()
+	{
+		return 0f;
+	}
+
+	public virtual bool EnableSpreadReinforcement
+	{
+		get { return true; }
+		protected set { }
+	}
+
+	#endregion Parameter
+
+	#region Status
+
+	/// <summary>
+	/// 同じ種類の状態は新しいものに置き換わる.
+	/// </summary>
+	public virtual CharacterStatus AddStatus(CharacterStatus status)
+	{
+		CharacterStatus old = statusList.Find(s => s != null && s.statusId == status.statusId && s != status);
+		if (old != null)
+		{
+			RemoveStatus(old);
+			Destroy(old);
+		}
+		statusList.Add(status);
+		return status;
+	}
+
+	public virtual void RemoveStatus(CharacterStatus status)
+	{
+		statusList.Remove(status);
+	}
+
+	public List<CharacterStatus> GetStatusList()
+	{
+		return statusList;
+	}
+
+	/// <summary>
+	/// 状態の強さを基本値の割合で返す. The values of every status of that kind are added in percent.
+	/// </summary>
+	public int GetStatusUpValue(int baseValue, Refer.Status status)
+	{
+		float rate = 0f;
+		foreach (CharacterStatus s in statusList)
+		{
+			if (s != null && s.statusId == (int)status && s.hit != null)
+			{
+				rate += s.hit.statVal1;
+			}
+		}
+		return (int)(baseValue * rate / 100f);
+	}
+
+	/// <summary>
+	/// 状態異常の付与. Each ailment the hit carries takes hold with its gain as the chance in
+	/// percent, less the block of this defence; a forced hit always takes hold.
+	/// </summary>
+	public virtual void Status(StatusData status)
+	{
+		if (defence.IsPreventStatusAilments || IsDead())
+		{
+			return;
+		}
+		StatusAilments block = defence.StatusAilmentsBlock;
+		TryAddAilment<CharacterStatusPoison>(status.PoisonGain, block.poison, status.IsPoisonForceHit);
+		TryAddAilment<CharacterStatusBurning>(status.FlameGain, block.flame, status.IsFlameForceHit);
+		TryAddAilment<CharacterStatusSpeedDown>(status.SlowGain, block.slow, status.IsSlowForceHit);
+		TryAddAilment<CharacterStatusShock>(status.ShockGain, block.shock, status.IsShockForceHit);
+		TryAddAilment<CharacterStatusDarkness>(status.DarkGain, block.dark, status.IsDarkForceHit);
+		TryAddAilment<CharacterStatusFreeze>(status.FreezeGain, block.freeze, status.IsFreezeForceHit);
+		TryAddAilment<CharacterStatusSleep>(status.SleepGain, block.sleep, status.IsSleepForceHit);
+		TryAddAilment<CharacterStatusConfusion>(status.ConfusionGain, block.confusion, status.IsConfusionForceHit);
+		if (CanFaint() && status.FaintGain > 0 && Random.Range(0, 100) < status.FaintGain - block.faint)
+		{
+			Stun(null);
+		}
+	}
+
+	private T TryAddAilment<T>(int gain, int block, bool isForceHit) where T : CharacterStatus
+	{
+		if (isForceHit == false && (gain <= 0 || Random.Range(0, 100) >= gain - block))
+		{
+			return null;
+		}
+		return AddStatusComponent<T>(null);
+	}
+
+	/// <summary>
+	/// 状態をコンポーネントとして付ける. The status registers itself through AddStatus.
+	/// </summary>
+	public T AddStatusComponent<T>(AttackTable.HitData hit) where T : CharacterStatus
+	{
+		T status = gameObject.AddComponent<T>();
+		status.Setup(this, hit);
+		AddStatus(status);
+		return status;
+	}
+
+	public virtual CharacterStatusStun Stun(AttackTable.HitData hit)
+	{
+		return AddStatusComponent<CharacterStatusStun>(hit);
+	}
+
+	protected virtual bool CanFaint()
+	{
+		return true;
+	}
+
+	/// <summary>
+	/// 状態異常. The statuses that a recovery removes.
+	/// </summary>
+	public static readonly Refer.Status[] AbnormalStatuses =
+	{
+		Refer.Status.Poison,
+		Refer.Status.Burning,
+		Refer.Status.Shock,
+		Refer.Status.Stun,
+		Refer.Status.Sleep,
+		Refer.Status.Freeze,
+		Refer.Status.DevilFreeze,
+		Refer.Status.Darkness,
+		Refer.Status.ChocolateCovered,
+		Refer.Status.Conversion,
+		Refer.Status.SkillBan,
+		Refer.Status.Stickiness,
+		Refer.Status.SpeedDown,
+	};
+
+	public virtual void RecoverAllAbnormalStatus()
+	{
+		foreach (Refer.Status abnormal in AbnormalStatuses)
+		{
+			CharacterStatus s = GetStatus(abnormal);
+			if (s != null)
+			{
+				RemoveStatus(s);
+				Destroy(s);
+			}
+		}
+	}
+
+	#endregion Status
+
+	#region Damage
+
+	/// <summary>
+	/// 攻撃判定が当たった. hitObj is the part that was hit (a weak point or the body).
+	/// </summary>
+	public void BeHurt(GameObject hitObj, AttackCollision ac)
+	{
+		if (ac == null || ac.Attacker == this)
+		{
+			return;
+		}
+		if (IsDamageableState(hitObj, ac) == false || IsDamageHit(ac) == false)
+		{
+			return;
+		}
+		bool isBackAttack = false;
+		DamageData damage = CreateDamageData(hitObj, ac, isBackAttack);
+		if (damage == null)
+		{
+			return;
+		}
+		StatusData status = null;
+		if (ac.hit != null)
+		{
+			status = new StatusData();
+			status.Attacker = ac.Attacker;
+			status.AttackerPosition = (ac.Attacker != null) ? ac.Attacker.transform.position : Vector3.zero;
+			status.SkillId = ac.skillId;
+			status.Setup(ac.attack, ac.hit);
+		}
+		DamageProcess(hitObj, ac.Attacker, ac.hit, status, damage);
+	}
+
+	/// <summary>
+	/// 当たった攻撃を反映する: the damage, then the ailments of the hit.
+	/// </summary>
+	protected virtual void DamageProcess(GameObject hitObj, StageObject attacker, AttackTable.HitData hit, StatusData status, DamageData damage)
+	{
+		Damage(damage);
+		if (status != null && IsDead() == false)
+		{
+			Status(status);
+		}
+		Character attackChara = attacker as Character;
+		if (attackChara != null)
+		{
+			attackChara.OnHitAttack(this);
+		}
+	}
+
+	protected virtual bool IsDamageableState(GameObject hitObj, AttackCollision ac)
+	{
+		return IsDead() == false;
+	}
+
+	protected virtual bool IsDamageHit(AttackCollision ac)
+	{
+		return true;
+	}
+
+	protected virtual bool IsAttackPuppet(AttackCollision ac)
+	{
+		return false;
+	}
+
+	protected virtual DamageData CreateDamageData(GameObject hitObj, AttackCollision ac, bool isBackAttack)
+	{
+		DamageData damage = ac.CreateDamageData(defence, isBackAttack);
+		damage.HitObjName = hitObj != null ? hitObj.name : string.Empty;
+		return damage;
+	}
+
+	public override int Damage(DamageData damage)
+	{
+		if (IsDead())
+		{
+			return 0;
+		}
+		int damageValue = EvaluateDamageData(damage);
+		Vector3 attackerPosition = damage.Attacker != null ? damage.Attacker.transform.position : damage.AttackerPosition;
+		PlayDamageEffect(this, damage, damage.DamageValue, damage.ElementDamageValue, attackerPosition);
+		if (damageValue > 0)
+		{
+			UpdatePlayerSp(damage, damageValue);
+			OnDamageReaction(damage);
+			if (controller != null)
+			{
+				controller.OnDamage(damage);
+			}
+		}
+		UpdateDie(damage);
+		return damageValue;
+	}
+
+	/// <summary>
+	/// ダメージ値を決めてHPから引く. DamageValue and ElementDamageValue of the data are set to the
+	/// parts that were dealt.
+	/// </summary>
+	protected virtual int EvaluateDamageData(DamageData damage)
+	{
+		if (damage.IsIgnoreDamage)
+		{
+			return 0;
+		}
+		int damageValue = CalculateDamage(damage);
+		damageValue = AdjustDamageValue(damageValue);
+		if (damageValue < 0)
+		{
+			damageValue = 0;
+		}
+		Hp -= damageValue;
+		return damageValue;
+	}
+
+	/// <summary>
+	/// ダメージ計算. The physical and element parts were worked out against this defence when the
+	/// damage data was set up; a hit always does at least 1 unless it is ignored or a barrier.
+	/// </summary>
+	protected virtual int CalculateDamage(DamageData damage)
+	{
+		int damageValue = damage.DamageValue + damage.ElementDamageValue;
+		if (!damage.IsBarrier && !damage.IsIgnoreDamage && damageValue <= 0)
+		{
+			damageValue = 1;
+		}
+		return damageValue;
+	}
+
+	protected virtual int AdjustDamageValue(int damageValue)
+	{
+		return damageValue;
+	}
+
+	protected virtual int GetGuardValue(Refer.WeaponAttribute weaponAttribute)
+	{
+		return 0;
+	}
+
+	/// <summary>
+	/// 武器属性の耐性 (percent) as the damage data reads it.
+	/// </summary>
+	public int GetWeaponAttributeGuard(Refer.WeaponAttribute weaponAttribute)
+	{
+		return GetGuardValue(weaponAttribute);
+	}
+
+	public virtual DamageData.Efficacy GetDamageEfficary(Refer.WeaponAttribute weaponAttribute)
+	{
+		return DamageData.Efficacy.Normal;
+	}
+
+	protected virtual DamageFont PlayDamageEffect(StageObject hitObj, DamageData damage, int damageValue, int elementDamageValue, Vector3 attackerPosition)
+	{
+		return null;
+	}
+
+	protected virtual void OnDamageReaction(DamageData damage)
+	{
+		Character attacker = damage.Attacker as Character;
+		if (attacker != null)
+		{
+			AddHate(attacker, damage.DamageValue + damage.ElementDamageValue, 0f);
+		}
+	}
+
+	/// <summary>
+	/// HPが尽きたら死亡する. Returns whether the character died.
+	/// </summary>
+	protected virtual bool UpdateDie(DamageData damage)
+	{
+		if (Hp > 0 || CurrentStateCanDie() == false)
+		{
+			return false;
+		}
+		Death(damage.SkillId, damage.Attacker);
+		return true;
+	}
+
+	protected virtual bool CurrentStateCanDie()
+	{
+		return true;
+	}
+
+	public virtual void Death(int skillId, StageObject attacker)
+	{
+		Death();
+	}
+
+	public virtual void Death()
+	{
+		Hp = 0;
+		if (StateContext != null)
+		{
+			StateContext.SetState(new CharacterStateDead(this), true);
+		}
+	}
+
+	public virtual void OnCompleteDead()
+	{
+	}
+
+	public override bool IsDead()
+	{
+		return Hp <= 0;
+	}
+
+	public override bool IsAlive()
+	{
+		return IsDead() == false;
+	}
+
+	public virtual void OnHitAttack(StageObject other)
+	{
+	}
+
+	public virtual bool IsPenetrate(bool IsCritical)
+	{
+		return false;
+	}
+
+	public virtual bool IsPenetrateWeaponRegist(bool IsCritical)
+	{
+		return false;
+	}
+
+	protected virtual bool IsDuringSuperArmorAction()
+	{
+		return false;
+	}
+
+	protected virtual bool IsEnableReflectedResultValue()
+	{
+		return true;
+	}
+
+	protected virtual bool CanKnockBack()
+	{
+		return IsDuringSuperArmorAction() == false;
+	}
+
+	public virtual CharacterState DamageBlast(Vector3 velocity)
+	{
+		CharacterStateDamageBlast state = new CharacterStateDamageBlast(this);
+		StateContext.SetState(state, true);
+		return state;
+	}
+
+	public virtual CharacterState DamageUpper()
+	{
+		CharacterStateDamageUpper state = new CharacterStateDamageUpper(this);
+		StateContext.SetState(state, true);
+		return state;
+	}
+
+	#endregion Damage
+
+	#region Heal
+
+	public virtual HealData CreateHealData(AttackTable.HitData hit, float upRate, bool isDrawFont)
+	{
+		return new HealData(AttackValue, hit, upRate, isDrawFont);
+	}
+
+	public virtual SpDamageData CreateSpDamageData(AttackTable.HitData hit, float upRate, bool isDrawFont, Vector3 attackerPosition)
+	{
+		return new SpDamageData(AttackValue, hit, upRate, isDrawFont, attackerPosition);
+	}
+
+	public virtual SpHealData CreateSpHealData(AttackTable.HitData hit, float upRate, bool isDrawFont, StageObject attacker)
+	{
+		return new SpHealData(AttackValue, hit, upRate, isDrawFont, attacker);
+	}
+
+	public void Heal(HealData heal)
+	{
+		if (IsDead())
+		{
+			return;
+		}
+		int healValue = (int)(heal.HealValue * (1f + GetHealUpRate()));
+		EvaluateHeal(healValue, heal.IsDrawFont);
+	}
+
+	protected virtual void EvaluateHeal(int healValue, bool isDrawFont)
+	{
+		Hp += healValue;
+	}
+
+	public void SpDamage(SpDamageData damage)
+	{
+		EvaluateSpDamage(damage.DamageValue, damage.IsDrawFont, damage.AttackerPosition);
+	}
+
+	protected virtual void EvaluateSpDamage(int spDamageValue, bool isDrawFont, Vector3 attackerPosition)
+	{
+		Sp = Mathf.Max(0f, Sp - spDamageValue);
+	}
+
+	public void SpHeal(SpHealData heal)
+	{
+		EvaluateSpHeal(heal.HealValue, heal.IsDrawFont);
+	}
+
+	protected virtual void EvaluateSpHeal(int spHealValue, bool isDrawFont)
+	{
+		Sp = Mathf.Min(MaxSp, Sp + spHealValue);
+	}
+
+	/// <summary>
+	/// 受けたダメージに応じてSPを配る.
+	/// </summary>
+	public void SpDistribute(DamageData damage, int spDamageValue)
+	{
+		EvaluateSpDistribute(spDamageValue, damage != null && damage.IsDrawFont);
+	}
+
+	protected virtual void EvaluateSpDistribute(int spDamageValue, bool isDrawFont)
+	{
+		Sp = Mathf.Clamp(Sp + spDamageValue, 0f, MaxSp);
+	}
+
+	protected virtual Vector3 GetHealFontPosition()
+	{
+		return myTransform.position + Vector3.up * Height;
+	}
+
+	#endregion Heal
+
+	#region Hate and target
+
+	/// <summary>
+	/// ヘイトを加える. accumulation adds to the target's hate, volatilization is how fast it fades.
+	/// </summary>
+	public void AddHate(StageObject target, float accumulation, float volatilization)
+	{
+		HateWrapper pair = HateMap.Find(h => h.Key == target);
+		if (pair == null)
+		{
+			HateMap.Add(new HateWrapper(target, new Hate() { Accumulation = accumulation, Volatilization = volatilization }));
+			return;
+		}
+		pair.Value.Accumulation += accumulation;
+		pair.Value.Volatilization = Mathf.Max(pair.Value.Volatilization, volatilization);
+	}
+
+	public void SetTargetObject(StageObject target)
+	{
+		TargetObject = target;
+	}
+
+	public virtual void LostTarget()
+	{
+		TargetObject = null;
+	}
+
+	public virtual void ResetNonTargetingTimer()
+	{
+	}
+
+	public Vector3 GetTargetPosition()
+	{
+		return TargetObject != null ? TargetObject.transform.position : myTransform.position;
+	}
+
+	public Vector3 GetCenterPosition()
+	{
+		return myTransform.position + Vector3.up * (Height * 0.5f);
+	}
+
+	public virtual void SetupSensorArea()
+	{
+	}
+
+	public virtual float GetSensorRadius()
+	{
+		return 10f;
+	}
+
+	public virtual List<Character> GetCharactersInsideSensorArea()
+	{
+		if (SensorArea == null)
+		{
+			return new List<Character>();
+		}
+		return SensorArea.GetCharactersInside(SensorArea.FilterOwner);
+	}
+
+	public virtual Character GetNearestCharacterInsideSensorArea(Relationship.Type targetRelation)
+	{
+		Character nearest = null;
+		float nearestDistance = float.MaxValue;
+		foreach (Character chara in GetCharactersInsideSensorArea())
+		{
+			float distance = (chara.myTransform.position - myTransform.position).sqrMagnitude;
+			if (distance < nearestDistance)
+			{
+				nearest = chara;
+				nearestDistance = distance;
+			}
+		}
+		return nearest;
+	}
+
+	public virtual bool IsDisplayMinimap()
+	{
+		return IsAlive();
+	}
+
+	public virtual bool IsFlying()
+	{
+		return false;
+	}
+
+	public virtual bool IsEnablePush()
+	{
+		return true;
+	}
+
+	public virtual bool IsHitMode()
+	{
+		return true;
+	}
+
+	public virtual void SetHitMode(bool bHit)
+	{
+	}
+
+	#endregion Hate and target
+
+	#region Action
+
+	public virtual int GetNormalAttackSkillId(int index)
+	{
+		return 0;
+	}
+
+	public virtual int GetSpecialAttackSkillId(int index = 0)
+	{
+		return 0;
+	}
+
+	public virtual int GetCachedSkillAttackValueForAI(ActionSkillTable.Data asData)
+	{
+		int value;
+		if (_cachedSkillAttackValueDic.TryGetValue(asData.skillId, out value) == false)
+		{
+			value = ActionSkillTable.CalculateAttackValueForAI(this, asData);
+			_cachedSkillAttackValueDic[asData.skillId] = value;
+		}
+		return value;
+	}
+
+	public void ClearCachedSkillAttackValueForAI()
+	{
+		_cachedSkillAttackValueDic.Clear();
+	}
+
+	public virtual CharacterStateAction Skill(int skillId)
+	{
+		if (ActionSkillTable.Datas.ContainsKey(skillId) == false)
+		{
+			return null;
+		}
+		CharacterStateAction state = new CharacterStateAction(this);
+		state.Setup(skillId);
+		StateContext.SetState(state, true);
+		return state;
+	}
+
+	/// <summary>
+	/// attackId picks one attack of the skill to start with.
+	/// </summary>
+	public virtual CharacterStateAction Skill(int skillId, int attackId)
+	{
+		return Skill(skillId);
+	}
+
+	public virtual void OnActionEnd(ActionSkillTable.Data skill)
+	{
+	}
+
+	public virtual void OnActionEndAfter(IState state)
+	{
+	}
+
+	public virtual void Idle(bool isSkillWaitingMode)
+	{
+		StateContext.SetState(new CharacterStateIdle(this), true);
+	}
+
+	public void Idle()
+	{
+		Idle(false);
+	}
+
+	/// <summary>
+	/// アクションから待機へ. The idle keeps the skill and its time, so that a copy of this character
+	/// can catch up with it.
+	/// </summary>
+	public virtual void IdleFromAction(int skillId, float actionTimer)
+	{
+		CharacterStateIdle idle = new CharacterStateIdle(this);
+		idle.PrevSkillId = skillId;
+		idle.PrevActionTime = actionTimer;
+		StateContext.SetState(idle, true);
+	}
+
+	public virtual void Move()
+	{
+	}
+
+	public virtual void StepIn(Vector3 dir)
+	{
+	}
+
+	public virtual CharacterStateMoveToTarget MoveToTarget(bool use_path_find, bool forcedRun)
+	{
+		CharacterStateMoveToTarget state = new CharacterStateMoveToTarget(this, use_path_find, forcedRun);
+		StateContext.SetState(state, true);
+		return state;
+	}
+
+	public virtual CharacterStateMoveToTarget MoveToTarget()
+	{
+		return MoveToTarget(false, false);
+	}
+
+	public virtual CharacterStateMoveToPos MovePos(Vector3 targetPosition, bool use_path_find, bool forcedRun)
+	{
+		CharacterStateMoveToPos state = new CharacterStateMoveToPos(this, targetPosition, use_path_find, forcedRun);
+		StateContext.SetState(state, true);
+		return state;
+	}
+
+	public virtual CharacterStateMoveTurning MoveTurning()
+	{
+		CharacterStateMoveTurning state = new CharacterStateMoveTurning(this);
+		StateContext.SetState(state, true);
+		return state;
+	}
+
+	/// <summary>
+	/// 移動の反映. Moves along MoveDirection at MoveSpeed and turns toward TargetRotate.
+	/// </summary>
+	public virtual void UpdatePosition()
+	{
+		if (MoveState != MoveStateType.Stop && MoveSpeed > 0f)
+		{
+			Vector3 delta = MoveDirection * MoveSpeed * Singleton<TimeManager>.I.DeltaTime3D;
+			if (characterController != null && characterController.enabled)
+			{
+				characterController.Move(delta);
+			}
+			else
+			{
+				myTransform.position += delta;
+			}
+		}
+		if (IsEnableRotate())
+		{
+			UpdateRotation();
+		}
+	}
+
+	protected virtual void UpdateRotation()
+	{
+		myTransform.rotation = Quaternion.Slerp(myTransform.rotation, TargetRotate, Mathf.Clamp01(RotateSpeed * 10f * Singleton<TimeManager>.I.DeltaTime3D));
+	}
+
+	/// <summary>
+	/// 目的地へ向かう一歩. Returns true once within stopDistance (or within this frame's step).
+	/// </summary>
+	public bool MoveTowards(Vector3 goal, bool isRun, float stopDistance)
+	{
+		Vector3 toGoal = goal - myTransform.position;
+		toGoal.y = 0f;
+		float speed = isRun ? GetRunSpeed() : GetWalkSpeed();
+		float step = speed * Singleton<TimeManager>.I.DeltaTime3D;
+		if (toGoal.magnitude <= Mathf.Max(stopDistance, step))
+		{
+			MoveState = MoveStateType.Stop;
+			MoveSpeed = 0f;
+			return true;
+		}
+		if (isRun)
+		{
+			MoveState = MoveStateType.Run;
+			PlayMotionRun();
+		}
+		else
+		{
+			MoveState = MoveStateType.Walk;
+			PlayMotionWalk();
+		}
+		TargetRotate = Util.LookRotation(toGoal);
+		MoveDirection = toGoal.normalized;
+		MoveSpeed = speed;
+		return false;
+	}
+
+	public void MoveToTargetForced(CharacterStateMoveToTarget state)
+	{
+		CharacterStateMoveToTarget restart = new CharacterStateMoveToTarget(this, state.IsUsePathFinding, state.IsForcedRun);
+		restart.IsDizzy = state.IsDizzy;
+		StateContext.SetState(restart, true);
+	}
+
+	protected virtual bool IsEnableRotate()
+	{
+		return true;
+	}
+
+	protected virtual void OnFallDown()
+	{
+	}
+
+	public virtual void ResetAttackSpeedRate()
+	{
+	}
+
+	#endregion Action
+
+	#region Carrying
+
+	public virtual bool IsValidCarrying()
+	{
+		return false;
+	}
+
+	public virtual bool isCarrying()
+	{
+		return false;
+	}
+
+	public virtual void PickUpCarryableObject(CarryableObjectBase co)
+	{
+	}
+
+	public virtual void LoseCarryableObject(int carryableObjectId, bool foceIdleMotion, bool foceDamage)
+	{
+	}
+
+	public virtual void RemoveCarrying()
+	{
+	}
+
+	public virtual void RemoveCarryingImpl(Vector3 carryableObjectTransformPos)
+	{
+	}
+
+	public virtual void setCarryingLoseFoceDamage(bool foceDamage)
+	{
+	}
+
+	public virtual void setCarryingLoseFoceIdele(bool foceIdle)
+	{
+	}
+
+	#endregion Carrying
+
+	#region Motion
+
+	public virtual string GetAnimePath()
+	{
+		return string.Empty;
+	}
+
+	protected virtual string GetMotionName(int id)
+	{
+		return "anm_" + id.ToString("00000000");
+	}
+
+	protected void PlayMotion(int id)
+	{
+		currentAnimationName = GetMotionName(id);
+		if (animation != null && animation.GetClip(currentAnimationName) != null)
+		{
+			animation.CrossFade(currentAnimationName);
+		}
+	}
+
+	public virtual void PlayMotionIdle()
+	{
+	}
+
+	public virtual void PlayMotionIdleCharge()
+	{
+	}
+
+	public virtual void PlayMotionIdleStun()
+	{
+	}
+
+	public virtual void PlayMotionWalk()
+	{
+	}
+
+	public virtual void PlayMotionRun()
+	{
+	}
+
+	public virtual void PlayChargeWalk()
+	{
+	}
+
+	public virtual void PlayMotionDamage()
+	{
+	}
+
+	public virtual void PlayMotionGuard()
+	{
+	}
+
+	public virtual void PlayMotionDie()
+	{
+	}
+
+	public virtual void PlayMotionStandUp()
+	{
+	}
+
+	public virtual void PlayMotionStepIn()
+	{
+	}
+
+	public virtual void PlayMotionWin()
+	{
+	}
+
+	public virtual void PlayMotionSkillWaiting()
+	{
+	}
+
+	public virtual void PlayMotionEmergencyDetour()
+	{
+	}
+
+	public virtual void PlayVoice(SoundManager.VoiceType type)
+	{
+	}
+
+	public virtual void PlayVoice(int cardId, SoundManager.VoiceType type)
+	{
+	}
+
+	public virtual void SetAddColor(Color color)
+	{
+	}
+
+	public virtual void SetMulColor(Color color)
+	{
+	}
+
+	public virtual void SetupHpBar()
+	{
+	}
+
+	protected virtual void SetupShadow()
+	{
+	}
+
+	public virtual GameObject SetupShadow(float radius)
+	{
+		return null;
+	}
+
+	/// <summary>
+	/// 名前の一致するボーンを探して影の付く位置に加える.
+	/// </summary>
+	public void SearchShadows(string[] boneNames, Transform root, ref List<GameObject> result)
+	{
+		foreach (string boneName in boneNames)
+		{
+			if (root.name == boneName)
+			{
+				result.Add(root.gameObject);
+			}
+		}
+		for (int i = 0; i < root.childCount; ++i)
+		{
+			SearchShadows(boneNames, root.GetChild(i), ref result);
+		}
+	}
+
+	public virtual void PlayMotionDieLoop()
+	{
+	}
+
+	public virtual void PlayMotionDown()
+	{
+	}
+
+	public virtual void PlayMotionDownStart()
+	{
+	}
+
+	public virtual void PlayMotionDownEnd()
+	{
+	}
+
+	public virtual void PlayMotionGuardEnd()
+	{
+	}
+
+	public virtual void PlayMotionStartFlying()
+	{
+	}
+
+	public virtual void PlayMotionStartLanding()
+	{
+	}
+
+	public virtual void PlayWalkStealthily(bool isRight)
+	{
+	}
+
+	public virtual void ShowExplamationMark()
+	{
+	}
+
+	public virtual Shader GetDefaultShader()
+	{
+		return null;
+	}
+
+	public override void SetupDefaultShader()
+	{
+	}
+
+	#endregion Motion
+
+	#region Weak point
+
+	public override Transform GetWeakPointTransform(StageObject attacker)
+	{
+		return myTransform;
+	}
+
+	public virtual Vector3 GetWeakPointPosition(StageObject attacker)
+	{
+		return GetWeakPointTransform(attacker).position;
+	}
+
+	public virtual List<ExtWeakPointInfo> GetExtWeakPointsTransform(StageObject attacker)
+	{
+		return null;
+	}
+
+	public virtual Transform GetTargetCursorTransform()
+	{
+		return myTransform;
+	}
+
+	public virtual StageObject GetHandlingTargetObject()
+	{
+		return TargetObject;
+	}
+
+	public virtual float GetMoveToActionRotationSpeed()
+	{
+		return 1f;
+	}
+
+	public virtual bool IsShowNameBossAppear()
+	{
+		return false;
+	}
+
+	public virtual bool IsAttractEnabled
+	{
+		get { return true; }
+	}
+
+	protected virtual bool IsKnockBackMove()
+	{
+		return CanKnockBack();
+	}
+
+	public virtual void Guard()
+	{
+		PlayMotionGuard();
+	}
+
+	public virtual void OnGuardEnd()
+	{
+		PlayMotionGuardEnd();
+	}
+
+	public virtual void OnHitFookShot()
+	{
+	}
+
+	public virtual bool IsUseDirectRotatePathfinding()
+	{
+		return false;
+	}
+
+	protected virtual CharacterController SetupCharacterController()
+	{
+		return GetComponent<CharacterController>();
+	}
+
+	#endregion Weak point
 }

@@ -32,7 +32,8 @@ public class CoopQuestModel : BaseModel
 	}
 
 	/// <summary>
-	/// A quest of a mission; listId is the mission's locationId.
+	/// A quest of a mission; listId is the mission's locationId. A board's matching notice names
+	/// its quest in this form too.
 	/// </summary>
 	[Serializable]
 	public class Quest : QuestModel.Param
@@ -40,6 +41,9 @@ public class CoopQuestModel : BaseModel
 		public int listId;
 		public int teamExp;
 		public int difficulty;
+		public int areaId;
+		public int isHard;
+		public int eventFlag;
 	}
 
 	[Serializable]

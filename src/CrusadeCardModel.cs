@@ -13,6 +13,11 @@ public class CrusadeCardModel
 	public bool isDead;
 	public bool isUsed;
 
+	public ulong UserCardId
+	{
+		get { return ulong.Parse(userCardId); }
+	}
+
 	public int CardId
 	{
 		get { return cardId; }

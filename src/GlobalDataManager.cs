@@ -711,7 +711,7 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 				continue;
 			}
 			List<string> motions = null;
-			yield return StartCoroutine(LoadMaster<List<string>>("Data/MonsterMotion/" + monsterId + ".json", owner, m => motions = m));
+			yield return StartCoroutine(LoadMaster<List<string>>("Data/anim_" + monsterId.ToString("D8") + ".bytes", owner, m => motions = m));
 			monsterMotions[monsterId] = motions ?? new List<string>();
 		}
 		if (onComplete != null)
@@ -744,18 +744,18 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 
 	public IEnumerator LoadProjectileWeaponData(UnityEngine.Object owner, bool isUnload = true)
 	{
-		yield return StartCoroutine(LoadMaster<ProjectileWeaponListModel>("Data/ProjectileWeapon.json", owner, m => projectileWeapons = m.pw));
+		yield return StartCoroutine(LoadMaster<ProjectileWeaponListModel>("Data/ProjectileWeapon.bytes", owner, m => projectileWeapons = m.pw));
 	}
 
 	public IEnumerator LoadPlacementObjectData(UnityEngine.Object owner, bool isUnload = true)
 	{
 		placementObjectDatas = new PlacementObjectData[0][];
-		yield return StartCoroutine(LoadMaster<PlacementObjectData[][]>("Data/PlacementObject.json", owner, m => placementObjectDatas = m));
+		yield return StartCoroutine(LoadMaster<PlacementObjectData[][]>("Data/PlacementObject.bytes", owner, m => placementObjectDatas = m));
 	}
 
 	public IEnumerator LoadStageEnvironmentData(UnityEngine.Object owner, bool isUnload = true)
 	{
-		yield return StartCoroutine(LoadMaster<Dictionary<string, StageEnvironment>>("Data/StageEnvironment.json", owner, m => stageEnvironments = m));
+		yield return StartCoroutine(LoadMaster<Dictionary<string, StageEnvironment>>("Data/Environment.bytes", owner, m => stageEnvironments = m));
 	}
 
 	public void LoadProjectileWeaponDataRequest(UnityEngine.Object owner)
@@ -785,8 +785,8 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 	}
 
 	/// <summary>
-	/// Loads a master table kept as a JSON text asset; onLoaded is not called when the asset is not
-	/// there.
+	/// Loads a master table kept as a JSON text asset; onLoaded is not called when the table is not
+	/// there or empty.
 	/// </summary>
 	private IEnumerator LoadMaster<T>(string path, UnityEngine.Object owner, Action<T> onLoaded)
 	{
@@ -795,7 +795,7 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 		{
 			text = asset.asset as TextAsset;
 		}));
-		if (text != null)
+		if (text != null && !string.IsNullOrEmpty(text.text))
 		{
 			onLoaded(JSONSerializer.Deserialize<T>(text.text));
 		}

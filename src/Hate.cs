@@ -1,6 +1,13 @@
-using UnityEngine;
-using System.Collections.Generic;
-
+/// <summary>
+/// ヘイト値. Accumulation is the hate held now; Volatilization is how much of it fades a second.
+/// </summary>
 public class Hate
 {
+	public float Accumulation;
+	public float Volatilization;
+
+	public float GetValue()
+	{
+		return Accumulation;
+	}
 }

@@ -2646,7 +2646,7 @@ public class InGameManager : Singleton<InGameManager>
 		if (CoopManager.I.IsGTSingle2p && !CoopManager.I.IsRoomOwner())
 			return (CoopManager.I.RoomInfo.userLobby.hard == 0) ? false : true;
 
-		return (GlobalDataManager.I.m_CommonSaveData.LastQuestDifficulty == Refer.QuestDifficulty.NORMAL) ? false : true;
+		return (GlobalDataManager.I.m_CommonSaveData.LastQuestDifficulty == AreaModel.Param.Difficulty.Normal) ? false : true;
 	}
 
 	public bool IsEventMode()

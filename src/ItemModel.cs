@@ -1,5 +1,4 @@
 using System;
-using GameParameter;
 
 public class ItemModel : BaseModel
 {

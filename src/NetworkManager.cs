@@ -29,7 +29,6 @@ public class NetworkManager : Singleton<NetworkManager>
 	/// </summary>
 	public const bool UseAssetBundle = false;
 
-	private const string CACHE_DIRECTORY = "AssetBundleCache";
 	private const string OLD_CACHE_DIRECTORY = "Cache";
 	private const int TIMEOUT_SECONDS = 30;
 
@@ -88,10 +87,12 @@ public class NetworkManager : Singleton<NetworkManager>
 		return 0;
 	}
 
+	/// <summary>
+	/// No asset bundle is ever downloaded into a cache here.
+	/// </summary>
 	public static bool IsVersionCached(string url, int version)
 	{
-		string name = Convert.ToBase64String(Encoding.UTF8.GetBytes(url)).Replace('/', '_') + "." + version;
-		return File.Exists(Path.Combine(Path.Combine(Application.persistentDataPath, CACHE_DIRECTORY), name));
+		return false;
 	}
 
 	public bool IsConnecting()

@@ -1,5 +1,3 @@
-using CommonTemplater;
-
 public class QuestListSendParam
 {
 	public int hard;

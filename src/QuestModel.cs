@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CommonTemplater;
 
 public class QuestModel : BaseModel
 {

@@ -1,5 +1,3 @@
-using CommonTemplater;
-
 /// <summary>
 /// qt has no initializer and stays null if unset; the int fields default to 0.
 /// </summary>

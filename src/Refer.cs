@@ -517,13 +517,6 @@ namespace Refer
 		Love,
 	}
 
-	public enum QuestDifficulty
-	{
-		NORMAL = 0,
-		HARD,
-		NIGHTMARE,
-	}
-
 	public enum QuestAISystemStageEvent
 	{
 		DefenceCarryingTargetToGoal = 0,

@@ -1,6 +1,3 @@
-using CommonTemplater;
-
-
 public class RegistAuthGameCenterModel : BaseModel
 {
 	public static string URL = "ajax/regist/authgamecenter";

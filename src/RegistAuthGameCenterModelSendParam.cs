@@ -1,6 +1,3 @@
-using CommonTemplater;
-
-
 public class RegistAuthGameCenterModelSendParam
 {
 	public int region;							// リージョン	// RegionCode

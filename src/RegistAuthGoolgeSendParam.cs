@@ -1,6 +1,3 @@
-using CommonTemplater;
-
-
 public class RegistAuthGoolgeSendParam
 {
     /// <summary>

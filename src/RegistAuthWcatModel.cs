@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CommonTemplater;
 
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using System;
-using CommonTemplater;
 
 
 public class RegistCheckGameCenterAccountModel : BaseModel

@@ -1,6 +1,3 @@
-using CommonTemplater;
-
-
 public class RegistCreateWcatAccountSendParam
 {
 	public string email = string.Empty;				// メールアドレス.

@@ -1,6 +1,3 @@
-using CommonTemplater;
-
-
 public class RegisterChangePasswordModel : BaseModel
 {
 	public Param result = new Param();

@@ -1,6 +1,3 @@
-using CommonTemplater;
-
-
 public class RegisterChangeQuestionModel : BaseModel
 {
 	public Param result = new Param();

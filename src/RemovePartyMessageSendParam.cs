@@ -1,6 +1,3 @@
-using CommonTemplater;
-
-
 public class RemovePartyMessageSendParam
 {
 	public int userId;		// 送信者のユーザ

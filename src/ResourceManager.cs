@@ -2,8 +2,9 @@
  * Loads the game's assets for their owners. Every asset is kept by path with the set of objects
  * that asked for it: Unload gives an owner's assets back, and an asset that no living owner holds
  * any more is dropped by CheckRemoveAllAsset. Assets come from Resources.Load (this build carries
- * its assets itself and downloads no bundles), under the path without its file extension. The
- * asynchronous loads answer on a later frame, as a download would.
+ * its assets itself and downloads no bundles), under the path without its file extension and as
+ * the kind of asset the extension names. The asynchronous loads answer on a later frame, as a
+ * download would.
  */
 using System;
 using System.Collections;
@@ -187,7 +188,7 @@ public class ResourceManager : Singleton<ResourceManager>
 		if (!m_Assets.TryGetValue(path, out loaded))
 		{
 			loaded = new LoadedAsset();
-			loaded.asset = Resources.Load(GetResourcePath(path));
+			loaded.asset = Resources.Load(GetResourcePath(path), GetAssetType(path));
 			m_Assets.Add(path, loaded);
 		}
 		if (owner != null)
@@ -205,6 +206,29 @@ public class ResourceManager : Singleton<ResourceManager>
 			return path.Substring(0, dot);
 		}
 		return path;
+	}
+
+	/// <summary>
+	/// The kind of asset a file holds, by its extension: text and data files are text assets,
+	/// pictures textures, sounds audio clips and motions animation clips.
+	/// </summary>
+	private static Type GetAssetType(string path)
+	{
+		switch (System.IO.Path.GetExtension(path))
+		{
+			case ".json":
+			case ".txt":
+			case ".bytes":
+				return typeof(TextAsset);
+			case ".png":
+				return typeof(Texture2D);
+			case ".wav":
+				return typeof(AudioClip);
+			case ".anim":
+				return typeof(AnimationClip);
+			default:
+				return typeof(UnityEngine.Object);
+		}
 	}
 
 	private static AssetModel CreateAssetModel(string path, UnityEngine.Object asset)

@@ -1,5 +1,3 @@
-using CommonTemplater;
-
 /// <summary>
 /// Plain data row with no behaviour; every value comes from the server.
 /// </summary>

@@ -1,5 +1,3 @@
-using CommonTemplater;
-
 public class RestBonusRefillPurchaseSendParam
 {
 	public int id;               // 決済処理から飛んできたidをそのまま送る

@@ -1,5 +1,3 @@
-using CommonTemplater;
-
 public class RestBonusStatus
 {
 	public int points;				// 現在の残り時間

@@ -39,24 +39,28 @@ public class SceneManager : Singleton<SceneManager>
 	/// </summary>
 	public static Scene OldScene = Scene.None;
 
-	public static Scene CurrentScene
-	{
-		get { return m_CurrentScene; }
-	}
-
 	/// <summary>
 	/// シーン変更. The change happens at the end of the frame, as a scene load does: the current
-	/// scene's objects are destroyed and the new scene's objects are created.
+	/// scene's objects are destroyed and the new scene's objects are created. Of several requests
+	/// in one frame, the last one is loaded.
 	/// </summary>
 	public static void ChangeScene(Scene scene)
 	{
-		Singleton<SceneManager>.I.StartCoroutine(ChangeScene_Impl(scene));
+		SceneManager manager = Singleton<SceneManager>.I;
+		bool isPending = manager.m_NextScene != Scene.None;
+		manager.m_NextScene = scene;
+		if (!isPending)
+		{
+			manager.StartCoroutine(manager.ChangeScene_Impl());
+		}
 	}
 
-	private static IEnumerator ChangeScene_Impl(Scene scene)
+	private IEnumerator ChangeScene_Impl()
 	{
 		yield return new WaitForEndOfFrame();
 
+		Scene scene = m_NextScene;
+		m_NextScene = Scene.None;
 		OldScene = m_CurrentScene;
 		m_CurrentScene = scene;
 
@@ -234,6 +238,7 @@ public class SceneManager : Singleton<SceneManager>
 			});
 	}
 
-	private static Scene m_CurrentScene = Scene.None;
-	private static List<GameObject> m_SceneObjects = new List<GameObject>();
+	private Scene m_CurrentScene = Scene.None;
+	private Scene m_NextScene = Scene.None;
+	private List<GameObject> m_SceneObjects = new List<GameObject>();
 }

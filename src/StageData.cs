@@ -1,6 +1,18 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public class StageData
+/// <summary>
+/// ステージのマップ情報. The asset a stage's map is made from: its map chip, the placed objects
+/// and doors, the background music and time of day, and whether it is a boss stage.
+/// </summary>
+[System.Serializable]
+public class StageData : UnityEngine.Object
 {
+	public int MapChipID;
+	public bool IsBoss;
+	public string DefaultBgmID = string.Empty;
+	public string DefaultBgmID2 = string.Empty;
+	public Refer.TimeZone TimeZone1;
+	public List<PlacementObject.SaveData> Objects = new List<PlacementObject.SaveData>();
+	public List<Door.SaveData> Doors = new List<Door.SaveData>();
 }

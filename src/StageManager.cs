@@ -1,6 +1,366 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+/// <summary>
+/// ステージマネージャー. Runs the stage flow through its states (StageManagerState*), keeps the
+/// objects of the current stage under ids shared with the other coop players, spawns the
+/// enemies of the spawn points and ends the mission.
+/// </summary>
 public class StageManager : Singleton<StageManager>
 {
+	/// <summary>
+	/// ステートID. The ids that the StageManagerState classes return.
+	/// </summary>
+	public enum State
+	{
+		FirstSetting = 0,
+		Setting = 1,
+		StageIn = 2,
+		Playing = 3,
+		Talking = 4,
+		StageChange = 5,
+		QuestClear = 6,
+		StageClear = 7,
+		StageFail = 8,
+		Continue = 9,
+		TalkWaiting = 10,
+	}
+
+	public enum StateID
+	{
+		FirstSetting = State.FirstSetting,
+		Setting = State.Setting,
+		StageIn = State.StageIn,
+		Playing = State.Playing,
+		Talking = State.Talking,
+		StageChange = State.StageChange,
+		QuestClear = State.QuestClear,
+		StageClear = State.StageClear,
+		StageFail = State.StageFail,
+		Continue = State.Continue,
+		TalkWaiting = State.TalkWaiting,
+	}
+
+	public GameObject fieldRoot;
+	public FieldCamera mainCamera;
+	public StageEventListener StageEventListener;
+	public float HpBarScale = 1f;
+
+	public List<StageObject> stageObjects = new List<StageObject>();
+	public List<DropItem> dropItems = new List<DropItem>();
+
+	public bool IsUpdate = false;
+	public bool IsFailed = false;
+	public bool IsFirstStage = true;
+	public bool IsWhileStageChange = false;
+	public bool IsDuringWarp { get; private set; }
+	public int StartEventId = -1;
+
+	private StageManagerStateContext stateContext = new StageManagerStateContext();
+	private Dictionary<int, StageObject> objectsById = new Dictionary<int, StageObject>();
+	private Dictionary<StageObject, int> idsByObject = new Dictionary<StageObject, int>();
+	private int nextObjectId = 1;
+	private float keptTime = 0f;
+	private float stageStartTime = 0f;
+
+	public StageManagerStateContext StateContext
+	{
+		get { return stateContext; }
+	}
+
+	/// <summary>
+	/// 今のステージ.
+	/// </summary>
+	public InGameManager.Stage CurrentStage
+	{
+		get
+		{
+			InGameManager.Stage stage;
+			if (Singleton<InGameManager>.IsValid() && Singleton<InGameManager>.I.stages.TryGetValue(Singleton<InGameManager>.I.currentStageId, out stage))
+			{
+				return stage;
+			}
+			return null;
+		}
+	}
+
+	public StageData Map
+	{
+		get
+		{
+			InGameManager.Stage stage = CurrentStage;
+			return (stage != null) ? stage.map : null;
+		}
+	}
+
+	protected override void Awake()
+	{
+		base.Awake();
+	}
+
+	void Start()
+	{
+		stateContext.SetState(new StageManagerStateFirstSetting(this), true);
+	}
+
+	void Update()
+	{
+		stateContext.Update();
+	}
+
+	protected override void OnDestroy()
+	{
+		stateContext.OnDestroy();
+		base.OnDestroy();
+	}
+
+	public StateID GetStageStateId()
+	{
+		IState state = stateContext.CurrentState;
+		return (state != null) ? (StateID)state.GetID() : StateID.FirstSetting;
+	}
+
+	/// <summary>
+	/// 操作できるか. Input goes to the player only while the current state takes it.
+	/// </summary>
+	public bool IsUserControlable()
+	{
+		StageManagerStateBase state = stateContext.CurrentState as StageManagerStateBase;
+		return state != null && state.IsInputEnable();
+	}
+
+	#region Objects
+
+	/// <summary>
+	/// オブジェクトの登録. Every stage object gets the next id; the ids are the same on every coop
+	/// client as long as the objects are made in the same order.
+	/// </summary>
+	public int AddStageObject(StageObject obj)
+	{
+		int id;
+		if (idsByObject.TryGetValue(obj, out id))
+		{
+			return id;
+		}
+		id = nextObjectId++;
+		idsByObject[obj] = id;
+		objectsById[id] = obj;
+		stageObjects.Add(obj);
+		return id;
+	}
+
+	public void RemoveStageObject(StageObject obj)
+	{
+		int id;
+		if (idsByObject.TryGetValue(obj, out id))
+		{
+			idsByObject.Remove(obj);
+			objectsById.Remove(id);
+		}
+		stageObjects.Remove(obj);
+	}
+
+	/// <summary>
+	/// Answers -1 for null; an object not yet known is registered.
+	/// </summary>
+	public int GetStageObjectId(StageObject obj)
+	{
+		if (obj == null)
+		{
+			return -1;
+		}
+		return AddStageObject(obj);
+	}
+
+	public StageObject GetStageObject(int id)
+	{
+		StageObject obj;
+		objectsById.TryGetValue(id, out obj);
+		return obj;
+	}
+
+	/// <summary>
+	/// 番号の揃え. The next object gets an id above maxId, as on the room owner's client.
+	/// </summary>
+	public void ForceFixStageObjectIds(int maxId)
+	{
+		nextObjectId = Mathf.Max(nextObjectId, maxId + 1);
+	}
+
+	public void DestroyObject(StageObject obj)
+	{
+		if (obj == null)
+		{
+			return;
+		}
+		RemoveStageObject(obj);
+		Destroy(obj.gameObject);
+	}
+
+	public List<StageObject> GetObjects(int eventId)
+	{
+		return stageObjects.FindAll(obj => obj is StageEvent && ((StageEvent)obj).EventID == eventId);
+	}
+
+	public List<StageEvent> SearchEvents(int eventId)
+	{
+		List<StageEvent> events = new List<StageEvent>();
+		foreach (StageObject obj in GetObjects(eventId))
+		{
+			events.Add((StageEvent)obj);
+		}
+		return events;
+	}
+
+	public EnemySpawnPoint GetEnemySpawnPoint(int spawnId)
+	{
+		foreach (StageObject obj in stageObjects)
+		{
+			EnemySpawnPoint point = obj as EnemySpawnPoint;
+			if (point != null && point.SpawnId == spawnId)
+			{
+				return point;
+			}
+		}
+		return null;
+	}
+
+	public List<StageObject> GetAliveBreakTargetObject()
+	{
+		return stageObjects.FindAll(obj => obj is PlacementObject && ((PlacementObject)obj).IsBreakTarget && !obj.IsDead());
+	}
+
+	public List<StageObject> GetAliveDefenceTargetObject()
+	{
+		return stageObjects.FindAll(obj => obj is PlacementObject && ((PlacementObject)obj).IsDefenceTarget && !obj.IsDead());
+	}
+
+	public CarryableObjectBase GetCarryableObject(int objectId)
+	{
+		return GetStageObject(objectId) as CarryableObjectBase;
+	}
+
+	#endregion Objects
+
+	#region Enemies
+
+	/// <summary>
+	/// 敵の出現. pair holds a spawn id and the enemies that appear there; answers the object ids
+	/// of the spawned enemies, or null without such a spawn point.
+	/// </summary>
+	public int[] SpawnEnemies(KeyValuePair<int, List<InGameManager.Enemy>> pair, bool isPlayEffect = true)
+	{
+		EnemySpawnPoint point = GetEnemySpawnPoint(pair.Key);
+		if (point == null)
+		{
+			return null;
+		}
+		List<int> ids = new List<int>();
+		for (int i = 0; i < pair.Value.Count; ++i)
+		{
+			Character character = point.SpawnEnemy(pair.Value.Count, i, pair.Value[i], isPlayEffect);
+			if (character != null)
+			{
+				ids.Add(GetStageObjectId(character));
+			}
+		}
+		return ids.ToArray();
+	}
+
+	#endregion Enemies
+
+	#region Time
+
+	/// <summary>
+	/// ステージ時間の再開. The time kept so far goes on from now.
+	/// </summary>
+	public void KeepTime()
+	{
+		stageStartTime = Time.time;
+	}
+
+	public void ClearKeepTime()
+	{
+		keptTime = 0f;
+		stageStartTime = Time.time;
+	}
+
+	public float GetStageTime()
+	{
+		return keptTime + (Time.time - stageStartTime);
+	}
+
+	public void StopWarp()
+	{
+		IsDuringWarp = false;
+	}
+
+	#endregion Time
+
+	#region Mission
+
+	/// <summary>
+	/// 失敗. The stage fails and its fail state takes over.
+	/// </summary>
+	public void FailMission()
+	{
+		IsFailed = true;
+		stateContext.SetState(new StageManagerStateStageFail(this), true);
+	}
+
+	public void RetireMission()
+	{
+		IsFailed = true;
+		stateContext.SetState(new StageManagerStateStageFail(this), true);
+	}
+
+	/// <summary>
+	/// やり直し. isResult is true when asked from the result screen.
+	/// </summary>
+	public void RetryMission(bool isResult = true)
+	{
+		IsFailed = false;
+		stateContext.SetState(new StageManagerStateStageRetry(this, isResult), true);
+	}
+
+	/// <summary>
+	/// 後片付け. Removes the objects of the stage; with isAll the drop items go too.
+	/// </summary>
+	public void Cleanup(bool isAll)
+	{
+		foreach (StageObject obj in new List<StageObject>(stageObjects))
+		{
+			if (obj != null && !(obj is Character))
+			{
+				DestroyObject(obj);
+			}
+		}
+		if (isAll)
+		{
+			foreach (DropItem item in dropItems)
+			{
+				if (item != null)
+				{
+					Destroy(item.gameObject);
+				}
+			}
+			dropItems.Clear();
+		}
+	}
+
+	/// <summary>
+	/// BGM. The map's music plays from its start.
+	/// </summary>
+	public void PlayBGM(float fadeTime)
+	{
+		StageData map = Map;
+		if (map == null || string.IsNullOrEmpty(map.DefaultBgmID))
+		{
+			return;
+		}
+		SoundManager.BGM bgm = (SoundManager.BGM)System.Enum.Parse(typeof(SoundManager.BGM), map.DefaultBgmID);
+		Singleton<SoundManager>.I.Play(bgm, true);
+	}
+
+	#endregion Mission
 }

@@ -6,6 +6,19 @@ using UnityEngine;
 public partial class StageManagerStateContext : StateContext <StageManager>
 {
 	/// <summary>
+	/// ステートID of the main stage flow (the values of StageManager.State).
+	/// </summary>
+	public static class ID
+	{
+		public const int FIRST_SETTING = (int)StageManager.State.FirstSetting;
+		public const int SETUP = (int)StageManager.State.Setting;
+		public const int PRE_MAIN = (int)StageManager.State.StageIn;
+		public const int MAIN = (int)StageManager.State.Playing;
+		public const int POST_MAIN = (int)StageManager.State.StageClear;
+		public const int END = (int)StageManager.State.QuestClear;
+	}
+
+	/// <summary>
 	/// ステートを設定する
 	/// </summary>
 	/// <param name="state">ステート</param>

@@ -58,13 +58,74 @@ public class StageObject : MonoBehaviour
 		public string name;
 	}
 
+	/// <summary>
+	/// 協力プレイでの扱い. ORIGINAL is moved by this client, MIRROR and PUPPET copy another
+	/// client's object, STANDALONE runs alone outside coop.
+	/// </summary>
+	public enum CoopModeType
+	{
+		NONE,
+		ORIGINAL,
+		MIRROR,
+		PUPPET,
+		STANDALONE,
+	}
+
 	public Defence defence = new Defence();
 	public Transform myTransform;
+	public CoopModeType CoopMode = CoopModeType.STANDALONE;
+	public int TeamID;
+	public int GroupID = -1;
+	public float Height = 1f;
+	public int AttackValue;
+	public int Hit;
+	public StageObject targetObject;
+	public List<GameObject> bullets = new List<GameObject>();
+
+	protected int hp;
+	protected int maxHp;
+
+	/// <summary>
+	/// 付与中の状態. A status is a component and removes itself from the list when destroyed.
+	/// </summary>
+	protected List<CharacterStatus> statusList = new List<CharacterStatus>();
+
+	public bool IsOriginal { get { return CoopMode == CoopModeType.ORIGINAL; } }
+	public bool IsStandalone { get { return CoopMode == CoopModeType.STANDALONE; } }
+	public bool IsMirror { get { return CoopMode == CoopModeType.MIRROR; } }
+	public bool IsPuppet { get { return CoopMode == CoopModeType.PUPPET || CoopMode == CoopModeType.MIRROR; } }
+
+	public StageObject TargetObject
+	{
+		get { return targetObject; }
+		set { targetObject = value; }
+	}
+
+	public int Hp
+	{
+		get { return hp; }
+		set { hp = Mathf.Clamp(value, 0, MaxHp); }
+	}
+
+	public virtual int MaxHp
+	{
+		get { return maxHp; }
+		set { maxHp = value; }
+	}
+
+	public float HpRate
+	{
+		get { return MaxHp > 0 ? (float)Hp / (float)MaxHp : 0f; }
+	}
 
 	protected virtual void Awake()
 	{
 		myTransform = transform;
 		defence.defencer = this;
+		if (Singleton<StageManager>.IsValid())
+		{
+			Singleton<StageManager>.I.AddStageObject(this);
+		}
 	}
 
 	protected virtual void Start()
@@ -81,6 +142,10 @@ public class StageObject : MonoBehaviour
 
 	protected virtual void OnDestroy()
 	{
+		if (Singleton<StageManager>.IsValid())
+		{
+			Singleton<StageManager>.I.RemoveStageObject(this);
+		}
 	}
 
 	protected virtual void OnTriggerEnter(Collider collider)
@@ -106,6 +171,156 @@ public class StageObject : MonoBehaviour
 		return false;
 	}
 
+	/// <summary>
+	/// 状態の取得. A status kind is held by the component named after it (CharacterStatusPoison
+	/// for Refer.Status.Poison).
+	/// </summary>
+	public CharacterStatus GetStatus(Refer.Status status)
+	{
+		System.Type type = GetStatusType(status);
+		if (type == null)
+		{
+			return null;
+		}
+		return statusList.Find(s => s != null && type.IsInstanceOfType(s));
+	}
+
+	private static Dictionary<Refer.Status, System.Type> statusTypes = new Dictionary<Refer.Status, System.Type>();
+
+	private static System.Type GetStatusType(Refer.Status status)
+	{
+		System.Type type;
+		if (statusTypes.TryGetValue(status, out type) == false)
+		{
+			string name = status.ToString();
+			switch (status)
+			{
+			case Refer.Status.TransAmSystem:
+				name = "TransAm";
+				break;
+			case Refer.Status.PartySPRegen:
+				name = "SpPartyRegen";
+				break;
+			}
+			type = typeof(StageObject).Assembly.GetType("CharacterStatus" + name);
+			statusTypes[status] = type;
+		}
+		return type;
+	}
+
+	public bool IsStealth()
+	{
+		return statusList.Exists(s => s is CharacterStatusStealth);
+	}
+
+	public bool IsChocolateCovered()
+	{
+		return GetStatus(Refer.Status.ChocolateCovered) != null;
+	}
+
+	public virtual bool IsMimicry(Character finder)
+	{
+		return false;
+	}
+
+	/// <summary>
+	/// ヘイトを優先して集める対象か (a decoy).
+	/// </summary>
+	public virtual bool IsHighHateTarget()
+	{
+		return false;
+	}
+
+	/// <summary>
+	/// ターゲット選択の補正. Added to the distance score; lower is chosen first.
+	/// </summary>
+	public virtual float GetPriorityScore()
+	{
+		return 0f;
+	}
+
+	public virtual Transform GetWeakPointTransform(StageObject attacker)
+	{
+		return myTransform;
+	}
+
+	public Transform GetWeakPointTransform()
+	{
+		return GetWeakPointTransform(null);
+	}
+
+	public virtual float GetWeakPointRadius()
+	{
+		return GetRadius();
+	}
+
+	/// <summary>
+	/// 大きさ. The radius of the character controller or capsule, else 0.5.
+	/// </summary>
+	public virtual float GetRadius()
+	{
+		CharacterController cc = GetComponent<CharacterController>();
+		if (cc != null)
+		{
+			return cc.radius * myTransform.localScale.x;
+		}
+		return 0.5f;
+	}
+
+	public virtual void SetupDefaultShader()
+	{
+	}
+
+	/// <summary>
+	/// 同じ関係か. Objects of the same team are friends.
+	/// </summary>
+	public bool IsMatchedRerationShip(StageObject other, Relationship.Type type)
+	{
+		return IsMatchedRerationShip(other, type, TeamID);
+	}
+
+	public static bool IsMatchedRerationShip(StageObject other, Relationship.Type type, int teamId)
+	{
+		if (other == null)
+		{
+			return false;
+		}
+		switch (type)
+		{
+		case Relationship.Type.Friend:
+			return other.TeamID == teamId;
+		case Relationship.Type.Enemy:
+			return other.TeamID != teamId;
+		default:
+			return true;
+		}
+	}
+
+	public Transform SearchTransform(string name)
+	{
+		return FindTransformInChildren(myTransform != null ? myTransform : transform, name);
+	}
+
+	/// <summary>
+	/// 名前で子孫を探す (depth first, the root included).
+	/// </summary>
+	public static Transform FindTransformInChildren(Transform root, string name)
+	{
+		if (root.name == name)
+		{
+			return root;
+		}
+		for (int i = 0; i < root.childCount; ++i)
+		{
+			Transform found = FindTransformInChildren(root.GetChild(i), name);
+			if (found != null)
+			{
+				return found;
+			}
+		}
+		return null;
+	}
+
 	public virtual bool IsAlive()
 	{
 		return !IsDead();
@@ -116,9 +331,12 @@ public class StageObject : MonoBehaviour
 		return false;
 	}
 
+	private bool isTargetable = true;
+
 	public virtual bool IsTargetable
 	{
-		get { return IsAlive(); }
+		get { return isTargetable && IsAlive(); }
+		set { isTargetable = value; }
 	}
 
 	/// <summary>

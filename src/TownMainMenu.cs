@@ -11,10 +11,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Town;
-using Master;
 using Message;
-using Model;
 
 public class TownMainMenu : UIController {
 	[SerializeField]

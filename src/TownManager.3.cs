@@ -232,7 +232,7 @@ public partial class TownManager : Singleton<TownManager>
                 {// どの建物も選択されていない場合はOK
                     is_open_mission = true;
                 }
-                else if (Building.MoveState.Fix == selectingBuilding.MoveStateMode)
+                else if (Building.MoveMode.None == selectingBuilding.MoveStateMode)
                 {// 選択されている建物が置き場所を変更中でない場合はOK
                     is_open_mission = true;
                 }
@@ -264,7 +264,7 @@ public partial class TownManager : Singleton<TownManager>
             {
                 // A building that is being moved keeps its selection when the empty ground is
                 // touched.
-                if (Building.MoveState.Fix != target.MoveStateMode)
+                if (Building.MoveMode.None != target.MoveStateMode)
                 {
                     return;
                 }
@@ -375,7 +375,7 @@ public partial class TownManager : Singleton<TownManager>
         Building selecting_building = GetTargetBuilding();
          
         // 同じ建物にしか置けないようにしておく
-        if (null != selecting_building && Building.MoveState.Fix != selecting_building.MoveStateMode)
+        if (null != selecting_building && Building.MoveMode.None != selecting_building.MoveStateMode)
         {
             return;
         }

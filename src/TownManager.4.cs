@@ -146,7 +146,7 @@ public partial class TownManager : Singleton<TownManager> {
 	/// </summary>
 	public TownMasterModel.Buildable GetLowerBuildableInfo(int id)
 	{
-		List<TownMasterModel.Buildable> info = Singleton<GlobalDataManager>.I.townMaster.cityBuildableMasterArr.FindAll(o=> (o.id == id));
+		List<TownMasterModel.Buildable> info = Singleton<GlobalDataManager>.I.townMaster.cityBuildableMasterArr.FindAll(o=> (o.bId == id));
 
 		if(info.Count == 0) {
 			return null;
@@ -163,7 +163,7 @@ public partial class TownManager : Singleton<TownManager> {
 	/// </summary>
 	public TownMasterModel.Buildable GetActiveBuildableInfo(int id)
 	{
-		List<TownMasterModel.Buildable> info = Singleton<GlobalDataManager>.I.townMaster.cityBuildableMasterArr.FindAll(o=> (o.id == id));
+		List<TownMasterModel.Buildable> info = Singleton<GlobalDataManager>.I.townMaster.cityBuildableMasterArr.FindAll(o=> (o.bId == id));
 
 		info.Sort((a,b)=>(a.level - b.level));
 
@@ -187,7 +187,7 @@ public partial class TownManager : Singleton<TownManager> {
 	/// </summary>
 	public TownMasterModel.Buildable GetNextBuildableInfo(int id)
 	{
-		List<TownMasterModel.Buildable> info = Singleton<GlobalDataManager>.I.townMaster.cityBuildableMasterArr.FindAll(o=> (o.id == id));
+		List<TownMasterModel.Buildable> info = Singleton<GlobalDataManager>.I.townMaster.cityBuildableMasterArr.FindAll(o=> (o.bId == id));
 
 		info.Sort((a,b)=>(a.level - b.level));
 
@@ -881,7 +881,7 @@ public partial class TownManager : Singleton<TownManager> {
 
 			target.Info.buildRestTime = string.Empty;
 			// Marked as constructing locally before the request is sent.
-			target.Info.status = (int)TownModel.Status.TPSTAT_CONSTRUCTING;
+			target.Info.status = Building.Status.Construction;
 
 			// リクエストデータ作成
 			BuiltBuildingModel.RequestLevelupBuilding requestData = new BuiltBuildingModel.RequestLevelupBuilding();

@@ -557,11 +557,11 @@ public partial class TownManager : Singleton<TownManager>
 		{
 			switch (building.Data.category)
 			{
-			case TownMasterModel.CategoryId.BASE:
+			case (int)Building.BuildType.BASE:
 				//		建物タップ
 				StartCoroutine("JukeBoxRoutine");
 				break;
-			case TownMasterModel.CategoryId.UTILITY:
+			case (int)Building.BuildType.UTILITY:
 				//		施設タップ
 				StartCoroutine("JukeBoxRoutine");
 				break;

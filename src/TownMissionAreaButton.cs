@@ -6,9 +6,7 @@
 using System;
 using UnityEngine;
 
-using Model;
 using Message;
-using Event;
 
 public class TownMissionAreaButton : MonoBehaviour
 {

@@ -7,9 +7,7 @@
 using System;
 using UnityEngine;
 
-using Model;
 using Message;
-using Event;
 
 public class TownMissionBalloon : MonoBehaviour
 {
@@ -185,7 +183,7 @@ public class TownMissionBalloon : MonoBehaviour
 		if (null == targetAction) {
 			isReserveSelect = true;
 		} else {
-			if (targetAction.MoveStateMode == Building.MoveState.None) {
+			if (targetAction.MoveStateMode == Building.MoveMode.None) {
 				isReserveSelect = true;
 			}
 		}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ID = TownManager.StateID;
 
 /// <summary>
 /// Eases the camera over one second toward ActionBuilding, then fades back in and reports

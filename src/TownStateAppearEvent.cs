@@ -1,4 +1,5 @@
 using UnityEngine;
+using ID = TownManager.StateID;
 
 /// <summary>
 /// Area-clear event: both cameras are off while the talk plays. It then turns white, waits 2

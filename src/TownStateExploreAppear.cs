@@ -1,4 +1,5 @@
 using UnityEngine;
+using ID = TownManager.StateID;
 
 /// <summary>
 /// Explore tutorial: plays the town talk, then points at the target building and goes idle.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ID = TownManager.StateID;
 
 /// <summary>
 /// Eases the camera over 1.7 seconds toward the tapped building, then changes to the Explore scene.

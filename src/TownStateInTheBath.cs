@@ -1,4 +1,5 @@
 using UnityEngine;
+using ID = TownManager.StateID;
 
 /// <summary>
 /// Bath scene: fades in from white, plays a talk, waits for a click, then fades back to the idle

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ID = TownManager.StateID;
 
 /// <summary>
 /// First town state: sets the background colour and music, places the camera and starts the fade

@@ -116,7 +116,10 @@ public class TransitionManager : Singleton<TransitionManager>
 		}
 
 		float startAlpha = common.FadeTexture.color.a;
-		common.FadeCollider.enabled = true;
+		if (fadeId == m_FadeId)
+		{
+			common.FadeCollider.enabled = true;
+		}
 		float elapsed = 0f;
 		while (elapsed < time)
 		{

@@ -170,7 +170,7 @@ public partial class UI_Area : UIController
 	}
 
 	private void RequestCrusadeStart(List<string> cardIds, List<string> weaponIds) {
-		var sendParam = new App.CrusadeGenerateModelSendParam();
+		var sendParam = new CrusadeGenerateModelSendParam();
 		// Each call makes a new token, including a retry from the default error branch.
 		sendParam.questToken = QuestGenerateModel.CreateQuestToken();
 		sendParam.userCardIds = cardIds;
@@ -265,7 +265,7 @@ public partial class UI_Area : UIController
 		// Event mode always sends difficulty 0.
 		sendForm.hard = !GlobalDataManager.I.m_CommonSaveData.isEventMode ? GlobalDataManager.I.m_CommonSaveData.lastQuestDifficultyValue : 0;
 
-		App.NetworkManager.I.Request<TalkReadModel.RequestSendForm, TalkReadModel>( TalkReadModel.addres, sendForm, talkRead => {
+		NetworkManager.I.Request<TalkReadModel.RequestSendForm, TalkReadModel>( TalkReadModel.addres, sendForm, talkRead => {
 			if(talkRead.Error == Error.NONE)
 			{
 				GlobalDataManager.I.m_Player.status = talkRead.result.userStatus;

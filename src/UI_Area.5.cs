@@ -599,12 +599,19 @@ public partial class UI_Area : UIController
 	 */
 	void ShowLoginStamp(Action onComplete)
 	{
-		if (m_DailyBonus == null || m_DailyBonus.loginStamp == null ||
-			null == m_LoginStampUI)
+		if (m_DailyBonus == null || m_DailyBonus.loginStamp == null)
 		{
 			// `onComplete` is called here without a null check, so callers must pass one.
 			onComplete();
 			return;
+		}
+		if (null == m_LoginStampUI)
+		{
+			GameObject stampObj = Instantiate(Resources.Load("UI/Prefabs/UI_LoginStamp")) as GameObject;
+			stampObj.transform.parent = Singleton<UIManager>.I.SystemGUIParent.transform;
+			stampObj.transform.localScale = Vector3.one;
+			stampObj.transform.localPosition = Vector3.zero;
+			m_LoginStampUI = stampObj.GetComponent<UI_LoginStamp>();
 		}
 
 		m_LoginStampUI.gameObject.SetActive(true);

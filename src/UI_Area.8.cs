@@ -773,7 +773,7 @@ public partial class UI_Area : UIController
         {
             return false; // 探索クエストは表示を飛ばす。
         }
-        if (Singleton<GlobalDataManager>.I.m_CommonSaveData.LastQuestDifficulty != QuestModel.Param.Difficulty.Nomal)
+        if (Singleton<GlobalDataManager>.I.m_CommonSaveData.LastQuestDifficulty != AreaModel.Param.Difficulty.Normal)
         {
             return false; // イージークエクリア時は表示を飛ばす。
         }

@@ -103,7 +103,7 @@ public class UI_BrigadeStatus : MonoBehaviour
 		m_TribeMaster.Sort((TribeMasterModel.TribeParam a, TribeMasterModel.TribeParam b) => a.id - b.id);
 		m_ActiveBuildingBonus = GetActiveBuildingBonus();
 
-		PlayerModel.UserStatus status = Singleton<GlobalDataManager>.I.m_Player.status;
+		UserStatusModel.Param status = Singleton<GlobalDataManager>.I.m_Player.status;
 		// Indexed directly by tribe id, so the length is the largest id + 1. Any tribe id above
 		// GetMaxTribeID would throw in SetCharaTypeDetailInfo.
 		this.m_CharatypeAddParams = new UserStatusModel.AddParamTribe[status.GetMaxTribeID + 1];

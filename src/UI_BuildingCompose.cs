@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Network;
-using EventType = Network.EventType;
 using Message;
 
 /// <summary>

@@ -388,7 +388,7 @@ public class UI_Result : MonoBehaviour
 			iTween.MoveFrom(
 				m_WindowQuestInfo.gameObject,
 				iTween.Hash("position", pos1, "time", moveTime, "delay", delay1, "islocal", true, "easetype", iTween.EaseType.easeOutElastic,
-				"oncomplete", (Vector3 v) => { count--; }));
+				"oncomplete", (System.Action<Vector3>)((Vector3 v) => { count--; })));
 
 			while (count > 0)
 			{
@@ -413,7 +413,7 @@ public class UI_Result : MonoBehaviour
 
 			Vector3 pos1 = target.transform.localPosition + Vector3.right * 1280f;
 			target.SetActive(true);
-			Hashtable tweenHash = iTween.Hash("position", pos1, "time", moveTime, "delay", delay1, "islocal", true, "easetype", iTween.EaseType.easeInSine, "oncomplete", (Vector3 v) => { count--; });
+			Hashtable tweenHash = iTween.Hash("position", pos1, "time", moveTime, "delay", delay1, "islocal", true, "easetype", iTween.EaseType.easeInSine, "oncomplete", (System.Action<Vector3>)((Vector3 v) => { count--; }));
 			iTween.MoveFrom(target, tweenHash);
 
 			while (count > 0)
@@ -435,7 +435,7 @@ public class UI_Result : MonoBehaviour
 			iTween.MoveFrom(
 				m_PlaceTimeAttackTime.gameObject,
 				iTween.Hash("name", "TimeAttack_Time_slidein", "position", pos1, "time", moveTime, "delay", delay1, "islocal", true, "easetype", iTween.EaseType.easeInSine,
-					"oncomplete", (Vector3 v) => { m_PlaceTimeAttackTime.transform.localPosition = pos0;  count--; }));
+					"oncomplete", (System.Action<Vector3>)((Vector3 v) => { m_PlaceTimeAttackTime.transform.localPosition = pos0;  count--; })));
 
 			SkipAuto();
 
@@ -529,7 +529,7 @@ public class UI_Result : MonoBehaviour
 				m_SpriteBestRecord.gameObject.SetActive(true);
 				m_SpriteBestRecord.gameObject.transform.localScale = Vector3.one * 0.01f;
 				iTween.ScaleTo(m_SpriteBestRecord.gameObject,
-					iTween.Hash("scale", Vector3.one, "time", moveTime, "islocal", true, "easetype", iTween.EaseType.linear, "oncomplete", (Vector3 v) => { count--; }));
+					iTween.Hash("scale", Vector3.one, "time", moveTime, "islocal", true, "easetype", iTween.EaseType.linear, "oncomplete", (System.Action<Vector3>)((Vector3 v) => { count--; })));
 
 				yield return new WaitForEndOfFrame();
 
@@ -575,7 +575,7 @@ public class UI_Result : MonoBehaviour
 				iTween.MoveFrom(
 				m_PlaceTimeAttackGrade.gameObject,
 					iTween.Hash("name", "TimeAttack_Grade_slidein", "position", pos1, "time", moveTime, "delay", delay1, "islocal", true, "easetype", iTween.EaseType.easeInSine,
-						"oncomplete", (Vector3 v) => { m_PlaceTimeAttackGrade.transform.localPosition = pos0; count--; }));
+						"oncomplete", (System.Action<Vector3>)((Vector3 v) => { m_PlaceTimeAttackGrade.transform.localPosition = pos0; count--; })));
 
 				yield return new WaitForEndOfFrame();
 
@@ -641,15 +641,15 @@ public class UI_Result : MonoBehaviour
 					m_TextureTimeAttackGrade[grade].transform.localScale = Vector3.one * 5.0f;
 					iTween.ScaleTo(m_TextureTimeAttackGrade[grade].gameObject,
 						iTween.Hash("scale", Vector3.one, "time", moveTime, "islocal", true, "easetype", iTween.EaseType.linear,
-							"oncomplete", (Vector3 v) => {
+							"oncomplete", (System.Action<Vector3>)((Vector3 v) => {
 							Singleton<SoundManager>.I.Play(SoundManager.SE.bukigacha_open, false, 0.0f);
 							count--;
-					}));
+					})));
 
 
 					m_TextureTimeAttackGrade[grade].transform.localRotation = new Quaternion(0f, 0f, -90.0f, 0f);
 					iTween.RotateTo(m_TextureTimeAttackGrade[grade].gameObject,
-						iTween.Hash("z", 0.0f, "islocal", true,  "time", moveTime, "easetype", iTween.EaseType.linear, "oncomplete", (Vector3 v) => { count--; }));
+						iTween.Hash("z", 0.0f, "islocal", true,  "time", moveTime, "easetype", iTween.EaseType.linear, "oncomplete", (System.Action<Vector3>)((Vector3 v) => { count--; })));
 			
 
 					yield return new WaitForEndOfFrame();
@@ -689,7 +689,7 @@ public class UI_Result : MonoBehaviour
 					float moveTime = 0.15f;
 					m_TextureTimeAttackGrade[grade].transform.localScale = Vector3.one * 1.1f;
 					iTween.ScaleTo(m_TextureTimeAttackGrade[grade].gameObject,
-						iTween.Hash("scale", Vector3.one, "time", moveTime, "islocal", true, "easetype", iTween.EaseType.linear, "oncomplete", (Vector3 v) => { count--; }));
+						iTween.Hash("scale", Vector3.one, "time", moveTime, "islocal", true, "easetype", iTween.EaseType.linear, "oncomplete", (System.Action<Vector3>)((Vector3 v) => { count--; })));
 
 					yield return new WaitForEndOfFrame();
 
@@ -736,7 +736,7 @@ public class UI_Result : MonoBehaviour
 			iTween.ScaleFrom(
 				m_PlaceTimeAttackReward.gameObject,
 				iTween.Hash("x", 0f, "time", moveTime, "delay", delay1, "islocal", true, "easetype", iTween.EaseType.easeInSine,
-					"oncomplete", (Vector3 v) => { count--; }));
+					"oncomplete", (System.Action<Vector3>)((Vector3 v) => { count--; })));
 
 			while (count > 0)
 			{
@@ -757,7 +757,7 @@ public class UI_Result : MonoBehaviour
 			iTween.MoveFrom(
 				m_PlaceTimeAttackGold.gameObject,
 				iTween.Hash("name", "time_attack_gold_slidein", "position", pos1, "time", moveTime, "delay", delay1, "islocal", true, "easetype", iTween.EaseType.easeInSine,
-					"oncomplete", (Vector3 v) => { m_PlaceTimeAttackGold.transform.localPosition = pos0;  count--; }));
+					"oncomplete", (System.Action<Vector3>)((Vector3 v) => { m_PlaceTimeAttackGold.transform.localPosition = pos0;  count--; })));
 
 			SkipAuto();
 
@@ -822,7 +822,7 @@ public class UI_Result : MonoBehaviour
 			iTween.MoveFrom(
 				m_PlaceTimeAttackSoul.gameObject,
 				iTween.Hash("name", "time_attack_soul_slidein", "position", pos1, "time", moveTime, "delay", delay1, "islocal", true, "easetype", iTween.EaseType.easeInSine,
-					"oncomplete", (Vector3 v) => { m_PlaceTimeAttackSoul.transform.localPosition = pos0; count--; }));
+					"oncomplete", (System.Action<Vector3>)((Vector3 v) => { m_PlaceTimeAttackSoul.transform.localPosition = pos0; count--; })));
 
 			yield return new WaitForEndOfFrame();
 
@@ -1064,7 +1064,7 @@ public class UI_Result : MonoBehaviour
 			iTween.MoveTo(
 				m_WindowTimeAttack.gameObject,
 				iTween.Hash("position", pos1, "time", moveTime, "delay", delay1, "islocal", true, "easetype", iTween.EaseType.easeInSine,
-					"oncomplete", (Vector3 v) => { count--; }));
+					"oncomplete", (System.Action<Vector3>)((Vector3 v) => { count--; })));
 
 			while (count > 0)
 			{
@@ -1117,7 +1117,7 @@ public class UI_Result : MonoBehaviour
 				iTween.MoveFrom(
 					tweenTarget.gameObject,
 					iTween.Hash("position", posStart, "time", 0.25f, "delay", 0f, "islocal", true, "easetype", iTween.EaseType.easeInSine,
-					"oncomplete", (Vector3 v) => { count--; }));
+					"oncomplete", (System.Action<Vector3>)((Vector3 v) => { count--; })));
 			}
 			else
 			{
@@ -1171,7 +1171,7 @@ public class UI_Result : MonoBehaviour
 			tweenTarget.SetActive(true);
 
 			Hashtable tweenHash = iTween.Hash("position", posStart, "time", moveTime, "delay", delay1, "islocal", true, "easetype", iTween.EaseType.easeInSine,
-					"oncomplete", (Vector3 v) => { count--; });
+					"oncomplete", (System.Action<Vector3>)((Vector3 v) => { count--; }));
 
 			iTween.MoveFrom(
 				tweenTarget,
@@ -1254,18 +1254,18 @@ public class UI_Result : MonoBehaviour
 			iTween.ScaleFrom(
 				m_WindowWon.gameObject,
 				iTween.Hash("y", 0f, "time", moveTime, "delay", delay1, "islocal", true, "easetype", iTween.EaseType.easeInSine,
-					"oncomplete", (Vector3 v) => { count--; }));
+					"oncomplete", (System.Action<Vector3>)((Vector3 v) => { count--; })));
 
 			Vector3 pos = m_WindowPlayer.transform.localPosition + Vector3.right * 1280f;
 			m_WindowPlayer.gameObject.SetActive(true);
 			iTween.MoveFrom(
 				m_WindowPlayer.gameObject,
 				iTween.Hash("position", pos, "time", moveTime, "delay", delay2, "islocal", true, "easetype", iTween.EaseType.easeInSine,
-					"oncomplete", (Vector3 v) => 
+					"oncomplete", (System.Action<Vector3>)((Vector3 v) => 
 						{ 
 							Singleton<SoundManager>.I.Play(SoundManager.SE.count, false, 0.0f);
 							count--; 
-						}));
+						})));
 
 			while (count > 0)
 			{
@@ -1294,7 +1294,7 @@ public class UI_Result : MonoBehaviour
 			iTween.ScaleFrom(
 				m_PlaceLabelLove.gameObject,
 				iTween.Hash("x", 0f, "time", moveTime, "delay", delay1, "islocal", true, "easetype", iTween.EaseType.easeInSine,
-					"oncomplete", (Vector3 v) => { }));
+					"oncomplete", (System.Action<Vector3>)((Vector3 v) => { })));
 
 			StartLoveEffect();
 		}
@@ -1323,7 +1323,7 @@ public class UI_Result : MonoBehaviour
 			iTween.ScaleFrom(
 				m_PlaceLabelReward.gameObject,
 				iTween.Hash("x", 0f, "time", moveTime, "delay", delay1, "islocal", true, "easetype", iTween.EaseType.easeInSine,
-					"oncomplete", (Vector3 v) => { count--; }));
+					"oncomplete", (System.Action<Vector3>)((Vector3 v) => { count--; })));
 
 			while (count > 0)
 			{
@@ -1345,7 +1345,7 @@ public class UI_Result : MonoBehaviour
 			iTween.MoveFrom(
 				m_PlaceGold.gameObject,
 				iTween.Hash("name", "gold_slidein", "position", pos1, "time", moveTime, "delay", delay1, "islocal", true, "easetype", iTween.EaseType.easeInSine,
-					"oncomplete", (Vector3 v) => { m_PlaceGold.transform.localPosition = pos0; count--; }));
+					"oncomplete", (System.Action<Vector3>)((Vector3 v) => { m_PlaceGold.transform.localPosition = pos0; count--; })));
 
 			SkipAuto();
 
@@ -1409,7 +1409,7 @@ public class UI_Result : MonoBehaviour
 			iTween.MoveFrom(
 				m_PlaceSoul.gameObject,
 				iTween.Hash("name", "soul_slidein", "position", pos1, "time", moveTime, "delay", delay1, "islocal", true, "easetype", iTween.EaseType.easeInSine,
-					"oncomplete", (Vector3 v) => { m_PlaceSoul.transform.localPosition = pos0; count--; }));
+					"oncomplete", (System.Action<Vector3>)((Vector3 v) => { m_PlaceSoul.transform.localPosition = pos0; count--; })));
 
 			yield return new WaitForEndOfFrame();
 

@@ -63,6 +63,8 @@ public class UserInfoModel : BaseModel
 	{
 		public int id;
 		public string name = string.Empty;
+		public string comment = string.Empty;
+		public string lastLogin = string.Empty;
 
 		public int modiedName;
 		public int parentPassSet;

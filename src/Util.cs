@@ -92,9 +92,19 @@ public static class Util
 		return obj;
 	}
 
+	/// <summary>
+	/// Stops the tweens on target, and with includeChildren on everything under it.
+	/// </summary>
 	public static void RemoveiTween(GameObject target, bool includeChildren)
 	{
-		iTween.Stop(target, includeChildren);
+		iTween.Stop(target);
+		if (includeChildren)
+		{
+			foreach (Transform child in target.transform)
+			{
+				RemoveiTween(child.gameObject, true);
+			}
+		}
 	}
 
 	public static List<XorInt> IntArrayToXorIntList(int[] values)

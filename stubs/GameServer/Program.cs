@@ -51,6 +51,7 @@ static class Errors
 	public const int None = 0;
 	public const int AuthFailed = 100;
 	public const int RegisterRegionInvalid = 105;
+	public const int RegisterGoogleValidationFalse = 108;
 	public const int WcatLoginDifferentEmailOrPassword = 109;
 	public const int WcatNotInputEmail = 110;
 	public const int WcatNotInputPassword = 111;
@@ -59,6 +60,8 @@ static class Errors
 	public const int WcatChangePasswordTooShort = 118;
 	public const int WcatChangeSecretQuestionNotInputedSecretAnswer = 119;
 	public const int WcatChangeSecretQuestionNotSelected = 120;
+	public const int GoldChargeIsNotEnabled = 131;
+	public const int QuestNotOpen = 135;
 }
 
 class Reply(int error, JsonNode result)
@@ -66,6 +69,8 @@ class Reply(int error, JsonNode result)
 	public int Error = error;
 	public JsonNode Result = result;
 	public string SetSession;
+	// Fields a reply carries beside "error" and "result".
+	public JsonObject Extra;
 }
 
 class GameServer
@@ -87,15 +92,34 @@ class GameServer
 			["ajax/user/checkregist"] = CheckRegist,
 			["ajax/user/regist"] = Register,
 			["ajax/regist/authwcat"] = AuthWcat,
-			["ajax/regist/authgoogle"] = AuthWcat,
+			// Sign-in services: no Google account can be validated here.
+			["ajax/regist/authgoogle"] = (user, send) => Fail(Errors.RegisterGoogleValidationFalse),
 			["ajax/regist/createwcataccount"] = CreateWcatAccount,
 			["ajax/regist/changepasswordwcat"] = ChangePassword,
 			["ajax/regist/changesecretquestion"] = ChangeSecretQuestion,
+			["ajax/regist/reminderwcat"] = ReminderWcat,
 			["ajax/user/tutorialsteplog"] = TutorialStepLog,
 			["ajax/user/getlanguagelist"] = (user, send) => Ok(new JsonObject { ["num"] = 1, ["languages"] = new JsonArray("1") }),
-			["ajax/user/assetbundleversion"] = (user, send) => new Reply(Errors.None, new JsonObject()),
+			["ajax/user/assetbundleversion"] = (user, send) => new Reply(Errors.None, new JsonObject()) { Extra = new JsonObject { ["useSplitBundle"] = false } },
 			["ajax/deck/defaultweapon"] = (user, send) => Ok(new JsonObject { ["weapons"] = DefaultWeapons() }),
 			["ajax/deck/alllist"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(Stock(user)),
+			["ajax/deck/updateeditdeckstep"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject()),
+			["ajax/racekiller/master"] = (user, send) => Ok(new JsonObject { ["groups"] = new JsonArray() }),
+			["ajax/user/dailybonus"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["presentNum"] = 0 }),
+			["ajax/present/list"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["userPresentNum"] = 0, ["pageNumMax"] = 1, ["userPresents"] = new JsonArray() }),
+			// Billing: nothing is on sale and no purchase is allowed.
+			["ajax/user/purchaseitemlist"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["shopList"] = new JsonArray() }),
+			["ajax/gold/canpurchase"] = (user, send) => Fail(Errors.GoldChargeIsNotEnabled),
+			["ajax/quest/getdream"] = QuestGetDream,
+			["ajax/quest/generate"] = QuestGenerate,
+			["ajax/quest/complete"] = QuestComplete,
+			["ajax/quest/retire"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone() }),
+			["ajax/area/list"] = AreaList,
+			["ajax/world/list"] = (user, send) => Ok(new JsonObject { ["worlds"] = new JsonArray(World(1, user)) }),
+			["ajax/quest/eventlist"] = (user, send) => Ok(new JsonObject { ["events"] = new JsonArray(), ["quests"] = new JsonArray() }),
+			["ajax/user/loginstampget"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["totalStampCount"] = 0, ["loginStampList"] = new JsonArray() }),
+			["ajax/crusade/info"] = (user, send) => Ok(new JsonObject { ["eventId"] = 0 }),
+			["ajax/quest/list"] = QuestList,
 		};
 	}
 
@@ -119,9 +143,9 @@ class GameServer
 			context.Response.Headers.Add("Set-Cookie", "sid=" + reply.SetSession + "; path=/");
 		}
 		var answer = new JsonObject { ["error"] = reply.Error, ["result"] = reply.Result };
-		if (path == "ajax/user/assetbundleversion")
+		foreach (var field in reply.Extra ?? new JsonObject())
 		{
-			answer["useSplitBundle"] = false;
+			answer[field.Key] = field.Value.DeepClone();
 		}
 		byte[] bytes = Encoding.UTF8.GetBytes(answer.ToJsonString());
 		context.Response.ContentType = "application/json";
@@ -225,7 +249,7 @@ class GameServer
 			["weapons"] = new JsonArray(Weapon(1, uwId)),
 			["accessories"] = new JsonArray(),
 			["items"] = new JsonArray(),
-			["decks"] = new JsonArray(new JsonObject { ["deckNo"] = 0, ["units"] = new JsonArray() }),
+			["decks"] = new JsonArray(new JsonObject { ["units"] = new JsonArray() }),
 		};
 		Users[id.ToString()] = user;
 		return new Reply(Errors.None, Login(user)) { SetSession = (string)user["session"] };
@@ -318,6 +342,104 @@ class GameServer
 		}
 		user["secretQuestionType"] = (int)send["secretQuestionType"];
 		user["secretQuestionAnswer"] = (string)send["secretQuestionAnswer"];
+		return Ok(new JsonObject { ["success"] = 1 });
+	}
+
+	// The world of this stand-in: one area with one location and one quest.
+	static JsonObject Quest(int questId) => new()
+	{
+		["questId"] = questId,
+		["name"] = "Quest " + questId,
+		["locationId"] = 1,
+		["appear"] = 1,
+		["questStatus"] = 1,
+		["teamBp"] = 100,
+	};
+
+	static JsonObject Card(string ucId, int cardId) => new()
+	{
+		["ucId"] = ucId,
+		["cId"] = cardId,
+		["modelId"] = cardId,
+		["name"] = "Hero",
+		["rar"] = 1,
+		["lv"] = 1,
+		["heroFlag"] = 1,
+		["hp"] = 100,
+		["sp"] = 100,
+		["atk"] = 10,
+		["def"] = 10,
+		["hit"] = 10,
+		["agi"] = 10,
+		["comboNum"] = 3,
+	};
+
+	Reply QuestGetDream(JsonObject user, JsonObject send) => Ok(new JsonObject
+	{
+		["card"] = Card("0", 100001),
+		["weapon"] = Weapon(1, "0"),
+		["quest"] = Quest(1),
+	});
+
+	Reply QuestGenerate(JsonObject user, JsonObject send)
+	{
+		if ((int?)send["qid"] is int questId && questId != 1)
+		{
+			return Fail(Errors.QuestNotOpen);
+		}
+		return Ok(new JsonObject { ["qt"] = (string)send["qt"] ?? string.Empty, ["ct"] = string.Empty });
+	}
+
+	// A cleared quest pays the gold and souls the game reports picking up; the stock comes back as
+	// it now stands.
+	Reply QuestComplete(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonNode before = user["userStatus"].DeepClone();
+		JsonObject status = user["userStatus"].AsObject();
+		status["gold"] = (int)status["gold"] + ((int?)send["gold"] ?? 0);
+		status["soul"] = (int)status["soul"] + ((int?)send["soul"] ?? 0);
+		JsonObject result = Stock(user);
+		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone() };
+		return Ok(result);
+	}
+
+	Reply AreaList(JsonObject user, JsonObject send) => Ok(World((int?)send["wid"] ?? 1, user));
+
+	static JsonObject World(int worldId, JsonObject user) => new()
+	{
+		["id"] = worldId,
+		["name"] = "World",
+		["areas"] = new JsonArray(new JsonObject { ["areaId"] = 1, ["name"] = "Area 1", ["questList"] = QuestListOf(user) }),
+	};
+
+	Reply QuestList(JsonObject user, JsonObject send) => (int?)send["aid"] is int areaId && areaId != 1 ? Fail(Errors.QuestNotOpen) : Ok(QuestListOf(user));
+
+	static JsonObject QuestListOf(JsonObject user) => new()
+	{
+		["areaStatus"] = 1,
+		["locations"] = new JsonArray(new JsonObject { ["locationId"] = 1, ["name"] = "Location 1" }),
+		["quests"] = new JsonArray(Quest(1)),
+		["friends"] = new JsonArray(),
+	};
+
+	Reply ReminderWcat(JsonObject user, JsonObject send)
+	{
+		string email = (string)send["email"];
+		if (string.IsNullOrEmpty(email))
+		{
+			return Fail(Errors.WcatNotInputEmail);
+		}
+		JsonObject found = Users.Select(u => u.Value.AsObject()).FirstOrDefault(u => (string)u["email"] == email
+			&& (int?)u["secretQuestionType"] == (int?)send["secretQuestionType"] && (string)u["secretQuestionAnswer"] == (string)send["secretQuestionAnswer"]);
+		if (found == null)
+		{
+			return Fail(Errors.WcatLoginDifferentEmailOrPassword);
+		}
+		found["password"] = (string)send["newPassword"];
 		return Ok(new JsonObject { ["success"] = 1 });
 	}
 

@@ -1,10 +1,20 @@
 // Part of the Unity engine stand-in: the base of the colliders; its world-space shape feeds Physics.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public abstract class Collider : Component
 	{
+		// Every collider made, so that queries need not walk the scene.
+		private static readonly List<Collider> s_Colliders = new List<Collider>();
+
 		public bool enabled = true;
 		public bool isTrigger;
+
+		protected Collider()
+		{
+			s_Colliders.Add(this);
+		}
 
 		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
@@ -18,8 +28,15 @@ namespace UnityEngine
 
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Physics.CastAgainst(this, ray, 0f, maxDistance, out hitInfo);
 
-		// Whether the collider takes part in queries and triggers now.
-		internal bool IsLive => Object.IsAlive(this) && enabled && gameObject != null && gameObject.activeInHierarchy;
+		// Whether the collider takes part in queries and triggers now: enabled, in the scene (not a
+		// prefab) and active.
+		internal bool IsLive => Object.IsAlive(this) && enabled && gameObject != null && gameObject.m_InScene && gameObject.activeInHierarchy;
+
+		internal static List<Collider> LiveColliders()
+		{
+			s_Colliders.RemoveAll(collider => !Object.IsAlive(collider));
+			return s_Colliders.FindAll(collider => collider.IsLive);
+		}
 
 		internal abstract PhysicsShape GetShape();
 

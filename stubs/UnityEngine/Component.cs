@@ -25,6 +25,7 @@ namespace UnityEngine
 		public Renderer renderer => m_GameObject.renderer;
 		public Rigidbody rigidbody => m_GameObject.rigidbody;
 		public Camera camera => m_GameObject.camera;
+		public Animation animation => m_GameObject.animation;
 
 		public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
 		public T GetComponent<T>() => m_GameObject.GetComponent<T>();

@@ -15,7 +15,6 @@ namespace UnityEngine
 			NextFrame,
 			Seconds,
 			EndOfFrame,
-			FixedUpdate,
 			Condition,
 			Routine,
 		}
@@ -87,9 +86,6 @@ namespace UnityEngine
 					case WaitForEndOfFrame _:
 						m_Wait = Wait.EndOfFrame;
 						return;
-					case WaitForFixedUpdate _:
-						m_Wait = Wait.FixedUpdate;
-						return;
 					case Coroutine awaited:
 						if (Await(awaited)) return;
 						continue;
@@ -151,7 +147,6 @@ namespace UnityEngine
 			switch (phase)
 			{
 				case Wait.EndOfFrame:
-				case Wait.FixedUpdate:
 					return m_Wait == phase;
 				case Wait.NextFrame:
 					if (Time.frameCount <= m_YieldFrame) return false;

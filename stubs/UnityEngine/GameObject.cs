@@ -46,6 +46,7 @@ namespace UnityEngine
 		public Renderer renderer => GetComponent<Renderer>();
 		public Rigidbody rigidbody => GetComponent<Rigidbody>();
 		public Camera camera => GetComponent<Camera>();
+		public Animation animation => GetComponent<Animation>();
 
 		public bool activeSelf => m_ActiveSelf;
 

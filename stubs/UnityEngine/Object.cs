@@ -77,9 +77,7 @@ namespace UnityEngine
 			m_Destroyed = true;
 		}
 
-		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
-
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectsOfType(typeof(T)).FirstOrDefault();
 
 		public static Object[] FindObjectsOfType(Type type)
 		{

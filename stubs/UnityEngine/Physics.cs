@@ -15,6 +15,8 @@ namespace UnityEngine
 
 		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(ray, 0f, maxDistance, layerMask, out RaycastHit _);
 
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Raycast(new Ray(origin, direction), maxDistance, layerMask);
+
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(ray, 0f, maxDistance, layerMask, out hitInfo);
 
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => CastAll(ray, 0f, maxDistance, layerMask).ToArray();
@@ -43,14 +45,6 @@ namespace UnityEngine
 			return first.GetInstanceID() <= second.GetInstanceID() ? (first, second) : (second, first);
 		}
 
-		private static IEnumerable<Collider> LiveColliders()
-		{
-			foreach (Collider collider in Object.FindObjectsOfType<Collider>())
-			{
-				if (collider.IsLive) yield return collider;
-			}
-		}
-
 		private static bool Cast(Ray ray, float radius, float maxDistance, int layerMask, out RaycastHit hitInfo)
 		{
 			hitInfo = default(RaycastHit);
@@ -66,7 +60,7 @@ namespace UnityEngine
 		private static List<RaycastHit> CastAll(Ray ray, float radius, float maxDistance, int layerMask)
 		{
 			var hits = new List<RaycastHit>();
-			foreach (Collider collider in LiveColliders())
+			foreach (Collider collider in Collider.LiveColliders())
 			{
 				if ((layerMask & (1 << collider.gameObject.layer)) == 0) continue;
 				if (CastAgainst(collider, ray, radius, maxDistance, out RaycastHit hit)) hits.Add(hit);
@@ -91,7 +85,7 @@ namespace UnityEngine
 		{
 			hitInfo = default(RaycastHit);
 			bool found = false;
-			foreach (Collider collider in LiveColliders())
+			foreach (Collider collider in Collider.LiveColliders())
 			{
 				if (collider.isTrigger || collider.attachedRigidbody == body) continue;
 				PhysicsShape shape = collider.GetShape();
@@ -136,7 +130,7 @@ namespace UnityEngine
 		{
 			foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>()) body.Step(Time.deltaTime);
 
-			var colliders = new List<Collider>(LiveColliders());
+			List<Collider> colliders = Collider.LiveColliders();
 			var shapes = new List<PhysicsShape>(colliders.Count);
 			foreach (Collider collider in colliders) shapes.Add(collider.GetShape());
 			var touching = new HashSet<(Collider, Collider)>();

@@ -37,6 +37,6 @@ namespace UnityEngine
 			if (Values.Remove(key)) Save();
 		}
 
-		static void Save() => File.WriteAllText(s_Path, JsonSerializer.Serialize(Values));
+		public static void Save() => File.WriteAllText(Path.Combine(Application.Folder("prefs"), "PlayerPrefs.json"), JsonSerializer.Serialize(Values));
 	}
 }

@@ -200,8 +200,6 @@ namespace UnityEngine
 
 		public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
 
-		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-
 		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
 
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
@@ -210,5 +208,4 @@ namespace UnityEngine
 			if (direction.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(direction, worldUp);
 		}
 	}
-
 }

@@ -111,10 +111,10 @@ public class iTween : MonoBehaviour
 		Dictionary<string, object> clean = Clean(args);
 		bool isLocal = GetBool(clean, "islocal", false);
 		Vector3 original = isLocal ? target.transform.localPosition : target.transform.position;
-		Vector3 from = GetVector(clean, "position", original);
+		Vector3 from = GetVectorOrAxes(clean, "position", original, isLocal);
 		if (isLocal) target.transform.localPosition = from;
 		else target.transform.position = from;
-		clean["position"] = original;
+		SetReturn(clean, "position", original);
 		Launch(target, clean, Kind.Move);
 	}
 
@@ -127,8 +127,8 @@ public class iTween : MonoBehaviour
 	{
 		Dictionary<string, object> clean = Clean(args);
 		Vector3 original = target.transform.localScale;
-		target.transform.localScale = GetVector(clean, "scale", original);
-		clean["scale"] = original;
+		target.transform.localScale = GetVectorOrAxes(clean, "scale", original, true);
+		SetReturn(clean, "scale", original);
 		Launch(target, clean, Kind.Scale);
 	}
 
@@ -177,6 +177,17 @@ public class iTween : MonoBehaviour
 		Color original = renderers.Length > 0 ? renderers[0].material.color : Color.white;
 		foreach (Renderer renderer in renderers) renderer.material.color = color;
 		Launch(target, Hash("color", original, "time", time), Kind.Color);
+	}
+
+	/// <summary>
+	/// Makes a From tween's arguments go back to the original value.
+	/// </summary>
+	static void SetReturn(Dictionary<string, object> args, string key, Vector3 original)
+	{
+		args.Remove("x");
+		args.Remove("y");
+		args.Remove("z");
+		args[key] = original;
 	}
 
 	static void Launch(GameObject target, IDictionary args, Kind kind)

@@ -15,6 +15,9 @@ namespace UnityEngine.Host
 		static float s_FixedAccumulator;
 		static int s_AssemblyCount;
 
+		// Set by Application.Quit; the host stops running frames once it is set.
+		public static bool QuitRequested { get; internal set; }
+
 		// Hooks other parts of the stand-in implement in their own part of this class.
 		static partial void FixedStepHook();
 		static partial void ResetHook();
@@ -41,7 +44,6 @@ namespace UnityEngine.Host
 				Time.deltaTime = Time.fixedDeltaTime;
 				SendToAll("FixedUpdate");
 				FixedStepHook();
-				Coroutine.Resume(Coroutine.Wait.FixedUpdate);
 			}
 			Time.deltaTime = scaledDelta;
 
@@ -74,6 +76,7 @@ namespace UnityEngine.Host
 			Resources.Clear();
 			Time.Reset();
 			s_FixedAccumulator = 0f;
+			QuitRequested = false;
 			ResetHook();
 		}
 

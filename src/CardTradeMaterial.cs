@@ -1,0 +1,15 @@
+/// <summary>
+/// カードトレードの素材1つ: a unit or an item, as type says.
+/// </summary>
+public class CardTradeMaterial
+{
+	public enum TypeIndex
+	{
+		Card,
+		Item,
+	}
+
+	public TypeIndex type;
+	public UnitModel.Param Unit;
+	public ItemModel.Param Item;
+}

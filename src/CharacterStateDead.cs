@@ -1,0 +1,46 @@
+using UnityEngine;
+
+/// <summary>
+/// キャラクター状態：死亡. Plays the dying motion and reports the completed death once it ends.
+/// </summary>
+public class CharacterStateDead : CharacterState
+{
+	private bool isCompleted = false;
+
+	public bool IsCompleted
+	{
+		get { return isCompleted; }
+	}
+
+	public CharacterStateDead(Character p) : base(p)
+	{
+	}
+
+	public override int GetID()
+	{
+		return (int)Character.StateID.Dead;
+	}
+
+	public override bool IsThinkingValid()
+	{
+		return false;
+	}
+
+	public override void Start()
+	{
+		owner.ActingAction = Character.ActingActionMode.None;
+		owner.MoveState = Character.MoveStateType.Stop;
+		owner.MoveSpeed = 0f;
+		owner.PlayMotionDie();
+	}
+
+	public override IState Update()
+	{
+		if (isCompleted == false && Motion.IsPlaying(owner.animation, owner.currentAnimationName) == false)
+		{
+			isCompleted = true;
+			owner.OnCompleteDead();
+		}
+		return this;
+	}
+}

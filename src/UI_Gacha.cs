@@ -1,0 +1,321 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// ガチャ画面
+/// Two tabs list the character and the weapon gachas, one panel each. A panel's button draws it
+/// for crystals (or offers to buy crystals when short); the result screen for one or several
+/// draws opens, and "once more" draws the same gacha again.
+/// </summary>
+public class UI_Gacha : UIController
+{
+	[SerializeField]
+	private UIGrid m_GridChara;
+	[SerializeField]
+	private UIGrid m_GridWeapon;
+	[SerializeField]
+	private GameObject m_PlaceChara;
+	[SerializeField]
+	private GameObject m_PlaceWeapon;
+	[SerializeField]
+	private GameObject m_PlaceResult;
+	[SerializeField]
+	private UI_GachaTermsRune m_TermsRune;
+
+	private List<UI_GachaCharaCrystal> m_CharaCrystals = new List<UI_GachaCharaCrystal>();
+	private List<UI_GachaWeaponCrystal> m_WeaponCrystals = new List<UI_GachaWeaponCrystal>();
+	private GameObject m_Result;
+
+	/// <summary>
+	/// 最後に引いたキャラガチャ
+	/// </summary>
+	public GachaMaster CurrentGachaMaster { get; private set; }
+
+	/// <summary>
+	/// 最後に引いた武器ガチャ
+	/// </summary>
+	public GachaWeaponInfoModel.Param.Info LastWeaponGachaInfo { get; private set; }
+
+	public GachaWeaponInfoModel.Param.Info.GACHA_INDEX LastWeaponGachaId { get { return LastWeaponGachaInfo.Id; } }
+
+	public override void Open(Action<bool> onComplete)
+	{
+		ChangeTab(true);
+		RequestGachaInfo(() =>
+		{
+			RequestWeaponGachaInfo(() =>
+			{
+				if (onComplete != null)
+				{
+					onComplete(true);
+				}
+			});
+		});
+	}
+
+	public override void Close()
+	{
+		base.Close();
+		m_CharaCrystals.ForEach(c => c.Close());
+		m_WeaponCrystals.ForEach(c => c.Close());
+		CloseResult();
+	}
+
+	private void ChangeTab(bool isChara)
+	{
+		m_PlaceChara.SetActive(isChara);
+		m_PlaceWeapon.SetActive(!isChara);
+	}
+
+	//==============================
+	// 一覧
+	//==============================
+	private void RequestGachaInfo(Action onComplete)
+	{
+		Singleton<NetworkManager>.I.Request<GachaInfoModel>(GachaInfoModel.URL, (GachaInfoModel ret) =>
+		{
+			if (ret.Error != App.Network.Error.None)
+			{
+				OpenRetryDialog(ret.Error, () => RequestGachaInfo(onComplete));
+				return;
+			}
+			foreach (var gm in ret.result.gachaMasterList)
+			{
+				GameObject obj = Instantiate(Resources.Load("UI/Prefabs/Gacha/UI_GachaCharaCrystal")) as GameObject;
+				obj.transform.parent = m_GridChara.transform;
+				obj.transform.localScale = Vector3.one;
+				obj.transform.localPosition = Vector3.zero;
+				UI_GachaCharaCrystal crystal = obj.GetComponent<UI_GachaCharaCrystal>();
+				crystal.Setup(gm);
+				crystal.m_OnButton = (c) => ExecuteCharaGacha(c.m_GachaMaster);
+				m_CharaCrystals.Add(crystal);
+			}
+			m_GridChara.Reposition();
+			m_TermsRune.SetTerms(ret.result.termsRune);
+			onComplete();
+		});
+	}
+
+	private void RequestWeaponGachaInfo(Action onComplete)
+	{
+		Singleton<NetworkManager>.I.Request<GachaWeaponInfoModel>(GachaWeaponInfoModel.URL, (GachaWeaponInfoModel ret) =>
+		{
+			if (ret.Error != App.Network.Error.None)
+			{
+				OpenRetryDialog(ret.Error, () => RequestWeaponGachaInfo(onComplete));
+				return;
+			}
+			foreach (var info in ret.result.gachaMasterList)
+			{
+				GameObject obj = Instantiate(Resources.Load("UI/Prefabs/Gacha/UI_GachaWeaponCrystal")) as GameObject;
+				obj.transform.parent = m_GridWeapon.transform;
+				obj.transform.localScale = Vector3.one;
+				obj.transform.localPosition = Vector3.zero;
+				UI_GachaWeaponCrystal crystal = obj.GetComponent<UI_GachaWeaponCrystal>();
+				crystal.Setup(info, ExecuteWeaponGacha);
+				m_WeaponCrystals.Add(crystal);
+			}
+			m_GridWeapon.Reposition();
+			onComplete();
+		});
+	}
+
+	//==============================
+	// ガチャを引く
+	//==============================
+	private void ExecuteCharaGacha(GachaMaster gm)
+	{
+		if (!CheckCrystal(gm.crystalNum))
+		{
+			return;
+		}
+		CurrentGachaMaster = gm;
+		GachaExeSendParam param = new GachaExeSendParam();
+		param.id = gm.id;
+		param.nowCrystal = Singleton<GlobalDataManager>.I.m_Player.status.crystal;
+		Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
+		Singleton<NetworkManager>.I.Request<GachaExeSendParam, GachaExeModel>(GachaExeModel.URL, param, (GachaExeModel ret) =>
+		{
+			Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+			if (ret.Error != App.Network.Error.None)
+			{
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
+				return;
+			}
+			var player = Singleton<GlobalDataManager>.I.m_Player;
+			player.status.crystal = ret.result.crystal;
+			player.status.presentNum = ret.result.presentNum;
+			foreach (var card in ret.result.userCards)
+			{
+				if (card != null && !player.stockCards.Exists(c => c.ucId == card.ucId))
+				{
+					player.stockCards.Add(card);
+				}
+			}
+			if (ret.result.decks.Count > 0)
+			{
+				player.decks = ret.result.decks;
+				player.RefreshDecks();
+			}
+			Singleton<OutGameManager>.I.Menu.RefreshTopMenu();
+
+			Action<bool> onClose = (isOnceMore) =>
+			{
+				CloseResult();
+				if (isOnceMore)
+				{
+					ExecuteCharaGacha(gm);
+				}
+			};
+			if (gm.num > 1)
+			{
+				UI_GachaCharaResultMulti result = CreateResult("UI/Prefabs/Gacha/UI_GachaCharaResultMulti").GetComponent<UI_GachaCharaResultMulti>();
+				result.Owner = this;
+				result.Open(ret.result, onClose);
+			}
+			else
+			{
+				UI_GachaCharaResult result = CreateResult("UI/Prefabs/Gacha/UI_GachaCharaResult").GetComponent<UI_GachaCharaResult>();
+				result.Owner = this;
+				result.Open(ret.result, onClose);
+			}
+		});
+	}
+
+	private void ExecuteWeaponGacha(GachaWeaponInfoModel.Param.Info info)
+	{
+		if (!CheckCrystal(info.crystalNum))
+		{
+			return;
+		}
+		LastWeaponGachaInfo = info;
+		GachaWeaponExeSendParam param = new GachaWeaponExeSendParam();
+		param.gId = info.id;
+		param.nowCrystal = Singleton<GlobalDataManager>.I.m_Player.status.crystal;
+		Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
+		Singleton<NetworkManager>.I.Request<GachaWeaponExeSendParam, GachaWeaponExeModel>(GachaWeaponExeModel.URL, param, (GachaWeaponExeModel ret) =>
+		{
+			Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+			if (ret.Error != App.Network.Error.None)
+			{
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
+				return;
+			}
+			var player = Singleton<GlobalDataManager>.I.m_Player;
+			player.status.crystal = ret.result.crystal;
+			player.status.presentNum = ret.result.presentNum;
+			// 倉庫に入らなかった武器はプレゼントボックスへ
+			bool isPresent = ret.result.presentCnt > 0;
+			if (!isPresent)
+			{
+				player.stockWeapons.AddRange(ret.result.weapons);
+			}
+			if (ret.result.decks.Count > 0)
+			{
+				player.decks = ret.result.decks;
+				player.RefreshDecks();
+			}
+			Singleton<OutGameManager>.I.Menu.RefreshTopMenu();
+
+			Action<bool> onClose = (isOnceMore) =>
+			{
+				CloseResult();
+				if (isOnceMore)
+				{
+					ExecuteWeaponGacha(info);
+				}
+			};
+			if (info.num > 1)
+			{
+				UI_GachaWeaponResultMulti result = CreateResult("UI/Prefabs/Gacha/UI_GachaWeaponResultMulti").GetComponent<UI_GachaWeaponResultMulti>();
+				result.Owner = this;
+				result.Open(ret.result.weapons, onClose);
+			}
+			else if (ret.result.weapons.Count > 0)
+			{
+				UI_GachaWeaponResult result = CreateResult("UI/Prefabs/Gacha/UI_GachaWeaponResult").GetComponent<UI_GachaWeaponResult>();
+				result.Owner = this;
+				result.Open(ret.result.weapons[0], isPresent, true, onClose);
+			}
+		});
+	}
+
+	/// <summary>
+	/// ジュエルが足りるか. When short, the player may go to the crystal shop.
+	/// </summary>
+	private bool CheckCrystal(int crystalNum)
+	{
+		if (crystalNum <= Singleton<GlobalDataManager>.I.m_Player.status.crystal)
+		{
+			return true;
+		}
+		Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_CRYSTAL_SHORTAGE_AND_BUY), (Dialog.Result sel) =>
+		{
+			if (sel == Dialog.Result.Yes)
+			{
+				GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_Purchase")) as GameObject;
+				obj.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
+				obj.transform.localScale = Vector3.one;
+				obj.transform.localPosition = Vector3.zero;
+				UI_Purchase purchase = obj.GetComponent<UI_Purchase>();
+				purchase.m_OnClose = (bool bPurchased) =>
+				{
+					Destroy(purchase.gameObject);
+				};
+			}
+		}, false);
+		return false;
+	}
+
+	private GameObject CreateResult(string path)
+	{
+		CloseResult();
+		m_Result = Instantiate(Resources.Load(path)) as GameObject;
+		m_Result.transform.parent = m_PlaceResult.transform;
+		m_Result.transform.localPosition = Vector3.zero;
+		m_Result.transform.localScale = Vector3.one;
+		m_Result.transform.localRotation = Quaternion.identity;
+		return m_Result;
+	}
+
+	private void CloseResult()
+	{
+		if (m_Result != null)
+		{
+			Destroy(m_Result);
+			m_Result = null;
+		}
+	}
+
+	private void OpenRetryDialog(App.Network.Error error, Action retry)
+	{
+		Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, error, (sel) =>
+		{
+			if (sel == Dialog.Result.Yes)
+			{
+				retry();
+			}
+			else
+			{
+				SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
+			}
+		});
+	}
+
+	/// <summary>
+	/// ボタンイベント
+	/// </summary>
+	void OnButton(GameObject buttonObj)
+	{
+		switch (buttonObj.name)
+		{
+		case "Button Tab Chara":
+			ChangeTab(true);
+			break;
+		case "Button Tab Weapon":
+			ChangeTab(false);
+			break;
+		}
+	}
+}
