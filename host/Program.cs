@@ -1,6 +1,7 @@
-// The start: does the engine's part with the game's first scene. It creates the scene's root objects (the
-// managers, as far as they are in the build, each a blank prefab carrying its script), runs the given number of
-// frames on the engine stand-in's frame loop and ends. Usage: dotnet run --project host -- [frames]
+// The start: does the engine's part with the game's first scene. It creates the scene's root objects (the boot
+// managers, as far as they are in the build, each a blank prefab carrying its script), enters the out-game scene
+// as the first scene does, runs the given number of frames on the engine stand-in's frame loop and ends.
+// Usage: dotnet run --project host -- [frames]
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -11,8 +12,10 @@ public static class Program
 	// The first scene's root objects, in the order they wake.
 	static readonly string[] SceneRoots =
 	{
-		"GlobalDataManager", "NetworkManager", "MessageManager", "ResourceManager", "TimeManager", "SoundManager",
-		"EffectManager", "CameraManager", "GraphicsManager", "TransitionManager", "UIManager", "OutGameManager",
+		"SceneManager", "GlobalDataManager", "NetworkManager", "MessageManager", "ResourceManager", "TimeManager",
+		"SoundManager", "EffectManager", "GraphicsManager", "CutSceneManager", "CachedObjectManager",
+		"NotificationManager", "NotifyBoardManager", "PurchaseListManager", "NativeReceiver", "ShopReceiver",
+		"MaskManager", "CoopManager",
 	};
 
 	public static int Main(string[] args)
@@ -29,7 +32,15 @@ public static class Program
 			GameObject root = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(name));
 			root.name = name;
 		}
-		EngineLoop.Run(frames);
+		Type sceneManager = game.GetType("SceneManager");
+		if (sceneManager != null)
+		{
+			sceneManager.GetMethod("ChangeScene").Invoke(null, new object[] { Enum.Parse(sceneManager.GetNestedType("Scene"), "OutGame") });
+		}
+		for (int frame = 0; frame < frames && !EngineLoop.QuitRequested; frame++)
+		{
+			EngineLoop.RunFrame();
+		}
 		Debug.Log("ran " + frames + " frames");
 		return 0;
 	}

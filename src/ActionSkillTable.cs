@@ -21,6 +21,19 @@ public class ActionSkillTable
 		public int invincible;
 		public bool Touchable;
 		public int TouchActionLength;
+
+		public bool isCancelable
+		{
+			get { return cancel != 0; }
+		}
+
+		/// <summary>
+		/// スキルか. Action skills cost SP; normal attacks cost none.
+		/// </summary>
+		public bool IsActionSkill()
+		{
+			return sp > 0;
+		}
 	}
 
 	public static Dictionary<int, Data> Datas = new Dictionary<int, Data>();
@@ -50,7 +63,8 @@ public class ActionSkillTable
 
 	public static bool IsActionSkill(int skillId)
 	{
-		return Datas.ContainsKey(skillId);
+		Data data;
+		return Datas.TryGetValue(skillId, out data) && data.IsActionSkill();
 	}
 
 	/// <summary>

@@ -478,7 +478,7 @@ public class Character : StageObject
 	/// <summary>
 	/// 感知範囲を作る. The sensor is a full circle of the sensor radius, drawn in color.
 	/// </summary>
-	public void SetupSensorArea(Color color, float radius, float degree)
+	public void SetupSensorArea(Color color, float degree, float radius)
 	{
 		CleanupSensorArea();
 		SensorArea = CreateAngleArea(radius, degree, 0f, color);
@@ -486,6 +486,444 @@ public class Character : StageObject
 	}
 
 	#endregion Common
+
+
+	#region Members of the kinds
+
+	/// <summary>
+	/// モーション番号 of the monsters' clips (see GetMotionName).
+	/// </summary>
+	public enum MotionIndex
+	{
+		Idle = 0,
+		Walk = 1,
+		Damage = 2,
+		IdleStun = 3,
+		Run = 8,
+		Guard = 9,
+	}
+
+	/// <summary>
+	/// AIの番号 with a meaning of its own.
+	/// </summary>
+	public static class Ai
+	{
+		public const int Fixed = 0;
+	}
+
+	public delegate void DepopDelegate(Character character, bool isDestroyObject);
+
+	public DepopDelegate DepopCharacter;
+	public UI_BossLife hpBossBar;
+	public GameObject hpBarParentPanel;
+	public GameObject ShadowRoot;
+	public List<GameObject> rootShadows = new List<GameObject>();
+	public List<string> animationNames = new List<string>();
+	public float LifeTime = 0f;
+	public bool IsUsing = false;
+	public int SummonsOwnerId = -1;
+	public Vector3 PushVelocity = Vector3.zero;
+	public bool isSlipping = false;
+	protected bool m_IsInOrderMove = false;
+	protected bool m_IsManualDirection = false;
+	private bool isLookTargetForAction = false;
+
+	public void AddAnimationClip(AnimationClip clip)
+	{
+		if (clip == null || animation == null)
+		{
+			return;
+		}
+		animation.AddClip(clip, clip.name);
+		if (animationNames.Contains(clip.name) == false)
+		{
+			animationNames.Add(clip.name);
+		}
+	}
+
+	/// <summary>
+	/// アクションファイルの再生. The action of that path plays as a state of its own.
+	/// </summary>
+	public CharacterStateAction PlayActionPath(string path, ActingActionMode actingActionMode, bool isRequiredSync = true)
+	{
+		Object asset = Singleton<CharacterManager>.I.LoadAction(path);
+		ActionObjectTable table = asset as ActionObjectTable;
+		if (table == null)
+		{
+			return null;
+		}
+		CharacterStateAction state = new CharacterStateAction(this);
+		state.SetupActionObjectTable((ActionObjectTable)Instantiate(table));
+		ActingAction = actingActionMode;
+		StateContext.SetState(state, isRequiredSync);
+		return state;
+	}
+
+	public void PlayCurrentMotion()
+	{
+		Motion.CrossFade(animation, currentAnimationName);
+	}
+
+	public void SetShadowRootVisible(bool isVisible)
+	{
+		if (ShadowRoot != null)
+		{
+			ShadowRoot.SetActive(isVisible);
+		}
+	}
+
+	public void HideHpBar()
+	{
+		if (hpBar != null)
+		{
+			hpBar.DispOff();
+		}
+		if (hpBossBar != null)
+		{
+			hpBossBar.DispOff();
+		}
+	}
+
+	/// <summary>
+	/// ボスのHPゲージ. Made under parent; offset and index place it among the other boss bars.
+	/// </summary>
+	public void SetupBossHpBar(GameObject parent, int gaugeNum, Vector3 offset, int index)
+	{
+		GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_BossLife")) as GameObject;
+		if (obj == null)
+		{
+			return;
+		}
+		obj.transform.parent = parent.transform;
+		obj.transform.localScale = Vector3.one;
+		obj.transform.localPosition = offset;
+		hpBossBar = obj.GetComponent<UI_BossLife>();
+		if (hpBossBar != null)
+		{
+			hpBossBar.parent = this;
+			hpBossBar.UsingGaugeNum = gaugeNum;
+			if (Singleton<InGameManager>.IsValid())
+			{
+				Singleton<InGameManager>.I.InGameUI.OnBossHpBarInstantiated(hpBossBar, index);
+			}
+		}
+	}
+
+	public void BossHpBarStart()
+	{
+		if (hpBossBar != null)
+		{
+			hpBossBar.StartAnimetion(Hp, MaxHp);
+		}
+	}
+
+	public void SetupMotionSpeed(float speed)
+	{
+		if (animation == null)
+		{
+			return;
+		}
+		foreach (AnimationState state in animation)
+		{
+			state.speed = speed;
+		}
+	}
+
+	public void SetLookTargetForAction(bool isLook)
+	{
+		isLookTargetForAction = isLook;
+	}
+
+	/// <summary>
+	/// 装備. An enemy human takes the weapon its parameters name.
+	/// </summary>
+	public void SetupItems(QuestGenerateModel.Stage.EnemyParam param, QuestGenerateModel.Stage.Enemy data)
+	{
+		if (param != null && (int)param.weaponId > 0)
+		{
+			SetupWeapon((int)param.weaponId);
+		}
+	}
+
+	public void RegenHeal(HealData heal, bool isDrawFont)
+	{
+		Heal(new HealData(heal.HealValue, isDrawFont, heal.TargetType));
+	}
+
+	public void SpRegenHeal(SpHealData heal, bool isDrawFont)
+	{
+		SpHeal(new SpHealData(heal.HealValue, isDrawFont, heal.TargetType, heal.Attacker));
+	}
+
+	public CharacterStatusRuleNoRolling SetupRuleNoRolling(AttackTable.HitData hit, int breakEffectId, bool hostFlag)
+	{
+		CharacterStatusRuleNoRolling status = gameObject.AddComponent<CharacterStatusRuleNoRolling>();
+		status.Setup(this, hit, breakEffectId, hostFlag);
+		return status;
+	}
+
+	public CharacterStatusRuleNoSkill SetupRuleNoSkill(AttackTable.HitData hit, int breakEffectId, bool hostFlag)
+	{
+		CharacterStatusRuleNoSkill status = gameObject.AddComponent<CharacterStatusRuleNoSkill>();
+		status.Setup(this, hit, breakEffectId, hostFlag);
+		return status;
+	}
+
+	public CharacterStatusRuleNoChange SetupRuleNoChange(AttackTable.HitData hit, int breakEffectId, bool hostFlag)
+	{
+		CharacterStatusRuleNoChange status = gameObject.AddComponent<CharacterStatusRuleNoChange>();
+		status.Setup(this, hit, breakEffectId, hostFlag);
+		return status;
+	}
+
+	public CharacterStatusRuleNoRun SetupRuleNoRun(AttackTable.HitData hit, int breakEffectId, bool hostFlag)
+	{
+		CharacterStatusRuleNoRun status = gameObject.AddComponent<CharacterStatusRuleNoRun>();
+		status.Setup(this, hit, breakEffectId, hostFlag);
+		return status;
+	}
+
+	/// <summary>
+	/// ルールの解除. Every rule status on the character ends.
+	/// </summary>
+	public void RemoveRuleStatus()
+	{
+		Refer.Status[] rules = { Refer.Status.RuleNoChange, Refer.Status.RuleNoRolling, Refer.Status.RuleNoRun, Refer.Status.RuleNoSkill };
+		foreach (Refer.Status rule in rules)
+		{
+			CharacterStatus status = GetStatus(rule);
+			if (status != null)
+			{
+				RemoveStatus(status);
+				Destroy(status);
+			}
+		}
+	}
+
+	public CharacterStatusPartyRegen SetupPartyRegen(HealData heal, AttackTable.HitData hit, bool partyFlag)
+	{
+		CharacterStatusPartyRegen status = gameObject.AddComponent<CharacterStatusPartyRegen>();
+		status.Setup(this, heal, hit, partyFlag);
+		return status;
+	}
+
+	public CharacterStatusSpPartyRegen SetupPartySpRegen(SpHealData heal, AttackTable.HitData hit, bool partyFlag)
+	{
+		CharacterStatusSpPartyRegen status = gameObject.AddComponent<CharacterStatusSpPartyRegen>();
+		status.Setup(this, heal, hit, partyFlag);
+		return status;
+	}
+
+	public CharacterStatusOrchestraBuff SetupOrchestraBuff(AttackTable.HitData hit, bool partyFlag)
+	{
+		CharacterStatusOrchestraBuff status = gameObject.AddComponent<CharacterStatusOrchestraBuff>();
+		status.Setup(this, hit, partyFlag);
+		return status;
+	}
+
+	public CharacterStatusStatusBarrier SetupStatusBarrier(AttackTable.HitData hit, bool partyFlag)
+	{
+		CharacterStatusStatusBarrier status = gameObject.AddComponent<CharacterStatusStatusBarrier>();
+		status.Setup(this, hit, partyFlag);
+		return status;
+	}
+
+	public CharacterStatusMentalUpsage SetupMentalUpsage(AttackTable.HitData hit)
+	{
+		CharacterStatusMentalUpsage status = gameObject.AddComponent<CharacterStatusMentalUpsage>();
+		status.Setup(this, hit);
+		return status;
+	}
+
+	public CharacterStatusShieldLevelBuff SetupShieldLevelBuff(AttackTable.HitData hit)
+	{
+		CharacterStatusShieldLevelBuff status = gameObject.AddComponent<CharacterStatusShieldLevelBuff>();
+		status.Setup(this, hit);
+		return status;
+	}
+
+	/// <summary>
+	/// 攻撃の光. The attack category's colour flashes on the character while the action starts.
+	/// </summary>
+	public void SetupAttackFlash(Refer.ActionSkillCategory category)
+	{
+		SetAddColor(category == Refer.ActionSkillCategory.Heal ? Color.green : Color.white * 0.3f);
+	}
+
+	#endregion Members of the kinds
+
+
+	#region Monster kinds
+
+	public MonsterTable.Data monsterData;
+	public AngleArea effectArea;
+	public UI_Name nameOverhead;
+	public bool IsNonTarget = false;
+	protected bool isLookDamage = true;
+	public float AddSpeedRate = 0f;
+
+	protected string GetMotionName(Refer.EnemyAnimationType type)
+	{
+		return GetMotionName((int)type);
+	}
+
+	public EffectController PlayEffect(int effectId)
+	{
+		return PlayEffect(effectId, name, Vector3.zero);
+	}
+
+	public EffectController PlayEffect(int effectId, string parentNodeName)
+	{
+		return PlayEffect(effectId, parentNodeName, Vector3.zero);
+	}
+
+	public EffectController PlayEffect(Monster.Effect effect)
+	{
+		return PlayEffect((int)effect, name, Vector3.zero);
+	}
+
+	public void StopEffect(EffectController effect)
+	{
+		if (effect == null)
+		{
+			return;
+		}
+		playingEffects.RemoveAll(pair => pair.Value == effect);
+		Destroy(effect.gameObject);
+	}
+
+	/// <summary>
+	/// 補正後のダメージ. correction is the rate of the damage that is taken off (0.2 leaves 80%).
+	/// </summary>
+	protected int CalculateCorrectionDamage(DamageData damage, int damageValue, float correction)
+	{
+		if (correction <= 0f)
+		{
+			return damageValue;
+		}
+		return Mathf.Max(1, (int)(damageValue * (1f - Mathf.Min(correction, 1f))));
+	}
+
+	/// <summary>
+	/// 弓の距離補正. A bow shot loses a tenth of its damage for every 5 units past 10, at most
+	/// half.
+	/// </summary>
+	protected float GetBowDistanceCorrection(DamageData damage)
+	{
+		if (!damage.IsBow || damage.Distance <= 10f)
+		{
+			return 0f;
+		}
+		return Mathf.Min(0.5f, (damage.Distance - 10f) / 5f * 0.1f);
+	}
+
+	/// <summary>
+	/// 剣の連撃補正. From the fourth hit of a combo on, each hit loses 5% more, at most 30%.
+	/// </summary>
+	protected float GetSwordHitNumCorrection(DamageData damage)
+	{
+		if (damage.HitNum <= 3)
+		{
+			return 0f;
+		}
+		return Mathf.Min(0.3f, (damage.HitNum - 3) * 0.05f);
+	}
+
+	public bool IsInsideRadius(StageObject target, float radius)
+	{
+		return IsInsideRadius(target, Vector3.zero, radius, 360f);
+	}
+
+	/// <summary>
+	/// offset is in this character's space; angle is the width of the sector in front.
+	/// </summary>
+	public bool IsInsideRadius(StageObject target, Vector3 offset, float radius, float angle)
+	{
+		Vector3 center = myTransform.position + myTransform.rotation * offset;
+		Vector3 toTarget = target.myTransform.position - center;
+		toTarget.y = 0f;
+		if (toTarget.magnitude > radius + target.GetRadius())
+		{
+			return false;
+		}
+		return angle >= 360f || Vector3.Angle(myTransform.forward, toTarget) <= angle * 0.5f;
+	}
+
+	public bool IsValidSkill(int skillId)
+	{
+		return ActionSkillTable.Datas.ContainsKey(skillId);
+	}
+
+	public bool IsSkillBanned()
+	{
+		return GetStatus(Refer.Status.SkillBan) != null;
+	}
+
+	/// <summary>
+	/// 武器種の耐性を無視するスキル: action skills hit whatever weapon guard the target has.
+	/// </summary>
+	protected bool IsIgnoreWeoponTypeSkill(int skillId)
+	{
+		return IsActionSkill(skillId);
+	}
+
+	public bool HaveBadStatus()
+	{
+		foreach (Refer.Status abnormal in AbnormalStatuses)
+		{
+			if (GetStatus(abnormal) != null)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// のけぞり・吹き飛び. BendBackward plays the damage motion; KnockBack and Blast throw the
+	/// character along direction.
+	/// </summary>
+	public void KnockBack(StatusAilments.KnockBackType type, Vector3 direction)
+	{
+		if (CanKnockBack() == false)
+		{
+			return;
+		}
+		switch (type)
+		{
+		case StatusAilments.KnockBackType.BendBackward:
+			StateContext.SetState(new CharacterStateDamage(this), true);
+			break;
+		default:
+			DamageBlast(direction);
+			break;
+		}
+	}
+
+	public void SetVisible(bool isVisible)
+	{
+		foreach (Renderer renderer in GetComponentsInChildren<Renderer>())
+		{
+			renderer.enabled = isVisible;
+		}
+	}
+
+	/// <summary>
+	/// 撃破の記録. The stage's record of this enemy is emptied, so it does not come again.
+	/// </summary>
+	protected void DeathEnemyRecode()
+	{
+		if (stageEnemyData != null)
+		{
+			stageEnemyData.questData.hp = 0;
+		}
+	}
+
+	public virtual void OnCompleteCannonWarp()
+	{
+	}
+
+	#endregion Monster kinds
 
 	#region Parameter
 
@@ -1032,11 +1470,6 @@ public class Character : StageObject
 		return TargetObject != null ? TargetObject.transform.position : myTransform.position;
 	}
 
-	public Vector3 GetCenterPosition()
-	{
-		return myTransform.position + Vector3.up * (Height * 0.5f);
-	}
-
 	public virtual void SetupSensorArea()
 	{
 	}
@@ -1099,14 +1532,17 @@ public class Character : StageObject
 
 	#region Action
 
+	/// <summary>
+	/// 通常攻撃スキルID: weapon type * 10000 + 100 + index; a character without a weapon has type 0.
+	/// </summary>
 	public virtual int GetNormalAttackSkillId(int index)
 	{
-		return 0;
+		return 100 + index;
 	}
 
 	public virtual int GetSpecialAttackSkillId(int index = 0)
 	{
-		return 0;
+		return 190 + index;
 	}
 
 	public virtual int GetCachedSkillAttackValueForAI(ActionSkillTable.Data asData)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Master;
 using Message;
 
 /// <summary>

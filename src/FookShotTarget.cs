@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using UnityTools;
 
 public class FookShotTarget : PlacementObject
 {

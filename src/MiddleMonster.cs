@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// 中型モンスター.
+/// </summary>
 public class MiddleMonster : Monster
 {
 }

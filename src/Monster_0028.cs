@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using AISystem;
 using UnityEngine;
-using Stage;
 using Message;
-using Network;
 
 public class Monster_0028 : LowMonster
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using AISystem;
 using UnityEngine;
-using Stage;
-using Network;
 using Message;
 
 public class Monster_0029 : LowMonster

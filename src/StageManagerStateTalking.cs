@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Network;
 
 /// <summary>
 /// Plays a talk. GetID is 4, and IsInputEnable is false for the whole state.

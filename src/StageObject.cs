@@ -82,6 +82,8 @@ public class StageObject : MonoBehaviour
 	public StageObject targetObject;
 	public List<GameObject> bullets = new List<GameObject>();
 
+	public UI_Life hpBar;
+
 	protected int hp;
 	protected int maxHp;
 
@@ -293,6 +295,46 @@ public class StageObject : MonoBehaviour
 			return other.TeamID != teamId;
 		default:
 			return true;
+		}
+	}
+
+	public Vector3 GetCenterPosition()
+	{
+		return myTransform.position + Vector3.up * (Height * 0.5f);
+	}
+
+	/// <summary>
+	/// HPゲージ. Made under the HP bar layer of the UI, following this object.
+	/// </summary>
+	protected UI_Life CreateHpBar()
+	{
+		if (hpBar == null)
+		{
+			GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_Life")) as GameObject;
+			if (obj == null)
+			{
+				return null;
+			}
+			if (Singleton<UIManager>.IsValid() && Singleton<UIManager>.I.UIHpBars != null)
+			{
+				obj.transform.parent = Singleton<UIManager>.I.UIHpBars.transform;
+			}
+			obj.transform.localScale = Vector3.one;
+			hpBar = obj.GetComponent<UI_Life>();
+			if (hpBar != null)
+			{
+				hpBar.parent = this;
+			}
+		}
+		return hpBar;
+	}
+
+	public void SetupIcon(UI_Life.IconType iconType)
+	{
+		UI_Life bar = CreateHpBar();
+		if (bar != null)
+		{
+			bar.SetupIcon(iconType);
 		}
 	}
 

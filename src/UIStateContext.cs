@@ -43,6 +43,19 @@ public class UIStateContext<T> : IStateContext where T : class, IState
 		}
 	}
 
+	void IStateContext.SetState(IState state, bool isRequiredSync)
+	{
+		SetState(state);
+	}
+
+	void IStateContext.OnDestroy()
+	{
+	}
+
+	void IStateContext.OnDrawGizmos()
+	{
+	}
+
 	public void Update()
 	{
 		if (m_CurrentState == null)

@@ -1,10 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using DeviceKit;
-using DeviceKit.GF;
-using DeviceKit.GDM;
-using DeviceKit.GNM;
 
 /// <summary>
 /// 再探索のキャラドロップ

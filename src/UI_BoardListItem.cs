@@ -1,5 +1,4 @@
 using UnityEngine;
-using Chanter;
 using Message;
 using App.Network;
 

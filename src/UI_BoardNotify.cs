@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Chanter;
 
 public class UI_BoardNotify : MonoBehaviour {
 

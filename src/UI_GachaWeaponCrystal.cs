@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using Network;
 
 /// <summary>
 /// ガチャ画面の武器クリスタルアイテム.

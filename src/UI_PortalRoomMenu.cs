@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using App;
 using App.Network;
-using Model;
 using Message;
 
 public class UI_PortalRoomMenu : UI_PortalRoomBase

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using Network;
 
 public class UI_StartupDownload : UIController
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using App;
-using Network;
 
 public class UI_TalkEmoItem : MonoBehaviour
 {

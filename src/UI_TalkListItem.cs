@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityTools;
 
 /// <summary>
 /// One speech bubble. Its state runs from INIT through EASEIN and PREPARED, alternates TALK and

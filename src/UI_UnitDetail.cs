@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using UnityEngine;
-using UnityTools;
 
 public class UI_UnitDetail : MonoBehaviour {
 

@@ -1,0 +1,576 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// ステージに配置されるギミックの基底. A placed object keeps its quest data in baseData, runs a
+/// state context, is hit by the attack collisions that enter its trigger, and drops its items
+/// when it is broken.
+/// </summary>
+public class PlacementObject : StageObject
+{
+	public enum StateID
+	{
+		NONE,
+		IDLE,
+		CRUSH,
+		Max,
+	}
+
+	/// <summary>
+	/// マップに配置された配置オブジェクト. objectId is the spawn id within the stage; typeId packs
+	/// the table and the entry of the placement object master (table * 10000 + entry).
+	/// </summary>
+	[Serializable]
+	public class SaveData
+	{
+		public string name = string.Empty;
+		public int objectId;
+		public int typeId;
+		public int eventId = -1;
+		public Vector3 position = Vector3.zero;
+		public Quaternion rotation = Quaternion.identity;
+		public Vector3 scale = Vector3.one;
+
+		public int GetTypeId()
+		{
+			return typeId;
+		}
+
+		public void SetParam(PlacementObject obj)
+		{
+			name = obj.name;
+			objectId = obj.objectId;
+			typeId = obj.typeId;
+			eventId = obj.EventID;
+			position = obj.myTransform.position;
+			rotation = obj.myTransform.rotation;
+			scale = obj.myTransform.localScale;
+		}
+	}
+
+	/// <summary>
+	/// 待機.
+	/// </summary>
+	public class PlacementObjectStateIdle : StateBase<PlacementObject>
+	{
+		public PlacementObjectStateIdle(PlacementObject p) : base(p)
+		{
+		}
+
+		public override int GetID()
+		{
+			return (int)StateID.IDLE;
+		}
+	}
+
+	/// <summary>
+	/// 破壊. The object stops being a target; once IsEnd answers true it is taken off the stage,
+	/// shrinking away first unless the state plays its own destroy effect.
+	/// </summary>
+	public class PlacementObjectStateCrush : StateBase<PlacementObject>
+	{
+		protected bool isIgnoreScaleDestroyEffect = false;
+
+		private bool isDestroyed = false;
+
+		public PlacementObjectStateCrush(PlacementObject p) : base(p)
+		{
+		}
+
+		public override int GetID()
+		{
+			return (int)StateID.CRUSH;
+		}
+
+		public override void Start()
+		{
+			owner.IsTargetable = false;
+			owner.IsAttackable = false;
+		}
+
+		public virtual bool IsEnd()
+		{
+			return true;
+		}
+
+		public override IState Update()
+		{
+			if (!isDestroyed && IsEnd())
+			{
+				isDestroyed = true;
+				if (!isIgnoreScaleDestroyEffect)
+				{
+					iTween.ScaleTo(owner.gameObject, iTween.Hash("scale", Vector3.zero, "time", 0.5f, "islocal", true));
+				}
+				owner.DestroyDelay(isIgnoreScaleDestroyEffect ? 0f : 0.5f);
+			}
+			return this;
+		}
+	}
+
+	public int objectId;
+	public int typeId;
+	public int EventID = -1;
+
+	/// <summary>
+	/// クエスト中のデータ (InGameManager.PlacementObject, Door, Switch, ...).
+	/// </summary>
+	public InGameManager.Data baseData;
+
+	public IStateContext StateContext { get; set; }
+
+	/// <summary>
+	/// 攻撃を受け付けるか.
+	/// </summary>
+	public bool IsAttackable { get; set; }
+
+	/// <summary>
+	/// 分身を倒す攻撃か.
+	/// </summary>
+	public bool DoesKillShadowClone { get; set; }
+
+	/// <summary>
+	/// 落とすアイテム.
+	/// </summary>
+	protected List<Item> items = new List<Item>();
+
+	/// <summary>
+	/// 当たったときに再生するアニメーション.
+	/// </summary>
+	public Animation bwg;
+
+	private bool isDeathCalled = false;
+
+	/// <summary>
+	/// 破壊目標か (target flag of the generate data).
+	/// </summary>
+	public bool IsBreakTarget
+	{
+		get
+		{
+			QuestGenerateModel.Stage.PlacementObject data = GenerateData;
+			return data != null && data.target == 1;
+		}
+	}
+
+	/// <summary>
+	/// 防衛目標か (target flag 2 of the generate data).
+	/// </summary>
+	public bool IsDefenceTarget
+	{
+		get
+		{
+			QuestGenerateModel.Stage.PlacementObject data = GenerateData;
+			return data != null && data.target == 2;
+		}
+	}
+
+	protected QuestGenerateModel.Stage.PlacementObject GenerateData
+	{
+		get
+		{
+			InGameManager.PlacementObject data = baseData as InGameManager.PlacementObject;
+			return data != null ? data.generateData : null;
+		}
+	}
+
+	protected override void Awake()
+	{
+		base.Awake();
+		IsAttackable = true;
+		DoesKillShadowClone = true;
+		StateContext = new StateContext<PlacementObject>();
+		MaxHp = GetDefaultHP();
+		Hp = MaxHp;
+	}
+
+	protected override void Start()
+	{
+		base.Start();
+		if (StateContext.CurrentState == null)
+		{
+			StateContext.SetState(new PlacementObjectStateIdle(this), false);
+		}
+		if (IsDispInMiniMap() && Singleton<InGameManager>.IsValid() && Singleton<InGameManager>.I.InGameUI != null && Singleton<InGameManager>.I.InGameUI.MiniMap != null)
+		{
+			Singleton<InGameManager>.I.InGameUI.MiniMap.AddPlacementObject(this);
+		}
+		if (Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.GetStageObjectId(this) < 0)
+		{
+			Singleton<StageManager>.I.AddStageObject(this);
+		}
+	}
+
+	protected override void Update()
+	{
+		base.Update();
+		StateContext.Update();
+	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		if (Singleton<InGameManager>.IsValid() && Singleton<InGameManager>.I.InGameUI != null && Singleton<InGameManager>.I.InGameUI.MiniMap != null)
+		{
+			Singleton<InGameManager>.I.InGameUI.MiniMap.RemovePlacement(this);
+		}
+		if (Singleton<StageManager>.IsValid())
+		{
+			Singleton<StageManager>.I.RemoveStageObject(this);
+		}
+	}
+
+	protected virtual void OnDrawGizmos()
+	{
+		StateContext.OnDrawGizmos();
+	}
+
+	/// <summary>
+	/// クエストデータの設定. HP, attack and defence come from the generate data when there is
+	/// one, otherwise the object keeps its default HP.
+	/// </summary>
+	public override void SetupQuestData(InGameManager.PlacementObject data)
+	{
+		baseData = data;
+		if (data == null)
+		{
+			return;
+		}
+		if (data.mapData != null)
+		{
+			objectId = data.mapData.objectId;
+			typeId = data.mapData.typeId;
+		}
+		QuestGenerateModel.Stage.PlacementObject generate = data.generateData;
+		if (generate != null && generate.hp > 0)
+		{
+			MaxHp = generate.hp;
+			Hp = generate.hp;
+			AttackValue = generate.atk;
+			defence.DefenseValue = generate.def;
+		}
+		data.questData.hp = Hp;
+		data.questData.maxHp = MaxHp;
+		if (IsBreakTarget)
+		{
+			SetupIcon(UI_Life.IconType.DestroyObject);
+		}
+		else if (IsDefenceTarget)
+		{
+			SetupIcon(UI_Life.IconType.DeffenceObject);
+		}
+	}
+
+	protected virtual int GetDefaultHP()
+	{
+		return 1;
+	}
+
+	public virtual bool IsDispInMiniMap()
+	{
+		return false;
+	}
+
+	/// <summary>
+	/// 飛行中のキャラクターには当たらない攻撃か.
+	/// </summary>
+	public virtual bool IsDisableFlying()
+	{
+		return false;
+	}
+
+	public virtual AttackTable.Data getAttackTableData()
+	{
+		return null;
+	}
+
+	public virtual void OnHitAttack(StageObject other)
+	{
+	}
+
+	public virtual Vector3 GetWeakPointPosition(StageObject attacker)
+	{
+		return GetWeakPointTransform(attacker).position;
+	}
+
+	public virtual void SetupHpBar()
+	{
+		CreateHpBar();
+	}
+
+	#region Damage
+
+	/// <summary>
+	/// 攻撃判定が入ってきた.
+	/// </summary>
+	protected override void OnTriggerEnter(Collider collider)
+	{
+		base.OnTriggerEnter(collider);
+		if (!IsAttackable)
+		{
+			return;
+		}
+		if (collider.gameObject.GetComponent<AttackCollision>() == null)
+		{
+			return;
+		}
+		HitReaction(collider);
+	}
+
+	protected virtual void HitReaction(Collider collider)
+	{
+		HitReaction(collider.gameObject.GetComponent<AttackCollision>());
+	}
+
+	protected virtual void HitReaction(AttackCollision ac)
+	{
+		if (ac == null || ac.Attacker == this)
+		{
+			return;
+		}
+		if (!IsValidAttackRelationship(ac) || IsDead())
+		{
+			return;
+		}
+		DamageData data = CreateDamageData(gameObject, ac, false);
+		Damage(data);
+		OnDamageReaction(data);
+	}
+
+	/// <summary>
+	/// 壊せる攻撃か: attacks of the user side break placed objects.
+	/// </summary>
+	protected virtual bool IsValidAttackRelationship(AttackCollision ac)
+	{
+		return ac != null && ac.Attacker != null && !(ac.Attacker is PlacementObject) && !ac.Attacker.IsEnemy();
+	}
+
+	protected virtual DamageData CreateDamageData(GameObject hitObj, AttackCollision ac, bool isBackAttack)
+	{
+		DamageData damage = ac.CreateDamageData(defence, isBackAttack);
+		damage.HitObjName = hitObj != null ? hitObj.name : string.Empty;
+		return damage;
+	}
+
+	public override int Damage(DamageData damage)
+	{
+		if (IsDead())
+		{
+			return 0;
+		}
+		int damageValue = Mathf.Max(0, damage.DamageValue + damage.ElementDamageValue);
+		Hp -= damageValue;
+		InGameManager.Data data = baseData;
+		if (data != null)
+		{
+			data.questData.hp = Hp;
+		}
+		if (Hp <= 0)
+		{
+			Death();
+		}
+		return damageValue;
+	}
+
+	protected virtual void OnDamageReaction(DamageData damage)
+	{
+		if (hpBar != null && !IsDead())
+		{
+			hpBar.fillAmount = HpRate;
+			hpBar.DispOn(3f);
+		}
+	}
+
+	public override bool IsDead()
+	{
+		return Hp <= 0;
+	}
+
+	/// <summary>
+	/// 死亡. Breaks the object with the plain crush state.
+	/// </summary>
+	public virtual void Death()
+	{
+		Death(-1, new PlacementObjectStateCrush(this));
+	}
+
+	/// <summary>
+	/// 破壊: the items drop, the A* graphs around the object are updated when graphsUpdateRadius is
+	/// positive, and crushState takes over until the object is removed.
+	/// </summary>
+	public void Death(int graphsUpdateRadius, IState crushState, bool isRequiredSync = false)
+	{
+		if (isDeathCalled)
+		{
+			return;
+		}
+		isDeathCalled = true;
+		Hp = 0;
+		if (baseData != null)
+		{
+			baseData.questData.hp = 0;
+		}
+		IsTargetable = false;
+
+		SetupItems();
+		DropItems(items.ToArray());
+		items.Clear();
+
+		if (graphsUpdateRadius > 0 && Singleton<PathFindingManager>.I.IsAstarValid)
+		{
+			foreach (DynamicGridObstacle dgo in GetComponentsInChildren<DynamicGridObstacle>())
+			{
+				dgo.DoUpdateGraphs();
+			}
+		}
+
+		StateContext.SetState(crushState, isRequiredSync);
+	}
+
+	public void DestroyDelay(float delay)
+	{
+		if (Singleton<StageManager>.IsValid())
+		{
+			Singleton<StageManager>.I.RemoveStageObject(this);
+		}
+		Destroy(gameObject, delay);
+	}
+
+	#endregion Damage
+
+	#region Drop
+
+	/// <summary>
+	/// 落とすアイテムを決める. By default the drops of the generate data.
+	/// </summary>
+	protected virtual void SetupItems()
+	{
+		SetupItems(0, 0);
+	}
+
+	/// <summary>
+	/// gold and soul, then the card, weapon, rune and decoration of the generate data.
+	/// </summary>
+	protected void SetupItems(int gold, int soul)
+	{
+		items.Clear();
+		AddItem(Refer.ItemType.Gold, 0, gold);
+		AddItem(Refer.ItemType.Soul, 0, soul);
+		QuestGenerateModel.Stage.PlacementObject data = GenerateData;
+		if (data == null)
+		{
+			return;
+		}
+		for (int i = 0; i < data.cardNum; ++i)
+		{
+			AddItem(Refer.ItemType.Card, data.cardId, 1);
+		}
+		AddItem(Refer.ItemType.Weapon, data.weaponId, 1);
+		AddItem(Refer.ItemType.Item, data.itemId, 1);
+		AddItem(Refer.ItemType.TownDecoration, data.ornamentId, 1);
+	}
+
+	/// <summary>
+	/// Adds an item when it has an id (cards, weapons, runes, decorations) or a number (gold, soul).
+	/// </summary>
+	protected void AddItem(Refer.ItemType type, int id, int num)
+	{
+		bool hasId = type == Refer.ItemType.Card || type == Refer.ItemType.Weapon || type == Refer.ItemType.Item || type == Refer.ItemType.TownDecoration;
+		if ((hasId && id <= 0) || num <= 0)
+		{
+			return;
+		}
+		Item item = new Item();
+		item.type = type;
+		item.id = id;
+		item.num = num;
+		items.Add(item);
+	}
+
+	/// <summary>
+	/// HP回復アイテム. total is shared out among count spheres, each worth at least 1.
+	/// </summary>
+	protected List<Item> CreateHpDropItems(int total, int count)
+	{
+		return CreateRecoverItems(Refer.ItemType.Hp, total, count, 0);
+	}
+
+	/// <summary>
+	/// SP回復アイテム for target (the SP target of InGameManager.CureSp).
+	/// </summary>
+	protected List<Item> CreateSpDropItems(int total, int count, int target)
+	{
+		return CreateRecoverItems(Refer.ItemType.Sp, total, count, target);
+	}
+
+	private static List<Item> CreateRecoverItems(Refer.ItemType type, int total, int count, int target)
+	{
+		List<Item> list = new List<Item>();
+		if (count <= 0)
+		{
+			return list;
+		}
+		int each = Mathf.Max(1, total / count);
+		for (int i = 0; i < count; ++i)
+		{
+			Item item = new Item();
+			item.type = type;
+			item.num = each;
+			item.target = target;
+			list.Add(item);
+		}
+		return list;
+	}
+
+	/// <summary>
+	/// アイテムを落とす. Each item is lent from the pool of its prefab, starts at the object's
+	/// centre and goes on the stage's drop list.
+	/// </summary>
+	protected void DropItems(Item[] dropItems)
+	{
+		foreach (Item item in dropItems)
+		{
+			GameObject prefab = Resources.Load(GetDropItemPrefabPath(item.type)) as GameObject;
+			if (prefab == null)
+			{
+				continue;
+			}
+			CachedObject cached = Singleton<CachedObjectManager>.I.BorrowObject(prefab);
+			DropItem drop = cached as DropItem;
+			if (drop == null)
+			{
+				continue;
+			}
+			drop.transform.position = GetCenterPosition();
+			drop.m_Item.type = item.type;
+			drop.m_Item.name = item.name;
+			drop.m_Item.id = item.id;
+			drop.m_Item.num = item.num;
+			drop.m_Item.target = item.target;
+			if (Singleton<StageManager>.IsValid())
+			{
+				Singleton<StageManager>.I.dropItems.Add(drop);
+			}
+		}
+	}
+
+	private static string GetDropItemPrefabPath(Refer.ItemType type)
+	{
+		switch (type)
+		{
+		case Refer.ItemType.Gold:
+			return "Item/Prefabs/coins";
+		case Refer.ItemType.Soul:
+			return "Item/Prefabs/soul";
+		case Refer.ItemType.Sp:
+			return "Item/Prefabs/SphereSP";
+		case Refer.ItemType.Hp:
+			return "Item/Prefabs/SphereHP";
+		default:
+			return "Item/Prefabs/cards";
+		}
+	}
+
+	#endregion Drop
+}

@@ -1,6 +1,0 @@
-using UnityEngine;
-using System.Collections.Generic;
-
-public class PlayerParameter
-{
-}
