@@ -14,7 +14,7 @@ public class ActionSkillTable
 		public float range;
 		public int cancel;
 		public int recast;
-		public int[] attackIds = new int[5];
+		public List<int> attackIds = new List<int>();
 		public Refer.ActionSkillCategory category;
 		public int attribute;
 		public int superArmor;
@@ -50,7 +50,7 @@ public class ActionSkillTable
 			data.range = skill.range;
 			data.cancel = skill.cancel;
 			data.recast = skill.recast;
-			data.attackIds = new int[] { skill.atkId1, skill.atkId2, skill.atkId3, skill.atkId4, skill.atkId5 };
+			data.attackIds = new List<int>() { skill.atkId1, skill.atkId2, skill.atkId3, skill.atkId4, skill.atkId5 };
 			data.category = (Refer.ActionSkillCategory)skill.category;
 			data.attribute = skill.attribute;
 			data.superArmor = skill.superArmor;
@@ -68,10 +68,11 @@ public class ActionSkillTable
 	}
 
 	/// <summary>
-	/// AIが見積もるスキルの攻撃値. The heal or damage values of every hit of the skill's attacks,
-	/// taken against the character's attack value as SpDamageData does.
+	/// AIが見積もるスキルの攻撃値. The values of every hit of the skill's attacks against
+	/// attackValue, as SpDamageData works them out with the skill's buff rate; heal hits also get
+	/// the heal-up rate and value.
 	/// </summary>
-	public static int CalculateAttackValueForAI(Character chara, Data skill)
+	public static int CalculateAttackValueForAI(int attackValue, float actionSkillBuffRate, Data skill, float healUpRate, int healUpValue)
 	{
 		int total = 0;
 		foreach (int attackId in skill.attackIds)
@@ -83,7 +84,12 @@ public class ActionSkillTable
 			}
 			foreach (AttackTable.HitData hit in attack.hitDatas)
 			{
-				total += SpDamageData.CalculateDamageValue(chara.AttackValue, hit, 0f);
+				int value = SpDamageData.CalculateDamageValue(attackValue, hit, actionSkillBuffRate);
+				if (hit.target != (int)Refer.AttackTarget.Enemy)
+				{
+					value = (int)(value * (1f + healUpRate)) + healUpValue;
+				}
+				total += value;
 			}
 		}
 		return total;

@@ -101,7 +101,24 @@ public class AttackCollision : MonoBehaviour
 		}
 	}
 
-	public DamageData CreateDamageData(StageObject.Defence defence, bool isBackAttack)
+	/// <summary>
+	/// 箱の当たり判定: the box gets center and size and the collision ends after lifeTime.
+	/// </summary>
+	public void SetCollisionData(float lifeTime, Vector3 center, Vector3 size, int attackValue, int hitValue)
+	{
+		BoxCollider box = GetComponent<BoxCollider>();
+		if (box == null)
+		{
+			box = gameObject.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+		}
+		box.center = center;
+		box.size = size;
+		this.lifeTime = lifeTime;
+		SetCollisionData(1f, attackValue, hitValue);
+	}
+
+	public DamageData CreateDamageData(StageObject.Defence defence, bool isBackAttack = false)
 	{
 		DamageData damage = new DamageData();
 		bool toUser = attacker != null && attacker.IsEnemy();

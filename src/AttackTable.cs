@@ -9,10 +9,13 @@ public class AttackTable
 {
 	/// <summary>
 	/// Effect kinds of a hit (hit.effect). Values below 100 follow Refer.Status, where a hit
-	/// gives that status; the servant kinds start their own block.
+	/// gives that status; the heals and the servant kinds have blocks of their own.
 	/// </summary>
 	public enum EffectType
 	{
+		Heal = 900,
+		SpHeal,
+		StatusRecovery,
 		ServantEffectEv = 1000,
 		ServantShootProjectileUses,
 		ServantLineAttack,

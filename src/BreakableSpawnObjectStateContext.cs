@@ -5,6 +5,10 @@ using UnityEngine;
 /// </summary>
 public partial class BreakableSpawnObjectStateContext : StateContext <BreakableSpawnObjectBase>
 {
+	public enum ID
+	{
+		DIE = (int)PlacementObject.StateID.CRUSH,
+	}
 	/// <summary>
 	/// 同期対称ステートか？
 	/// </summary>

@@ -75,6 +75,11 @@ public class BuildingModel : BaseModel
 			return string.Format("Town/Textures/Building/{0}.png", string.IsNullOrEmpty(imageName) ? GetModelId(themeOrder) : imageName);
 		}
 
+		public static string GetImagePath(string modelId)
+		{
+			return string.Format("Town/Textures/Building/{0}.png", modelId);
+		}
+
 		public static string GetModelPath(string modelId)
 		{
 			return string.Format("Town/Prefabs/Building/{0}.prefab", modelId);

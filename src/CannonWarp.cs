@@ -335,11 +335,11 @@ public class CannonWarp : PlacementObject
         Singleton<SoundManager>.I.Play(SoundManager.SE.fire_cannon_warp, loop: false, fadeInTime: 0f);
         shootTimer = 0f;
         CharacterStateCannonWarp state = new CharacterStateCannonWarp(target, this, shootPointIndex);
-        target.StateContext.SetState(state, global: true);
+        target.StateContext.SetState(state, true);
         if (helper != null && helper.IsAlive())
         {
             CharacterStateCannonWarp state2 = new CharacterStateCannonWarp(helper, this, shootPointIndex);
-            helper.StateContext.SetState(state2, global: true);
+            helper.StateContext.SetState(state2, true);
         }
         PlayEffect();
         target = null;
@@ -350,13 +350,13 @@ public class CannonWarp : PlacementObject
     {
         target = player;
         CharacterStateStandbyCannonWarp state = new CharacterStateStandbyCannonWarp(target, this);
-        target.StateContext.SetState(state, global: true);
+        target.StateContext.SetState(state, true);
         helper = Singleton<CharacterManager>.I.helper;
         // Only a living helper joins the cannon together with the player.
         if (helper != null && helper.IsAlive())
         {
             CharacterStateStandbyCannonWarp state2 = new CharacterStateStandbyCannonWarp(helper, this);
-            helper.StateContext.SetState(state2, global: true);
+            helper.StateContext.SetState(state2, true);
             helper.OnStartCannonWarp();
         }
     }

@@ -7,6 +7,7 @@ public class CardTradeMaterial
 	{
 		Card,
 		Item,
+		None,
 	}
 
 	public TypeIndex type;

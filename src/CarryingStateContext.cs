@@ -5,6 +5,10 @@ using UnityEngine;
 /// </summary>
 public partial class CarryingStateContext : StateContext <Door>
 {
+	public enum ID
+	{
+		CARRIED = (int)CarryableObjectBase.StateID.Carryed,
+	}
     /// <summary>
 	/// 同期対称ステートか？
 	/// </summary>

@@ -30,6 +30,9 @@ public class Character : StageObject
 		Cliff,
 		Rolling,
 		InCapsule,
+		InHotSprings,
+		Jump,
+		Trampled,
 		Predation = StateIndex.Predation,
 		StandbyCannonWarp = StateIndex.ReadyCannonWarp,
 	}
@@ -95,24 +98,33 @@ public class Character : StageObject
 	public class ExtWeakPointInfo
 	{
 		public Transform transform;
-		public float rate;
+		public float radius;
 	}
 
 	public ControllerBase controller;
 	public StateContext<Character> StateContext { get; set; }
 
 	public InGameManager.Enemy stageEnemyData;
-	public InGameManager.Enemy baseData;
+	public InGameManager.Data baseData;
 	public Weapon EquipWeapon;
 
 	public int Race;
 	public int Race2;
 	public int Race3;
 
-	public float baseAttackValue;
-	public float baseDefenseValue;
-	public float baseHit;
-	public float baseAgi;
+	public int baseAttackValue;
+	public int baseDefenseValue;
+	public int baseHit;
+	public int baseAgi;
+
+	/// <summary>
+	/// 状態異常の蓄積 that this character keeps; it starts from the defence's block.
+	/// </summary>
+	protected StatusAilments statusAilments;
+	public float BuffTimeUpRate = 0f;
+	public float BuffTimeUpValue = 0f;
+	public float HealUpRate = 0f;
+	public int HealUpValue = 0;
 	public int Agi;
 
 	public float Sp;
@@ -151,6 +163,7 @@ public class Character : StageObject
 	{
 		base.Update();
 		UpdateParameter();
+		UpdateHitFlash();
 		if (controller != null)
 		{
 			controller.Thinking();
@@ -233,11 +246,11 @@ public class Character : StageObject
 	}
 
 	/// <summary>
-	/// 状態の継続時間. Buffs last longer by BuffBoostRate.
+	/// 状態の継続時間. Buffs last longer by the buff time rate, then by the buff time value.
 	/// </summary>
 	public float GetBuffTime(float time)
 	{
-		return time * (1f + BuffBoostRate);
+		return time * (1f + BuffTimeUpRate) + BuffTimeUpValue;
 	}
 
 	/// <summary>
@@ -275,7 +288,7 @@ public class Character : StageObject
 
 	public int GetHealUpValue()
 	{
-		return (int)(AttackValue * GetHealUpRate());
+		return HealUpValue;
 	}
 
 	public int GetDamageDataValue(DamageData damage)
@@ -303,10 +316,10 @@ public class Character : StageObject
 		return ActingAction != ActingActionMode.None;
 	}
 
-	public bool IsSkillPlaying
-	{
-		get { return StateContext != null && StateContext.CurrentState is CharacterStateAction; }
-	}
+	/// <summary>
+	/// スキル実行中 (set while an action skill plays).
+	/// </summary>
+	public bool IsSkillPlaying { get; set; }
 
 	public int GetCurrentSkillId()
 	{
@@ -366,7 +379,12 @@ public class Character : StageObject
 	}
 
 	/// <summary>
-	/// ヘイトの減衰. Each hate fades by its volatilization a second; dead or lost objects drop out.
+	/// 揮発するヘイトが一秒に失う割合.
+	/// </summary>
+	private const float HateVolatileRate = 0.1f;
+
+	/// <summary>
+	/// ヘイトの減衰. The volatile hate loses a tenth a second; dead or lost objects drop out.
 	/// </summary>
 	public void UpdateHate()
 	{
@@ -374,7 +392,7 @@ public class Character : StageObject
 		HateMap.RemoveAll(pair => pair.Key == null || pair.Key.IsDead());
 		foreach (HateWrapper pair in HateMap)
 		{
-			pair.Value.Accumulation = Mathf.Max(0f, pair.Value.Accumulation - pair.Value.Volatilization * deltaTime);
+			pair.Value.Volatilization = Mathf.Max(0f, pair.Value.Volatilization * (1f - HateVolatileRate * deltaTime));
 		}
 	}
 
@@ -447,7 +465,7 @@ public class Character : StageObject
 		return area;
 	}
 
-	public void EraseAngleArea(AngleArea area, float time)
+	public void EraseAngleArea(AngleArea area, float time = 0f)
 	{
 		if (area != null)
 		{
@@ -564,6 +582,14 @@ public class Character : StageObject
 		Motion.CrossFade(animation, currentAnimationName);
 	}
 
+	public void SetActiveUIName(bool isActive)
+	{
+		if (nameOverhead != null)
+		{
+			nameOverhead.gameObject.SetActive(isActive);
+		}
+	}
+
 	public void SetShadowRootVisible(bool isVisible)
 	{
 		if (ShadowRoot != null)
@@ -587,7 +613,7 @@ public class Character : StageObject
 	/// <summary>
 	/// ボスのHPゲージ. Made under parent; offset and index place it among the other boss bars.
 	/// </summary>
-	public void SetupBossHpBar(GameObject parent, int gaugeNum, Vector3 offset, int index)
+	public void SetupBossHpBar(GameObject parent, int gaugeNum, float offset, int index)
 	{
 		GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_BossLife")) as GameObject;
 		if (obj == null)
@@ -596,7 +622,7 @@ public class Character : StageObject
 		}
 		obj.transform.parent = parent.transform;
 		obj.transform.localScale = Vector3.one;
-		obj.transform.localPosition = offset;
+		obj.transform.localPosition = Vector3.down * offset;
 		hpBossBar = obj.GetComponent<UI_BossLife>();
 		if (hpBossBar != null)
 		{
@@ -782,6 +808,16 @@ public class Character : StageObject
 		return PlayEffect((int)effect, name, Vector3.zero);
 	}
 
+	public EffectController PlayEffect(Monster.Effect effect, string parentNodeName)
+	{
+		return PlayEffect((int)effect, parentNodeName, Vector3.zero);
+	}
+
+	public void StopEffect(EffectManager.Effect effect)
+	{
+		StopEffect((int)effect);
+	}
+
 	public void StopEffect(EffectController effect)
 	{
 		if (effect == null)
@@ -923,7 +959,329 @@ public class Character : StageObject
 	{
 	}
 
+	/// <summary>
+	/// 今の攻撃で撃つ: hit hitIndex of the current attack, with its attack value.
+	/// </summary>
+	public BulletController Shoot(int hitIndex, int bulletId, float speed, float scale, string poolKey, Vector3 offset, bool isPuppet)
+	{
+		if (currentAttack == null || hitIndex < 0 || hitIndex >= currentAttack.hitDatas.Count)
+		{
+			return null;
+		}
+		AttackTable.HitData hit = currentAttack.hitDatas[hitIndex];
+		return Shoot(hit, bulletId, speed, scale, poolKey, offset, GetAttackValue(hit), Hit, isPuppet);
+	}
+
+	/// <summary>
+	/// 弾を撃つ (an ordering action): args are the hit index, the bullet id, the speed, the scale,
+	/// the pool key and the offset.
+	/// </summary>
+	public BulletController Shoot(object[] args)
+	{
+		return Shoot((int)args[0], (int)args[1], (float)args[2], (float)args[3], (string)args[4], (Vector3)args[5], false);
+	}
+
 	#endregion Monster kinds
+
+
+	#region Player kinds
+
+	public Dictionary<int, float> BadStatusKiller = new Dictionary<int, float>();
+	public bool HasBadStatusKiller = false;
+	public Color defaultOutlineColor = Color.black;
+	public float outLineSize = 0.002f;
+	public float justTouchAttackLimit = 0.2f;
+	public float JustDodgeColliderSizeUpRate = 0f;
+	public float AddHpEnoughSpeedRate = 0f;
+	public float sensorUpValueForAction = 0f;
+	public Vector3 TargetPosition = Vector3.zero;
+	public Camera dispCamera;
+	protected bool isDamage = false;
+
+	protected void InitBadStatusKiller()
+	{
+		BadStatusKiller.Clear();
+		HasBadStatusKiller = false;
+	}
+
+	public float GetBadStatusKillerRate(int status)
+	{
+		float rate;
+		BadStatusKiller.TryGetValue(status, out rate);
+		return rate;
+	}
+
+	public void ForEachStatus(System.Action<CharacterStatus> action)
+	{
+		foreach (CharacterStatus status in statusList.ToArray())
+		{
+			if (status != null)
+			{
+				action(status);
+			}
+		}
+	}
+
+	/// <summary>
+	/// 色を戻す: no status colour and no added colour.
+	/// </summary>
+	public void ResetColor()
+	{
+		statusColors.Clear();
+		StatusColor = Color.white;
+		SetMulColor(StatusColor);
+		SetAddColor(Color.black);
+	}
+
+	private const float HitFlashTime = 0.1f;
+	private float hitFlashTimer = 0f;
+
+	/// <summary>
+	/// 被弾の光: the character lights up for a moment (Update takes it back).
+	/// </summary>
+	public void SetHitFlash()
+	{
+		SetAddColor(Color.white * 0.5f);
+		hitFlashTimer = HitFlashTime;
+	}
+
+	private void UpdateHitFlash()
+	{
+		if (hitFlashTimer <= 0f)
+		{
+			return;
+		}
+		hitFlashTimer -= Time.deltaTime;
+		if (hitFlashTimer <= 0f)
+		{
+			SetAddColor(Color.black);
+		}
+	}
+
+	protected bool IsHealAttackCollision(int effect)
+	{
+		return effect == (int)AttackTable.EffectType.Heal;
+	}
+
+	protected bool IsSpHealAttackCollision(int effect)
+	{
+		return effect == (int)AttackTable.EffectType.SpHeal;
+	}
+
+	protected bool IsStatusRecoveryAttackCollision(int effect)
+	{
+		return effect == (int)AttackTable.EffectType.StatusRecovery;
+	}
+
+	/// <summary>
+	/// 強化: a hit that gives a raising status (AtkUp, DefUp, ...) with a positive value.
+	/// </summary>
+	protected bool IsReinforcementAttackCollision(int effect, int value)
+	{
+		switch ((Refer.Status)effect)
+		{
+		case Refer.Status.AtkUp:
+		case Refer.Status.DefUp:
+		case Refer.Status.HitUp:
+		case Refer.Status.SpeedUp:
+		case Refer.Status.AttackSpeedUp:
+		case Refer.Status.HealUp:
+		case Refer.Status.DamageCut:
+		case Refer.Status.ElementUp:
+		case Refer.Status.ElementDamageUp:
+			return value > 0;
+		default:
+			return false;
+		}
+	}
+
+	public void EndStealth()
+	{
+		CharacterStatus stealth = statusList.Find(s => s is CharacterStatusStealth);
+		if (stealth != null)
+		{
+			RemoveStatus(stealth);
+			Destroy(stealth);
+		}
+	}
+
+	public void UpdateStealthShader()
+	{
+		if (IsActiveStealthShader)
+		{
+			SetupStealthShader();
+		}
+	}
+
+	/// <summary>
+	/// HPゲージの更新.
+	/// </summary>
+	public void SetHpSlider()
+	{
+		if (hpBar != null)
+		{
+			hpBar.DispOn(3f);
+		}
+		if (hpBossBar != null)
+		{
+			hpBossBar.HpDecrease(MaxHp, Hp);
+		}
+	}
+
+	protected void DrawHealText(int value)
+	{
+		DrawText(value, DamageFont.ColorType.Heal);
+	}
+
+	protected void DrawSpHealText(int value)
+	{
+		DrawText(value, DamageFont.ColorType.Heal);
+	}
+
+	protected void DrawSpDamageText(int value, Vector3 attackerPosition)
+	{
+		DrawText(value, DamageFont.ColorType.ToUser);
+	}
+
+	protected void DrawSpDistributeText(int value)
+	{
+		DrawText(value, DamageFont.ColorType.Heal);
+	}
+
+	private void DrawText(int value, DamageFont.ColorType colorType)
+	{
+		DamageFont.Create(value, colorType, GetHealFontPosition());
+	}
+
+	/// <summary>
+	/// 控えのSP: in 2-player coop the reserve members share the heal and the damage.
+	/// </summary>
+	protected void SpHealReserves(SpHealData heal)
+	{
+		foreach (Character reserve in GetReserves())
+		{
+			reserve.SpHeal(heal, false);
+		}
+	}
+
+	protected void SpDamageReserves(SpDamageData damage)
+	{
+		foreach (Character reserve in GetReserves())
+		{
+			reserve.SpDamage(damage);
+		}
+	}
+
+	private List<Character> GetReserves()
+	{
+		return Singleton<CharacterManager>.I.GetCharas(chara => chara != this && chara.TeamID == TeamID && chara.gameObject.activeInHierarchy == false);
+	}
+
+	/// <summary>
+	/// 味方への攻撃で自分が受けるダメージの見積もり.
+	/// </summary>
+	public int TryCalcSelfDamageValue(AttackTable.HitData hit)
+	{
+		AttackCollision.Attack attack = new AttackCollision.Attack();
+		attack.AttackValue = GetAttackValue(hit);
+		DamageData damage = new DamageData();
+		damage.Setup(attack, hit, -1, defence, this, false, false, false, DamageFont.ColorType.ToUser, true);
+		return CalculateDamage(damage);
+	}
+
+	/// <summary>
+	/// 範囲内の敵へ攻撃: hit hitIndex of the current attack reaches every enemy inside the
+	/// sensor (friends too with isAll).
+	/// </summary>
+	protected void AttackInsideArea_Impl(int hitIndex, bool isAll)
+	{
+		if (SensorArea == null || currentAttack == null || hitIndex < 0 || hitIndex >= currentAttack.hitDatas.Count)
+		{
+			return;
+		}
+		AttackCollision collision = AttackCollision.CreateAttackBoxCollision(this, gameObject, currentAttack, hitIndex, Vector3.zero, Vector3.zero, string.Empty, 0.1f);
+		foreach (Character target in SensorArea.GetCharactersInside(isAll ? (AngleArea.Filter)SensorArea.FilterOwner : SensorArea.FilterOtherTeamId))
+		{
+			target.BeHurt(target.GetWeakPointTransform(this).gameObject, collision);
+		}
+	}
+
+	public CharacterStatusCarrying SetupCarrying(AttackTable.HitData hit)
+	{
+		CharacterStatusCarrying status = gameObject.AddComponent<CharacterStatusCarrying>();
+		status.Setup(this, hit);
+		return status;
+	}
+
+	/// <summary>
+	/// スキルのやり直し: the skill state ends so that the skill can start again.
+	/// </summary>
+	public void ActionSkillReStart()
+	{
+		IsSkillPlaying = false;
+		ActingAction = ActingActionMode.None;
+	}
+
+	public bool IsDuringActionSkill()
+	{
+		CharacterStateAction action = (StateContext != null) ? StateContext.CurrentState as CharacterStateAction : null;
+		return action != null && action.Skill != null && action.Skill.IsActionSkill();
+	}
+
+	/// <summary>
+	/// 弱体か: a hit that gives an ailment or lowers a value.
+	/// </summary>
+	protected bool IsDebuff(StatusData status)
+	{
+		return status.PoisonGain > 0 || status.FlameGain > 0 || status.SlowGain > 0 || status.ShockGain > 0
+			|| status.DarkGain > 0 || status.FreezeGain > 0 || status.SleepGain > 0 || status.ConfusionGain > 0
+			|| status.FaintGain > 0;
+	}
+
+	protected void SetMoveToTargetTimeAction(float time)
+	{
+		CharacterStateAction action = (StateContext != null) ? StateContext.CurrentState as CharacterStateAction : null;
+		if (action != null)
+		{
+			action.StartMoveToTargetTime(time);
+		}
+	}
+
+	/// <summary>
+	/// ターゲットの方を向く.
+	/// </summary>
+	public void LookupTarget()
+	{
+		if (TargetObject != null)
+		{
+			TargetRotate = GetTargetObjectLookQuaternion();
+			myTransform.rotation = TargetRotate;
+		}
+	}
+
+	/// <summary>
+	/// 転送中か (between a warp's disappearance and its appearance).
+	/// </summary>
+	public bool IsTelepo()
+	{
+		return StateContext != null && StateContext.CurrentState != null && StateContext.CurrentState.GetID() == (int)eStateID.Warp;
+	}
+
+	/// <summary>
+	/// スキル攻撃の強化率 of a skill-attack-up status while an action skill runs; a hit that
+	/// heals or helps gets none.
+	/// </summary>
+	public float GetSkillAtkUpTimesRate(AttackTable.HitData hit)
+	{
+		CharacterStatus status = GetStatus(Refer.Status.SkillAtkUpTimes);
+		if (status == null || hit == null || hit.target != (int)Refer.AttackTarget.Enemy)
+		{
+			return 0f;
+		}
+		return status.GetRate();
+	}
+
+	#endregion Player kinds
 
 	#region Parameter
 
@@ -932,10 +1290,10 @@ public class Character : StageObject
 	/// </summary>
 	protected virtual void UpdateParameter()
 	{
-		AttackValue = (int)baseAttackValue;
-		defence.DefenseValue = (int)baseDefenseValue;
-		Hit = (int)baseHit;
-		Agi = (int)baseAgi;
+		AttackValue = baseAttackValue;
+		defence.DefenseValue = baseDefenseValue;
+		Hit = baseHit;
+		Agi = baseAgi;
 	}
 
 	public virtual void SetupParameterFromEnemyData(InGameManager.Enemy enemy)
@@ -962,7 +1320,7 @@ public class Character : StageObject
 
 	public virtual float GetHealUpRate()
 	{
-		return 0f;
+		return HealUpRate;
 	}
 
 	public virtual bool EnableSpreadReinforcement
@@ -993,6 +1351,19 @@ public class Character : StageObject
 	public virtual void RemoveStatus(CharacterStatus status)
 	{
 		statusList.Remove(status);
+	}
+
+	/// <summary>
+	/// その種類の状態を終える.
+	/// </summary>
+	public void RemoveStatus(Refer.Status status)
+	{
+		CharacterStatus characterStatus = GetStatus(status);
+		if (characterStatus != null)
+		{
+			RemoveStatus(characterStatus);
+			Destroy(characterStatus);
+		}
 	}
 
 	public List<CharacterStatus> GetStatusList()
@@ -1026,26 +1397,42 @@ public class Character : StageObject
 		{
 			return;
 		}
-		StatusAilments block = defence.StatusAilmentsBlock;
-		TryAddAilment<CharacterStatusPoison>(status.PoisonGain, block.poison, status.IsPoisonForceHit);
-		TryAddAilment<CharacterStatusBurning>(status.FlameGain, block.flame, status.IsFlameForceHit);
-		TryAddAilment<CharacterStatusSpeedDown>(status.SlowGain, block.slow, status.IsSlowForceHit);
-		TryAddAilment<CharacterStatusShock>(status.ShockGain, block.shock, status.IsShockForceHit);
-		TryAddAilment<CharacterStatusDarkness>(status.DarkGain, block.dark, status.IsDarkForceHit);
-		TryAddAilment<CharacterStatusFreeze>(status.FreezeGain, block.freeze, status.IsFreezeForceHit);
-		TryAddAilment<CharacterStatusSleep>(status.SleepGain, block.sleep, status.IsSleepForceHit);
-		TryAddAilment<CharacterStatusConfusion>(status.ConfusionGain, block.confusion, status.IsConfusionForceHit);
-		if (CanFaint() && status.FaintGain > 0 && Random.Range(0, 100) < status.FaintGain - block.faint)
+		if (statusAilments == null)
 		{
+			statusAilments = new StatusAilments(defence.StatusAilmentsBlock);
+		}
+		StatusAilments block = statusAilments;
+		TryAddAilment<CharacterStatusPoison>(Refer.Status.Poison, status.PoisonGain, block.poison, status.IsPoisonForceHit);
+		TryAddAilment<CharacterStatusBurning>(Refer.Status.Burning, status.FlameGain, block.flame, status.IsFlameForceHit);
+		TryAddAilment<CharacterStatusSpeedDown>(Refer.Status.SpeedDown, status.SlowGain, block.slow, status.IsSlowForceHit);
+		TryAddAilment<CharacterStatusShock>(Refer.Status.Shock, status.ShockGain, block.shock, status.IsShockForceHit);
+		TryAddAilment<CharacterStatusDarkness>(Refer.Status.Darkness, status.DarkGain, block.dark, status.IsDarkForceHit);
+		TryAddAilment<CharacterStatusFreeze>(Refer.Status.Freeze, status.FreezeGain, block.freeze, status.IsFreezeForceHit);
+		TryAddAilment<CharacterStatusSleep>(Refer.Status.Sleep, status.SleepGain, block.sleep, status.IsSleepForceHit);
+		TryAddAilment<CharacterStatusConfusion>(null, status.ConfusionGain, block.confusion, status.IsConfusionForceHit);
+		if (CanFaint() && status.FaintGain > 0 && Random.Range(0, 100) < status.FaintGain - block.faint - block.GetHarding(Refer.Status.Stun))
+		{
+			block.AddHarding(Refer.Status.Stun, HardingStep);
 			Stun(null);
 		}
 	}
 
-	private T TryAddAilment<T>(int gain, int block, bool isForceHit) where T : CharacterStatus
+	private const int HardingStep = 10;
+
+	/// <summary>
+	/// gain is the chance in percent; the block and the hardening of the kind (none for a kind
+	/// Refer.Status has no name for) take from it.
+	/// </summary>
+	private T TryAddAilment<T>(Refer.Status? kind, int gain, int block, bool isForceHit) where T : CharacterStatus
 	{
-		if (isForceHit == false && (gain <= 0 || Random.Range(0, 100) >= gain - block))
+		int harding = kind.HasValue ? statusAilments.GetHarding(kind.Value) : 0;
+		if (isForceHit == false && (gain <= 0 || Random.Range(0, 100) >= gain - block - harding))
 		{
 			return null;
+		}
+		if (kind.HasValue)
+		{
+			statusAilments.AddHarding(kind.Value, HardingStep);
 		}
 		return AddStatusComponent<T>(null);
 	}
@@ -1262,13 +1649,13 @@ public class Character : StageObject
 		return null;
 	}
 
+	/// <summary>
+	/// 被弾の反応 after a hit that did damage; the hate goes through the controller.
+	/// </summary>
 	protected virtual void OnDamageReaction(DamageData damage)
 	{
-		Character attacker = damage.Attacker as Character;
-		if (attacker != null)
-		{
-			AddHate(attacker, damage.DamageValue + damage.ElementDamageValue, 0f);
-		}
+		SetHitFlash();
+		SetHpSlider();
 	}
 
 	/// <summary>
@@ -1297,6 +1684,10 @@ public class Character : StageObject
 	public virtual void Death()
 	{
 		Hp = 0;
+		if (controller != null)
+		{
+			controller.Dead();
+		}
 		if (StateContext != null)
 		{
 			StateContext.SetState(new CharacterStateDead(this), true);
@@ -1379,14 +1770,17 @@ public class Character : StageObject
 		return new SpHealData(AttackValue, hit, upRate, isDrawFont, attacker);
 	}
 
-	public void Heal(HealData heal)
+	/// <summary>
+	/// 回復. isDrawEffect false keeps the number from showing; isSync is the coop owner's heal
+	/// that the others copy.
+	/// </summary>
+	public void Heal(HealData heal, bool isSync = true, bool isDrawEffect = true)
 	{
 		if (IsDead())
 		{
 			return;
 		}
-		int healValue = (int)(heal.HealValue * (1f + GetHealUpRate()));
-		EvaluateHeal(healValue, heal.IsDrawFont);
+		EvaluateHeal(heal.HealValue, heal.IsDrawFont && isDrawEffect);
 	}
 
 	protected virtual void EvaluateHeal(int healValue, bool isDrawFont)
@@ -1404,9 +1798,12 @@ public class Character : StageObject
 		Sp = Mathf.Max(0f, Sp - spDamageValue);
 	}
 
-	public void SpHeal(SpHealData heal)
+	/// <summary>
+	/// isReserve keeps the heal for the reserve members as well.
+	/// </summary>
+	public void SpHeal(SpHealData heal, bool isSync = true, bool isDrawEffect = true, bool isReserve = false)
 	{
-		EvaluateSpHeal(heal.HealValue, heal.IsDrawFont);
+		EvaluateSpHeal(heal.HealValue, heal.IsDrawFont && isDrawEffect);
 	}
 
 	protected virtual void EvaluateSpHeal(int spHealValue, bool isDrawFont)
@@ -1417,9 +1814,12 @@ public class Character : StageObject
 	/// <summary>
 	/// 受けたダメージに応じてSPを配る.
 	/// </summary>
-	public void SpDistribute(DamageData damage, int spDamageValue)
+	/// <summary>
+	/// 受けたSPダメージを配る: the damage taken from slotNo's SP is given to this character.
+	/// </summary>
+	public void SpDistribute(SpDamageData damage, int slotNo)
 	{
-		EvaluateSpDistribute(spDamageValue, damage != null && damage.IsDrawFont);
+		EvaluateSpDistribute(damage.DamageValue, damage.IsDrawFont);
 	}
 
 	protected virtual void EvaluateSpDistribute(int spDamageValue, bool isDrawFont)
@@ -1437,7 +1837,7 @@ public class Character : StageObject
 	#region Hate and target
 
 	/// <summary>
-	/// ヘイトを加える. accumulation adds to the target's hate, volatilization is how fast it fades.
+	/// ヘイトを加える: accumulation is kept, volatilization fades (see UpdateHate).
 	/// </summary>
 	public void AddHate(StageObject target, float accumulation, float volatilization)
 	{
@@ -1448,7 +1848,7 @@ public class Character : StageObject
 			return;
 		}
 		pair.Value.Accumulation += accumulation;
-		pair.Value.Volatilization = Mathf.Max(pair.Value.Volatilization, volatilization);
+		pair.Value.Volatilization += volatilization;
 	}
 
 	public void SetTargetObject(StageObject target)
@@ -1550,7 +1950,7 @@ public class Character : StageObject
 		int value;
 		if (_cachedSkillAttackValueDic.TryGetValue(asData.skillId, out value) == false)
 		{
-			value = ActionSkillTable.CalculateAttackValueForAI(this, asData);
+			value = ActionSkillTable.CalculateAttackValueForAI(AttackValue, 0f, asData, GetHealUpRate(), GetHealUpValue());
 			_cachedSkillAttackValueDic[asData.skillId] = value;
 		}
 		return value;
@@ -1591,7 +1991,9 @@ public class Character : StageObject
 
 	public virtual void Idle(bool isSkillWaitingMode)
 	{
-		StateContext.SetState(new CharacterStateIdle(this), true);
+		CharacterStateIdle idle = new CharacterStateIdle(this);
+		idle.Setup(isSkillWaitingMode);
+		StateContext.SetState(idle, true);
 	}
 
 	public void Idle()
@@ -1631,9 +2033,29 @@ public class Character : StageObject
 		return MoveToTarget(false, false);
 	}
 
-	public virtual CharacterStateMoveToPos MovePos(Vector3 targetPosition, bool use_path_find, bool forcedRun)
+	/// <summary>
+	/// stopDistance is how near the target the move ends.
+	/// </summary>
+	public CharacterStateMoveToTarget MoveToTarget(bool use_path_find, bool forcedRun, float stopDistance)
+	{
+		CharacterStateMoveToTarget state = MoveToTarget(use_path_find, forcedRun);
+		if (state != null)
+		{
+			state.StopDistance = stopDistance;
+		}
+		return state;
+	}
+
+	public virtual CharacterStateMoveToPos MovePos(Vector3 targetPosition, bool use_path_find, bool forcedRun = false)
 	{
 		CharacterStateMoveToPos state = new CharacterStateMoveToPos(this, targetPosition, use_path_find, forcedRun);
+		StateContext.SetState(state, true);
+		return state;
+	}
+
+	public CharacterStateMoveBack MoveBack()
+	{
+		CharacterStateMoveBack state = new CharacterStateMoveBack(this);
 		StateContext.SetState(state, true);
 		return state;
 	}
@@ -1984,7 +2406,7 @@ public class Character : StageObject
 
 	public virtual void Guard()
 	{
-		PlayMotionGuard();
+		StateContext.SetState(new CharacterStateGuard(this), true);
 	}
 
 	public virtual void OnGuardEnd()

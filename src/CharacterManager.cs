@@ -639,7 +639,7 @@ public partial class CharacterManager : Singleton<CharacterManager>
 			}
 			else{
 				monster.gameObject.AddComponent<NetworkController>();
-				monster.StateContext = new StateContext<Monster>();
+				monster.StateContext = new StateContext<Character>();
 				monster.CoopMode = StageObject.CoopModeType.MIRROR;
 				bOriginal = false;
 			}
@@ -661,7 +661,7 @@ public partial class CharacterManager : Singleton<CharacterManager>
 			else
 			{
 				monster.gameObject.AddComponent<NetworkController>();
-				monster.StateContext = new StateContext<Monster>();
+				monster.StateContext = new StateContext<Character>();
 				monster.CoopMode = StageObject.CoopModeType.MIRROR;
 				bOriginal = false;
 			}

@@ -19,7 +19,7 @@ public class CharacterStateContext<T> : StateContext<Character> where T: Charact
 
 		switch(state.GetID())
 		{
-			case (int)CharacterStateMachine.State.Jump:
+			case (int)Character.StateID.Jump:
 				if(elapsedTime < SYNC_STATE_INTERVAL){
 					isRet = false;
 				}else{

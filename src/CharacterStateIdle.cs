@@ -15,6 +15,16 @@ public class CharacterStateIdle : CharacterState
 	{
 	}
 
+	/// <summary>
+	/// isSkillWaitingMode: the character waits holding its skill stance.
+	/// </summary>
+	public void Setup(bool isSkillWaitingMode)
+	{
+		this.isSkillWaitingMode = isSkillWaitingMode;
+	}
+
+	private bool isSkillWaitingMode = false;
+
 	public override int GetID()
 	{
 		return (int)Character.StateID.Idle;
@@ -25,6 +35,13 @@ public class CharacterStateIdle : CharacterState
 		owner.ActingAction = Character.ActingActionMode.None;
 		owner.MoveState = Character.MoveStateType.Stop;
 		owner.MoveSpeed = 0f;
-		owner.PlayMotionIdle();
+		if (isSkillWaitingMode)
+		{
+			owner.PlayMotionSkillWaiting();
+		}
+		else
+		{
+			owner.PlayMotionIdle();
+		}
 	}
 }

@@ -10,6 +10,11 @@ public class CharacterStateInHotSprings : CharacterState
 	{
 	}
 
+	public override int GetID()
+	{
+		return (int)Character.StateID.InHotSprings;
+	}
+
 	public override bool IsThinkingValid()
 	{
 		return false;

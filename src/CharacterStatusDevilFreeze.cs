@@ -188,7 +188,7 @@ public class CharacterStatusDevilFreeze : CharacterStatus
 		// 待機状態に遷移.
 		IState state = this.owner.StateContext.CurrentState;
 		// Only an owner already in Idle is sent to idle again, so other states are left alone.
-		if ( state != null && state.GetID() == (int)CharacterState.eCommand.Idle )
+		if ( state != null && state.GetID() == (int)Character.StateID.Idle )
 		{
 			this.owner.Idle( false );
 		}

@@ -178,7 +178,7 @@ public class CharacterStatusFreeze : CharacterStatus
 
 		// 待機状態に遷移.
 		IState state = this.owner.StateContext.CurrentState;
-		if ( state != null && state.GetID() == (int)CharacterState.eCommand.Idle )
+		if ( state != null && state.GetID() == (int)Character.StateID.Idle )
 		{
 			this.owner.Idle( false );
 		}

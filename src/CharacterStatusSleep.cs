@@ -91,7 +91,7 @@ public class CharacterStatusSleep : CharacterStatus
 
 		//ステータス終了時攻撃状態が継続していたら待機状態に遷移させる
 		IState state = owner.StateContext.CurrentState;
-		if (state != null && state.GetID() == (int)CHARACTER_STATE_ID.CSID_ATTACK0) {
+		if (state != null && state.GetID() == (int)Character.StateID.Attack) {
 			owner.Idle(false);
 		}
 	}

@@ -65,7 +65,7 @@ public class CharacterStatusSpPoison : CharacterStatusSpaceTimeEffectBase
 
 		//ステータス終了時攻撃状態が継続していたら待機状態に遷移させる
 		IState state = owner.StateContext.CurrentState;
-		if (state != null && state.GetID() == (int)CHARACTER_STATE_ID.CSID_ATTACK0)
+		if (state != null && state.GetID() == (int)Character.StateID.Attack)
 		{
 			owner.Idle(false);
 		}

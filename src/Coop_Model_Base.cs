@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Coop_Model_Coorperative;
 
 /// <summary>
 /// 協力プレイ通信Model基底

@@ -1,6 +1,5 @@
 using System.Text;	//Encode用
 using UnityEngine;
-using Coop_Model_Coorperative;
 
 public class Coop_Model_ClientInfo : Coop_Model_Base
 {

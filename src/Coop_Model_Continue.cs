@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;	//Encode用
 using UnityEngine;
-using Coop_Model_Coorperative;
 
 public class Coop_Model_Continue : Coop_Model_Base
 {

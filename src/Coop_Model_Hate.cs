@@ -18,8 +18,9 @@ public class Coop_Model_Hate : Coop_Model_Base
 
     /// <summary>
     /// Both accessors rely on tids, acs and vls having equal length; index i of each describes the
-    /// same target.
+    /// same target. Only the three lists travel; the map is rebuilt from them.
     /// </summary>
+    [Newtonsoft.Json.JsonIgnore]
     public List<HateWrapper> HateMap
     {
         get

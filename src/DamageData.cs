@@ -53,6 +53,8 @@ public class DamageData
 	public int RaceKillerGroupId;
 	public bool IsDrawFont = true;
 	public bool IsSurehit;
+	public bool IsLongRange;
+	public int shieldBreakEffectId = -1;
 	public Refer.WeaponAttribute AttackerWeaponAttribute;
 
 	public void Setup(AttackCollision.Attack attack, AttackTable.HitData hit, int skillId, StageObject.Defence defence, StageObject attacker,
@@ -67,6 +69,7 @@ public class DamageData
 		FontColorType = fontColorType;
 		IsSurehit = isSurehit;
 		IsIgnoreDamage = attack.IsIgnoreDamage;
+		IsLongRange = hit != null && hit.isLongRange;
 		AttackerWeaponAttribute = attack.WeaponAttribute;
 		Element = attack.Element;
 		if (hit != null)

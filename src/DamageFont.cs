@@ -1,10 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// ダメージ数字の表示. Shows the value above the hit point in the colour of its kind for a short
-/// while, then removes itself.
+/// ダメージ数字の表示. Borrowed from the cache of Common/Prefabs/DamageFont, it shows the value
+/// above the hit point in the colour of its kind for a short while and goes back to the cache.
 /// </summary>
-public class DamageFont : MonoBehaviour
+public class DamageFont : CachedObject
 {
 	public enum ColorType
 	{
@@ -20,19 +20,37 @@ public class DamageFont : MonoBehaviour
 
 	public int value;
 	public ColorType colorType;
+	private float timer;
 
 	public static DamageFont Create(int value, ColorType colorType, Vector3 position)
 	{
-		GameObject obj = new GameObject("DamageFont");
-		obj.transform.position = position;
-		DamageFont font = obj.AddComponent<DamageFont>();
+		GameObject prefab = Resources.Load("Common/Prefabs/DamageFont") as GameObject;
+		if (prefab == null)
+		{
+			return null;
+		}
+		DamageFont font = Singleton<CachedObjectManager>.I.BorrowObject(prefab) as DamageFont;
+		if (font == null)
+		{
+			return null;
+		}
+		font.transform.position = position;
 		font.value = value;
 		font.colorType = colorType;
 		return font;
 	}
 
-	void Start()
+	public override void Init()
 	{
-		Destroy(gameObject, LifeTime);
+		timer = LifeTime;
+	}
+
+	void Update()
+	{
+		timer -= Time.deltaTime;
+		if (timer <= 0f)
+		{
+			Release();
+		}
 	}
 }

@@ -5,6 +5,13 @@ using UnityEngine;
 /// </summary>
 public partial class DoorStateContext : StateContext <Door>
 {
+	public enum ID
+	{
+		CLOSE = (int)Door.StateID.CLOSE,
+		OPEN = (int)Door.StateID.OPEN,
+		OPENED,
+	}
+
 	/// <summary>
 	/// 同期対称ステートか？
 	/// </summary>

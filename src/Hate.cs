@@ -1,5 +1,6 @@
 /// <summary>
-/// ヘイト値. Accumulation is the hate held now; Volatilization is how much of it fades a second.
+/// ヘイト値. Accumulation stays (a provocation, a decoy); Volatilization is the hate of the hits
+/// taken, which fades away over time.
 /// </summary>
 public class Hate
 {
@@ -8,6 +9,6 @@ public class Hate
 
 	public float GetValue()
 	{
-		return Accumulation;
+		return Accumulation + Volatilization;
 	}
 }

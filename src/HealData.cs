@@ -16,6 +16,14 @@ public class HealData
 	{
 	}
 
+	/// <summary>
+	/// The heal-up rate and value of the healer are added to the worked-out heal.
+	/// </summary>
+	public HealData(int attackValue, AttackTable.HitData hit, float actionSkillBuffRate, bool isDrawFont, float healUpRate, int healUpValue)
+		: this((int)(SpHealData.CalculateHealValue(attackValue, hit, actionSkillBuffRate) * (1f + healUpRate)) + healUpValue, isDrawFont, (Refer.AttackTarget)hit.target)
+	{
+	}
+
 	public HealData(int healValue, bool isDrawFont, Refer.AttackTarget targetType = Refer.AttackTarget.Myself)
 	{
 		HealValue = healValue;

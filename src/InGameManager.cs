@@ -2048,7 +2048,7 @@ public class InGameManager : Singleton<InGameManager>
 
         var character = CharacterManager.I.PopUserPlayer<NetworkController>(unit, position, rotation);
         // Network puppets get an empty state context so that Idle can run without a state machine.
-        character.StateContext = new StateContext<Player>(); // 状態管理が無いと怒られるので
+        character.StateContext = new StateContext<Character>(); // 状態管理が無いと怒られるので
         character.Idle(false);
 
 		character.CoopMode = StageObject.CoopModeType.PUPPET;

@@ -1,9 +1,12 @@
 /*
  * Turns models and send parameters into JSON text and back through Newtonsoft.Json. Public fields
- * and properties are the keys; XorInt and XorFloat travel as plain numbers.
+ * and properties are the keys; XorInt and XorFloat travel as plain numbers, Vector3 and Quaternion
+ * as objects of their x, y, z (and w) numbers.
  */
 using System;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
 
 public static class JSONSerializer
 {
@@ -11,7 +14,7 @@ public static class JSONSerializer
 	{
 		NullValueHandling = NullValueHandling.Ignore,
 		ObjectCreationHandling = ObjectCreationHandling.Replace,
-		Converters = { new XorConverter() },
+		Converters = { new XorConverter(), new VectorConverter() },
 	};
 
 	public static string Serialize(object value, Type type)
@@ -54,6 +57,48 @@ public static class JSONSerializer
 				return (XorInt)(int)number;
 			}
 			return (XorFloat)(float)number;
+		}
+	}
+
+	/// <summary>
+	/// Writes Vector3 and Quaternion as their components only, and reads them back from those.
+	/// </summary>
+	public class VectorConverter : JsonConverter
+	{
+		public override bool CanConvert(Type objectType)
+		{
+			return objectType == typeof(Vector3) || objectType == typeof(Quaternion);
+		}
+
+		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+		{
+			JObject obj = new JObject();
+			if (value is Vector3)
+			{
+				Vector3 vector = (Vector3)value;
+				obj["x"] = vector.x;
+				obj["y"] = vector.y;
+				obj["z"] = vector.z;
+			}
+			else
+			{
+				Quaternion rotation = (Quaternion)value;
+				obj["x"] = rotation.x;
+				obj["y"] = rotation.y;
+				obj["z"] = rotation.z;
+				obj["w"] = rotation.w;
+			}
+			obj.WriteTo(writer);
+		}
+
+		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+		{
+			JObject obj = JObject.Load(reader);
+			if (objectType == typeof(Vector3))
+			{
+				return new Vector3((float)obj["x"], (float)obj["y"], (float)obj["z"]);
+			}
+			return new Quaternion((float)obj["x"], (float)obj["y"], (float)obj["z"], (float)obj["w"]);
 		}
 	}
 }

@@ -19,8 +19,6 @@ public class LowMonster : Monster
 		Guard = 9,
 	}
 
-	private float guardTimer = 0f;
-
 	protected string GetMotionName(MotionType type)
 	{
 		return GetMotionName((int)type);
@@ -31,20 +29,6 @@ public class LowMonster : Monster
 	/// </summary>
 	public void Guard(float time)
 	{
-		guardTimer = time;
-		Guard();
-	}
-
-	protected override void Update()
-	{
-		base.Update();
-		if (guardTimer > 0f)
-		{
-			guardTimer -= Singleton<TimeManager>.I.DeltaTime3D;
-			if (guardTimer <= 0f)
-			{
-				OnGuardEnd();
-			}
-		}
+		StateContext.SetState(new CharacterStateGuard(this, time), true);
 	}
 }

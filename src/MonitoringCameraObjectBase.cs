@@ -256,7 +256,7 @@ public class MonitoringCameraObjectBase : PlacementObject
 				continue;
 			}
 
-			if (p != InGameManager.myChara) {
+			if (p != Singleton<CharacterManager>.I.myChara) {
 				continue;
 			}
 

@@ -3,6 +3,11 @@
 /// </summary>
 public partial class MonitoringCameraObjectStateContext : StateContext <MonitoringCameraObjectBase>
 {
+	public enum ID
+	{
+		OPEN = (int)MonitoringCameraObjectBase.StateID.MONITORING,
+		OPENED = (int)MonitoringCameraObjectBase.StateID.STOP_MONITORING,
+	}
 	/// <summary>
 	/// 同期対称ステートか？
 	/// </summary>

@@ -14,7 +14,7 @@ public class MonsterStateContext : CharacterStateContext <Monster>
 
 		switch( state.GetID() )
 		{
-		case (int)ID.TRAMPLED:
+		case (int)Character.StateID.Trampled:
 			isBear = true;
 			break;
 		}

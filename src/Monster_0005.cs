@@ -88,7 +88,7 @@ public class Monster_0005 : LowMonster
 		{
 			// Any state other than Action cancels a tackle in progress by clearing the flag at
 			// once.
-			if( this.StateContext.CurrentState.GetID() != (int)CharacterState.StateID.Action )
+			if( this.StateContext.CurrentState.GetID() != (int)Character.StateID.Attack )
 			{
 				if( null != isRollingTackledParameter && isRollingTackledParameter.Value )
 				{

@@ -184,7 +184,7 @@ public enum StateID : int
 	{
 		// If the enemy is already moving to its target and path finding is requested, the current
 		// state is reused. Any other case builds a new state.
-		if (this.StateContext.CurrentState.GetID() == CharacterState.ID.MoveToTarget)
+		if (this.StateContext.CurrentState.GetID() == (int)Character.StateID.MoveToTarget)
 		{
 			if (use_path_find)
 			{

@@ -7,6 +7,16 @@ using Message;
 
 public class Monster_0029 : LowMonster
 {
+	/// <summary>
+	/// ファンネルの同期パケットの種類.
+	/// </summary>
+	public enum ACTION_TYPE : byte
+	{
+		MOVE,
+		BULLET,
+		DELETE,
+	}
+
 	EnemyAIController aiController = null; // AIコントローラー
 	AIRuntimeController aiRuntimeController = null; // AIランタイムコントローラー
 	

@@ -696,7 +696,7 @@ public class Monster_1021 : BossMonster
         }
 
         // ウェーブデータ取得
-        var wave = this.baseData.data;
+        var wave = ((InGameManager.Enemy)this.baseData).data;
         if (wave == null)
         {
             return;

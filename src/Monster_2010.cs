@@ -252,7 +252,7 @@ public class Monster_2010 : BossMonster
 	{
 		// Reuses the running move state only when path finding is asked for. Otherwise a new state
 		// replaces it.
-		if( this.StateContext.CurrentState.GetID() == (int)CharacterStateIDs.MOVE_TARGET )
+		if( this.StateContext.CurrentState.GetID() == (int)Character.StateID.MoveToTarget )
 		{
 			if( use_path_find )
 			{

@@ -158,7 +158,7 @@ public class Monster_2014 : BossMonster
 		if (isCoop && !isRoomOwner)
 			return;
 
-		QuestGenerateModel.Stage.Enemy stageEnemy = baseData.data;
+		QuestGenerateModel.Stage.Enemy stageEnemy = ((InGameManager.Enemy)baseData).data;
 		if (null == stageEnemy)
 			return;
 		EnemySpawnPoint spawnPoint = Singleton<StageManager>.I.GetEnemySpawnPoint(stageEnemy.spawnId);

@@ -5,6 +5,13 @@ using UnityEngine;
 /// </summary>
 public partial class MoveObjectStateContext : StateContext <MoveObject>
 {
+	public enum ID
+	{
+		ON = (int)MoveObject.StateID.Idle,
+		ONED = (int)MoveObject.StateID.Wait,
+		OFF = (int)MoveObject.StateID.Moving,
+		OFFED = (int)MoveObject.StateID.Reset,
+	}
     /// <summary>
 	/// 同期対称ステートか？
 	/// </summary>

@@ -262,6 +262,25 @@ public class PlacementObject : StageObject
 		}
 	}
 
+	/// <summary>
+	/// 触れられたか. Set by the kinds that react to a touch, for the doors and events that wait on
+	/// it.
+	/// </summary>
+	public bool IsTouchTrigger { get; protected set; }
+
+	/// <summary>
+	/// 攻撃力: atk of the generate data when it is set, otherwise defaultValue.
+	/// </summary>
+	protected int GetAttackValueFromGenerateData(int defaultValue)
+	{
+		QuestGenerateModel.Stage.PlacementObject data = GenerateData;
+		if (data == null || data.atk <= 0)
+		{
+			return defaultValue;
+		}
+		return data.atk;
+	}
+
 	protected virtual int GetDefaultHP()
 	{
 		return 1;
@@ -297,6 +316,49 @@ public class PlacementObject : StageObject
 	public virtual void SetupHpBar()
 	{
 		CreateHpBar();
+	}
+
+	/// <summary>
+	/// 影. A blob shadow of radius under the object, from the common shadow prefab.
+	/// </summary>
+	protected GameObject SetupShadow(float radius)
+	{
+		GameObject shadow = Instantiate(Resources.Load("Common/Prefabs/Shadow")) as GameObject;
+		if (shadow == null)
+		{
+			return null;
+		}
+		shadow.transform.parent = myTransform;
+		shadow.transform.localPosition = Vector3.zero;
+		shadow.transform.localScale = Vector3.one * radius;
+		return shadow;
+	}
+
+	/// <summary>
+	/// 弾を撃つ. The bullet of bulletId starts at position and rotation (under parent when
+	/// isChild), flies at speed and carries hit with attackValue and hitValue.
+	/// </summary>
+	protected BulletController Shoot(AttackTable.HitData hit, int bulletId, float speed, Vector3 position, Quaternion rotation, int attackValue, int hitValue, Transform parent, bool isChild)
+	{
+		GlobalDataManager.ProjectileWeapon weapon = Singleton<GlobalDataManager>.I.projectileWeapons.Find(o => o.burretId == bulletId);
+		GameObject obj = Instantiate(Resources.Load("WeaponBullet/Prefabs/" + bulletId), position, rotation) as GameObject;
+		if (isChild)
+		{
+			obj.transform.parent = parent;
+		}
+		BulletController bullet = obj.GetComponent<BulletController>();
+		if (bullet == null)
+		{
+			bullet = obj.AddComponent<BulletController>();
+		}
+		if (weapon != null)
+		{
+			bullet.Setup(weapon, parent);
+		}
+		bullet.SetupBulletController(this, speed, attackValue, hit);
+		bullet.SetupShootAttackCollision(this, weapon != null ? (float)weapon.lifeTime : -1f, hit, attackValue, hitValue);
+		bullets.Add(obj);
+		return bullet;
 	}
 
 	#region Damage
@@ -497,11 +559,11 @@ public class PlacementObject : StageObject
 	}
 
 	/// <summary>
-	/// SP回復アイテム for target (the SP target of InGameManager.CureSp).
+	/// SP回復アイテム for target (who InGameManager.CureSp heals).
 	/// </summary>
-	protected List<Item> CreateSpDropItems(int total, int count, int target)
+	protected List<Item> CreateSpDropItems(int total, int count, Refer.AttackTarget target)
 	{
-		return CreateRecoverItems(Refer.ItemType.Sp, total, count, target);
+		return CreateRecoverItems(Refer.ItemType.Sp, total, count, (int)target);
 	}
 
 	private static List<Item> CreateRecoverItems(Refer.ItemType type, int total, int count, int target)
@@ -573,4 +635,42 @@ public class PlacementObject : StageObject
 	}
 
 	#endregion Drop
+
+	#region Score
+
+	/// <summary>
+	/// タイムアタックで加算される秒数 (scoreVal1 of the generate data).
+	/// </summary>
+	protected int GetTimeAttackScoreValue()
+	{
+		QuestGenerateModel.Stage.PlacementObject data = GenerateData;
+		return data != null ? data.scoreVal1 : 0;
+	}
+
+	/// <summary>
+	/// 塔攻略で加算される秒数 (scoreVal1_2 of the generate data).
+	/// </summary>
+	protected int GetTowerAttackScoreValue()
+	{
+		QuestGenerateModel.Stage.PlacementObject data = GenerateData;
+		return data != null ? data.scoreVal1_2 : 0;
+	}
+
+	protected void DropTimeAttackScore(int score, Vector3 position)
+	{
+		Singleton<InGameManager>.I.QuestGameRestTime += score;
+		Singleton<InGameManager>.I.InGameUI.PlayTimeAttackScoreTime(score, position);
+	}
+
+	protected void DropTowerAttackScore(int score, Vector3 position)
+	{
+		if (!Singleton<InGameManager>.I.HasTowerAttackTimeLimit)
+		{
+			return;
+		}
+		Singleton<InGameManager>.I.QuestGameRestTime += score;
+		Singleton<InGameManager>.I.InGameUI.PlayTowerAttackScoreTime(score, position);
+	}
+
+	#endregion Score
 }

@@ -329,12 +329,12 @@ public partial class Player : Character
 
 	public void RemoveAllMentalUpsage()
 	{
-		CharacterStatus pStatus = GetStatus(Status.MentalUpsage);
+		CharacterStatus pStatus = GetStatus(Refer.Status.MentalUpsage);
 		if( pStatus != null )
 		{
 			// The status is ended before it is removed, so its end effects still run.
 			pStatus.End();
-			RemoveStatus(Status.MentalUpsage);
+			RemoveStatus(Refer.Status.MentalUpsage);
 		}
 		ResetMentalUpsageAtkHitCount();
 	}
@@ -342,11 +342,11 @@ public partial class Player : Character
 	/// シールドレベルバフ効果を消す.
 	public void RemoveShieldLevelBuff()
 	{
-		CharacterStatus pStatus = GetStatus(Status.ShieldLevelBuff);
+		CharacterStatus pStatus = GetStatus(Refer.Status.ShieldLevelBuff);
 		if (pStatus != null)
 		{
 			pStatus.End();
-			RemoveStatus(Status.ShieldLevelBuff);
+			RemoveStatus(Refer.Status.ShieldLevelBuff);
 		}
 	}
 }

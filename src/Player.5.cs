@@ -31,7 +31,7 @@ public partial class Player : Character
         // This assumes the special skill has an attack entry and that the attack has at least two
         // hit datas.
         int attackId = ActionSkillTable.Datas[actionId].attackIds[0];
-        HitData hit = AttackTable.Datas[attackId].hitDatas[1];
+        AttackTable.HitData hit = AttackTable.Datas[attackId].hitDatas[1];
         CharacterStatusShieldLevelBuff status = SetupShieldLevelBuff(hit);
         SetStatusList(status);
         // The guard count starts again at 0 once the buff has been applied.

@@ -958,7 +958,7 @@ public partial class Player : Character
 	/// 相手への特殊攻撃スキルIDの取得
 	/// ( _XXX_XX ).
 	/// </summary>
-	public override int GetSpecialAttackSkillId(int index)
+	public override int GetSpecialAttackSkillId(int index = 0)
 	{
 		if (EquipWeapon != null)
 		{

@@ -411,7 +411,7 @@ public partial class Player : Character
 			}
 
 			//SP獲得
-			int getSpValue = getSPByOriginalShield + shieldSPRUpValue;
+			int getSpValue = getSPByOriginalShield + Util.Ftoi(shieldSPRUpValue);
 			AddSp(getSpValue, true, drawFontFlag);	// ハンデを加えてSPを加算
 			UpdatePunicon();	// パニッシャーの数値を更新
 

@@ -660,8 +660,8 @@ public partial class Player : Character
         int id = (StateContext == null || StateContext.CurrentState == null) ? -1 : StateContext.CurrentState.GetID();
         switch(id)
         {
-            case (int)CharacterState.State.Idle:
-            case (int)CharacterState.State.Action:
+            case (int)Character.StateID.Idle:
+            case (int)Character.StateID.Attack:
                 break;
             default:
                 return false;

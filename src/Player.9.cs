@@ -392,7 +392,7 @@ public partial class Player : Character
 		bool isCoop = Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop;
 		// Only the original character broadcasts, sending its position so partners place the
 		// object at the same spot. The local removal then always follows.
-		if (isCoop && CoopMode == CoopModeKindType.ORIGINAL)
+		if (isCoop && CoopMode == CoopModeType.ORIGINAL)
 		{
 			Coop_Model_RemoveCarrying data = new Coop_Model_RemoveCarrying();
 			data.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(this);

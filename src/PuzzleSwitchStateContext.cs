@@ -5,6 +5,13 @@ using UnityEngine;
 /// </summary>
 public partial class PuzzleSwitchStateContext : StateContext <PuzzleSwitchBase>
 {
+	public enum ID
+	{
+		IDLE = 3,
+		ON,
+		ONED,
+	}
+
 	/// <summary>
 	/// 同期対称ステートか？
 	/// </summary>

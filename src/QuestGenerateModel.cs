@@ -398,6 +398,15 @@ public class QuestGenerateModel : BaseModel
     [System.Serializable]
     public class Stage
     {
+        /// <summary>
+        /// Enemy.appear: group enemies appear together by a flag (Refer.AppearCondition.FlagSwitch).
+        /// </summary>
+        public enum Enemy_appear
+        {
+            none = 0,
+            group,
+        }
+
         ///<summary>
         /// ステージID(プログラムで決める0から順番に)
         ///</summary>
@@ -922,6 +931,19 @@ public class QuestGenerateModel : BaseModel
         [System.Serializable]
         public class Door
         {
+            /// <summary>
+            /// open0/close0: what opens or closes the door (values 6 and up are Door's own judges).
+            /// </summary>
+            public enum Type
+            {
+                NONE = 0,
+                BATTLE_ENEMY,
+                SWITCH_HONLY,
+                SECOND,
+                SWITCH_NOT_H,
+                PASS_EVENT,
+            }
+
             ///<summary>
             /// 1からステージ内で一意な数値
             ///</summary>

@@ -1,6 +1,8 @@
 using UnityEngine;
-using System.Collections.Generic;
 
-public class RadiationPrimitive
+/// <summary>
+/// 光線の形. The shape a Sunlight shines through; the light tints it through its renderer.
+/// </summary>
+public class RadiationPrimitive : MonoBehaviour
 {
 }

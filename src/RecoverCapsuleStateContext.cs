@@ -3,6 +3,10 @@
 /// </summary>
 public partial class RecoverCapsuleStateContext : StateContext <RecoverCapsule>
 {
+	public enum ID
+	{
+		IDLE = (int)RecoverCapsule.StateID.Idle,
+	}
 	/// <summary>
 	/// 同期対称ステートか？
 	/// </summary>

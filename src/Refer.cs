@@ -555,12 +555,4 @@ namespace Refer
 	{
 		None = 0,
 	}
-
-	/// <summary>
-	/// Result of an asset load.
-	/// </summary>
-	public enum ErrorType
-	{
-		NONE = 0,
-	}
 }

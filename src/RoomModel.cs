@@ -123,9 +123,11 @@ public class RoomModel : BaseModel {
 
 	public class SlotInfo {
 		/// <summary>
-		/// Holds the same numbers as the first two lobby statuses, but only those two.
+		/// Holds the same numbers as the first two lobby statuses; UNKNOWN is a slot asked for without
+		/// a status.
 		/// </summary>
 		public enum Status {
+			UNKNOWN = 0,
 			WAITING = 10,
 			APPLIED = 20
 		}

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using Coop;
-using Coop.Mission.ObjCtrlType;
 using Message;
 using UnityEngine;
 

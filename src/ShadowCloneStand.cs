@@ -1,8 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using Coop;
-using Coop.Model;
-using Coop.Mission.ObjCtrlType;
 using Message;
 using UnityEngine;
 

@@ -313,9 +313,9 @@ public class SoundManager : Singleton<SoundManager>
 	}
 
 	/// <summary>
-	/// Loads a card's voice; onLoaded receives the clip once it is there (none in this build).
+	/// Loads a card's voice; onLoaded receives the asset once it is there (none in this build).
 	/// </summary>
-	public IEnumerator LoadAsyncVoice(int cardId, VoiceType type, Action<AudioClip> onLoaded)
+	public IEnumerator LoadAsyncVoice(int cardId, VoiceType type, Action<AssetModel> onLoaded)
 	{
 		yield return null;
 		if (onLoaded != null)

@@ -235,6 +235,21 @@ public class StageManager : Singleton<StageManager>
 		return stageObjects.FindAll(obj => obj is PlacementObject && ((PlacementObject)obj).IsDefenceTarget && !obj.IsDead());
 	}
 
+	/// <summary>
+	/// 開始位置: the stage's player start, or the field's root when the stage has none
+	/// (isPlayerStart false).
+	/// </summary>
+	public Transform GetStartTransform(out bool isPlayerStart)
+	{
+		PlayerStart start = FindObjectOfType<PlayerStart>();
+		isPlayerStart = start != null;
+		if (start != null)
+		{
+			return start.transform;
+		}
+		return (fieldRoot != null) ? fieldRoot.transform : null;
+	}
+
 	public CarryableObjectBase GetCarryableObject(int objectId)
 	{
 		return GetStageObject(objectId) as CarryableObjectBase;

@@ -82,6 +82,11 @@ public class StageObject : MonoBehaviour
 	public StageObject targetObject;
 	public List<GameObject> bullets = new List<GameObject>();
 
+	/// <summary>
+	/// 落とすアイテム.
+	/// </summary>
+	protected List<Item> items = new List<Item>();
+
 	public UI_Life hpBar;
 
 	protected int hp;
@@ -295,6 +300,75 @@ public class StageObject : MonoBehaviour
 			return other.TeamID != teamId;
 		default:
 			return true;
+		}
+	}
+
+	/// <summary>
+	/// 弾を撃つ. The bullet of bulletId (Weapon/Prefabs/Bullet/wep_blt_ and its id) starts at
+	/// position with the projectile weapon's data, carrying hitData with attackValue and hit;
+	/// isPuppet marks a copy of another client's shot, which the bullet does not send again.
+	/// </summary>
+	public BulletController Shoot(AttackTable.HitData hitData, int bulletId, float speed, Vector3 position, Quaternion rotation, int attackValue, int hit, Transform startTransform, bool isPuppet = false)
+	{
+		GlobalDataManager.ProjectileWeapon weaponData = Singleton<GlobalDataManager>.I.projectileWeapons.Find(weapon => weapon.burretId == bulletId);
+		if (weaponData == null)
+		{
+			return null;
+		}
+		GameObject obj = Instantiate(Resources.Load("Weapon/Prefabs/Bullet/wep_blt_" + bulletId.ToString("00000000")), position, rotation) as GameObject;
+		if (obj == null)
+		{
+			return null;
+		}
+		BulletController bullet = obj.GetComponent<BulletController>();
+		if (bullet == null)
+		{
+			Destroy(obj);
+			return null;
+		}
+		bullet.Setup(weaponData, startTransform != null ? startTransform : myTransform);
+		bullet.SetupShootAttackCollision(this, (float)weaponData.lifeTime, hitData, attackValue, hit);
+		bullet.SetupBulletController(this, speed, attackValue, hitData);
+		bullets.Add(obj);
+		return bullet;
+	}
+
+	/// <summary>
+	/// offset is in this object's space; a scale above 0 sizes the bullet.
+	/// </summary>
+	public BulletController Shoot(AttackTable.HitData hitData, int bulletId, float speed, float scale, string poolKey, Vector3 offset, int attackValue, int hit, bool isPuppet = false)
+	{
+		BulletController bullet = Shoot(hitData, bulletId, speed, myTransform.TransformPoint(offset), myTransform.rotation, attackValue, hit, myTransform, isPuppet);
+		if (bullet != null && scale > 0f)
+		{
+			bullet.transform.localScale = Vector3.one * scale;
+		}
+		return bullet;
+	}
+
+	/// <summary>
+	/// アイテムを落とす around this object; the stage keeps them until they are picked up.
+	/// </summary>
+	public void DropItems(Item[] dropItems)
+	{
+		GameObject prefab = Resources.Load("Common/Prefabs/DropItem") as GameObject;
+		if (prefab == null)
+		{
+			return;
+		}
+		foreach (Item item in dropItems)
+		{
+			DropItem drop = Singleton<CachedObjectManager>.I.BorrowObject(prefab) as DropItem;
+			if (drop == null)
+			{
+				continue;
+			}
+			drop.m_Item = item;
+			drop.transform.position = GetCenterPosition();
+			if (Singleton<StageManager>.IsValid())
+			{
+				Singleton<StageManager>.I.dropItems.Add(drop);
+			}
 		}
 	}
 

@@ -56,7 +56,7 @@ public class TownMainMenu : UIController {
 	/// </summary>
 	public void Open()
 	{
-		base.Open();
+		base.Open(null);
 		// Close runs first to destroy any travel list, brigade status, talk or finger left from an
 		// earlier session. Close also deactivates the object, so the object must be activated
 		// after it.

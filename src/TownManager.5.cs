@@ -1027,11 +1027,11 @@ public partial class TownManager : Singleton<TownManager>
 		TownModel.WalkCardInfo walkInfo = Singleton<TownManager>.I.Data.walkCardArr.Find(o => o.UcId == chara.Card.UcId);
 		// A character with no walkCardArr entry sends the game to the Fatal scene.
 		if(null == walkInfo) { SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal); return; }
-		// evolveFlag2 selects costs2 here and AWAKE2 as the gift type below.
+		// evolveFlag2 selects costs2 here and SecondAwake as the gift type below.
 		List<TownModel.EvoluCosts> awakeCost = (walkInfo.evolveFlag2)? walkInfo.costs2 : walkInfo.costs;	// 第２進化か否か。
 
 		// ギフトメニューを起動して、メニュー操作を待つ。
-		UI_GiftMenu.GiftType giftType = (walkInfo.evolveFlag2)? UI_GiftMenu.GiftType.AWAKE2 : UI_GiftMenu.GiftType.AWAKE;
+		UI_GiftMenu.GiftType giftType = (walkInfo.evolveFlag2)? UI_GiftMenu.GiftType.SecondAwake : UI_GiftMenu.GiftType.FirstAwake;
 		Singleton<TownManager>.I.GiftMenu.Open( chara.Card.name, awakeCost, (ret) => {
 			// false means the player backed out of the gift menu.
 			if( false == ret ) {

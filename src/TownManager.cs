@@ -474,12 +474,12 @@ public partial class TownManager : Singleton<TownManager>
 		{
 			// ubId and rotation are parallel lists, so entry i of each describes the same
 			// building.
-			request.ubId.Add(bd.ubid.n);
-			request.rotation.Add(bd.direction.n);
+			request.ubId.Add(bd.ubid.value);
+			request.rotation.Add(bd.direction.value);
 			// The cached town is updated before the server replies. It needs m_Player.town to be
 			// loaded, which Setup does just before this call.
-			TownModel.BuiltBuildingInfo info = Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.Find(o => o.ubId == bd.ubid.n);
-			if(info != null) info.rotation = bd.direction.n;
+			TownModel.BuiltBuildingInfo info = Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.Find(o => o.ubId == bd.ubid.value);
+			if(info != null) info.rotation = bd.direction.value;
 		}
 		
 		Singleton<NetworkManager>.I.Request<TownRotateModel.Request, TownRotateModel>(TownRotateModel.Request.path, request, (ret)=>

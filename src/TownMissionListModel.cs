@@ -28,14 +28,11 @@ public class TownMissionListModel : BaseModel {
 
 		public bool isLog;
 
-		/// <summary>
-		/// Raw int flags; this model adds no bool wrappers for them.
-		/// </summary>
-		public int hasTownMission;
+		public bool hasTownMission;
 
-		public int hasTownMissionNew;
+		public bool hasTownMissionNew;
 
-		public int hasTownMissionClear;
+		public bool hasTownMissionClear;
 
 		public int isEnableGetAll;
 

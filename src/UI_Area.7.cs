@@ -715,7 +715,7 @@ public partial class UI_Area : UIController
     private void OpenCutScene(UI_Talk.OpenCutSceneRequest request)
     {
         // BGM is changed before the talk check, so it changes even when no talk is given.
-        if (request.bgmIndex == SoundManager.SoundBGM.None)
+        if (request.bgmIndex == SoundManager.BGM.None)
         {
             Singleton<SoundManager>.I.StopBGM();
         }

@@ -272,13 +272,13 @@ public class UI_BoardListItem : MonoBehaviour
 					// the member menu.
 					switch (m_guildRole) 
 					{
-						case (int)FixedDefine.GUILD_ROLE.MASTER:
-						case (int)FixedDefine.GUILD_ROLE.CO_MASTER:
+						case (int)UserGuildInfoModel.UserGuildRole.Master:
+						case (int)UserGuildInfoModel.UserGuildRole.SubMaster:
 							board = Instantiate(Resources.Load("UI/Prefabs/UI_BoardSubMenuMaster")) as GameObject;
 							boardSubMenu = board.GetComponent<UI_BoardSubMenu>();
 							boardSubMenu.OpenSubMenu(m_BoardMessageModel, null);
 							break;
-						case (int)FixedDefine.GUILD_ROLE.MEMBER:
+						case (int)UserGuildInfoModel.UserGuildRole.Member:
 						default:
 							GameObject boardMember = Instantiate(Resources.Load("UI/Prefabs/UI_BoardSubMenuMember")) as GameObject;
 							UI_BoardSubMenu boardSubMenuMember = boardMember.GetComponent<UI_BoardSubMenu>();

@@ -272,7 +272,7 @@ public class UI_CardTradeMaterialList :UI_UnitSelectList
 			return Error.AlreadySelected;
 		}
 
-		if( item.Type == UI_UnitListItem.UnitType.Card ){
+		if( item.Type == UI_UnitListItem.UnitType.Unit ){
 			CardTradeMaterial card = new CardTradeMaterial();
 			card.type = CardTradeMaterial.TypeIndex.Card;
 			card.Item = null;
@@ -340,7 +340,7 @@ public class UI_CardTradeMaterialList :UI_UnitSelectList
 
 		int index = -1;
 		switch(item.Type){
-		case UI_UnitListItem.UnitType.Card:
+		case UI_UnitListItem.UnitType.Unit:
 			// Cards are matched by their unique UeId, while items are matched by iId and remove
 			// only the first slot holding that item.
 			index = System.Array.FindIndex(m_SelectMaterials, mat => mat != null && mat.type == CardTradeMaterial.TypeIndex.Card && mat.Unit.UeId == item.m_Unit.UeId);
@@ -414,7 +414,7 @@ public class UI_CardTradeMaterialList :UI_UnitSelectList
 
 		int srcIndex = -1;
 		switch( src.Type ){
-		case UI_UnitListItem.UnitType.Card:
+		case UI_UnitListItem.UnitType.Unit:
 			srcIndex = System.Array.FindIndex(m_SelectMaterials, mat => mat != null && mat.type == CardTradeMaterial.TypeIndex.Card && mat.Unit.UeId == src.m_Unit.UeId);
 			break;
 		case UI_UnitListItem.UnitType.ItemAsUnit:
@@ -423,7 +423,7 @@ public class UI_CardTradeMaterialList :UI_UnitSelectList
 		}
 		int dstIndex = -1;
 		switch( dst.Type ){
-		case UI_UnitListItem.UnitType.Card:
+		case UI_UnitListItem.UnitType.Unit:
 			dstIndex = System.Array.FindIndex(m_SelectMaterials, mat => mat != null && mat.type == CardTradeMaterial.TypeIndex.Card && mat.Unit.UeId == dst.m_Unit.UeId);
 			break;
 		case UI_UnitListItem.UnitType.ItemAsUnit:
@@ -438,7 +438,7 @@ public class UI_CardTradeMaterialList :UI_UnitSelectList
 		// This is a reference to the same object that the following lines overwrite.
 		CardTradeMaterial srcMat = m_SelectMaterials[dstIndex];
 		CardTradeMaterial.TypeIndex type = CardTradeMaterial.TypeIndex.None;
-		if( src.Type == UI_UnitListItem.UnitType.Card ){
+		if( src.Type == UI_UnitListItem.UnitType.Unit ){
 			type = CardTradeMaterial.TypeIndex.Card;
 		}
 		if( src.Type == UI_UnitListItem.UnitType.ItemAsUnit ){
@@ -460,7 +460,7 @@ public class UI_CardTradeMaterialList :UI_UnitSelectList
 		UpdateSelectItems();
 
 		// The voice cue is keyed on the slot's previous card, dst, rather than on src.
-		if( dst.Type == UI_UnitListItem.UnitType.Card ){
+		if( dst.Type == UI_UnitListItem.UnitType.Unit ){
 			if(dst.m_Unit != null){
 			StartCoroutine(Singleton<SoundManager>.I.LoadAsyncVoice(dst.m_Unit.Card.cardId, SoundManager.VoiceType.Return, (AssetModel a) => {
 				Singleton<SoundManager>.I.PlayVoice(dst.m_Unit.Card.cardId, SoundManager.VoiceType.Return);
@@ -490,7 +490,7 @@ public class UI_CardTradeMaterialList :UI_UnitSelectList
 			if( mat == null ){
 				continue;
 			}
-			if(item.Type == UI_UnitListItem.UnitType.Card && mat.type == CardTradeMaterial.TypeIndex.Card){
+			if(item.Type == UI_UnitListItem.UnitType.Unit && mat.type == CardTradeMaterial.TypeIndex.Card){
 				if( item.m_Unit.Card.cId == mat.Unit.Card.cId )
 				{
 					return true;
@@ -502,7 +502,7 @@ public class UI_CardTradeMaterialList :UI_UnitSelectList
 	//選択できるアイテムかチェック
 	protected override Error IsSelectableItem(UI_UnitListItem item)
 	{
-		if( item.Type == UI_UnitListItem.UnitType.Card ){
+		if( item.Type == UI_UnitListItem.UnitType.Unit ){
 			//選択済み
 			if( IsSelectedUnitItem(item) )
 			{
@@ -635,7 +635,7 @@ public class UI_CardTradeMaterialList :UI_UnitSelectList
 			switch(s)
 			{
 			case ConfigModel.Param.SortTypeCharacter.Date:
-				return u=>u.UcId;
+				return u=>(int)u.UcId;
 
 			case ConfigModel.Param.SortTypeCharacter.Level:
 				return u=>u.Level;

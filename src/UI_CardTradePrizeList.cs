@@ -137,7 +137,7 @@ public class UI_CardTradePrizeList : UI_UnitSelectList {
 		m_SelectUnits[index] = item.m_Unit;
 		SortSelectUnit();
 		
-		UpdateStockItems();
+		UpdateStockItems(false);
 		UpdateSelectItems();
 		UpdateCharacter(() => {
 			StartCoroutine(

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using App;
+using Network = App.Network;
 using UnityEngine;
 
 /// <summary>

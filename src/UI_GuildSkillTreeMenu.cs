@@ -477,7 +477,7 @@ public class UI_GuildSkillTreeMenu : MonoBehaviour
                 return;
             }
 
-            if (item.m_Skill.LearnStatus == GuildSkillTreeListModel.Skill.LearnStatusIndex.NotYet)
+            if (item.m_Skill.LearnStatus == GuildSkillTreeListModel.Skill.LearnStatusIndex.Lock)
             {
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SOULBOARD_OPEN_NOT_YET), null, false);
                 return;

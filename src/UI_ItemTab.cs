@@ -120,7 +120,7 @@ public class UI_ItemTab : MonoBehaviour
 		var paths = items.Select(w => w.GetImagePath()).ToList();
 		Singleton<ResourceManager>.I.LoadAsyncRequest(paths, this, delegate (AssetsModel assets) {
 			//通信エラーがあった場合
-			if (assets.Error != AssetError.None) {
+			if (assets.Error != App.Network.Error.None) {
 				// On a load error the player can retry the whole load with the same callback;
 				// otherwise the game goes to the fatal scene.
 				UIManager.I.CommonUI.OpenDialog(Dialog.Type.YesNo, assets.Error, delegate(Dialog.Result sel) {

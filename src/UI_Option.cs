@@ -493,7 +493,7 @@ public class UI_Option : MonoBehaviour
 				GameObject originObj = Instantiate(Resources.Load("UI/Prefabs/UI_ParentalLock")) as GameObject;
 				// Setting transform.parent keeps the world transform, so local scale and position
 				// are reset afterwards to sit at the foreground layer's origin at unit scale.
-				originObj.transform.parent			= Singleton<UIManager>.I.CommonUI.m_ObjectLayer[(int)UIManager.DisplayDepth.Foreground].transform;	// 親設定
+				originObj.transform.parent			= Singleton<UIManager>.I.CommonUI.m_ObjectLayer[(int)UI_Common.Layer.PriorityMiddle].transform;	// 親設定
 				originObj.transform.localScale		= Vector3.one;	// スケール
 				originObj.transform.localPosition	= Vector3.zero;	// ポジション
 				UI_ParentalLock parentalLock		= originObj.GetComponent<UI_ParentalLock>();
@@ -513,7 +513,7 @@ public class UI_Option : MonoBehaviour
 			{
 	            // ペアレント解除画面を生成
 	            GameObject originObj = Instantiate(Resources.Load("UI/Prefabs/UI_ParentalLock")) as GameObject;
-				originObj.transform.parent			= Singleton<UIManager>.I.CommonUI.m_ObjectLayer[(int)UIManager.DisplayDepth.Foreground].transform;	// 親設定
+				originObj.transform.parent			= Singleton<UIManager>.I.CommonUI.m_ObjectLayer[(int)UI_Common.Layer.PriorityMiddle].transform;	// 親設定
 				originObj.transform.localScale		= Vector3.one;	// スケール
 				originObj.transform.localPosition	= Vector3.zero;	// ポジション
 				UI_ParentalLock parentalLock		= originObj.GetComponent<UI_ParentalLock>();

@@ -266,7 +266,7 @@ public class UI_RuneTab : MonoBehaviour
 		Singleton<ResourceManager>.I.LoadAsyncRequest(paths, this, ((AssetsModel assets) => {
 			// On error, Yes retries the whole load with the same paths and callback; No goes to
 			// the fatal scene.
-			if(assets.Error != Error.None)
+			if(assets.Error != App.Network.Error.None)
 			{
 				Singleton<UIManager>.I.CommonUI.OpenDialog(
 					Dialog.Type.YesNo,

@@ -2623,7 +2623,7 @@ public class UI_Talk : UIController
     {
         var loadRequested = new System.Action<AssetsModel>(assets =>
         {
-            if (assets.Error != OutGameManager.DownloadError.None)
+            if (assets.Error != App.Network.Error.None)
             {
                 UIManager.I.CommonUI.OpenDialog(Dialog.Type.YesNo, assets.Error, sel =>
                 {

@@ -519,7 +519,7 @@ public class UI_Title : UIController
 					GameObject banObject = Instantiate(Resources.Load("UI/Prefabs/UI_BAN")) as GameObject;
 					// Setting parent keeps world scale and position, so both are reset to local
 					// defaults right after.
-					banObject.transform.parent = Singleton<UIManager>.I.CommonUI.m_ObjectLayer[(int)LayerTypeForUI.FullScreen].transform;
+					banObject.transform.parent = Singleton<UIManager>.I.CommonUI.m_ObjectLayer[(int)UI_Common.Layer.Overlay].transform;
 					banObject.transform.localScale = Vector3.one;
 					banObject.transform.localPosition = Vector3.zero;
 					this.m_BAN = banObject.GetComponent<UI_BAN>();
@@ -611,7 +611,7 @@ public class UI_Title : UIController
                         {
                             if (ret.Error == Error.ERR_REGISTER_REGION_INVALID)         // リージョンエラー .......... 次回から強制選択に戻す
                             {
-                                Singleton<GlobalDataManager>.I.m_Account.region = (int)(Def.RegionType.NONE);
+                                Singleton<GlobalDataManager>.I.m_Account.region = 0;
                                 
                                 // Saved at once because the scene change to Fatal follows, so the
                                 // next launch starts without a region.

@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using UnityEngine;
+using Network = App.Network;
 
 public class UI_UnitDetail : MonoBehaviour {
 

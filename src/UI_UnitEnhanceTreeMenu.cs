@@ -584,7 +584,7 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
                 {
                     Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SOULBOARD_OPEN_RELEASED_ALREADY));
                 }
-                else if (item.m_Skill.LearnStatus == SkillTreeListModel.Skill.LearnStatusIndex.Unreleased)
+                else if (item.m_Skill.LearnStatus == SkillTreeListModel.Skill.LearnStatusIndex.Lock)
                 {
                     Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SOULBOARD_OPEN_NOT_YET));
                 }

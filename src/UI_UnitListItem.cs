@@ -571,7 +571,7 @@ public class UI_UnitListItem : MonoBehaviour
         IsUnloaded = false;
         Singleton<ResourceManager>.I.LoadAsyncRequest(m_Paths, this, (AssetsModel assets) =>
 		{
-			if ( assets.Error != Error.None )
+			if ( assets.Error != App.Network.Error.None )
 			{
 				// On a load error the player chooses between calling IconUpdate again and leaving
 				// for the Fatal scene; the icon is not set up.
@@ -787,7 +787,7 @@ public class UI_UnitListItem : MonoBehaviour
 		IsUnloaded = false;
 		Singleton<ResourceManager>.I.LoadAsyncRequest(m_Paths, this, (AssetsModel assets) =>
 		{
-				if ( assets.Error != Error.None )
+				if ( assets.Error != App.Network.Error.None )
 				{
 						Singleton<UIManager>.I.CommonUI.OpenDialog( Dialog.Type.YesNo, assets.Error, ( Dialog.Result sel ) =>
 						{

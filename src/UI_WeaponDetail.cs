@@ -676,7 +676,7 @@ public class UI_WeaponDetail : UIController
 				// load was running.
 				if (this != null)
 				{
-					if (assets.Error != Refer.ErrorType.NONE)
+					if (assets.Error != App.Network.Error.None)
 					{
 						return;
 					}
@@ -781,7 +781,7 @@ public class UI_WeaponDetail : UIController
 				                                              {
 					if (this != null)
 					{
-						if (assets.Error != Refer.ErrorType.NONE)
+						if (assets.Error != App.Network.Error.None)
 						{
 							return;
 						}

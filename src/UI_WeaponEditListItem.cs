@@ -201,7 +201,7 @@ public class UI_WeaponEditListItem : MonoBehaviour
 		paths.Add(m_Unit.Card.GetImagePath(CardModel.Param.ImageKind.Icon));
 		paths.Add(m_Unit.Card.GetIconMaskPath());
 		Singleton<ResourceManager>.I.LoadAsyncRequest(paths, this, (assets) => {
-			if(assets.Error != AssetsModel.ErrorType.None) {
+			if(assets.Error != App.Network.Error.None) {
 				// On a load error, Yes retries the whole icon load and No moves to the Fatal
 				// scene.
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, assets.Error, (sel) => {

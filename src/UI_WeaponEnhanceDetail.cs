@@ -290,7 +290,7 @@ public class UI_WeaponEnhanceDetail : UIController
                     // any fields.
                     if (this == null) return;
 
-                    if (assets.Error != AssetsModel.ErrorStatus.None) return;
+                    if (assets.Error != App.Network.Error.None) return;
 
                     // 表示前にモデルを削除しておく
                     if( m_WeaponObject != null )

@@ -205,7 +205,7 @@ public class UI_WeaponTradeDetail : MonoBehaviour
 				// Unity's == reports a destroyed component as null. The callback can arrive after
 				// this panel is gone.
 				if (this != null) {
-				if (assets.Error != AssetsModel.ErrorType.Null) {
+				if (assets.Error != App.Network.Error.None) {
 					return;
 				}
 

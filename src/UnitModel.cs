@@ -69,11 +69,13 @@ public class UnitModel : BaseModel
 		public ulong UcId
 		{
 			get { return ulong.Parse(ucId); }
+			set { ucId = value.ToString(); }
 		}
 
 		public string UwId
 		{
 			get { return uwId; }
+			set { uwId = value; }
 		}
 
 		public CardModel.Param Card
@@ -318,9 +320,9 @@ public class UnitModel : BaseModel
 		/// <summary>
 		/// An action skill's SP cost after the enhance tree's reduction.
 		/// </summary>
-		public float GetSPCostWithPassiveSkill(int spCost)
+		public int GetSPCostWithPassiveSkill(int spCost)
 		{
-			return spCost * (1.0f - skillSpCostReductionRate);
+			return (int)(spCost * (1.0f - skillSpCostReductionRate));
 		}
 
 		/// <summary>

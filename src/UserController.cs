@@ -7,12 +7,9 @@ using UnityEngine;
 /// </summary>
 public class UserController : UserControllerBase
 {
-	public delegate void TapDelegate(Vector2 pos);
-	public delegate void RollingDelegate();
-
-	public TapDelegate OnShortTapDelegate;
-	public TapDelegate OnDFShortTapDelegate;
-	public RollingDelegate OnRollingDelegate;
+	public System.Action<Vector2> OnShortTapDelegate;
+	public System.Action<Vector2> OnDFShortTapDelegate;
+	public System.Action OnRollingDelegate;
 
 	public int NormalAttackIndex = 0;
 	public bool IsInvokeNextRolling = false;

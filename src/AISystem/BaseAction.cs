@@ -18,6 +18,14 @@ namespace AISystem
 			OnEnter();
 		}
 
+		/// <summary>
+		/// Each runtime gets actions of its own, so that owner and the action's state are not shared.
+		/// </summary>
+		public BaseAction Copy()
+		{
+			return (BaseAction)MemberwiseClone();
+		}
+
 		public virtual void OnEnter()
 		{
 		}

@@ -54,13 +54,23 @@ namespace AISystem
 		}
 
 		/// <summary>
-		/// 実行用の複製. Parameters are copied so that each character keeps its own values.
+		/// 実行用の複製. Parameters and actions are copied so that each character keeps its own.
 		/// </summary>
 		public T CreateRuntime<T>(GameObject owner) where T : Controller, new()
 		{
 			T runtime = new T();
 			runtime.name = name;
-			runtime.states = states;
+			foreach (State state in states)
+			{
+				State copyState = new State();
+				copyState.name = state.name;
+				copyState.transitions = state.transitions;
+				foreach (BaseAction action in state.actions)
+				{
+					copyState.actions.Add(action.Copy());
+				}
+				runtime.states.Add(copyState);
+			}
 			runtime.startState = startState;
 			runtime.gameObject = owner;
 			foreach (NamedParameter parameter in parameters)

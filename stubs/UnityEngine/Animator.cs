@@ -8,12 +8,15 @@ namespace UnityEngine
 		private const string BaseLayerName = "Base Layer";
 
 		private readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
+		private readonly Dictionary<string, int> m_Integers = new Dictionary<string, int>();
 		private readonly List<string> m_Triggers = new List<string>();
 		private readonly Dictionary<int, string> m_States = new Dictionary<int, string>();
 
 		public void SetBool(string name, bool value) => m_Bools[name] = value;
 
 		public bool GetBool(string name) => m_Bools.TryGetValue(name, out bool value) && value;
+
+		public void SetInteger(string name, int value) => m_Integers[name] = value;
 
 		public void SetTrigger(string name)
 		{

@@ -1,0 +1,9 @@
+/// <summary>
+/// 敵のモーションの種類 (ChangePlayMotion).
+/// </summary>
+public enum EnemyMotionKind
+{
+	idle,
+	damage,
+	badStatus,
+}
