@@ -15,7 +15,7 @@ public static class Program
 		"SceneManager", "GlobalDataManager", "NetworkManager", "MessageManager", "ResourceManager", "TimeManager",
 		"SoundManager", "EffectManager", "GraphicsManager", "CutSceneManager", "CachedObjectManager",
 		"NotificationManager", "NotifyBoardManager", "PurchaseListManager", "NativeReceiver", "ShopReceiver",
-		"MaskManager", "CoopManager",
+		"MaskManager", "CoopManager", "Gesture",
 	};
 
 	public static int Main(string[] args)
@@ -24,7 +24,7 @@ public static class Program
 		Assembly game = Assembly.Load("Game");
 		foreach (string name in SceneRoots)
 		{
-			if (game.GetType(name) == null)
+			if (game.GetType(name) == null && typeof(UICamera).Assembly.GetType(name) == null)
 			{
 				Debug.Log(name + " is not in the build yet");
 				continue;

@@ -14,6 +14,10 @@ public class AngleArea : MonoBehaviour
 	public float degree = 360f;
 	public Color color = Color.white;
 	public Transform myTransform;
+	/// <summary>
+	/// 広がり切った半径. OnUpdateCreateRadius grows the radius up to it.
+	/// </summary>
+	public float endValue;
 
 	protected virtual void Awake()
 	{
@@ -52,6 +56,14 @@ public class AngleArea : MonoBehaviour
 		}
 		Transform forward = (owner != null) ? owner.myTransform : center;
 		return Vector3.Angle(forward.forward, toTarget) <= degree * 0.5f;
+	}
+
+	/// <summary>
+	/// 広がる範囲. iTween's onupdate: rate runs from 0 to 1.
+	/// </summary>
+	public void OnUpdateCreateRadius(float rate)
+	{
+		radius = endValue * rate;
 	}
 
 	public bool FilterOwner(StageObject owner, StageObject target)

@@ -48,7 +48,7 @@ public class AttackCollision : MonoBehaviour
 	/// 箱型の攻撃判定を作る. The box is a child of parent (or of its bone boneName) and carries hit
 	/// hitIndex of attack.
 	/// </summary>
-	public static AttackCollision CreateAttackBoxCollision(Character attacker, GameObject parent, AttackTable.Data attack, int hitIndex,
+	public static AttackCollision CreateAttackBoxCollision(StageObject attacker, GameObject parent, AttackTable.Data attack, int hitIndex = 0,
 		Vector3 center = default(Vector3), Vector3 size = default(Vector3), string boneName = "", float lifeTime = 0.1f)
 	{
 		Transform parentTransform = parent.transform;
@@ -70,7 +70,11 @@ public class AttackCollision : MonoBehaviour
 
 		AttackCollision collision = obj.AddComponent<AttackCollision>();
 		collision.SetupAttacker(attacker);
-		collision.SetCollisionData(1f, attacker.AttackValue, attacker.Hit);
+		// A field's own attack (ground damage) has no attacker and takes its values from the hit.
+		if (attacker != null)
+		{
+			collision.SetCollisionData(1f, attacker.AttackValue, attacker.Hit);
+		}
 		if (attack != null && hitIndex >= 0 && hitIndex < attack.hitDatas.Count)
 		{
 			collision.hit = attack.hitDatas[hitIndex];
@@ -114,6 +118,23 @@ public class AttackCollision : MonoBehaviour
 		}
 		box.center = center;
 		box.size = size;
+		this.lifeTime = lifeTime;
+		SetCollisionData(1f, attackValue, hitValue);
+	}
+
+	/// <summary>
+	/// 球の当たり判定: the sphere gets center and radius and the collision ends after lifeTime.
+	/// </summary>
+	public void SetCollisionData(float lifeTime, Vector3 center, float radius, int attackValue, int hitValue)
+	{
+		SphereCollider sphere = GetComponent<SphereCollider>();
+		if (sphere == null)
+		{
+			sphere = gameObject.AddComponent<SphereCollider>();
+			sphere.isTrigger = true;
+		}
+		sphere.center = center;
+		sphere.radius = radius;
 		this.lifeTime = lifeTime;
 		SetCollisionData(1f, attackValue, hitValue);
 	}

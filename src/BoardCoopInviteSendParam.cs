@@ -2,7 +2,7 @@ public class BoardCoopInviteSendParam
 {
 	public int roomType;
 	public int roomId;
-	public int lobbyId;
+	public string lobbyId;
 	public int questId;
 	public int hard;
 	public int gt;

@@ -685,7 +685,7 @@ public class BulletController : MonoBehaviour
 	{
 		// For each Burst at index i, waits the WaitTime of the sub bullet with BurstNo i, then
 		// creates it for the matching OrderId in burstIndexs. burstIndexs must not be null.
-		AttackTable.Data atkData = this.shooter.Atk.GetAtkData(AttackId);
+		AttackTable.Data atkData = AttackTable.Datas[AttackId];
 
 		var bursts = weaponData.Bursts.Select(
 			(v, i) => { return new WithIndex<GlobalDataManager.ProjectileWeapon.Burst, int>(v, i); });

@@ -374,7 +374,7 @@ public class CannonWarp : PlacementObject
         {
             if (helper != null && helper.IsAlive())
             {
-                helper.Idle(delay: false);
+                helper.Idle(false);
                 helper = null;
             }
             target = null;

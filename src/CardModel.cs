@@ -23,6 +23,15 @@ public class CardModel : BaseModel
     public Param result;
 
     /// <summary>
+    /// モーションの型 (Param.motionType). BIPED is the plain two-legged set that a unit without
+    /// a card moves with.
+    /// </summary>
+    public enum MotionType
+    {
+        BIPED = 0,
+    }
+
+    /// <summary>
     /// Fields are public and serializable. The initializers give the values a freshly constructed
     /// Param starts with, such as -1 for every skill id, "0" for ucId and empty strings for most
     /// texts.

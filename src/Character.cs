@@ -75,8 +75,6 @@ public class Character : StageObject
 		IsCancelable,
 	}
 
-	public delegate void HitDelegate(StageObject other);
-
 	/// <summary>
 	/// ヘイトの対象と値.
 	/// </summary>
@@ -519,6 +517,7 @@ public class Character : StageObject
 		IdleStun = 3,
 		Run = 8,
 		Guard = 9,
+		Down = 10,
 	}
 
 	/// <summary>
@@ -955,8 +954,17 @@ public class Character : StageObject
 		}
 	}
 
+	/// <summary>
+	/// 大砲ワープ: the statuses (shadow clones, ...) follow the character into the cannon and out.
+	/// </summary>
+	public virtual void OnStartCannonWarp()
+	{
+		ForEachStatus(status => status.OnStartCannonWarp());
+	}
+
 	public virtual void OnCompleteCannonWarp()
 	{
+		ForEachStatus(status => status.OnCompleteCannonWarp());
 	}
 
 	/// <summary>
@@ -2416,6 +2424,14 @@ public class Character : StageObject
 
 	public virtual void OnHitFookShot()
 	{
+	}
+
+	/// <summary>
+	/// フックショットの狙い: the hook shot target the character has targeted, or null.
+	/// </summary>
+	public FookShotTarget FookTarget
+	{
+		get { return TargetObject as FookShotTarget; }
 	}
 
 	public virtual bool IsUseDirectRotatePathfinding()

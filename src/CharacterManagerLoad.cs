@@ -487,7 +487,7 @@ public partial class CharacterManager : Singleton<CharacterManager> {
 	}
 	
 	// タウン
-	public IEnumerator LoadTownCardModels(List<CardModel.Param> cards, System.Action onComplete)
+	public IEnumerator LoadTownCardModels(List<CardModel.Param> cards, System.Action onComplete = null)
 	{
 		List<string> paths = new List<string>();
 		foreach (CardModel.Param card in cards) {

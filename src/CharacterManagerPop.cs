@@ -288,7 +288,7 @@ public partial class CharacterManager : Singleton<CharacterManager> {
 		UnityEngine.GameObject newObject = UnityEngine.GameObject.Instantiate(obj, popPosition, popRotation) as UnityEngine.GameObject;
 		
 		// layerを設定
-		Util.SetLayerInChildren(newObject.transform, layer);
+		Util.SetLayerInChildren(newObject.transform, UnityEngine.LayerMask.LayerToName(layer));
 		// Parented to the manager itself rather than FriendRoot, so CleanupAllCharacter and
 		// CleanupEnemy leave these objects in place.
 		newObject.transform.parent = transform;

@@ -453,7 +453,7 @@ public class CharacterStateAction : CharacterState
 	/// <summary>
 	/// モーションパスからセットアップ
 	/// </summary>
-	public bool SetupSkillPath(string skillPath, Character.ActingActionMode actingAction, System.Action onComplete = null)
+	public bool SetupSkillPath(string skillPath, Character.ActingActionMode? actingAction = null, System.Action onComplete = null)
 	{
 		// Stored even when loading fails.
 		this.skillPath = skillPath;

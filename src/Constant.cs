@@ -14,4 +14,12 @@ public static class Constant
 			SWING = 51,
 		}
 	}
+
+	/// <summary>
+	/// アクセサリのレアリティ. From GOLD up a sale asks first (as the accessory result dialog does from 3).
+	/// </summary>
+	public enum AccessoryRarity
+	{
+		GOLD = 3,
+	}
 }

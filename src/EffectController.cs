@@ -9,6 +9,7 @@ using UnityEngine;
 
 public class EffectController : MonoBehaviour
 {
+	public bool isDependPosition = true;
 	public bool isDependRotation = true;
 	public bool isDependScale = true;
 	public bool isManaged = true;
@@ -19,6 +20,11 @@ public class EffectController : MonoBehaviour
 	public float Time = float.PositiveInfinity;
 
 	public bool IsDestroyed { get; set; }
+
+	/// <summary>
+	/// The effect id it was made from.
+	/// </summary>
+	public int Id { get; set; }
 
 	public Transform myTransform
 	{

@@ -266,6 +266,7 @@ public class EffectManager : Singleton<EffectManager>
 		{
 			effect = obj.AddComponent<EffectController>();
 		}
+		effect.Id = id;
 		return effect;
 	}
 

@@ -41,7 +41,7 @@ public class FriendAIController : AIControllerBase
 	/// <summary>
 	/// 操作対象AIを作成.
 	/// </summary>
-	public void SetupAIController(Refer.WeaponType weaponType, int aiid)
+	public void SetupAIController(Refer.WeaponType weaponType, int aiid = 0)
 	{
         // Weapon type is padded to 4 digits and aiid to 2. Example: 3 and 5 give
         // "FriendAI_000305".

@@ -54,6 +54,13 @@ public class GuildSkillTreeListModel:BaseModel
 			Learned = 2
 		}
 
+		// Values of type.
+		public enum TypeIndex{
+			None = 0,
+			ParameterUp = 1,
+			QuestBonus = 2
+		}
+
 		public int type;
 		public string typeName;
 

@@ -34,7 +34,7 @@ public class HitListener : MonoBehaviour
         // knows which part was hit.
         if (sendCharacter != null)
         {
-            sendCharacter.BeHurt(this.gameObject, collider);
+            sendCharacter.BeHurt(this.gameObject, collider.GetComponent<AttackCollision>());
         }
     }
 }

@@ -69,9 +69,9 @@ public class HotSprings : PlacementObject
             // The timer resets while the player is already in InHotSprings and grows only in
             // DEFAULT; other states leave it unchanged. For example, 3 seconds in DEFAULT switches
             // the player to InHotSprings, and the next stay callback resets the timer.
-            if (player.StateContext.CurrentState.GetID() == (int)CharacterState.StateID.InHotSprings)
+            if (player.StateContext.CurrentState.GetID() == (int)Character.StateID.InHotSprings)
                 inHotSpringsTime = 0f;
-            if (player.StateContext.CurrentState.GetID() == (int)CharacterState.StateID.DEFAULT)
+            if (player.StateContext.CurrentState.GetID() == (int)Character.StateID.Idle)
                 inHotSpringsTime += Singleton<TimeManager>.I.DeltaTime3D;
 
             if (inHotSpringsTime >= 3f)
@@ -85,7 +85,7 @@ public class HotSprings : PlacementObject
     private void OnPlayerEnter(Character player)
     {
         //リザルトのフェイズの時は罠及び回復を機能しない
-        if (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageState.StateID.REACHED_ANIMATION) return;
+        if (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.Playing) return;
 
         // The coroutine runs on the player, so the delayed SP heal belongs to the player object,
         // not the spring.

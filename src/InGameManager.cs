@@ -1661,7 +1661,7 @@ public class InGameManager : Singleton<InGameManager>
 			bullet.skillDamageUpRate = info.skillDamageUpRate;
 			bullet.AttackBoostValue = info.attackBoostValue;
 			bullet.OffsetOrderId = info.bulletInfo.AttackNo;
-			bullet.SetupShootAttackCollision(info.shooter ,projectile.lifeTime, hitData, info.shooter.AttackValue + bullet.AttackBoostValue, info.shooter.Hit);
+			bullet.SetupShootAttackCollision(info.shooter ,(float)projectile.lifeTime, hitData, info.shooter.AttackValue + bullet.AttackBoostValue, info.shooter.Hit);
 			var attackcollision = bullet.GetComponent<AttackCollision>();
 			if (null != attackcollision)
 			{

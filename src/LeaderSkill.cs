@@ -43,11 +43,13 @@ public class LeaderSkill
 	public Refer.ElementType ElementType { get; private set; }
 
 	public float HpUpRate, SpUpRate, DamageUpRate, DamageTakenDownRate, HitUpRate, AgiUpRate, HealUpRate, SpHealUpRate, SpRate, SpeedUpRate;
-	public float ElementUpRate, ElementUpFixed, ElementNormalUpRate, ElementNormalUpFixed, ElementActionSkillUpRate, ElementActionSkillUpFixed;
-	public float AttackSpeedUpRate, ActionSkillUpRate, BadStatusAddUpRate, SoulUpRate, GoldUpRate, BuildingEffectUpRate;
+	// The element and action skill rates stay as the table gives them, in 1/10000 (InGameLeaderSkill scales them).
+	public int ElementUpRate, ElementUpFixed, ElementNormalUpRate, ElementNormalUpFixed, ElementActionSkillUpRate, ElementActionSkillUpFixed;
+	public int ActionSkillUpRate, ElementUpTribeRate, ActionSkillUpTribeRate;
+	public float AttackSpeedUpRate, BadStatusAddUpRate, SoulUpRate, GoldUpRate, BuildingEffectUpRate;
 
 	public float AttackSpeedUpTribeRate, HpUpTribeRate, SpUpTribeRate, DamageUpTribeRate, DamageTakenDownTribeRate, HitUpTribeRate, HealUpTribeRate;
-	public float ElementUpTribeRate, SpTribeRate, SpeedUpTribeRate, ActionSkillUpTribeRate, BadStatusAddUpTribeRate;
+	public float SpTribeRate, SpeedUpTribeRate, BadStatusAddUpTribeRate;
 	public List<int> AttackSpeedUpTribeTypes = new List<int>();
 	public List<int> HpUpTribeTypes = new List<int>();
 	public List<int> SpUpTribeTypes = new List<int>();
@@ -83,14 +85,14 @@ public class LeaderSkill
 		case Kind.SpHealUp: SpHealUpRate = rate; break;
 		case Kind.Sp: if (isTribe) { SpTribeTypes.Add(num4); SpTribeRate = rate; } else { SpRate = rate; } break;
 		case Kind.SpeedUp: if (isTribe) { SpeedUpTribeTypes.Add(num4); SpeedUpTribeRate = rate; } else { SpeedUpRate = rate; } break;
-		case Kind.ElementUp: if (isTribe) { ElementUpTribeTypes.Add(num4); ElementUpTribeRate = rate; } else { ElementUpRate = rate; } break;
+		case Kind.ElementUp: if (isTribe) { ElementUpTribeTypes.Add(num4); ElementUpTribeRate = num1; } else { ElementUpRate = num1; } break;
 		case Kind.ElementUpFixed: ElementUpFixed = num1; break;
-		case Kind.ElementNormalUp: ElementNormalUpRate = rate; break;
+		case Kind.ElementNormalUp: ElementNormalUpRate = num1; break;
 		case Kind.ElementNormalUpFixed: ElementNormalUpFixed = num1; break;
-		case Kind.ElementActionSkillUp: ElementActionSkillUpRate = rate; break;
+		case Kind.ElementActionSkillUp: ElementActionSkillUpRate = num1; break;
 		case Kind.ElementActionSkillUpFixed: ElementActionSkillUpFixed = num1; break;
 		case Kind.AttackSpeedUp: if (isTribe) { AttackSpeedUpTribeTypes.Add(num4); AttackSpeedUpTribeRate = rate; } else { AttackSpeedUpRate = rate; } break;
-		case Kind.ActionSkillUp: if (isTribe) { ActionSkillUpTribeTypes.Add(num4); ActionSkillUpTribeRate = rate; } else { ActionSkillUpRate = rate; } break;
+		case Kind.ActionSkillUp: if (isTribe) { ActionSkillUpTribeTypes.Add(num4); ActionSkillUpTribeRate = num1; } else { ActionSkillUpRate = num1; } break;
 		case Kind.BadStatusAddUp: if (isTribe) { BadStatusAddUpTribeTypes.Add(num4); BadStatusAddUpTribeRate = rate; } else { BadStatusAddUpRate = rate; } break;
 		case Kind.SoulUp: SoulUpRate = rate; break;
 		case Kind.GoldUp: GoldUpRate = rate; break;

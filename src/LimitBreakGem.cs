@@ -1,6 +1,6 @@
 /*
  * A limit-break gem on the unit's soul board (also the start gem in its centre). The tree sets
- * isValid: a valid gem is lit, an invalid one dimmed.
+ * its state through ChangeState: a valid gem is lit, an invalid one dimmed.
  */
 using UnityEngine;
 
@@ -11,6 +11,10 @@ public class LimitBreakGem : MonoBehaviour {
 
 	public void init(UI_UnitEnhanceTree tree) {
 		m_Tree = tree;
+	}
+
+	public void ChangeState(bool isValid) {
+		this.isValid = isValid;
 	}
 
 	void Update () {

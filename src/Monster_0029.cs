@@ -114,7 +114,7 @@ public class Monster_0029 : LowMonster
 			else {
 				for(int i = 0; i < Funnels.Length; i++) {
 					if( null != Funnels[i] ) {
-						if( Funnels[i].FunnelStep == FunnelController.Step.AppearReady ) {
+						if( Funnels[i].FunnelStep == FunnelController.Step.Idle ) {
 							MoveFunnnel( i, funnelMoveTime );
 						}
 						else if( Funnels[i].FunnelStep == FunnelController.Step.ReadyToShoot ) {

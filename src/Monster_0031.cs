@@ -125,9 +125,9 @@ public class Monster_0031 : LowMonster
 					{
 						if (null != this.Funnels[i])
 						{
-							// Standby funnels move again with the move time kept from the last
+							// Idle funnels move again with the move time kept from the last
 							// launch.
-							if (this.Funnels[i].FunnelStep == FunnelController.Step.Standby)
+							if (this.Funnels[i].FunnelStep == FunnelController.Step.Idle)
 							{
 								this.MoveFunnnel(i, this.funnelMoveTime, true);
 							}
@@ -388,7 +388,7 @@ public class Monster_0031 : LowMonster
 		}
 		// A pitch of 270 degrees turns forward straight up, so funnels leave upward from Root.
 		this.shotTransform.rotation = Quaternion.Euler(new Vector3(270f, 0f, 0f));
-		BulletController bulletController = this.Shoot(this.currentAttack.hitDatas[hitId], type, speed, this.shotTransform.position, this.shotTransform.rotation, this.AttackValue, new Character.HitDelegate(this.Hit), this.shotTransform, false);
+		BulletController bulletController = this.Shoot(this.currentAttack.hitDatas[hitId], type, speed, this.shotTransform.position, this.shotTransform.rotation, this.AttackValue, this.Hit, this.shotTransform, false);
 		bulletController.attackCollision.skillId = skillId;
 		if (2 < funnelId)
 		{
@@ -465,7 +465,7 @@ public class Monster_0031 : LowMonster
 					skillId = actState.SkillId;
 				}
 			}
-			BulletController bc = this.Shoot(this.currentAttack.hitDatas[hitId], type, speed, this.Funnels[funnelId].transform.position, this.Funnels[funnelId].transform.rotation, this.AttackValue, new Character.HitDelegate(this.Hit), this.Funnels[funnelId].transform, false);
+			BulletController bc = this.Shoot(this.currentAttack.hitDatas[hitId], type, speed, this.Funnels[funnelId].transform.position, this.Funnels[funnelId].transform.rotation, this.AttackValue, this.Hit, this.Funnels[funnelId].transform, false);
 			bc.attackCollision.skillId = skillId;
 			// The wait follows every shot, including the last. Example: four shots at 0.25 fire at
 			// 1.0, 1.25, 1.5 and 1.75 seconds, and the coroutine ends at 2.0.

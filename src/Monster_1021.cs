@@ -233,7 +233,7 @@ public class Monster_1021 : BossMonster
                     if (null != this.isValidRuleParameter) { this.isValidRuleParameter.Value = false; }
                     this.ruleNoSkillCountParameter = this.aiRuntimeController.controller.GetParameter("RuleNoSkillCount") as AISystem.IntParameter;
                     if (null != this.ruleNoSkillCountParameter) { this.ruleNoSkillCountParameter.Value = this.ruleNoSkillCount; }
-                    this.ReleaseAllCatchCharacter(ignoreOriginal: false);
+                    this.ReleaseAllCatchCharacter(isLast: false);
                     this.SetShowRender(true);
                     this.SetHitMode(true);
                     this.Idle(false);
@@ -874,7 +874,7 @@ public class Monster_1021 : BossMonster
     public void CatchChara(object[] args)
     {
         // Earlier catches are released before a new catch is attempted.
-        this.ReleaseAllCatchCharacter(ignoreOriginal: false);
+        this.ReleaseAllCatchCharacter(isLast: false);
 
         if (this.catchPosList.Count <= 0) { return; }
 
@@ -944,7 +944,7 @@ public class Monster_1021 : BossMonster
     public void ReleaseCatch()
     {
         this.DeleteCatchPos();
-        this.ReleaseAllCatchCharacter(ignoreOriginal: true);
+        this.ReleaseAllCatchCharacter(isLast: true);
     }
 
     /**

@@ -17,7 +17,7 @@ public class PierceBulletController : BulletController
         base.Start();
         Burst(null);
         // Subtracts hitCount at once, since the burst happens on spawn, not on impact.
-        this.RemoveBulletCounter(weaponData.hitCount);
+        this.RemoveBulletCounter<PierceBulletController>(weaponData.hitCount);
     }
 
     protected override void OnHitStage(Collider collider)

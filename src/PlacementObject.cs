@@ -131,6 +131,14 @@ public class PlacementObject : StageObject
 	public bool DoesKillShadowClone { get; set; }
 
 	/// <summary>
+	/// 分身に当たって分身を消すか.
+	/// </summary>
+	public virtual bool IsHitShadowClone
+	{
+		get { return true; }
+	}
+
+	/// <summary>
 	/// 落とすアイテム.
 	/// </summary>
 	protected List<Item> items = new List<Item>();
@@ -143,9 +151,23 @@ public class PlacementObject : StageObject
 	private bool isDeathCalled = false;
 
 	/// <summary>
-	/// 破壊目標か (target flag of the generate data).
+	/// 破壊目標か: a target (target flag 1 of the generate data) of a stage that is not a defence
+	/// stage.
 	/// </summary>
 	public bool IsBreakTarget
+	{
+		get { return IsTarget && !IsDefenceStage(); }
+	}
+
+	/// <summary>
+	/// 防衛目標か: a target of a defence stage (the stage event is a QuestAISystemStageEvent).
+	/// </summary>
+	public bool IsDefenceTarget
+	{
+		get { return IsTarget && IsDefenceStage(); }
+	}
+
+	private bool IsTarget
 	{
 		get
 		{
@@ -154,16 +176,14 @@ public class PlacementObject : StageObject
 		}
 	}
 
-	/// <summary>
-	/// 防衛目標か (target flag 2 of the generate data).
-	/// </summary>
-	public bool IsDefenceTarget
+	private static bool IsDefenceStage()
 	{
-		get
+		if (!Singleton<StageManager>.IsValid() || Singleton<StageManager>.I.CurrentStage == null || Singleton<StageManager>.I.CurrentStage.data == null)
 		{
-			QuestGenerateModel.Stage.PlacementObject data = GenerateData;
-			return data != null && data.target == 2;
+			return false;
 		}
+		string ev = Singleton<StageManager>.I.CurrentStage.data.ev;
+		return !string.IsNullOrEmpty(ev) && Enum.IsDefined(typeof(Refer.QuestAISystemStageEvent), ev);
 	}
 
 	protected QuestGenerateModel.Stage.PlacementObject GenerateData
@@ -196,7 +216,7 @@ public class PlacementObject : StageObject
 		{
 			Singleton<InGameManager>.I.InGameUI.MiniMap.AddPlacementObject(this);
 		}
-		if (Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.GetStageObjectId(this) < 0)
+		if (Singleton<StageManager>.IsValid())
 		{
 			Singleton<StageManager>.I.AddStageObject(this);
 		}
@@ -401,9 +421,17 @@ public class PlacementObject : StageObject
 	}
 
 	/// <summary>
+	/// 攻撃を受ける (an attack that reaches the object without its trigger, as a burst).
+	/// </summary>
+	public void BeHurt(AttackCollision ac)
+	{
+		HitReaction(ac);
+	}
+
+	/// <summary>
 	/// 壊せる攻撃か: attacks of the user side break placed objects.
 	/// </summary>
-	protected virtual bool IsValidAttackRelationship(AttackCollision ac)
+	public virtual bool IsValidAttackRelationship(AttackCollision ac)
 	{
 		return ac != null && ac.Attacker != null && !(ac.Attacker is PlacementObject) && !ac.Attacker.IsEnemy();
 	}
@@ -421,7 +449,13 @@ public class PlacementObject : StageObject
 		{
 			return 0;
 		}
+		// A hit always takes at least 1 unless it is ignored or a barrier; an ignored hit takes only
+		// the values it carries.
 		int damageValue = Mathf.Max(0, damage.DamageValue + damage.ElementDamageValue);
+		if (!damage.IsIgnoreDamage && !damage.IsBarrier && damageValue <= 0)
+		{
+			damageValue = 1;
+		}
 		Hp -= damageValue;
 		InGameManager.Data data = baseData;
 		if (data != null)

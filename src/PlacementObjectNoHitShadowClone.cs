@@ -1,7 +1,11 @@
 /// <summary>
-/// 分身の攻撃が当たらない配置オブジェクト. Bullets of the player side pass through it
-/// (BulletController leaves it out of their collisions).
+/// 分身に当たらない配置オブジェクト. Shadow clones pass through it, and the bullets of the player
+/// side leave it out of their collisions.
 /// </summary>
 public class PlacementObjectNoHitShadowClone : PlacementObject
 {
+	public override bool IsHitShadowClone
+	{
+		get { return false; }
+	}
 }

@@ -190,7 +190,7 @@ public partial class Player : Character
 				m_EnableSpreadReinforcement |= passiveSkill.EnableSpreadBuff;
 			}
 
-			if( passiveSkill.penetrateType != PassiveSkill.PenetrateType.None ){
+			if( passiveSkill.penetrateType != PassiveSkill.PenetrateType.NONE ){
 				UpdatePassiveSkillPenetrate( passiveSkill );
 			}
 
@@ -757,7 +757,7 @@ public partial class Player : Character
 			if(Singleton<InGameManager>.IsValid() == true){
 				if(passiveSkill.ConditionRegenDescription != null)
 				{
-					ConditionRegen regen = gameObject.AddComponent<PassiveSkillConditionRegen> ();
+					PassiveSkillConditionRegen regen = gameObject.AddComponent<PassiveSkillConditionRegen> ();
 					regen.Setup (this, passiveSkill.ConditionRegenDescription);
 				}
 			}

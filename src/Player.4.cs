@@ -62,7 +62,7 @@ public partial class Player : Character
         // than these two adds nothing.
         switch (ps.ValueType)
         {
-            case PassiveSkillTable.ValueType.VALUE:
+            case (int)Refer.ValueType.Value:
                 {
                     this.hpUpValue += ps.LoneWolfUpHp;// ValueType = 値
                     this.spUpValue += ps.LoneWolfUpSp;
@@ -71,7 +71,7 @@ public partial class Player : Character
                     this.hitUpValue += ps.LoneWolfUpHit;
                     break;
                 }
-            case PassiveSkillTable.ValueType.PARCENT:
+            case (int)Refer.ValueType.Rate:
                 {
                     // Table values are whole percents, so 15 adds 0.15 to the rate.
                     this.hpUpRate += ps.LoneWolfUpHp / 100f;// ValueType = %
@@ -606,6 +606,21 @@ public partial class Player : Character
     public override string GetAnimePath()
     {
         return "Character/Animations/Player";
+    }
+
+    /// <summary>
+    /// Puts the toon materials on an unlit shader, for a character shown on a screen without the stage's light.
+    /// </summary>
+    public void SetupUnlitShader()
+    {
+        Shader unlitShader = Shader.Find("Unlit/Texture");
+        foreach (Renderer toonRenderer in this.ToonRenderers)
+        {
+            foreach (Material material in toonRenderer.materials)
+            {
+                material.shader = unlitShader;
+            }
+        }
     }
 
     private void UpdateGroundAttribute()

@@ -786,7 +786,7 @@ public partial class Player : Character
 
 		if( bForceBurst )
 		{
-			targetBullet.Burst();
+			targetBullet.Burst(null);
 		}
 	}
 

@@ -523,12 +523,12 @@ public partial class Player : Character
 			// zero.
 			switch (ps.ValueType)
 			{
-				case (int)PassiveSkill.ConditionValueType.VALUE:
+				case (int)Refer.ValueType.Value:
 					atkUpValue = ps.StatusAilmentUpAttack;
 					defUpValue = ps.StatusAilmentUpDef;
 					hitUpValue = ps.StatusAilmentUpHit;
 					break;
-				case (int)PassiveSkill.ConditionValueType.RATE:
+				case (int)Refer.ValueType.Rate:
 					atkUpRate = ps.StatusAilmentUpAttack / 100f;
 					defUpRate = ps.StatusAilmentUpDef / 100f;
 					hitUpRate = ps.StatusAilmentUpHit / 100f;
@@ -563,12 +563,12 @@ public partial class Player : Character
             targetStatus = (Refer.Status)ps.StatusAilmentDownTarget;
 			switch (ps.ValueType)
 			{
-				case (int)PassiveSkill.ConditionValueType.VALUE:
+				case (int)Refer.ValueType.Value:
 					atkDownValue = ps.StatusAilmentDownAttack;
 					defDownValue = ps.StatusAilmentDownDef;
 					hitDownValue = ps.StatusAilmentDownHit;
 					break;
-				case (int)PassiveSkill.ConditionValueType.RATE:
+				case (int)Refer.ValueType.Rate:
 					// Same percentage-to-fraction conversion as the Up variant, e.g. 10 becomes
 					// 0.1.
 					atkDownRate = ps.StatusAilmentDownAttack / 100f;

@@ -18,6 +18,9 @@ public partial class Player : Character
     // モーションの種類(パペット時のエフェクト切り替えに使用).
     public int motionType = 0;
 
+    // 自分を追うカメラ.
+    public FieldCamera MainCamera;
+
     // スタイル機能でのモーション切り替えに使用.
     public CardModel.Param.JobStyleScene jobStyleScene;
 

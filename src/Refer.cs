@@ -501,9 +501,10 @@ namespace Refer
 		Love,
 	}
 
+	// The guild skill's type: 0 is none, 1 a status up, 2 a quest bonus (as the tree item's gem table).
 	public enum GuildTreeType
 	{
-		StatusUp = 0,
+		StatusUp = 1,
 		QuestBonus,
 	}
 

@@ -139,10 +139,10 @@ public class ShadowCloneFunnel : MonoBehaviour
 	/// <param name="skillType">Skill type.</param>
 	public bool IsAttackSkillType(CharacterStateAction.SKILL_TYPE skillType)
 	{
-		// Only SKILL triggers a funnel attack.
+		// Only a character action skill triggers a funnel attack.
 		switch (skillType)
 		{
-		case CharacterStateAction.SKILL_TYPE.SKILL:
+		case CharacterStateAction.SKILL_TYPE.CHARA_ACTION_SKIL:
 			return true;
 		}
 		return false;

@@ -119,7 +119,7 @@ public class ShadowCloneRoundBullet : ShadowCloneRound
 		this.hitColliderList.RemoveAll(delegate(Collider c)
 		{
 			StageObject component = c.GetComponent<StageObject>();
-			return component == null || !component.active || component.IsDead();
+			return component == null || !component.gameObject.activeSelf || component.IsDead();
 		});
 		// Bursts at most once per interval while anything stays in contact.
 		if (this.hitIntervalCount <= 0f && this.hitColliderList.Count > 0)

@@ -251,6 +251,15 @@ public class SoundManager : Singleton<SoundManager>
 		}
 	}
 
+	/// <summary>
+	/// BGM再生 by the BGM's name (the lobby's BGM comes as a name).
+	/// </summary>
+	public void Play(string bgmName, bool loop = true)
+	{
+		BGM bgm;
+		Play(Enum.TryParse(bgmName, out bgm) ? bgm : BGM.None, loop);
+	}
+
 	public void Play(JINGLE jingle, bool loop = false)
 	{
 	}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
@@ -62,6 +63,13 @@ public class StageManager : Singleton<StageManager>
 	private int nextObjectId = 1;
 	private float keptTime = 0f;
 	private float stageStartTime = 0f;
+	private Dictionary<int, StageEvent> eventsById = new Dictionary<int, StageEvent>();
+	private HashSet<int> triggeredEventIds = new HashSet<int>();
+
+	/// <summary>
+	/// 今のステージの地面. Made by CreateAsyncStageRequest.
+	/// </summary>
+	public FieldModel FieldModel { get; private set; }
 
 	public StageManagerStateContext StateContext
 	{
@@ -257,6 +265,248 @@ public class StageManager : Singleton<StageManager>
 
 	#endregion Objects
 
+	#region Stage
+
+	/// <summary>
+	/// ステージデータの読み込み待ち. InGameManager loads the stages' data; onComplete runs once it
+	/// has finished and lets the StageManager update.
+	/// </summary>
+	public void LoadAsyncStageDataRequest(System.Action onComplete)
+	{
+		StartCoroutine(WaitStageData(onComplete));
+	}
+
+	private IEnumerator WaitStageData(System.Action onComplete)
+	{
+		while (!IsUpdate)
+		{
+			yield return null;
+		}
+		onComplete();
+	}
+
+	/// <summary>
+	/// ステージの生成. The objects of the previous stage go; the stage's ground and the objects
+	/// placed on its map come, then onComplete runs.
+	/// </summary>
+	public void CreateAsyncStageRequest(InGameManager.Stage stage, System.Action onComplete)
+	{
+		StartCoroutine(CreateAsyncStage(stage, onComplete));
+	}
+
+	private IEnumerator CreateAsyncStage(InGameManager.Stage stage, System.Action onComplete)
+	{
+		Cleanup(false);
+		eventsById.Clear();
+		triggeredEventIds.Clear();
+		if (FieldModel != null)
+		{
+			Destroy(FieldModel.gameObject);
+		}
+		GameObject field = new GameObject("Field");
+		field.transform.parent = (fieldRoot != null) ? fieldRoot.transform : transform;
+		FieldModel = field.AddComponent<FieldModel>();
+		if (stage.map != null && stage.map.MapChipID != 0)
+		{
+			FieldModel.Setup(Singleton<ResourceManager>.I.Load(AssetModel.FieldTable.GetAssetPath(stage.map.MapChipID)) as TextAsset);
+		}
+		yield return null;
+
+		List<InGameManager.PlacementObject> placements = new List<InGameManager.PlacementObject>(stage.placementObjects);
+		placements.AddRange(stage.switchs.ConvertAll(o => (InGameManager.PlacementObject)o));
+		placements.AddRange(stage.puzzleswitchs.ConvertAll(o => (InGameManager.PlacementObject)o));
+		placements.AddRange(stage.flowerSpRecoveries.ConvertAll(o => (InGameManager.PlacementObject)o));
+		placements.AddRange(stage.monitoringCameraObjects.ConvertAll(o => (InGameManager.PlacementObject)o));
+		placements.AddRange(stage.quickSands.ConvertAll(o => (InGameManager.PlacementObject)o));
+		placements.AddRange(stage.moveObjects.ConvertAll(o => (InGameManager.PlacementObject)o));
+		placements.AddRange(stage.recoverCapsules.ConvertAll(o => (InGameManager.PlacementObject)o));
+		foreach (InGameManager.PlacementObject data in placements)
+		{
+			PlacementObject.SaveData map = data.mapData;
+			PlacementObject obj = PopPlacementObject(map.typeId, map.position, map.rotation, map.scale, map.eventId);
+			if (obj != null)
+			{
+				obj.SetupQuestData(data);
+			}
+		}
+		foreach (InGameManager.Door door in stage.doors)
+		{
+			PopPlacementObject(door.mapData.typeId, door.mapData.position, door.mapData.rotation, door.mapData.scale, door.mapData.eventId);
+		}
+		if (stage.map != null)
+		{
+			foreach (StageEvent.SaveData data in stage.map.Events)
+			{
+				CreateStageEvent<StageEvent>(data);
+			}
+			foreach (EnemySpawnPoint.SaveData data in stage.map.EnemySpawnPoints)
+			{
+				EnemySpawnPoint point = CreateStageEvent<EnemySpawnPoint>(data);
+				point.SpawnId = data.spawnId;
+				point.Radius = data.radius;
+			}
+			foreach (TreasureBoxSpawnPoint.SaveData data in stage.map.TreasureBoxSpawnPoints)
+			{
+				CreateStageEvent<TreasureBoxSpawnPoint>(data).treasureId = data.treasureId;
+			}
+		}
+		yield return null;
+		onComplete();
+	}
+
+	private T CreateStageEvent<T>(StageEvent.SaveData data) where T : StageEvent
+	{
+		GameObject obj = new GameObject(data.name);
+		obj.transform.parent = (fieldRoot != null) ? fieldRoot.transform : transform;
+		obj.transform.position = data.position;
+		obj.transform.rotation = data.rotation;
+		obj.transform.localScale = data.scale;
+		T stageEvent = obj.AddComponent<T>();
+		stageEvent.EventID = data.eventID;
+		return stageEvent;
+	}
+
+	/// <summary>
+	/// ステージ切り替え. Play moves to stage stageId and starts at event eventId, facing
+	/// direction; the change goes to the other co-op clients with the state.
+	/// </summary>
+	public void ChangeStage(int stageId, int eventId, Vector3 direction)
+	{
+		StageManagerStateStageChange state = new StageManagerStateStageChange(this);
+		state.StageId = stageId;
+		state.EventId = eventId;
+		state.Direction = direction;
+		state.MaxStageObjectsId = nextObjectId - 1;
+		state.QuestGameRestTime = Singleton<InGameManager>.I.QuestGameRestTime;
+		stateContext.SetState(state, true);
+	}
+
+	/// <summary>
+	/// ステージ敵の事前生成. The current stage's enemies and the summons are made ahead, so that
+	/// they appear without a load.
+	/// </summary>
+	public void PreCreateAllMonsters()
+	{
+		InGameManager.Stage stage = CurrentStage;
+		if (stage != null)
+		{
+			foreach (InGameManager.Enemy enemy in stage.enemies)
+			{
+				if (!enemy.IsAlive)
+				{
+					continue;
+				}
+				if (enemy.param.IsHuman)
+				{
+					Singleton<CharacterManager>.I.PreCreateHumanMonster(enemy);
+				}
+				else
+				{
+					Singleton<CharacterManager>.I.PreCreateMonster(enemy);
+				}
+			}
+		}
+		Singleton<CharacterManager>.I.PreCreateAllSummonsMonster();
+	}
+
+	#endregion Stage
+
+	#region Events
+
+	/// <summary>
+	/// イベントの登録. The first event of an id is the one GetStageEvent answers.
+	/// </summary>
+	public void OnStartEvent(StageEvent stageEvent)
+	{
+		if (!eventsById.ContainsKey(stageEvent.EventID))
+		{
+			eventsById.Add(stageEvent.EventID, stageEvent);
+		}
+	}
+
+	public StageEvent GetStageEvent(int eventId)
+	{
+		StageEvent stageEvent;
+		eventsById.TryGetValue(eventId, out stageEvent);
+		return stageEvent;
+	}
+
+	/// <summary>
+	/// 触れられたイベント. The enemies of the spawn points with this event id may appear.
+	/// </summary>
+	public void OnTouchEvent(StageEvent stageEvent)
+	{
+		triggeredEventIds.Add(stageEvent.EventID);
+	}
+
+	/// <summary>
+	/// 攻撃されたイベント. Works as a touch.
+	/// </summary>
+	public void OnAttackEvent(StageEvent stageEvent)
+	{
+		triggeredEventIds.Add(stageEvent.EventID);
+	}
+
+	/// <summary>
+	/// イベントの呼び出し. The enemies of the current stage that appear by themselves (no appear
+	/// condition) and the closed treasure boxes that are not out yet appear at their spawn points,
+	/// those of a spawn point with an event once that event was touched. Runs while the
+	/// StageManager updates, or with isForce.
+	/// </summary>
+	public void UpdateEventTrigger(bool isForce = false)
+	{
+		InGameManager.Stage stage = CurrentStage;
+		if (stage == null || (!isForce && !IsUpdate))
+		{
+			return;
+		}
+		Dictionary<int, List<InGameManager.Enemy>> spawns = new Dictionary<int, List<InGameManager.Enemy>>();
+		foreach (InGameManager.Enemy enemy in stage.enemies)
+		{
+			if (enemy.isPopComplete || !enemy.IsAlive || enemy.data.appear != (int)Refer.AppearCondition.None)
+			{
+				continue;
+			}
+			EnemySpawnPoint point = GetEnemySpawnPoint(enemy.spawnPointId);
+			if (point == null || (point.EventID != -1 && !triggeredEventIds.Contains(point.EventID)))
+			{
+				continue;
+			}
+			if (!spawns.ContainsKey(enemy.spawnPointId))
+			{
+				spawns.Add(enemy.spawnPointId, new List<InGameManager.Enemy>());
+			}
+			spawns[enemy.spawnPointId].Add(enemy);
+		}
+		foreach (KeyValuePair<int, List<InGameManager.Enemy>> pair in spawns)
+		{
+			foreach (InGameManager.Enemy enemy in pair.Value)
+			{
+				enemy.isPopComplete = true;
+			}
+			SpawnEnemies(pair);
+		}
+		foreach (InGameManager.TreasureBox box in stage.treasureBoxs)
+		{
+			if (box.isPopComplete || box.isOpened)
+			{
+				continue;
+			}
+			foreach (StageObject obj in stageObjects)
+			{
+				TreasureBoxSpawnPoint point = obj as TreasureBoxSpawnPoint;
+				if (point != null && point.treasureId == box.data.spawnId && (point.EventID == -1 || triggeredEventIds.Contains(point.EventID)))
+				{
+					box.isPopComplete = true;
+					point.PopTreasureBox(box);
+					break;
+				}
+			}
+		}
+	}
+
+	#endregion Events
+
 	#region Enemies
 
 	/// <summary>
@@ -280,6 +530,41 @@ public class StageManager : Singleton<StageManager>
 			}
 		}
 		return ids.ToArray();
+	}
+
+	/// <summary>
+	/// 召喚. The summoned monster appears on the summoner's side; answers its object id, -1 when
+	/// none could be made.
+	/// </summary>
+	public int SpawnSummonsMonster(CharacterStatusSummonsMonster.Param param)
+	{
+		InGameManager.Enemy enemy = Singleton<CharacterManager>.I.CreateSummonsMonsterEnemyData(param);
+		Monster monster = Singleton<CharacterManager>.I.PopSummonsMonster(enemy);
+		return GetStageObjectId(monster);
+	}
+
+	/// <summary>
+	/// 復活. The player of slot playerId comes back with full HP and no bad status; with
+	/// isSendPacket the other co-op clients get the continue and its tokens.
+	/// </summary>
+	public Player RevivePlayer(int playerId, bool isSendPacket, List<QuestGenerateModel.UserContinueToken> tokens)
+	{
+		Player player = Singleton<InGameManager>.I.players[playerId];
+		if (player == null)
+		{
+			return null;
+		}
+		player.RecoverAllAbnormalStatus();
+		player.Hp = player.MaxHp;
+		player.Idle();
+		if (isSendPacket && Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop)
+		{
+			Coop_Model_Continue packet = new Coop_Model_Continue();
+			packet.playerId = playerId;
+			packet.userContinueTokens = tokens;
+			Singleton<CoopManager>.I.SendInGameEventPacketBroadcast(packet, packet.GetType());
+		}
+		return player;
 	}
 
 	#endregion Enemies

@@ -249,7 +249,7 @@ public class StageManagerStateStageClear : StageManagerStateBase
 				// plays during the appeal.
 				if (Singleton<CoopManager>.IsValid() && !string.IsNullOrEmpty(Singleton<CoopManager>.I.bgmNameClear))
 				{
-					Singleton<SoundManager>.I.Play(Singleton<CoopManager>.I.bgmNameClear, true, (System.Action)null, false);
+					Singleton<SoundManager>.I.Play((SoundManager.BGM)System.Enum.Parse(typeof(SoundManager.BGM), Singleton<CoopManager>.I.bgmNameClear), true, (System.Action)null, false);
 				}
 				else
 				{

@@ -395,7 +395,7 @@ public class StageManagerStateStageIn : StageManagerStateBase
                             if (Singleton<InGameManager>.I.IsCrusade) {
                                 Singleton<InGameManager>.I.SetupLogo( InGameManager.LogoType.BossApper );
                             } else {
-                                InGameManager.LogoType logoType = (Singleton<GlobalDataManager>.I.m_CurrentLocation.IsEpic()) ? InGameManager.LogoType.EpicBossApper : InGameManager.LogoType.BossApper;
+                                InGameManager.LogoType logoType = (Singleton<GlobalDataManager>.I.m_CurrentLocation.IsEpic()) ? InGameManager.LogoType.EpicMonsterAppear : InGameManager.LogoType.BossApper;
                                 Singleton<InGameManager>.I.SetupLogo(logoType);
                             }
 

@@ -21,10 +21,17 @@ public class TalkReadModel : BaseModel {
 		public QuestCompleteModel.SubMissionReward.ClearIds.Info reward = new QuestCompleteModel.SubMissionReward.ClearIds.Info();
 	}
 
+	// Whether the talk read is the one before or after the quest's battle.
+	public enum BaType
+	{
+		BEFOREBATTLE = 0,
+		AFTERBATTLE = 1,
+	}
+
 	public class RequestSendForm {
 		public int qid;
 
-		public int baType;
+		public BaType baType;
 
 		public int hard;
 

@@ -176,7 +176,7 @@ public class Monster_2025 : BossMonster
 
                 // 停止中時の制御
                 SetHitMode(true);
-                SetTargetable(true);
+                IsTargetable = true;
                 SetShowRender(true);
                 Idle(false);
             }
@@ -273,7 +273,7 @@ public class Monster_2025 : BossMonster
 
         // 停止中時の制御
         SetHitMode(true);
-        SetTargetable(true);
+        IsTargetable = true;
 
         if (null != fireBreathArea) {
             EraseAngleArea(fireBreathArea, 0.0f);
@@ -378,17 +378,17 @@ public class Monster_2025 : BossMonster
     /// and end.
     /// </summary>
     public override void PlayMotionDownStart() {
-        currentAnimationName = GetMotionName((int)MOTION_DATA_INDEX_Monster.DOWN) + "_s";
+        currentAnimationName = GetMotionName((int)MotionIndex.Down) + "_s";
         Motion.CrossFade(animation, currentAnimationName);
     }
 
     public override void PlayMotionDown() {
-        currentAnimationName = GetMotionName((int)MOTION_DATA_INDEX_Monster.DOWN) + "_l";
+        currentAnimationName = GetMotionName((int)MotionIndex.Down) + "_l";
         Motion.CrossFade(animation, currentAnimationName);
     }
 
     public override void PlayMotionDownEnd() {
-        currentAnimationName = GetMotionName((int)MOTION_DATA_INDEX_Monster.DOWN) + "_e";
+        currentAnimationName = GetMotionName((int)MotionIndex.Down) + "_e";
         Motion.CrossFade(animation, currentAnimationName);
     }
 

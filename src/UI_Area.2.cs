@@ -175,10 +175,10 @@ public partial class UI_Area : UIController {
 						if ( Singleton<GlobalDataManager>.I.m_CurrentArea.questList.IsEnableCoop ) {
 							QuestModel.Param sendQuest = null;
 							Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests.ForEach( ite => {
-								// Quests with status None, not shown for coop, or epic are
+								// Locked quests, quests not shown for coop, or epic are
 								// skipped. Among the rest, a lower QuestStatus takes over,
 								// otherwise a higher questId does.
-								if ( ite.QuestStatus == QuestStatus.None ) return;
+								if ( ite.QuestStatus == QuestModel.Param.Status.Lock ) return;
 								if ( ite.IsShowCoop == false ) return;
 								if ( ite.IsEpic == true ) return;
 
@@ -561,7 +561,7 @@ public partial class UI_Area : UIController {
 						StartCoroutine( LoadAsyncCrusadeTopData( () => {
 							foreach ( CrusadeBosssInfo monsterInfo in Singleton<GlobalDataManager>.I.m_CrusadeStatus.bossMonster.infos ) {
 								// 表示
-								StartCoroutine( PlayMonsterAnimation( monsterInfo ) );
+								StartCoroutine( CreateCrusadeBoss( monsterInfo ) );
 							}
 						}));
 					});

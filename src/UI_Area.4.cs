@@ -801,7 +801,7 @@ public partial class UI_Area : UIController{
 				this.PlayBackground();
 				foreach (CrusadeBosssInfo current in Singleton<GlobalDataManager>.I.m_CrusadeStatus.bossMonster.infos)
 				{
-					base.StartCoroutine(this.PlayMonsterAnimation(current));
+					base.StartCoroutine(this.CreateCrusadeBoss(current));
 				}
 			}));
 		};

@@ -373,6 +373,149 @@ public partial class UI_Area : UIController
 		StartCoroutine (Open_Impl (onComplete));
 	}
 
+	/// <summary>
+	/// Loads the world, the area and its quest list, the map's assets and the day's bonus, builds
+	/// the locations and reports the opening; then shows the event list in event mode and the map
+	/// otherwise. An area change asked for by the event list (m_ChangeAreaId) is taken here.
+	/// </summary>
+	IEnumerator Open_Impl(Action<bool> onComplete)
+	{
+		if (Singleton<GlobalDataManager>.I.m_ChangeAreaId > 0)
+		{
+			Singleton<GlobalDataManager>.I.m_CommonSaveData.lastAreaId = Singleton<GlobalDataManager>.I.m_ChangeAreaId;
+			Singleton<GlobalDataManager>.I.m_ChangeAreaId = 0;
+		}
+
+		bool isLoaded = false;
+		RequestWorldList(() => RequestAreaList(() => isLoaded = true));
+		while (!isLoaded)
+		{
+			yield return null;
+		}
+
+		yield return StartCoroutine(RequestQuestList());
+
+		// 拠点アイコン、エピックボス、拠点ガシャのアセット
+		AreaModel.Param area = Singleton<GlobalDataManager>.I.m_CurrentArea;
+		List<string> paths = new List<string>();
+		foreach (LocationModel.Param location in area.questList.locations)
+		{
+			if (!string.IsNullOrEmpty(location.iconName))
+			{
+				paths.Add(AreaModel.GetImageIconPath(area.areaId, location.iconName));
+			}
+			if (location.IsEpic())
+			{
+				paths.Add(AssetModel.Monster.GetAssetPath(location.epic.monsterId));
+				paths.Add(AssetModel.Monster.GetMotionAssetPath(location.epic.monsterId, location.epic.motionName));
+				paths.Add(AssetModel.EpicMonster.GetMapEffectAssetPath(location.epic.epicId));
+				paths.Add(AssetModel.EpicMonster.GetWeaponAssetPath(location.epic.weapon.weaponId));
+			}
+		}
+		foreach (LocationGachaModel.Param gacha in area.questList.mapGachas)
+		{
+			paths.Add(gacha.getPrefabString());
+			paths.Add(gacha.getEffectPrefabString());
+		}
+		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(paths, this, (AssetsModel assets) => m_Resources = assets));
+
+		// ログインボーナス
+		yield return StartCoroutine(RequestDailyBonus((DailyBonusModel.Param bonus) => m_DailyBonus = bonus));
+		if (m_DailyBonus != null && m_DailyBonus.loginBonus != null)
+		{
+			yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync("UI/Prefabs/UI_DailyBonus.prefab", this, CreateDailyBonusUI));
+		}
+
+		AreaLocationEventUpdate();
+		SetupMapInAnimationFirst();
+		onComplete(true);
+
+		if (Singleton<GlobalDataManager>.I.m_CommonSaveData.isEventMode)
+		{
+			RequestEventQuestList();
+		}
+		else
+		{
+			ChangePlace(Place.Map);
+		}
+	}
+
+	/// <summary>
+	/// The current area's quest list at the last difficulty (0 until the area is cleared). Yes
+	/// retries, No leaves for the Fatal scene.
+	/// </summary>
+	IEnumerator RequestQuestList()
+	{
+		QuestListSendParam sendParam = new QuestListSendParam();
+		sendParam.wid = Singleton<GlobalDataManager>.I.m_CurrentWorld.worldId;
+		sendParam.aid = Singleton<GlobalDataManager>.I.m_CurrentArea.areaId;
+		sendParam.hard = Singleton<GlobalDataManager>.I.m_CurrentArea.AreaStatus == AreaModel.Param.Status.Cleared ? Singleton<GlobalDataManager>.I.m_CommonSaveData.lastQuestDifficultyValue : 0;
+
+		while (true)
+		{
+			QuestListModel ret = null;
+			yield return StartCoroutine(Singleton<NetworkManager>.I.RequestCoroutine<QuestListSendParam, QuestListModel>(QuestListModel.URL, sendParam, (QuestListModel r) => { ret = r; }));
+			if (ret.Error == App.Network.Error.SUCCESS)
+			{
+				Singleton<GlobalDataManager>.I.m_CurrentArea.questList = ret.result;
+				m_LocationInfo.m_Quests = ret.result.quests;
+				m_FriendInfo.m_HelperInfos = ret.result.friends;
+				m_NewsId = ret.result.newsId;
+				yield break;
+			}
+
+			Dialog.Result? sel = null;
+			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, r => sel = r);
+			while (sel == null)
+			{
+				yield return null;
+			}
+			if (sel != Dialog.Result.Yes)
+			{
+				SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
+				yield break;
+			}
+		}
+	}
+
+	/// <summary>
+	/// One row a quest of the current location, stepping down 165 from the top of the list. A
+	/// row's code is the location number and the row number, such as "3-2".
+	/// </summary>
+	void UpdateQuestList()
+	{
+		foreach (UI_QuestListItem item in m_LocationInfo.m_QuestListItems)
+		{
+			Destroy(item.gameObject);
+		}
+		m_LocationInfo.m_QuestListItems.Clear();
+
+		int locationId = Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId;
+		List<QuestModel.Param> quests = m_LocationInfo.m_Quests.FindAll(q => q.locationId == locationId);
+		for (int i = 0; i < quests.Count; i++)
+		{
+			GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_QuestListItem")) as GameObject;
+			obj.transform.parent = m_LocationInfo.m_QuestList.transform;
+			obj.transform.localScale = Vector3.one;
+			obj.transform.localPosition = Vector3.down * 165.0f * i;
+			UI_QuestListItem item = obj.GetComponent<UI_QuestListItem>();
+			item.Open(quests[i], string.Format("{0}-{1}", m_CurrentLocationNo + 1, i + 1), OnSelectQuest, OnSkipQuestComplete);
+			item.SetLockedQuest(quests[i].QuestStatus == QuestModel.Param.Status.Lock);
+			m_LocationInfo.m_QuestListItems.Add(item);
+		}
+		Util.ClearPanelScroll(m_LocationInfo.m_QuestList, Vector3.zero);
+	}
+
+	/// <summary>
+	/// The picked quest becomes the current one and the helper list follows.
+	/// </summary>
+	void OnSelectQuest(UI_QuestListItem item)
+	{
+		Singleton<GlobalDataManager>.I.m_CurrentQuest = item.m_Quest;
+		m_CurrentQuestCode = item.m_QuestCode;
+		ChangePlace(Place.Friend);
+	}
+
 	bool IsLocationCompleted(int locationId)
 	{
 		// A locationId with no quests gives an empty list, and the method then returns true.

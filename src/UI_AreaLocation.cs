@@ -7,6 +7,18 @@ using System.Collections.Generic;
 /// </summary>
 public class UI_AreaLocation : MonoBehaviour
 {
+	/// <summary>
+	/// The state of a location's quests, in the order of QuestModel.Param.Status (the area casts one to the other).
+	/// </summary>
+	public enum Status
+	{
+		None,		// Lock
+		Stock,		// New
+		New,		// Normal
+		Counted,	// ClearedHalfway
+		Cleared,	// ClearedComplete
+	}
+
 	[SerializeField]
 	private UISprite	m_UISprite;
 	[SerializeField]

@@ -59,7 +59,7 @@ public class UI_AreaRewardChara : MonoBehaviour
 
 		List<CardModel.Param>	cards = new List<CardModel.Param>();
 		cards.Add(unit.Card);
-		yield return StartCoroutine(Singleton<CharacterManager>.I.LoadJoinCardModels(cards));
+		yield return StartCoroutine(Singleton<CharacterManager>.I.LoadJoinCardModels(cards, null));
 
 		logoObject = GameObject.Instantiate(Resources.Load("Logo/Prefabs/logo_chara_reward")) as GameObject;
 		logoObject.transform.parent =  Singleton<OutGameManager>.I.transform;

@@ -98,6 +98,49 @@ public partial class UI_CardTradeResult: MonoBehaviour {
 
 
 	/// <summary>
+	/// Fetches the traded card's details, fills the first panel with them and stands the
+	/// character on it. Input stays blocked until the details arrive.
+	/// </summary>
+	private IEnumerator OpenImp(UnitModel.Param param, System.Action<bool> onComplete) {
+		completeCallback = onComplete;
+		Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
+		yield return StartCoroutine(RequestDeckCardDetailCoroutine(param));
+
+		CardModel.Param card = param.Card;
+		CharaInfo info = charaPanelList[0];
+		foreach(var r in info.rarity.Select((v, i) => new {v, i})) {
+			r.v.spriteName = card.GetRaritySpriteName();
+			r.v.gameObject.SetActive(r.i < card.rar);
+		}
+		info.weaponSprite.spriteName = card.GetWeaponIconSpriteName();
+		info.nickName.text = card.nickName;
+		info.name.text = card.name;
+		info.hp.text = param.HP.ToString();
+		info.sp.text = param.SkilledSP.ToString();
+		info.hit.text = param.Hit.ToString();
+		info.atk.text = param.Atk.ToString();
+		info.def.text = param.Def.ToString();
+		info.agi.text = param.Agi.ToString();
+		info.leaderSkill.text = card.lsName;
+		info.attackSkill.text = card.asName1;
+		info.SetRainbow((int)card.exceedCnt);
+
+		List<CardModel.Param> cards = new List<CardModel.Param>();
+		cards.Add(card);
+		yield return StartCoroutine(Singleton<CharacterManager>.I.LoadJoinCardModels(cards, null));
+
+		Player chara = Singleton<CharacterManager>.I.PopJoinCharacter(param, Vector3.zero, Quaternion.identity, info.obj.layer);
+		chara.StateContext.SetState(null);
+		chara.transform.parent = info.obj.transform;
+		chara.transform.localPosition = Vector3.zero;
+		// The scale follows the weapon type (Sword first, RiderLance last).
+		chara.transform.localScale = Vector3.one * CharaScaleTable[(int)card.WeaponType - 1];
+		chara.transform.localRotation = Quaternion.Euler(0, 180, 0);
+		charaList.Add(chara);
+		characterPanel.gameObject.SetActive(true);
+	}
+
+	/// <summary>
 	/// Spin rate is 45 degrees per unit of DeltaTime3D, so two units give 90 degrees. The angle
 	/// keeps growing even while obj is null.
 	/// </summary>

@@ -129,7 +129,7 @@ public class UI_CrusadeReward : MonoBehaviour
 				if (ret.Error != App.Network.Error.None)
 				{
 					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo,
-						error: ret.Error,
+						errorCode: ret.Error,
 						onComplete: (sel) =>
 						{
 							if (sel == Dialog.Result.Yes)

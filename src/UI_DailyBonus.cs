@@ -5,6 +5,7 @@
  */
 using UnityEngine;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 public partial class UI_DailyBonus : MonoBehaviour
@@ -31,6 +32,54 @@ public partial class UI_DailyBonus : MonoBehaviour
 	public void Open(DailyBonusModel.Param info, Action onComplete)
 	{
 		StartCoroutine(OpenImp(info, onComplete));
+	}
+
+	/// <summary>
+	/// Puts the model of each bonus item on its root (one root a bonus, in order; runes and the
+	/// other kinds have no model of their own), plays the camera and the bonus animation, then
+	/// waits for a tap before closing.
+	/// </summary>
+	IEnumerator OpenImp(DailyBonusModel.Param info, Action onComplete)
+	{
+		objectRoot.SetActive(true);
+		List<DailyBonusModel.LoginBonusInfo> bonusList = info.loginBonus.bonusList;
+		for (int i = 0; i < bonusList.Count && i < dailyObjectRoots.Count; i++)
+		{
+			if (bonusList[i].type != (int)LoginStampModel.LoginStampInfo.TypeIndex.Item || IsItemRune(bonusList[i]))
+			{
+				continue;
+			}
+			GameObject asset = Singleton<ResourceManager>.I.Load(ItemModel.GetModelPath(bonusList[i].iId)) as GameObject;
+			if (asset == null)
+			{
+				continue;
+			}
+			GameObject item = Instantiate(asset) as GameObject;
+			item.transform.parent = dailyObjectRoots[i].transform;
+			item.transform.localPosition = Vector3.zero;
+			item.transform.localRotation = Quaternion.identity;
+			item.transform.localScale = Vector3.one;
+			GameObjectHelper.SetLayerRecursively(item, dailyObjectRoots[i].layer);
+			dailyObjects.Add(item);
+		}
+
+		cameraAnimation.Play();
+		dailyAnimation.Play();
+		while (dailyAnimation.isPlaying)
+		{
+			yield return null;
+		}
+
+		while (!Input.GetMouseButtonDown(0))
+		{
+			yield return null;
+		}
+
+		Close();
+		if (onComplete != null)
+		{
+			onComplete();
+		}
 	}
 
 	void Update()

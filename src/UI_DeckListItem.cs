@@ -62,9 +62,9 @@ public class UI_DeckListItem : MonoBehaviour
 
                 bool isRestricted = false;
                 var quest = Singleton<GlobalDataManager>.I.m_CurrentQuest;
-                // Only a quest whose restriction main type is above NON can mark units; otherwise
+                // Only a quest whose restriction main type is above NONE can mark units; otherwise
                 // every unit shows as unrestricted.
-                if (quest.restrict != null && quest.restrict.MainType > QuestModel.ParamRestrict.MAIN_TYPE.NON)
+                if (quest.restrict != null && quest.restrict.MainType > QuestRestrict.RestrictMainType.NONE)
                 {
                     if (quest.restrict.IsUnitRestricted(set.v, deck))
                     {

@@ -341,6 +341,81 @@ public partial class UI_ExploreMenu : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Builds the request list from the explores and the deck list from the user expeditions,
+    /// both from the last load. Decks sit 720 apart, as the area's deck list does.
+    /// </summary>
+    void SetUpExploreInfo()
+    {
+        foreach (var item in m_ExploreListItems)
+        {
+            Destroy(item.gameObject);
+        }
+        m_ExploreListItems.Clear();
+        foreach (var explore in m_ExploreModelParams)
+        {
+            GameObject obj = Instantiate(Resources.Load("UI/Prefabs/Explore/UI_ExploreListItem")) as GameObject;
+            obj.transform.parent = m_PanelExploreList.transform;
+            obj.transform.localScale = Vector3.one;
+            var item = obj.GetComponent<UI_ExploreListItem>();
+            item.Open(explore, m_UserExplores.Find(v => v.exploreId == explore.id), OnSelectExplore);
+            item.ShowDescription(m_IsShowDescription);
+            m_ExploreListItems.Add(item);
+        }
+        m_LabelNotFound.SetActive(m_ExploreListItems.Count == 0);
+        SortExploreList();
+
+        foreach (var deckItem in m_UI_ExploreDeckListItems)
+        {
+            Destroy(deckItem.gameObject);
+        }
+        m_UI_ExploreDeckListItems.Clear();
+        foreach (var userExplore in m_UserExplores.Select((v, i) => new { v, i }))
+        {
+            GameObject obj = Instantiate(Resources.Load("UI/Prefabs/Explore/UI_ExploreDeckListItem")) as GameObject;
+            obj.transform.parent = m_DeckSelectParentObj.transform;
+            obj.transform.localScale = Vector3.one;
+            obj.transform.localPosition = Vector3.right * 720 * userExplore.i;
+            var deckItem = obj.GetComponent<UI_ExploreDeckListItem>();
+            deckItem.Open(userExplore.v, UI_ExploreDeckListItem.ShowMode.List);
+            m_UI_ExploreDeckListItems.Add(deckItem);
+        }
+        // The saved deck number falls back to the first deck when no deck has it.
+        if (GetCurrentDeckItem() == null && m_UserExplores.Count > 0)
+        {
+            GlobalDataManager.I.m_CommonSaveData.exploreDeckNo = m_UserExplores[0].deckNo;
+        }
+    }
+
+    /// <summary>
+    /// A finished expedition is collected (Complete) or its kept map opened (MapKeep); any other
+    /// request opens the deck view for it, on its own deck when it is under way.
+    /// </summary>
+    void OnSelectExplore(ExploreModel.Param explore, UserExploreModel.Param userExplore)
+    {
+        currentExplore = explore;
+        if (userExplore != null)
+        {
+            GlobalDataManager.I.m_CommonSaveData.exploreDeckNo = userExplore.deckNo;
+            if (userExplore.CurrentStatus == UserExploreModel.Param.Status.Complete)
+            {
+                RequestExploreComplete(userExplore.deckNo, false, true);
+                return;
+            }
+            if (userExplore.CurrentStatus == UserExploreModel.Param.Status.MapKeep)
+            {
+                OpenMapGet(userExplore);
+                return;
+            }
+        }
+        SetCurrentExploreInfo();
+        m_ExploreListRootObj.SetActive(false);
+        m_DeckRootObj.SetActive(true);
+        SetDeckListPosition();
+        UpdateDeckListItem();
+        UpdateButtonStateBottom();
+    }
+
     void SetCurrentExploreInfo()
     {
         // Repeats the star once per difficulty level, so difficulty 3 gives "★★★" and 0 gives an

@@ -44,6 +44,9 @@ public class UI_FriendListItem : MonoBehaviour
 	private GameObject m_ObjDisableCoop;
 	[SerializeField]
 	private GameObject m_ObjNobody;
+	// 行のボタン
+	[SerializeField]
+	private UIButton m_ButtonRoot;
 
 	/// <summary>
 	/// 表示しているおともだち. Null for the co-op and nobody rows.
@@ -54,11 +57,15 @@ public class UI_FriendListItem : MonoBehaviour
 
 	private UI_UnitListItem m_Icon;
 	private DispType m_DispType;
+	// false: リーダースキル, true: ユニットの合計値
+	private bool m_IsShowUnitParam;
 
 	/// <summary>
 	/// リーダーユニットのアイコン. Null when the row shows no unit.
 	/// </summary>
 	public UI_UnitListItem Icon { get { return m_Icon; } }
+
+	public UIButton ButtonRoot { get { return m_ButtonRoot; } }
 
 	/// <summary>
 	/// 行の作成
@@ -98,7 +105,26 @@ public class UI_FriendListItem : MonoBehaviour
 			obj.transform.localPosition = Vector3.zero;
 			m_Icon = obj.GetComponent<UI_UnitListItem>();
 		}
-		m_Icon.Open(friendInfo.Unit, UI_UnitListItem.ParamShowType.None, false, false, 0);
+		ShowInfo();
+	}
+
+	/// <summary>
+	/// 表示情報の切り替え: the leader skill, or the unit's total value on its icon.
+	/// </summary>
+	public void ChangeInfoType()
+	{
+		m_IsShowUnitParam = !m_IsShowUnitParam;
+		if (m_FriendInfo != null)
+		{
+			ShowInfo();
+		}
+	}
+
+	void ShowInfo()
+	{
+		m_LabelLeaderSkillName.gameObject.SetActive(!m_IsShowUnitParam);
+		m_LabelLeaderSkillDescription.gameObject.SetActive(!m_IsShowUnitParam);
+		m_Icon.Open(m_FriendInfo.Unit, m_IsShowUnitParam ? UI_UnitListItem.ParamShowType.Total : UI_UnitListItem.ParamShowType.None, false, false, 0);
 	}
 
 	/// <summary>

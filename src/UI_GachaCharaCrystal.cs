@@ -236,7 +236,7 @@ public class UI_GachaCharaCrystal : UIController {
         GachaMaster.CardAd card = m_GachaMaster.cardAds[id];
         // Called only from the Start step, after RequestLoadGachaChara for this cId has reported
         // back.
-        player = Singleton<CharacterManager>.I.PopGachaPreviewPlayer( card.cId, (Character.MotionType)card.motionType );
+        player = Singleton<CharacterManager>.I.PopGachaPreviewPlayer( card.cId, card.motionType );
         if ( player != null )
         {
 			// The camera table is indexed by type minus one. A type of 1 reads entry 0, and only a

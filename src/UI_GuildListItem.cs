@@ -72,11 +72,11 @@ public class UI_GuildListItem : MonoBehaviour
 		// The flag is created once per row and reused when the row is opened again.
 		if(m_GuildFlag == null)
 		{
-			GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_GuildFlag")) as GameObject;
-			obj.transform.parent = m_FlagImageObj.transform;
-			obj.transform.localScale = new Vector3(1.2f, 1.2f, 1.2f);
-			obj.transform.localPosition = Vector3.zero;
-			m_GuildFlag = obj.GetComponent<UI_GuildFlag>();
+			GameObject flagObj = Instantiate(Resources.Load("UI/Prefabs/UI_GuildFlag")) as GameObject;
+			flagObj.transform.parent = m_FlagImageObj.transform;
+			flagObj.transform.localScale = new Vector3(1.2f, 1.2f, 1.2f);
+			flagObj.transform.localPosition = Vector3.zero;
+			m_GuildFlag = flagObj.GetComponent<UI_GuildFlag>();
 		}
 
 		// The player's own guild is marked by swapping the background and header sprites.

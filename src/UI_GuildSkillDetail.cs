@@ -302,6 +302,23 @@ public partial class UI_GuildSkillDetail : UIController
     }
 
 	/// <summary>
+	/// The message for the status, with the blue of a done skill or the brown of the others.
+	/// </summary>
+	string GetStatusMessage(out Color labelColor) {
+		labelColor = new Color(112f / 255f, 82f / 255f, 40f / 255f);
+		switch (m_DisplayStatus) {
+		case DisplayStatus.Opened:
+			labelColor = new Color(0f, 150f / 255f, 240f / 255f);
+			return Singleton<MessageManager>.I.GetMessage(Common_msg.SOULBOARD_OPEN_RELEASED_ALREADY);
+		case DisplayStatus.Locked:
+			return Singleton<MessageManager>.I.GetMessage(Common_msg.SOULBOARD_OPEN_NOT_YET);
+		case DisplayStatus.NotOpenPrev:
+			return Singleton<MessageManager>.I.GetMessage(Common_msg.SOULBOARD_OPEN_PREMISE_SKILL);
+		}
+		return string.Empty;
+	}
+
+	/// <summary>
 	/// Maps the item id to its parameter. With no match, the current selection is kept.
 	/// </summary>
 	private void OnSelectItem(UI_GuildSkillDetailRune targetRune, int itemId) {

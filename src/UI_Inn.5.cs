@@ -718,9 +718,9 @@ public partial class UI_Inn : UIController
             // 詳細表示ビューになる場合は入力禁止だけでカメラ制御は行わない
             // それ以外は戻るときの演出を行う
             var blur = owner.m_InnBGCamera.gameObject.GetComponent<BlurEffect>();
-            // Going to Setup or CardTradeExec skips the blur-out, so the player camera stays
+            // Going to None or CardTradeExec skips the blur-out, so the player camera stays
             // disabled. Only CardTradeExec adds a screen fade.
-            if(nextState != State.Setup && nextState != State.CardTradeExec)
+            if(nextState != State.None && nextState != State.CardTradeExec)
             {
                 blur.blurShader = Shader.Find("Hidden/BlurEffectConeTap");
                 blur.blurSpread = 1f;

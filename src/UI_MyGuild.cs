@@ -177,7 +177,7 @@ public class UI_MyGuild : UnityEngine.MonoBehaviour
 					m_GuildShowInfo.Open(
 						UI_GuildShowInfo.ViewMode.Edit,
 						m_GuildObj,
-						m_MyGuildShowInfo.guildInfo,
+						m_MyGuildShowInfo.guildInfo.baseInfo,
 						false,
 						userRole);
 				}

@@ -307,8 +307,8 @@ public class UI_TalkListItem : MonoBehaviour
 	{
 		int num = this.GetWindowSize(this.mMaxLine);
 		
-		// TALK and STRONG reserve the centre ear's height; every other type reserves a fixed 30.
-		int earSize = this.mTalkType == UI_Talk.TalkType.TALK ||
+		// NORMAL and STRONG reserve the centre ear's height; every other type reserves a fixed 30.
+		int earSize = this.mTalkType == UI_Talk.TalkType.NORMAL ||
 							this.mTalkType == UI_Talk.TalkType.STRONG ? this.TalkEarC.height : 30;
 
 		int padding = 5;
@@ -351,12 +351,12 @@ public class UI_TalkListItem : MonoBehaviour
 
 		switch (this.mTalkType)
 		{
-		case UI_Talk.TalkType.TALK:
+		case UI_Talk.TalkType.NORMAL:
 		case UI_Talk.TalkType.STRONG:
 		case UI_Talk.TalkType.WHISPER:
 		{
 			// LR shows both side ears; C shows only the centre one.
-			this.TalkEarL.gameObject.SetActive(this.mTarget == UI_Talk.Target.CL
+			this.TalkEarL.gameObject.SetActive(this.mTarget == UI_Talk.Target.L
 												|| this.mTarget == UI_Talk.Target.LR);
 			
 			this.TalkEarC.gameObject.SetActive(this.mTarget == UI_Talk.Target.C);
@@ -369,11 +369,11 @@ public class UI_TalkListItem : MonoBehaviour
 
 		switch (this.mTalkType)
 		{
-		case UI_Talk.TalkType.TALK:
+		case UI_Talk.TalkType.NORMAL:
 		case UI_Talk.TalkType.STRONG:
 		case UI_Talk.TalkType.WHISPER:
 		{
-		this.SpriteNameBG.spriteName = (this.mTarget == UI_Talk.Target.CL
+		this.SpriteNameBG.spriteName = (this.mTarget == UI_Talk.Target.L
 											|| this.mTarget == UI_Talk.Target.C)
 										? "pl_ribbon_1" : "pl_ribbon_2";
 
@@ -415,11 +415,11 @@ public class UI_TalkListItem : MonoBehaviour
 
 			switch (this.mTalkType)
 			{
-			case UI_Talk.TalkType.TALK:
+			case UI_Talk.TalkType.NORMAL:
 			case UI_Talk.TalkType.STRONG:
 			case UI_Talk.TalkType.WHISPER:
 			{
-				this.TalkEarL.gameObject.SetActive(this.mTarget == UI_Talk.Target.CL
+				this.TalkEarL.gameObject.SetActive(this.mTarget == UI_Talk.Target.L
 													|| this.mTarget == UI_Talk.Target.LR);
 				
 				this.TalkEarC.gameObject.SetActive(this.mTarget == UI_Talk.Target.C);

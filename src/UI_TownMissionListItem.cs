@@ -161,7 +161,7 @@ public class UI_TownMissionListItem : MonoBehaviour
         m_TownMissionIcon.SetTownMission(m_TownMission as IPresentItemInfo);
 		
 		// 特別ミッションの場合【トレジャープレゼント】
-		if( mission.type == (int)TownMissionModel.Type.SpecialRewards)
+		if( mission.type == (int)TownMissionModel.Param.TypeIndex.Sum)
 		{
 			// トレジャープレゼントの中身を取得
 			setPresent();

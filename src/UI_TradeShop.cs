@@ -67,6 +67,37 @@ public partial class UI_TradeShop : MonoBehaviour
 		component.Reposition();
 	}
 
+	/// <summary>
+	/// Shows the remaining time and one row a trade. A row can be pressed when the stock holds
+	/// every item it asks for; the server judges the rest.
+	/// </summary>
+	private void UpdateView()
+	{
+		Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+		this.m_RemainingTimeObj.SetActive(!string.IsNullOrEmpty(this.m_TradeShop.timeInfo));
+		this.m_RemainingTime.text = this.m_TradeShop.timeInfo;
+		this.m_LabelNotFound.gameObject.SetActive(this.m_TradeShop.tradeShopItem.Count == 0);
+		foreach (TradeShopListItemModel.Param info in this.m_TradeShop.tradeShopItem)
+		{
+			GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_TradeShopListItem")) as GameObject;
+			gameObject.transform.parent = this.m_PanelItemList.transform;
+			gameObject.transform.localScale = Vector3.one;
+			UI_TradeShopListItem item = gameObject.GetComponent<UI_TradeShopListItem>();
+			bool isEnable = info.requirement.TrueForAll(delegate(TradeShopListModel.TradeItemInfo requirement)
+			{
+				if (requirement.iconType != TradeShopListModel.TradeItemInfo.IconType.Item)
+				{
+					return true;
+				}
+				ItemModel.Param stock = Singleton<GlobalDataManager>.I.m_Player.stockItems.Find((ItemModel.Param o) => o.iId == requirement.iId);
+				return stock != null && stock.num >= requirement.num;
+			});
+			item.Open(info, isEnable);
+			item.m_OnButton = this.OnSelectItem;
+		}
+		this.m_PanelItemList.GetComponent<UIGrid>().Reposition();
+	}
+
 	private void RequestTradeShopList(int buildingId)
 	{
 		TradeListSendParam tradeListSendParam = new TradeListSendParam();

@@ -26,6 +26,19 @@ public class UI_TradeShopListItem : MonoBehaviour
 	public TradeShopListItemModel.Param m_Info;
 
 	/// <summary>
+	/// Shows the trade's title, text and image; isEnable picks the pressable button.
+	/// </summary>
+	public void Open(TradeShopListItemModel.Param info, bool isEnable)
+	{
+		this.m_Info = info;
+		this.m_LabelName.text = info.itemTitle;
+		this.m_LabelDetail.text = info.itemDescription;
+		this.m_TextureImage.gameObject.SetActive(false);
+		this.SetButtonEnable(isEnable);
+		Singleton<ResourceManager>.I.LoadAsyncRequest(TradeShopListItemModel.GetImagePath(info.itemImage), this, this.OnLoadImage);
+	}
+
+	/// <summary>
 	/// Exactly one of the two buttons is active at any time.
 	/// </summary>
 	private void SetButtonEnable(bool enable)

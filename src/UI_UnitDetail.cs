@@ -849,7 +849,7 @@ public class UI_UnitDetail : MonoBehaviour {
                 var talkEvents = m_Unit.Card.talkEvents;
                 if (index < talkEvents.Count)
                 {
-                    Singleton<UIManager>.I.CommonUI.OpenTalk(talkEvents[index].name, this.gameObject, null);
+                    Singleton<UIManager>.I.CommonUI.OpenTalk(talkEvents[index].name, this.gameObject, (Action)null);
                 }
             }
         }

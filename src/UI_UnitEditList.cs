@@ -16,6 +16,9 @@ public class UI_UnitEditList : UI_UnitSelectList
 	protected UILabel m_LabelTotalCost;
 	[SerializeField]
 	protected UILabel m_LabelMaxCost;
+	// 背景の半透明 (hidden when the list closes)
+	[SerializeField]
+	protected GameObject m_ObjAlphaBack;
 
 	protected override void Awake ()
 	{

@@ -192,7 +192,7 @@ public class UI_UnitListItem : MonoBehaviour
 	}
 
 	//----------------------------------------------
-	public void Open(UnitModel.Param unit, ParamShowType paramShowType, bool isShowMark, bool isShowLimitBreakBar = false, int eliteRank = 0)
+	public void Open(UnitModel.Param unit, ParamShowType paramShowType = ParamShowType.None, bool isShowMark = false, bool isShowLimitBreakBar = false, int eliteRank = 0)
 	{
 		// Reads the current deck's hand units from the global player data at call time and uses
 		// them for the in-deck mark.

@@ -128,7 +128,7 @@ public class UI_WeaponDetail : UIController
 			draw();
 
 			int ownNum = 0;
-			if (cost.Type_ == Refer.ItemType.Item)
+			if (cost.Type_ == WeaponModel.EvolveItemParam.EvoItemType.Item)
 			{
 				ItemModel.Param _param = Singleton<GlobalDataManager>.I.m_Player.stockItems.Find(i => i.iId == cost.iId);
 				ownNum = (_param == null) ? 0 : _param.num;

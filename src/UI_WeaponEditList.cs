@@ -1213,6 +1213,70 @@ public partial class UI_WeaponEditList : UIController
 	}
 
 	/// <summary>
+	/// Builds the items of page m_CurrentListPageNum from the filtered and sorted weapons. A page
+	/// holds LIST_VISIBLE_MAX items, ROW_MAX to a column and 236 apart. With isShowEquipedPage the
+	/// page holding the equipped weapon is shown.
+	/// </summary>
+	protected void SetupWeapoList(List<WeaponModel.Param> weapons, WeaponModel.Param equipedWeapon, List<UnitModel.Param> equipments = null, bool isShowEquipedPage = false)
+	{
+		ClearList();
+		System.Func<WeaponModel.Param, int> sortFunc = SortTypeToSortFunc(SortType);
+		IEnumerable<WeaponModel.Param> filtered = weapons.Where((WeaponModel.Param w) => FilterWeapon(w));
+		List<WeaponModel.Param> list = ((SortOrder == ConfigModel.Param.SortOrder.ASC) ? filtered.OrderBy(sortFunc) : filtered.OrderByDescending(sortFunc)).ToList();
+		m_IsFiltered = list.Count < weapons.Count;
+		m_LabelNoItem.gameObject.SetActive(list.Count == 0);
+		m_TotalWeaponCount = list.Count;
+		// m_MaxListPageNum is the zero-based index of the last page: 18 items give pages 0 and 1.
+		m_MaxListPageNum = (list.Count > 0) ? (list.Count - 1) / LIST_VISIBLE_MAX : 0;
+		if (isShowEquipedPage && equipedWeapon != null)
+		{
+			int index = list.FindIndex((WeaponModel.Param w) => w.uwId == equipedWeapon.uwId);
+			if (index >= 0)
+			{
+				m_CurrentListPageNum = index / LIST_VISIBLE_MAX;
+			}
+		}
+		if (m_CurrentListPageNum > m_MaxListPageNum)
+		{
+			m_CurrentListPageNum = 0;
+		}
+		int start = m_CurrentListPageNum * LIST_VISIBLE_MAX;
+		int end = Mathf.Min(start + LIST_VISIBLE_MAX, list.Count);
+		UI_WeaponEditListItem.InfoType infoType = GetItemInfoType();
+		for (int i = start; i < end; i++)
+		{
+			WeaponModel.Param weapon = list[i];
+			GameObject gameObject = Object.Instantiate(Resources.Load("UI/Prefabs/UI_WeaponEditListItem")) as GameObject;
+			gameObject.transform.parent = m_WeaponList.transform;
+			gameObject.transform.localScale = Vector3.one;
+			int slot = i - start;
+			gameObject.transform.localPosition = new Vector3(236f * (float)(slot / ROW_MAX - 1), -236f * ((float)(slot % ROW_MAX) - (float)(ROW_MAX - 1) * 0.5f), 0f);
+			UI_WeaponEditListItem item = gameObject.GetComponent<UI_WeaponEditListItem>();
+			item.Open(weapon, true);
+			UnitModel.Param equipedUnit = GetEquipedUnit(weapon, equipments);
+			item.SetEquiped(equipedUnit != null, equipedUnit);
+			item.SetExchanged(weapon.mTradeType == WeaponModel.Param.TradeType.IsExchanged);
+			item.PutLabel(infoType);
+			item.m_OnClick = OnClickWeaponListItem;
+			m_WeaponListItems.Add(item);
+		}
+	}
+
+	/// <summary>
+	/// A tapped item becomes the highlighted weapon.
+	/// </summary>
+	private void OnClickWeaponListItem(UI_WeaponEditListItem item)
+	{
+		if (isMovingPage)
+		{
+			return;
+		}
+		m_WeaponListItemLast = item;
+		m_TempWeapon = item.m_Weapon;
+		OnAttachWeapon(m_TempWeapon);
+	}
+
+	/// <summary>
 	/// The sort list prefab is created once and reused. The close callback built here captures this
 	/// call's weapons, so each Open replaces it.
 	/// </summary>
@@ -1869,7 +1933,7 @@ public partial class UI_WeaponEditList : UIController
 			string subModelPath = null;
 			if (weapon.WeaponType == Refer.WeaponType.DoubleSword)
 			{
-				subModelPath = WeaponModel.GetModelPath(weapon.weaponId, sub: true);
+				subModelPath = WeaponModel.GetModelPath(weapon.weaponId, isSub: true);
 				if (subModelPath == null)
 				{
 					return;
@@ -2097,7 +2161,7 @@ public partial class UI_WeaponEditList : UIController
 	}
 
 	/// <summary>
-	/// Toggles weapon in the trade selection. Common or already exchanged weapons and weapons held
+	/// Toggles weapon in the trade selection. Common (not covered) or already exchanged weapons and weapons held
 	/// by a unit show a message and stop, before the selected check, so they are never toggled
 	/// here. Favourites and additions past TRADE_SELECT_MAX are refused. OK is enabled only at
 	/// exactly TRADE_SELECT_MAX: with 3, two selections leave it disabled.
@@ -2118,7 +2182,7 @@ public partial class UI_WeaponEditList : UIController
 		if (list != null && list.Count > 0)
 		{
 			UI_WeaponEditListItem uI_WeaponEditListItem = list[0];
-			if (uI_WeaponEditListItem.m_Weapon.mTradeType == WeaponModel.Param.TradeType.Common)
+			if (uI_WeaponEditListItem.m_Weapon.mTradeType == WeaponModel.Param.TradeType.NotCovered)
 			{
 				string message = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_TRADE_WARN_COMMON));
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message, null);
@@ -2210,7 +2274,7 @@ public partial class UI_WeaponEditList : UIController
 		string subModelPath = null;
 		if (weapon.WeaponType == Refer.WeaponType.DoubleSword)
 		{
-			subModelPath = WeaponModel.GetModelPath(weapon.weaponId, sub: true);
+			subModelPath = WeaponModel.GetModelPath(weapon.weaponId, isSub: true);
 			if (subModelPath == null)
 			{
 				return;
@@ -2422,7 +2486,7 @@ public partial class UI_WeaponEditList : UIController
 	{
 		if (m_TempWeapon != null)
 		{
-			Singleton<OutGameManager>.I.Menu.OpenWeaponSkillDetail(m_TempWeapon, m_Unit, details: true, null, mMode == MODE.EQUIPMENT);
+			Singleton<OutGameManager>.I.Menu.OpenWeaponSkillDetail(m_TempWeapon, m_Unit, forceNoDetail: true, null, mMode == MODE.EQUIPMENT);
 		}
 	}
 

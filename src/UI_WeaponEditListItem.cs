@@ -261,9 +261,9 @@ public class UI_WeaponEditListItem : MonoBehaviour
 		}
 	}
 
-	public void OnSelect(bool isChecked) {
+	public void OnSelect(bool isSelect) {
 		if(m_ObjSelectedMarker == null) return;
-		m_ObjSelectedMarker.gameObject.SetActive(isChecked);
+		m_ObjSelectedMarker.gameObject.SetActive(isSelect);
 	}
 
 	// アイテムボックスで明示的なスプライト表示が欲しいため
@@ -329,6 +329,7 @@ public class UI_WeaponEditListItem : MonoBehaviour
 		DefParam,
 		HitParam,
 		Price,
+		Favorite,	// the favourite marker, with the level label
 		None
 	}
 }

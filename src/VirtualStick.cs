@@ -24,7 +24,7 @@ public class VirtualStick : MonoBehaviour
 	private Vector2 m_TouchStartPos;
 	private Vector2 m_StickDirection;
 
-	public Vector2 StickDirection { get { return m_StickDirection; } }
+	public Vector2 StickDirection { get { return m_StickDirection; } set { m_StickDirection = value; } }
 
 	public bool IsDispVirtualStick { get { return m_IsDisp; } }
 

@@ -97,8 +97,6 @@ namespace UnityEngine
 
 		public void RemoveClip(string clipName) => m_States.RemoveAll(state => state.name == clipName);
 
-		public void RemoveClip(AnimationClip clip) => m_States.RemoveAll(state => state.clip == clip);
-
 		public AnimationClip GetClip(string name) => Find(name)?.clip;
 
 		public int GetClipCount() => m_States.Count;

@@ -38,18 +38,6 @@ namespace UnityEngine
 			Encapsulate(bounds.max);
 		}
 
-		public bool Contains(Vector3 point)
-		{
-			Vector3 low = min, high = max;
-			return point.x >= low.x && point.x <= high.x && point.y >= low.y && point.y <= high.y && point.z >= low.z && point.z <= high.z;
-		}
-
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 low = min, high = max, otherLow = bounds.min, otherHigh = bounds.max;
-			return low.x <= otherHigh.x && high.x >= otherLow.x && low.y <= otherHigh.y && high.y >= otherLow.y && low.z <= otherHigh.z && high.z >= otherLow.z;
-		}
-
 		public override string ToString() => $"Center: {center}, Extents: {extents}";
 	}
 }

@@ -26,8 +26,6 @@ namespace UnityEngine
 			return Vector3.Min(Vector3.Max(position, box.min), box.max);
 		}
 
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Physics.CastAgainst(this, ray, 0f, maxDistance, out hitInfo);
-
 		// Whether the collider takes part in queries and triggers now: enabled, in the scene (not a
 		// prefab) and active.
 		internal bool IsLive => Object.IsAlive(this) && enabled && gameObject != null && gameObject.m_InScene && gameObject.activeInHierarchy;

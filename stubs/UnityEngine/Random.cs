@@ -5,8 +5,6 @@ namespace UnityEngine
 	{
 		private static readonly System.Random s_Random = new System.Random();
 
-		public static float value => (float)s_Random.NextDouble();
-
 		// Both ends included, as in the engine.
 		public static float Range(float min, float max) => min + (max - min) * (float)s_Random.NextDouble();
 

@@ -45,12 +45,6 @@ namespace UnityEngine
 			set => height = value - y;
 		}
 
-		public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
-
-		public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-
-		public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-
 		public static bool operator ==(Rect lhs, Rect rhs) => lhs.Equals(rhs);
 		public static bool operator !=(Rect lhs, Rect rhs) => !lhs.Equals(rhs);
 

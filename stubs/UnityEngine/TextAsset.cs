@@ -1,19 +1,8 @@
-// Part of the Unity engine stand-in: a text file among the game's assets.
+// Part of the Unity engine stand-in: a text file among the game's assets; there are none, so a loaded one is empty.
 namespace UnityEngine
 {
 	public class TextAsset : Object
 	{
-		public TextAsset() : this("")
-		{
-		}
-
-		public TextAsset(string text)
-		{
-			this.text = text;
-		}
-
-		public string text { get; }
-
-		public override string ToString() => text;
+		public string text { get; } = "";
 	}
 }

@@ -27,8 +27,6 @@ namespace UnityEngine
 			w = 0f;
 		}
 
-		public static Vector4 zero => new Vector4(0f, 0f, 0f, 0f);
-
 		public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0f);
 		public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
 		public static implicit operator Vector4(Vector2 v) => new Vector4(v.x, v.y, 0f, 0f);
