@@ -9,6 +9,7 @@ public partial class BreakableSpawnObjectStateContext : StateContext <BreakableS
 	{
 		DIE = (int)PlacementObject.StateID.CRUSH,
 	}
+
 	/// <summary>
 	/// 同期対称ステートか？
 	/// </summary>

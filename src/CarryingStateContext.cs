@@ -9,6 +9,7 @@ public partial class CarryingStateContext : StateContext <Door>
 	{
 		CARRIED = (int)CarryableObjectBase.StateID.Carryed,
 	}
+
     /// <summary>
 	/// 同期対称ステートか？
 	/// </summary>

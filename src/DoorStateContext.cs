@@ -5,11 +5,13 @@ using UnityEngine;
 /// </summary>
 public partial class DoorStateContext : StateContext <Door>
 {
+	/// <summary>
+	/// The states 3 and 4 of the door (closed, open).
+	/// </summary>
 	public enum ID
 	{
-		CLOSE = (int)Door.StateID.CLOSE,
-		OPEN = (int)Door.StateID.OPEN,
-		OPENED,
+		OPEN = (int)Door.StateID.CLOSE,
+		OPENED = (int)Door.StateID.OPEN,
 	}
 
 	/// <summary>

@@ -4,6 +4,15 @@
 public partial class FlowerBellStateContext : StateContext <FlowerBell>
 {
 	/// <summary>
+	/// The states 3 and 4 of the bell (idle, ringing).
+	/// </summary>
+	public enum ID
+	{
+		OPEN = (int)FlowerBell.StateID.IDLE,
+		OPENED = (int)FlowerBell.StateID.RINGING,
+	}
+
+	/// <summary>
 	/// 同期対称ステートか？
 	/// </summary>
 	protected override bool isSyncState( IState state )

@@ -1,6 +1,15 @@
 public partial class FlowerSpRecoveryStateContext : StateContext <FlowerSpRecovery>
 {
 	/// <summary>
+	/// The states 3 and 4 of the flower (budding, blooming).
+	/// </summary>
+	public enum ID
+	{
+		OPEN = (int)FlowerSpRecovery.StateID.BUDDING,
+		OPENED = (int)FlowerSpRecovery.StateID.BLOOMING,
+	}
+
+	/// <summary>
 	/// 同期対称ステートか？
 	/// </summary>
 	protected override bool isSyncState( IState state )

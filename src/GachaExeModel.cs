@@ -44,6 +44,7 @@ public class GachaExeModel : BaseModel
 	{
 		public int cId;			// カードID
 		public int iId;			// アイテムID
+		public int specialPointNum;	// アイテムの個数
 		public CardModel.Param card;
 	}
 }

@@ -3,11 +3,15 @@
 /// </summary>
 public partial class MonitoringCameraObjectStateContext : StateContext <MonitoringCameraObjectBase>
 {
+	/// <summary>
+	/// The states 3 and 4 of the camera (monitoring, stopped).
+	/// </summary>
 	public enum ID
 	{
 		OPEN = (int)MonitoringCameraObjectBase.StateID.MONITORING,
 		OPENED = (int)MonitoringCameraObjectBase.StateID.STOP_MONITORING,
 	}
+
 	/// <summary>
 	/// 同期対称ステートか？
 	/// </summary>

@@ -12,6 +12,7 @@ public partial class MoveObjectStateContext : StateContext <MoveObject>
 		OFF = (int)MoveObject.StateID.Moving,
 		OFFED = (int)MoveObject.StateID.Reset,
 	}
+
     /// <summary>
 	/// 同期対称ステートか？
 	/// </summary>

@@ -7,6 +7,7 @@ public partial class RecoverCapsuleStateContext : StateContext <RecoverCapsule>
 	{
 		IDLE = (int)RecoverCapsule.StateID.Idle,
 	}
+
 	/// <summary>
 	/// 同期対称ステートか？
 	/// </summary>

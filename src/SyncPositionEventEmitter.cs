@@ -4,12 +4,8 @@ using UnityEngine;
 /// In co-op, sends the position and facing of the character it is on every EmissionInterval
 /// seconds, so that the other clients' copies stay where it is.
 /// </summary>
-public class SyncPositionEventEmitter : MonoBehaviour
+public class SyncPositionEventEmitter : SyncEventEmitter
 {
-	public float EmissionInterval = 3f;
-
-	private float m_Timer;
-
 	private StageObject m_Owner;
 
 	private void Awake()
@@ -17,18 +13,8 @@ public class SyncPositionEventEmitter : MonoBehaviour
 		m_Owner = GetComponent<StageObject>();
 	}
 
-	private void Update()
+	protected override void Emit()
 	{
-		m_Timer += Singleton<TimeManager>.I.DeltaTime3D;
-		if (m_Timer < EmissionInterval)
-		{
-			return;
-		}
-		m_Timer = 0f;
-		if (!Singleton<CoopManager>.IsValid() || !Singleton<CoopManager>.I.IsCoop || !Singleton<StageManager>.IsValid())
-		{
-			return;
-		}
 		Coop_Model_Position packet = new Coop_Model_Position();
 		packet.position = transform.position;
 		packet.direction = transform.rotation.eulerAngles.y;

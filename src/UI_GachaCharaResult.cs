@@ -156,48 +156,18 @@ public class UI_GachaCharaResult : UIController
 		this.gachaResult = p;
 		this.completeCallback = oc;
 
-		AssetsModel assets = new AssetsModel();
-
-		// Panels without a status object get one from the shared prefab on the 3D character layer.
-		// It stays hidden until its unit's detail request has finished.
-		foreach (var charaInfo in charaPanelList)
-		{
-			if (charaInfo.obj == null)
-			{
-				charaInfo.obj = GameObject.Instantiate(UIManager.I.prefabUnitStatus) as GameObject;
-				Util.SetLayerInChildren(charaInfo.obj.transform, LayerName.CHARACTER_3D);
-				charaInfo.obj.transform.localPosition = Vector3.zero;
-				charaInfo.obj.transform.localScale = Vector3.one;
-
-				charaInfo.obj.SetActive(false);
-			}
-		}
+		List<string> paths = new List<string>();
 
 		if (gachaResult.units.Count > 0)
 		{
-			foreach (var param1 in gachaResult.units.Select((v, i) => new { Value = v, Index = i }))
-			{
-				UnitModel.Param unit = param1.Value;
-
-				Player player = new Player();
-				player.SetupCard(unit.Card);
-				player.status.hpMax = unit.maxHp;
-				player.status.total_atk = unit.atk;
-				player.status.total_def = unit.def;
-				
-				charaList.Add(player);
-			}
+			yield return StartCoroutine(CharacterManager.I.LoadUnitsForGachaResult(gachaResult.units));
 			
-			for (int i = 0; i < charaList.Count; ++i)
+			for (int i = 0; i < gachaResult.units.Count; ++i)
 			{
-				Player player = charaList[i];
-				
-				assets.Add(player.player_resource.loadAssets);
-				assets.Add(player.player_resource.skillIconAssets);
-				assets.Add(player.player_resource.ProfIconPath, typeof(GameObject));
+				UnitModel.Param unit = gachaResult.units[i];
 
 				// Panels are filled in draw order. The loop stops at the first character that has
-				// no panel, after queuing that character's assets.
+				// no panel.
 				if (i >= charaPanelList.Count)
 				{
 					break;
@@ -205,46 +175,48 @@ public class UI_GachaCharaResult : UIController
 				
 				CharaInfo info = charaPanelList[i];
 				
-				// LimitBreakRarity
-				int cardIdTenThousandDigit = player.status.cardId / 10000;
-				int myRarity = player.status.rarity;
-				bool limitbreakRarity = cardIdTenThousandDigit > myRarity;
+				// Requests run one at a time in panel order. The skill names come with the detail,
+				// so the panel is filled only after this unit's request completes.
+				yield return StartCoroutine(RequestDeckCardDetailCoroutine(unit));
+				CardModel.Param card = unit.Card;
+				
 				foreach (var rarityObj in info.rarity.Select((v, j) => new { Value = v, Index = j }))
 				{
 					// Only the first rarity stars are set; the sprites above that are left as they
 					// are.
-					if (rarityObj.Index >= player.status.rarity)
+					if (rarityObj.Index >= card.rarity)
 					{
 						break;
 					}
-					rarityObj.Value.spriteName = string.Format("StarL0{0}", (limitbreakRarity && (rarityObj.Index == myRarity - 1)) ? 3 : 0);
+					rarityObj.Value.spriteName = card.GetRaritySpriteName();
 				}
 				
-				info.weaponSprite.spriteName = UnitUtil.GetWeaponSpriteName(player.status.wepon_type);
+				info.weaponSprite.spriteName = card.GetWeaponIconSpriteName();
 				
-				info.nickName.text = player.status.nickname;
-				info.name.text = player.status.name;
-				info.hp.text = player.status.hpMax.ToString();
-				info.sp.text = player.status.sp + "/" + player.status.spMax;
-				info.hit.text = player.status.hit.ToString();
-				info.atk.text = player.status.total_atk.ToString();
-				info.def.text = player.status.total_def.ToString();
-				info.agi.text = player.status.agi.ToString();
+				info.nickName.text = card.nickName;
+				info.name.text = card.name;
+				info.hp.text = unit.HP.ToString();
+				info.sp.text = unit.SkilledSP.ToString();
+				info.hit.text = unit.Hit.ToString();
+				info.atk.text = unit.Atk.ToString();
+				info.def.text = unit.Def.ToString();
+				info.agi.text = unit.Agi.ToString();
 				
-				info.leaderSkill.text = player.status.leaderSkill.name;
-				info.attackSkill.text = player.status.actionSkill.name;
+				info.leaderSkill.text = card.lsName;
+				info.attackSkill.text = card.asName1;
 				
 				if (info.obj != null)
 				{
-					// Requests run one at a time in panel order, and the model is shown only after
-					// this unit's request completes.
-					yield return StartCoroutine(RequestDeckCardDetailCoroutine(param.units[i]));
-					
+					// The character stands on the panel's layer, scaled by weapon type (Sword
+					// first, RiderLance last), playing its result motion.
 					info.obj.SetActive(true);
-					info.obj.GetComponent<UnitStatus>().SetUnitData(charaList[i]);
-					info.obj.GetComponent<UnitStatus>().unitStatus = UnitStatus.UnitStatusType.CutIn;
-					info.obj.GetComponent<UnitStatus>().MakeStatus();
-					info.obj.GetComponent<UnitStatus>().AASystem.AnimParam.SetPlayMode(false, Entity.ANIME.WAIT);
+					Player player = CharacterManager.I.PopGachaResultCharacter(unit, Vector3.zero, Quaternion.identity, info.obj.layer);
+					player.StateContext.SetState(null);
+					player.transform.parent = info.obj.transform;
+					player.transform.localPosition = Vector3.zero;
+					player.transform.localScale = Vector3.one * CharaScaleTable[(int)card.WeaponType - 1];
+					player.transform.localRotation = Quaternion.Euler(0, 180, 0);
+					charaList.Add(player);
 				}
 			}
 		}
@@ -265,12 +237,10 @@ public class UI_GachaCharaResult : UIController
 
 				GetItem item = new GetItem();
 				item.id = presentItem.iId;
-				item.path = InventoryMaster.INVENTORY_ASSETPATH[presentItem.type];
+				item.path = ItemModel.GetModelPath(presentItem.iId);
 				item.num = order.specialPointNum;
 				items.Add(item);
-				assets.Add(item.path, typeof(GameObject));
-
-				UIManager.I.CommonUI.ChangeObjectTag(presentItem.type);
+				paths.Add(item.path);
 			}
 		}
 		else
@@ -284,26 +254,9 @@ public class UI_GachaCharaResult : UIController
 			yield break;
 		}
 
-		foreach (Player player in charaList)
-		{
-			assets.Asset<WCatAssetInterface>(player.player_resource.loadAssets).AssetLoad();
-			string skill_icon_Path = player.player_resource.skillIconAssets;
-			string skillIconPrefab = assets.Asset<IconAssetInterface>(skill_icon_Path).PrefabPaths[player.status.skillIconId];
-			GameObject obj = Util.Instantiate(assets.Asset<IconAssetInterface>(skill_icon_Path).IconPrefab[skillIconPrefab] as GameObject, characterPanel.transform.FindChild("CharaInfo/SkillIcon"));
-			obj.transform.localScale = Vector3.one;
-			obj.transform.localPosition = new Vector3(0f, -5f, 0f);
-			
-			var dictprofAssetPrefab = assets.Asset<GameObject>(player.player_resource.ProfIconPath);
-			obj = Util.Instantiate(dictprofAssetPrefab, characterPanel.transform.FindChild("CharaInfo/ProfIcon"));
-			obj.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-			obj.transform.localPosition = new Vector3(0f, 8f, 0f);
-		}
-		
 		// Item models are built from assets.results, so every queued load must finish first.
-		while (assets.IsCompleted() == false)
-		{
-			yield return null;
-		}
+		AssetsModel assets = null;
+		yield return StartCoroutine(ResourceManager.I.LoadAsync(paths, this, (a) => { assets = a; }));
 
 		foreach (GetItem item in items)
 		{

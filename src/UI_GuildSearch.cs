@@ -7,26 +7,15 @@ using System.Collections.Generic;
 /// Searches guilds by name (two letters or more; empty lists them all) or by the advanced
 /// conditions, and lists them; a listed guild opens its info screen through the guild screen.
 /// </summary>
-public class UI_GuildSearch : MonoBehaviour
+public class UI_GuildSearch : UI_GuildListBase
 {
 	[SerializeField]
 	private UIInput m_InputName;
 	[SerializeField]
-	private UIGrid m_Grid;
-	[SerializeField]
-	private UIScrollView m_ScrollView;
-	[SerializeField]
 	private GameObject m_AdvancedSearchParent;
 
-	/// <summary>
-	/// ギルド画面を閉じるとき
-	/// </summary>
-	public Action<bool> m_OnClose;
-
 	private bool m_IsForJoin;
-	private GameObject m_GuildObj;
 	private AdvGuildSearchParams m_SearchParams = new AdvGuildSearchParams();
-	private List<UI_GuildListItem> m_Items = new List<UI_GuildListItem>();
 
 	void Awake()
 	{
@@ -78,50 +67,8 @@ public class UI_GuildSearch : MonoBehaviour
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
 				return;
 			}
-			SetupList(ret.result.guildList);
+			SetupList(ret.result.guildList, false);
 			if (onComplete != null) onComplete();
-		});
-	}
-
-	private void SetupList(List<GuildInfoModel.Param> guildList)
-	{
-		foreach (var item in m_Items)
-		{
-			Destroy(item.gameObject);
-		}
-		m_Items.Clear();
-		foreach (var guildInfo in guildList)
-		{
-			GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_GuildListItem")) as GameObject;
-			obj.transform.parent = m_Grid.transform;
-			obj.transform.localScale = Vector3.one;
-			obj.transform.localPosition = Vector3.zero;
-			UI_GuildListItem item = obj.GetComponent<UI_GuildListItem>();
-			item.Open(guildInfo, false);
-			item.m_OnButton = OnSelectItem;
-			m_Items.Add(item);
-		}
-		m_Grid.Reposition();
-		m_ScrollView.ResetPosition();
-	}
-
-	/// <summary>
-	/// リストのギルドを選択した時: the guild is fetched and shown by the guild screen.
-	/// </summary>
-	private void OnSelectItem(UI_GuildListItem item)
-	{
-		GuildShowSendParam param = new GuildShowSendParam();
-		param.guildId = item.m_guildInfo.id;
-		Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
-		Singleton<NetworkManager>.I.Request<GuildShowSendParam, GuildShowModel>(GuildShowModel.URL, param, (GuildShowModel ret) =>
-		{
-			Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
-			if (ret.Error != App.Network.Error.None)
-			{
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
-				return;
-			}
-			m_GuildObj.GetComponent<UI_Guild>().OpenGuild(ret.result, m_GuildObj);
 		});
 	}
 
@@ -156,14 +103,5 @@ public class UI_GuildSearch : MonoBehaviour
 			RequestSearchGuild(true, null);
 		};
 		advancedSearch.Open(m_SearchParams);
-	}
-
-	//	閉じるボタン.
-	private void OnCloseButton(GameObject buttonObj)
-	{
-		if (m_OnClose != null)
-		{
-			m_OnClose(false);
-		}
 	}
 }

@@ -44,7 +44,7 @@ public class UI_UnitSortList : MonoBehaviour
 			}
 			if (button.name.Contains("Button Filter "))
 			{
-				SetFilterButton(button.gameObject, !m_FilterTypes.Contains(ParseFilter(button.name)));
+				UI_WeaponSortList.SetFilterButton(button.gameObject, !m_FilterTypes.Contains(ParseFilter(button.name)));
 			}
 		}
 		m_SpriteCursorOrder.transform.localPosition = m_SortOrder == ConfigModel.Param.SortOrder.Desc ?
@@ -95,7 +95,7 @@ public class UI_UnitSortList : MonoBehaviour
 			{
 				if (button.name.Contains("Button Filter "))
 				{
-					SetFilterButton(button.gameObject, true);
+					UI_WeaponSortList.SetFilterButton(button.gameObject, true);
 				}
 			}
 			break;
@@ -118,7 +118,7 @@ public class UI_UnitSortList : MonoBehaviour
 			{
 				m_FilterTypes.Add(type);
 			}
-			SetFilterButton(buttonObj, isShow);
+			UI_WeaponSortList.SetFilterButton(buttonObj, isShow);
 		}
 	}
 
@@ -131,26 +131,5 @@ public class UI_UnitSortList : MonoBehaviour
 	private int CountFilter(ConfigModel.Param.FilterTypeCharacter min, ConfigModel.Param.FilterTypeCharacter max)
 	{
 		return m_FilterTypes.FindAll(f => min <= f && f <= max).Count;
-	}
-
-	/// <summary>
-	/// 表示する種類は白、隠す種類は灰色で "Label OFF" を出す
-	/// </summary>
-	private void SetFilterButton(GameObject buttonObj, bool flag)
-	{
-		Color color = flag ? Color.white : Color.gray;
-		buttonObj.GetComponent<UISprite>().color = color;
-		foreach (Transform child in buttonObj.transform)
-		{
-			UISprite sprite = child.GetComponent<UISprite>();
-			if (sprite != null)
-			{
-				sprite.color = color;
-			}
-			if (child.name == "Label OFF")
-			{
-				child.gameObject.SetActive(!flag);
-			}
-		}
 	}
 }

@@ -187,7 +187,7 @@ public class UI_WeaponSortList : MonoBehaviour
 	/// When flag is true the type is shown: white, with "Label OFF" hidden. When false it is greyed
 	/// and the label is shown. The button itself must carry a UISprite.
 	/// </summary>
-	private void SetFilterButton(GameObject buttonObj, bool flag)
+	public static void SetFilterButton(GameObject buttonObj, bool flag)
 	{
 		Color color = flag ? Color.white : Color.gray;
 		var widget = buttonObj.GetComponent<UISprite>();

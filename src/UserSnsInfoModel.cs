@@ -18,32 +18,8 @@ public class UserSnsInfoModel : BaseModel
 	/// A reward for logging in with an SNS account, shown as a present.
 	/// </summary>
 	[Serializable]
-	public class SnsLoginReward : IPresentItemInfo
+	public class SnsLoginReward : EliteReward
 	{
-		public int type;
-		public int id;
-		public int num;
-		public int rarity;
-
-		public ulong Id { get { return (ulong)id; } }
-
-		public PresentModel.Param.TypeIndex PresentType { get { return (PresentModel.Param.TypeIndex)this.type; } }
-
-		public int Num { get { return this.num; } }
-
-		public int Rarity { get { return this.rarity; } }
-
-		public int cId { get { return PresentType == PresentModel.Param.TypeIndex.Card ? this.id : -1; } }
-
-		public int wId { get { return PresentType == PresentModel.Param.TypeIndex.Weapon ? this.id : -1; } }
-
-		public int iId { get { return PresentType == PresentModel.Param.TypeIndex.Item ? this.id : -1; } }
-
-		public int aId { get { return PresentType == PresentModel.Param.TypeIndex.Accessory ? this.id : -1; } }
-
-		public string buildingModelId { get { return String.Empty; } }
-
-		public int Level { get { return -1; } }
 	}
 
 	[Serializable]
