@@ -34,30 +34,12 @@ public class AttackTable
 		ServantSummonsMonster,
 	}
 
-	public class HitData
+	/// <summary>
+	/// A hit of the quest's attack with the id of its attack; value is the hit's val.
+	/// </summary>
+	public class HitData : QuestGenerateModel.Attack.HitInfo
 	{
 		public int attackId;
-		public int orderId;
-		public int knockBack;
-		public int knockBackSpeed;
-		public int faint;
-		public int stat;
-		public int statGain;
-		public int statVal1;
-		public int statVal2;
-		public int value;
-		public int num0;
-		public int num1;
-		public int num2 = -1;
-		public int targetType;
-		public int target;
-		public int effect;
-		public int type;
-		public string placementObjectId;
-		public int elem;
-		public int elemAtk;
-		public int attribute;
-		public bool isLongRange;
 
 		public HitData()
 		{
@@ -74,7 +56,7 @@ public class AttackTable
 			statGain = info.statGain;
 			statVal1 = info.statVal1;
 			statVal2 = info.statVal2;
-			value = info.val;
+			val = info.val;
 			num0 = info.num0;
 			num1 = info.num1;
 			num2 = info.num2;
@@ -86,7 +68,13 @@ public class AttackTable
 			elem = info.elem;
 			elemAtk = info.elemAtk;
 			attribute = info.attribute;
-			isLongRange = info.isLongRange != 0;
+			isLongRange = info.isLongRange;
+		}
+
+		public int value
+		{
+			get { return val; }
+			set { val = value; }
 		}
 
 		public float Num0

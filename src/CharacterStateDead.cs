@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// キャラクター状態：死亡. Plays the dying motion and reports the completed death once it ends.
 /// </summary>
-public class CharacterStateDead : CharacterState
+public class CharacterStateDead : CharacterStateStandStill
 {
 	private bool isCompleted = false;
 
@@ -21,16 +21,9 @@ public class CharacterStateDead : CharacterState
 		return (int)Character.StateID.Dead;
 	}
 
-	public override bool IsThinkingValid()
-	{
-		return false;
-	}
-
 	public override void Start()
 	{
-		owner.ActingAction = Character.ActingActionMode.None;
-		owner.MoveState = Character.MoveStateType.Stop;
-		owner.MoveSpeed = 0f;
+		base.Start();
 		owner.PlayMotionDie();
 	}
 

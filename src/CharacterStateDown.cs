@@ -4,7 +4,7 @@ using UnityEngine;
 /// キャラクター状態：ダウン. The character lies still and does not think; subclasses play the
 /// motions and decide when it gets up.
 /// </summary>
-public class CharacterStateDown : CharacterState
+public class CharacterStateDown : CharacterStateStandStill
 {
 	public CharacterStateDown(Character p) : base(p)
 	{
@@ -15,16 +15,9 @@ public class CharacterStateDown : CharacterState
 		return (int)Character.StateID.Down;
 	}
 
-	public override bool IsThinkingValid()
-	{
-		return false;
-	}
-
 	public override void Start()
 	{
-		owner.ActingAction = Character.ActingActionMode.None;
-		owner.MoveState = Character.MoveStateType.Stop;
-		owner.MoveSpeed = 0f;
+		base.Start();
 		owner.PlayMotionDown();
 	}
 }

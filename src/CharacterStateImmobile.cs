@@ -4,7 +4,7 @@ using UnityEngine;
 /// キャラクター状態：行動不能. The character stands still and does not think until another state
 /// is set on it.
 /// </summary>
-public class CharacterStateImmobile : CharacterState
+public class CharacterStateImmobile : CharacterStateStandStill
 {
 	public CharacterStateImmobile(Character p) : base(p)
 	{
@@ -13,17 +13,5 @@ public class CharacterStateImmobile : CharacterState
 	public override int GetID()
 	{
 		return (int)Character.StateID.Immobile;
-	}
-
-	public override bool IsThinkingValid()
-	{
-		return false;
-	}
-
-	public override void Start()
-	{
-		owner.ActingAction = Character.ActingActionMode.None;
-		owner.MoveState = Character.MoveStateType.Stop;
-		owner.MoveSpeed = 0f;
 	}
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 /// キャラクター状態：回復カプセルの中. The character waits still inside the capsule, which
 /// heals it and lets it out again.
 /// </summary>
-public class CharacterStateInCapsule : CharacterState
+public class CharacterStateInCapsule : CharacterStateStandStill
 {
 	public RecoverCapsule Capsule { get; private set; }
 
@@ -18,16 +18,9 @@ public class CharacterStateInCapsule : CharacterState
 		return (int)Character.StateID.InCapsule;
 	}
 
-	public override bool IsThinkingValid()
-	{
-		return false;
-	}
-
 	public override void Start()
 	{
-		owner.ActingAction = Character.ActingActionMode.None;
-		owner.MoveState = Character.MoveStateType.Stop;
-		owner.MoveSpeed = 0f;
+		base.Start();
 		owner.PlayMotionIdle();
 	}
 }

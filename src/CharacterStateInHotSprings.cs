@@ -4,7 +4,7 @@ using UnityEngine;
 /// キャラクター状態：温泉に浸かっている. The character rests in place; the hot spring heals it
 /// and sets the next state.
 /// </summary>
-public class CharacterStateInHotSprings : CharacterState
+public class CharacterStateInHotSprings : CharacterStateStandStill
 {
 	public CharacterStateInHotSprings(Character p) : base(p)
 	{
@@ -15,16 +15,9 @@ public class CharacterStateInHotSprings : CharacterState
 		return (int)Character.StateID.InHotSprings;
 	}
 
-	public override bool IsThinkingValid()
-	{
-		return false;
-	}
-
 	public override void Start()
 	{
-		owner.ActingAction = Character.ActingActionMode.None;
-		owner.MoveState = Character.MoveStateType.Stop;
-		owner.MoveSpeed = 0f;
+		base.Start();
 		owner.PlayMotionIdle();
 	}
 }

@@ -69,7 +69,7 @@ public class DamageData
 		FontColorType = fontColorType;
 		IsSurehit = isSurehit;
 		IsIgnoreDamage = attack.IsIgnoreDamage;
-		IsLongRange = hit != null && hit.isLongRange;
+		IsLongRange = hit != null && hit.isLongRange != 0;
 		AttackerWeaponAttribute = attack.WeaponAttribute;
 		Element = attack.Element;
 		if (hit != null)

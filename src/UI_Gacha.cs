@@ -144,8 +144,6 @@ public class UI_Gacha : UIController
 				return;
 			}
 			var player = Singleton<GlobalDataManager>.I.m_Player;
-			player.status.crystal = ret.result.crystal;
-			player.status.presentNum = ret.result.presentNum;
 			foreach (var card in ret.result.userCards)
 			{
 				if (card != null && !player.stockCards.Exists(c => c.ucId == card.ucId))
@@ -153,12 +151,7 @@ public class UI_Gacha : UIController
 					player.stockCards.Add(card);
 				}
 			}
-			if (ret.result.decks.Count > 0)
-			{
-				player.decks = ret.result.decks;
-				player.RefreshDecks();
-			}
-			Singleton<OutGameManager>.I.Menu.RefreshTopMenu();
+			UpdatePlayer(ret.result.crystal, ret.result.presentNum, ret.result.decks);
 
 			Action<bool> onClose = (isOnceMore) =>
 			{
@@ -202,21 +195,13 @@ public class UI_Gacha : UIController
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
 				return;
 			}
-			var player = Singleton<GlobalDataManager>.I.m_Player;
-			player.status.crystal = ret.result.crystal;
-			player.status.presentNum = ret.result.presentNum;
 			// 倉庫に入らなかった武器はプレゼントボックスへ
 			bool isPresent = ret.result.presentCnt > 0;
 			if (!isPresent)
 			{
-				player.stockWeapons.AddRange(ret.result.weapons);
+				Singleton<GlobalDataManager>.I.m_Player.stockWeapons.AddRange(ret.result.weapons);
 			}
-			if (ret.result.decks.Count > 0)
-			{
-				player.decks = ret.result.decks;
-				player.RefreshDecks();
-			}
-			Singleton<OutGameManager>.I.Menu.RefreshTopMenu();
+			UpdatePlayer(ret.result.crystal, ret.result.presentNum, ret.result.decks);
 
 			Action<bool> onClose = (isOnceMore) =>
 			{
@@ -239,6 +224,22 @@ public class UI_Gacha : UIController
 				result.Open(ret.result.weapons[0], isPresent, true, onClose);
 			}
 		});
+	}
+
+	/// <summary>
+	/// 引いた後: the player's crystals, presents and (when sent) decks, and the top menu.
+	/// </summary>
+	private static void UpdatePlayer(int crystal, int presentNum, List<DeckModel.Param> decks)
+	{
+		var player = Singleton<GlobalDataManager>.I.m_Player;
+		player.status.crystal = crystal;
+		player.status.presentNum = presentNum;
+		if (decks.Count > 0)
+		{
+			player.decks = decks;
+			player.RefreshDecks();
+		}
+		Singleton<OutGameManager>.I.Menu.RefreshTopMenu();
 	}
 
 	/// <summary>

@@ -15,6 +15,8 @@ namespace UnityEngine
 		public RenderTexture targetTexture;
 
 		private float m_Aspect = -1f;
+		private bool m_CustomProjection;
+		private Matrix4x4 m_Projection;
 
 		private Rect pixelRect
 		{
@@ -37,27 +39,62 @@ namespace UnityEngine
 			set => m_Aspect = value;
 		}
 
-		// No projection matrix is ever set, so there is nothing to put back.
-		public void ResetProjectionMatrix()
+		// Camera space to clip space, as OpenGL has it (the camera looks down -z). A matrix set here
+		// (an oblique one, say) stays until ResetProjectionMatrix.
+		public Matrix4x4 projectionMatrix
 		{
+			get
+			{
+				if (m_CustomProjection) return m_Projection;
+				float near = nearClipPlane, far = farClipPlane;
+				var projection = new Matrix4x4();
+				if (orthographic)
+				{
+					projection.m00 = 1f / (orthographicSize * aspect);
+					projection.m11 = 1f / orthographicSize;
+					projection.m22 = -2f / (far - near);
+					projection.m23 = -(far + near) / (far - near);
+					projection.m33 = 1f;
+				}
+				else
+				{
+					float cotangent = 1f / Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+					projection.m00 = cotangent / aspect;
+					projection.m11 = cotangent;
+					projection.m22 = -(far + near) / (far - near);
+					projection.m23 = -2f * far * near / (far - near);
+					projection.m32 = -1f;
+				}
+				return projection;
+			}
+			set
+			{
+				m_Projection = value;
+				m_CustomProjection = true;
+			}
 		}
 
-		// Half the view's height at distance 1 (perspective) or in all (orthographic).
-		private float HalfHeight(float distance) => orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * distance;
+		public void ResetProjectionMatrix() => m_CustomProjection = false;
 
+		// The viewport's z is the distance in front of the camera.
 		public Vector3 WorldToViewportPoint(Vector3 position)
 		{
 			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-			float halfHeight = HalfHeight(local.z);
-			if (Mathf.Abs(halfHeight) < 1e-12f) return new Vector3(0.5f, 0.5f, local.z);
-			return new Vector3(local.x / (halfHeight * aspect) * 0.5f + 0.5f, local.y / halfHeight * 0.5f + 0.5f, local.z);
+			Vector4 clip = projectionMatrix * new Vector4(local.x, local.y, -local.z, 1f);
+			if (Mathf.Abs(clip.w) < 1e-12f) return new Vector3(0.5f, 0.5f, local.z);
+			return new Vector3(clip.x / clip.w * 0.5f + 0.5f, clip.y / clip.w * 0.5f + 0.5f, local.z);
 		}
 
+		// Solved for the projections cameras use (perspective, orthographic, oblique), which mix no x
+		// into y and take no x or y into w.
 		public Vector3 ViewportToWorldPoint(Vector3 position)
 		{
-			float halfHeight = HalfHeight(position.z);
-			var local = new Vector3((position.x - 0.5f) * 2f * halfHeight * aspect, (position.y - 0.5f) * 2f * halfHeight, position.z);
-			return transform.position + transform.rotation * local;
+			Matrix4x4 projection = projectionMatrix;
+			float z = -position.z;
+			float w = projection.m32 * z + projection.m33;
+			float x = ((position.x * 2f - 1f) * w - projection.m02 * z - projection.m03) / projection.m00;
+			float y = ((position.y * 2f - 1f) * w - projection.m12 * z - projection.m13) / projection.m11;
+			return transform.position + transform.rotation * new Vector3(x, y, position.z);
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 position)

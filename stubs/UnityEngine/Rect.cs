@@ -45,6 +45,8 @@ namespace UnityEngine
 			set => height = value - y;
 		}
 
+		public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+
 		public static bool operator ==(Rect lhs, Rect rhs) => lhs.Equals(rhs);
 		public static bool operator !=(Rect lhs, Rect rhs) => !lhs.Equals(rhs);
 
