@@ -42,6 +42,16 @@ public class StageManager : Singleton<StageManager>
 		TalkWaiting = State.TalkWaiting,
 	}
 
+	/// <summary>
+	/// 敵の出現条件 (the appear value of the stage's enemies).
+	/// </summary>
+	public enum AppearFlag
+	{
+		NONE = 0,
+		FLAG_SWITCH = 1,
+		MONITORING_CAMARA_OBJECT = 7,
+	}
+
 	public GameObject fieldRoot;
 	public FieldCamera mainCamera;
 	public StageEventListener StageEventListener;
@@ -49,6 +59,9 @@ public class StageManager : Singleton<StageManager>
 
 	public List<StageObject> stageObjects = new List<StageObject>();
 	public List<DropItem> dropItems = new List<DropItem>();
+	public List<SwitchBase> switchs = new List<SwitchBase>();
+	public List<MoveObject> moveObjects = new List<MoveObject>();
+	private List<PuzzleSwitchBase> puzzleSwitches = new List<PuzzleSwitchBase>();
 
 	public bool IsUpdate = false;
 	public bool IsFailed = false;
@@ -141,7 +154,8 @@ public class StageManager : Singleton<StageManager>
 
 	/// <summary>
 	/// オブジェクトの登録. Every stage object gets the next id; the ids are the same on every coop
-	/// client as long as the objects are made in the same order.
+	/// client as long as the objects are made in the same order. Switches and moving objects also go
+	/// on their lists.
 	/// </summary>
 	public int AddStageObject(StageObject obj)
 	{
@@ -154,6 +168,18 @@ public class StageManager : Singleton<StageManager>
 		idsByObject[obj] = id;
 		objectsById[id] = obj;
 		stageObjects.Add(obj);
+		if (obj is SwitchBase)
+		{
+			switchs.Add((SwitchBase)obj);
+		}
+		if (obj is MoveObject)
+		{
+			moveObjects.Add((MoveObject)obj);
+		}
+		if (obj is PuzzleSwitchBase)
+		{
+			puzzleSwitches.Add((PuzzleSwitchBase)obj);
+		}
 		return id;
 	}
 
@@ -166,6 +192,9 @@ public class StageManager : Singleton<StageManager>
 			objectsById.Remove(id);
 		}
 		stageObjects.Remove(obj);
+		switchs.Remove(obj as SwitchBase);
+		moveObjects.Remove(obj as MoveObject);
+		puzzleSwitches.Remove(obj as PuzzleSwitchBase);
 	}
 
 	/// <summary>
@@ -263,6 +292,74 @@ public class StageManager : Singleton<StageManager>
 		return GetStageObject(objectId) as CarryableObjectBase;
 	}
 
+	/// <summary>
+	/// 配置オブジェクトの生成. The prefab named obj_ and typeId in 8 digits, of the placement table
+	/// typeId / 10000, gets the script that the placement object master names for it, goes under
+	/// the field (unless isWorld) and is registered.
+	/// </summary>
+	public PlacementObject PopPlacementObject(int typeId, Vector3 pos, Quaternion rot, Vector3 scale, int eventId = -1, int objectId = -1, bool isWorld = false)
+	{
+		string name = string.Format("obj_{0:D8}", typeId);
+		GameObject prefab = Singleton<ResourceManager>.I.Load(string.Format("StagePlacementObject/{0:D4}/Prefabs/{1}.prefab", typeId / 10000, name)) as GameObject;
+		if (prefab == null)
+		{
+			return null;
+		}
+		GameObject obj = Instantiate(prefab, pos, rot) as GameObject;
+		obj.name = name;
+		if (!isWorld)
+		{
+			obj.transform.parent = (fieldRoot != null) ? fieldRoot.transform : transform;
+		}
+		obj.transform.localScale = scale;
+		PlacementObject placement = obj.GetComponent<PlacementObject>();
+		GlobalDataManager.PlacementObjectData data = Singleton<GlobalDataManager>.I.GetPlacementObjectData(typeId);
+		if (placement == null && data != null && !string.IsNullOrEmpty(data.script))
+		{
+			placement = obj.AddComponent(data.script) as PlacementObject;
+		}
+		if (placement == null)
+		{
+			placement = obj.AddComponent<PlacementObject>();
+		}
+		placement.typeId = typeId;
+		placement.objectId = objectId;
+		placement.EventID = eventId;
+		AddStageObject(placement);
+		return placement;
+	}
+
+	public List<SwitchBase> GetSwitchs(int id)
+	{
+		return GetSwitchs(id, id);
+	}
+
+	/// <summary>
+	/// The switches with an objectId from min to max.
+	/// </summary>
+	public List<SwitchBase> GetSwitchs(int min, int max)
+	{
+		return switchs.FindAll(o => min <= o.objectId && o.objectId <= max);
+	}
+
+	public List<PuzzleSwitchBase> GetPuzzleSwitches(int id)
+	{
+		return GetPuzzleSwitches(id, id);
+	}
+
+	public List<PuzzleSwitchBase> GetPuzzleSwitches(int min, int max)
+	{
+		return puzzleSwitches.FindAll(o => min <= o.objectId && o.objectId <= max);
+	}
+
+	/// <summary>
+	/// 残りのフラグ: the flag switches not yet pressed.
+	/// </summary>
+	public List<FlagSwitch> GetInvalidFlagSwitchObject()
+	{
+		return switchs.FindAll(o => o is FlagSwitch && !o.IsValid).ConvertAll(o => (FlagSwitch)o);
+	}
+
 	#endregion Objects
 
 	#region Stage
@@ -331,7 +428,12 @@ public class StageManager : Singleton<StageManager>
 		}
 		foreach (InGameManager.Door door in stage.doors)
 		{
-			PopPlacementObject(door.mapData.typeId, door.mapData.position, door.mapData.rotation, door.mapData.scale, door.mapData.eventId);
+			Door obj = PopPlacementObject(door.mapData.typeId, door.mapData.position, door.mapData.rotation, door.mapData.scale, door.mapData.eventId) as Door;
+			if (obj != null)
+			{
+				obj.SetupQuestData(door);
+				obj.SetupDynamicGridObstacle();
+			}
 		}
 		if (stage.map != null)
 		{
@@ -379,6 +481,19 @@ public class StageManager : Singleton<StageManager>
 		state.MaxStageObjectsId = nextObjectId - 1;
 		state.QuestGameRestTime = Singleton<InGameManager>.I.QuestGameRestTime;
 		stateContext.SetState(state, true);
+	}
+
+	/// <summary>
+	/// ステージの環境 of map (by its name); a map without one has the plain environment.
+	/// </summary>
+	public static GlobalDataManager.StageEnvironment GetEnvironment(StageData map)
+	{
+		GlobalDataManager.StageEnvironment environment;
+		if (map == null || !Singleton<GlobalDataManager>.I.stageEnvironments.TryGetValue(map.name, out environment))
+		{
+			environment = new GlobalDataManager.StageEnvironment();
+		}
+		return environment;
 	}
 
 	/// <summary>
@@ -506,6 +621,68 @@ public class StageManager : Singleton<StageManager>
 	}
 
 	#endregion Events
+
+	#region Warp
+
+	/// <summary>
+	/// The warp of the current stage's generate data whose spawn id is the box's boxId.
+	/// </summary>
+	public QuestGenerateModel.Stage.Warp GetWarpDataFromGenerate(TouchWarpBox box)
+	{
+		InGameManager.Stage stage = CurrentStage;
+		if (stage == null || stage.data == null)
+		{
+			return null;
+		}
+		return stage.data.stageWarps.Find(o => o.spawnId == box.boxId);
+	}
+
+	/// <summary>
+	/// ワープ. A warp to the current stage with a moveId moves the user's character to the box
+	/// moveId; any other warp changes to the stage warpStageId, starting at moveId.
+	/// </summary>
+	public void OnTouchWarpBox(TouchWarpBox box)
+	{
+		QuestGenerateModel.Stage.Warp warp = GetWarpDataFromGenerate(box);
+		if (warp == null || IsDuringWarp)
+		{
+			return;
+		}
+		if (warp.warpStageId == CurrentStage.data.stageId && warp.moveId != -1)
+		{
+			OnChangePosition(box, GetStageObjectId(Singleton<CharacterManager>.I.myChara));
+			return;
+		}
+		IsDuringWarp = true;
+		ChangeStage(warp.warpStageId, warp.moveId, box.myTransform.forward);
+	}
+
+	/// <summary>
+	/// 座標変更. The object objectId comes out of the box of the warp's moveId: behind it by its
+	/// depth and one character's width, facing away from it, as a player who enters by a warp box.
+	/// </summary>
+	public void OnChangePosition(TouchWarpBox box, int objectId)
+	{
+		StageObject obj = GetStageObject(objectId);
+		QuestGenerateModel.Stage.Warp warp = GetWarpDataFromGenerate(box);
+		if (obj == null || warp == null)
+		{
+			return;
+		}
+		foreach (StageObject stageObject in stageObjects)
+		{
+			TouchWarpBox target = stageObject as TouchWarpBox;
+			if (target != null && target.boxId == warp.moveId)
+			{
+				Transform to = target.myTransform;
+				obj.myTransform.position = to.position - to.forward.normalized * (to.localScale.z + 0.42f);
+				obj.myTransform.rotation = to.rotation * Quaternion.Euler(0f, 180f, 0f);
+				return;
+			}
+		}
+	}
+
+	#endregion Warp
 
 	#region Enemies
 
