@@ -90,11 +90,12 @@ public class AttackCollision : MonoBehaviour
 	}
 
 	/// <summary>
-	/// rate scales the attack value; hitValue is the attacker's critical rate in percent.
+	/// The collision ends after lifeTime; hitValue is the attacker's critical rate in percent.
 	/// </summary>
-	public void SetCollisionData(float rate, int attackValue, int hitValue)
+	public void SetCollisionData(float lifeTime, int attackValue, int hitValue)
 	{
-		attack.AttackValue = (int)(attackValue * rate);
+		this.lifeTime = lifeTime;
+		attack.AttackValue = attackValue;
 		attack.CriticalRate = hitValue;
 		Character chara = attacker as Character;
 		if (chara != null && chara.EquipWeapon != null)
@@ -118,8 +119,7 @@ public class AttackCollision : MonoBehaviour
 		}
 		box.center = center;
 		box.size = size;
-		this.lifeTime = lifeTime;
-		SetCollisionData(1f, attackValue, hitValue);
+		SetCollisionData(lifeTime, attackValue, hitValue);
 	}
 
 	/// <summary>
@@ -135,8 +135,7 @@ public class AttackCollision : MonoBehaviour
 		}
 		sphere.center = center;
 		sphere.radius = radius;
-		this.lifeTime = lifeTime;
-		SetCollisionData(1f, attackValue, hitValue);
+		SetCollisionData(lifeTime, attackValue, hitValue);
 	}
 
 	public DamageData CreateDamageData(StageObject.Defence defence, bool isBackAttack = false)

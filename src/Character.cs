@@ -1310,6 +1310,32 @@ public class Character : StageObject
 		baseData = enemy;
 		MaxHp = enemy.questData.maxHp;
 		Hp = enemy.questData.hp;
+		baseAttackValue = enemy.param.atk;
+		baseDefenseValue = enemy.param.def;
+		baseHit = enemy.param.hit;
+		baseAgi = enemy.param.agi;
+		MonsterTable.Data monsterData;
+		if (MonsterTable.Datas.TryGetValue((int)enemy.param.monsterId, out monsterData))
+		{
+			defence.WeaponAttributeBlock.SlashBlock = monsterData.slashBlock;
+			defence.WeaponAttributeBlock.BeatBlock = monsterData.beatBlock;
+			defence.WeaponAttributeBlock.StabBlock = monsterData.stabBlock;
+			defence.WeaponAttributeBlock.MagicBlock = monsterData.magicBlock;
+			defence.AttributeBlock.FireBlock = monsterData.fireBlock;
+			defence.AttributeBlock.WaterBlock = monsterData.waterBlock;
+			defence.AttributeBlock.ThunderBlock = monsterData.thunderBlock;
+			defence.AttributeBlock.DarkBlock = monsterData.darkBlock;
+			defence.AttributeBlock.LightBlock = monsterData.lightBlock;
+			StatusAilments block = defence.StatusAilmentsBlock;
+			block.faint = monsterData.faint;
+			block.flame = monsterData.flame;
+			block.slow = monsterData.slow;
+			block.shock = monsterData.shock;
+			block.poison = monsterData.poison;
+			block.dark = monsterData.dark;
+			block.freeze = monsterData.freeze;
+			block.sleep = monsterData.sleep;
+		}
 	}
 
 	public virtual void SetupWeapon(int id)
@@ -1410,14 +1436,15 @@ public class Character : StageObject
 			statusAilments = new StatusAilments(defence.StatusAilmentsBlock);
 		}
 		StatusAilments block = statusAilments;
-		TryAddAilment<CharacterStatusPoison>(Refer.Status.Poison, status.PoisonGain, block.poison, status.IsPoisonForceHit);
-		TryAddAilment<CharacterStatusBurning>(Refer.Status.Burning, status.FlameGain, block.flame, status.IsFlameForceHit);
-		TryAddAilment<CharacterStatusSpeedDown>(Refer.Status.SpeedDown, status.SlowGain, block.slow, status.IsSlowForceHit);
-		TryAddAilment<CharacterStatusShock>(Refer.Status.Shock, status.ShockGain, block.shock, status.IsShockForceHit);
-		TryAddAilment<CharacterStatusDarkness>(Refer.Status.Darkness, status.DarkGain, block.dark, status.IsDarkForceHit);
-		TryAddAilment<CharacterStatusFreeze>(Refer.Status.Freeze, status.FreezeGain, block.freeze, status.IsFreezeForceHit);
-		TryAddAilment<CharacterStatusSleep>(Refer.Status.Sleep, status.SleepGain, block.sleep, status.IsSleepForceHit);
-		TryAddAilment<CharacterStatusConfusion>(null, status.ConfusionGain, block.confusion, status.IsConfusionForceHit);
+		AttackTable.HitData hit = status.IsAttackEnchant() ? FindHit(status.EnchantAttackId, status.EnchantHitId) : FindHit(status.AttackId, status.HitId);
+		TryAddAilment<CharacterStatusPoison>(Refer.Status.Poison, status.PoisonGain, block.poison, status.IsPoisonForceHit, hit);
+		TryAddAilment<CharacterStatusBurning>(Refer.Status.Burning, status.FlameGain, block.flame, status.IsFlameForceHit, hit);
+		TryAddAilment<CharacterStatusSpeedDown>(Refer.Status.SpeedDown, status.SlowGain, block.slow, status.IsSlowForceHit, hit);
+		TryAddAilment<CharacterStatusShock>(Refer.Status.Shock, status.ShockGain, block.shock, status.IsShockForceHit, hit);
+		TryAddAilment<CharacterStatusDarkness>(Refer.Status.Darkness, status.DarkGain, block.dark, status.IsDarkForceHit, hit);
+		TryAddAilment<CharacterStatusFreeze>(Refer.Status.Freeze, status.FreezeGain, block.freeze, status.IsFreezeForceHit, hit);
+		TryAddAilment<CharacterStatusSleep>(Refer.Status.Sleep, status.SleepGain, block.sleep, status.IsSleepForceHit, hit);
+		TryAddAilment<CharacterStatusConfusion>(null, status.ConfusionGain, block.confusion, status.IsConfusionForceHit, hit);
 		if (CanFaint() && status.FaintGain > 0 && Random.Range(0, 100) < status.FaintGain - block.faint - block.GetHarding(Refer.Status.Stun))
 		{
 			block.AddHarding(Refer.Status.Stun, HardingStep);
@@ -1431,7 +1458,7 @@ public class Character : StageObject
 	/// gain is the chance in percent; the block and the hardening of the kind (none for a kind
 	/// Refer.Status has no name for) take from it.
 	/// </summary>
-	private T TryAddAilment<T>(Refer.Status? kind, int gain, int block, bool isForceHit) where T : CharacterStatus
+	private T TryAddAilment<T>(Refer.Status? kind, int gain, int block, bool isForceHit, AttackTable.HitData hit) where T : CharacterStatus
 	{
 		int harding = kind.HasValue ? statusAilments.GetHarding(kind.Value) : 0;
 		if (isForceHit == false && (gain <= 0 || Random.Range(0, 100) >= gain - block - harding))
@@ -1442,7 +1469,16 @@ public class Character : StageObject
 		{
 			statusAilments.AddHarding(kind.Value, HardingStep);
 		}
-		return AddStatusComponent<T>(null);
+		return AddStatusComponent<T>(hit);
+	}
+
+	/// <summary>
+	/// The hit that carried the ailment, which gives the status its values and time.
+	/// </summary>
+	private static AttackTable.HitData FindHit(int attackId, int hitId)
+	{
+		AttackTable.Data data;
+		return AttackTable.Datas.TryGetValue(attackId, out data) ? data.hitDatas.Find(h => h.orderId == hitId) : null;
 	}
 
 	/// <summary>

@@ -83,9 +83,14 @@ class GameServer
 	readonly JsonObject m_State;
 	readonly Dictionary<string, Func<JsonObject, JsonObject, Reply>> m_Routes;
 
+	// The town master the game ships (Data/TownMaster.json, copied beside this program): build times.
+	readonly JsonObject m_TownMaster;
+
 	public GameServer(string statePath)
 	{
 		m_StatePath = statePath;
+		string townMasterPath = Path.Combine(AppContext.BaseDirectory, "TownMaster.json");
+		m_TownMaster = File.Exists(townMasterPath) ? JsonNode.Parse(File.ReadAllText(townMasterPath)).AsObject() : new JsonObject { ["cityBuildingMasterArr"] = new JsonArray() };
 		m_State = File.Exists(statePath) ? JsonNode.Parse(File.ReadAllText(statePath)).AsObject() : new JsonObject { ["nextUserId"] = 1, ["users"] = new JsonObject() };
 		m_Routes = new()
 		{
@@ -120,6 +125,10 @@ class GameServer
 			["ajax/user/loginstampget"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["totalStampCount"] = 0, ["loginStampList"] = new JsonArray() }),
 			["ajax/crusade/info"] = (user, send) => Ok(new JsonObject { ["eventId"] = 0 }),
 			["ajax/quest/list"] = QuestList,
+			["ajax/city/info"] = CityInfo,
+			["ajax/city/build"] = CityBuild,
+			["ajax/city/complete"] = CityComplete,
+			["ajax/city/move"] = CityMove,
 		};
 	}
 
@@ -450,5 +459,108 @@ class GameServer
 			user["tutorialStep"] = (int?)send["step"] ?? 0;
 		}
 		return Ok(new JsonObject());
+	}
+
+	// The town: each player's placed buildings, kept under "city" in the player's state. A town
+	// starts with its base, the bId 0 building.
+	static JsonObject City(JsonObject user)
+	{
+		if (user["city"] == null)
+		{
+			var town = new JsonObject { ["ubId"] = 1, ["bId"] = 0, ["bLevel"] = 1, ["posX"] = 5, ["posZ"] = 5, ["status"] = 1, ["rotation"] = 0, ["updatedTime"] = DateTime.Now.ToString("s") };
+			user["city"] = new JsonObject { ["nextUbId"] = 2, ["buildings"] = new JsonArray(town) };
+		}
+		return user["city"].AsObject();
+	}
+
+	static JsonObject CityBuilding(JsonObject user, int ubId) => City(user)["buildings"].AsArray().Select(b => b.AsObject()).FirstOrDefault(b => (int)b["ubId"] == ubId);
+
+	Reply CityInfo(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject city = City(user);
+		if (((int?)send["shipThemeOrder"] ?? -1) >= 0)
+		{
+			city["shipThemeOrder"] = (int)send["shipThemeOrder"];
+		}
+		JsonNode region = m_TownMaster["cityRegionMasterArr"]?.AsArray().FirstOrDefault(r => (int)r["id"] == 1);
+		return Ok(new JsonObject
+		{
+			["regionId"] = 1,
+			["carpenterNum"] = (int?)region?["carpenterNum"] ?? 1,
+			// 0: the town places its buildings one by one (Build), each with its model and info.
+			["buildNum"] = 0,
+			["shipThemeOrder"] = (int?)city["shipThemeOrder"] ?? 0,
+			["userCityBuildingArr"] = city["buildings"].DeepClone(),
+			["walkCardArr"] = new JsonArray(),
+		});
+	}
+
+	// A building starts at level 1 under construction, for the gold and the time its master level gives.
+	Reply CityBuild(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		int bId = (int?)send["bId"] ?? 0;
+		JsonNode level = m_TownMaster["cityBuildingMasterArr"].AsArray().Where(b => (int)b["bId"] == bId)
+			.SelectMany(b => b["cityBuildlingLevelMasterArr"].AsArray()).FirstOrDefault(l => (int)l["bLevel"] == 1);
+		JsonObject status = user["userStatus"].AsObject();
+		status["gold"] = (int)status["gold"] - ((int?)level?["money"] ?? 0);
+		JsonObject city = City(user);
+		int ubId = (int)city["nextUbId"];
+		city["nextUbId"] = ubId + 1;
+		var building = new JsonObject
+		{
+			["ubId"] = ubId,
+			["bId"] = bId,
+			["bLevel"] = 1,
+			["posX"] = (int?)send["posX"] ?? 0,
+			["posZ"] = (int?)send["posZ"] ?? 0,
+			["status"] = 0,
+			["rotation"] = 0,
+			["buildRestTime"] = TimeSpan.FromSeconds((int?)level?["time"] ?? 0).ToString(),
+			["updatedTime"] = DateTime.Now.ToString("s"),
+		};
+		city["buildings"].AsArray().Add(building);
+		JsonObject result = building.DeepClone().AsObject();
+		result["userStatus"] = user["userStatus"].DeepClone();
+		result["items"] = user["items"].DeepClone();
+		result["achievements"] = new JsonArray();
+		return Ok(result);
+	}
+
+	Reply CityComplete(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject building = CityBuilding(user, (int?)send["ubId"] ?? 0);
+		if (building != null)
+		{
+			building["status"] = 1;
+			building["buildRestTime"] = TimeSpan.Zero.ToString();
+		}
+		return Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone(), ["regionId"] = 1, ["cards"] = new JsonArray(), ["openBuildList"] = new JsonArray() });
+	}
+
+	Reply CityMove(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject building = CityBuilding(user, (int?)send["ubId"] ?? 0);
+		if (building != null)
+		{
+			building["posX"] = (int?)send["posX"] ?? 0;
+			building["posZ"] = (int?)send["posZ"] ?? 0;
+		}
+		return Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone(), ["cards"] = new JsonArray(), ["buildingInfo"] = building?.DeepClone() ?? new JsonObject() });
 	}
 }

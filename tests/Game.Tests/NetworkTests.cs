@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+// Requests through the game's own callers, the real NetworkManager and the API server stand-in: the answer fills
+// the caller's model, and a refused request reaches the caller's error dialog.
+public class NetworkTests : IDisposable
+{
+	readonly GameServerProcess server = new GameServerProcess();
+
+	public NetworkTests() { EngineLoop.Reset(); }
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		server.Dispose();
+	}
+
+	[Fact]
+	public void TapToStartRegistersTheNewPlayerAndFillsThePlayerFromTheAnswer()
+	{
+		UI_Title title = OutGameTests.OpenTitle();
+
+		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		GlobalDataManager data = Singleton<GlobalDataManager>.I;
+		Assert.True(OutGameTests.RunUntil(() => !string.IsNullOrEmpty(data.m_Account.token)));
+
+		Assert.Equal(OutGameManager.Scene.StartupDownload, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/user/regist"));
+		Assert.Equal(1, data.m_Player.info.id);
+		Assert.Equal(1, data.m_Player.status.level);
+		Assert.Single(data.m_Player.stockWeapons);
+		Assert.False(string.IsNullOrEmpty(data.m_Account.userHash));
+		// The session cookie the server handed out is kept as the account token.
+		Assert.StartsWith("sid=", data.m_Account.token);
+		Assert.False(Singleton<UIManager>.I.CommonUI.IsOpenDialog());
+	}
+
+	[Fact]
+	public void RefusedRegisterOpensTheRetryDialogAndNoResetsTheRegionAndGoesToFatal()
+	{
+		UI_Title title = OutGameTests.OpenTitle();
+		GlobalDataManager data = Singleton<GlobalDataManager>.I;
+		data.m_Account.region = -1;
+
+		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+
+		// A retry question: Yes sends the register again, No gives up.
+		Assert.True(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject.activeSelf);
+		Assert.True(string.IsNullOrEmpty(data.m_Account.token));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
+		Transform screens = Singleton<UIManager>.I.UIParent.transform;
+		Assert.True(OutGameTests.RunUntil(() => screens.Find("UI_Fatal(Clone)") != null));
+		Assert.Equal(OutGameManager.Scene.Fatal, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.True(title == null);
+		Assert.Equal(0, data.m_Account.region);
+	}
+}
+
+// The API server stand-in run as the host runs it (dotnet GameServer.dll) on a free port of 127.0.0.1, with its
+// own state file, and the game's data folder in a fresh place; stopped at the end. Requests holds the lines the
+// server logs, one a request.
+public sealed class GameServerProcess : IDisposable
+{
+	static string s_ServerDll;
+	readonly Process m_Process;
+	readonly string m_Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+	readonly List<string> m_Requests = new List<string>();
+
+	public GameServerProcess()
+	{
+		Directory.CreateDirectory(m_Folder);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(m_Folder, "data"));
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port + "/");
+		// NetworkManager reads the setting once per process: the server goes where the game looks.
+		port = new Uri(NetworkManager.APP_HOST).Port;
+
+		var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+		info.ArgumentList.Add(ServerDll());
+		info.ArgumentList.Add(port.ToString());
+		info.Environment["GAME_SERVER_STATE"] = Path.Combine(m_Folder, "state.json");
+		var listening = new ManualResetEventSlim();
+		m_Process = Process.Start(info);
+		m_Process.OutputDataReceived += (sender, line) =>
+		{
+			if (line.Data == null) return;
+			lock (m_Requests) m_Requests.Add(line.Data);
+			listening.Set();
+		};
+		m_Process.BeginOutputReadLine();
+		Assert.True(listening.Wait(TimeSpan.FromSeconds(30)));
+	}
+
+	public List<string> Requests
+	{
+		get { lock (m_Requests) return new List<string>(m_Requests); }
+	}
+
+	// GameServer.dll beside the tests, or else built from stubs/GameServer once.
+	static string ServerDll([CallerFilePath] string thisFile = "")
+	{
+		string beside = Path.Combine(AppContext.BaseDirectory, "GameServer.dll");
+		if (File.Exists(beside)) return beside;
+		if (s_ServerDll != null) return s_ServerDll;
+		string project = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(thisFile), "../../stubs/GameServer/GameServer.csproj"));
+		string artifacts = Path.Combine(Path.GetTempPath(), "game-tests-server-" + Environment.ProcessId);
+		var build = Process.Start(new ProcessStartInfo("dotnet", new[] { "build", project, "--artifacts-path", artifacts, "-nologo", "-v", "q" }) { RedirectStandardOutput = true });
+		build.StandardOutput.ReadToEnd();
+		build.WaitForExit();
+		s_ServerDll = Path.Combine(artifacts, "bin", "GameServer", "debug", "GameServer.dll");
+		return s_ServerDll;
+	}
+
+	public void Dispose()
+	{
+		if (!m_Process.HasExited) m_Process.Kill();
+		m_Process.WaitForExit();
+		m_Process.Dispose();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+		try
+		{
+			Directory.Delete(m_Folder, true);
+		}
+		catch (IOException)
+		{
+		}
+	}
+}

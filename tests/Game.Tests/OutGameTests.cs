@@ -1,0 +1,102 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+// The start as host/Program.cs does it: the boot managers from their prefabs, then the out-game scene, whose
+// OutGameManager walks its states (Init → ServerSelect → Exec) to the default scene, the title.
+public class OutGameTests : IDisposable
+{
+	readonly GameServerProcess server = new GameServerProcess();
+
+	public OutGameTests() { EngineLoop.Reset(); }
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		server.Dispose();
+	}
+
+	static readonly string[] BootManagers =
+	{
+		"SceneManager", "GlobalDataManager", "NetworkManager", "MessageManager", "ResourceManager", "TimeManager",
+		"SoundManager", "EffectManager", "GraphicsManager", "CutSceneManager", "CachedObjectManager",
+		"NotificationManager", "NotifyBoardManager", "PurchaseListManager", "NativeReceiver", "ShopReceiver", "MaskManager",
+	};
+
+	// Creates the first scene's boot objects and enters the out-game scene.
+	internal static void Boot()
+	{
+		foreach (string name in BootManagers)
+		{
+			((GameObject)UnityEngine.Object.Instantiate(Resources.Load(name))).name = name;
+		}
+		SceneManager.ChangeScene(SceneManager.Scene.OutGame);
+	}
+
+	// Runs frames, giving the server's answers time to come in, until done holds (or 600 frames pass).
+	internal static bool RunUntil(Func<bool> done)
+	{
+		for (int i = 0; i < 600 && !done(); i++)
+		{
+			EngineLoop.RunFrame();
+			Thread.Sleep(5);
+		}
+		return done();
+	}
+
+	internal static UI_Title OpenTitle()
+	{
+		Boot();
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Title>() != null
+			&& UnityEngine.Object.FindObjectOfType<UI_Title>().transform.Find("Button (btn_start)").gameObject.activeSelf));
+		return UnityEngine.Object.FindObjectOfType<UI_Title>();
+	}
+
+	[Fact]
+	public void StartWalksTheOutGameStatesToTheTitleScreen()
+	{
+		Boot();
+		Assert.False(Singleton<OutGameManager>.IsValid());
+		EngineLoop.Run(3);
+
+		// The scene change built the out-game scene; its manager's state machine went from Init to Exec.
+		Assert.True(Singleton<OutGameManager>.IsValid());
+		var context = (IStateContext)typeof(OutGameManager).GetField("m_StateContext", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Singleton<OutGameManager>.I);
+		Assert.IsType<OutGameManager.State_Exec>(context.CurrentState);
+		Assert.NotNull(Singleton<OutGameManager>.I.Menu);
+
+		UI_Title title = OpenTitle();
+		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.False(Singleton<OutGameManager>.I.IsChangingScene());
+		Assert.Same(Singleton<UIManager>.I.UIParent.transform, title.transform.parent);
+		// The title asked the server whether this device is registered; a new player gets the unregistered title.
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/user/checkregist"));
+		Assert.False(Singleton<UIManager>.I.CommonUI.IsOpenDialog());
+		Assert.True(title.transform.Find("Button (btn_advanced)").gameObject.activeSelf);
+		Assert.StartsWith("Version ", title.transform.Find("Label Version").GetComponent<UILabel>().text);
+	}
+
+	[Fact]
+	public void ChangeSceneRunsOneChangeAtATimeAndKeepsTheSceneUnlessForced()
+	{
+		OpenTitle();
+		OutGameManager manager = Singleton<OutGameManager>.I;
+		// The fade time the out-game scene gives its manager; the change waits for the fade-out.
+		typeof(OutGameManager).GetField("m_FadeTimeSec", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, 0.5f);
+
+		manager.ChangeScene(OutGameManager.Scene.Title, false);
+		Assert.False(manager.IsChangingScene());
+
+		manager.ChangeScene(OutGameManager.Scene.Fatal);
+		Assert.True(manager.IsChangingScene());
+		manager.ChangeScene(OutGameManager.Scene.Title);
+		Assert.True(RunUntil(() => !manager.IsChangingScene()));
+		EngineLoop.Run(30);
+
+		Assert.Equal(OutGameManager.Scene.Fatal, manager.GetCurrentScene());
+		Assert.Null(UnityEngine.Object.FindObjectOfType<UI_Title>());
+	}
+}

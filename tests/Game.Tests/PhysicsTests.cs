@@ -1,0 +1,51 @@
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+// A player's bullet set up as the game sets one up (BulletController.Setup, SetupShootAttackCollision,
+// SetupBulletController): its trigger flies into a monster, whose hit handling takes the attack once.
+public class PhysicsTests : System.IDisposable
+{
+	public PhysicsTests() { EngineLoop.Reset(); }
+	public void Dispose() { EngineLoop.Reset(); }
+
+	static BulletController Fire(StageObject shooter, Vector3 direction)
+	{
+		var obj = new GameObject("wep_blt_00000001");
+		obj.layer = LayerMask.NameToLayer("PlayerAction");
+		obj.transform.rotation = Quaternion.LookRotation(direction);
+		obj.AddComponent<BoxCollider>().isTrigger = true;
+		obj.AddComponent<Rigidbody>().useGravity = false;
+		BulletController bullet = obj.AddComponent<BulletController>();
+		bullet.attackCollision = obj.AddComponent<AttackCollision>();
+		var weapon = new GlobalDataManager.ProjectileWeapon { burretId = 1, lifeTime = 2, hitCount = 1 };
+		bullet.Setup(weapon, shooter.transform);
+		bullet.SetupShootAttackCollision(shooter, (float)weapon.lifeTime, null, 30, 0);
+		bullet.SetupBulletController(shooter, 10f, 30, null);
+		return bullet;
+	}
+
+	[Fact]
+	public void BulletHurtsTheMonsterItMeetsOnceAndEndsAtItsLifeTime()
+	{
+		new GameObject("TimeManager").AddComponent<TimeManager>();
+		var shooter = new GameObject("player").AddComponent<StageObject>();
+		var monsterObj = new GameObject("monster");
+		monsterObj.layer = LayerMask.NameToLayer("Monster");
+		monsterObj.transform.position = new Vector3(0, 0, 3);
+		monsterObj.AddComponent<BoxCollider>();
+		Character monster = monsterObj.AddComponent<Character>();
+		monster.MaxHp = 100; monster.Hp = 100;
+
+		BulletController hit = Fire(shooter, Vector3.forward);
+		BulletController miss = Fire(shooter, Vector3.back);
+		EngineLoop.Run(15);
+
+		Assert.Equal(70, monster.Hp);
+		Assert.True(hit == null);
+		Assert.True(miss != null);
+		EngineLoop.Run(50);
+		Assert.True(miss == null);
+		Assert.Equal(70, monster.Hp);
+	}
+}
