@@ -6,7 +6,8 @@ namespace AISystem
 	/// <summary>
 	/// AIのステートマシン. Holds the named parameters and the states; the current state's actions run
 	/// in order, and a transition is taken when its event is raised (the event "Finished" is raised
-	/// once every action of the state has finished) and its bool parameter, if any, is true.
+	/// once every action of the state has finished and the character is idle again) and its bool
+	/// parameter, if any, is true.
 	/// </summary>
 	[System.Serializable]
 	public class Controller : UnityEngine.Object
@@ -115,6 +116,12 @@ namespace AISystem
 				{
 					currentState.actions[actionIndex].Enter(this);
 				}
+			}
+			// The move or action skill that the state's actions started plays to its end first.
+			Character character = gameObject.GetComponent<Character>();
+			if (character != null && character.StateContext.CurrentState != null && !(character.StateContext.CurrentState is CharacterStateIdle))
+			{
+				return;
 			}
 			SendEvent(FinishedEvent);
 		}
