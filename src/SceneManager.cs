@@ -30,7 +30,7 @@ public class SceneManager : Singleton<SceneManager>
 	/// </summary>
 	private static readonly Dictionary<Scene, string[]> SceneRoots = new Dictionary<Scene, string[]>()
 	{
-		{ Scene.OutGame, new string[] { "Common/Prefabs/UIManager", "Common/Prefabs/TransitionManager", "Common/Prefabs/CameraManager", "OutGameManager" } },
+		{ Scene.OutGame, new string[] { "Common/Prefabs/UIManager", "Common/Prefabs/TransitionManager", "Common/Prefabs/CameraManager", "Common/Prefabs/PathFindingManager", "Common/Prefabs/CharacterManager", "OutGameManager" } },
 		{ Scene.InGame, new string[] { "InGameManager" } },
 	};
 

@@ -40,9 +40,6 @@ public class TownTests : IDisposable
 			paid = true;
 		});
 		Assert.True(RunUntil(() => paid));
-		// The out-game scene's roots hold no character or path-finding manager, which the town uses.
-		UnityEngine.Object.Instantiate(Resources.Load("Common/Prefabs/CharacterManager"));
-		UnityEngine.Object.Instantiate(Resources.Load("Common/Prefabs/PathFindingManager"));
 		SceneManager.ChangeOutGame(OutGameManager.Scene.Town);
 		Assert.True(RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
 		return Singleton<TownManager>.I;
