@@ -148,8 +148,16 @@ public class AttackCollision : MonoBehaviour
 		return damage;
 	}
 
+	/// <summary>
+	/// A collision added to an area's object ends alone; one on its own object ends with it.
+	/// </summary>
 	public void Release()
 	{
+		if (GetComponent<AngleArea>() != null)
+		{
+			Destroy(this);
+			return;
+		}
 		Destroy(gameObject);
 	}
 

@@ -3,7 +3,8 @@ using UnityEngine.Host;
 using Xunit;
 
 // A player's bullet set up as the game sets one up (BulletController.Setup, SetupShootAttackCollision,
-// SetupBulletController): its trigger flies into a monster, whose hit handling takes the attack once.
+// SetupBulletController): its trigger flies into a monster, whose hit handling takes the attack once. A breath's
+// damage tick adds a collision to the breath's area that ends alone, leaving the area.
 public class PhysicsTests : System.IDisposable
 {
 	public PhysicsTests() { EngineLoop.Reset(); }
@@ -47,5 +48,26 @@ public class PhysicsTests : System.IDisposable
 		EngineLoop.Run(50);
 		Assert.True(miss == null);
 		Assert.Equal(70, monster.Hp);
+	}
+
+	[Fact]
+	public void BreathKeepsItsAreaWhenATickCollisionEnds()
+	{
+		new GameObject("TimeManager").AddComponent<TimeManager>();
+		new GameObject("CharacterManager").AddComponent<CharacterManager>().enabled = false;
+		var obj = new GameObject("dragon");
+		foreach (string bone in new[] { "Hand_L", "Hand_R", "Toe_R", "Toe_L", "Head" })
+		{
+			new GameObject(bone).transform.parent = obj.transform;
+		}
+		var dragon = obj.AddComponent<Monster_2003>();
+		dragon.SendMessage("CreateFireBreath", new object[] { true, 5f, 90f, 1f });
+		dragon.SendMessage("FireDamage", new object[] { 0, 1f });
+		AngleArea area = dragon.GetComponentInChildren<AngleArea>();
+		EngineLoop.Run(60);
+
+		// The first tick's collision (0.5 s, life 1 s) has ended; the second (1.5 s) still stands.
+		Assert.True(area != null);
+		Assert.Single(area.GetComponents<AttackCollision>());
 	}
 }
