@@ -4,17 +4,8 @@ using Xunit;
 
 // Data assets: a monster's AI and a player's action load by the game's own paths from src/Resources
 // (AISystem/Monster/AI_Common00, Action/act_00010100) and run.
-public class AssetTests : System.IDisposable
+public class AssetTests : EngineTest
 {
-	public AssetTests() { EngineLoop.Reset(); }
-	public void Dispose() { EngineLoop.Reset(); }
-
-	static T Manager<T>() where T : MonoBehaviour
-	{
-		T m = new GameObject(typeof(T).Name).AddComponent<T>();
-		m.enabled = false;
-		return m;
-	}
 
 	[Fact]
 	public void MonsterWalksUpByItsLoadedAIAndItsLoadedActionHitsThePlayer()

@@ -5,17 +5,8 @@ using Xunit;
 // Battle: a player's attack hurts a monster by DamageData's formula, a poison hit poisons, ticks and wears off,
 // and a human enemy's AI picks its next attack by EnemyThinkingNextAttackId's rules. The tables come from the
 // generated quest as InGameManager.SetupTables builds them.
-public class BattleTests : System.IDisposable
+public class BattleTests : EngineTest
 {
-	public BattleTests() { EngineLoop.Reset(); }
-	public void Dispose() { EngineLoop.Reset(); }
-
-	static T Manager<T>() where T : MonoBehaviour
-	{
-		T m = new GameObject(typeof(T).Name).AddComponent<T>();
-		m.enabled = false;
-		return m;
-	}
 
 	static CharacterManager Managers(QuestGenerateModel.Param quest)
 	{

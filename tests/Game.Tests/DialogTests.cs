@@ -5,10 +5,8 @@ using Xunit;
 
 // The common message dialog (UI_Dialog) built the way its prefab is: an anchor with an open and a
 // close tween, the body labels and the OK / Yes / No buttons reporting to the dialog.
-public class DialogTests : System.IDisposable
+public class DialogTests : EngineTest
 {
-	public DialogTests() { EngineLoop.Reset(); }
-	public void Dispose() { EngineLoop.Reset(); }
 
 	static void Set(object target, string field, object value)
 	{

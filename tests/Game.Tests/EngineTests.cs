@@ -6,10 +6,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // The engine stand-in under the game's own scripts: blank prefabs, Instantiate, SendMessage, clicks, Destroy.
-public class EngineTests : System.IDisposable
+public class EngineTests : EngineTest
 {
-	public EngineTests() { EngineLoop.Reset(); }
-	public void Dispose() { EngineLoop.Reset(); }
 
 	static GameObject Button(UI_NumSelector selector, string field, string sceneName)
 	{

@@ -4,17 +4,8 @@ using Xunit;
 
 // Stage gimmicks in a stage: a switch that a character steps on opens its door; a treasure box broken by an
 // attack drops its card.
-public class GimmickTests : System.IDisposable
+public class GimmickTests : EngineTest
 {
-	public GimmickTests() { EngineLoop.Reset(); }
-	public void Dispose() { EngineLoop.Reset(); }
-
-	static T Manager<T>() where T : MonoBehaviour
-	{
-		T m = new GameObject(typeof(T).Name).AddComponent<T>();
-		m.enabled = false;
-		return m;
-	}
 
 	[Fact]
 	public void TreasureBoxBrokenDropsItsCard()

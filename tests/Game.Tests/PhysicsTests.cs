@@ -5,10 +5,8 @@ using Xunit;
 // A player's bullet set up as the game sets one up (BulletController.Setup, SetupShootAttackCollision,
 // SetupBulletController): its trigger flies into a monster, whose hit handling takes the attack once. A breath's
 // damage tick adds a collision to the breath's area that ends alone, leaving the area.
-public class PhysicsTests : System.IDisposable
+public class PhysicsTests : EngineTest
 {
-	public PhysicsTests() { EngineLoop.Reset(); }
-	public void Dispose() { EngineLoop.Reset(); }
 
 	static BulletController Fire(StageObject shooter, Vector3 direction)
 	{

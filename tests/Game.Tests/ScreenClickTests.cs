@@ -4,10 +4,8 @@ using Xunit;
 
 // The title screen loaded as the out-game scene loads it: a tap on its start button sends a new user on to
 // the startup download.
-public class ScreenClickTests : System.IDisposable
+public class ScreenClickTests : EngineTest
 {
-	public ScreenClickTests() { EngineLoop.Reset(); }
-	public void Dispose() { EngineLoop.Reset(); }
 
 	[Fact]
 	public void TitleStartButtonChangesToTheStartupDownload()

@@ -5,10 +5,8 @@ using Xunit;
 
 // The common line dialog (UI_Common.OpenLineDialog): an iTween move in, a hold, a move out whose oncomplete
 // calls the caller back and hides the line.
-public class TweenTests : System.IDisposable
+public class TweenTests : EngineTest
 {
-	public TweenTests() { EngineLoop.Reset(); }
-	public void Dispose() { EngineLoop.Reset(); }
 
 	[Fact]
 	public void LineDialogSlidesInHoldsAndLeavesThenCallsBack()
