@@ -45,6 +45,31 @@ public class NetworkTests : IDisposable
 	}
 
 	[Fact]
+	public void AfterRegisterTheStartupDownloadOpensTheAreaScreen()
+	{
+		UI_Title title = OutGameTests.OpenTitle();
+
+		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null));
+		UI_Area area = UnityEngine.Object.FindObjectOfType<UI_Area>();
+
+		// The area's locations stand on the map once the opening is done.
+		Assert.True(OutGameTests.RunUntil(() => area.m_MapInfo.m_3DRoot.GetComponentInChildren<UI_AreaLocation>() != null));
+		Assert.True(area.gameObject.activeInHierarchy);
+
+		// The first visit asks for the recommended graphics setting while the screen is held; once
+		// answered, the rest of the chain runs and lets the map go.
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
+		Assert.True(overAll.activeSelf);
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => !overAll.activeSelf));
+		Assert.True(Singleton<GlobalDataManager>.I.m_CommonSaveData.isGraphicsRecommended);
+		Assert.False(common.IsOpenDialog());
+	}
+
+	[Fact]
 	public void RefusedRegisterOpensTheRetryDialogAndNoResetsTheRegionAndGoesToFatal()
 	{
 		UI_Title title = OutGameTests.OpenTitle();
