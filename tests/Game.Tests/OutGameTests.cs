@@ -99,4 +99,32 @@ public class OutGameTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.Fatal, manager.GetCurrentScene());
 		Assert.Null(UnityEngine.Object.FindObjectOfType<UI_Title>());
 	}
+	// The town's evolution sends the out-game scene to the evolution screen, which shows the card; a tap goes
+	// back to the town, which tells the result. The second evolution goes the same way.
+	[Fact]
+	public void TheCharaEvolutionScenesShowTheCardAndGoBackToTheTown()
+	{
+		TownManager town = TownTests.OpenTown();
+		// The idle state starts on the next frame.
+		EngineLoop.Run(3);
+		OutGameManager manager = Singleton<OutGameManager>.I;
+		CardModel.Param card = new CardModel.Param { cId = 7, ucId = "70", name = "Evolved" };
+		Singleton<GlobalDataManager>.I.m_Player.stockCards.Add(card);
+
+		foreach (OutGameManager.Scene scene in new[] { OutGameManager.Scene.CharaEvolu, OutGameManager.Scene.CharaSecondEvolu })
+		{
+			if (scene == OutGameManager.Scene.CharaEvolu) town.StartCharaEvolu(card.cId, 1);
+			else town.StartCharaSecondEvolu(card);
+			Assert.True(RunUntil(() => manager.GetCurrentScene() == scene && UnityEngine.Object.FindObjectOfType<UI_CharaEvolu>() != null));
+			UI_CharaEvolu screen = UnityEngine.Object.FindObjectOfType<UI_CharaEvolu>();
+			Assert.Equal("Evolved", screen.transform.Find("Label Name").GetComponent<UILabel>().text);
+
+			Assert.False(Singleton<UIManager>.I.CommonUI.IsOpenDialog());
+			Assert.True(UICamera.Click(screen.gameObject));
+			Assert.True(RunUntil(() => manager.GetCurrentScene() == OutGameManager.Scene.Town && Singleton<UIManager>.I.CommonUI.IsOpenDialog()));
+			Assert.True(screen == null);
+			Singleton<UIManager>.I.CommonUI.CloseDialog(Dialog.Result.Yes);
+			Assert.True(RunUntil(() => !town.IsEvolu && !town.IsSecondEvolu));
+		}
+	}
 }

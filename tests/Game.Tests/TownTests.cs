@@ -20,7 +20,7 @@ public class TownTests : IDisposable
 	static bool RunUntil(Func<bool> done) => OutGameTests.RunUntil(done);
 
 	// The start to the title, a new player registered, then the out-game scene changes to the town.
-	static TownManager OpenTown()
+	internal static TownManager OpenTown()
 	{
 		OutGameTests.OpenTitle();
 		bool registered = false;
