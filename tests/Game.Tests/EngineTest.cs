@@ -1,5 +1,8 @@
 using UnityEngine;
 using UnityEngine.Host;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Base of the tests that run the engine stand-in: each test starts and ends on an empty scene.
 public abstract class EngineTest : System.IDisposable
