@@ -264,10 +264,9 @@ class GameServer
 		return new Reply(Errors.None, Login(user)) { SetSession = (string)user["session"] };
 	}
 
-	Reply AuthWcat(JsonObject user, JsonObject send)
+	// An e-mail account call without its e-mail address or password is refused with the error for what is missing.
+	static Reply MissingCredentials(string email, string password)
 	{
-		string email = (string)send["email"];
-		string password = (string)send["password"];
 		if (string.IsNullOrEmpty(email))
 		{
 			return Fail(Errors.WcatNotInputEmail);
@@ -275,6 +274,18 @@ class GameServer
 		if (string.IsNullOrEmpty(password))
 		{
 			return Fail(Errors.WcatNotInputPassword);
+		}
+		return null;
+	}
+
+	Reply AuthWcat(JsonObject user, JsonObject send)
+	{
+		string email = (string)send["email"];
+		string password = (string)send["password"];
+		Reply missing = MissingCredentials(email, password);
+		if (missing != null)
+		{
+			return missing;
 		}
 		JsonObject found = Users.Select(u => u.Value.AsObject()).FirstOrDefault(u => (string)u["email"] == email && (string)u["password"] == password);
 		if (found == null)
@@ -293,13 +304,10 @@ class GameServer
 		}
 		string email = (string)send["email"];
 		string password = (string)send["password"];
-		if (string.IsNullOrEmpty(email))
+		Reply missing = MissingCredentials(email, password);
+		if (missing != null)
 		{
-			return Fail(Errors.WcatNotInputEmail);
-		}
-		if (string.IsNullOrEmpty(password))
-		{
-			return Fail(Errors.WcatNotInputPassword);
+			return missing;
 		}
 		if (password != (string)send["confirmPassword"])
 		{
