@@ -6,7 +6,6 @@ using Xunit;
 // (AISystem/Monster/AI_Common00, Action/act_00010100) and run.
 public class AssetTests : EngineTest
 {
-
 	[Fact]
 	public void MonsterWalksUpByItsLoadedAIAndItsLoadedActionHitsThePlayer()
 	{
@@ -16,21 +15,7 @@ public class AssetTests : EngineTest
 		var attack = new QuestGenerateModel.Attack { atkId = 1, actId = "act_00010100" };
 		attack.hits.Add(new QuestGenerateModel.Attack.HitInfo());
 		quest.attacks.Add(attack);
-		new GameObject("TimeManager").AddComponent<TimeManager>();
-		Manager<SoundManager>();
-		Manager<ResourceManager>();
-		Manager<EffectManager>();
-		GlobalDataManager data = Manager<GlobalDataManager>();
-		data.m_CurrentGeneratedQuest = quest;
-		data.m_Helper = new UnitModel.Param();
-		data.m_Player.decks = new System.Collections.Generic.List<DeckModel.Param> { new DeckModel.Param() };
-		Manager<CoopManager>();
-		Manager<CachedObjectManager>();
-		Manager<InGameManager>();
-		ActionSkillTable.Setup(quest);
-		AttackTable.Setup(quest);
-		MonsterTable.Setup(quest);
-		CharacterManager cm = Manager<CharacterManager>();
+		CharacterManager cm = BattleTests.Managers(quest);
 
 		const int monsterId = 1000;
 		var obj = (GameObject)Object.Instantiate(Resources.Load(AssetModel.Monster.GetAssetPath(monsterId)));

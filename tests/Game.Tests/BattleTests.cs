@@ -7,8 +7,8 @@ using Xunit;
 // generated quest as InGameManager.SetupTables builds them.
 public class BattleTests : EngineTest
 {
-
-	static CharacterManager Managers(QuestGenerateModel.Param quest)
+	// The battle's managers and tables, set up from a generated quest as InGameManager does.
+	internal static CharacterManager Managers(QuestGenerateModel.Param quest)
 	{
 		new GameObject("TimeManager").AddComponent<TimeManager>();
 		Manager<SoundManager>();

@@ -6,7 +6,6 @@ using Xunit;
 // attack drops its card.
 public class GimmickTests : EngineTest
 {
-
 	[Fact]
 	public void TreasureBoxBrokenDropsItsCard()
 	{
