@@ -148,6 +148,7 @@ public class Character : StageObject
 	protected override void Awake()
 	{
 		base.Awake();
+		characterController = GetComponent<CharacterController>();
 	}
 
 	protected override void Start()
@@ -160,7 +161,6 @@ public class Character : StageObject
 	protected override void Update()
 	{
 		base.Update();
-		UpdateParameter();
 		UpdateHitFlash();
 		if (controller != null)
 		{
@@ -2331,9 +2331,20 @@ public class Character : StageObject
 	{
 	}
 
+	/// <summary>
+	/// 影. The blob shadow of radius under the character, from the common shadow prefab; made once and kept as
+	/// ShadowRoot, a later call sizes it again.
+	/// </summary>
 	public virtual GameObject SetupShadow(float radius)
 	{
-		return null;
+		if (ShadowRoot == null)
+		{
+			ShadowRoot = Instantiate(Resources.Load("Common/Prefabs/Shadow")) as GameObject;
+			ShadowRoot.transform.parent = myTransform;
+			ShadowRoot.transform.localPosition = Vector3.zero;
+		}
+		ShadowRoot.transform.localScale = Vector3.one * radius;
+		return ShadowRoot;
 	}
 
 	/// <summary>

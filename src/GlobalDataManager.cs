@@ -400,7 +400,7 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 	[NonSerialized]
 	public QuestModel.Param m_CurrentQuest;
 	[NonSerialized]
-	public QuestGenerateModel.Param m_CurrentGeneratedQuest;
+	public QuestGenerateModel.Param m_CurrentGeneratedQuest = new QuestGenerateModel.Param();
 	[NonSerialized]
 	public QuestEventListModel.Param m_CurrentEvent;
 	public int m_ChangeAreaId;

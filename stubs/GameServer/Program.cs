@@ -73,7 +73,7 @@ class Reply(int error, JsonNode result)
 	public JsonObject Extra;
 }
 
-class GameServer
+partial class GameServer
 {
 	// Weapon types 1..8 in the game's Refer.WeaponType order; a weapon id carries its type in the
 	// ten-thousands digit, a card id in the hundred-thousands digit.
@@ -109,6 +109,7 @@ class GameServer
 			["ajax/deck/defaultweapon"] = (user, send) => Ok(new JsonObject { ["weapons"] = DefaultWeapons() }),
 			["ajax/deck/alllist"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(Stock(user)),
 			["ajax/deck/updateeditdeckstep"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject()),
+			["ajax/deck/updatedeck"] = UpdateDeck,
 			["ajax/racekiller/master"] = (user, send) => Ok(new JsonObject { ["groups"] = new JsonArray() }),
 			["ajax/user/dailybonus"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["presentNum"] = 0 }),
 			["ajax/present/list"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["userPresentNum"] = 0, ["pageNumMax"] = 1, ["userPresents"] = new JsonArray() }),
@@ -117,6 +118,7 @@ class GameServer
 			["ajax/gold/canpurchase"] = (user, send) => Fail(Errors.GoldChargeIsNotEnabled),
 			["ajax/quest/getdream"] = QuestGetDream,
 			["ajax/quest/generate"] = QuestGenerate,
+			["ajax/explore/list"] = ExploreList,
 			["ajax/quest/complete"] = QuestComplete,
 			["ajax/quest/retire"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone() }),
 			["ajax/area/list"] = AreaList,
@@ -129,6 +131,41 @@ class GameServer
 			["ajax/city/build"] = CityBuild,
 			["ajax/city/complete"] = CityComplete,
 			["ajax/city/move"] = CityMove,
+			["ajax/gacha/info"] = GachaInfo,
+			["ajax/gacha/weaponinfo"] = GachaWeaponInfo,
+			["ajax/gacha/exe"] = GachaExe,
+			["ajax/gacha/weaponexe"] = GachaWeaponExe,
+			["ajax/deck/usercarddetail"] = DeckUserCardDetail,
+			["ajax/coop/questlist"] = CoopQuestList,
+			["ajax/coop/create"] = CoopCreate,
+			["ajax/coop/apply"] = CoopApply,
+			["ajax/coop/server"] = CoopServer,
+			["ajax/coop/cancel"] = CoopCancel,
+			["ajax/coop/publish"] = CoopPublish,
+			["ajax/coop/publishlist"] = CoopPublishList,
+			["ajax/user/setname"] = UserSetName,
+			["ajax/friend/top"] = FriendTop,
+			["ajax/friend/followlist"] = FriendFollowList,
+			["ajax/friend/followerlist"] = FriendFollowerList,
+			["ajax/friend/follow"] = FriendFollow,
+			["ajax/friend/unfollow"] = FriendUnfollow,
+			["ajax/friend/deletefollower"] = FriendDeleteFollower,
+			["ajax/restbonusrefill/info"] = RestBonusRefillInfo,
+			["ajax/user/setstopper"] = (user, send) => SetStopper(user, 1),
+			["ajax/user/resetstopper"] = (user, send) => SetStopper(user, 0),
+			["ajax/guild/showmyguild"] = GuildShowMyGuild,
+			["ajax/guild/search"] = GuildSearch,
+			["ajax/guild/show"] = GuildShowOne,
+			["ajax/guild/create"] = GuildCreate,
+			["ajax/guild/join"] = GuildJoin,
+			["ajax/guild/requestjoin"] = GuildRequestJoin,
+			["ajax/board/list"] = BoardList,
+			["ajax/board/post"] = BoardPost,
+			["ajax/board/guildlist"] = BoardGuildList,
+			["ajax/board/guildpost"] = BoardGuildPost,
+			["ajax/board/partylist"] = BoardPartyList,
+			["ajax/citymission/list"] = TownMissionList,
+			["ajax/citymission/complete"] = TownMissionComplete,
 		};
 	}
 
@@ -254,11 +291,11 @@ class GameServer
 			["tutorialStep"] = (int?)send["step"] ?? 0,
 			["userInfo"] = new JsonObject { ["id"] = id, ["name"] = string.Empty, ["languageFlag"] = (int?)send["languageId"] ?? 0 },
 			["userStatus"] = new JsonObject { ["level"] = 1, ["gold"] = 0, ["crystal"] = 0, ["soul"] = 0, ["deckNo"] = 0, ["maxCost"] = 20, ["maxWeapon"] = 100, ["maxFollow"] = 20 },
-			["cards"] = new JsonArray(),
+			["cards"] = new JsonArray(StarterCard("1")),
 			["weapons"] = new JsonArray(Weapon(1, uwId)),
 			["accessories"] = new JsonArray(),
 			["items"] = new JsonArray(),
-			["decks"] = new JsonArray(new JsonObject { ["units"] = new JsonArray() }),
+			["decks"] = new JsonArray(new JsonObject { ["units"] = new JsonArray(DeckUnit("1", "1", uwId, 0)) }),
 		};
 		Users[id.ToString()] = user;
 		return new Reply(Errors.None, Login(user)) { SetSession = (string)user["session"] };
@@ -371,6 +408,7 @@ class GameServer
 		["appear"] = 1,
 		["questStatus"] = 1,
 		["teamBp"] = 100,
+		["npc"] = Npcs(),
 	};
 
 	static JsonObject Card(string ucId, int cardId) => new()
@@ -400,11 +438,11 @@ class GameServer
 
 	Reply QuestGenerate(JsonObject user, JsonObject send)
 	{
-		if ((int?)send["qid"] is int questId && questId != 1)
+		if ((int?)send["qid"] is int questId && questId != 1 && questId != DreamQuestId)
 		{
 			return Fail(Errors.QuestNotOpen);
 		}
-		return Ok(new JsonObject { ["qt"] = (string)send["qt"] ?? string.Empty, ["ct"] = string.Empty });
+		return Ok(new JsonObject { ["qt"] = (string)send["qt"] ?? string.Empty, ["ct"] = string.Empty, ["stageDatas"] = Stages(3) });
 	}
 
 	// A cleared quest pays the gold and souls the game reports picking up; the stock comes back as

@@ -11,18 +11,12 @@ using Xunit;
 // without a room nothing is sent.
 public class CoopTests : IDisposable
 {
-	readonly CoopRelay relay = new CoopRelay();
+	readonly CoopRelay relay;
 
 	public CoopTests()
 	{
 		EngineLoop.Reset();
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		relay.Start(port);
-		_ = relay.Run();
-		Environment.SetEnvironmentVariable("GAME_COOP_URL", "ws://127.0.0.1:" + port + "/");
+		relay = StartRelay();
 	}
 
 	public void Dispose()
@@ -30,6 +24,20 @@ public class CoopTests : IDisposable
 		EngineLoop.Reset();
 		relay.Stop();
 		Environment.SetEnvironmentVariable("GAME_COOP_URL", null);
+	}
+
+	// The relay stand-in on a free port of 127.0.0.1, where the game looks for it.
+	internal static CoopRelay StartRelay()
+	{
+		var relay = new CoopRelay();
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		relay.Start(port);
+		_ = relay.Run();
+		Environment.SetEnvironmentVariable("GAME_COOP_URL", "ws://127.0.0.1:" + port + "/");
+		return relay;
 	}
 
 	static RoomModel.Param Room()

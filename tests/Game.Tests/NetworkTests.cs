@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.Json.Nodes;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.Host;
@@ -12,18 +15,8 @@ using Xunit;
 
 // Requests through the game's own callers, the real NetworkManager and the API server stand-in: the answer fills
 // the caller's model, and a refused request reaches the caller's error dialog.
-public class NetworkTests : IDisposable
+public class NetworkTests : ScreenTest
 {
-	readonly GameServerProcess server = new GameServerProcess();
-
-	public NetworkTests() { EngineLoop.Reset(); }
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		server.Dispose();
-	}
-
 	[Fact]
 	public void TapToStartRegistersTheNewPlayerAndFillsThePlayerFromTheAnswer()
 	{
@@ -133,6 +126,13 @@ public sealed class GameServerProcess : IDisposable
 	public List<string> Requests
 	{
 		get { lock (m_Requests) return new List<string>(m_Requests); }
+	}
+
+	// Another player's request straight to the server, its session kept by the client: the parsed answer.
+	public static JsonObject Post(HttpClient client, string path, string body)
+	{
+		HttpResponseMessage response = client.PostAsync(NetworkManager.APP_HOST + path, new StringContent(body, Encoding.UTF8, "application/json")).Result;
+		return JsonNode.Parse(response.Content.ReadAsStringAsync().Result).AsObject();
 	}
 
 	// GameServer.dll beside the tests, or else built from stubs/GameServer once.

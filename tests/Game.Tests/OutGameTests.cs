@@ -7,23 +7,14 @@ using Xunit;
 
 // The start as host/Program.cs does it: the boot managers from their prefabs, then the out-game scene, whose
 // OutGameManager walks its states (Init → ServerSelect → Exec) to the default scene, the title.
-public class OutGameTests : IDisposable
+public class OutGameTests : ScreenTest
 {
-	readonly GameServerProcess server = new GameServerProcess();
-
-	public OutGameTests() { EngineLoop.Reset(); }
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		server.Dispose();
-	}
-
 	static readonly string[] BootManagers =
 	{
 		"SceneManager", "GlobalDataManager", "NetworkManager", "MessageManager", "ResourceManager", "TimeManager",
 		"SoundManager", "EffectManager", "GraphicsManager", "CutSceneManager", "CachedObjectManager",
 		"NotificationManager", "NotifyBoardManager", "PurchaseListManager", "NativeReceiver", "ShopReceiver", "MaskManager",
+		"CoopManager", "Gesture",
 	};
 
 	// Creates the first scene's boot objects and enters the out-game scene.
@@ -53,6 +44,20 @@ public class OutGameTests : IDisposable
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Title>() != null
 			&& UnityEngine.Object.FindObjectOfType<UI_Title>().transform.Find("Button (btn_start)").gameObject.activeSelf));
 		return UnityEngine.Object.FindObjectOfType<UI_Title>();
+	}
+
+	// Taps to start as a new player and answers the area screen's first question (the graphics setting): the
+	// area screen stands with its menus, the way a new player first sees it.
+	internal static UI_Area OpenArea()
+	{
+		UI_Title title = OpenTitle();
+		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && common.IsOpenDialog()));
+		UI_Area area = UnityEngine.Object.FindObjectOfType<UI_Area>();
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
+		Assert.True(RunUntil(() => !area.transform.Find("m_OverAll").gameObject.activeSelf && !Singleton<OutGameManager>.I.IsChangingScene()));
+		return area;
 	}
 
 	[Fact]

@@ -5,18 +5,8 @@ using Xunit;
 
 // The town through its own managers and menus, with its requests going through NetworkManager to the
 // API server stand-in: a building placed and its construction finished, and a building moved.
-public class TownTests : IDisposable
+public class TownTests : ScreenTest
 {
-	readonly GameServerProcess server = new GameServerProcess();
-
-	public TownTests() { EngineLoop.Reset(); }
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		server.Dispose();
-	}
-
 	static bool RunUntil(Func<bool> done) => OutGameTests.RunUntil(done);
 
 	// The start to the title, a new player registered, then the out-game scene changes to the town.
@@ -28,6 +18,7 @@ public class TownTests : IDisposable
 		{
 			Singleton<GlobalDataManager>.I.m_Account.token = Singleton<NetworkManager>.I.m_TokenTemp;
 			Singleton<GlobalDataManager>.I.m_Player.status = ret.result.userStatus;
+			Singleton<GlobalDataManager>.I.m_Player.stockCards = ret.result.cards;
 			Singleton<GlobalDataManager>.I.m_Player.decks = ret.result.decks;
 			registered = ret.Error == App.Network.Error.None;
 		});
@@ -88,7 +79,6 @@ public class TownTests : IDisposable
 	public void ABuildingDraggedInMoveModeMovesOnDecide()
 	{
 		TownManager town = OpenTown();
-		((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Gesture"))).name = "Gesture";
 		Building house = Place(town, 1, 3, 3);
 		Finish(town, house);
 

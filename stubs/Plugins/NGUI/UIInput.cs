@@ -8,6 +8,9 @@ public class UIInput : MonoBehaviour
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 
+	// The label that shows the text.
+	public UILabel label;
+
 	[SerializeField] string m_Value = string.Empty;
 
 	public string value
@@ -18,6 +21,7 @@ public class UIInput : MonoBehaviour
 			value = value ?? string.Empty;
 			if (m_Value == value) return;
 			m_Value = value;
+			if (label != null) label.text = value;
 			EventDelegate.Execute(onChange);
 		}
 	}

@@ -1,0 +1,250 @@
+// Part of the API server stand-in: the co-op portal's requests (ajax/coop/...). The quests open for co-op are the
+// player's quests; the rooms the players create are kept in the state under "coopRooms", each with its host, its
+// four slots (user ids, 0 for an open slot), its invite code and whether it is published. A published room with an
+// open slot is listed for the others: published to everyone, for every player; to followers, for the players that
+// the host follows and that follow the host.
+using System.Linq;
+using System.Text.Json.Nodes;
+
+partial class GameServer
+{
+	const int SlotMax = 4;
+	const int SlotWaiting = 10;
+	const int SlotApplied = 20;
+	const int LobbyWaiting = 10;
+
+	static class CoopErrors
+	{
+		public const int AlreadyNoSlot = 190;
+		public const int CancelAlready = 191;
+		public const int NotFoundLobby = 194;
+	}
+
+	JsonObject CoopRooms => (m_State["coopRooms"] ??= new JsonObject()).AsObject();
+
+	Reply CoopQuestList(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject quests = QuestListOf(user);
+		var coopQuests = new JsonArray();
+		foreach (JsonNode quest in quests["quests"].AsArray())
+		{
+			JsonObject coopQuest = quest.DeepClone().AsObject();
+			coopQuest["listId"] = quest["locationId"].DeepClone();
+			coopQuest["areaId"] = 1;
+			coopQuest["difficulty"] = 1;
+			coopQuests.Add(coopQuest);
+		}
+		return Ok(new JsonObject
+		{
+			["coopLists"] = quests["locations"].DeepClone(),
+			["coopQuests"] = coopQuests,
+			["publishListOpen"] = true,
+			["enableOnlineMatch"] = true,
+			["changeChara"] = false,
+		});
+	}
+
+	Reply CoopCreate(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		LeaveRooms(user);
+		int gameType = (int?)send["gt"] ?? 0;
+		int id = (int?)m_State["nextCoopRoomId"] ?? 1;
+		m_State["nextCoopRoomId"] = id + 1;
+		var slots = new JsonArray(UserId(user));
+		for (int i = 1; i < SlotMax; i++)
+		{
+			slots.Add(0);
+		}
+		var room = new JsonObject
+		{
+			["id"] = id.ToString(),
+			["hostUserId"] = UserId(user),
+			["questId"] = (int?)send["questId"] ?? 0,
+			["gt"] = gameType,
+			["hard"] = (int?)send["hard"] ?? 0,
+			["slots"] = slots,
+			["inviteCode"] = gameType + id.ToString("D4"),
+			["publish"] = -1,
+		};
+		CoopRooms[id.ToString()] = room;
+		JsonObject result = Room(room);
+		result["isCreate"] = true;
+		return Ok(result);
+	}
+
+	// Join by invite code: the first open slot of the room.
+	Reply CoopApply(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject room = CoopRooms.Select(r => r.Value.AsObject()).FirstOrDefault(r => (string)r["inviteCode"] == (string)send["inviteMultiCode"]);
+		if (room == null)
+		{
+			return Fail(CoopErrors.NotFoundLobby);
+		}
+		JsonArray slots = room["slots"].AsArray();
+		if (!slots.Any(s => (int)s == UserId(user)))
+		{
+			int open = slots.Select(s => (int)s).ToList().IndexOf(0);
+			if (open < 0)
+			{
+				return Fail(CoopErrors.AlreadyNoSlot);
+			}
+			LeaveRooms(user);
+			slots[open] = UserId(user);
+		}
+		return Ok(Room(room));
+	}
+
+	Reply CoopServer(JsonObject user, JsonObject send)
+	{
+		JsonObject room = CoopRooms[(string)send["id"] ?? string.Empty]?.AsObject();
+		return room == null ? Fail(CoopErrors.NotFoundLobby) : Ok(Room(room));
+	}
+
+	Reply CoopCancel(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject room = CoopRooms[(string)send["id"] ?? string.Empty]?.AsObject();
+		if (room == null || !room["slots"].AsArray().Any(s => (int)s == UserId(user)))
+		{
+			return Fail(CoopErrors.CancelAlready);
+		}
+		LeaveRooms(user);
+		return Ok(new JsonObject());
+	}
+
+	// Publishes the room's open slots: isFollow 1 to the host's followers, 0 to everyone.
+	Reply CoopPublish(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject room = CoopRooms[(string)send["id"] ?? string.Empty]?.AsObject();
+		if (room == null || (int)room["hostUserId"] != UserId(user))
+		{
+			return Fail(CoopErrors.NotFoundLobby);
+		}
+		room["publish"] = (int?)send["isFollow"] ?? 0;
+		return Ok(Room(room));
+	}
+
+	Reply CoopPublishList(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		var lobbies = new JsonArray();
+		var friends = new JsonArray();
+		foreach (JsonObject room in CoopRooms.Select(r => r.Value.AsObject()))
+		{
+			JsonObject host = UserById((int)room["hostUserId"]);
+			int publish = (int)room["publish"];
+			if (publish < 0 || publish == 1 && !(IsFollowing(host, UserId(user)) && IsFollowing(user, UserId(host))) || room["slots"].AsArray().Any(s => (int)s == UserId(user)) || !room["slots"].AsArray().Any(s => (int)s == 0))
+			{
+				continue;
+			}
+			JsonObject quest = Quest((int)room["questId"]);
+			quest["difficulty"] = 1;
+			lobbies.Add(new JsonObject
+			{
+				["hostUserId"] = room["hostUserId"].DeepClone(),
+				["gameType"] = room["gt"].DeepClone(),
+				["questInfo"] = quest,
+				["locationInfo"] = Location(host, (int)quest["locationId"]),
+				["inviteCode"] = room["inviteCode"].DeepClone(),
+			});
+			friends.Add(FriendInfo(user, host));
+		}
+		return Ok(new JsonObject { ["lobbies"] = lobbies, ["friends"] = friends, ["refreshTime"] = 1 });
+	}
+
+	// The location of the player's quest list that the quest lies in.
+	static JsonNode Location(JsonObject user, int locationId) => QuestListOf(user)["locations"].AsArray().First(l => (int)l["locationId"] == locationId).DeepClone();
+
+	// Takes the player out of every room; a room its host leaves is closed.
+	void LeaveRooms(JsonObject user)
+	{
+		foreach (var pair in CoopRooms.ToList())
+		{
+			JsonObject room = pair.Value.AsObject();
+			if ((int)room["hostUserId"] == UserId(user))
+			{
+				CoopRooms.Remove(pair.Key);
+				continue;
+			}
+			JsonArray slots = room["slots"].AsArray();
+			for (int i = 0; i < slots.Count; i++)
+			{
+				if ((int)slots[i] == UserId(user))
+				{
+					slots[i] = 0;
+				}
+			}
+		}
+	}
+
+	// A member as RoomModel.UserInfo holds it, with the leader unit of the deck in use.
+	static JsonObject SlotUser(JsonObject member)
+	{
+		JsonObject leader = member["decks"][(int)member["userStatus"]["deckNo"]]["units"].AsArray().Select(u => u.AsObject()).OrderBy(u => (int)u["order"]).First();
+		return new JsonObject
+		{
+			["userId"] = UserId(member),
+			["name"] = member["userInfo"]["name"].DeepClone(),
+			["level"] = member["userStatus"]["level"].DeepClone(),
+			["equipment"] = new JsonObject { ["eid"] = leader["ueId"].DeepClone(), ["ucid"] = leader["ucId"].DeepClone(), ["uwid"] = leader["uwId"].DeepClone(), ["uaid"] = leader["uaId"].DeepClone() },
+			["card"] = member["cards"].AsArray().First(c => (string)c["ucId"] == (string)leader["ucId"]).DeepClone(),
+			["weapon"] = member["weapons"].AsArray().FirstOrDefault(w => (string)w["uwId"] == (string)leader["uwId"])?.DeepClone(),
+		};
+	}
+
+	// A room as RoomModel.Param holds it.
+	JsonObject Room(JsonObject room)
+	{
+		var slotInfos = new JsonArray();
+		foreach (JsonNode slot in room["slots"].AsArray())
+		{
+			JsonObject member = (int)slot == 0 ? null : UserById((int)slot);
+			slotInfos.Add(member == null
+				? new JsonObject { ["status"] = SlotWaiting }
+				: new JsonObject
+				{
+					["status"] = SlotApplied,
+					["userInfo"] = SlotUser(member),
+				});
+		}
+		int published = (int)room["publish"];
+		JsonObject quest = Quest((int)room["questId"]);
+		return new JsonObject
+		{
+			["userLobby"] = new JsonObject
+			{
+				["id"] = room["id"].DeepClone(),
+				["hostUserId"] = room["hostUserId"].DeepClone(),
+				["slotInfos"] = slotInfos,
+				["status"] = LobbyWaiting,
+				["questId"] = room["questId"].DeepClone(),
+				["hard"] = room["hard"].DeepClone(),
+			},
+			["questInfo"] = quest,
+			["locationInfo"] = Location(UserById((int)room["hostUserId"]), (int)quest["locationId"]),
+			["publishInfo"] = new JsonObject { ["availableNum"] = published < 0 ? 0 : room["slots"].AsArray().Count(s => (int)s == 0) },
+		};
+	}
+}

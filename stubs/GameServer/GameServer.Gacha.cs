@@ -1,0 +1,130 @@
+// Part of the API server stand-in: the gacha. Two lists in the shape of the game's GachaMaster and
+// GachaWeaponInfoModel.Param.Info: a character and a weapon gacha paid in crystals, and the tutorial
+// gacha of each kind (id 100), which costs nothing and is drawn once per player. A draw takes its
+// crystals, puts the drawn card or weapon into the player's stock and answers it with the crystals
+// left. No crystals are sold here, so a new player can draw only the tutorial gachas.
+using System.Text.Json.Nodes;
+
+partial class GameServer
+{
+	// ERR_CRYSTAL_NOT_ENOUGH, also for a guild that costs more crystals than the player has.
+	const int CrystalNotEnough = 128;
+	// ERR_CRYSTAL_USED_ERR: the draw cannot be paid (a tutorial gacha already drawn, or no such gacha).
+	const int CrystalUsedError = 129;
+	const int TutorialGachaId = 100;
+	const int CharaJewelSingleId = 2;
+	const int WeaponJewelSingleId = 1;
+	const int JewelSinglePrice = 5;
+
+	// The cards a character gacha gives; a card id carries its weapon type in the hundred-thousands digit.
+	static readonly (int cardId, string name, int rarity)[] CharaGachaCards =
+	{
+		(10100100, "Swordsman", 3), (10200100, "Axeman", 3), (10300100, "Archer", 3), (10400100, "Mage", 3),
+	};
+
+	static readonly Random s_GachaRandom = new();
+
+	// The gachas the player may draw: a tutorial gacha stays listed until it is drawn.
+	static JsonArray GachaList(JsonObject user, string kind, int jewelSingleId)
+	{
+		var list = new JsonArray();
+		if (user["gachaTutorialDrawn"]?[kind] == null)
+		{
+			list.Add(new JsonObject { ["id"] = TutorialGachaId, ["name"] = "Tutorial Gacha", ["crystalNum"] = 0, ["num"] = 1 });
+		}
+		list.Add(new JsonObject { ["id"] = jewelSingleId, ["name"] = "Jewel Gacha", ["crystalNum"] = JewelSinglePrice, ["num"] = 1 });
+		return list;
+	}
+
+	Reply GachaInfo(JsonObject user, JsonObject send) => user == null ? Fail(Errors.AuthFailed)
+		: Ok(new JsonObject { ["gachaMasterList"] = GachaList(user, "chara", CharaJewelSingleId), ["termsRune"] = string.Empty });
+
+	Reply GachaWeaponInfo(JsonObject user, JsonObject send) => user == null ? Fail(Errors.AuthFailed)
+		: Ok(new JsonObject { ["gachaMasterList"] = GachaList(user, "weapon", WeaponJewelSingleId), ["termsRune"] = string.Empty });
+
+	// Takes the price of the listed gacha gachaId from the player's crystals; answers the refusal, or null when paid.
+	static Reply PayGacha(JsonObject user, string kind, int jewelSingleId, int gachaId)
+	{
+		JsonNode gacha = GachaList(user, kind, jewelSingleId).FirstOrDefault(g => (int)g["id"] == gachaId);
+		if (gacha == null)
+		{
+			return Fail(CrystalUsedError);
+		}
+		JsonObject status = user["userStatus"].AsObject();
+		if ((int)status["crystal"] < (int)gacha["crystalNum"])
+		{
+			return Fail(CrystalNotEnough);
+		}
+		status["crystal"] = (int)status["crystal"] - (int)gacha["crystalNum"];
+		if (gachaId == TutorialGachaId)
+		{
+			user["gachaTutorialDrawn"] ??= new JsonObject();
+			user["gachaTutorialDrawn"][kind] = true;
+		}
+		return null;
+	}
+
+	// The next free user id in a stock list (ucId, uwId).
+	static string NextStockId(JsonObject user, string stock, string idName) =>
+		(user[stock].AsArray().Select(o => long.Parse((string)o[idName])).DefaultIfEmpty(0).Max() + 1).ToString();
+
+	Reply GachaExe(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		Reply refused = PayGacha(user, "chara", CharaJewelSingleId, (int?)send["id"] ?? 0);
+		if (refused != null)
+		{
+			return refused;
+		}
+		var drawn = CharaGachaCards[s_GachaRandom.Next(CharaGachaCards.Length)];
+		JsonObject card = Card(NextStockId(user, "cards", "ucId"), drawn.cardId);
+		card["name"] = drawn.name;
+		card["rar"] = drawn.rarity;
+		card["heroFlag"] = 0;
+		user["cards"].AsArray().Add(card);
+		return Ok(new JsonObject
+		{
+			["crystal"] = (int)user["userStatus"]["crystal"],
+			["presentNum"] = 0,
+			["repullNum"] = 0,
+			["units"] = new JsonArray(new JsonObject { ["ucId"] = card["ucId"].DeepClone() }),
+			["userCards"] = new JsonArray(card.DeepClone()),
+		});
+	}
+
+	Reply GachaWeaponExe(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		Reply refused = PayGacha(user, "weapon", WeaponJewelSingleId, (int?)send["gId"] ?? 0);
+		if (refused != null)
+		{
+			return refused;
+		}
+		JsonObject weapon = Weapon(s_GachaRandom.Next(WeaponTypeNames.Length) + 1, NextStockId(user, "weapons", "uwId"));
+		user["weapons"].AsArray().Add(weapon);
+		return Ok(new JsonObject
+		{
+			["crystal"] = (int)user["userStatus"]["crystal"],
+			["presentNum"] = 0,
+			["presentCnt"] = 0,
+			["weapons"] = new JsonArray(weapon.DeepClone()),
+		});
+	}
+
+	// The detail of one of the player's cards: its id and description.
+	Reply DeckUserCardDetail(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonNode card = user["cards"].AsArray().FirstOrDefault(c => (string)c["ucId"] == (string)send["ucId"]);
+		return Ok(new JsonObject { ["cardDetail"] = new JsonObject { ["cId"] = (int?)card?["cId"] ?? 0, ["text"] = (string)card?["desc"] ?? string.Empty } });
+	}
+}

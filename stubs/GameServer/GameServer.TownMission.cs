@@ -1,0 +1,141 @@
+// Stand-in for the game's API server, the town mission routes: a few missions of each kind
+// (daily, quest, town), each reached from the player's state; a reached mission is cleared until
+// its gold is received, then achieved (a daily one until the next day). What a player received is
+// kept under "townMissions" in the player's state.
+using System.Text.Json.Nodes;
+
+partial class GameServer
+{
+	// The number behind the game's App.Network.Error.ERR_TOWN_MISSION_COMPLETE_RECEIVED.
+	const int ErrTownMissionCompleteReceived = 166;
+
+	const int TownMissionPageSize = 10;
+	// UI_TownMission's list types and jump types, TownMissionModel.Param.TypeIndex.Gold.
+	const int TownMissionDaily = 1;
+	const int TownMissionQuest = 2;
+	const int TownMissionTown = 3;
+	const int TownMissionJumpQuest = 4;
+	const int TownMissionJumpTown = 1;
+	const int TownMissionRewardGold = 2;
+
+	record TownMission(string Id, int Type, string Name, int Goal, int Gold, int JumpType, int JumpTarget, Func<JsonObject, int> Progress);
+
+	static readonly TownMission[] TownMissions =
+	{
+		new("1", TownMissionDaily, "Log in today", 1, 100, 0, 0, user => 1),
+		new("2", TownMissionQuest, "Reach rank 2", 2, 300, TownMissionJumpQuest, 1, user => (int)user["userStatus"]["level"]),
+		new("3", TownMissionTown, "Build a building", 1, 200, TownMissionJumpTown, 0, user => City(user)["buildings"].AsArray().Count - 1),
+	};
+
+	static string Today() => DateTime.Now.ToString("yyyy-MM-dd");
+
+	static JsonObject Received(JsonObject user)
+	{
+		if (user["townMissions"] == null)
+		{
+			user["townMissions"] = new JsonObject();
+		}
+		return user["townMissions"].AsObject();
+	}
+
+	static bool IsReceived(JsonObject user, TownMission mission)
+	{
+		string day = (string)Received(user)[mission.Id];
+		return day != null && (mission.Type != TownMissionDaily || day == Today());
+	}
+
+	static bool IsCleared(JsonObject user, TownMission mission) => !IsReceived(user, mission) && mission.Progress(user) >= mission.Goal;
+
+	static JsonObject TownMissionOf(JsonObject user, TownMission mission)
+	{
+		int progress = Math.Min(mission.Progress(user), mission.Goal);
+		return new JsonObject
+		{
+			["id"] = mission.Id,
+			["name"] = mission.Name,
+			["progression"] = (float)progress / mission.Goal,
+			["status"] = progress + "/" + mission.Goal,
+			["type"] = TownMissionRewardGold,
+			["val"] = mission.Gold.ToString(),
+			["jumpType"] = mission.JumpType,
+			["jumpTarget"] = mission.JumpTarget,
+			["isCleared"] = IsCleared(user, mission) ? 1 : 0,
+			["isAchieved"] = IsReceived(user, mission) ? 1 : 0,
+		};
+	}
+
+	JsonObject BadgeStatus(JsonObject user)
+	{
+		int Count(int type) => TownMissions.Count(m => m.Type == type && IsCleared(user, m));
+		JsonObject chat = BoardReply(user, new JsonObject());
+		return new JsonObject
+		{
+			["achievementCount"] = new JsonObject { ["daily"] = Count(TownMissionDaily), ["quest"] = Count(TownMissionQuest), ["town"] = Count(TownMissionTown) },
+			["chatUnreadCount"] = new JsonObject { ["guild"] = chat["guildUnreadCount"].DeepClone(), ["party"] = chat["partyUnreadCount"].DeepClone() },
+		};
+	}
+
+	// One page (from 0) of the missions of a kind, with the paging and the player's badges.
+	JsonObject TownMissionPage(JsonObject user, int type, int page)
+	{
+		List<TownMission> missions = TownMissions.Where(m => m.Type == type).ToList();
+		var list = new JsonArray();
+		foreach (TownMission mission in missions.Skip(page * TownMissionPageSize).Take(TownMissionPageSize))
+		{
+			list.Add(TownMissionOf(user, mission));
+		}
+		return new JsonObject
+		{
+			["userTownMissionNum"] = missions.Count,
+			["pageNumMax"] = (missions.Count + TownMissionPageSize - 1) / TownMissionPageSize,
+			["page"] = page,
+			["isEnableGetAll"] = 0,
+			["userTownMissions"] = list,
+			["badgeStatus"] = BadgeStatus(user),
+		};
+	}
+
+	Reply TownMissionList(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject result = TownMissionPage(user, (int?)send["type"] ?? TownMissionDaily, (int?)send["page"] ?? 0);
+		result["hasTownMission"] = TownMissions.Any(m => !IsReceived(user, m));
+		result["hasTownMissionNew"] = false;
+		result["hasTownMissionClear"] = TownMissions.Any(m => IsCleared(user, m));
+		if (user["townMissionAccessToken"] == null)
+		{
+			user["townMissionAccessToken"] = NewToken();
+		}
+		result["townMissionAccessToken"] = user["townMissionAccessToken"].DeepClone();
+		return Ok(result);
+	}
+
+	// Pays the gold of each cleared mission asked for; a mission already received refuses the whole claim.
+	Reply TownMissionComplete(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		List<TownMission> missions = (send["ids"]?.AsArray() ?? new JsonArray()).Select(id => TownMissions.FirstOrDefault(m => m.Id == (string)id)).Where(m => m != null).ToList();
+		if (missions.Any(m => IsReceived(user, m)))
+		{
+			return Fail(ErrTownMissionCompleteReceived);
+		}
+		int completed = 0;
+		JsonObject status = user["userStatus"].AsObject();
+		foreach (TownMission mission in missions.Where(m => IsCleared(user, m)))
+		{
+			status["gold"] = (int)status["gold"] + mission.Gold;
+			Received(user)[mission.Id] = Today();
+			completed++;
+		}
+		JsonObject result = TownMissionPage(user, (int?)send["type"] ?? TownMissionDaily, (int?)send["page"] ?? 0);
+		result["completeTownMissionNum"] = completed;
+		result["userStatus"] = status.DeepClone();
+		return Ok(result);
+	}
+}

@@ -1,0 +1,72 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+// The gacha screen reached from the area screen's bottom menu: the server's gacha lists, a draw
+// that runs to its result screen and puts the drawn weapon into the player's stock, and the way back.
+public class GachaTests : ScreenTest
+{
+	// Opens the gacha screen from the area screen's menu and waits for both lists.
+	static UI_Gacha OpenGacha()
+	{
+		OutGameTests.OpenArea();
+		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
+		Assert.True(UICamera.Click(menu.transform.Find("Button (btn_bottom_gacha)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => !Singleton<OutGameManager>.I.IsChangingScene() && UnityEngine.Object.FindObjectOfType<UI_Gacha>()?.GetComponentsInChildren<UI_GachaWeaponCrystal>(true).Length > 0));
+		return UnityEngine.Object.FindObjectOfType<UI_Gacha>();
+	}
+
+	[Fact]
+	public void AWeaponDrawShowsTheWeaponAndPutsItInTheStock()
+	{
+		UI_Gacha gacha = OpenGacha();
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.Equal(OutGameManager.Scene.Gacha, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.False(common.IsOpenDialog());
+		Assert.Contains(gacha.GetComponentsInChildren<UI_GachaCharaCrystal>(), c => c.m_GachaMaster.id == (int)GachaMaster.GACHA_INDEX.TUTORIAL);
+
+		Assert.True(UICamera.Click(gacha.transform.Find("Button Tab Weapon").gameObject));
+		UI_GachaWeaponCrystal tutorial = gacha.GetComponentsInChildren<UI_GachaWeaponCrystal>().Single(c => c.WeaponInfo.Id == GachaWeaponInfoModel.Param.Info.GACHA_INDEX.TUTORIAL);
+		var stock = Singleton<GlobalDataManager>.I.m_Player.stockWeapons;
+		int before = stock.Count;
+		Assert.True(UICamera.Click(tutorial.transform.Find("Button Exec").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+
+		UI_GachaWeaponResult result = gacha.GetComponentInChildren<UI_GachaWeaponResult>();
+		Assert.Equal(before + 1, stock.Count);
+		WeaponModel.Param drawn = stock.Last();
+		Assert.Equal(drawn.name, result.transform.Find("Weapon/Label Name").GetComponent<UILabel>().text);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/gacha/weaponexe") && line.Contains("\"gId\":100"));
+
+		common.CloseDialog(Dialog.Result.Yes);
+		Assert.True(UICamera.Click(Singleton<OutGameManager>.I.Menu.transform.Find("Button (btn_bottom_quest)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Area && !Singleton<OutGameManager>.I.IsChangingScene()));
+		EngineLoop.Run(10);
+		Assert.True(gacha == null);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// A jewel gacha asks more crystals than a new player holds: the screen offers the crystal shop
+	// instead of drawing, and the stock stays as it was.
+	[Fact]
+	public void AJewelGachaWithoutCrystalsOffersTheShopAndDrawsNothing()
+	{
+		UI_Gacha gacha = OpenGacha();
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(UICamera.Click(gacha.transform.Find("Button Tab Weapon").gameObject));
+		UI_GachaWeaponCrystal jewel = gacha.GetComponentsInChildren<UI_GachaWeaponCrystal>().Single(c => c.WeaponInfo.Id == GachaWeaponInfoModel.Param.Info.GACHA_INDEX.JUWEL_SINGLE);
+		Assert.True(jewel.WeaponInfo.crystalNum > Singleton<GlobalDataManager>.I.m_Player.status.crystal);
+		int before = Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Count;
+
+		Assert.True(UICamera.Click(jewel.transform.Find("Button Exec").gameObject));
+		Assert.True(common.IsOpenDialog());
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
+		EngineLoop.Run(30);
+
+		Assert.False(common.IsOpenDialog());
+		Assert.Null(gacha.GetComponentInChildren<UI_GachaWeaponResult>());
+		Assert.Equal(before, Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Count);
+		Assert.DoesNotContain(server.Requests, line => line.StartsWith("ajax/gacha/weaponexe"));
+	}
+}

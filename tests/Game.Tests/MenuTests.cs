@@ -1,0 +1,106 @@
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+// The screens the menu opens over the area screen: the common menu's options, items and language, and the
+// top's rest-bonus refill.
+public class MenuTests : ScreenTest
+{
+	// The area screen with the menu's "Button Menu" tapped: the common menu stands open.
+	UI_Menu OpenCommonMenu()
+	{
+		OutGameTests.OpenArea();
+		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
+		Assert.True(UICamera.Click(menu.transform.Find("Button Menu").gameObject));
+		return menu;
+	}
+
+	[Fact]
+	public void TheOptionsStopperSwitchTurnsOnThroughTheServerAndTheBackButtonCloses()
+	{
+		UI_Menu menu = OpenCommonMenu();
+		Assert.True(UICamera.Click(menu.transform.Find("Common Menu/Button (Option) CommonMenu").gameObject));
+		UI_Option option = UnityEngine.Object.FindObjectOfType<UI_Option>();
+		// A new player's stopper is off: the OFF side is the selected one and cannot be pressed again.
+		Assert.False(option.transform.Find("Button Stopper OFF").GetComponent<Collider>().enabled);
+
+		Assert.True(UICamera.Click(option.transform.Find("Button Stopper ON").gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.info.IsStopperSet));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/user/setstopper"));
+		Assert.False(option.transform.Find("Button Stopper ON").GetComponent<Collider>().enabled);
+		Assert.True(option.transform.Find("Button Stopper OFF").GetComponent<Collider>().enabled);
+
+		Assert.True(UICamera.Click(option.transform.Find("Button Back").gameObject));
+		EngineLoop.Run(2);
+		Assert.True(option == null);
+		Assert.Equal("", errors.ToString());
+	}
+
+	[Fact]
+	public void TheItemsButtonListsThePlayersRunesAndTheBackButtonCloses()
+	{
+		UI_Menu menu = OpenCommonMenu();
+		Singleton<GlobalDataManager>.I.m_Player.stockItems.Add(new ItemModel.Param { iId = 101, cId = 1, cName = "Fire Crystal", cGroup = (int)ItemModel.Param.CategoryGroup.Rune, num = 3 });
+		Assert.True(UICamera.Click(menu.transform.Find("Common Menu/Button (Item) CommonMenu").gameObject));
+		UI_ItemList list = UnityEngine.Object.FindObjectOfType<UI_ItemList>();
+		Transform rows = UnityEngine.Object.FindObjectOfType<UI_RuneTab>().transform.Find("Panel Item List");
+		Assert.True(OutGameTests.RunUntil(() => rows.childCount > 0));
+
+		Assert.Equal("Fire Crystal", rows.GetChild(0).GetComponentInChildren<UILabel>().text);
+		Assert.Single(rows.GetChild(0).GetComponentsInChildren<UI_ItemListItemButton>());
+		Assert.Equal("1/1", rows.parent.Find("Label Page").GetComponent<UILabel>().text);
+
+		Assert.True(UICamera.Click(list.transform.Find("Button Back").gameObject));
+		EngineLoop.Run(2);
+		Assert.True(list == null);
+		Assert.Equal("", errors.ToString());
+	}
+
+	[Fact]
+	public void TheLanguageButtonListsTheServersLanguagesAndKeepsTheChoice()
+	{
+		UI_Menu menu = OpenCommonMenu();
+		// The menu shows the language button to a player whose language flag is set, from its next reset on.
+		Singleton<GlobalDataManager>.I.m_Player.info.languageFlag = true;
+		menu.CloseAll();
+		Assert.True(UICamera.Click(menu.transform.Find("Button Menu").gameObject));
+		Assert.True(UICamera.Click(menu.transform.Find("Common Menu/Button (Language) CommonMenu").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_SelectLanguage>() != null));
+		UI_SelectLanguage select = UnityEngine.Object.FindObjectOfType<UI_SelectLanguage>();
+
+		// The server's one language, "1", gives the one button.
+		Transform buttons = select.transform.Find("Buttons");
+		Assert.Equal(1, buttons.childCount);
+		Assert.Equal("1", buttons.GetChild(0).Find("Label").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(buttons.GetChild(0).gameObject));
+		EngineLoop.Run(2);
+		Assert.True(select == null);
+		Assert.Equal(1, Singleton<GlobalDataManager>.I.PlayerLanguageId);
+		Assert.Equal(1, Singleton<GlobalDataManager>.I.RegistPlayerLanguageId);
+		Assert.Equal("", errors.ToString());
+	}
+
+	[Fact]
+	public void TheRestRefillButtonShowsTheServersRefillsAndCloses()
+	{
+		OutGameTests.OpenArea();
+		Assert.True(UICamera.Click(Singleton<OutGameManager>.I.Menu.transform.Find("Button Rest Refill").gameObject));
+		UI_RestBonusRefill refill = UnityEngine.Object.FindObjectOfType<UI_RestBonusRefill>();
+		Transform items = refill.transform.Find("Panel Item List");
+		Assert.True(OutGameTests.RunUntil(() => items.childCount == 2));
+
+		// The server's refills: 1 item for 1 crystal, 5 for 5.
+		Assert.Equal("1", items.GetChild(0).Find("Label Price").GetComponent<UILabel>().text);
+		Assert.Equal("5", items.GetChild(1).Find("Label Price").GetComponent<UILabel>().text);
+		Assert.False(refill.transform.Find("Label Not Found").gameObject.activeSelf);
+		Assert.False(Singleton<UIManager>.I.CommonUI.FrontalCollider);
+
+		Assert.True(UICamera.Click(refill.transform.Find("Button Close").gameObject));
+		EngineLoop.Run(2);
+		Assert.True(refill == null);
+		Assert.Equal("", errors.ToString());
+	}
+}

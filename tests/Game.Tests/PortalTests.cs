@@ -1,0 +1,97 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+// The co-op portal, reached from the area screen by the bottom menu's portal button: its top menu lists the
+// co-op missions, its room list the rooms that other players have opened, and the quest button leaves again.
+public class PortalTests : ScreenTest
+{
+	readonly CoopRelay relay = CoopTests.StartRelay();
+	readonly HttpClient other = new HttpClient();
+
+	public override void Dispose()
+	{
+		base.Dispose();
+		relay.Stop();
+		Environment.SetEnvironmentVariable("GAME_COOP_URL", null);
+		other.Dispose();
+	}
+
+	// Another player, straight through the API server.
+	JsonObject Post(string path, string body) => GameServerProcess.Post(other, path, body)["result"].AsObject();
+
+	// The other player, named Host, opens a room of quest 1 to everyone; this player goes from the area screen
+	// to the portal and opens its room list. Answers the room's id.
+	string OpenRoomList(out UI_Portal portal)
+	{
+		Post("ajax/user/regist", "{\"d\":\"other\",\"region\":0}");
+		Post("ajax/user/setname", "{\"name\":\"Host\"}");
+		string id = (string)Post("ajax/coop/create", "{\"questId\":1,\"gt\":0}")["userLobby"]["id"];
+		Post("ajax/coop/publish", "{\"id\":\"" + id + "\",\"isFollow\":0,\"gt\":0}");
+
+		OutGameTests.OpenArea();
+		OutGameManager manager = Singleton<OutGameManager>.I;
+		Assert.True(UICamera.Click(manager.Menu.transform.Find("Button (btn_bottom_portal)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => manager.GetCurrentScene() == OutGameManager.Scene.Portal && !manager.IsChangingScene()
+			&& UnityEngine.Object.FindObjectOfType<UI_Portal>() != null && UnityEngine.Object.FindObjectOfType<UI_Portal>().transform.Find("Top").gameObject.activeSelf));
+		portal = UnityEngine.Object.FindObjectOfType<UI_Portal>();
+		// The top menu lists the co-op missions that the server answered.
+		Assert.Equal(new[] { "Location 1" }, portal.transform.Find("Top/Mission List New/List").GetComponentsInChildren<UILabel>().Select(label => label.text));
+
+		Assert.True(UICamera.Click(portal.transform.Find("Top/Button Room List").gameObject));
+		Transform rooms = portal.transform.Find("Mutual Follower Room/List/Items");
+		Assert.True(OutGameTests.RunUntil(() => rooms.childCount > 0));
+		return id;
+	}
+
+	[Fact]
+	public void ThePortalListsAnotherPlayersRoomToJoinAndTheQuestButtonLeavesIt()
+	{
+		string id = OpenRoomList(out UI_Portal portal);
+		Assert.Equal(UI_Portal.Place.MutualFollowerRoom, portal.CurrentPlace);
+		Assert.Equal(new[] { "Host", "Quest 1", "★" }, portal.transform.Find("Mutual Follower Room/List/Items/0").GetComponentsInChildren<UILabel>().Select(label => label.text));
+		Assert.False(portal.transform.Find("Mutual Follower Room/Label Nothing").gameObject.activeSelf);
+
+		// Picking the room joins it: the room shows its quest and its host in the first slot.
+		Assert.True(UICamera.Click(portal.transform.Find("Mutual Follower Room/List/Items/0").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
+		Assert.True(Singleton<CoopManager>.I.IsCoop);
+		Assert.Equal("Quest 1", portal.transform.Find("Room/titleLabel").GetComponent<UILabel>().text);
+		Assert.Equal("Host", portal.transform.Find("Room/Slots/Slot 0/Player/Label Name").GetComponent<UILabel>().text);
+		Assert.Equal(2, Post("ajax/coop/server", "{\"id\":\"" + id + "\"}")["userLobby"]["slotInfos"].AsArray().Count(slot => (int)slot["status"] == (int)RoomModel.SlotInfo.Status.APPLIED));
+
+		// The quest button leaves the room and the portal.
+		OutGameManager manager = Singleton<OutGameManager>.I;
+		Assert.True(UICamera.Click(manager.Menu.transform.Find("Button (btn_bottom_quest)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => manager.GetCurrentScene() == OutGameManager.Scene.Area && !manager.IsChangingScene()));
+		EngineLoop.Run(10);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<UI_Portal>());
+		Assert.Equal(1, Post("ajax/coop/server", "{\"id\":\"" + id + "\"}")["userLobby"]["slotInfos"].AsArray().Count(slot => (int)slot["status"] == (int)RoomModel.SlotInfo.Status.APPLIED));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// A room that its host closed after the list came: joining it fails with the search message, and the list
+	// stands again once the player closes it.
+	[Fact]
+	public void JoiningARoomThatWasClosedTellsSoAndKeepsTheList()
+	{
+		string id = OpenRoomList(out UI_Portal portal);
+		Post("ajax/coop/cancel", "{\"id\":\"" + id + "\",\"gt\":0}");
+		Assert.True(UICamera.Click(portal.transform.Find("Mutual Follower Room/List/Items/0").gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.PORTAL_FAILED_SEARCH), common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text);
+		Assert.False(Singleton<CoopManager>.I.IsCoop);
+
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => !common.IsOpenDialog()));
+		EngineLoop.Run(5);
+		Assert.Equal(UI_Portal.Place.MutualFollowerRoom, portal.CurrentPlace);
+		Assert.Equal(1, portal.transform.Find("Mutual Follower Room/List/Items").childCount);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+}

@@ -1,0 +1,25 @@
+using System;
+using System.IO;
+using UnityEngine.Host;
+
+// Base of the tests that run the game against the API server stand-in: each test starts and ends on an empty
+// scene with its own server, and errors holds what the engine stand-in logs to Console.Error meanwhile.
+public abstract class ScreenTest : IDisposable
+{
+	protected readonly GameServerProcess server = new GameServerProcess();
+	protected readonly StringWriter errors = new StringWriter();
+	readonly TextWriter m_ConsoleError = Console.Error;
+
+	protected ScreenTest()
+	{
+		EngineLoop.Reset();
+		Console.SetError(errors);
+	}
+
+	public virtual void Dispose()
+	{
+		EngineLoop.Reset();
+		Console.SetError(m_ConsoleError);
+		server.Dispose();
+	}
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+// The world map, reached from the area screen's map button: it shows the areas of the current area's page
+// from the server's world list, and a tap on one goes back to the area screen with that area current.
+public class WorldTests : ScreenTest
+{
+	[Fact]
+	public void TheMapButtonOpensTheWorldAndAnAreaTapGoesBackToThatArea()
+	{
+		UI_Area area = OutGameTests.OpenArea();
+		OutGameManager manager = Singleton<OutGameManager>.I;
+		Assert.True(UICamera.Click(area.transform.Find("Map/Buttons/Button (btn_back) Map").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => manager.GetCurrentScene() == OutGameManager.Scene.World && !manager.IsChangingScene()
+			&& UnityEngine.Object.FindObjectOfType<UI_World>() != null && UnityEngine.Object.FindObjectOfType<UI_World>().transform.Find("Area List").childCount > 0));
+		Assert.True(area == null);
+
+		// The server's one world holds area 1, the only area of the first page.
+		Transform list = UnityEngine.Object.FindObjectOfType<UI_World>().transform.Find("Area List");
+		Assert.Equal(1, list.childCount);
+		Assert.Equal("Area 1", list.GetChild(0).GetComponentInChildren<UILabel>().text);
+
+		Singleton<GlobalDataManager>.I.m_CurrentArea = null;
+		Assert.True(UICamera.Click(list.GetChild(0).gameObject));
+		Assert.True(OutGameTests.RunUntil(() => manager.GetCurrentScene() == OutGameManager.Scene.Area && !manager.IsChangingScene()
+			&& UnityEngine.Object.FindObjectOfType<UI_Area>() != null));
+		Assert.Null(UnityEngine.Object.FindObjectOfType<UI_World>());
+		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_CurrentArea.areaId);
+		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_CommonSaveData.lastAreaId);
+		Assert.Equal("", errors.ToString());
+	}
+}
