@@ -2325,6 +2325,8 @@ public class Character : StageObject
 
 	public virtual void SetupHpBar()
 	{
+		// The bar follows the character under the UI's HP bar layer; what shows with it (the name) goes under it.
+		hpBarParentPanel = CreateHpBar().gameObject;
 	}
 
 	protected virtual void SetupShadow()

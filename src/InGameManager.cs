@@ -566,7 +566,7 @@ public class InGameManager : Singleton<InGameManager>
 		}
 
 		if (GlobalDataManager.I.m_Helper == null) {
-            GlobalDataManager.I.m_Helper = GlobalDataManager.I.m_Player.CurrentDeck.HandLeaderUnit;
+            GlobalDataManager.I.m_Helper = GlobalDataManager.I.m_HelperInfo != null ? GlobalDataManager.I.m_HelperInfo.Unit : GlobalDataManager.I.m_Player.CurrentDeck.HandLeaderUnit;
 	    }
 
 		IsValidOperation = true;
@@ -1318,6 +1318,7 @@ public class InGameManager : Singleton<InGameManager>
 		characterManagerObj = Instantiate( Resources.Load ("Common/Prefabs/CharacterManager") ) as GameObject;
 		characterManagerObj.transform.parent = gameObject.transform;
 		characterManagerObj.name = "CharacterManager";
+		characterManagerObj.GetComponent<CharacterManager>().Init();
 	}
 	void CreateCharaIconManager() {
 		charaIconManagerObj = Instantiate( Resources.Load ("Common/Prefabs/CharaIconManager") ) as GameObject;

@@ -452,6 +452,11 @@ public class StageManager : Singleton<StageManager>
 				CreateStageEvent<TreasureBoxSpawnPoint>(data).treasureId = data.treasureId;
 			}
 		}
+		// The party comes in with the first stage, at the field's origin.
+		if (Singleton<CharacterManager>.I.myChara == null)
+		{
+			yield return StartCoroutine(Singleton<InGameManager>.I.PopAsyncPlayers(field.transform, false));
+		}
 		yield return null;
 		onComplete();
 	}
@@ -785,9 +790,12 @@ public class StageManager : Singleton<StageManager>
 		stateContext.SetState(new StageManagerStateStageFail(this), true);
 	}
 
+	/// <summary>
+	/// 撤退. The player leaves the stage, which has not failed; the fail state ends the quest.
+	/// </summary>
 	public void RetireMission()
 	{
-		IsFailed = true;
+		IsFailed = false;
 		stateContext.SetState(new StageManagerStateStageFail(this), true);
 	}
 

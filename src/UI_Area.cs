@@ -43,6 +43,7 @@ public partial class UI_Area : UIController
 	private UI_LoginStamp					m_LoginStampUI;
 
 	// ドロップ武器		
+	[SerializeField]
 	private UI_DropWeapon 				m_DropWeapon;
 
 	[SerializeField]

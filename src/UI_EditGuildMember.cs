@@ -42,7 +42,7 @@ public class UI_EditGuildMember : MonoBehaviour
 			item.transform.localScale = Vector3.one;
 			item.transform.localPosition = Vector3.zero;
 			item.SetActive(true);
-			UILabel[] labels = item.GetComponentsInChildren<UILabel>();
+			UILabel[] labels = item.GetComponentsInChildren<UILabel>(true);
 			labels[0].text = user.userInfo.name;
 			labels[1].text = GuildInfoHelper.GetUserGuildRoleString((UserGuildInfoModel.UserGuildRole)user.guildInfo.role, false);
 			labels[2].text = user.userStatus.level.ToString();

@@ -402,7 +402,7 @@ public partial class UI_Inn : UIController
         this.m_WeaponSellList.gameObject.SetActive(false);
 
         GameObject objWeaponTradeList = Instantiate(Resources.Load(strPathWeapon)) as GameObject;
-        objWeaponTradeList.transform.parent = this.m_PlaceWeaponCreate.transform;
+        objWeaponTradeList.transform.parent = this.m_PlaceWeaponTrade.transform;
         objWeaponTradeList.transform.localScale = Vector3.one;
         objWeaponTradeList.transform.localPosition = Vector3.zero;
         this.m_WeaponTradeList = objWeaponTradeList.GetComponent<UI_WeaponEditList>();

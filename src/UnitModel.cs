@@ -106,6 +106,11 @@ public class UnitModel : BaseModel
 				{
 					m_CachedWeapon = Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Find(w => w.uwId == uwId);
 				}
+				// A unit that carries none of the stock's weapons holds the default weapon of its card's type.
+				if (m_CachedWeapon == null && Card != null)
+				{
+					m_CachedWeapon = Singleton<GlobalDataManager>.I.m_Environment.defaultWeapons.weapons.Find(w => w.WeaponType == Card.WeaponType);
+				}
 				return m_CachedWeapon;
 			}
 			set
@@ -126,7 +131,8 @@ public class UnitModel : BaseModel
 				{
 					m_CachedAccessory = Singleton<GlobalDataManager>.I.m_Player.stockAccessories.Find(a => a.uaId == uaId);
 				}
-				return m_CachedAccessory;
+				// None worn: the non-worn accessory, uaId "0", as the equip lists make it.
+				return m_CachedAccessory ?? new AccessoryModel.Param();
 			}
 			set
 			{

@@ -1,7 +1,8 @@
 // Stand-in for the game's API server, the board routes: one global room and a board for each
 // guild, their messages kept under "board" in the server's state, the newest BoardMessageCount of
 // each answered oldest first. A player's last read of a board is kept in the player's state; the
-// messages of others written since are unread. The scout (party) board holds no messages here.
+// messages of others written since are unread. The scout (party) board holds only the join
+// requests to the guild a player runs.
 using System.Text.Json.Nodes;
 
 partial class GameServer
@@ -146,5 +147,5 @@ partial class GameServer
 		return Ok(BoardReply(user, new JsonObject { ["messages"] = messages }));
 	}
 
-	Reply BoardPartyList(JsonObject user, JsonObject send) => user == null ? Fail(Errors.AuthFailed) : Ok(BoardReply(user, new JsonObject { ["messages"] = new JsonArray() }));
+	Reply BoardPartyList(JsonObject user, JsonObject send) => user == null ? Fail(Errors.AuthFailed) : Ok(BoardReply(user, new JsonObject { ["messages"] = GuildJoinRequestMessages(user) }));
 }

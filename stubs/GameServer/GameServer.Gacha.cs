@@ -106,7 +106,11 @@ partial class GameServer
 		{
 			return refused;
 		}
-		JsonObject weapon = Weapon(s_GachaRandom.Next(WeaponTypeNames.Length) + 1, NextStockId(user, "weapons", "uwId"));
+		// The tutorial draw gives a weapon that the deck's leader can carry.
+		JsonNode leader = user["decks"][(int)user["userStatus"]["deckNo"]]["units"].AsArray().First(u => (int)u["order"] == 0);
+		int leaderType = (int)user["cards"].AsArray().First(c => (string)c["ucId"] == (string)leader["ucId"])["cId"] / 100000 % 10;
+		int type = (int?)send["gId"] == TutorialGachaId ? leaderType : s_GachaRandom.Next(WeaponTypeNames.Length) + 1;
+		JsonObject weapon = Weapon(type, NextStockId(user, "weapons", "uwId"));
 		user["weapons"].AsArray().Add(weapon);
 		return Ok(new JsonObject
 		{

@@ -1,22 +1,28 @@
 // Stand-in for the game's API server, the guild routes: the guilds are kept under "guilds" in the
-// server's state, each with its settings and the ids of the players asking to join; a player's
-// guild and role are kept in the player's userStatus.guildId and "guildRole". A guild a player
-// creates is found by every other player's search. This stand-in sells no crystals, so creating a
-// guild costs none.
+// server's state, each with its settings and the players asking to join; a player's guild and
+// role are kept in the player's userStatus.guildId and "guildRole". A guild a player creates is
+// found by every other player's search; its master and sub-masters find the join requests on
+// their scout board. This stand-in sells no crystals, so creating a guild costs none, and holds no
+// ranking event, so the guilds rank by their points with none gained.
 using System.Text.Json.Nodes;
 
 partial class GameServer
 {
 	// The numbers behind the game's App.Network.Error names of the guild routes.
+	const int ErrGuildAlreadyJoined = 143;
 	const int ErrGuildAlreadyExist = 178;
+	const int ErrGuildAlreadyMaster = 179;
 	const int ErrGuildMemberMaxOver = 181;
+	const int ErrGuildNotApproval = 183;
 	const int ErrGuildPermissionDenied = 185;
 	const int ErrGuildRankNotEnough = 186;
+	const int ErrGuildSubMasterParamInvalid = 188;
 
 	const int GuildJewelNumForCreate = 0;
 	const int GuildMaxMemberCount = 30;
 	// UserGuildInfoModel.UserGuildRole and GuildInfoModel.GuildAcceptType.
 	const int GuildRoleMember = 0;
+	const int GuildRoleSubMaster = 1;
 	const int GuildRoleMaster = 2;
 	const int GuildAcceptApprove = 1;
 	const int GuildAcceptPrivate = 2;
@@ -42,11 +48,13 @@ partial class GameServer
 
 	IEnumerable<JsonObject> GuildMembers(int guildId) => Users.Select(u => u.Value.AsObject()).Where(u => GuildIdOf(u) == guildId);
 
+	static int GuildRoleOf(JsonObject user) => (int?)user["guildRole"] ?? GuildRoleMember;
+
 	// A player as the game's UserGuildInfoModel.Param reads it.
 	static JsonObject GuildMember(JsonObject viewer, JsonObject member)
 	{
 		JsonObject info = FriendInfo(viewer, member);
-		info["guildInfo"] = new JsonObject { ["id"] = GuildIdOf(member), ["userId"] = UserId(member), ["role"] = (int?)member["guildRole"] ?? GuildRoleMember };
+		info["guildInfo"] = new JsonObject { ["id"] = GuildIdOf(member), ["userId"] = UserId(member), ["role"] = GuildRoleOf(member) };
 		return info;
 	}
 
@@ -238,10 +246,206 @@ partial class GameServer
 			return refused;
 		}
 		JsonArray requests = guild["requests"].AsArray();
-		if (!requests.Any(id => (int)id == UserId(user)))
+		if (!requests.Any(request => (int)request["userId"] == UserId(user)))
 		{
-			requests.Add(UserId(user));
+			requests.Add(new JsonObject
+			{
+				["userId"] = UserId(user),
+				["message"] = (string)send["message"] ?? string.Empty,
+				["timestamp"] = DateTimeOffset.Now.ToString("yyyy/MM/dd HH:mm"),
+			});
 		}
 		return Ok(new JsonObject { ["success"] = 1 });
+	}
+
+	// The join requests to the guild the player masters or sub-masters, as the scout board's
+	// messages (BoardMessageModel.MessageType.RequestJoinGuild) that the player approves or refuses.
+	JsonArray GuildJoinRequestMessages(JsonObject user)
+	{
+		var messages = new JsonArray();
+		JsonObject guild = GuildById(GuildIdOf(user));
+		if (guild == null || GuildRoleOf(user) == GuildRoleMember)
+		{
+			return messages;
+		}
+		foreach (JsonNode request in guild["requests"].AsArray())
+		{
+			JsonObject item = FriendInfo(user, UserById((int)request["userId"]));
+			item["type"] = 2;
+			item["message"] = request["message"].DeepClone();
+			item["timestamp"] = request["timestamp"].DeepClone();
+			item["guildId"] = (int)guild["id"];
+			messages.Add(item);
+		}
+		return messages;
+	}
+
+	// The guild of send's guildId when it is the player's and the player is its master (or, where
+	// subMaster allows, a sub-master).
+	JsonObject ManagedGuild(JsonObject user, JsonObject send, bool subMaster)
+	{
+		int guildId = (int?)send["guildId"] ?? 0;
+		int role = GuildRoleOf(user);
+		return guildId == GuildIdOf(user) && (role == GuildRoleMaster || subMaster && role == GuildRoleSubMaster) ? GuildById(guildId) : null;
+	}
+
+	// The member of the guild that send's targetUserId names.
+	JsonObject GuildTarget(JsonObject guild, JsonObject send)
+	{
+		JsonObject target = UserById((int?)send["targetUserId"] ?? 0);
+		return guild != null && target != null && GuildIdOf(target) == (int)guild["id"] ? target : null;
+	}
+
+	Reply GuildEdit(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject guild = ManagedGuild(user, send, true);
+		if (guild == null)
+		{
+			return Fail(ErrGuildPermissionDenied);
+		}
+		foreach (string key in new[] { "description", "acceptType", "needRank", "country", "flagColor", "flagDesign", "flagAccessory" })
+		{
+			if (send[key] != null)
+			{
+				guild[key] = send[key].DeepClone();
+			}
+		}
+		guild["minRank"] = guild["needRank"].DeepClone();
+		return Ok(new JsonObject { ["success"] = 1, ["guildInfo"] = GuildInfo(user, guild) });
+	}
+
+	// The player leaves (no target), or a master or sub-master puts out a member of a lower role. A
+	// master leaves only as the last member, and the guild is disbanded with it.
+	Reply GuildWithdraw(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		int guildId = GuildIdOf(user);
+		if (guildId == 0 || guildId != ((int?)send["guildId"] ?? 0))
+		{
+			return Fail(ErrGuildPermissionDenied);
+		}
+		JsonObject target = user;
+		if (((int?)send["targetUserId"] ?? 0) != 0)
+		{
+			target = GuildTarget(ManagedGuild(user, send, true), send);
+			if (target == null || GuildRoleOf(target) >= GuildRoleOf(user))
+			{
+				return Fail(ErrGuildPermissionDenied);
+			}
+		}
+		else if (GuildRoleOf(user) == GuildRoleMaster && GuildMembers(guildId).Count() > 1)
+		{
+			return Fail(ErrGuildPermissionDenied);
+		}
+		SetGuild(target, 0, GuildRoleMember);
+		if (!GuildMembers(guildId).Any())
+		{
+			Guilds.Remove(guildId.ToString());
+		}
+		return Ok(new JsonObject { ["success"] = 1 });
+	}
+
+	// The master or a sub-master lets the asking player in (isApprove 1) or turns the request down.
+	Reply GuildApprovalJoin(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject guild = ManagedGuild(user, send, true);
+		if (guild == null)
+		{
+			return Fail(ErrGuildPermissionDenied);
+		}
+		JsonArray requests = guild["requests"].AsArray();
+		JsonNode request = requests.FirstOrDefault(r => (int)r["userId"] == ((int?)send["targetUserId"] ?? 0));
+		if (request == null)
+		{
+			return Fail(ErrGuildNotApproval);
+		}
+		JsonObject target = UserById((int)request["userId"]);
+		if ((int?)send["isApprove"] == 1)
+		{
+			if (GuildIdOf(target) != 0)
+			{
+				requests.Remove(request);
+				return Fail(ErrGuildAlreadyJoined);
+			}
+			if (GuildMembers((int)guild["id"]).Count() >= GuildMaxMemberCount)
+			{
+				return Fail(ErrGuildMemberMaxOver);
+			}
+			SetGuild(target, (int)guild["id"], GuildRoleMember);
+		}
+		requests.Remove(request);
+		return Ok(new JsonObject { ["success"] = 1 });
+	}
+
+	// The master hands the guild to another member and becomes a member.
+	Reply GuildDelegateMaster(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject target = GuildTarget(ManagedGuild(user, send, false), send);
+		if (target == null)
+		{
+			return Fail(ErrGuildPermissionDenied);
+		}
+		if (GuildRoleOf(target) == GuildRoleMaster)
+		{
+			return Fail(ErrGuildAlreadyMaster);
+		}
+		target["guildRole"] = GuildRoleMaster;
+		user["guildRole"] = GuildRoleMember;
+		return Ok(new JsonObject { ["success"] = 1 });
+	}
+
+	// The master makes a member a sub-master (role SubMaster), or a sub-master a member again.
+	Reply GuildSetSubMaster(JsonObject user, JsonObject send, int fromRole, int toRole)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject target = GuildTarget(ManagedGuild(user, send, false), send);
+		if (target == null)
+		{
+			return Fail(ErrGuildPermissionDenied);
+		}
+		if (GuildRoleOf(target) != fromRole)
+		{
+			return Fail(ErrGuildSubMasterParamInvalid);
+		}
+		target["guildRole"] = toRole;
+		return Ok(new JsonObject { ["success"] = 1 });
+	}
+
+	Reply GuildRankingList(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		List<JsonObject> guilds = Guilds.Select(g => GuildInfo(user, g.Value.AsObject())).OrderByDescending(g => (int?)g["currentRankingPoint"] ?? 0).ThenBy(g => (int)g["id"]).ToList();
+		for (int i = 0; i < guilds.Count; i++)
+		{
+			guilds[i]["currentRanking"] = i + 1;
+		}
+		return Ok(new JsonObject
+		{
+			["eventStatus"] = 0,
+			["remainTime"] = "0",
+			["guildList"] = new JsonArray(guilds.Select(g => (JsonNode)g).ToArray()),
+			["userGuildList"] = GuildIdOf(user) == 0 ? new JsonArray() : new JsonArray(GuildMembers(GuildIdOf(user)).Select(m => (JsonNode)GuildMember(user, m)).ToArray()),
+		});
 	}
 }

@@ -16,11 +16,11 @@ partial class GameServer
 		["weapon"] = Weapon(1, "0"),
 	});
 
-	// A generated quest's stages, one after another.
+	// A generated quest's stages, one after another; the game numbers stages from 1.
 	static JsonArray Stages(int count)
 	{
 		var stages = new JsonArray();
-		for (int stageId = 0; stageId < count; stageId++)
+		for (int stageId = 1; stageId <= count; stageId++)
 		{
 			stages.Add(new JsonObject { ["stageId"] = stageId, ["mapId"] = 1 });
 		}

@@ -62,6 +62,10 @@ static class Errors
 	public const int WcatChangeSecretQuestionNotSelected = 120;
 	public const int GoldChargeIsNotEnabled = 131;
 	public const int QuestNotOpen = 135;
+	public const int ItemNotUse = 155;
+	public const int TradeItemNotEnough = 157;
+	public const int UserSetPasswordDbError = 123;
+	public const int UserResetParentPassDbError = 124;
 }
 
 class Reply(int error, JsonNode result)
@@ -110,9 +114,20 @@ partial class GameServer
 			["ajax/deck/alllist"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(Stock(user)),
 			["ajax/deck/updateeditdeckstep"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject()),
 			["ajax/deck/updatedeck"] = UpdateDeck,
+			["ajax/deck/updateequipment"] = UpdateEquipment,
+			["ajax/deck/updateattachment"] = UpdateAttachment,
+			["ajax/deck/cardtradelist"] = CardTradeList,
+			["ajax/deck/execardtrade"] = ExeCardTrade,
 			["ajax/racekiller/master"] = (user, send) => Ok(new JsonObject { ["groups"] = new JsonArray() }),
 			["ajax/user/dailybonus"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["presentNum"] = 0 }),
-			["ajax/present/list"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["userPresentNum"] = 0, ["pageNumMax"] = 1, ["userPresents"] = new JsonArray() }),
+			["ajax/present/list"] = PresentList,
+			["ajax/present/receive"] = PresentReceive,
+			["ajax/serial/list"] = SerialList,
+			["ajax/serial/input"] = SerialInput,
+			["ajax/user/birthday"] = UserBirthday,
+			["ajax/user/setpassword"] = UserSetPassword,
+			["ajax/user/resetparentpass"] = UserResetParentPass,
+			["ajax/item/sellitemcheckaddition"] = ItemSell,
 			// Billing: nothing is on sale and no purchase is allowed.
 			["ajax/user/purchaseitemlist"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["shopList"] = new JsonArray() }),
 			["ajax/gold/canpurchase"] = (user, send) => Fail(Errors.GoldChargeIsNotEnabled),
@@ -120,11 +135,12 @@ partial class GameServer
 			["ajax/quest/generate"] = QuestGenerate,
 			["ajax/explore/list"] = ExploreList,
 			["ajax/quest/complete"] = QuestComplete,
+			["ajax/quest/dropitemlist"] = QuestDropItemList,
 			["ajax/quest/retire"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone() }),
 			["ajax/area/list"] = AreaList,
 			["ajax/world/list"] = (user, send) => Ok(new JsonObject { ["worlds"] = new JsonArray(World(1, user)) }),
 			["ajax/quest/eventlist"] = (user, send) => Ok(new JsonObject { ["events"] = new JsonArray(), ["quests"] = new JsonArray() }),
-			["ajax/user/loginstampget"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["totalStampCount"] = 0, ["loginStampList"] = new JsonArray() }),
+			["ajax/user/loginstampget"] = LoginStamp,
 			["ajax/crusade/info"] = (user, send) => Ok(new JsonObject { ["eventId"] = 0 }),
 			["ajax/quest/list"] = QuestList,
 			["ajax/city/info"] = CityInfo,
@@ -135,6 +151,12 @@ partial class GameServer
 			["ajax/gacha/weaponinfo"] = GachaWeaponInfo,
 			["ajax/gacha/exe"] = GachaExe,
 			["ajax/gacha/weaponexe"] = GachaWeaponExe,
+			["ajax/deck/getcompoweapondatalist"] = DeckGetCompoWeaponDataList,
+			["ajax/deck/compoweapon"] = DeckCompoWeapon,
+			["ajax/deck/sellweapon"] = DeckSellWeapon,
+			["ajax/deck/evolveweapon"] = DeckEvolveWeapon,
+			["ajax/deck/weapontradelist"] = WeaponTradeList,
+			["ajax/deck/exeweapontrade"] = DeckTradeWeapon,
 			["ajax/deck/usercarddetail"] = DeckUserCardDetail,
 			["ajax/coop/questlist"] = CoopQuestList,
 			["ajax/coop/create"] = CoopCreate,
@@ -159,6 +181,13 @@ partial class GameServer
 			["ajax/guild/create"] = GuildCreate,
 			["ajax/guild/join"] = GuildJoin,
 			["ajax/guild/requestjoin"] = GuildRequestJoin,
+			["ajax/guild/edit"] = GuildEdit,
+			["ajax/guild/withdraw"] = GuildWithdraw,
+			["ajax/guild/approvaljoin"] = GuildApprovalJoin,
+			["ajax/guild/delegatemaster"] = GuildDelegateMaster,
+			["ajax/guild/delegatesubmaster"] = (user, send) => GuildSetSubMaster(user, send, GuildRoleMember, GuildRoleSubMaster),
+			["ajax/guild/removesubmaster"] = (user, send) => GuildSetSubMaster(user, send, GuildRoleSubMaster, GuildRoleMember),
+			["ajax/guild/rankinglist"] = GuildRankingList,
 			["ajax/board/list"] = BoardList,
 			["ajax/board/post"] = BoardPost,
 			["ajax/board/guildlist"] = BoardGuildList,
@@ -166,6 +195,9 @@ partial class GameServer
 			["ajax/board/partylist"] = BoardPartyList,
 			["ajax/citymission/list"] = TownMissionList,
 			["ajax/citymission/complete"] = TownMissionComplete,
+			["ajax/skilltree/list"] = SkillTreeList,
+			["ajax/skilltree/learnskill"] = SkillTreeLearnSkill,
+			["ajax/deck/exceed"] = DeckExceed,
 		};
 	}
 
@@ -253,16 +285,7 @@ partial class GameServer
 		return weapons;
 	}
 
-	static JsonObject Weapon(int type, string uwId) => new()
-	{
-		["uwId"] = uwId,
-		["wId"] = type * 10000 + 1,
-		["name"] = WeaponTypeNames[type - 1],
-		["rar"] = 1,
-		["level"] = 1,
-		["levelMax"] = 10,
-		["atk"] = 10,
-	};
+	static JsonObject Weapon(int type, string uwId) => InnWeapon(type * 10000 + 1, uwId, 1);
 
 	Reply CheckRegist(JsonObject user, JsonObject send)
 	{
@@ -289,7 +312,7 @@ partial class GameServer
 			["uh"] = NewToken(),
 			["region"] = (int?)send["region"] ?? 0,
 			["tutorialStep"] = (int?)send["step"] ?? 0,
-			["userInfo"] = new JsonObject { ["id"] = id, ["name"] = string.Empty, ["languageFlag"] = (int?)send["languageId"] ?? 0 },
+			["userInfo"] = new JsonObject { ["id"] = id, ["name"] = string.Empty, ["languageFlag"] = (int?)send["languageId"] ?? 0, ["justTouchLimit"] = WeaponTypeValues(0) },
 			["userStatus"] = new JsonObject { ["level"] = 1, ["gold"] = 0, ["crystal"] = 0, ["soul"] = 0, ["deckNo"] = 0, ["maxCost"] = 20, ["maxWeapon"] = 100, ["maxFollow"] = 20 },
 			["cards"] = new JsonArray(StarterCard("1")),
 			["weapons"] = new JsonArray(Weapon(1, uwId)),
@@ -411,7 +434,7 @@ partial class GameServer
 		["npc"] = Npcs(),
 	};
 
-	static JsonObject Card(string ucId, int cardId) => new()
+	static JsonObject Card(string ucId, int cardId) => WithTalkEvents(cardId, new JsonObject
 	{
 		["ucId"] = ucId,
 		["cId"] = cardId,
@@ -427,7 +450,18 @@ partial class GameServer
 		["hit"] = 10,
 		["agi"] = 10,
 		["comboNum"] = 3,
-	};
+	});
+
+	// A card carries its eight story talks (talkEventName0..7), locked until its story opens them.
+	static JsonObject WithTalkEvents(int cardId, JsonObject card)
+	{
+		for (int i = 0; i < 8; i++)
+		{
+			card["talkEventName" + i] = "talk_card_" + cardId + "_" + i;
+			card["talkEventName" + i + "Status"] = 0;
+		}
+		return card;
+	}
 
 	Reply QuestGetDream(JsonObject user, JsonObject send) => Ok(new JsonObject
 	{
@@ -442,7 +476,7 @@ partial class GameServer
 		{
 			return Fail(Errors.QuestNotOpen);
 		}
-		return Ok(new JsonObject { ["qt"] = (string)send["qt"] ?? string.Empty, ["ct"] = string.Empty, ["stageDatas"] = Stages(3) });
+		return Ok(Battle(new JsonObject { ["qt"] = (string)send["qt"] ?? string.Empty, ["ct"] = string.Empty, ["stageDatas"] = Stages(3) }));
 	}
 
 	// A cleared quest pays the gold and souls the game reports picking up; the stock comes back as
@@ -476,7 +510,7 @@ partial class GameServer
 	static JsonObject QuestListOf(JsonObject user) => new()
 	{
 		["areaStatus"] = 1,
-		["locations"] = new JsonArray(new JsonObject { ["locationId"] = 1, ["name"] = "Location 1" }),
+		["locations"] = new JsonArray(new JsonObject { ["locationId"] = 1, ["name"] = "Location 1", ["bgImg"] = "loc_001" }),
 		["quests"] = new JsonArray(Quest(1)),
 		["friends"] = new JsonArray(),
 	};

@@ -6,14 +6,14 @@ using Xunit;
 // party from the server, the deck edit shows and saves the hand, and the menu's quest button goes back.
 public class InnTests : ScreenTest
 {
-	static UI_Inn.State InnState(UI_Inn inn)
+	internal static UI_Inn.State InnState(UI_Inn inn)
 	{
 		var context = (UI_Inn.StateContext)typeof(UI_Inn).GetField("m_StateContext", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(inn);
 		return context.m_CurrentState;
 	}
 
 	// The area screen, then the inn's top by the menu's deck button.
-	static UI_Inn OpenInn()
+	internal static UI_Inn OpenInn()
 	{
 		OutGameTests.OpenArea();
 		OutGameManager manager = Singleton<OutGameManager>.I;

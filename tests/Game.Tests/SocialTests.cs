@@ -89,6 +89,158 @@ public class SocialTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
+	// The game's player makes a guild through the game's own request, as the create tab sends it.
+	static int CreateGuild(string name, GuildInfoModel.GuildAcceptType acceptType)
+	{
+		var param = new GuildCreateSendParam { name = name, acceptType = (int)acceptType, needRank = 1, country = 1 };
+		GuildCreateModel created = null;
+		Singleton<NetworkManager>.I.Request<GuildCreateSendParam, GuildCreateModel>(GuildCreateModel.URL, param, ret => created = ret);
+		Assert.True(OutGameTests.RunUntil(() => created != null));
+		return created.result.guildInfo.id;
+	}
+
+	static UI_EditGuild OpenEditGuild()
+	{
+		Click(Menu, "Button Guild");
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_GuildShowInfo>() != null));
+		Click(Find<UI_GuildShowInfo>(), "Button Edit");
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_EditGuild>() != null));
+		return Find<UI_EditGuild>();
+	}
+
+	static void CloseDialogs(Message.Common_msg message)
+	{
+		Assert.True(OutGameTests.RunUntil(() => DialogSays(message)));
+		Common.CloseDialog(Dialog.Result.Yes);
+	}
+
+	// The master edits the guild from its info screen: the editor shows the guild, the accept type steps
+	// on, and the change is kept on the server and closes the guild screen.
+	[Fact]
+	public void TheMasterEditsTheGuild()
+	{
+		OutGameTests.OpenArea();
+		int guildId = CreateGuild("Knights", GuildInfoModel.GuildAcceptType.Public);
+		UI_EditGuild edit = OpenEditGuild();
+		Assert.Equal("Knights", Text(edit, "Label Name"));
+		Assert.True(edit.transform.Find("Edit").gameObject.activeSelf);
+		Assert.Equal("GUILD_ACCEPTTYPE_PUBLIC", Text(edit, "Edit/Label Accept Type"));
+		Click(edit, "Edit/Button Accept Type Next");
+		Assert.Equal("GUILD_ACCEPTTYPE_APPROVE", Text(edit, "Edit/Label Accept Type"));
+		edit.transform.Find("Edit/Input Description").GetComponent<UIInput>().value = "Raids on Sunday";
+		Click(edit, "Edit/Button Edit");
+		CloseDialogs(Message.Common_msg.GUILD_EDIT_CONFIRM);
+		CloseDialogs(Message.Common_msg.GUILD_EDIT_GUILD_COMPLETE);
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_Guild>() == null));
+
+		using (var client = new HttpClient())
+		{
+			GameServerProcess.Post(client, "ajax/user/regist", "{}");
+			var guild = GameServerProcess.Post(client, "ajax/guild/show", "{\"guildId\":" + guildId + "}")["result"]["baseInfo"];
+			Assert.Equal("Raids on Sunday", (string)guild["description"]);
+			Assert.Equal(1, (int)guild["acceptType"]);
+			// Only the master or a sub-master edits a guild.
+			Assert.Equal(185, (int)GameServerProcess.Post(client, "ajax/guild/edit", "{\"guildId\":" + guildId + ",\"acceptType\":0}")["error"]);
+		}
+		Assert.Equal("", errors.ToString());
+	}
+
+	// Another player asks to join a guild that takes players by approval; its master finds the request on the
+	// scout board and approves it, and the player is a member.
+	[Fact]
+	public void TheMasterApprovesAJoinRequestOnTheScoutBoard()
+	{
+		OutGameTests.OpenArea();
+		int guildId = CreateGuild("Knights", GuildInfoModel.GuildAcceptType.Approve);
+		using (var client = new HttpClient())
+		{
+			GameServerProcess.Post(client, "ajax/user/regist", "{}");
+			string guild = "{\"guildId\":" + guildId + ",\"message\":\"\"}";
+			Assert.Equal(185, (int)GameServerProcess.Post(client, "ajax/guild/join", guild)["error"]);
+			Assert.Equal(0, (int)GameServerProcess.Post(client, "ajax/guild/requestjoin", guild)["error"]);
+
+			Click(Menu, "Button Chat");
+			Assert.True(OutGameTests.RunUntil(() => Find<UI_Board>() != null && !Common.FrontalCollider));
+			UI_Board board = Find<UI_Board>();
+			Click(board, "Button Tab Party");
+			Assert.True(OutGameTests.RunUntil(() => Find<UI_BoardListItem>() != null));
+			UI_BoardListItem item = Find<UI_BoardListItem>();
+			Assert.True(item.transform.Find("Request Join Guild").gameObject.activeSelf);
+			Click(item, "Request Join Guild/Button Yes");
+			// The scout board is read again, the request gone.
+			Assert.True(OutGameTests.RunUntil(() => item == null && board.transform.Find("Party/Label Empty").gameObject.activeSelf));
+
+			var mine = GameServerProcess.Post(client, "ajax/guild/showmyguild", "{}")["result"]["guildInfo"]["baseInfo"];
+			Assert.Equal(guildId, (int)mine["id"]);
+			Assert.Equal(2, (int)mine["memberCount"]);
+		}
+		Assert.Equal("", errors.ToString());
+	}
+
+	// A master leaves only as the last member: with a member left the guild is kept; the master puts the
+	// member out from the member list, then leaves, and the guild is disbanded.
+	[Fact]
+	public void TheMasterPutsTheMemberOutAndLeavingLastDisbandsTheGuild()
+	{
+		OutGameTests.OpenArea();
+		int guildId = CreateGuild("Knights", GuildInfoModel.GuildAcceptType.Public);
+		using (var client = new HttpClient())
+		{
+			GameServerProcess.Post(client, "ajax/user/regist", "{}");
+			GameServerProcess.Post(client, "ajax/user/setname", "{\"name\":\"Rook\"}");
+			Assert.Equal(0, (int)GameServerProcess.Post(client, "ajax/guild/join", "{\"guildId\":" + guildId + "}")["error"]);
+
+			UI_EditGuild edit = OpenEditGuild();
+			Click(edit, "Member Edit/Button Withdraw");
+			CloseDialogs(Message.Common_msg.GUILD_WITHDRAW_CONFIRM);
+			CloseDialogs(Message.Common_msg.ERR_GUILD_PERMISSION_DENIED);
+			Assert.Equal(guildId, Singleton<GlobalDataManager>.I.m_Player.status.guildId);
+
+			Click(edit, "Member Edit/Button Withdraw Member");
+			Assert.True(edit.transform.Find("Member").gameObject.activeSelf);
+			UI_EditGuildMember members = edit.GetComponentInChildren<UI_EditGuildMember>();
+			Transform rook = members.transform.Find("List/Grid").Cast<Transform>().Single(row => row.GetComponentInChildren<UILabel>().text == "Rook");
+			Assert.True(UICamera.Click(rook.gameObject));
+			CloseDialogs(Message.Common_msg.GUILD_WITHDRAW_MEMBER_CONFIRM);
+			CloseDialogs(Message.Common_msg.GUILD_DISMISS_GUILD_COMPLETE);
+			Assert.True(OutGameTests.RunUntil(() => Find<UI_Guild>() == null));
+			Assert.Null(GameServerProcess.Post(client, "ajax/guild/showmyguild", "{}")["result"]["guildInfo"]);
+
+			Click(OpenEditGuild(), "Member Edit/Button Withdraw");
+			CloseDialogs(Message.Common_msg.GUILD_WITHDRAW_CONFIRM);
+			CloseDialogs(Message.Common_msg.GUILD_WITHDRAW_GUILD_COMPLETE);
+			Assert.True(OutGameTests.RunUntil(() => Find<UI_Guild>() == null));
+			Assert.Equal(0, Singleton<GlobalDataManager>.I.m_Player.status.guildId);
+			Assert.Empty(GameServerProcess.Post(client, "ajax/guild/search", "{\"name\":\"Knights\"}")["result"]["guildList"].AsArray());
+		}
+		Assert.Equal("", errors.ToString());
+	}
+
+	// The ranking tab of the player's guild lists the guilds in their order, no ranking event being held.
+	[Fact]
+	public void TheRankingTabListsTheGuilds()
+	{
+		OutGameTests.OpenArea();
+		using (var client = new HttpClient())
+		{
+			GameServerProcess.Post(client, "ajax/user/regist", "{}");
+			GameServerProcess.Post(client, "ajax/guild/create", "{\"name\":\"Rangers\",\"needRank\":1}");
+		}
+		CreateGuild("Knights", GuildInfoModel.GuildAcceptType.Public);
+		Click(Menu, "Button Guild");
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_MyGuild>() != null));
+		UI_MyGuild myGuild = Find<UI_MyGuild>();
+		Click(myGuild, "Button Tab Ranking");
+		Assert.True(OutGameTests.RunUntil(() => myGuild.GetComponentsInChildren<UI_GuildListItem>().Length == 2));
+		UI_GuildRanking ranking = myGuild.GetComponentInChildren<UI_GuildRanking>();
+		Assert.True(ranking.transform.Find("No Event").gameObject.activeSelf);
+		Assert.Equal(new[] { "Rangers", "Knights" }, ranking.GetComponentsInChildren<UI_GuildListItem>().Select(item => Text(item, "Button BG/Label Name")));
+		Assert.False(myGuild.transform.Find("MyGuild").gameObject.activeSelf);
+		Click(myGuild, "Button Tab MyGuild");
+		Assert.True(myGuild.transform.Find("MyGuild").gameObject.activeSelf);
+		Assert.Equal("", errors.ToString());
+	}
+
 	[Fact]
 	public void TheChatButtonOpensTheBoardWhereAPostedMessageIsKept()
 	{

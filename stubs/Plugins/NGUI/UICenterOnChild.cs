@@ -15,6 +15,21 @@ public class UICenterOnChild : MonoBehaviour
 		get { return m_CenteredObject; }
 	}
 
+	// Shown, it centres on the active child nearest the centre of the clipped region.
+	void OnEnable()
+	{
+		UIScrollView scrollView = NGUITools.FindInParents<UIScrollView>(gameObject);
+		if (scrollView == null || scrollView.panel == null) return;
+		Vector4 clip = scrollView.panel.finalClipRegion;
+		Vector3 centre = scrollView.panel.transform.TransformPoint(new Vector3(clip.x, clip.y, 0f));
+		Transform nearest = null;
+		foreach (Transform child in transform)
+		{
+			if (child.gameObject.activeSelf && (nearest == null || (child.position - centre).sqrMagnitude < (nearest.position - centre).sqrMagnitude)) nearest = child;
+		}
+		CenterOnImmediate(nearest);
+	}
+
 	public void CenterOnImmediate(Transform target)
 	{
 		UIScrollView scrollView = NGUITools.FindInParents<UIScrollView>(gameObject);

@@ -1,0 +1,164 @@
+// Stand-in for the game's API server, the inn's card side: the weapon and accessory a unit carries,
+// and the card trade, which takes the material cards and items and gives the chosen card.
+using System.Linq;
+using System.Text.Json.Nodes;
+
+partial class GameServer
+{
+	// The numbers behind the game's App.Network.Error names of these routes.
+	const int ErrDeckNotTradeCard = 149;
+	const int ErrDeckNoSetWeapon = 154;
+
+	// The deck units of the player that stand for the sent ueid.
+	static JsonObject[] DeckUnits(JsonObject user, string ueId) =>
+		user["decks"].AsArray().SelectMany(d => d["units"].AsArray()).Select(u => u.AsObject()).Where(u => (string)u["ueId"] == ueId).ToArray();
+
+	// ueid: the unit; uwid: a weapon of the stock, taken from any other unit that carried it, which is left
+	// with its type's default weapon (uwId "0").
+	Reply UpdateEquipment(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		string uwId = (string)send["uwid"];
+		JsonObject[] units = DeckUnits(user, (string)send["ueid"]);
+		if (units.Length == 0)
+		{
+			return Fail(ErrDeckNoSetCard);
+		}
+		if (!user["weapons"].AsArray().Any(w => (string)w["uwId"] == uwId))
+		{
+			return Fail(ErrDeckNoSetWeapon);
+		}
+		foreach (JsonNode deck in user["decks"].AsArray())
+		{
+			foreach (JsonNode unit in deck["units"].AsArray())
+			{
+				if ((string)unit["uwId"] == uwId)
+				{
+					unit["uwId"] = "0";
+				}
+			}
+		}
+		foreach (JsonObject unit in units)
+		{
+			unit["uwId"] = uwId;
+		}
+		return Ok(Stock(user));
+	}
+
+	// The cards the trade gives, for TradeMaterialCount cards of rarity 4 or more (or listed items); sword
+	// users that wear the starter card's model.
+	static readonly (int cardId, string name, int rarity)[] TradeCards = { (10100200, "Knight", 4), (10100300, "Swordmaster", 4) };
+	const int TradeMaterialCount = 2;
+	static readonly int[] TradeMaterialItemIds = { };
+
+	// A card of the trade, with the cost and tribes the lists show.
+	static JsonObject TradeCard(string ucId, (int cardId, string name, int rarity) prize)
+	{
+		JsonObject card = StarterCard(ucId);
+		card["cId"] = prize.cardId;
+		card["modelId"] = StarterCardId;
+		card["name"] = prize.name;
+		card["rar"] = prize.rarity;
+		card["heroFlag"] = 0;
+		return card;
+	}
+
+	Reply CardTradeList(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		var list = new JsonArray();
+		foreach (var prize in TradeCards)
+		{
+			list.Add(TradeCard("0", prize));
+		}
+		return Ok(new JsonObject
+		{
+			["tradeList"] = list,
+			["materialCnt"] = TradeMaterialCount,
+			["materialItemIds"] = new JsonArray(TradeMaterialItemIds.Select(i => (JsonNode)i).ToArray()),
+			["description"] = "{0} cards of rarity 4 or more",
+		});
+	}
+
+	// cId: the card wanted; ucid0..9: the material cards, iid0..9: the material items, "-1" for none.
+	Reply ExeCardTrade(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		int cardId = int.TryParse((string)send["cId"], out int c) ? c : 0;
+		string[] ucIds = Enumerable.Range(0, 10).Select(i => (string)send["ucid" + i] ?? "-1").Where(id => id != "-1").ToArray();
+		int[] itemIds = Enumerable.Range(0, 10).Select(i => int.TryParse((string)send["iid" + i], out int id) ? id : -1).Where(id => id != -1).ToArray();
+		JsonArray cards = user["cards"].AsArray();
+		JsonArray items = user["items"].AsArray();
+		JsonNode[] materialCards = ucIds.Select(id => cards.FirstOrDefault(card => (string)card["ucId"] == id)).ToArray();
+		JsonNode[] materialItems = itemIds.Select(id => items.FirstOrDefault(item => (int)item["iId"] == id)).ToArray();
+		bool inHand = ucIds.Any(id => user["decks"].AsArray().SelectMany(d => d["units"].AsArray()).Any(u => (string)u["ucId"] == id && (int)u["order"] >= 0));
+		if (!TradeCards.Any(t => t.cardId == cardId) || ucIds.Length + itemIds.Length < TradeMaterialCount || ucIds.Distinct().Count() != ucIds.Length || inHand
+			|| materialCards.Any(card => card == null || (int)card["rar"] < 4) || materialItems.Any(item => item == null || !TradeMaterialItemIds.Contains((int)item["iId"]) || (int)item["num"] < materialItems.Count(same => same == item)))
+		{
+			return Fail(ErrDeckNotTradeCard);
+		}
+		foreach (JsonNode card in materialCards)
+		{
+			cards.Remove(card);
+			foreach (JsonNode deck in user["decks"].AsArray())
+			{
+				JsonArray units = deck["units"].AsArray();
+				foreach (JsonNode unit in units.Where(u => (string)u["ucId"] == (string)card["ucId"]).ToArray())
+				{
+					units.Remove(unit);
+				}
+			}
+		}
+		foreach (JsonNode item in materialItems)
+		{
+			item["num"] = (int)item["num"] - 1;
+			if ((int)item["num"] == 0)
+			{
+				items.Remove(item);
+			}
+		}
+		var prize = TradeCards.First(t => t.cardId == cardId);
+		JsonObject traded = TradeCard(NextStockId(user, "cards", "ucId"), prize);
+		cards.Add(traded);
+		JsonObject result = Stock(user);
+		result["tradeCard"] = traded.DeepClone();
+		return Ok(result);
+	}
+
+	// ueid: the unit; uaid: an accessory of the stock, taken from any other unit that carried it.
+	Reply UpdateAttachment(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		string uaId = (string)send["uaid"];
+		JsonObject[] units = DeckUnits(user, (string)send["ueid"]);
+		if (units.Length == 0)
+		{
+			return Fail(ErrDeckNoSetCard);
+		}
+		if (uaId != "0" && !user["accessories"].AsArray().Any(a => (string)a["uaId"] == uaId))
+		{
+			return Fail(ErrDeckNoSetWeapon);
+		}
+		foreach (JsonNode unit in user["decks"].AsArray().SelectMany(d => d["units"].AsArray()).Where(u => uaId != "0" && (string)u["uaId"] == uaId).ToArray())
+		{
+			unit["uaId"] = "0";
+		}
+		foreach (JsonObject unit in units)
+		{
+			unit["uaId"] = uaId;
+		}
+		return Ok(Stock(user));
+	}
+}

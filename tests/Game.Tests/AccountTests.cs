@@ -1,0 +1,148 @@
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+// The menu's screens that open once the player has a name: the user status, the present box, the serial codes,
+// the login stamp, the item sale and the options' parental lock.
+public class AccountTests : ScreenTest
+{
+	// The area screen with the name prompt answered "Hero": the menu stands over it.
+	static UI_Menu OpenNamedArea()
+	{
+		OutGameTests.OpenArea();
+		UI_InputUserName input = Object.FindObjectOfType<UI_InputUserName>();
+		input.transform.Find("Input Name").GetComponent<UIInput>().value = "Hero";
+		Assert.True(UICamera.Click(input.transform.Find("Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.info.IsModiedName));
+		return Singleton<OutGameManager>.I.Menu;
+	}
+
+	static string Text(Component root, string path) => root.transform.Find(path).GetComponent<UILabel>().text;
+
+	static void Click(Component root, string path)
+	{
+		Assert.True(UICamera.Click(root.transform.Find(path).gameObject));
+		Assert.True(OutGameTests.RunUntil(() => !Singleton<UIManager>.I.CommonUI.FrontalCollider));
+	}
+
+	static void ClickDialogOK()
+	{
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		EngineLoop.Run(2);
+	}
+
+	[Fact]
+	public void TheStatusButtonShowsThePlayersNameAndIdAndCloses()
+	{
+		UI_Menu menu = OpenNamedArea();
+		Click(menu, "Button Status");
+		UI_UserStatus status = Object.FindObjectOfType<UI_UserStatus>();
+		UserInfoModel.Param info = Singleton<GlobalDataManager>.I.m_Player.info;
+		Assert.Equal("Hero", Text(status, "Label Name"));
+		Assert.Equal(info.id.ToString(), Text(status, "Label User Id"));
+		Assert.Equal("1", Text(status, "Label Level"));
+
+		Click(status, "Button Close");
+		EngineLoop.Run(2);
+		Assert.True(status == null);
+		Assert.Equal("", errors.ToString());
+	}
+
+	// A new player's box is empty: the not-found label shows and receiving all is off.
+	[Fact]
+	public void ThePresentButtonShowsTheServersEmptyBoxAndCloses()
+	{
+		UI_Menu menu = OpenNamedArea();
+		Click(menu, "Button Present");
+		UI_Present present = Object.FindObjectOfType<UI_Present>();
+		Assert.True(OutGameTests.RunUntil(() => present.transform.Find("Label Not Found").gameObject.activeSelf));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/present/list"));
+		Assert.Equal("0", Text(present, "Label Count"));
+		Assert.Equal("1", Text(present, "Label Page Total"));
+		Assert.False(present.transform.Find("Button Receive All").GetComponent<UIButton>().isEnabled);
+
+		Click(present, "Button Close");
+		EngineLoop.Run(2);
+		Assert.True(present == null);
+		Assert.Equal("", errors.ToString());
+	}
+
+	// The serial button lists the serials the server holds (none on a fresh server) and closes.
+	[Fact]
+	public void TheSerialButtonListsTheServersSerialsAndCloses()
+	{
+		UI_Menu menu = OpenNamedArea();
+		Singleton<GlobalDataManager>.I.m_Player.info.codeDispFlag = true;
+		Click(menu, "Button Menu");
+		Click(menu, "Common Menu/Button (Serial) CommonMenu");
+		UI_InputSerial serial = menu.transform.Find("Serial Input").GetComponent<UI_InputSerial>();
+		Assert.True(OutGameTests.RunUntil(() => serial.gameObject.activeSelf));
+		Assert.Equal(0, serial.transform.Find("Grid").childCount);
+		Click(serial, "Button Close");
+		Assert.False(serial.gameObject.activeSelf);
+		Assert.Equal("", errors.ToString());
+	}
+
+	// A player whose card holds no stamp gets the no-data message.
+	[Fact]
+	public void TheLoginStampButtonShowsTheNoDataMessageForAnEmptyCard()
+	{
+		UI_Menu menu = OpenNamedArea();
+		Click(menu, "Button Login Stamp");
+		Assert.True(OutGameTests.RunUntil(() => Singleton<UIManager>.I.CommonUI.IsOpenDialog()));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/user/loginstampget"));
+		Assert.True(Object.FindObjectOfType<UI_LoginStamp>() == null);
+		ClickDialogOK();
+		Assert.Equal("", errors.ToString());
+	}
+
+	// A rune tapped in the item list opens the sale window with its name; selling one the server does not hold
+	// is refused and the stock stays as it was.
+	[Fact]
+	public void AnItemTappedInTheListOpensTheSaleAndASaleTheServerCannotMakeIsRefused()
+	{
+		UI_Menu menu = OpenNamedArea();
+		Singleton<GlobalDataManager>.I.m_Player.stockItems.Add(new ItemModel.Param { iId = 101, cId = 1, name = "Fire Crystal", cName = "Fire Crystal", cGroup = (int)ItemModel.Param.CategoryGroup.Rune, num = 3, price = 10 });
+		Click(menu, "Button Menu");
+		Click(menu, "Common Menu/Button (Item) CommonMenu");
+		UI_ItemList list = Object.FindObjectOfType<UI_ItemList>();
+		Assert.True(OutGameTests.RunUntil(() => list.GetComponentInChildren<UI_ItemListItemButton>() != null));
+		Click(list.GetComponentInChildren<UI_ItemListItemButton>(), "Button Item");
+		UI_ItemSale sale = list.transform.Find("Item Sale").GetComponent<UI_ItemSale>();
+		Assert.True(sale.gameObject.activeSelf);
+		Assert.Equal("Fire Crystal", Text(sale, "Label Title"));
+		EngineLoop.Run(1);
+		Assert.Equal("10", Text(sale, "Label Price"));
+
+		Click(sale, "Button Sell");
+		Assert.True(OutGameTests.RunUntil(() => Singleton<UIManager>.I.CommonUI.IsOpenDialog()));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/item/sellitemcheckaddition"));
+		Assert.Equal(3, Singleton<GlobalDataManager>.I.m_Player.stockItems[0].num);
+	}
+
+	// The options' parent switch opens the lock's register page; a password typed twice sets the lock on the
+	// server and turns the switch on.
+	[Fact]
+	public void TheParentSwitchRegistersAPasswordThroughTheServer()
+	{
+		UI_Menu menu = OpenNamedArea();
+		Click(menu, "Button Menu");
+		Click(menu, "Common Menu/Button (Option) CommonMenu");
+		UI_Option option = Object.FindObjectOfType<UI_Option>();
+		Click(option, "Button Parent ON");
+		UI_ParentalLock parentalLock = Object.FindObjectOfType<UI_ParentalLock>();
+		Assert.True(parentalLock.transform.Find("Page Register").gameObject.activeSelf);
+		Assert.False(parentalLock.transform.Find("Page Auth").gameObject.activeSelf);
+		parentalLock.transform.Find("Page Register/Input Password").GetComponent<UIInput>().value = "1234";
+		parentalLock.transform.Find("Page Register/Input Password Confirm").GetComponent<UIInput>().value = "1234";
+		Click(parentalLock, "Page Register/Button OK Register");
+		ClickDialogOK();
+		Assert.True(OutGameTests.RunUntil(() => parentalLock == null));
+		Assert.True(Singleton<GlobalDataManager>.I.m_Player.info.IsParentPassSet);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/user/setpassword"));
+		Assert.False(option.transform.Find("Button Parent ON").GetComponent<Collider>().enabled);
+		Assert.Equal("", errors.ToString());
+	}
+}

@@ -1,0 +1,144 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+// The inn's weapon shop as the game reaches it: the inn top's weapon button, then the shop's enhance, sell,
+// evolution and trade screens, their lists from the player's stock and the server, and the server's answer on
+// the stock and the gold.
+public class InnWeaponTests : ScreenTest
+{
+	// The inn, then the weapon shop's top by the inn top's weapon button.
+	static UI_Inn OpenWeaponTop()
+	{
+		UI_Inn inn = InnTests.OpenInn();
+		Assert.True(UICamera.Click(inn.MenuInnTop.ButtonWeapon.gameObject));
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.WeaponTop));
+		return inn;
+	}
+
+	// A request through the game's own network, as its screens send it: the answer.
+	static TModel Send<TSend, TModel>(string url, TSend param) where TModel : BaseModel, new()
+	{
+		TModel answer = null;
+		Singleton<NetworkManager>.I.Request<TSend, TModel>(url, param, ret => answer = ret);
+		Assert.True(OutGameTests.RunUntil(() => answer != null));
+		return answer;
+	}
+
+	// Opens the list of one of the shop's screens by its button on the shop's top and taps the weapon uwId.
+	static UI_WeaponEditList OpenListAndTap(UI_Inn inn, string button, UI_Inn.State state, string uwId)
+	{
+		Assert.True(UICamera.Click(inn.MenuWeaponTop.transform.Find(button).gameObject));
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == state));
+		UI_WeaponEditList list = inn.GetComponentsInChildren<UI_WeaponEditList>().Single();
+		UI_WeaponEditListItem item = list.GetComponentsInChildren<UI_WeaponEditListItem>().Single(i => i.m_Weapon.uwId == uwId);
+		// An item answers taps once its picture is in.
+		Assert.True(OutGameTests.RunUntil(() => item.m_TextureImage.gameObject.activeSelf));
+		Assert.True(UICamera.Click(item.transform.Find("Button").gameObject));
+		return list;
+	}
+
+	static void AnswerDialog(string button)
+	{
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog() && common.CurrentDialog.transform.Find("Anchor/" + button).gameObject.activeInHierarchy));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/" + button).gameObject));
+	}
+
+	// The gold of a cleared quest pays the enhance: the detail shows the cost of the next level, the server
+	// raises the weapon's level and takes the gold, and the result shows the new level.
+	[Fact]
+	public void TheEnhanceRaisesTheWeaponsLevelForItsGold()
+	{
+		UI_Inn inn = OpenWeaponTop();
+		PlayerModel.Param player = Singleton<GlobalDataManager>.I.m_Player;
+		player.status.gold = Send<QuestCompleteSendParam, QuestCompleteModel>("ajax/quest/complete", new QuestCompleteSendParam { gold = 150 }).result.userStatus.after.gold;
+
+		UI_WeaponEditList list = OpenListAndTap(inn, "Button (Enhance) WeaponTop", UI_Inn.State.WeaponEnhance, "1");
+		Assert.Equal("Sword", list.transform.Find("Label Weapon Name").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => list.GetComponentInChildren<UI_WeaponEnhanceDetail>() != null));
+		UI_WeaponEnhanceDetail detail = list.GetComponentInChildren<UI_WeaponEnhanceDetail>();
+		Assert.Equal("2", detail.transform.Find("Label Target Level").GetComponent<UILabel>().text);
+		Assert.Equal("100", detail.transform.Find("Label Cost Gold").GetComponent<UILabel>().text);
+
+		Assert.True(UICamera.Click(detail.transform.Find("Button OK").gameObject));
+		AnswerDialog("Button Yes");
+		Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_WeaponEnhanceResult>() != null));
+		UI_WeaponEnhanceResult result = Object.FindObjectOfType<UI_WeaponEnhanceResult>();
+		EngineLoop.Run(2);
+		Assert.Equal("2", result.transform.Find("Label Level After").GetComponent<UILabel>().text);
+		Assert.Equal(50, player.status.gold);
+		Assert.Equal(2, player.stockWeapons.Single(w => w.uwId == "1").level);
+		Assert.Equal(2, player.CurrentDeck.HandLeaderUnit.Weapon.level);
+
+		Assert.True(UICamera.Click(result.transform.Find("Button Close").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.WeaponEnhance));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// A second weapon from the tutorial gacha is sold: it leaves the stock, its price comes into the gold, and
+	// the shop's top comes back.
+	[Fact]
+	public void TheSaleRemovesTheWeaponAndPaysItsPrice()
+	{
+		UI_Inn inn = OpenWeaponTop();
+		PlayerModel.Param player = Singleton<GlobalDataManager>.I.m_Player;
+		WeaponModel.Param drawn = Send<GachaWeaponExeSendParam, GachaWeaponExeModel>(GachaWeaponExeModel.URL, new GachaWeaponExeSendParam { gId = 100 }).result.weapons.Single();
+		player.stockWeapons.Add(drawn);
+
+		UI_WeaponEditList list = OpenListAndTap(inn, "Button (Sell) WeaponTop", UI_Inn.State.WeaponSell, drawn.uwId);
+		Assert.Equal(new[] { drawn }, list.m_SelectWeapons);
+		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+		AnswerDialog("Button Yes");
+		AnswerDialog("Button OK");
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.WeaponTop));
+
+		Assert.Equal(drawn.sMoney, player.status.gold);
+		Assert.Equal(new[] { "1" }, player.stockWeapons.Select(w => w.uwId));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/sellweapon") && line.Contains("\"uwid0\":\"" + drawn.uwId + "\""));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// The starting sword is below its level cap: its evolution detail names what it becomes but offers only the
+	// disabled OK, whose tap warns and sends nothing.
+	[Fact]
+	public void TheEvolutionOfAWeaponBelowItsCapIsRefused()
+	{
+		UI_Inn inn = OpenWeaponTop();
+		UI_WeaponEditList list = OpenListAndTap(inn, "Button (Evolution) WeaponTop", UI_Inn.State.WeaponEvolution, "1");
+		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => list.GetComponentInChildren<UI_WeaponDetail>() != null));
+		UI_WeaponDetail detail = list.GetComponentInChildren<UI_WeaponDetail>();
+		Assert.Equal("Sword+", detail.transform.Find("Label Evolution Name").GetComponent<UILabel>().text);
+		Assert.False(detail.transform.Find("Button OK").gameObject.activeSelf);
+
+		Assert.True(UICamera.Click(detail.transform.Find("Button OK Disable").gameObject));
+		Assert.True(Singleton<UIManager>.I.CommonUI.IsOpenDialog());
+		Assert.DoesNotContain(server.Requests, line => line.StartsWith("ajax/deck/evolveweapon"));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// The trade lists the server's prizes; a new player holds no weapon the trade takes, so the chosen prize's
+	// material list is empty and its cancel goes back to the prizes.
+	[Fact]
+	public void TheTradeListsThePrizesAndAsksForMaterials()
+	{
+		UI_Inn inn = OpenWeaponTop();
+		Assert.True(UICamera.Click(inn.MenuWeaponTop.transform.Find("Button (Trade) WeaponTop").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => inn.GetComponentsInChildren<UI_WeaponEditListItem>().Length == 8));
+		UI_WeaponEditList list = inn.GetComponentsInChildren<UI_WeaponEditList>().Single();
+		UI_WeaponEditListItem prize = list.GetComponentsInChildren<UI_WeaponEditListItem>().First(i => i.m_Weapon.name == "Axe+++");
+		Assert.True(OutGameTests.RunUntil(() => prize.m_TextureImage.gameObject.activeSelf));
+		Assert.True(UICamera.Click(prize.transform.Find("Button").gameObject));
+		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => list.mMode == UI_WeaponEditList.MODE.TRADE_MATERIAL && list.gameObject.activeInHierarchy));
+		Assert.Empty(list.GetComponentsInChildren<UI_WeaponEditListItem>());
+
+		Assert.True(UICamera.Click(list.transform.Find("Button Cancel").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => list.mMode == UI_WeaponEditList.MODE.TRADE_PRIZE && list.GetComponentsInChildren<UI_WeaponEditListItem>().Length == 8));
+		Assert.DoesNotContain(server.Requests, line => line.StartsWith("ajax/deck/exeweapontrade"));
+		Assert.Equal("", errors.ToString());
+	}
+}

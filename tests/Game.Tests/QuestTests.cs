@@ -1,0 +1,69 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// A quest as the player plays it: from the area screen a location's quest list, a quest, a helper and the deck;
+// the start generates the quest and goes into battle, where the party and the stage's monster stand; retiring from
+// the pause menu ends the quest on the server and goes back to the area screen.
+public class QuestTests : ScreenTest
+{
+	// The in-game fades run on real time: a few seconds of frames.
+	static bool RunLongUntil(Func<bool> done)
+	{
+		for (int i = 0; i < 4 && !done(); i++)
+		{
+			OutGameTests.RunUntil(done);
+		}
+		return done();
+	}
+
+	// Coming back from the quest set the out-game scene's first screen to the area; the next test starts at the title.
+	public override void Dispose()
+	{
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
+		base.Dispose();
+	}
+
+	static bool IsPlaying()
+	{
+		return Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStatePlaying;
+	}
+
+	[Fact]
+	public void AQuestFromTheAreaGoesIntoBattleAndRetiresBackToTheArea()
+	{
+		UI_Area area = OutGameTests.OpenArea();
+		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
+		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_AreaLocation>().transform.Find("Sprite").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > 0 && !overAll.activeSelf));
+		UI_QuestListItem quest = area.m_LocationInfo.m_QuestListItems[0];
+		Assert.Equal("Quest 1", quest.m_Quest.name);
+
+		Assert.True(UICamera.Click(quest.transform.Find("Button BG").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count > 0 && !overAll.activeSelf));
+		Assert.True(UICamera.Click(area.m_FriendInfo.m_FriendListItems[0].transform.Find("Button BG").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => area.m_DeckInfo.m_DeckListItems.Count > 0 && !overAll.activeSelf));
+		Assert.True(UICamera.Click(area.transform.Find("Deck/Button (btn_challenge) Deck").gameObject));
+
+		// The quest is generated with the chosen helper and the stage is set up with the party on it.
+		Assert.True(RunLongUntil(IsPlaying));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"qid\":1,") && line.Contains("\"fcid\":100001"));
+		Player player = Singleton<CharacterManager>.I.myChara as Player;
+		Assert.True(player.gameObject.activeInHierarchy);
+		Assert.Equal(100, player.Hp);
+		Assert.Equal(100001, Singleton<GlobalDataManager>.I.m_Helper.Card.cId);
+		// The stage's one monster stands at its spawn point with the server's parameters.
+		Monster monster = Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>());
+		Assert.Equal(1000, monster.MonsterId);
+		Assert.Equal(100, monster.Hp);
+		Assert.Equal(string.Empty, errors.ToString());
+
+		Assert.True(UICamera.Click(Singleton<InGameManager>.I.InGameUI.transform.Find("Button Pause").gameObject));
+		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_InGamePauseMenu>().transform.Find("Button Retire").gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Assert.True(RunLongUntil(() => Singleton<OutGameManager>.IsValid() && UnityEngine.Object.FindObjectOfType<UI_Area>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+		Assert.False(Singleton<InGameManager>.IsValid());
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/retire"));
+	}
+}
