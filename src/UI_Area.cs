@@ -420,6 +420,14 @@ public partial class UI_Area : UIController
 		}
 		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(paths, this, (AssetsModel assets) => m_Resources = assets));
 
+		// 合戦情報
+		bool isCrusadeReceived = false;
+		RequestCrusade(() => isCrusadeReceived = true);
+		while (!isCrusadeReceived)
+		{
+			yield return null;
+		}
+
 		// ログインボーナス
 		yield return StartCoroutine(RequestDailyBonus((DailyBonusModel.Param bonus) => m_DailyBonus = bonus));
 		if (m_DailyBonus != null && m_DailyBonus.loginBonus != null)

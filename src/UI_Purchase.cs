@@ -39,6 +39,34 @@ public class UI_Purchase : MonoBehaviour
 		Singleton<ShopReceiver>.I.m_OnBuyItem -= OnBuyItem;
 	}
 
+	private IEnumerator Start()
+	{
+		this.m_LabelNotFound.gameObject.SetActive(false);
+		Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
+		bool bRequest = true;
+		this.RequestUserPurchaseItemList(delegate
+		{
+			bRequest = false;
+		});
+		while (bRequest)
+		{
+			yield return new WaitForEndOfFrame();
+		}
+		Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+		foreach (UserPurchaseItemListModel.Param.Info info in this.m_UserPurchaseItemList.shopList)
+		{
+			GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_PurchaseListItem")) as GameObject;
+			gameObject.transform.parent = this.m_PanelItemList.transform;
+			gameObject.transform.localScale = Vector3.one;
+			gameObject.transform.localPosition = Vector3.down * 180f * this.m_PurchaseListItems.Count;
+			UI_PurchaseListItem item = gameObject.GetComponent<UI_PurchaseListItem>();
+			item.Open(info);
+			item.m_OnButton = this.OnSelectItem;
+			this.m_PurchaseListItems.Add(item);
+		}
+		this.m_LabelNotFound.gameObject.SetActive(this.m_PurchaseListItems.Count == 0);
+	}
+
 	private void RequestUserPurchaseItemList(Action onComplete)
 	{
 		Singleton<PurchaseListManager>.I.RequestUserPurchaseItemList(delegate(UserPurchaseItemListModel.Param ret)

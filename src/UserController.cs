@@ -30,7 +30,7 @@ public class UserController : UserControllerBase
 
 	protected override void OnTouch(Vector2 pos)
 	{
-		if (IsInvalidOnTouch() || CanControll == false)
+		if (IsInvalidOnTouch() || (CanControll == false && owner.IsActingAction()))
 		{
 			return;
 		}
@@ -66,7 +66,7 @@ public class UserController : UserControllerBase
 	/// </summary>
 	protected override void OnShortTap(Vector2 pos)
 	{
-		if (IsInvalidOnTouch() || CanControll == false)
+		if (IsInvalidOnTouch() || (CanControll == false && owner.IsActingAction()))
 		{
 			return;
 		}

@@ -119,7 +119,8 @@ partial class GameServer
 			["ajax/deck/cardtradelist"] = CardTradeList,
 			["ajax/deck/execardtrade"] = ExeCardTrade,
 			["ajax/racekiller/master"] = (user, send) => Ok(new JsonObject { ["groups"] = new JsonArray() }),
-			["ajax/user/dailybonus"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["presentNum"] = 0 }),
+			["ajax/user/dailybonus"] = DailyBonus,
+			["ajax/opinion/post"] = OpinionPost,
 			["ajax/present/list"] = PresentList,
 			["ajax/present/receive"] = PresentReceive,
 			["ajax/serial/list"] = SerialList,
@@ -128,8 +129,10 @@ partial class GameServer
 			["ajax/user/setpassword"] = UserSetPassword,
 			["ajax/user/resetparentpass"] = UserResetParentPass,
 			["ajax/item/sellitemcheckaddition"] = ItemSell,
-			// Billing: nothing is on sale and no purchase is allowed.
-			["ajax/user/purchaseitemlist"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["shopList"] = new JsonArray() }),
+			["ajax/item/itemshoplist"] = ItemShopList,
+			["ajax/item/buyitembycrystal"] = BuyItemByCrystal,
+			// Billing: the crystal packs are listed, but no purchase is allowed.
+			["ajax/user/purchaseitemlist"] = PurchaseItemList,
 			["ajax/gold/canpurchase"] = (user, send) => Fail(Errors.GoldChargeIsNotEnabled),
 			["ajax/quest/getdream"] = QuestGetDream,
 			["ajax/quest/generate"] = QuestGenerate,
@@ -141,12 +144,19 @@ partial class GameServer
 			["ajax/world/list"] = (user, send) => Ok(new JsonObject { ["worlds"] = new JsonArray(World(1, user)) }),
 			["ajax/quest/eventlist"] = (user, send) => Ok(new JsonObject { ["events"] = new JsonArray(), ["quests"] = new JsonArray() }),
 			["ajax/user/loginstampget"] = LoginStamp,
-			["ajax/crusade/info"] = (user, send) => Ok(new JsonObject { ["eventId"] = 0 }),
+			["ajax/crusade/info"] = (user, send) => Ok(new JsonObject { ["eventId"] = CrusadeEventId }),
+			["ajax/crusade/event"] = CrusadeEvent,
 			["ajax/quest/list"] = QuestList,
 			["ajax/city/info"] = CityInfo,
 			["ajax/city/build"] = CityBuild,
 			["ajax/city/complete"] = CityComplete,
 			["ajax/city/move"] = CityMove,
+			["ajax/city/keep"] = CityKeep,
+			["ajax/city/levelup"] = CityLevelup,
+			["ajax/city/greet"] = CityGreet,
+			// The towns a player can visit are those of the players it follows.
+			["ajax/city/friendlist"] = FriendFollowList,
+			["ajax/city/friendinfo"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : CityInfo(UserById((int?)send["friendUserId"] ?? 0), new JsonObject()),
 			["ajax/gacha/info"] = GachaInfo,
 			["ajax/gacha/weaponinfo"] = GachaWeaponInfo,
 			["ajax/gacha/exe"] = GachaExe,
@@ -575,7 +585,8 @@ partial class GameServer
 			["buildNum"] = 0,
 			["shipThemeOrder"] = (int?)city["shipThemeOrder"] ?? 0,
 			["userCityBuildingArr"] = city["buildings"].DeepClone(),
-			["walkCardArr"] = new JsonArray(),
+			["keepList"] = CityKeepList(user).DeepClone(),
+			["walkCardArr"] = CityWalkCards(user),
 		});
 	}
 

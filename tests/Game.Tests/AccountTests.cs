@@ -7,7 +7,7 @@ using Xunit;
 public class AccountTests : ScreenTest
 {
 	// The area screen with the name prompt answered "Hero": the menu stands over it.
-	static UI_Menu OpenNamedArea()
+	internal static UI_Menu OpenNamedArea()
 	{
 		OutGameTests.OpenArea();
 		UI_InputUserName input = Object.FindObjectOfType<UI_InputUserName>();

@@ -95,9 +95,11 @@ public sealed class GameServerProcess : IDisposable
 	readonly string m_Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 	readonly List<string> m_Requests = new List<string>();
 
-	public GameServerProcess()
+	// state: the server's state file to start from (a fresh server without it).
+	public GameServerProcess(string state = null)
 	{
 		Directory.CreateDirectory(m_Folder);
+		if (state != null) File.WriteAllText(Path.Combine(m_Folder, "state.json"), state);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(m_Folder, "data"));
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.Host;
 using Xunit;
 
 // A quest as the player plays it: from the area screen a location's quest list, a quest, a helper and the deck;
@@ -29,8 +30,8 @@ public class QuestTests : ScreenTest
 		return Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStatePlaying;
 	}
 
-	[Fact]
-	public void AQuestFromTheAreaGoesIntoBattleAndRetiresBackToTheArea()
+	// From the area screen into the first quest's battle with the first helper and the deck.
+	static void StartQuest()
 	{
 		UI_Area area = OutGameTests.OpenArea();
 		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
@@ -47,6 +48,12 @@ public class QuestTests : ScreenTest
 
 		// The quest is generated with the chosen helper and the stage is set up with the party on it.
 		Assert.True(RunLongUntil(IsPlaying));
+	}
+
+	[Fact]
+	public void AQuestFromTheAreaGoesIntoBattleAndRetiresBackToTheArea()
+	{
+		StartQuest();
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"qid\":1,") && line.Contains("\"fcid\":100001"));
 		Player player = Singleton<CharacterManager>.I.myChara as Player;
 		Assert.True(player.gameObject.activeInHierarchy);
@@ -65,5 +72,26 @@ public class QuestTests : ScreenTest
 		Assert.True(RunLongUntil(() => Singleton<OutGameManager>.IsValid() && UnityEngine.Object.FindObjectOfType<UI_Area>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
 		Assert.False(Singleton<InGameManager>.IsValid());
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/retire"));
+	}
+
+	[Fact]
+	public void ThePlayersTapsAttackTheMonsterUntilItDies()
+	{
+		StartQuest();
+		Monster monster = Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>());
+		Player player = Singleton<CharacterManager>.I.myChara as Player;
+		player.transform.position = monster.transform.position - monster.transform.forward;
+		player.transform.rotation = monster.transform.rotation;
+		// A short tap on the field is the player's normal attack; each attack ends before the next tap.
+		int taps = 0;
+		for (; taps < 20 && !monster.IsDead(); taps++)
+		{
+			InputFeed.PressMouse(new Vector3(400, 300, 0));
+			EngineLoop.RunFrame();
+			InputFeed.ReleaseMouse(new Vector3(400, 300, 0));
+			EngineLoop.Run(30);
+		}
+		Assert.True(monster.IsDead());
+		Assert.True(taps > 1);
 	}
 }

@@ -6,12 +6,13 @@ using UnityEngine.Host;
 // scene with its own server, and errors holds what the engine stand-in logs to Console.Error meanwhile.
 public abstract class ScreenTest : IDisposable
 {
-	protected readonly GameServerProcess server = new GameServerProcess();
+	protected readonly GameServerProcess server;
 	protected readonly StringWriter errors = new StringWriter();
 	readonly TextWriter m_ConsoleError = Console.Error;
 
-	protected ScreenTest()
+	protected ScreenTest(string state = null)
 	{
+		server = new GameServerProcess(state);
 		EngineLoop.Reset();
 		Console.SetError(errors);
 	}

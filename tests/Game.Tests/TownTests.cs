@@ -9,20 +9,10 @@ public class TownTests : ScreenTest
 {
 	static bool RunUntil(Func<bool> done) => OutGameTests.RunUntil(done);
 
-	// The start to the title, a new player registered, then the out-game scene changes to the town.
+	// The start to the area screen with a new player, then the menu's town button.
 	internal static TownManager OpenTown()
 	{
-		OutGameTests.OpenTitle();
-		bool registered = false;
-		Singleton<NetworkManager>.I.Request<UserRegisterSendParam, UserRegisterModel>(UserRegisterModel.URL, new UserRegisterSendParam(), ret =>
-		{
-			Singleton<GlobalDataManager>.I.m_Account.token = Singleton<NetworkManager>.I.m_TokenTemp;
-			Singleton<GlobalDataManager>.I.m_Player.status = ret.result.userStatus;
-			Singleton<GlobalDataManager>.I.m_Player.stockCards = ret.result.cards;
-			Singleton<GlobalDataManager>.I.m_Player.decks = ret.result.decks;
-			registered = ret.Error == App.Network.Error.None;
-		});
-		Assert.True(RunUntil(() => registered));
+		OutGameTests.OpenArea();
 		// A cleared quest pays the gold that buildings cost.
 		bool paid = false;
 		Singleton<NetworkManager>.I.Request<QuestCompleteSendParam, QuestCompleteModel>("ajax/quest/complete", new QuestCompleteSendParam { gold = 1000 }, ret =>
@@ -31,7 +21,7 @@ public class TownTests : ScreenTest
 			paid = true;
 		});
 		Assert.True(RunUntil(() => paid));
-		SceneManager.ChangeOutGame(OutGameManager.Scene.Town);
+		Assert.True(UICamera.Click(Singleton<OutGameManager>.I.Menu.transform.Find("Button (btn_bottom_simcity)").gameObject));
 		Assert.True(RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
 		return Singleton<TownManager>.I;
 	}
@@ -127,5 +117,172 @@ public class TownTests : ScreenTest
 		Assert.Equal(Building.MoveMode.Construct, flowers.MoveStateMode);
 		Assert.Null(flowers.Info);
 		Assert.Single(server.Requests.FindAll(line => line.StartsWith("ajax/city/build")));
+	}
+
+	static void ClickDialog(string button)
+	{
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/" + button).gameObject));
+		EngineLoop.Run(2);
+	}
+
+	[Fact]
+	public void AStoredBuildingLeavesTheMapForTheStorage()
+	{
+		TownManager town = OpenTown();
+		Building house = Place(town, 1, 3, 3);
+		Finish(town, house);
+		int ubId = house.Info.ubId;
+
+		town.SelectBuilding(house);
+		town.BuildingMenu.SendMessage("OnClickInfo");
+		Assert.True(RunUntil(() => town.BuildingInfoMenu.gameObject.activeSelf));
+		Assert.StartsWith("House", town.BuildingInfoMenu.transform.Find("Dialog/Label Title").GetComponent<UILabel>().text);
+		town.BuildingInfoMenu.SendMessage("OnClickStorage");
+		ClickDialog("Button Yes");
+		Assert.True(RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.town.keepList.Exists(o => o.bId == 1 && o.num == 1)));
+		Assert.True(house == null);
+		Assert.DoesNotContain(Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr, o => o.ubId == ubId);
+
+		TownModel kept = null;
+		Singleton<NetworkManager>.I.Request<TownModel.ChangeTheme, TownModel>(TownModel.path, new TownModel.ChangeTheme(), ret => kept = ret);
+		Assert.True(RunUntil(() => kept != null));
+		Assert.DoesNotContain(kept.result.userCityBuildingArr, o => o.ubId == ubId);
+		Assert.Contains(kept.result.keepList, o => o.bId == 1 && o.bLevel == 1 && o.num == 1);
+		Assert.Equal("", errors.ToString());
+	}
+
+	[Fact]
+	public void SkippingAConstructionWithoutCrystalsIsRefused()
+	{
+		TownManager town = OpenTown();
+		Building house = Place(town, 1, 3, 3);
+		Assert.Equal(0, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
+
+		town.SelectBuilding(house);
+		town.BuildingMenu.SendMessage("OnClickComplete");
+		BuildingSkipMenu skip = town.TownPanel.transform.Find("UI_BuildingSkip").GetComponent<BuildingSkipMenu>();
+		Assert.True(skip.gameObject.activeInHierarchy);
+		Assert.True(skip.GetNeedCristal() > 0);
+		Assert.Equal(skip.GetNeedCristal().ToString(), skip.transform.Find("Dialog/Label Crystal").GetComponent<UILabel>().text);
+		skip.SendMessage("OnClickAction");
+		ClickDialog("Button No");
+
+		Assert.IsType<BuildingStateConstruction>(house.StateContext.CurrentState);
+		Assert.DoesNotContain(server.Requests, line => line.StartsWith("ajax/city/complete"));
+		Assert.Equal("", errors.ToString());
+	}
+
+	[Fact]
+	public void ALevelUpConfirmedPaysAndBuildsTheNextLevel()
+	{
+		TownManager town = OpenTown();
+		Building house = Place(town, 1, 3, 3);
+		Finish(town, house);
+		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
+
+		town.SelectBuilding(house);
+		town.BuildingMenu.SendMessage("OnClickLevelUp");
+		Assert.True(town.BuildingConfirmMenu.gameObject.activeInHierarchy);
+		town.BuildingConfirmMenu.SendMessage("OnButtonOK");
+		Assert.True(RunUntil(() => house.Info.bLevel == 2));
+		Assert.Equal(2, house.Level);
+		Assert.True(house.isStartup);
+		Assert.Equal(gold - 300, Singleton<GlobalDataManager>.I.m_Player.status.gold);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/levelup user=1 {\"ubId\":" + house.Info.ubId + "}"));
+
+		Finish(town, house);
+		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.Find(o => o.ubId == house.Info.ubId).bLevel);
+		Assert.Equal("", errors.ToString());
+	}
+
+	[Fact]
+	public void TheDecksCardsWalkTheTownAndATappedOneIsGreetedOnceADay()
+	{
+		TownManager town = OpenTown();
+		TownCharacter citizen = UnityEngine.Object.FindObjectOfType<TownCharacter>();
+		Assert.NotNull(citizen);
+		Assert.Equal(0, citizen.GreetFlag);
+		Assert.Contains(Singleton<GlobalDataManager>.I.m_Player.decks[0].units, o => o.Card.UcId == citizen.Card.UcId);
+
+		citizen.OnSelectPlayer();
+		Assert.True(RunUntil(() => !town.IsRegulateUI && server.Requests.Exists(line => line.StartsWith("ajax/city/greet user=1 {\"ucId\":\"" + citizen.Card.UcId + "\"}"))));
+		Assert.True(RunUntil(() => citizen.Card.love == 1));
+		Assert.Equal(1, citizen.GreetFlag);
+		citizen.OnSelectPlayer();
+		EngineLoop.Run(5);
+		Assert.Single(server.Requests.FindAll(line => line.StartsWith("ajax/city/greet")));
+		Assert.Equal("", errors.ToString());
+	}
+
+	[Fact]
+	public void TheRecordButtonShowsThePlayersLimitsAndCloses()
+	{
+		TownManager town = OpenTown();
+		town.MainMenu.SendMessage("OnButtonBrigade");
+		UI_BrigadeStatus record = UnityEngine.Object.FindObjectOfType<UI_BrigadeStatus>();
+		Assert.NotNull(record);
+		Assert.Equal(Singleton<GlobalDataManager>.I.m_Player.status.maxCost + "(+0)", record.transform.Find("Panel Detail/Label Deck Max").GetComponent<UILabel>().text);
+
+		record.SendMessage("OnButtonClose");
+		EngineLoop.Run(2);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<UI_BrigadeStatus>());
+		Assert.Equal("", errors.ToString());
+	}
+
+	// Another player, Mia (user 2), whom the player follows; the outing button then lists her town.
+	static TravelListMenu OpenTravelList(TownManager town)
+	{
+		using (var client = new System.Net.Http.HttpClient())
+		{
+			Assert.Equal(0, (int)GameServerProcess.Post(client, "ajax/user/regist", "{\"region\":0}")["error"]);
+			Assert.Equal(0, (int)GameServerProcess.Post(client, "ajax/user/setname", "{\"name\":\"Mia\"}")["error"]);
+		}
+		bool followed = false;
+		Singleton<NetworkManager>.I.Request<FriendFollowSendParam, FriendFollowModel>("ajax/friend/follow", new FriendFollowSendParam { friendUserId = 2 }, ret => followed = true);
+		Assert.True(RunUntil(() => followed));
+
+		town.MainMenu.SendMessage("OnClickOdekake", town.MainMenu.gameObject);
+		TravelListMenu list = UnityEngine.Object.FindObjectOfType<TravelListMenu>();
+		Assert.True(RunUntil(() => !Singleton<UIManager>.I.CommonUI.FrontalCollider && list.transform.Find("Grid/0") != null));
+		return list;
+	}
+
+	[Fact]
+	public void TheOutingButtonListsTheFollowedPlayersTowns()
+	{
+		TownManager town = OpenTown();
+		TravelListMenu list = OpenTravelList(town);
+		Assert.Equal("Mia", list.transform.Find("Grid/0/Label Name").GetComponent<UILabel>().text);
+		Assert.Equal("1/1", list.transform.Find("Label Page").GetComponent<UILabel>().text);
+
+		Assert.True(UICamera.Click(list.transform.Find("Button Back").gameObject));
+		EngineLoop.Run(2);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<TravelListMenu>());
+		Assert.IsType<TownStateIdle>(town.State.CurrentState);
+		Assert.Equal("", errors.ToString());
+	}
+
+	[Fact]
+	public void AFollowedPlayersTownIsVisitedAndLeft()
+	{
+		TownManager town = OpenTown();
+		Place(town, 1, 3, 3);
+		// The default weapons, which the title fetches on a registered player's start, arm the friend's walkers.
+		bool armed = false;
+		Singleton<NetworkManager>.I.Request<DefaultWeaponModel>(DefaultWeaponModel.URL, ret => { Singleton<GlobalDataManager>.I.m_Environment.defaultWeapons = ret.result; armed = true; });
+		Assert.True(RunUntil(() => armed));
+		TravelListMenu list = OpenTravelList(town);
+		Assert.True(UICamera.Click(list.transform.Find("Grid/0").gameObject));
+		Assert.True(RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.NowPlayingMode == TownManager.PlayingMode.Odekake && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
+		Assert.Single(Singleton<TownManager>.I.Data.userCityBuildingArr);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/friendinfo user=1 {\"friendUserId\":2}"));
+
+		GameObject odekakeMenu = Singleton<TownManager>.I.TownPanel.transform.Find("OdekakeMenu").gameObject;
+		odekakeMenu.SendMessage("OnClickReturn", odekakeMenu);
+		Assert.True(RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.NowPlayingMode == TownManager.PlayingMode.MyHome && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
+		Assert.Equal(2, Singleton<TownManager>.I.Data.userCityBuildingArr.Count);
+		Assert.Equal("", errors.ToString());
 	}
 }

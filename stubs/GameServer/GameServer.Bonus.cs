@@ -1,0 +1,90 @@
+// Stand-in for the game's API server, the log-in bonus part: the day's bonus (the presents the server state
+// holds under "dailyBonus", none on a fresh server) goes into the present box once a server day, the day's
+// log-in counts toward the player's log-in stamp card (the stamps the state holds under "loginStampCard", none
+// on a fresh server), and the opinions players send are kept under "opinions" as they typed them. The crusade
+// event held is the one the state holds under "crusade" (none on a fresh server), each player's progress in it
+// kept on the player.
+using System.Text.Json.Nodes;
+
+partial class GameServer
+{
+	const int ErrorOpinionEmptyMessage = 195;
+
+	Reply DailyBonus(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonArray presents = Presents(user);
+		string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
+		if ((string)user["lastBonusDay"] == today)
+		{
+			return Ok(new JsonObject { ["presentNum"] = presents.Count });
+		}
+		user["lastBonusDay"] = today;
+		JsonArray bonuses = m_State["dailyBonus"]?.AsArray() ?? new JsonArray();
+		var bonusList = new JsonArray();
+		foreach (JsonObject bonus in bonuses.Select(b => b.AsObject()))
+		{
+			JsonObject present = bonus.DeepClone().AsObject();
+			int id = (int?)user["nextPresentId"] ?? 1;
+			user["nextPresentId"] = id + 1;
+			present["id"] = id.ToString();
+			presents.Add(present);
+			string[] val = ((string)bonus["val"]).Split(',');
+			bonusList.Add(new JsonObject { ["type"] = bonus["type"].DeepClone(), ["iId"] = (int)bonus["type"] == PresentTypeItem ? int.Parse(val[0]) : 0, ["num"] = val.Length > 1 ? int.Parse(val[1]) : int.Parse(val[0]), ["name"] = bonus["name"].DeepClone() });
+		}
+		int loginCount = ((int?)user["loginStamp"]?["totalLoginCount"] ?? 0) + 1;
+		JsonArray card = m_State["loginStampCard"]?.AsArray() ?? new JsonArray();
+		user["loginStamp"] = new JsonObject
+		{
+			["totalStampCount"] = Math.Min(loginCount, card.Count),
+			["totalLoginCount"] = loginCount,
+			["loginStampList"] = card.DeepClone(),
+		};
+		return Ok(new JsonObject
+		{
+			["loginBonus"] = bonusList.Count == 0 ? null : new JsonObject { ["bonusList"] = bonusList },
+			["loginStamp"] = card.Count == 0 ? null : user["loginStamp"].DeepClone(),
+			["presentNum"] = presents.Count,
+		});
+	}
+
+	// The message comes escaped by the game as it stands inside a JSON string: it is kept as typed.
+	Reply OpinionPost(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		string message = (string)JsonNode.Parse("\"" + ((string)send["msg"] ?? "") + "\"");
+		if (string.IsNullOrWhiteSpace(message))
+		{
+			return Fail(ErrorOpinionEmptyMessage);
+		}
+		((m_State["opinions"] ??= new JsonArray()).AsArray()).Add(new JsonObject { ["userId"] = user["userInfo"]["id"].DeepClone(), ["message"] = message });
+		return Ok(new JsonObject { ["success"] = 1 });
+	}
+
+	int CrusadeEventId => (int?)m_State["crusade"]?["eventId"] ?? 0;
+
+	Reply CrusadeEvent(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		if (CrusadeEventId == 0)
+		{
+			return Fail(Errors.QuestNotOpen);
+		}
+		JsonObject status = m_State["crusade"].DeepClone().AsObject();
+		if ((int?)user["crusade"]?["eventId"] != CrusadeEventId)
+		{
+			user["crusade"] = new JsonObject { ["eventId"] = CrusadeEventId, ["floor"] = 1, ["maxFloor"] = 1, ["point"] = 0, ["maxPoint"] = 0, ["totalPoint"] = 0 };
+		}
+		status["userStatus"] = user["crusade"].DeepClone();
+		return Ok(new JsonObject { ["crusadeStatus"] = status });
+	}
+}
