@@ -1728,6 +1728,7 @@ public class Character : StageObject
 	public virtual void Death()
 	{
 		Hp = 0;
+		DeathEnemyRecode();
 		if (controller != null)
 		{
 			controller.Dead();

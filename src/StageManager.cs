@@ -623,6 +623,20 @@ public class StageManager : Singleton<StageManager>
 				}
 			}
 		}
+		// 全滅: with all the stage's enemies dead the last stage clears, any other stage goes on to the
+		// next (the room owner decides for the co-op clients).
+		if (!isForce && stage.enemies.TrueForAll(o => !o.IsAlive) && (!Singleton<CoopManager>.I.IsCoop || Singleton<CoopManager>.I.IsRoomOwner()))
+		{
+			List<QuestGenerateModel.Stage> stages = Singleton<InGameManager>.I.generate.stageDatas;
+			if (Singleton<InGameManager>.I.IsLastStage())
+			{
+				stateContext.SetState(new StageManagerStateStageClear(this), true);
+			}
+			else
+			{
+				ChangeStage(stages[stages.FindIndex(o => o.stageId == stage.data.stageId) + 1].stageId, -1, Vector3.forward);
+			}
+		}
 	}
 
 	#endregion Events

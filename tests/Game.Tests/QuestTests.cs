@@ -75,7 +75,7 @@ public class QuestTests : ScreenTest
 	}
 
 	[Fact]
-	public void ThePlayersTapsAttackTheMonsterUntilItDies()
+	public void ThePlayersTapsKillTheMonsterAndTheQuestClearsToTheResult()
 	{
 		StartQuest();
 		Monster monster = Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>());
@@ -93,5 +93,10 @@ public class QuestTests : ScreenTest
 		}
 		Assert.True(monster.IsDead());
 		Assert.True(taps > 1);
+		// With the stage's enemies dead play goes on through the quest's next stages and the last one clears.
+		Assert.True(RunLongUntil(() => Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateStageClear));
+		Assert.Equal(Singleton<InGameManager>.I.generate.stageDatas[2].stageId, Singleton<InGameManager>.I.currentStageId);
+		Assert.True(RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/complete"));
 	}
 }
