@@ -627,13 +627,13 @@ public class StageManager : Singleton<StageManager>
 		// next (the room owner decides for the co-op clients).
 		if (!isForce && stage.enemies.TrueForAll(o => !o.IsAlive) && (!Singleton<CoopManager>.I.IsCoop || Singleton<CoopManager>.I.IsRoomOwner()))
 		{
-			List<QuestGenerateModel.Stage> stages = Singleton<InGameManager>.I.generate.stageDatas;
 			if (Singleton<InGameManager>.I.IsLastStage())
 			{
 				stateContext.SetState(new StageManagerStateStageClear(this), true);
 			}
 			else
 			{
+				List<QuestGenerateModel.Stage> stages = Singleton<InGameManager>.I.generate.stageDatas;
 				ChangeStage(stages[stages.FindIndex(o => o.stageId == stage.data.stageId) + 1].stageId, -1, Vector3.forward);
 			}
 		}

@@ -51,6 +51,18 @@ public class UIController : MonoBehaviour
 		DestroyFinger();
 	}
 
+	// 通信エラー: Yes sends the request again, No goes to the fatal scene.
+	protected void OpenRetryDialog( App.Network.Error error, System.Action retry )
+	{
+		Singleton<UIManager>.I.CommonUI.OpenDialog( Dialog.Type.YesNo, error, ( Dialog.Result sel ) => {
+			if ( sel == Dialog.Result.Yes ) {
+				retry();
+			} else {
+				SceneManager.ChangeOutGame( OutGameManager.Scene.Fatal );
+			}
+		} );
+	}
+
 	//------------------------------
 
 	protected UI_Finger CreateFinger( GameObject parent,

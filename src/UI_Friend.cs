@@ -272,24 +272,6 @@ public class UI_Friend : UIController
 	}
 
 	/// <summary>
-	/// 通信エラー: Yes sends the request again, No goes to the fatal scene.
-	/// </summary>
-	private void OpenRetryDialog(App.Network.Error error, Action retry)
-	{
-		Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, error, (Dialog.Result sel) =>
-		{
-			if (sel == Dialog.Result.Yes)
-			{
-				retry();
-			}
-			else
-			{
-				SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
-			}
-		});
-	}
-
-	/// <summary>
 	/// ボタンイベント
 	/// </summary>
 	void OnButton(GameObject buttonObj)

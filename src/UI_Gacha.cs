@@ -289,21 +289,6 @@ public class UI_Gacha : UIController
 		}
 	}
 
-	private void OpenRetryDialog(App.Network.Error error, Action retry)
-	{
-		Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, error, (sel) =>
-		{
-			if (sel == Dialog.Result.Yes)
-			{
-				retry();
-			}
-			else
-			{
-				SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
-			}
-		});
-	}
-
 	/// <summary>
 	/// ボタンイベント
 	/// </summary>
