@@ -1,11 +1,14 @@
 /*
  * Turns models and send parameters into JSON text and back through Newtonsoft.Json. Public fields
  * and properties are the keys; XorInt and XorFloat travel as plain numbers, Vector3 and Quaternion
- * as objects of their x, y, z (and w) numbers.
+ * as objects of their x, y, z (and w) numbers. Fields marked NonSerialized (kept out of Unity's
+ * serialization only) are read too, as the server's answers fill them, but never written.
  */
 using System;
+using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 using UnityEngine;
 
 public static class JSONSerializer
@@ -17,6 +20,14 @@ public static class JSONSerializer
 		Converters = { new XorConverter(), new VectorConverter() },
 	};
 
+	private static readonly JsonSerializerSettings s_ReadSettings = new JsonSerializerSettings
+	{
+		NullValueHandling = NullValueHandling.Ignore,
+		ObjectCreationHandling = ObjectCreationHandling.Replace,
+		Converters = { new XorConverter(), new VectorConverter() },
+		ContractResolver = new NonSerializedReader(),
+	};
+
 	public static string Serialize(object value, Type type)
 	{
 		return JsonConvert.SerializeObject(value, type, s_Settings);
@@ -24,7 +35,23 @@ public static class JSONSerializer
 
 	public static T Deserialize<T>(string json)
 	{
-		return JsonConvert.DeserializeObject<T>(json, s_Settings);
+		return JsonConvert.DeserializeObject<T>(json, s_ReadSettings);
+	}
+
+	/// <summary>
+	/// Reads the fields marked NonSerialized, which Newtonsoft.Json would skip.
+	/// </summary>
+	public class NonSerializedReader : DefaultContractResolver
+	{
+		protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+		{
+			JsonProperty property = base.CreateProperty(member, memberSerialization);
+			if (member.IsDefined(typeof(NonSerializedAttribute), false))
+			{
+				property.Ignored = false;
+			}
+			return property;
+		}
 	}
 
 	/// <summary>

@@ -77,7 +77,7 @@ public class UI_ItemSale : MonoBehaviour
 				});
 				return;
 			}
-			Singleton<GlobalDataManager>.I.m_Player.status.money = ret.result.money;
+			Singleton<GlobalDataManager>.I.m_Player.status.gold = ret.result.money;
 			Singleton<GlobalDataManager>.I.m_Player.stockItems = ret.result.items;
 			if (OutGameManager.IsValid())
 			{

@@ -2,8 +2,8 @@
 // holds under "dailyBonus", none on a fresh server) goes into the present box once a server day, the day's
 // log-in counts toward the player's log-in stamp card (the stamps the state holds under "loginStampCard", none
 // on a fresh server), and the opinions players send are kept under "opinions" as they typed them. The crusade
-// event held is the one the state holds under "crusade" (none on a fresh server), each player's progress in it
-// kept on the player.
+// event held is the one the state holds under "crusade" (none on a fresh server) while it is open and before its
+// endDate, each player's progress in it kept on the player.
 using System.Text.Json.Nodes;
 
 partial class GameServer
@@ -67,7 +67,10 @@ partial class GameServer
 		return Ok(new JsonObject { ["success"] = 1 });
 	}
 
-	int CrusadeEventId => (int?)m_State["crusade"]?["eventId"] ?? 0;
+	// The event held: none when it is not open or its endDate (UTC) has passed.
+	int CrusadeEventId => (int?)m_State["crusade"]?["eventInfo"]?["isOpen"] == 1
+		&& DateTime.Parse((string)m_State["crusade"]["eventInfo"]["endDate"], null, System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal) > DateTime.UtcNow
+		? (int)m_State["crusade"]["eventId"] : 0;
 
 	Reply CrusadeEvent(JsonObject user, JsonObject send)
 	{

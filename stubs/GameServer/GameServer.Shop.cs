@@ -1,6 +1,7 @@
 // The API server stand-in's shop: the crystal packs on sale and the item shop. The packs are listed,
 // but billing answers unpaid, so none is ever bought (ajax/gold/canpurchase refuses). The item shop's
-// items are paid from the player's crystals and go into the stock.
+// items are paid from the player's crystals and go into the stock; a boost item of the stock is used up
+// into the player's experience boost.
 using System.Text.Json.Nodes;
 
 partial class GameServer
@@ -26,8 +27,19 @@ partial class GameServer
 		return Ok(new JsonObject { ["shopList"] = list });
 	}
 
-	// shop id, item id, crystals asked, name, text (a consumption item: category group 2).
-	static readonly (int sId, int iId, int crystal, string name, string text)[] ShopItems = { (1, 201, 3, "Gold Coin", "A coin.") };
+	// The game's ItemModel.Param category groups and item types that the stand-in's items take.
+	const int CategoryGroupRune = 1;
+	const int CategoryGroupConsumption = 2;
+	const int ItemTypeRune = 1;
+	const int ItemTypeBoost1 = 3;
+
+	// shop id, item id, crystals asked, name, text, category group, category id and name, item type, gold it sells for.
+	static readonly (int sId, int iId, int crystal, string name, string text, int cGroup, int cId, string cName, int itemType, int price)[] ShopItems =
+	{
+		(1, 201, 3, "Gold Coin", "A coin.", CategoryGroupConsumption, 20, "Coins", 0, 100),
+		(2, 301, 5, "EXP Boost", "Doubles the experience for an hour.", CategoryGroupConsumption, 30, "Boosts", ItemTypeBoost1, 50),
+		(3, 101, 2, "Fire Rune", "A rune of fire.", CategoryGroupRune, 10, "Fire Runes", ItemTypeRune, 200),
+	};
 
 	static Reply ItemShopList(JsonObject user, JsonObject send)
 	{
@@ -57,7 +69,33 @@ partial class GameServer
 			return Fail(CrystalNotEnough);
 		}
 		status["crystal"] = (int)status["crystal"] - item.crystal * num;
-		AddItem(user, new JsonObject { ["iId"] = item.iId, ["name"] = item.name, ["text"] = item.text, ["cName"] = item.name, ["cGroup"] = 2 }, num);
+		AddItem(user, new JsonObject
+		{
+			["iId"] = item.iId, ["name"] = item.name, ["text"] = item.text, ["price"] = item.price,
+			["cGroup"] = item.cGroup, ["cId"] = item.cId, ["cName"] = item.cName, ["itemType"] = item.itemType,
+		}, num);
 		return Ok(new JsonObject { ["crystal"] = (int)status["crystal"], ["items"] = user["items"].DeepClone() });
+	}
+
+	// One boost item iId of the stock starts the experience boost (twice the experience for an hour); any other item is refused.
+	static Reply UseBoost(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject item = user["items"].AsArray().Select(i => i.AsObject()).FirstOrDefault(i => (int)i["iId"] == ((int?)send["iId"] ?? 0));
+		if (item == null || (int?)item["itemType"] != ItemTypeBoost1)
+		{
+			return Fail(Errors.ItemNotUse);
+		}
+		item["num"] = (int)item["num"] - 1;
+		if ((int)item["num"] == 0)
+		{
+			user["items"].AsArray().Remove(item);
+		}
+		JsonObject status = user["userStatus"].AsObject();
+		status["boostInfo"] = new JsonObject { ["exp"] = new JsonObject { ["itemId"] = item["iId"].DeepClone(), ["boostRatio"] = 2, ["endDate"] = DateTime.UtcNow.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss") } };
+		return Ok(new JsonObject { ["userStatus"] = status.DeepClone(), ["items"] = user["items"].DeepClone() });
 	}
 }

@@ -131,6 +131,7 @@ partial class GameServer
 			["ajax/item/sellitemcheckaddition"] = ItemSell,
 			["ajax/item/itemshoplist"] = ItemShopList,
 			["ajax/item/buyitembycrystal"] = BuyItemByCrystal,
+			["ajax/item/useboost"] = UseBoost,
 			// Billing: the crystal packs are listed, but no purchase is allowed.
 			["ajax/user/purchaseitemlist"] = PurchaseItemList,
 			["ajax/gold/canpurchase"] = (user, send) => Fail(Errors.GoldChargeIsNotEnabled),
@@ -183,6 +184,9 @@ partial class GameServer
 			["ajax/friend/unfollow"] = FriendUnfollow,
 			["ajax/friend/deletefollower"] = FriendDeleteFollower,
 			["ajax/restbonusrefill/info"] = RestBonusRefillInfo,
+			["ajax/restbonusrefill/purchaserefill"] = RestBonusRefillPurchase,
+			// Sign-in services: no SNS account is linked here, so none offers a log-in reward.
+			["ajax/user/snsinfo"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["infoList"] = new JsonArray() }),
 			["ajax/user/setstopper"] = (user, send) => SetStopper(user, 1),
 			["ajax/user/resetstopper"] = (user, send) => SetStopper(user, 0),
 			["ajax/guild/showmyguild"] = GuildShowMyGuild,

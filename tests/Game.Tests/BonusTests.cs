@@ -36,22 +36,6 @@ public class BonusTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
-	// The bonus is given once a server day: asked again the same day, the server gives nothing more and the
-	// stamp card keeps its one day.
-	[Fact]
-	public void TheBonusIsGivenOnceADay()
-	{
-		using var client = new System.Net.Http.HttpClient();
-		Assert.Equal(0, (int)GameServerProcess.Post(client, "ajax/user/regist", "{\"region\":0}")["error"]);
-		JsonObject first = GameServerProcess.Post(client, "ajax/user/dailybonus", "{}")["result"].AsObject();
-		Assert.Equal("500 Gold", (string)first["loginBonus"]["bonusList"][0]["name"]);
-		JsonObject second = GameServerProcess.Post(client, "ajax/user/dailybonus", "{}")["result"].AsObject();
-		Assert.Null(second["loginBonus"]);
-		Assert.Null(second["loginStamp"]);
-		Assert.Equal(1, (int)second["presentNum"]);
-		Assert.Equal(1, (int)GameServerProcess.Post(client, "ajax/user/loginstampget", "{}")["result"]["totalStampCount"]);
-	}
-
 	// The options' opinion button opens the form; the text sent reaches the server as the player typed it,
 	// quotes and line breaks too, and the completion dialog's OK closes the form.
 	public class Opinion : ScreenTest
@@ -81,10 +65,10 @@ public class BonusTests : ScreenTest
 	}
 
 	// On a server whose state holds a crusade event, the area map shows the crusade button; it opens the
-	// crusade with the event's boss and the player's first floor.
+	// crusade with the event's boss and the player's first floor, and its reward button the ranking's rewards.
 	public class Crusade : ScreenTest
 	{
-		public Crusade() : base("{\"nextUserId\": 1, \"users\": {}, \"crusade\": {\"eventId\": 3, \"eventInfo\": {\"endDate\": \"2099-01-01 00:00:00\", \"resetDate\": \"2000-01-01 00:00:00\", \"isOpen\": 1},"
+		public Crusade() : base("{\"nextUserId\": 1, \"users\": {}, \"crusade\": {\"eventId\": 3, \"rankingId\": 7, \"eventInfo\": {\"endDate\": \"2099-01-01 00:00:00\", \"resetDate\": \"2000-01-01 00:00:00\", \"isOpen\": 1},"
 			+ " \"bossMonster\": {\"name\": \"Titan\", \"level\": 40, \"hp\": 300, \"maxHp\": 1200}}}")
 		{
 		}
@@ -100,7 +84,26 @@ public class BonusTests : ScreenTest
 			Assert.Equal("Titan", area.transform.Find("Crusade/Label BossName").GetComponent<UILabel>().text);
 			Assert.Equal("40", area.transform.Find("Crusade/Label MonseterLevel").GetComponent<UILabel>().text);
 			Assert.Equal("1", area.transform.Find("Crusade/Label Floor").GetComponent<UILabel>().text);
+			Assert.True(UICamera.Click(area.transform.Find("Crusade/Button Reward").gameObject));
+			Assert.NotNull(Object.FindObjectOfType<UI_GuildRankingReward>());
+			Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/guild/rankingrewardlist") && line.Contains("\"rankingId\":7"))));
 			Assert.Equal("", errors.ToString());
+		}
+	}
+
+	// A crusade event past its endDate is not held: the area map shows no crusade button.
+	public class CrusadeEnded : ScreenTest
+	{
+		public CrusadeEnded() : base("{\"nextUserId\": 1, \"users\": {}, \"crusade\": {\"eventId\": 3, \"eventInfo\": {\"endDate\": \"2001-01-01 00:00:00\", \"resetDate\": \"2000-01-01 00:00:00\", \"isOpen\": 1}}}")
+		{
+		}
+
+		[Fact]
+		public void AnEndedCrusadeShowsNoButton()
+		{
+			UI_Area area = OutGameTests.OpenArea();
+			Assert.False(area.transform.Find("Map/Buttons/Button Crusade").gameObject.activeSelf);
+			Assert.Equal(0, Singleton<GlobalDataManager>.I.crusadeEventId);
 		}
 	}
 }

@@ -2,9 +2,42 @@ using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
 
-// The shop screens the menu opens over the area screen: the crystal shop, and the item shop of the items' consumption tab.
+// The shop screens the menu opens over the area screen: the crystal shop, the item shop of the items' consumption tab
+// and the rest-bonus refills.
 public class ShopTests : ScreenTest
 {
+	// Starts as a new player on a server whose day's bonus puts presents in the box: the bonus shows on entering the
+	// area and a tap closes it, then the first question and the name; the presents are all received from the box.
+	internal static UI_Menu OpenAreaWithPresentsReceived(int presents)
+	{
+		UI_Title title = OutGameTests.OpenTitle();
+		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_DailyBonus>() != null));
+		InputFeed.PressMouse(Vector3.zero);
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_DailyBonus>() == null));
+		InputFeed.ReleaseMouse(Vector3.zero);
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => !UnityEngine.Object.FindObjectOfType<UI_Area>().transform.Find("m_OverAll").gameObject.activeSelf && !Singleton<OutGameManager>.I.IsChangingScene()));
+		UI_InputUserName input = UnityEngine.Object.FindObjectOfType<UI_InputUserName>();
+		input.transform.Find("Input Name").GetComponent<UIInput>().value = "Hero";
+		Assert.True(UICamera.Click(input.transform.Find("Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.info.IsModiedName));
+		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
+		Assert.True(UICamera.Click(menu.transform.Find("Button Present").gameObject));
+		UI_Present present = UnityEngine.Object.FindObjectOfType<UI_Present>();
+		Assert.True(OutGameTests.RunUntil(() => present.transform.Find("Panel Present List").childCount == presents));
+		Assert.True(UICamera.Click(present.transform.Find("Button Receive All").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog() && common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject.activeInHierarchy));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => !common.IsOpenDialog()));
+		Assert.True(UICamera.Click(present.transform.Find("Button Close").gameObject));
+		return menu;
+	}
+
 	[Fact]
 	public void TheCrystalShopListsTheServersPacksAndAPurchaseIsRefused()
 	{
@@ -41,7 +74,7 @@ public class ShopTests : ScreenTest
 		Assert.True(UICamera.Click(list.transform.Find("Button Consumption").gameObject));
 		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_ConsumptionItemTab>().transform.Find("Button Items").gameObject));
 		UI_ItemShop shop = UnityEngine.Object.FindObjectOfType<UI_ItemShop>();
-		Assert.True(OutGameTests.RunUntil(() => shop.transform.Find("Grid").childCount == 1));
+		Assert.True(OutGameTests.RunUntil(() => shop.transform.Find("Grid").childCount == 3));
 		return shop;
 	}
 
@@ -52,7 +85,7 @@ public class ShopTests : ScreenTest
 		UI_ItemShop shop = OpenItemShop(Singleton<OutGameManager>.I.Menu);
 		Transform grid = shop.transform.Find("Grid");
 
-		// The server's one item: a gold coin for 3 crystals.
+		// The server's first item: a gold coin for 3 crystals.
 		Assert.Equal("Gold Coin", grid.GetChild(0).Find("Label Name").GetComponent<UILabel>().text);
 		Assert.Equal("3", grid.GetChild(0).Find("Label Price").GetComponent<UILabel>().text);
 
@@ -69,48 +102,78 @@ public class ShopTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
-	// On a server whose day's bonus is 10 crystals: received from the present box, they buy an item.
+	// On a server whose day's bonus is 20 crystals: received from the present box, they buy runes, counted by taps.
 	public class WithCrystals : ScreenTest
 	{
-		public WithCrystals() : base("{\"nextUserId\": 1, \"users\": {}, \"dailyBonus\": [{\"type\": 5, \"val\": \"10\", \"name\": \"10 Crystals\"}]}")
+		public WithCrystals() : base("{\"nextUserId\": 1, \"users\": {}, \"dailyBonus\": [{\"type\": 5, \"val\": \"20\", \"name\": \"20 Crystals\"}]}")
 		{
 		}
 
 		[Fact]
-		public void AnItemBoughtWithCrystalsLandsInTheStock()
+		public void RunesBoughtWithCrystalsListInTheRuneTab()
 		{
-			// The day's bonus shows on entering the area; a tap closes it, then the first question and the name.
-			UI_Title title = OutGameTests.OpenTitle();
-			Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
-			Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_DailyBonus>() != null));
-			InputFeed.PressMouse(Vector3.zero);
-			Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_DailyBonus>() == null));
-			InputFeed.ReleaseMouse(Vector3.zero);
+			UI_Menu menu = OpenAreaWithPresentsReceived(1);
+
+			// Eleven fire runes at 2 crystals each are more than 20 crystals: refused; nine are bought.
+			UI_ItemShop shop = OpenItemShop(menu);
+			Transform row = shop.transform.Find("Grid").GetChild(2);
+			Assert.True(UICamera.Click(row.Find("Num Selector/Plus 10").gameObject));
+			Assert.True(UICamera.Click(row.Find("Button Buy").gameObject));
 			UI_Common common = Singleton<UIManager>.I.CommonUI;
-			Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && common.IsOpenDialog()));
+			Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+			Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => !common.IsOpenDialog()));
+			Assert.True(UICamera.Click(row.Find("Num Selector/Minus 1").gameObject));
+			Assert.True(UICamera.Click(row.Find("Num Selector/Minus 1").gameObject));
+			Assert.Equal("9", row.Find("Num Selector/Label Num").GetComponent<UILabel>().text);
+			Assert.True(UICamera.Click(row.Find("Button Buy").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.status.crystal == 2));
+			Assert.True(UICamera.Click(shop.transform.Find("Button Back").gameObject));
+
+			// The item list opened again from the top menu holds them in the rune tab.
+			Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_ItemList>().transform.Find("Button Back").gameObject));
+			Assert.True(UICamera.Click(menu.transform.Find("Button Item").gameObject));
+			UI_RuneTab runes = null;
+			Assert.True(OutGameTests.RunUntil(() => (runes = UnityEngine.Object.FindObjectOfType<UI_RuneTab>()) != null && runes.GetComponentInChildren<UI_ItemListItemButton>() != null));
+			Assert.Equal("Fire Runes", runes.GetComponentInChildren<UI_RuneListRow>().transform.Find("m_LabelRuneType").GetComponent<UILabel>().text);
+			Assert.EndsWith("9", runes.GetComponentInChildren<UI_ItemListItemButton>().transform.Find("m_LabelNum").GetComponent<UILabel>().text);
+			Assert.Equal("", errors.ToString());
+		}
+	}
+
+	// On a server whose day's bonus is 3 crystals: the 5-crystal refill is refused, the 1-crystal one is bought
+	// and fills one item's time of the rest bonus.
+	public class RestBonusRefill : ScreenTest
+	{
+		public RestBonusRefill() : base("{\"nextUserId\": 1, \"users\": {}, \"dailyBonus\": [{\"type\": 5, \"val\": \"3\", \"name\": \"3 Crystals\"}]}")
+		{
+		}
+
+		[Fact]
+		public void TheRestBonusIsRefilledForCrystalsAndRefusedWhenShort()
+		{
+			UI_Menu menu = OpenAreaWithPresentsReceived(1);
+			Assert.True(UICamera.Click(menu.transform.Find("Button Rest Refill").gameObject));
+			UI_RestBonusRefill refill = UnityEngine.Object.FindObjectOfType<UI_RestBonusRefill>();
+			Transform items = refill.transform.Find("Panel Item List");
+			Assert.True(OutGameTests.RunUntil(() => items.childCount == 2));
+			UI_Common common = Singleton<UIManager>.I.CommonUI;
+
+			Assert.True(UICamera.Click(items.GetChild(1).gameObject));
+			Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
 			Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
-			Assert.True(OutGameTests.RunUntil(() => !UnityEngine.Object.FindObjectOfType<UI_Area>().transform.Find("m_OverAll").gameObject.activeSelf && !Singleton<OutGameManager>.I.IsChangingScene()));
-			UI_InputUserName input = UnityEngine.Object.FindObjectOfType<UI_InputUserName>();
-			input.transform.Find("Input Name").GetComponent<UIInput>().value = "Hero";
-			Assert.True(UICamera.Click(input.transform.Find("Button OK").gameObject));
-			Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.info.IsModiedName));
-			UI_Menu menu = Singleton<OutGameManager>.I.Menu;
-			Assert.True(UICamera.Click(menu.transform.Find("Button Present").gameObject));
-			UI_Present present = UnityEngine.Object.FindObjectOfType<UI_Present>();
-			Assert.True(OutGameTests.RunUntil(() => present.transform.Find("Panel Present List").childCount == 1));
-			Assert.True(UICamera.Click(present.transform.Find("Button Receive All").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => !common.IsOpenDialog()));
+			Assert.DoesNotContain(server.Requests, line => line.StartsWith("ajax/restbonusrefill/purchaserefill"));
+
+			Assert.True(UICamera.Click(items.GetChild(0).gameObject));
 			Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
 			Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
-			Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.status.crystal == 10));
-			Assert.True(UICamera.Click(present.transform.Find("Button Close").gameObject));
-
-			// Two gold coins at 3 crystals each leave 4 crystals and two coins in the stock.
-			UI_ItemShop shop = OpenItemShop(menu);
-			Transform row = shop.transform.Find("Grid").GetChild(0);
-			row.GetComponentInChildren<UI_NumSelector>().Value = 2;
-			Assert.True(UICamera.Click(row.Find("Button Buy").gameObject));
-			Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.status.crystal == 4));
-			Assert.Equal(2, Singleton<GlobalDataManager>.I.m_Player.stockItems.Find(item => item.name == "Gold Coin").num);
+			Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog() && common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject.activeInHierarchy));
+			Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => refill == null));
+			Assert.Equal(2, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
+			Assert.Equal(600, Singleton<GlobalDataManager>.I.m_Player.status.restBonusPoints);
+			Assert.Equal(5, Singleton<GlobalDataManager>.I.m_Player.status.restBonusMaxItem);
 			Assert.Equal("", errors.ToString());
 		}
 	}
