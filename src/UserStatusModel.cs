@@ -187,7 +187,16 @@ public class UserStatusModel : BaseModel
 		public string bpName = string.Empty;
 
 		public int gold;
-		public int money;
+
+		/// <summary>
+		/// The gold under the name the town's compose and the status screen read.
+		/// </summary>
+		public int money
+		{
+			get { return gold; }
+			set { gold = value; }
+		}
+
 		public int crystal;
 		public int soul;
 
