@@ -238,9 +238,9 @@ public class NetworkManager : Singleton<NetworkManager>
 	}
 
 	/// <summary>
-	/// Brings the listed assets into the cache, one a frame. Without asset bundles every asset is
-	/// already in the build, so each one completes as it comes up. A cancelable download stops at
-	/// CancelBulkDownload; onComplete gets the paths that were brought in.
+	/// Fetches the listed files from the server's assets, all of them at once; each counts as
+	/// complete when its answer is in. A cancelable download stops at CancelBulkDownload;
+	/// onComplete gets the paths that were brought in.
 	/// </summary>
 	public void RequestAssetsBulkDownload(List<string> paths, Action<List<string>> onComplete, bool cancelabel, bool ignoreUtilizationStatus)
 	{
@@ -250,16 +250,23 @@ public class NetworkManager : Singleton<NetworkManager>
 	private IEnumerator BulkDownload(List<string> paths, Action<List<string>> onComplete, bool cancelabel)
 	{
 		List<string> downloaded = new List<string>();
-		foreach (string path in paths)
+		List<Task<HttpResponseMessage>> gets = paths.ConvertAll(path => s_Client.GetAsync(GetRequestURL(path)));
+		for (int i = 0; i < paths.Count; i++)
 		{
 			if (cancelabel && m_IsBulkDownloadCanceled)
 			{
 				break;
 			}
 			m_BulkDownloadProgress = 0.0f;
-			yield return null;
+			while (!gets[i].IsCompleted)
+			{
+				yield return null;
+			}
 			m_BulkDownloadProgress = 1.0f;
-			downloaded.Add(path);
+			if (gets[i].Status == TaskStatus.RanToCompletion && gets[i].Result.IsSuccessStatusCode)
+			{
+				downloaded.Add(paths[i]);
+			}
 			BulkDownloadCompleteCount++;
 		}
 		m_BulkDownloadProgress = -1.0f;

@@ -547,9 +547,6 @@ public class UI_Option : MonoBehaviour
 		case "Button Cache":
 			ClearCache();
 			break;
-		case "Button Opinion":
-			Singleton<OutGameManager>.I.Menu.OpenOpinionPage();
-			break;
 		case "Toggle Screen Skill CutIn":	// スキルカットインのボタン押下
 			// The config is flipped first and the toggle is redrawn from it, so the control always
 			// matches the stored value.

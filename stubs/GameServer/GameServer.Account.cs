@@ -99,8 +99,8 @@ partial class GameServer
 		return Ok(new JsonObject { ["serials"] = new JsonArray(Serials.Select(s => (JsonNode)new JsonObject { ["id"] = s["id"].DeepClone(), ["name"] = s["name"].DeepClone(), ["endDate"] = s["endDate"]?.DeepClone() }).ToArray()) });
 	}
 
-	// A code is taken only where a serial of that id holds it and the player has not used it yet; its
-	// presents go into the player's box.
+	// A code is taken only where a serial of that id holds it, its end date has not passed and the player has
+	// not used it yet; its presents go into the player's box.
 	Reply SerialInput(JsonObject user, JsonObject send)
 	{
 		if (user == null)
@@ -109,7 +109,7 @@ partial class GameServer
 		}
 		JsonArray used = (user["usedSerials"] ??= new JsonArray()).AsArray();
 		JsonObject serial = Serials.Select(s => s.AsObject()).FirstOrDefault(s => (int)s["id"] == ((int?)send["id"] ?? 0) && (string)s["code"] == (string)send["code"]);
-		if (serial == null || used.Any(id => (int)id == (int)serial["id"]))
+		if (serial == null || used.Any(id => (int)id == (int)serial["id"]) || (string)serial["endDate"]?["date"] is string end && DateTime.Parse(end) < DateTime.Now)
 		{
 			return Fail(Errors.ItemNotUse);
 		}

@@ -50,6 +50,8 @@ static class Errors
 {
 	public const int None = 0;
 	public const int AuthFailed = 100;
+	public const int BanUser = 101;
+	public const int Maintenance = 102;
 	public const int RegisterRegionInvalid = 105;
 	public const int RegisterGoogleValidationFalse = 108;
 	public const int WcatLoginDifferentEmailOrPassword = 109;
@@ -219,12 +221,18 @@ partial class GameServer
 		JsonObject user = FindUser(context.Request.Cookies["sid"]?.Value);
 		Console.WriteLine($"{path} user={(user == null ? "-" : user["userInfo"]["id"])} {body}");
 
+		// The startup download's files: there is no art, so each file is a blank placeholder, an empty answer.
+		if (path.StartsWith("assets/"))
+		{
+			return;
+		}
 		if (!m_Routes.TryGetValue(path, out var route))
 		{
 			context.Response.StatusCode = 404;
 			return;
 		}
-		Reply reply = route(user, send);
+		// While the state file holds the maintenance flag, every request is answered with the maintenance error.
+		Reply reply = (bool?)m_State["maintenance"] == true ? Fail(Errors.Maintenance) : route(user, send);
 		Save();
 		if (reply.SetSession != null)
 		{
@@ -304,7 +312,8 @@ partial class GameServer
 			return new Reply(Errors.AuthFailed, new JsonObject { ["recommendUpdate"] = false });
 		}
 		user["region"] = (int?)send["region"] ?? 0;
-		return Ok(Login(user));
+		// A player the state file marks banned is refused, with the info that the BAN screen shows.
+		return new Reply((bool?)user["banned"] == true ? Errors.BanUser : Errors.None, Login(user));
 	}
 
 	Reply Register(JsonObject user, JsonObject send)
@@ -323,7 +332,7 @@ partial class GameServer
 			["region"] = (int?)send["region"] ?? 0,
 			["tutorialStep"] = (int?)send["step"] ?? 0,
 			["userInfo"] = new JsonObject { ["id"] = id, ["name"] = string.Empty, ["languageFlag"] = (int?)send["languageId"] ?? 0, ["justTouchLimit"] = WeaponTypeValues(0) },
-			["userStatus"] = new JsonObject { ["level"] = 1, ["gold"] = 0, ["crystal"] = 0, ["soul"] = 0, ["deckNo"] = 0, ["maxCost"] = 20, ["maxWeapon"] = 100, ["maxFollow"] = 20 },
+			["userStatus"] = new JsonObject { ["level"] = 1, ["gold"] = 0, ["crystal"] = 0, ["soul"] = 0, ["deckNo"] = 0, ["maxCost"] = 20, ["maxWeapon"] = 100, ["maxFollow"] = 20, ["bulkdownload"] = true },
 			["cards"] = new JsonArray(StarterCard("1")),
 			["weapons"] = new JsonArray(Weapon(1, uwId)),
 			["accessories"] = new JsonArray(),
@@ -401,7 +410,7 @@ partial class GameServer
 		{
 			return Fail(Errors.WcatChangePasswordDifferentPassword);
 		}
-		if (newPassword.Length < 8)
+		if (newPassword.Length < 6)
 		{
 			return Fail(Errors.WcatChangePasswordTooShort);
 		}
@@ -547,6 +556,11 @@ partial class GameServer
 		if (user != null)
 		{
 			user["tutorialStep"] = (int?)send["step"] ?? 0;
+			// Step 2 ends the startup download: the player is not asked to download again.
+			if ((int?)send["step"] == 2)
+			{
+				user["userStatus"]["bulkdownload"] = false;
+			}
 		}
 		return Ok(new JsonObject());
 	}

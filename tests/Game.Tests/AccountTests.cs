@@ -69,9 +69,8 @@ public class AccountTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
-	// The serial button lists the serials the server holds (none on a fresh server) and closes.
-	[Fact]
-	public void TheSerialButtonListsTheServersSerialsAndCloses()
+	// The menu's serial button, shown to a player whose codes are on: the serial list stands.
+	static UI_InputSerial OpenSerials()
 	{
 		UI_Menu menu = OpenNamedArea();
 		Singleton<GlobalDataManager>.I.m_Player.info.codeDispFlag = true;
@@ -79,10 +78,49 @@ public class AccountTests : ScreenTest
 		Click(menu, "Common Menu/Button (Serial) CommonMenu");
 		UI_InputSerial serial = menu.transform.Find("Serial Input").GetComponent<UI_InputSerial>();
 		Assert.True(OutGameTests.RunUntil(() => serial.gameObject.activeSelf));
+		return serial;
+	}
+
+	// The serial button lists the serials the server holds (none on a fresh server) and closes.
+	[Fact]
+	public void TheSerialButtonListsTheServersSerialsAndCloses()
+	{
+		UI_InputSerial serial = OpenSerials();
 		Assert.Equal(0, serial.transform.Find("Grid").childCount);
 		Click(serial, "Button Close");
 		Assert.False(serial.gameObject.activeSelf);
 		Assert.Equal("", errors.ToString());
+	}
+
+	// On a server holding an expired serial and an open one, the expired one's code is refused and the open one's
+	// code is taken with the serial's message.
+	public class Serials : ScreenTest
+	{
+		public Serials() : base("{\"nextUserId\": 1, \"users\": {}, \"serials\": [{\"id\": 1, \"name\": \"Old\", \"code\": \"OLD1\", \"endDate\": {\"date\": \"2000-01-01 00:00:00\"}},"
+			+ " {\"id\": 2, \"name\": \"New\", \"code\": \"NEW2\", \"message\": \"Thanks\", \"endDate\": {\"date\": \"2099-01-01 00:00:00\"}}]}")
+		{
+		}
+
+		static string Send(UI_InputSerial serial, int index, string code)
+		{
+			Transform item = serial.transform.Find("Grid").GetChild(index);
+			item.Find("Input Serial").GetComponent<UIInput>().value = code;
+			Click(item.GetComponent<UI_SerialCodeListItem>(), "Button (Send) Serial");
+			UI_Common common = Singleton<UIManager>.I.CommonUI;
+			Assert.True(common.IsOpenDialog());
+			string body = common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text;
+			ClickDialogOK();
+			return body;
+		}
+
+		[Fact]
+		public void AnExpiredSerialIsRefusedAndAnOpenOneTaken()
+		{
+			UI_InputSerial serial = OpenSerials();
+			Assert.True(OutGameTests.RunUntil(() => serial.transform.Find("Grid").childCount == 2));
+			Assert.StartsWith(UI_Common.GetNetworkErrorMessage(App.Network.Error.ERR_ITEM_NOT_USE), Send(serial, 0, "OLD1"));
+			Assert.Equal("Thanks", Send(serial, 1, "NEW2"));
+		}
 	}
 
 	// A player whose card holds no stamp gets the no-data message.

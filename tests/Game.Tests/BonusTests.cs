@@ -5,7 +5,7 @@ using UnityEngine.Host;
 using Xunit;
 
 // The day's log-in stamp card and bonus that the area screen shows on entering, on a server whose state holds
-// a bonus of 500 gold a day and a card of two stamps; the opinion sent from the options; the crusade.
+// a bonus of 500 gold a day and a card of two stamps; the crusade.
 public class BonusTests : ScreenTest
 {
 	public BonusTests() : base("{\"nextUserId\": 1, \"users\": {}, \"dailyBonus\": [{\"type\": 2, \"val\": \"500\", \"name\": \"500 Gold\"}],"
@@ -50,34 +50,6 @@ public class BonusTests : ScreenTest
 		Assert.Null(second["loginStamp"]);
 		Assert.Equal(1, (int)second["presentNum"]);
 		Assert.Equal(1, (int)GameServerProcess.Post(client, "ajax/user/loginstampget", "{}")["result"]["totalStampCount"]);
-	}
-
-	// The options' opinion button opens the form; the text sent reaches the server as the player typed it,
-	// quotes and line breaks too, and the completion dialog's OK closes the form.
-	public class Opinion : ScreenTest
-	{
-		[Fact]
-		public void TheOpinionTypedInTheOptionsReachesTheServerAsTyped()
-		{
-			UI_Menu menu = AccountTests.OpenNamedArea();
-			Assert.True(UICamera.Click(menu.transform.Find("Button Menu").gameObject));
-			Assert.True(UICamera.Click(menu.transform.Find("Common Menu/Button (Option) CommonMenu").gameObject));
-			UI_Option option = Object.FindObjectOfType<UI_Option>();
-			Assert.True(UICamera.Click(option.transform.Find("Button Opinion").gameObject));
-			UI_Opinion opinion = Object.FindObjectOfType<UI_Opinion>();
-			const string typed = "More \"quests\" please\nand a map/compass";
-			opinion.transform.Find("Input Message").GetComponent<UIInput>().value = typed;
-			Assert.True(UICamera.Click(opinion.transform.Find("ButtonSend").gameObject));
-
-			UI_Common common = Singleton<UIManager>.I.CommonUI;
-			Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
-			string line = server.Requests.Single(l => l.StartsWith("ajax/opinion/post"));
-			string sent = (string)JsonNode.Parse(line.Substring(line.IndexOf('{')))["msg"];
-			Assert.Equal(typed, (string)JsonNode.Parse("\"" + sent + "\""));
-			Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
-			Assert.True(OutGameTests.RunUntil(() => !opinion.gameObject.activeSelf));
-			Assert.Equal("", errors.ToString());
-		}
 	}
 
 	// On a server whose state holds a crusade event, the area map shows the crusade button; it opens the

@@ -41,6 +41,12 @@ public class OutGameTests : ScreenTest
 	internal static UI_Title OpenTitle()
 	{
 		Boot();
+		return WaitForTitle();
+	}
+
+	// Runs frames until the title screen stands with its start button.
+	static UI_Title WaitForTitle()
+	{
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Title>() != null
 			&& UnityEngine.Object.FindObjectOfType<UI_Title>().transform.Find("Button (btn_start)").gameObject.activeSelf));
 		return UnityEngine.Object.FindObjectOfType<UI_Title>();
@@ -73,7 +79,7 @@ public class OutGameTests : ScreenTest
 		Assert.IsType<OutGameManager.State_Exec>(context.CurrentState);
 		Assert.NotNull(Singleton<OutGameManager>.I.Menu);
 
-		UI_Title title = OpenTitle();
+		UI_Title title = WaitForTitle();
 		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
 		Assert.False(Singleton<OutGameManager>.I.IsChangingScene());
 		Assert.Same(Singleton<UIManager>.I.UIParent.transform, title.transform.parent);

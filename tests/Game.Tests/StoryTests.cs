@@ -16,6 +16,10 @@ public class StoryTests : ScreenTest
 		GlobalDataManager data = Singleton<GlobalDataManager>.I;
 		data.m_Tutorial.step = (int)Tutorial.Step.QuestDream;
 		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		// The start-up download ends with its dialog, whose OK goes on.
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
 		OutGameManager manager = Singleton<OutGameManager>.I;
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Dream>() != null));
 		Assert.Equal(OutGameManager.Scene.Dream, manager.GetCurrentScene());
