@@ -93,6 +93,7 @@ public class EmailAccountTests : ScreenTest
 		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_Player.info.id);
 		Assert.Equal("Hero", Singleton<GlobalDataManager>.I.m_Player.info.name);
 		Assert.Equal(Singleton<GlobalDataManager>.I.m_Account.token, SaveData.GetData<GlobalDataManager.Account>(SaveData.Key.Account).token);
+		Assert.Equal("", errors.ToString());
 	}
 
 	// A new password of six letters, the shortest the game takes, and the fifth question with its answer.
@@ -115,6 +116,7 @@ public class EmailAccountTests : ScreenTest
 		AnswerDialog(Message.Common_msg.REGISTER_COMPLETE_QUESTION);
 		Assert.False(register.transform.Find("Change Question").gameObject.activeSelf);
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/regist/changesecretquestion") && line.Contains("\"secretQuestionType\":5"));
+		Assert.Equal("", errors.ToString());
 	}
 
 	// On a server that holds the account, the reminder sets a new password for the right answer to the account's

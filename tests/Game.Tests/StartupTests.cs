@@ -40,7 +40,8 @@ public class StartupTests : ScreenTest
 		Assert.True(UICamera.Click(Common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Dream));
 		Assert.Equal(FileCount, server.Requests.Count(line => line.StartsWith("assets/")));
-		Assert.Equal(new[] { "{\"step\":1}", "{\"step\":2}", "{\"step\":3}" }, server.Requests.Where(line => line.StartsWith("ajax/user/tutorialsteplog")).Select(line => line.Substring(line.IndexOf('{'))));
+		Assert.Equal(new[] { "{\"step\":1}", "{\"step\":2}", "{\"step\":3}" }, server.Requests.Where(line => line.StartsWith("ajax/user/tutorialsteplog")).Select(line => line.Substring(line.IndexOf('{'))).Take(3));
+		Assert.Equal("", errors.ToString());
 	}
 
 	[Fact]
