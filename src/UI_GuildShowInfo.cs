@@ -126,14 +126,17 @@ public class UI_GuildShowInfo : MonoBehaviour
 		{
 			RequestJoinGuild(m_GuildInfo.id, () =>
 			{
-				Close(true);
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.GUILD_JOIN_GUILD_COMPLETE), (sel) =>
+				{
+					Close(true);
+				}, false);
 			});
 		}
 	}
 
 	/// <summary>
-	/// ギルドに加入する. On success the player's guild and its bonuses are kept and the completion
-	/// message is shown before onComplete.
+	/// ギルドに加入する. On success the player's guild and its bonuses are kept before onComplete,
+	/// which tells the player (the scout board shows its logo first).
 	/// </summary>
 	public void RequestJoinGuild(int guildId, Action onComplete)
 	{
@@ -152,10 +155,7 @@ public class UI_GuildShowInfo : MonoBehaviour
 			Singleton<GlobalDataManager>.I.m_Player.status.isJoinGuild = true;
 			Singleton<GlobalDataManager>.I.m_Player.guildAddParam = ret.result.guildAddParam;
 			Singleton<GlobalDataManager>.I.m_Player.guildAddQuestBonus = ret.result.guildAddQuestBonus;
-			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.GUILD_JOIN_GUILD_COMPLETE), (sel) =>
-			{
-				if (onComplete != null) onComplete();
-			}, false);
+			if (onComplete != null) onComplete();
 		});
 	}
 

@@ -175,7 +175,7 @@ partial class GameServer
 	}
 
 	// The location of the player's quest list that the quest lies in.
-	static JsonNode Location(JsonObject user, int locationId) => QuestListOf(user)["locations"].AsArray().First(l => (int)l["locationId"] == locationId).DeepClone();
+	JsonNode Location(JsonObject user, int locationId) => QuestListOf(user)["locations"].AsArray().First(l => (int)l["locationId"] == locationId).DeepClone();
 
 	// Takes the player out of every room; a room its host leaves is closed.
 	void LeaveRooms(JsonObject user)

@@ -11,6 +11,8 @@ partial class GameServer
 	const int ErrFriendFollowAlready = 168;
 	const int ErrFriendFollowMax = 169;
 	const int ErrFriendFollowMe = 170;
+	const int ErrFriendMutualFollowMax = 175;
+	const int ErrFriendMutualFollowMaxForTarget = 176;
 
 	const int FriendFollowerMax = 100;
 	const int FriendPageSize = 10;
@@ -38,9 +40,24 @@ partial class GameServer
 		["following"] = IsFollowing(user, UserId(friend)),
 		["follower"] = IsFollowing(friend, UserId(user)),
 		["userInfo"] = new JsonObject { ["id"] = UserId(friend), ["name"] = friend["userInfo"]["name"].DeepClone() },
-		["userStatus"] = new JsonObject { ["level"] = friend["userStatus"]["level"].DeepClone() },
+		["userStatus"] = new JsonObject { ["level"] = friend["userStatus"]["level"].DeepClone(), ["guildId"] = GuildIdOf(friend) },
+		["card"] = friend["cards"].AsArray().FirstOrDefault()?.DeepClone() ?? new JsonObject(),
 		["weapon"] = friend["weapons"].AsArray().FirstOrDefault()?.DeepClone() ?? new JsonObject(),
 	};
+
+	// The helpers a quest offers: the players user follows, then the other players, as the game's
+	// HelperInfo reads them.
+	JsonArray Helpers(JsonObject user)
+	{
+		var helpers = new JsonArray();
+		foreach (JsonObject helper in Users.Select(u => u.Value.AsObject()).Where(u => u != user).OrderBy(u => IsFollowing(user, UserId(u)) ? 0 : 1))
+		{
+			JsonObject info = FriendInfo(user, helper);
+			info["guildMemberFlag"] = GuildIdOf(helper) != 0 && GuildIdOf(helper) == GuildIdOf(user);
+			helpers.Add(info);
+		}
+		return helpers;
+	}
 
 	Reply FriendTop(JsonObject user, JsonObject send)
 	{
@@ -142,6 +159,41 @@ partial class GameServer
 			Unfollow(follower, UserId(user));
 		}
 		return Ok(new JsonObject());
+	}
+
+	// A friend link: the target, named by its user id as its code, and the player follow each
+	// other; a dry run only names the target.
+	Reply FriendMutualFollow(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject target = int.TryParse((string)send["targetCode"], out int targetUserId) ? UserById(targetUserId) : null;
+		if (target == null || target == user)
+		{
+			return Fail(ErrFriendFollowMe);
+		}
+		if (IsFollowing(user, targetUserId) && IsFollowing(target, UserId(user)))
+		{
+			return Fail(ErrFriendFollowAlready);
+		}
+		if (!IsFollowing(user, targetUserId) && Follows(user).Count >= (int)user["userStatus"]["maxFollow"])
+		{
+			return Fail(ErrFriendMutualFollowMax);
+		}
+		if (!IsFollowing(target, UserId(user)) && Follows(target).Count >= (int)target["userStatus"]["maxFollow"])
+		{
+			return Fail(ErrFriendMutualFollowMaxForTarget);
+		}
+		if ((int?)send["dryRun"] != 1)
+		{
+			Unfollow(user, targetUserId);
+			Unfollow(target, UserId(user));
+			Follows(user).Add(targetUserId);
+			Follows(target).Add(UserId(user));
+		}
+		return Ok(new JsonObject { ["targetUserId"] = targetUserId, ["targetUserName"] = target["userInfo"]["name"].DeepClone() });
 	}
 
 	// The name a player chose; the reply is the player's info, now marked as named.

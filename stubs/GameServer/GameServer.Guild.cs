@@ -2,8 +2,9 @@
 // server's state, each with its settings and the players asking to join; a player's guild and
 // role are kept in the player's userStatus.guildId and "guildRole". A guild a player creates is
 // found by every other player's search; its master and sub-masters find the join requests on
-// their scout board. This stand-in sells no crystals, so creating a guild costs none, and holds no
-// ranking event, so the guilds rank by their points with none gained.
+// their scout board. A guild costs 50 crystals, or what the state's
+// "guildJewelNumForCreate" names. This stand-in holds no ranking event, so the guilds rank by
+// their points with none gained.
 using System.Text.Json.Nodes;
 
 partial class GameServer
@@ -18,7 +19,7 @@ partial class GameServer
 	const int ErrGuildRankNotEnough = 186;
 	const int ErrGuildSubMasterParamInvalid = 188;
 
-	const int GuildJewelNumForCreate = 0;
+	int GuildJewelNumForCreate => (int?)m_State["guildJewelNumForCreate"] ?? 50;
 	const int GuildMaxMemberCount = 30;
 	// UserGuildInfoModel.UserGuildRole and GuildInfoModel.GuildAcceptType.
 	const int GuildRoleMember = 0;
@@ -228,7 +229,8 @@ partial class GameServer
 	Reply GuildJoin(JsonObject user, JsonObject send)
 	{
 		JsonObject guild = GuildById((int?)send["guildId"] ?? 0);
-		Reply refused = GuildJoinCheck(user, guild, GuildAcceptApprove);
+		// A scout from the guild lets the player in where the guild would ask for its approval.
+		Reply refused = GuildJoinCheck(user, guild, guild != null && user != null && IsScoutedBy(user, (int)guild["id"]) ? -1 : GuildAcceptApprove);
 		if (refused != null)
 		{
 			return refused;

@@ -182,6 +182,7 @@ partial class GameServer
 			["ajax/friend/follow"] = FriendFollow,
 			["ajax/friend/unfollow"] = FriendUnfollow,
 			["ajax/friend/deletefollower"] = FriendDeleteFollower,
+			["ajax/friend/mutualfollow"] = FriendMutualFollow,
 			["ajax/restbonusrefill/info"] = RestBonusRefillInfo,
 			["ajax/user/setstopper"] = (user, send) => SetStopper(user, 1),
 			["ajax/user/resetstopper"] = (user, send) => SetStopper(user, 0),
@@ -198,11 +199,17 @@ partial class GameServer
 			["ajax/guild/delegatesubmaster"] = (user, send) => GuildSetSubMaster(user, send, GuildRoleMember, GuildRoleSubMaster),
 			["ajax/guild/removesubmaster"] = (user, send) => GuildSetSubMaster(user, send, GuildRoleSubMaster, GuildRoleMember),
 			["ajax/guild/rankinglist"] = GuildRankingList,
+			// No ranking event is held here: it pays no rewards.
+			["ajax/guild/rankingrewardlist"] = (user, send) => Ok(new JsonObject { ["rankingRewardList"] = new JsonArray(), ["totalRewardList"] = new JsonArray() }),
+			["ajax/guild/coopactivity"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["success"] = 1 }),
 			["ajax/board/list"] = BoardList,
 			["ajax/board/post"] = BoardPost,
 			["ajax/board/guildlist"] = BoardGuildList,
 			["ajax/board/guildpost"] = BoardGuildPost,
 			["ajax/board/partylist"] = BoardPartyList,
+			["ajax/board/scout"] = BoardScout,
+			["ajax/board/removescoutrequest"] = BoardRemoveScoutRequest,
+			["ajax/board/coopinvite"] = BoardCoopInvite,
 			["ajax/citymission/list"] = TownMissionList,
 			["ajax/citymission/complete"] = TownMissionComplete,
 			["ajax/skilltree/list"] = SkillTreeList,
@@ -508,7 +515,7 @@ partial class GameServer
 
 	Reply AreaList(JsonObject user, JsonObject send) => Ok(World((int?)send["wid"] ?? 1, user));
 
-	static JsonObject World(int worldId, JsonObject user) => new()
+	JsonObject World(int worldId, JsonObject user) => new()
 	{
 		["id"] = worldId,
 		["name"] = "World",
@@ -517,12 +524,12 @@ partial class GameServer
 
 	Reply QuestList(JsonObject user, JsonObject send) => (int?)send["aid"] is int areaId && areaId != 1 ? Fail(Errors.QuestNotOpen) : Ok(QuestListOf(user));
 
-	static JsonObject QuestListOf(JsonObject user) => new()
+	JsonObject QuestListOf(JsonObject user) => new()
 	{
 		["areaStatus"] = 1,
 		["locations"] = new JsonArray(new JsonObject { ["locationId"] = 1, ["name"] = "Location 1", ["bgImg"] = "loc_001" }),
 		["quests"] = new JsonArray(Quest(1)),
-		["friends"] = new JsonArray(),
+		["friends"] = user == null ? new JsonArray() : Helpers(user),
 	};
 
 	Reply ReminderWcat(JsonObject user, JsonObject send)

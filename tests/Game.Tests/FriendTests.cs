@@ -17,18 +17,18 @@ public class FriendTests : ScreenTest
 		}
 	}
 
-	static string Text(Component root, string path) => root.transform.Find(path).GetComponent<UILabel>().text;
+	internal static string Text(Component root, string path) => root.transform.Find(path).GetComponent<UILabel>().text;
 
-	static string[] Names(UI_Friend friend) => friend.GetComponentsInChildren<UI_FriendListItem>().Select(item => Text(item, "Label Name")).ToArray();
+	internal static string[] Names(UI_Friend friend) => friend.GetComponentsInChildren<UI_FriendListItem>().Select(item => Text(item, "Label Name")).ToArray();
 
 	// Clicks and waits until the screen's requests are answered (the game blocks input until then).
-	static void Click(Component root, string path)
+	internal static void Click(Component root, string path)
 	{
 		Assert.True(UICamera.Click(root.transform.Find(path).gameObject));
 		Assert.True(OutGameTests.RunUntil(() => !Singleton<UIManager>.I.CommonUI.FrontalCollider));
 	}
 
-	static void OpenFriendFromTheCommonMenu()
+	internal static void OpenFriendFromTheCommonMenu()
 	{
 		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
 		Assert.True(UICamera.Click(menu.transform.Find("Button Menu").gameObject));

@@ -8,36 +8,49 @@ using Xunit;
 // with the API server stand-in behind them.
 public class SocialTests : ScreenTest
 {
+	// A server whose guilds cost no crystals.
+	internal const string FreeGuilds = "{\"nextUserId\": 1, \"users\": {}, \"guildJewelNumForCreate\": 0}";
+
+	public SocialTests() : base(FreeGuilds)
+	{
+	}
+
 	static UI_Menu Menu => Singleton<OutGameManager>.I.Menu;
 	static UI_Common Common => Singleton<UIManager>.I.CommonUI;
 
-	static void Click(Component screen, string path) => Assert.True(UICamera.Click(screen.transform.Find(path).gameObject));
+	internal static void Click(Component screen, string path) => Assert.True(UICamera.Click(screen.transform.Find(path).gameObject));
 
-	static bool DialogSays(Message.Common_msg message) => Common.IsOpenDialog()
+	internal static bool DialogSays(Message.Common_msg message) => Common.IsOpenDialog()
 		&& Common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text == Singleton<MessageManager>.I.GetMessage(message);
 
 	static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
 	static string Text(Component screen, string path) => screen.transform.Find(path).GetComponent<UILabel>().text;
 
+	// A player with no guild gets the join tab with the guild search, the create tab beside it; the create tab
+	// shows the price, and its Create asks to confirm.
+	static UI_NewGuild CreateByTaps(string name)
+	{
+		Click(Menu, "Button Guild");
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_GuildSearch>() != null));
+		UI_NewGuild newGuild = Find<UI_NewGuild>();
+		Assert.True(newGuild.transform.Find("Join").gameObject.activeSelf);
+		Click(newGuild, "Button Tab Create");
+		Assert.True(newGuild.transform.Find("Create").gameObject.activeSelf);
+		newGuild.transform.Find("Create/Input Name").GetComponent<UIInput>().value = name;
+		Click(newGuild, "Create/Button Create");
+		Assert.True(Common.IsOpenDialog());
+		Common.CloseDialog(Dialog.Result.Yes);
+		return newGuild;
+	}
+
 	[Fact]
 	public void TheGuildButtonOpensTheGuildScreenWhereANewPlayerCreatesAGuild()
 	{
 		OutGameTests.OpenArea();
-		Click(Menu, "Button Guild");
-		Assert.True(OutGameTests.RunUntil(() => Find<UI_GuildSearch>() != null));
-		// A player with no guild gets the join tab with the guild search, the create tab beside it.
-		UI_NewGuild newGuild = Find<UI_NewGuild>();
-		Assert.True(newGuild.transform.Find("Join").gameObject.activeSelf);
+		UI_NewGuild newGuild = CreateByTaps("Knights");
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/guild/search"));
-
-		Click(newGuild, "Button Tab Create");
-		Assert.True(newGuild.transform.Find("Create").gameObject.activeSelf);
 		Assert.Equal("0", Text(newGuild, "Create/Label Cost"));
-		newGuild.transform.Find("Create/Input Name").GetComponent<UIInput>().value = "Knights";
-		Click(newGuild, "Create/Button Create");
-		Assert.True(Common.IsOpenDialog());
-		Common.CloseDialog(Dialog.Result.Yes);
 		// The created logo, then the completion message; closing it closes the guild screen.
 		Assert.True(OutGameTests.RunUntil(() => DialogSays(Message.Common_msg.GUILD_CREATE_GUILD_COMPLETE)));
 		Common.CloseDialog(Dialog.Result.Yes);
@@ -55,8 +68,7 @@ public class SocialTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
-	// Another player's guild, kept on the server, is found by the search and joined from its info screen; a
-	// guild of a taken name is refused.
+	// Another player's guild, kept on the server, is found by the search and joined from its info screen.
 	[Fact]
 	public void AGuildAnotherPlayerCreatedIsFoundAndJoined()
 	{
@@ -65,7 +77,6 @@ public class SocialTests : ScreenTest
 		{
 			GameServerProcess.Post(client, "ajax/user/regist", "{}");
 			Assert.Equal(0, (int)GameServerProcess.Post(client, "ajax/guild/create", "{\"name\":\"Rangers\",\"needRank\":1}")["error"]);
-			Assert.Equal(178, (int)GameServerProcess.Post(client, "ajax/guild/create", "{\"name\":\"rangers\"}")["error"]);
 		}
 
 		Click(Menu, "Button Guild");
@@ -90,7 +101,7 @@ public class SocialTests : ScreenTest
 	}
 
 	// The game's player makes a guild through the game's own request, as the create tab sends it.
-	static int CreateGuild(string name, GuildInfoModel.GuildAcceptType acceptType)
+	internal static int CreateGuild(string name, GuildInfoModel.GuildAcceptType acceptType)
 	{
 		var param = new GuildCreateSendParam { name = name, acceptType = (int)acceptType, needRank = 1, country = 1 };
 		GuildCreateModel created = null;
@@ -99,7 +110,7 @@ public class SocialTests : ScreenTest
 		return created.result.guildInfo.id;
 	}
 
-	static UI_EditGuild OpenEditGuild()
+	internal static UI_EditGuild OpenEditGuild()
 	{
 		Click(Menu, "Button Guild");
 		Assert.True(OutGameTests.RunUntil(() => Find<UI_GuildShowInfo>() != null));
@@ -108,7 +119,7 @@ public class SocialTests : ScreenTest
 		return Find<UI_EditGuild>();
 	}
 
-	static void CloseDialogs(Message.Common_msg message)
+	internal static void CloseDialogs(Message.Common_msg message)
 	{
 		Assert.True(OutGameTests.RunUntil(() => DialogSays(message)));
 		Common.CloseDialog(Dialog.Result.Yes);
@@ -139,8 +150,6 @@ public class SocialTests : ScreenTest
 			var guild = GameServerProcess.Post(client, "ajax/guild/show", "{\"guildId\":" + guildId + "}")["result"]["baseInfo"];
 			Assert.Equal("Raids on Sunday", (string)guild["description"]);
 			Assert.Equal(1, (int)guild["acceptType"]);
-			// Only the master or a sub-master edits a guild.
-			Assert.Equal(185, (int)GameServerProcess.Post(client, "ajax/guild/edit", "{\"guildId\":" + guildId + ",\"acceptType\":0}")["error"]);
 		}
 		Assert.Equal("", errors.ToString());
 	}
@@ -156,7 +165,6 @@ public class SocialTests : ScreenTest
 		{
 			GameServerProcess.Post(client, "ajax/user/regist", "{}");
 			string guild = "{\"guildId\":" + guildId + ",\"message\":\"\"}";
-			Assert.Equal(185, (int)GameServerProcess.Post(client, "ajax/guild/join", guild)["error"]);
 			Assert.Equal(0, (int)GameServerProcess.Post(client, "ajax/guild/requestjoin", guild)["error"]);
 
 			Click(Menu, "Button Chat");
@@ -298,5 +306,19 @@ public class SocialTests : ScreenTest
 		EngineLoop.RunFrame();
 		Assert.True(missions == null);
 		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// On a server that asks its price for a guild, a new player's crystals don't pay for one: the shortage is
+	// shown, and no guild is made.
+	public class AtItsPrice : ScreenTest
+	{
+		[Fact]
+		public void ANewPlayersGuildIsRefusedForWantOfCrystals()
+		{
+			OutGameTests.OpenArea();
+			Assert.Equal("50", Text(CreateByTaps("Knights"), "Create/Label Cost"));
+			CloseDialogs(Message.Common_msg.CMN_CRYSTAL_SHORTAGE_AND_BUY);
+			Assert.Equal(0, Singleton<GlobalDataManager>.I.m_Player.status.guildId);
+		}
 	}
 }

@@ -1,0 +1,159 @@
+using System.Linq;
+using System.Net.Http;
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+// The board as players meet on it, on a server whose guilds cost nothing: a post's writer followed from the post,
+// scouted into a guild, or read on the guild's board; and the guild's master handing the guild over.
+public class BoardTests : ScreenTest
+{
+	public BoardTests() : base(SocialTests.FreeGuilds)
+	{
+	}
+
+	static UI_Menu Menu => Singleton<OutGameManager>.I.Menu;
+
+	static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+
+	// Another player, registered and named on the server, who does what the calls say.
+	static HttpClient Player(string name, params (string path, string body)[] calls)
+	{
+		var client = new HttpClient();
+		foreach (var (path, body) in new[] { ("ajax/user/regist", "{}"), ("ajax/user/setname", "{\"name\":\"" + name + "\"}") }.Concat(calls))
+		{
+			Assert.Equal(0, (int)GameServerProcess.Post(client, path, body)["error"]);
+		}
+		return client;
+	}
+
+	static UI_Board OpenBoard()
+	{
+		SocialTests.Click(Menu, "Button Chat");
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_Board>() != null && !Singleton<UIManager>.I.CommonUI.FrontalCollider));
+		return Find<UI_Board>();
+	}
+
+	static int MyId => Singleton<GlobalDataManager>.I.m_Player.info.id;
+
+	// A tap on another player's post opens its menu; the profile's Follow follows the writer, who follows back: the
+	// friend screen lists the writer among the player's follows and followers.
+	[Fact]
+	public void APostsWriterFollowedFromItsProfileFollowsBack()
+	{
+		OutGameTests.OpenArea();
+		using HttpClient rival = Player("Rival", ("ajax/board/post", "{\"roomType\":1,\"roomId\":1,\"message\":\"Hi\"}"));
+		UI_Board board = OpenBoard();
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_BoardListItem>() != null));
+		Assert.Single(Object.FindObjectsOfType<UI_Board>());
+		SocialTests.Click(Find<UI_BoardListItem>(), "Text Balloon Other");
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_BoardSubMenu>() != null));
+		SocialTests.Click(Find<UI_BoardSubMenu>(), "Button Profile");
+		UI_FriendDetail detail = Find<UI_FriendDetail>();
+		Assert.Equal("Rival", detail.transform.Find("Label Name").GetComponent<UILabel>().text);
+		SocialTests.Click(detail, "Button Follow");
+		Assert.True(OutGameTests.RunUntil(() => detail.transform.Find("Button UnFollow").gameObject.activeSelf));
+		Assert.Equal(0, (int)GameServerProcess.Post(rival, "ajax/friend/follow", "{\"friendUserId\":" + MyId + "}")["error"]);
+		SocialTests.Click(board, "Button Close");
+		EngineLoop.RunFrame();
+
+		UI_InputUserName input = Find<UI_InputUserName>();
+		input.transform.Find("Input Name").GetComponent<UIInput>().value = "Hero";
+		SocialTests.Click(input, "Button OK");
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.info.IsModiedName));
+		FriendTests.OpenFriendFromTheCommonMenu();
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_Friend>() != null && FriendTests.Text(Find<UI_Friend>(), "Label Page") == "1/1" && !Singleton<UIManager>.I.CommonUI.FrontalCollider));
+		UI_Friend friend = Find<UI_Friend>();
+		Assert.Equal(new[] { "Rival" }, FriendTests.Names(friend));
+		FriendTests.Click(friend, "Button Tab Follower");
+		Assert.Equal(new[] { "Rival" }, FriendTests.Names(friend));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// A guild's master, out of the player's sight, scouts the player; the scout board's Join takes the player in
+	// and the scout leaves the board.
+	[Fact]
+	public void AScoutedPlayerJoinsTheGuildFromTheScoutBoard()
+	{
+		OutGameTests.OpenArea();
+		using HttpClient rival = Player("Rival", ("ajax/guild/create", "{\"name\":\"Rangers\",\"needRank\":1,\"acceptType\":1}"),
+			("ajax/board/scout", "{\"targetUser\":" + MyId + ",\"message\":\"Join us\"}"));
+		UI_Board board = OpenBoard();
+		SocialTests.Click(board, "Button Tab Party");
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_BoardListItem>() != null));
+		UI_BoardListItem item = Find<UI_BoardListItem>();
+		Assert.True(item.transform.Find("Scout").gameObject.activeSelf);
+		SocialTests.Click(item, "Scout/Button Join");
+		SocialTests.CloseDialogs(Message.Common_msg.GUILD_JOIN_GUILD_COMPLETE);
+		Assert.NotEqual(0, Singleton<GlobalDataManager>.I.m_Player.status.guildId);
+		Assert.True(OutGameTests.RunUntil(() => item == null && board.transform.Find("Party/Label Empty").gameObject.activeSelf));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// The master taps another player's post and sends the scout dialog's message to its writer.
+	[Fact]
+	public void AMasterScoutsAPostsWriter()
+	{
+		OutGameTests.OpenArea();
+		SocialTests.CreateGuild("Knights", GuildInfoModel.GuildAcceptType.Public);
+		// The guild screen tells the game the player's guild.
+		SocialTests.Click(Menu, "Button Guild");
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_MyGuild>() != null));
+		SocialTests.Click(Find<UI_Guild>(), "Button Close");
+		using HttpClient rival = Player("Rival", ("ajax/board/post", "{\"roomType\":1,\"roomId\":1,\"message\":\"Hi\"}"));
+		int rivalId = (int)GameServerProcess.Post(rival, "ajax/user/checkregist", "{}")["result"]["userId"];
+		OpenBoard();
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_BoardListItem>() != null));
+		SocialTests.Click(Find<UI_BoardListItem>(), "Text Balloon Other");
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_BoardSubMenu>() != null));
+		SocialTests.Click(Find<UI_BoardSubMenu>(), "Button Scout");
+		UI_Scout scout = Find<UI_Scout>();
+		// The dialog grows in before its buttons take taps.
+		Assert.True(OutGameTests.RunUntil(() => scout.transform.Find("Bg").localScale == Vector3.one));
+		SocialTests.Click(scout, "Bg/Button OK");
+		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/board/scout") && line.Contains("\"targetUser\":" + rivalId + ","))));
+		Assert.True(scout == null);
+		Assert.Equal("", errors.ToString());
+	}
+
+	// A member's post on the guild's board is read by the master on the guild tab.
+	[Fact]
+	public void AMembersGuildPostIsReadOnTheGuildTab()
+	{
+		OutGameTests.OpenArea();
+		int guildId = SocialTests.CreateGuild("Knights", GuildInfoModel.GuildAcceptType.Public);
+		using HttpClient rook = Player("Rook", ("ajax/guild/join", "{\"guildId\":" + guildId + "}"), ("ajax/board/guildpost", "{\"message\":\"Raid at nine\"}"));
+		UI_Board board = OpenBoard();
+		SocialTests.Click(board, "Button Tab Guild");
+		Assert.True(OutGameTests.RunUntil(() => board.transform.Find("Guild").GetComponentInChildren<UI_BoardListItem>() != null));
+		UI_BoardListItem item = board.transform.Find("Guild").GetComponentInChildren<UI_BoardListItem>();
+		Assert.Equal("Rook", item.transform.Find("Text Balloon Other/Label Name").GetComponent<UILabel>().text);
+		Assert.Equal("Raid at nine", item.transform.Find("Text Balloon Other/m_MessageTextField").GetComponent<UI_FlexibleTextField>().text);
+		Assert.Equal("", errors.ToString());
+	}
+
+	// The master hands the guild to a member from the member list: the guild screen closes, and the player, a
+	// member now, leaves the guild that a master could leave only as its last member.
+	[Fact]
+	public void TheMasterHandsTheGuildToAMember()
+	{
+		OutGameTests.OpenArea();
+		int guildId = SocialTests.CreateGuild("Knights", GuildInfoModel.GuildAcceptType.Public);
+		using HttpClient rook = Player("Rook", ("ajax/guild/join", "{\"guildId\":" + guildId + "}"));
+		UI_EditGuild edit = SocialTests.OpenEditGuild();
+		SocialTests.Click(edit, "Member Edit/Button Delegate Master");
+		UI_EditGuildMember members = edit.GetComponentInChildren<UI_EditGuildMember>();
+		Transform row = members.transform.Find("List/Grid").Cast<Transform>().Single(r => r.GetComponentInChildren<UILabel>().text == "Rook");
+		Assert.True(UICamera.Click(row.gameObject));
+		SocialTests.CloseDialogs(Message.Common_msg.GUILD_DELEGATE_GUILD_MASTER_CONFIRM);
+		SocialTests.CloseDialogs(Message.Common_msg.GUILD_DELEGATE_GUILD_MASTER_COMPLETE);
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_Guild>() == null));
+
+		SocialTests.Click(SocialTests.OpenEditGuild(), "Member Edit/Button Withdraw");
+		SocialTests.CloseDialogs(Message.Common_msg.GUILD_WITHDRAW_CONFIRM);
+		SocialTests.CloseDialogs(Message.Common_msg.GUILD_WITHDRAW_GUILD_COMPLETE);
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_Guild>() == null));
+		Assert.Equal(0, Singleton<GlobalDataManager>.I.m_Player.status.guildId);
+		Assert.Equal("", errors.ToString());
+	}
+}
