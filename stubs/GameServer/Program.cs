@@ -439,7 +439,8 @@ partial class GameServer
 		return Ok(new JsonObject { ["success"] = 1 });
 	}
 
-	// The world of this stand-in: one area with one location and one quest.
+	// The world of this stand-in: one area with one location and two quests; the first one's helper is an
+	// NPC, the second one's are the players.
 	static JsonObject Quest(int questId) => new()
 	{
 		["questId"] = questId,
@@ -448,7 +449,7 @@ partial class GameServer
 		["appear"] = 1,
 		["questStatus"] = 1,
 		["teamBp"] = 100,
-		["npc"] = Npcs(),
+		["npc"] = questId == 1 ? Npcs() : new JsonArray(),
 	};
 
 	static JsonObject Card(string ucId, int cardId) => WithTalkEvents(cardId, new JsonObject
@@ -489,7 +490,7 @@ partial class GameServer
 
 	Reply QuestGenerate(JsonObject user, JsonObject send)
 	{
-		if ((int?)send["qid"] is int questId && questId != 1 && questId != DreamQuestId)
+		if ((int?)send["qid"] is int questId && questId != 1 && questId != 2 && questId != DreamQuestId)
 		{
 			return Fail(Errors.QuestNotOpen);
 		}
@@ -528,7 +529,7 @@ partial class GameServer
 	{
 		["areaStatus"] = 1,
 		["locations"] = new JsonArray(new JsonObject { ["locationId"] = 1, ["name"] = "Location 1", ["bgImg"] = "loc_001" }),
-		["quests"] = new JsonArray(Quest(1)),
+		["quests"] = new JsonArray(Quest(1), Quest(2)),
 		["friends"] = user == null ? new JsonArray() : Helpers(user),
 	};
 

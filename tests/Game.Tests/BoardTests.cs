@@ -36,13 +36,9 @@ public class BoardTests : ScreenTest
 
 	static int MyId => Singleton<GlobalDataManager>.I.m_Player.info.id;
 
-	// A tap on another player's post opens its menu; the profile's Follow follows the writer, who follows back: the
-	// friend screen lists the writer among the player's follows and followers.
-	[Fact]
-	public void APostsWriterFollowedFromItsProfileFollowsBack()
+	// A tap on the post of another player opens its menu, whose profile follows the writer.
+	static UI_Board FollowAPostsWriter()
 	{
-		OutGameTests.OpenArea();
-		using HttpClient rival = Player("Rival", ("ajax/board/post", "{\"roomType\":1,\"roomId\":1,\"message\":\"Hi\"}"));
 		UI_Board board = OpenBoard();
 		Assert.True(OutGameTests.RunUntil(() => Find<UI_BoardListItem>() != null));
 		Assert.Single(Object.FindObjectsOfType<UI_Board>());
@@ -53,6 +49,17 @@ public class BoardTests : ScreenTest
 		Assert.Equal("Rival", detail.transform.Find("Label Name").GetComponent<UILabel>().text);
 		SocialTests.Click(detail, "Button Follow");
 		Assert.True(OutGameTests.RunUntil(() => detail.transform.Find("Button UnFollow").gameObject.activeSelf));
+		return board;
+	}
+
+	// A tap on another player's post opens its menu; the profile's Follow follows the writer, who follows back: the
+	// friend screen lists the writer among the player's follows and followers.
+	[Fact]
+	public void APostsWriterFollowedFromItsProfileFollowsBack()
+	{
+		OutGameTests.OpenArea();
+		using HttpClient rival = Player("Rival", ("ajax/board/post", "{\"roomType\":1,\"roomId\":1,\"message\":\"Hi\"}"));
+		UI_Board board = FollowAPostsWriter();
 		Assert.Equal(0, (int)GameServerProcess.Post(rival, "ajax/friend/follow", "{\"friendUserId\":" + MyId + "}")["error"]);
 		SocialTests.Click(board, "Button Close");
 		EngineLoop.RunFrame();
@@ -67,6 +74,33 @@ public class BoardTests : ScreenTest
 		Assert.Equal(new[] { "Rival" }, FriendTests.Names(friend));
 		FriendTests.Click(friend, "Button Tab Follower");
 		Assert.Equal(new[] { "Rival" }, FriendTests.Names(friend));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// The second quest's helpers are the other players, the followed ones first: the followed writer of a post
+	// is the helper the player picks.
+	[Fact]
+	public void AFollowedPlayerIsPickedAsTheQuestsHelper()
+	{
+		UI_Area area = OutGameTests.OpenArea();
+		using HttpClient stranger = Player("Stranger");
+		using HttpClient rival = Player("Rival", ("ajax/board/post", "{\"roomType\":1,\"roomId\":1,\"message\":\"Hi\"}"));
+		SocialTests.Click(FollowAPostsWriter(), "Button Close");
+		// The quest button enters the area again, which lists the helpers anew.
+		SocialTests.Click(Menu, "Button (btn_bottom_quest)");
+		Assert.True(OutGameTests.RunUntil(() => area == null && Find<UI_Area>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+		area = Find<UI_Area>();
+		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => !overAll.activeSelf));
+		SocialTests.Click(Find<UI_AreaLocation>(), "Sprite");
+		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count == 2 && !overAll.activeSelf));
+		SocialTests.Click(area.m_LocationInfo.m_QuestListItems[1], "Button BG");
+		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count == 2 && !overAll.activeSelf));
+		Assert.Equal(new[] { "Rival", "Stranger" }, area.m_FriendInfo.m_FriendListItems.Select(item => item.m_FriendInfo.userInfo.name));
+		SocialTests.Click(area.m_FriendInfo.m_FriendListItems[0], "Button BG");
+		Assert.True(OutGameTests.RunUntil(() => area.m_DeckInfo.m_DeckListItems.Count > 0 && !overAll.activeSelf));
+		Assert.Equal("Rival", Singleton<GlobalDataManager>.I.m_HelperInfo.userInfo.name);
+		Assert.True(Singleton<GlobalDataManager>.I.m_HelperInfo.following);
 		Assert.Equal("", errors.ToString());
 	}
 
