@@ -188,10 +188,14 @@ partial class GameServer
 		}
 		if ((int?)send["dryRun"] != 1)
 		{
-			Unfollow(user, targetUserId);
-			Unfollow(target, UserId(user));
-			Follows(user).Add(targetUserId);
-			Follows(target).Add(UserId(user));
+			if (!IsFollowing(user, targetUserId))
+			{
+				Follows(user).Add(targetUserId);
+			}
+			if (!IsFollowing(target, UserId(user)))
+			{
+				Follows(target).Add(UserId(user));
+			}
 		}
 		return Ok(new JsonObject { ["targetUserId"] = targetUserId, ["targetUserName"] = target["userInfo"]["name"].DeepClone() });
 	}

@@ -4,8 +4,9 @@ using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
 
-// The board as players meet on it, on a server whose guilds cost nothing: a post's writer followed from the post,
-// scouted into a guild, or read on the guild's board; and the guild's master handing the guild over.
+// The board as players meet on it, on a server whose guilds cost nothing: a post's writer followed from the post
+// and picked as a quest's helper, scouted into a guild, or read on the guild's board; and the guild's master
+// handing the guild over.
 public class BoardTests : ScreenTest
 {
 	public BoardTests() : base(SocialTests.FreeGuilds)
@@ -52,8 +53,7 @@ public class BoardTests : ScreenTest
 		return board;
 	}
 
-	// A tap on another player's post opens its menu; the profile's Follow follows the writer, who follows back: the
-	// friend screen lists the writer among the player's follows and followers.
+	// The followed writer follows back: the friend screen lists the writer among the player's follows and followers.
 	[Fact]
 	public void APostsWriterFollowedFromItsProfileFollowsBack()
 	{
@@ -145,8 +145,7 @@ public class BoardTests : ScreenTest
 		// The dialog grows in before its buttons take taps.
 		Assert.True(OutGameTests.RunUntil(() => scout.transform.Find("Bg").localScale == Vector3.one));
 		SocialTests.Click(scout, "Bg/Button OK");
-		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/board/scout") && line.Contains("\"targetUser\":" + rivalId + ","))));
-		Assert.True(scout == null);
+		Assert.True(OutGameTests.RunUntil(() => scout == null && server.Requests.Any(line => line.StartsWith("ajax/board/scout") && line.Contains("\"targetUser\":" + rivalId + ","))));
 		Assert.Equal("", errors.ToString());
 	}
 

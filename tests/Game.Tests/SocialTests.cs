@@ -49,7 +49,7 @@ public class SocialTests : ScreenTest
 	{
 		OutGameTests.OpenArea();
 		UI_NewGuild newGuild = CreateByTaps("Knights");
-		Assert.Contains(server.Requests, line => line.StartsWith("ajax/guild/search"));
+		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/guild/search"))));
 		Assert.Equal("0", Text(newGuild, "Create/Label Cost"));
 		// The created logo, then the completion message; closing it closes the guild screen.
 		Assert.True(OutGameTests.RunUntil(() => DialogSays(Message.Common_msg.GUILD_CREATE_GUILD_COMPLETE)));
