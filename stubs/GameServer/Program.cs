@@ -185,6 +185,7 @@ partial class GameServer
 			["ajax/friend/follow"] = FriendFollow,
 			["ajax/friend/unfollow"] = FriendUnfollow,
 			["ajax/friend/deletefollower"] = FriendDeleteFollower,
+			["ajax/friend/mutualfollow"] = FriendMutualFollow,
 			["ajax/restbonusrefill/info"] = RestBonusRefillInfo,
 			["ajax/restbonusrefill/purchaserefill"] = RestBonusRefillPurchase,
 			// Sign-in services: no SNS account is linked here, so none offers a log-in reward.
@@ -204,11 +205,16 @@ partial class GameServer
 			["ajax/guild/delegatesubmaster"] = (user, send) => GuildSetSubMaster(user, send, GuildRoleMember, GuildRoleSubMaster),
 			["ajax/guild/removesubmaster"] = (user, send) => GuildSetSubMaster(user, send, GuildRoleSubMaster, GuildRoleMember),
 			["ajax/guild/rankinglist"] = GuildRankingList,
+			["ajax/guild/rankingrewardlist"] = (user, send) => Ok(new JsonObject { ["rankingRewardList"] = new JsonArray(), ["totalRewardList"] = new JsonArray() }),
+			["ajax/guild/coopactivity"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["success"] = 1 }),
 			["ajax/board/list"] = BoardList,
 			["ajax/board/post"] = BoardPost,
 			["ajax/board/guildlist"] = BoardGuildList,
 			["ajax/board/guildpost"] = BoardGuildPost,
 			["ajax/board/partylist"] = BoardPartyList,
+			["ajax/board/scout"] = BoardScout,
+			["ajax/board/removescoutrequest"] = BoardRemoveScoutRequest,
+			["ajax/board/coopinvite"] = BoardCoopInvite,
 			["ajax/citymission/list"] = TownMissionList,
 			["ajax/citymission/complete"] = TownMissionComplete,
 			["ajax/skilltree/list"] = SkillTreeList,
@@ -445,7 +451,8 @@ partial class GameServer
 		return Ok(new JsonObject { ["success"] = 1 });
 	}
 
-	// The world of this stand-in: one area with one location and one quest.
+	// The world of this stand-in: one area with one location and two quests; the first one's helper is an
+	// NPC, the second one's are the players.
 	static JsonObject Quest(int questId) => new()
 	{
 		["questId"] = questId,
@@ -454,7 +461,7 @@ partial class GameServer
 		["appear"] = 1,
 		["questStatus"] = 1,
 		["teamBp"] = 100,
-		["npc"] = Npcs(),
+		["npc"] = questId == 1 ? Npcs() : new JsonArray(),
 	};
 
 	static JsonObject Card(string ucId, int cardId) => WithTalkEvents(cardId, new JsonObject
@@ -495,7 +502,7 @@ partial class GameServer
 
 	Reply QuestGenerate(JsonObject user, JsonObject send)
 	{
-		if ((int?)send["qid"] is int questId && questId != 1 && questId != DreamQuestId)
+		if ((int?)send["qid"] is int questId && questId != 1 && questId != 2 && questId != DreamQuestId)
 		{
 			return Fail(Errors.QuestNotOpen);
 		}
@@ -521,7 +528,7 @@ partial class GameServer
 
 	Reply AreaList(JsonObject user, JsonObject send) => Ok(World((int?)send["wid"] ?? 1, user));
 
-	static JsonObject World(int worldId, JsonObject user) => new()
+	JsonObject World(int worldId, JsonObject user) => new()
 	{
 		["id"] = worldId,
 		["name"] = "World",
@@ -530,12 +537,12 @@ partial class GameServer
 
 	Reply QuestList(JsonObject user, JsonObject send) => (int?)send["aid"] is int areaId && areaId != 1 ? Fail(Errors.QuestNotOpen) : Ok(QuestListOf(user));
 
-	static JsonObject QuestListOf(JsonObject user) => new()
+	JsonObject QuestListOf(JsonObject user) => new()
 	{
 		["areaStatus"] = 1,
 		["locations"] = new JsonArray(new JsonObject { ["locationId"] = 1, ["name"] = "Location 1", ["bgImg"] = "loc_001" }),
-		["quests"] = new JsonArray(Quest(1)),
-		["friends"] = new JsonArray(),
+		["quests"] = new JsonArray(Quest(1), Quest(2)),
+		["friends"] = user == null ? new JsonArray() : Helpers(user),
 	};
 
 	Reply ReminderWcat(JsonObject user, JsonObject send)
