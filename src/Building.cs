@@ -41,7 +41,7 @@ public class Building : StageObject
 	public enum Type
 	{
 		CityBase			= 0,
-		GoldMine			= 1,
+		GoldMine			= 18,
 		TownMissionBoard	= 2,
 		ExploreEntrance		= 43,
 	}

@@ -92,8 +92,8 @@ public partial class TownManager : Singleton<TownManager> {
 
 		// 建物達を並べる
 		if (Singleton<GlobalDataManager>.I.m_Player.town.buildNum > 0) {
-			// Buildings kept in storage are not placed here.
-			List<TownModel.BuiltBuildingInfo> buildingList = Data.userCityBuildingArr.FindAll(o => o.status != Building.Status.Keep);
+			// Buildings still under construction are not placed here.
+			List<TownModel.BuiltBuildingInfo> buildingList = Data.userCityBuildingArr.FindAll(o => o.status != Building.Status.Construction);
 			int buildingCount = Singleton<GlobalDataManager>.I.m_Player.town.buildNum;
 			// Buildings are placed in batches of buildNum per BulkBuild call, and the last batch
 			// is trimmed to what is left. For example, 7 buildings with buildNum 3 give batches of
@@ -106,7 +106,7 @@ public partial class TownManager : Singleton<TownManager> {
 			}
 		} else {
 			foreach (TownModel.BuiltBuildingInfo building in Data.userCityBuildingArr) {
-				if (building.status == Building.Status.Keep) {
+				if (building.status == Building.Status.Construction) {
 					continue;
 				}
 				yield return StartCoroutine(Build(building, null));

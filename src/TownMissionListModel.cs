@@ -28,11 +28,14 @@ public class TownMissionListModel : BaseModel {
 
 		public bool isLog;
 
-		public bool hasTownMission;
+		/// <summary>
+		/// Raw int flags; this model adds no bool wrappers for them.
+		/// </summary>
+		public int hasTownMission;
 
-		public bool hasTownMissionNew;
+		public int hasTownMissionNew;
 
-		public bool hasTownMissionClear;
+		public int hasTownMissionClear;
 
 		public int isEnableGetAll;
 

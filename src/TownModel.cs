@@ -28,9 +28,9 @@ public class TownModel : BaseModel
 		public int regionId;
 		public int enableFriendCity;
 		public int enableShopList;
-		public bool hasTownMission;
-		public bool hasTownMissionNew;
-		public bool hasTownMissionClear;
+		public int hasTownMission;
+		public int hasTownMissionNew;
+		public int hasTownMissionClear;
 
 		public UserStatusModel.BadgeParam badgeStatus = new UserStatusModel.BadgeParam();
 		public string townMissionAccessToken = string.Empty;

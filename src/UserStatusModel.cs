@@ -216,9 +216,9 @@ public class UserStatusModel : BaseModel
 		public int restBonusSecondsPerItem;
 		public int restBonusSecondsUntilNext;
 
-		public bool hasTownMission;
-		public bool hasTownMissionNew;
-		public bool hasTownMissionClear;
+		public int hasTownMission;
+		public int hasTownMissionNew;
+		public int hasTownMissionClear;
 		public string townMissionAccessToken = string.Empty;
 		public TownMissionListModel.Param.WcatDateTime townMissionNewExpire = new TownMissionListModel.Param.WcatDateTime();
 		public TownMissionListModel.Param.WcatDateTime townMissionClearExpire = new TownMissionListModel.Param.WcatDateTime();

@@ -102,9 +102,9 @@ partial class GameServer
 			return Fail(Errors.AuthFailed);
 		}
 		JsonObject result = TownMissionPage(user, (int?)send["type"] ?? TownMissionDaily, (int?)send["page"] ?? 0);
-		result["hasTownMission"] = TownMissions.Any(m => !IsReceived(user, m));
-		result["hasTownMissionNew"] = false;
-		result["hasTownMissionClear"] = TownMissions.Any(m => IsCleared(user, m));
+		result["hasTownMission"] = TownMissions.Any(m => !IsReceived(user, m)) ? 1 : 0;
+		result["hasTownMissionNew"] = 0;
+		result["hasTownMissionClear"] = TownMissions.Any(m => IsCleared(user, m)) ? 1 : 0;
 		if (user["townMissionAccessToken"] == null)
 		{
 			user["townMissionAccessToken"] = NewToken();

@@ -60,6 +60,7 @@ static class Errors
 	public const int WcatChangePasswordTooShort = 118;
 	public const int WcatChangeSecretQuestionNotInputedSecretAnswer = 119;
 	public const int WcatChangeSecretQuestionNotSelected = 120;
+	public const int CrystalNotEnough = 128;
 	public const int GoldChargeIsNotEnabled = 131;
 	public const int QuestNotOpen = 135;
 	public const int ItemNotUse = 155;
@@ -154,6 +155,23 @@ partial class GameServer
 			["ajax/city/keep"] = CityKeep,
 			["ajax/city/levelup"] = CityLevelup,
 			["ajax/city/greet"] = CityGreet,
+			["ajax/city/compose"] = CityCompose,
+			["ajax/city/money"] = CityMoney,
+			["ajax/city/bulkmoneys"] = CityBulkMoneys,
+			["ajax/city/buildcrystal"] = CityBuildCrystal,
+			["ajax/city/levelupcrystal"] = CityBuildCrystal,
+			["ajax/city/cancel"] = CityCancel,
+			["ajax/city/destroy"] = CityDestroy,
+			["ajax/city/setrotation"] = CitySetRotation,
+			["ajax/city/evolution"] = CityEvolution,
+			["ajax/city/carpenter"] = CityCarpenter,
+			["ajax/city/script"] = CityScript,
+			["ajax/city/endtalkevent"] = CityEndTalkEvent,
+			["ajax/city/master"] = (user, send) => Ok(m_TownMaster.DeepClone()),
+			["ajax/city/shoplist"] = CityShopList,
+			["ajax/city/shoptradelist"] = CityShopTradeList,
+			["ajax/city/exeshoptrade"] = CityExeShopTrade,
+			["ajax/city/delete"] = CityDelete,
 			// The towns a player can visit are those of the players it follows.
 			["ajax/city/friendlist"] = FriendFollowList,
 			["ajax/city/friendinfo"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : CityInfo(UserById((int?)send["friendUserId"] ?? 0), new JsonObject()),
@@ -552,13 +570,14 @@ partial class GameServer
 	}
 
 	// The town: each player's placed buildings, kept under "city" in the player's state. A town
-	// starts with its base, the bId 0 building.
+	// starts with its base, the bId 0 building, and its town mission board, bId 2.
 	static JsonObject City(JsonObject user)
 	{
 		if (user["city"] == null)
 		{
 			var town = new JsonObject { ["ubId"] = 1, ["bId"] = 0, ["bLevel"] = 1, ["posX"] = 5, ["posZ"] = 5, ["status"] = 1, ["rotation"] = 0, ["updatedTime"] = DateTime.Now.ToString("s") };
-			user["city"] = new JsonObject { ["nextUbId"] = 2, ["buildings"] = new JsonArray(town) };
+			var board = new JsonObject { ["ubId"] = 2, ["bId"] = 2, ["bLevel"] = 1, ["posX"] = 8, ["posZ"] = 2, ["status"] = 1, ["rotation"] = 0, ["updatedTime"] = DateTime.Now.ToString("s") };
+			user["city"] = new JsonObject { ["nextUbId"] = 3, ["buildings"] = new JsonArray(town, board) };
 		}
 		return user["city"].AsObject();
 	}
@@ -580,7 +599,14 @@ partial class GameServer
 		return Ok(new JsonObject
 		{
 			["regionId"] = 1,
-			["carpenterNum"] = (int?)region?["carpenterNum"] ?? 1,
+			["carpenterNum"] = (int?)city["carpenterNum"] ?? (int?)region?["carpenterNum"] ?? 1,
+			["crystalForCarpenter"] = CarpenterCrystal,
+			// Visits, compose and the trade shop are open to every player here.
+			["enableFriendCity"] = 1,
+			["enableShopList"] = 0,
+			["enableUnion"] = 1,
+			["isOpenUnion"] = 1,
+			["unionOpenLv"] = 1,
 			// 0: the town places its buildings one by one (Build), each with its model and info.
 			["buildNum"] = 0,
 			["shipThemeOrder"] = (int?)city["shipThemeOrder"] ?? 0,
@@ -598,10 +624,11 @@ partial class GameServer
 			return Fail(Errors.AuthFailed);
 		}
 		int bId = (int?)send["bId"] ?? 0;
-		JsonNode level = m_TownMaster["cityBuildingMasterArr"].AsArray().Where(b => (int)b["bId"] == bId)
-			.SelectMany(b => b["cityBuildlingLevelMasterArr"].AsArray()).FirstOrDefault(l => (int)l["bLevel"] == 1);
-		JsonObject status = user["userStatus"].AsObject();
-		status["gold"] = (int)status["gold"] - ((int?)level?["money"] ?? 0);
+		JsonNode level = MasterLevel(bId, 1);
+		if (level == null || !Pay(user, "gold", (int?)level["money"] ?? 0))
+		{
+			return Fail(Errors.AuthFailed);
+		}
 		JsonObject city = City(user);
 		int ubId = (int)city["nextUbId"];
 		city["nextUbId"] = ubId + 1;
@@ -614,7 +641,7 @@ partial class GameServer
 			["posZ"] = (int?)send["posZ"] ?? 0,
 			["status"] = 0,
 			["rotation"] = 0,
-			["buildRestTime"] = TimeSpan.FromSeconds((int?)level?["time"] ?? 0).ToString(),
+			["buildRestTime"] = TimeSpan.FromSeconds((int?)level["time"] ?? 0).ToString(),
 			["updatedTime"] = DateTime.Now.ToString("s"),
 		};
 		city["buildings"].AsArray().Add(building);
@@ -632,12 +659,18 @@ partial class GameServer
 			return Fail(Errors.AuthFailed);
 		}
 		JsonObject building = CityBuilding(user, (int?)send["ubId"] ?? 0);
-		if (building != null)
+		if (building == null)
 		{
-			building["status"] = 1;
-			building["buildRestTime"] = TimeSpan.Zero.ToString();
+			return Fail(Errors.AuthFailed);
 		}
-		return Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone(), ["regionId"] = 1, ["cards"] = new JsonArray(), ["openBuildList"] = new JsonArray() });
+		// Before its time is up a building is finished only for crystals, one per started minute left.
+		int crystal = (int)Math.Ceiling(Math.Max(0, RestSeconds(building)) / (int)m_TownMaster["skipCrystalPerSecond"]);
+		if (crystal > 0 && (((int?)send["bUseCrystal"] ?? 0) == 0 || !Pay(user, "crystal", crystal)))
+		{
+			return Fail(Errors.CrystalNotEnough);
+		}
+		Complete(building);
+		return Ok(CityChanged(user, new JsonObject { ["regionId"] = 1, ["openBuildList"] = new JsonArray() }));
 	}
 
 	Reply CityMove(JsonObject user, JsonObject send)
@@ -647,11 +680,27 @@ partial class GameServer
 			return Fail(Errors.AuthFailed);
 		}
 		JsonObject building = CityBuilding(user, (int?)send["ubId"] ?? 0);
-		if (building != null)
+		if (building == null)
 		{
-			building["posX"] = (int?)send["posX"] ?? 0;
-			building["posZ"] = (int?)send["posZ"] ?? 0;
+			// A stored building is taken out of the storage to the place given.
+			JsonObject kept = CityKeepList(user).Select(k => k.AsObject()).FirstOrDefault(k => (int)k["bId"] == ((int?)send["bId"] ?? -1) && (int)k["bLevel"] == ((int?)send["bLevel"] ?? -1));
+			if (kept == null)
+			{
+				return Fail(Errors.AuthFailed);
+			}
+			kept["num"] = (int)kept["num"] - 1;
+			if ((int)kept["num"] <= 0)
+			{
+				CityKeepList(user).Remove(kept);
+			}
+			JsonObject city = City(user);
+			building = new JsonObject { ["ubId"] = (int)city["nextUbId"], ["bId"] = (int)kept["bId"], ["bLevel"] = (int)kept["bLevel"], ["rotation"] = 0, ["updatedTime"] = DateTime.Now.ToString("s") };
+			city["nextUbId"] = (int)city["nextUbId"] + 1;
+			Complete(building);
+			city["buildings"].AsArray().Add(building);
 		}
-		return Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone(), ["cards"] = new JsonArray(), ["buildingInfo"] = building?.DeepClone() ?? new JsonObject() });
+		building["posX"] = (int?)send["posX"] ?? 0;
+		building["posZ"] = (int?)send["posZ"] ?? 0;
+		return Ok(CityChanged(user, new JsonObject { ["buildingInfo"] = building.DeepClone() }));
 	}
 }

@@ -26,25 +26,47 @@ public class TownTests : ScreenTest
 		return Singleton<TownManager>.I;
 	}
 
-	// Places a building as the shop does: built at x, z, in move mode, then Decide sends it to the carpenters.
-	static Building Place(TownManager town, int bId, int x, int z)
+	// Taps a button of the town's panel.
+	internal static void Tap(TownManager town, string path)
 	{
-		Building placed = null;
-		town.StartCoroutine(town.Build(1, Singleton<GlobalDataManager>.I.townMaster.cityBuildingMasterArr.Find(o => o.bId == bId), x, z, 0, b => placed = b));
-		Assert.True(RunUntil(() => placed != null));
-		town.SetConstructBuilding(placed);
-		town.SelectBuilding(placed);
-		town.MoveMenu.SendMessage("OnClickDecide");
+		Transform button = town.TownPanel.transform.Find(path);
+		Assert.True(RunUntil(() => button.gameObject.activeInHierarchy && !Singleton<UIManager>.I.CommonUI.FrontalCollider));
+		Assert.True(UICamera.Click(button.gameObject));
+		EngineLoop.Run(2);
+	}
+
+	// A finger touches the field over the building's middle and lifts.
+	internal static void TapField(Building building)
+	{
+		Assert.True(RunUntil(() => !Singleton<TownManager>.I.IsRegulateUI));
+		Vector3 middle = building.transform.position + new Vector3(building.Data.gridX * Building.GridSize / 2f, 0f, building.Data.gridZ * Building.GridSize / 2f);
+		Vector3 screen = Singleton<CameraManager>.I.root3D.WorldToScreenPoint(middle);
+		InputFeed.PressMouse(screen);
+		EngineLoop.RunFrame();
+		InputFeed.ReleaseMouse(screen);
+		EngineLoop.Run(2);
+	}
+
+	// The shop's button, a category, a building's row: the building stands in move mode, and Decide sends it to
+	// the carpenters.
+	static Building Place(TownManager town, string category, int bId)
+	{
+		Tap(town, "MainMenu/Button Shop");
+		Tap(town, "MainMenu/ShopMenu/Category/Button " + category);
+		Tap(town, "MainMenu/ShopMenu/List/Panel/" + bId + "/Button Build");
+		Building placed = town.GetTargetBuilding();
+		Assert.Equal(bId, placed.Data.bId);
+		Tap(town, "BuildingMoveMenu/Buttons/Button Decide");
 		Assert.True(RunUntil(() => placed.Info != null && placed.Info.ubId > 0));
 		return placed;
 	}
 
-	// The build time passes on the clock; the finished building, tapped, reports its completion.
+	// The build time passes; the finished building, tapped on the field, reports its completion.
 	static void Finish(TownManager town, Building building)
 	{
-		building.ConstructStartTime = building.ConstructStartTime.AddSeconds(-building.GetBuildingInfo().time);
+		System.Threading.Thread.Sleep(building.GetBuildingInfo().time * 1000);
 		Assert.True(RunUntil(() => building.StateContext.CurrentState is BuildingStateConstructionComplete));
-		town.SelectBuilding(building);
+		TapField(building);
 		Assert.True(RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.Find(o => o.ubId == building.Info.ubId).status == (int)Refer.TownBuildingStatusType.Complecated));
 	}
 
@@ -53,11 +75,11 @@ public class TownTests : ScreenTest
 	{
 		TownManager town = OpenTown();
 		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
-		Building house = Place(town, 1, 3, 3);
+		Building house = Place(town, "House", 1);
 		Assert.Equal((int)BuildingModel.Status.Construction, house.Info.status);
 		Assert.Equal(gold - house.GetBuildingInfo().money, Singleton<GlobalDataManager>.I.m_Player.status.gold);
 		Assert.Contains(Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr, o => o.ubId == house.Info.ubId);
-		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/build user=1 {\"bId\":1,\"posX\":3,\"posZ\":3}"));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/build user=1 {\"bId\":1,\"posX\":" + house.PosX + ",\"posZ\":" + house.PosZ + "}"));
 
 		EngineLoop.Run(10);
 		Assert.IsType<BuildingStateConstruction>(house.StateContext.CurrentState);
@@ -69,48 +91,48 @@ public class TownTests : ScreenTest
 	public void ABuildingDraggedInMoveModeMovesOnDecide()
 	{
 		TownManager town = OpenTown();
-		Building house = Place(town, 1, 3, 3);
+		Building house = Place(town, "House", 1);
 		Finish(town, house);
 
-		town.SelectBuilding(house);
-		town.BuildingMenu.SendMessage("OnClickMove");
+		int x = house.PosX, z = house.PosZ;
+		TapField(house);
+		Tap(town, "BuildingMenu/Base/Button Move");
 		Assert.Equal(Building.MoveMode.BuildingMove, house.MoveStateMode);
-		// Dragged from the building's middle two cells to the left.
+		// Dragged from the building's middle two cells to the right.
 		Camera camera = Singleton<CameraManager>.I.root3D;
 		Vector3 middle = house.transform.position + new Vector3(Building.GridSize, 0f, Building.GridSize);
 		Vector3 from = camera.WorldToScreenPoint(middle);
-		Vector3 to = camera.WorldToScreenPoint(middle + new Vector3(-2f * Building.GridSize, 0f, 0f));
+		Vector3 to = camera.WorldToScreenPoint(middle + new Vector3(2f * Building.GridSize, 0f, 0f));
 		InputFeed.PressMouse(from);
 		EngineLoop.RunFrame();
 		InputFeed.MoveMouse(to);
 		EngineLoop.RunFrame();
 		InputFeed.ReleaseMouse(to);
 		EngineLoop.RunFrame();
-		Assert.Equal(1, house.PosX);
-		Assert.Equal(3, house.PosZ);
+		Assert.Equal(x + 2, house.PosX);
+		Assert.Equal(z, house.PosZ);
 
-		town.MoveMenu.SendMessage("OnClickDecide");
-		Assert.True(RunUntil(() => server.Requests.Exists(line => line.StartsWith("ajax/city/move user=1 {\"bId\":-1,\"bLevel\":-1,\"ubId\":" + house.Info.ubId + ",\"posX\":1,\"posZ\":3"))));
+		Tap(town, "BuildingMoveMenu/Buttons/Button Decide");
+		Assert.True(RunUntil(() => server.Requests.Exists(line => line.StartsWith("ajax/city/move user=1 {\"bId\":-1,\"bLevel\":-1,\"ubId\":" + house.Info.ubId + ",\"posX\":" + (x + 2) + ",\"posZ\":" + z))));
 		// The town as the server now keeps it has the building at its new place.
 		TownModel town2 = null;
 		Singleton<NetworkManager>.I.Request<TownModel.ChangeTheme, TownModel>(TownModel.path, new TownModel.ChangeTheme(), ret => town2 = ret);
 		Assert.True(RunUntil(() => town2 != null));
 		TownModel.BuiltBuildingInfo moved = town2.result.userCityBuildingArr.Find(o => o.ubId == house.Info.ubId);
-		Assert.Equal(1, moved.posX);
-		Assert.Equal(3, moved.posZ);
+		Assert.Equal(x + 2, moved.posX);
+		Assert.Equal(z, moved.posZ);
 	}
 
 	[Fact]
 	public void WhileTheOnlyCarpenterBuildsASecondPlacementIsRefused()
 	{
 		TownManager town = OpenTown();
-		Place(town, 1, 3, 3);
-		Building flowers = null;
-		town.StartCoroutine(town.Build(1, Singleton<GlobalDataManager>.I.townMaster.cityBuildingMasterArr.Find(o => o.bId == 5), 1, 1, 0, b => flowers = b));
-		Assert.True(RunUntil(() => flowers != null));
-		town.SetConstructBuilding(flowers);
-		town.SelectBuilding(flowers);
-		town.MoveMenu.SendMessage("OnClickDecide");
+		Place(town, "House", 1);
+		Tap(town, "MainMenu/Button Shop");
+		Tap(town, "MainMenu/ShopMenu/Category/Button Decoration");
+		Tap(town, "MainMenu/ShopMenu/List/Panel/5/Button Build");
+		Building flowers = town.GetTargetBuilding();
+		Tap(town, "BuildingMoveMenu/Buttons/Button Decide");
 		EngineLoop.Run(10);
 
 		Assert.True(Singleton<UIManager>.I.CommonUI.IsOpenDialog());
@@ -123,7 +145,9 @@ public class TownTests : ScreenTest
 	{
 		UI_Common common = Singleton<UIManager>.I.CommonUI;
 		Assert.True(RunUntil(() => common.IsOpenDialog()));
-		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/" + button).gameObject));
+		GameObject yes = common.CurrentDialog.transform.Find("Anchor/" + button).gameObject;
+		Assert.True(RunUntil(() => yes.GetComponent<Collider>().enabled));
+		Assert.True(UICamera.Click(yes));
 		EngineLoop.Run(2);
 	}
 
@@ -131,15 +155,15 @@ public class TownTests : ScreenTest
 	public void AStoredBuildingLeavesTheMapForTheStorage()
 	{
 		TownManager town = OpenTown();
-		Building house = Place(town, 1, 3, 3);
+		Building house = Place(town, "House", 1);
 		Finish(town, house);
 		int ubId = house.Info.ubId;
 
-		town.SelectBuilding(house);
-		town.BuildingMenu.SendMessage("OnClickInfo");
+		TapField(house);
+		Tap(town, "BuildingMenu/Base/Button Info");
 		Assert.True(RunUntil(() => town.BuildingInfoMenu.gameObject.activeSelf));
 		Assert.StartsWith("House", town.BuildingInfoMenu.transform.Find("Dialog/Label Title").GetComponent<UILabel>().text);
-		town.BuildingInfoMenu.SendMessage("OnClickStorage");
+		Tap(town, "BuildingInfo/Dialog/Button Storage");
 		ClickDialog("Button Yes");
 		Assert.True(RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.town.keepList.Exists(o => o.bId == 1 && o.num == 1)));
 		Assert.True(house == null);
@@ -157,16 +181,16 @@ public class TownTests : ScreenTest
 	public void SkippingAConstructionWithoutCrystalsIsRefused()
 	{
 		TownManager town = OpenTown();
-		Building house = Place(town, 1, 3, 3);
+		Building house = Place(town, "House", 1);
 		Assert.Equal(0, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
 
-		town.SelectBuilding(house);
-		town.BuildingMenu.SendMessage("OnClickComplete");
+		TapField(house);
+		Tap(town, "BuildingMenu/Base/Button Complete");
 		BuildingSkipMenu skip = town.TownPanel.transform.Find("UI_BuildingSkip").GetComponent<BuildingSkipMenu>();
 		Assert.True(skip.gameObject.activeInHierarchy);
 		Assert.True(skip.GetNeedCristal() > 0);
 		Assert.Equal(skip.GetNeedCristal().ToString(), skip.transform.Find("Dialog/Label Crystal").GetComponent<UILabel>().text);
-		skip.SendMessage("OnClickAction");
+		Tap(town, "UI_BuildingSkip/Button Skip");
 		ClickDialog("Button No");
 
 		Assert.IsType<BuildingStateConstruction>(house.StateContext.CurrentState);
@@ -178,14 +202,13 @@ public class TownTests : ScreenTest
 	public void ALevelUpConfirmedPaysAndBuildsTheNextLevel()
 	{
 		TownManager town = OpenTown();
-		Building house = Place(town, 1, 3, 3);
+		Building house = Place(town, "House", 1);
 		Finish(town, house);
 		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
 
-		town.SelectBuilding(house);
-		town.BuildingMenu.SendMessage("OnClickLevelUp");
-		Assert.True(town.BuildingConfirmMenu.gameObject.activeInHierarchy);
-		town.BuildingConfirmMenu.SendMessage("OnButtonOK");
+		TapField(house);
+		Tap(town, "BuildingMenu/Base/Button LevelUp");
+		Tap(town, "UI_BuildingConfirm/Buttons/Button LevelUp");
 		Assert.True(RunUntil(() => house.Info.bLevel == 2));
 		Assert.Equal(2, house.Level);
 		Assert.True(house.isStartup);
@@ -220,7 +243,7 @@ public class TownTests : ScreenTest
 	public void TheRecordButtonShowsThePlayersLimitsAndCloses()
 	{
 		TownManager town = OpenTown();
-		town.MainMenu.SendMessage("OnButtonBrigade");
+		Tap(town, "MainMenu/Brigade/Button Record");
 		UI_BrigadeStatus record = UnityEngine.Object.FindObjectOfType<UI_BrigadeStatus>();
 		Assert.NotNull(record);
 		Assert.Equal(Singleton<GlobalDataManager>.I.m_Player.status.maxCost + "(+0)", record.transform.Find("Panel Detail/Label Deck Max").GetComponent<UILabel>().text);
@@ -243,7 +266,7 @@ public class TownTests : ScreenTest
 		Singleton<NetworkManager>.I.Request<FriendFollowSendParam, FriendFollowModel>("ajax/friend/follow", new FriendFollowSendParam { friendUserId = 2 }, ret => followed = true);
 		Assert.True(RunUntil(() => followed));
 
-		town.MainMenu.SendMessage("OnClickOdekake", town.MainMenu.gameObject);
+		Tap(town, "MainMenu/Button Odekake");
 		TravelListMenu list = UnityEngine.Object.FindObjectOfType<TravelListMenu>();
 		Assert.True(RunUntil(() => !Singleton<UIManager>.I.CommonUI.FrontalCollider && list.transform.Find("Grid/0") != null));
 		return list;
@@ -268,7 +291,7 @@ public class TownTests : ScreenTest
 	public void AFollowedPlayersTownIsVisitedAndLeft()
 	{
 		TownManager town = OpenTown();
-		Place(town, 1, 3, 3);
+		Place(town, "House", 1);
 		// The default weapons, which the title fetches on a registered player's start, arm the friend's walkers.
 		bool armed = false;
 		Singleton<NetworkManager>.I.Request<DefaultWeaponModel>(DefaultWeaponModel.URL, ret => { Singleton<GlobalDataManager>.I.m_Environment.defaultWeapons = ret.result; armed = true; });
@@ -276,13 +299,12 @@ public class TownTests : ScreenTest
 		TravelListMenu list = OpenTravelList(town);
 		Assert.True(UICamera.Click(list.transform.Find("Grid/0").gameObject));
 		Assert.True(RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.NowPlayingMode == TownManager.PlayingMode.Odekake && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
-		Assert.Single(Singleton<TownManager>.I.Data.userCityBuildingArr);
+		Assert.Equal(2, Singleton<TownManager>.I.Data.userCityBuildingArr.Count);
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/friendinfo user=1 {\"friendUserId\":2}"));
 
-		GameObject odekakeMenu = Singleton<TownManager>.I.TownPanel.transform.Find("OdekakeMenu").gameObject;
-		odekakeMenu.SendMessage("OnClickReturn", odekakeMenu);
+		Tap(Singleton<TownManager>.I, "OdekakeMenu/Button Return");
 		Assert.True(RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.NowPlayingMode == TownManager.PlayingMode.MyHome && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
-		Assert.Equal(2, Singleton<TownManager>.I.Data.userCityBuildingArr.Count);
+		Assert.Equal(3, Singleton<TownManager>.I.Data.userCityBuildingArr.Count);
 		Assert.Equal("", errors.ToString());
 	}
 }

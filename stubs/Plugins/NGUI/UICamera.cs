@@ -41,8 +41,9 @@ public class UICamera : MonoBehaviour
 		Notify(go, "OnPress", true);
 		Notify(go, "OnPress", false);
 		Notify(go, "OnClick", null);
-		// A finger that has lifted hovers over nothing.
+		// A finger that has lifted hovers over nothing, and its hit does not outlive the touch.
 		hoveredObject = null;
+		lastHit = new RaycastHit();
 		return true;
 	}
 }
