@@ -7,7 +7,7 @@ using UnityEngine;
 /// cost is recomputed every frame from the remaining time. The callback gets (true, cost) when the
 /// player skips, (false, 0) when the menu closes without a skip.
 /// </summary>
-public class BuildingSkipMenu : MonoBehaviour
+public class BuildingSkipMenu : UIController
 {
 	[SerializeField]
 	GameObject dialogObject;
@@ -61,7 +61,7 @@ public class BuildingSkipMenu : MonoBehaviour
 	}
 
 	// 建築スキップメニューを閉じる
-	public void Close()
+	public new void Close()
 	{
 		if (!bOpen)
 			return;
@@ -108,22 +108,7 @@ public class BuildingSkipMenu : MonoBehaviour
 
 		if (GetNeedCristal() > Singleton<GlobalDataManager>.I.m_Player.status.crystal)
 		{
-			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_CRYSTAL_SHORTAGE_AND_BUY), (Dialog.Result result) =>
-			{
-				if (result == Dialog.Result.Yes)
-				{
-					// クリスタル購入へ
-					GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_Purchase")) as GameObject;
-					obj.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
-					obj.transform.localScale = Vector3.one;
-					obj.transform.localPosition = Vector3.zero;
-					UI_Purchase purchase = obj.GetComponent<UI_Purchase>();
-					purchase.m_OnClose = (bool bPurchased) =>
-					{
-						Destroy(purchase.gameObject);
-					};
-				}
-			}, false);
+			OpenCrystalShortageDialog();
 			return;
 		}
 

@@ -129,8 +129,17 @@ public class ShopMenu : MonoBehaviour
 		int level = item.BuiltBuilding != null ? item.BuiltBuilding.bLevel : 1;
 		StartCoroutine(Singleton<TownManager>.I.Build(level, data, posX, posZ, 0, (building) =>
 		{
-			Singleton<TownManager>.I.SetConstructBuilding(building);
-			Singleton<TownManager>.I.SelectBuilding(building);
+			if (item.BuiltBuilding != null)
+			{
+				// 倉庫から出した施設は置き場所を決めるだけ
+				building.Info = item.BuiltBuilding;
+				building.OnMoving(Building.MoveMode.StorageMove);
+			}
+			else
+			{
+				Singleton<TownManager>.I.SetConstructBuilding(building);
+				Singleton<TownManager>.I.SelectBuilding(building);
+			}
 			Close(true);
 		}));
 	}

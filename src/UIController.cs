@@ -63,6 +63,26 @@ public class UIController : MonoBehaviour
 		} );
 	}
 
+	// クリスタル不足: Yes opens the crystal shop, which destroys itself when closed.
+	protected void OpenCrystalShortageDialog()
+	{
+		Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_CRYSTAL_SHORTAGE_AND_BUY), (Dialog.Result result) =>
+		{
+			if (result == Dialog.Result.Yes)
+			{
+				GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_Purchase")) as GameObject;
+				obj.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
+				obj.transform.localScale = Vector3.one;
+				obj.transform.localPosition = Vector3.zero;
+				UI_Purchase purchase = obj.GetComponent<UI_Purchase>();
+				purchase.m_OnClose = (bool bPurchased) =>
+				{
+					Destroy(purchase.gameObject);
+				};
+			}
+		}, false);
+	}
+
 	//------------------------------
 
 	protected UI_Finger CreateFinger( GameObject parent,

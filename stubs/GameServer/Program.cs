@@ -680,6 +680,7 @@ partial class GameServer
 			return Fail(Errors.AuthFailed);
 		}
 		JsonObject building = CityBuilding(user, (int?)send["ubId"] ?? 0);
+		int restNum = 0;
 		if (building == null)
 		{
 			// A stored building is taken out of the storage to the place given.
@@ -688,8 +689,8 @@ partial class GameServer
 			{
 				return Fail(Errors.AuthFailed);
 			}
-			kept["num"] = (int)kept["num"] - 1;
-			if ((int)kept["num"] <= 0)
+			kept["num"] = restNum = (int)kept["num"] - 1;
+			if (restNum <= 0)
 			{
 				CityKeepList(user).Remove(kept);
 			}
@@ -701,6 +702,6 @@ partial class GameServer
 		}
 		building["posX"] = (int?)send["posX"] ?? 0;
 		building["posZ"] = (int?)send["posZ"] ?? 0;
-		return Ok(CityChanged(user, new JsonObject { ["buildingInfo"] = building.DeepClone() }));
+		return Ok(CityChanged(user, new JsonObject { ["buildingInfo"] = building.DeepClone(), ["buildingRestNum"] = restNum }));
 	}
 }

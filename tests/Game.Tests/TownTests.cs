@@ -151,6 +151,15 @@ public class TownTests : ScreenTest
 		EngineLoop.Run(2);
 	}
 
+	// The building's info, its storage button and Yes.
+	static void Store(TownManager town, Building building)
+	{
+		TapField(building);
+		Tap(town, "BuildingMenu/Base/Button Info");
+		Tap(town, "BuildingInfo/Dialog/Button Storage");
+		ClickDialog("Button Yes");
+	}
+
 	[Fact]
 	public void AStoredBuildingLeavesTheMapForTheStorage()
 	{
@@ -159,12 +168,8 @@ public class TownTests : ScreenTest
 		Finish(town, house);
 		int ubId = house.Info.ubId;
 
-		TapField(house);
-		Tap(town, "BuildingMenu/Base/Button Info");
-		Assert.True(RunUntil(() => town.BuildingInfoMenu.gameObject.activeSelf));
+		Store(town, house);
 		Assert.StartsWith("House", town.BuildingInfoMenu.transform.Find("Dialog/Label Title").GetComponent<UILabel>().text);
-		Tap(town, "BuildingInfo/Dialog/Button Storage");
-		ClickDialog("Button Yes");
 		Assert.True(RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.town.keepList.Exists(o => o.bId == 1 && o.num == 1)));
 		Assert.True(house == null);
 		Assert.DoesNotContain(Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr, o => o.ubId == ubId);
@@ -307,4 +312,56 @@ public class TownTests : ScreenTest
 		Assert.Equal(3, Singleton<TownManager>.I.Data.userCityBuildingArr.Count);
 		Assert.Equal("", errors.ToString());
 	}
+
+	[Fact]
+	public void AFinishedGoldMinesGoldIsCollectedByATouch()
+	{
+		TownManager town = OpenTown();
+		Building mine = Place(town, "Resource", (int)Building.Type.GoldMine);
+		Finish(town, mine);
+		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
+		System.Threading.Thread.Sleep(500);
+		Assert.True(RunUntil(() => mine.IsAccumulateProduction()));
+
+		TapField(mine);
+		Assert.True(RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.status.gold > gold));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/bulkmoneys user=1 {\"ubIds\":[" + mine.Info.ubId + "]}"));
+		Assert.False(town.BuildingMenu.gameObject.activeSelf);
+		Assert.Equal("", errors.ToString());
+	}
+
+	[Fact]
+	public void TheMissionBoardOpensTheTownMissions()
+	{
+		TownManager town = OpenTown();
+		Building board = town.Buildings.Find(o => o.IsTownMissionBoard());
+		TapField(board);
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_TownMissionListItem>() != null));
+		Assert.False(town.BuildingMenu.gameObject.activeSelf);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/citymission/list"));
+
+		Assert.Equal("", errors.ToString());
+	}
+
+	[Fact]
+	public void AStoredBuildingIsPlacedAgainFromTheShopsStorage()
+	{
+		TownManager town = OpenTown();
+		Building house = Place(town, "House", 1);
+		Finish(town, house);
+		Store(town, house);
+		Assert.True(RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.town.keepList.Count == 1));
+
+		Tap(town, "MainMenu/Button Shop");
+		Tap(town, "MainMenu/ShopMenu/Category/Button Storage");
+		Tap(town, "MainMenu/ShopMenu/List/Panel/Item(Clone)/Button Build");
+		Building placed = town.Buildings.Find(o => o.MoveStateMode == Building.MoveMode.StorageMove);
+		Assert.NotNull(placed);
+		Tap(town, "BuildingMoveMenu/Buttons/Button Decide");
+		Assert.True(RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.town.keepList.Count == 0 && placed.Info != null && placed.Info.ubId > 0));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/move user=1 {\"bId\":1,\"bLevel\":1,"));
+		Assert.Contains(Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr, o => o.ubId == placed.Info.ubId && o.status == (int)Refer.TownBuildingStatusType.Complecated);
+		Assert.Equal("", errors.ToString());
+	}
+
 }
