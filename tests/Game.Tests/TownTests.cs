@@ -35,11 +35,11 @@ public class TownTests : ScreenTest
 		EngineLoop.Run(2);
 	}
 
-	// A finger touches the field over the building's middle and lifts.
+	// A finger touches the top of the building's middle, which no building in front hides, and lifts.
 	internal static void TapField(Building building)
 	{
 		Assert.True(RunUntil(() => !Singleton<TownManager>.I.IsRegulateUI));
-		Vector3 middle = building.transform.position + new Vector3(building.Data.gridX * Building.GridSize / 2f, 0f, building.Data.gridZ * Building.GridSize / 2f);
+		Vector3 middle = building.transform.position + new Vector3(building.Data.gridX * Building.GridSize / 2f, Building.GridSize * 0.9f, building.Data.gridZ * Building.GridSize / 2f);
 		Vector3 screen = Singleton<CameraManager>.I.root3D.WorldToScreenPoint(middle);
 		InputFeed.PressMouse(screen);
 		EngineLoop.RunFrame();
@@ -364,4 +364,23 @@ public class TownTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	[Fact]
+	public void TwoFlowerBedsAreComposedIntoAFountain()
+	{
+		TownManager town = OpenTown();
+		Building first = Place(town, "Decoration", 5);
+		Finish(town, first);
+		Building second = Place(town, "Decoration", 5);
+		Finish(town, second);
+
+		TapField(first);
+		Tap(town, "BuildingMenu/Base/Button Compose");
+		Tap(town, "UI_BuildingCompose/Dialog/3_Button/BuildButton_Enable");
+		ClickDialog("Button Yes");
+		Assert.True(RunUntil(() => town.Buildings.Exists(o => o != null && o.Data.bId == 6)));
+		Assert.DoesNotContain(Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr, o => o.bId == 5);
+		Assert.Contains(Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr, o => o.bId == 6);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/compose user=1 {\"baseId\":" + first.Info.ubId + ",\"buildingId\":6,"));
+		Assert.Equal("", errors.ToString());
+	}
 }
