@@ -24,7 +24,7 @@ partial class GameServer
 	{
 		new("1", TownMissionDaily, "Log in today", 1, 100, 0, 0, user => 1),
 		new("2", TownMissionQuest, "Reach rank 2", 2, 300, TownMissionJumpQuest, 1, user => (int)user["userStatus"]["level"]),
-		new("3", TownMissionTown, "Build a building", 1, 200, TownMissionJumpTown, 0, user => City(user)["buildings"].AsArray().Count - 1),
+		new("3", TownMissionTown, "Build a building", 1, 200, TownMissionJumpTown, 0, user => City(user)["buildings"].AsArray().Count - 2),
 	};
 
 	static string Today() => DateTime.Now.ToString("yyyy-MM-dd");
@@ -102,9 +102,9 @@ partial class GameServer
 			return Fail(Errors.AuthFailed);
 		}
 		JsonObject result = TownMissionPage(user, (int?)send["type"] ?? TownMissionDaily, (int?)send["page"] ?? 0);
-		result["hasTownMission"] = TownMissions.Any(m => !IsReceived(user, m));
-		result["hasTownMissionNew"] = false;
-		result["hasTownMissionClear"] = TownMissions.Any(m => IsCleared(user, m));
+		result["hasTownMission"] = TownMissions.Any(m => !IsReceived(user, m)) ? 1 : 0;
+		result["hasTownMissionNew"] = 0;
+		result["hasTownMissionClear"] = TownMissions.Any(m => IsCleared(user, m)) ? 1 : 0;
 		if (user["townMissionAccessToken"] == null)
 		{
 			user["townMissionAccessToken"] = NewToken();
