@@ -386,7 +386,13 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 	public Account m_Account = new Account();
 	public CommonSaveData m_CommonSaveData = new CommonSaveData();
 	public ConfigModel.Param m_Config = new ConfigModel.Param();
-	public Tutorial m_Tutorial = new Tutorial();
+	/// <summary>
+	/// The tutorial step comes with the player's status, so every answer that carries the status moves it.
+	/// </summary>
+	public Tutorial m_Tutorial
+	{
+		get { return m_Player.status.tutorial; }
+	}
 	public Environment m_Environment = new Environment();
 	public BoardParameter m_BoardParameter = new BoardParameter();
 	public Dictionary<string, string> m_AppArgKeys = new Dictionary<string, string>();

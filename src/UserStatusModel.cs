@@ -223,6 +223,11 @@ public class UserStatusModel : BaseModel
 		public TownMissionListModel.Param.WcatDateTime townMissionNewExpire = new TownMissionListModel.Param.WcatDateTime();
 		public TownMissionListModel.Param.WcatDateTime townMissionClearExpire = new TownMissionListModel.Param.WcatDateTime();
 
+		/// <summary>
+		/// The player's tutorial step, sent with every status; outside the tutorial when absent.
+		/// </summary>
+		public Tutorial tutorial = new Tutorial();
+
 		public bool IsUnlockedRiderLance
 		{
 			get { return riderLanceUnlocked == 1; }

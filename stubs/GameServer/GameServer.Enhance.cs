@@ -91,6 +91,7 @@ partial class GameServer
 		{
 			return Fail(Errors.AuthFailed);
 		}
+		MoveTutorial(user, TutorialStep.UnitEnhance, TutorialStep.Quest3rd);
 		string ucId = (string)send["ucId"];
 		JsonObject card = UserCard(user, ucId);
 		if (card == null)

@@ -79,6 +79,7 @@ partial class GameServer
 		{
 			return refused;
 		}
+		MoveTutorial(user, TutorialStep.GachaChara, TutorialStep.DeckEdit);
 		var drawn = CharaGachaCards[s_GachaRandom.Next(CharaGachaCards.Length)];
 		JsonObject card = Card(NextStockId(user, "cards", "ucId"), drawn.cardId);
 		card["name"] = drawn.name;
@@ -106,6 +107,7 @@ partial class GameServer
 		{
 			return refused;
 		}
+		MoveTutorial(user, TutorialStep.GachaWeapon, TutorialStep.WeaponEquip);
 		// The tutorial draw gives a weapon that the deck's leader can carry.
 		JsonNode leader = user["decks"][(int)user["userStatus"]["deckNo"]]["units"].AsArray().First(u => (int)u["order"] == 0);
 		int leaderType = (int)user["cards"].AsArray().First(c => (string)c["ucId"] == (string)leader["ucId"])["cId"] / 100000 % 10;

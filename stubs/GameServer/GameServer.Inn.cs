@@ -40,6 +40,7 @@ partial class GameServer
 		{
 			return Fail(Errors.AuthFailed);
 		}
+		MoveTutorial(user, TutorialStep.DeckEdit, TutorialStep.DeckSelect);
 		JsonArray decks = user["decks"].AsArray();
 		int deckNo = (int?)send["dn"] ?? -1;
 		if (deckNo < 0 || deckNo >= decks.Count)

@@ -21,6 +21,7 @@ partial class GameServer
 		{
 			return Fail(Errors.AuthFailed);
 		}
+		MoveTutorial(user, TutorialStep.WeaponEquip, TutorialStep.WeaponEnhance);
 		string uwId = (string)send["uwid"];
 		JsonObject[] units = DeckUnits(user, (string)send["ueid"]);
 		if (units.Length == 0)

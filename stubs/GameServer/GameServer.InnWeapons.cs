@@ -106,6 +106,7 @@ partial class GameServer
 		{
 			return Fail(Errors.AuthFailed);
 		}
+		MoveTutorial(user, TutorialStep.WeaponEnhance, TutorialStep.Quest5th);
 		JsonObject weapon = FindWeapon(user, (string)send["uwId"]);
 		if (weapon == null)
 		{

@@ -321,9 +321,8 @@ partial class GameServer
 			["session"] = NewToken(),
 			["uh"] = NewToken(),
 			["region"] = (int?)send["region"] ?? 0,
-			["tutorialStep"] = (int?)send["step"] ?? 0,
 			["userInfo"] = new JsonObject { ["id"] = id, ["name"] = string.Empty, ["languageFlag"] = (int?)send["languageId"] ?? 0, ["justTouchLimit"] = WeaponTypeValues(0) },
-			["userStatus"] = new JsonObject { ["level"] = 1, ["gold"] = 0, ["crystal"] = 0, ["soul"] = 0, ["deckNo"] = 0, ["maxCost"] = 20, ["maxWeapon"] = 100, ["maxFollow"] = 20 },
+			["userStatus"] = new JsonObject { ["level"] = 1, ["gold"] = 0, ["crystal"] = 0, ["soul"] = 0, ["deckNo"] = 0, ["maxCost"] = 20, ["maxWeapon"] = 100, ["maxFollow"] = 20, ["tutorial"] = new JsonObject { ["step"] = TutorialStep.CreateUser } },
 			["cards"] = new JsonArray(StarterCard("1")),
 			["weapons"] = new JsonArray(Weapon(1, uwId)),
 			["accessories"] = new JsonArray(),
@@ -486,6 +485,10 @@ partial class GameServer
 		{
 			return Fail(Errors.QuestNotOpen);
 		}
+		if (user != null)
+		{
+			user["generatedQuestId"] = (int?)send["qid"] ?? 0;
+		}
 		return Ok(Battle(new JsonObject { ["qt"] = (string)send["qt"] ?? string.Empty, ["ct"] = string.Empty, ["stageDatas"] = Stages(3) }));
 	}
 
@@ -498,6 +501,7 @@ partial class GameServer
 			return Fail(Errors.AuthFailed);
 		}
 		JsonNode before = user["userStatus"].DeepClone();
+		ClearTutorialQuest(user);
 		JsonObject status = user["userStatus"].AsObject();
 		status["gold"] = (int)status["gold"] + ((int?)send["gold"] ?? 0);
 		status["soul"] = (int)status["soul"] + ((int?)send["soul"] ?? 0);
@@ -542,11 +546,16 @@ partial class GameServer
 		return Ok(new JsonObject { ["success"] = 1 });
 	}
 
+	// The steps the game logs are kept in the order they come; the tutorial's step itself moves where a stage is done.
 	Reply TutorialStepLog(JsonObject user, JsonObject send)
 	{
 		if (user != null)
 		{
-			user["tutorialStep"] = (int?)send["step"] ?? 0;
+			if (user["tutorialStepLog"] == null)
+			{
+				user["tutorialStepLog"] = new JsonArray();
+			}
+			user["tutorialStepLog"].AsArray().Add((int?)send["step"] ?? 0);
 		}
 		return Ok(new JsonObject());
 	}

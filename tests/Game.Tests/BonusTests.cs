@@ -20,7 +20,7 @@ public class BonusTests : ScreenTest
 	[Fact]
 	public void TheFirstDaysStampCardAndBonusShowAndTheBonusLandsInThePresents()
 	{
-		UI_Title title = OutGameTests.OpenTitle();
+		UI_Title title = OutGameTests.OpenTitleAfterTutorial();
 		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_LoginStamp>() != null));
 		UI_LoginStamp stamp = Object.FindObjectOfType<UI_LoginStamp>();

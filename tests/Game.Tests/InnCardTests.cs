@@ -34,8 +34,9 @@ public class InnCardTests : ScreenTest
 
 		Assert.True(UICamera.Click(inn.GetComponentInChildren<UI_UnitBar>().m_ButtonChangeWeapon.gameObject));
 		UI_WeaponEditList list = inn.GetComponentsInChildren<UI_WeaponEditList>(true).Single(l => l.mMode == UI_WeaponEditList.MODE.EQUIPMENT);
-		// A tile takes taps once its picture has come in.
-		Assert.True(OutGameTests.RunUntil(() => list.GetComponentsInChildren<UI_WeaponEditListItem>().Count(i => i.m_TextureImage.gameObject.activeSelf) == 2));
+		// A tile takes taps once its picture has come in; the sword's default weapon, which the title loads, stands
+		// beside the two of the stock.
+		Assert.True(OutGameTests.RunUntil(() => list.GetComponentsInChildren<UI_WeaponEditListItem>().Count(i => i.m_TextureImage.gameObject.activeSelf) == 3));
 		UI_WeaponEditListItem second = list.GetComponentsInChildren<UI_WeaponEditListItem>().Single(i => i.m_Weapon.uwId == "2");
 		Assert.True(UICamera.Click(second.transform.Find("Button").gameObject));
 		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));

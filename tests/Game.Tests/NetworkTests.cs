@@ -38,9 +38,9 @@ public class NetworkTests : ScreenTest
 	}
 
 	[Fact]
-	public void AfterRegisterTheStartupDownloadOpensTheAreaScreen()
+	public void AfterTheTutorialTheStartOpensTheAreaScreen()
 	{
-		UI_Title title = OutGameTests.OpenTitle();
+		UI_Title title = OutGameTests.OpenTitleAfterTutorial();
 
 		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null));
@@ -91,7 +91,8 @@ public class NetworkTests : ScreenTest
 public sealed class GameServerProcess : IDisposable
 {
 	static string s_ServerDll;
-	readonly Process m_Process;
+	Process m_Process;
+	readonly int m_Port;
 	readonly string m_Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 	readonly List<string> m_Requests = new List<string>();
 
@@ -107,11 +108,31 @@ public sealed class GameServerProcess : IDisposable
 		probe.Stop();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port + "/");
 		// NetworkManager reads the setting once per process: the server goes where the game looks.
-		port = new Uri(NetworkManager.APP_HOST).Port;
+		m_Port = new Uri(NetworkManager.APP_HOST).Port;
+		Current = this;
+		Start();
+	}
 
+	// The server of the running test.
+	public static GameServerProcess Current { get; private set; }
+
+	// Stops the server, lets edit change its state file, and starts it again where the game looks.
+	public void Restart(Action<JsonObject> edit)
+	{
+		m_Process.Kill();
+		m_Process.WaitForExit();
+		string path = Path.Combine(m_Folder, "state.json");
+		JsonObject state = JsonNode.Parse(File.ReadAllText(path)).AsObject();
+		edit(state);
+		File.WriteAllText(path, state.ToJsonString());
+		Start();
+	}
+
+	void Start()
+	{
 		var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
 		info.ArgumentList.Add(ServerDll());
-		info.ArgumentList.Add(port.ToString());
+		info.ArgumentList.Add(m_Port.ToString());
 		info.Environment["GAME_SERVER_STATE"] = Path.Combine(m_Folder, "state.json");
 		var listening = new ManualResetEventSlim();
 		m_Process = Process.Start(info);

@@ -1,5 +1,7 @@
 using System;
+using System.Net.Http;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.Host;
@@ -46,11 +48,28 @@ public class OutGameTests : ScreenTest
 		return UnityEngine.Object.FindObjectOfType<UI_Title>();
 	}
 
-	// Taps to start as a new player and answers the area screen's first question (the graphics setting): the
-	// area screen stands with its menus, the way a new player first sees it.
+	// The title of a player that has passed the tutorial with a new player's resources: registered, put outside the
+	// tutorial in the server's state file, its account on the device. NotTutorial, not Complete: Complete carries none
+	// of the later tutorials' end flags (soul board, town, guild, boost), which NotTutorial reads as all set.
+	internal static UI_Title OpenTitleAfterTutorial()
+	{
+		using (var handler = new HttpClientHandler())
+		using (var client = new HttpClient(handler))
+		{
+			JsonObject answer = GameServerProcess.Post(client, "ajax/user/regist", "{}");
+			string session = handler.CookieContainer.GetCookies(new Uri(NetworkManager.APP_HOST))["sid"].Value;
+			GameServerProcess.Current.Restart(state => state["users"][answer["result"]["userId"].ToString()]["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial);
+			SaveData.SetData(SaveData.Key.Account, new GlobalDataManager.Account { token = "sid=" + session, userHash = (string)answer["result"]["uh"] });
+			SaveData.Save();
+		}
+		return OpenTitle();
+	}
+
+	// Taps to start after the tutorial and answers the area screen's first question (the graphics setting): the
+	// area screen stands with its menus.
 	internal static UI_Area OpenArea()
 	{
-		UI_Title title = OpenTitle();
+		UI_Title title = OpenTitleAfterTutorial();
 		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
 		UI_Common common = Singleton<UIManager>.I.CommonUI;
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && common.IsOpenDialog()));

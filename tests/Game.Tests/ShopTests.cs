@@ -80,7 +80,7 @@ public class ShopTests : ScreenTest
 		public void AnItemBoughtWithCrystalsLandsInTheStock()
 		{
 			// The day's bonus shows on entering the area; a tap closes it, then the first question and the name.
-			UI_Title title = OutGameTests.OpenTitle();
+			UI_Title title = OutGameTests.OpenTitleAfterTutorial();
 			Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
 			Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_DailyBonus>() != null));
 			InputFeed.PressMouse(Vector3.zero);
