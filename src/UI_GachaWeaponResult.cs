@@ -67,6 +67,8 @@ public class UI_GachaWeaponResult : UIController {
 		}
 		DestroySimpleTalk();
 		DestroyFinger();
+		// The tutorial's finger on the back button disabled every other button: they come back with it.
+		DestroyFinger(true);
 	}
 
 	/// <summary>

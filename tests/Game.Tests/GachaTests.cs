@@ -8,7 +8,7 @@ using Xunit;
 public class GachaTests : ScreenTest
 {
 	// Opens the gacha screen from the area screen's menu and waits for both lists.
-	static UI_Gacha OpenGacha()
+	internal static UI_Gacha OpenGacha()
 	{
 		OutGameTests.OpenArea();
 		UI_Menu menu = Singleton<OutGameManager>.I.Menu;

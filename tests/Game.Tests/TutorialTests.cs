@@ -29,4 +29,27 @@ public class TutorialTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(InDreamQuest));
 		Assert.Single(server.Requests, line => line.StartsWith("ajax/user/regist"));
 	}
+
+	// The tutorial weapon draw's result points at its back button and disables every other button; back leaves the
+	// result and gives the buttons back.
+	[Fact]
+	public void LeavingTheTutorialWeaponResultGivesTheButtonsBack()
+	{
+		UI_Gacha gacha = GachaTests.OpenGacha();
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(UICamera.Click(gacha.transform.Find("Button Tab Weapon").gameObject));
+		UI_GachaWeaponCrystal tutorial = gacha.GetComponentsInChildren<UI_GachaWeaponCrystal>().Single(c => c.WeaponInfo.Id == GachaWeaponInfoModel.Param.Info.GACHA_INDEX.TUTORIAL);
+		Assert.True(UICamera.Click(tutorial.transform.Find("Button Exec").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		common.CloseDialog(Dialog.Result.Yes);
+		UIButton tab = gacha.transform.Find("Button Tab Chara").GetComponent<UIButton>();
+		Assert.True(OutGameTests.RunUntil(() => !tab.isEnabled));
+
+		UI_GachaWeaponResult result = gacha.GetComponentInChildren<UI_GachaWeaponResult>();
+		Assert.True(UICamera.Click(result.m_ButtonBack.gameObject));
+		EngineLoop.Run(2);
+		Assert.True(result == null);
+		Assert.True(tab.isEnabled);
+		Assert.True(UICamera.Click(tab.gameObject));
+	}
 }
