@@ -402,7 +402,7 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 	[NonSerialized]
 	public AreaModel.Param m_CurrentArea;
 	[NonSerialized]
-	public LocationModel.Param m_CurrentLocation;
+	public LocationModel.Param m_CurrentLocation = new LocationModel.Param();
 	[NonSerialized]
 	public QuestModel.Param m_CurrentQuest;
 	[NonSerialized]

@@ -20,6 +20,8 @@ public class TutorialTests : ScreenTest
 		Assert.Equal(Tutorial.Step.CreateUser, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
 		Assert.True(OutGameTests.RunUntil(InDreamQuest));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/user/tutorialsteplog") && line.Contains("\"step\":35"));
+		// The dream took the weapon types' default weapons, which the dream's units carry.
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/defaultweapon"));
 
 		EngineLoop.Reset();
 		title = OutGameTests.OpenTitle();
