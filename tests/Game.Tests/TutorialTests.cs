@@ -1,4 +1,5 @@
 using System.Linq;
+using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
 
@@ -8,11 +9,12 @@ public class TutorialTests : ScreenTest
 {
 	static bool InDreamQuest() => Singleton<OutGameManager>.IsValid() && Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.GoToInGame;
 
-	// Tap to start registers the player at CreateUser: the start-up download gives way to the dream, which
-	// generates the dream quest and goes into it. Started again, the device's player is still at CreateUser and
-	// the same tap leads into the dream again, without registering anew.
+	// Tap to start registers the player at CreateUser: the start-up download gives way to the dream, which takes the
+	// weapon types' default weapons and goes into the dream quest. The player's taps clear its stages, and the quest's
+	// complete brings the next step, Quest1st. Started again, the device's player resumes there: the same tap leads
+	// into the dream again (Quest1st is still the dream's step), without registering anew.
 	[Fact]
-	public void ANewPlayerGoesIntoTheDreamAndResumesThereOnTheNextStart()
+	public void ANewPlayerClearsTheDreamAndResumesAtTheNextStepOnTheNextStart()
 	{
 		UI_Title title = OutGameTests.OpenTitle();
 		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
@@ -20,15 +22,32 @@ public class TutorialTests : ScreenTest
 		Assert.Equal(Tutorial.Step.CreateUser, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
 		Assert.True(OutGameTests.RunUntil(InDreamQuest));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/user/tutorialsteplog") && line.Contains("\"step\":35"));
-		// The dream took the weapon types' default weapons, which the dream's units carry.
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/defaultweapon"));
+
+		Assert.True(OutGameTests.RunUntil(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying));
+		// Each stage's monster falls to normal attacks, the player standing in front of it.
+		for (int taps = 0; taps < 200 && !(StageManager.I.StateContext.CurrentState is StageManagerStateResult); taps++)
+		{
+			Monster monster = UnityEngine.Object.FindObjectsOfType<Monster>().FirstOrDefault(m => !m.IsDead());
+			if (monster != null && Singleton<CharacterManager>.I.myChara != null)
+			{
+				Singleton<CharacterManager>.I.myChara.transform.position = monster.transform.position - monster.transform.forward;
+				Singleton<CharacterManager>.I.myChara.transform.rotation = monster.transform.rotation;
+			}
+			InputFeed.PressMouse(new Vector3(400, 300, 0));
+			EngineLoop.RunFrame();
+			InputFeed.ReleaseMouse(new Vector3(400, 300, 0));
+			EngineLoop.Run(30);
+		}
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/complete"));
+		Assert.Equal(Tutorial.Step.Quest1st, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
 
 		EngineLoop.Reset();
 		title = OutGameTests.OpenTitle();
-		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsCreateUser());
+		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsInGameFirstQuestTutorial());
 		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Dream>() != null));
-		Assert.True(OutGameTests.RunUntil(InDreamQuest));
 		Assert.Single(server.Requests, line => line.StartsWith("ajax/user/regist"));
 	}
 
