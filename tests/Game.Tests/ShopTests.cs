@@ -10,7 +10,7 @@ public class ShopTests : ScreenTest
 	// area and a tap closes it, then the first question and the name; the presents are all received from the box.
 	internal static UI_Menu OpenAreaWithPresentsReceived(int presents)
 	{
-		UI_Title title = OutGameTests.OpenTitle();
+		UI_Title title = OutGameTests.OpenTitleAfterTutorial();
 		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_DailyBonus>() != null));
 		InputFeed.PressMouse(Vector3.zero);

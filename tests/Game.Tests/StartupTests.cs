@@ -11,11 +11,10 @@ public class StartupTests : ScreenTest
 
 	static int FileCount => DownloadFileDefines.FilesOpenning.Length + DownloadFileDefines.FilesTipsImage.Length;
 
-	// A tap on start as a new player at the tutorial's first step: the register, then the download's screen.
+	// A tap on start as a new player: the register, then the download's screen.
 	static UI_BulkDownloadInfo StartDownload()
 	{
 		UI_Title title = OutGameTests.OpenTitle();
-		Singleton<GlobalDataManager>.I.m_Tutorial.step = (int)Tutorial.Step.CreateUser;
 		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_BulkDownloadInfo>() != null));
 		return Object.FindObjectOfType<UI_BulkDownloadInfo>();

@@ -1,0 +1,76 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+// A new player's tutorial: the step comes from the server with the player's status and decides where the start
+// leads; the server keeps it, so a player that stops resumes at the same step.
+public class TutorialTests : ScreenTest
+{
+	static bool InDreamQuest() => Singleton<OutGameManager>.IsValid() && Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.GoToInGame;
+
+	// Tap to start registers the player at CreateUser: the start-up download gives way to the dream, which takes the
+	// weapon types' default weapons and goes into the dream quest. The player's taps clear its stages, and the quest's
+	// complete brings the next step, Quest1st. Started again, the device's player resumes there: the same tap leads
+	// into the dream again (Quest1st is still the dream's step), without registering anew.
+	[Fact]
+	public void ANewPlayerClearsTheDreamAndResumesAtTheNextStepOnTheNextStart()
+	{
+		UI_Title title = OutGameTests.OpenTitle();
+		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Dream>() != null));
+		Assert.Equal(Tutorial.Step.CreateUser, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+		Assert.True(OutGameTests.RunUntil(InDreamQuest));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/user/tutorialsteplog") && line.Contains("\"step\":35"));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/defaultweapon"));
+
+		Assert.True(OutGameTests.RunUntil(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying));
+		// Each stage's monster falls to normal attacks, the player standing in front of it.
+		for (int taps = 0; taps < 200 && !(StageManager.I.StateContext.CurrentState is StageManagerStateResult); taps++)
+		{
+			Monster monster = UnityEngine.Object.FindObjectsOfType<Monster>().FirstOrDefault(m => !m.IsDead());
+			if (monster != null && Singleton<CharacterManager>.I.myChara != null)
+			{
+				Singleton<CharacterManager>.I.myChara.transform.position = monster.transform.position - monster.transform.forward;
+				Singleton<CharacterManager>.I.myChara.transform.rotation = monster.transform.rotation;
+			}
+			InputFeed.PressMouse(new Vector3(400, 300, 0));
+			EngineLoop.RunFrame();
+			InputFeed.ReleaseMouse(new Vector3(400, 300, 0));
+			EngineLoop.Run(30);
+		}
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/complete"));
+		Assert.Equal(Tutorial.Step.Quest1st, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+
+		EngineLoop.Reset();
+		title = OutGameTests.OpenTitle();
+		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsInGameFirstQuestTutorial());
+		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Dream>() != null));
+		Assert.Single(server.Requests, line => line.StartsWith("ajax/user/regist"));
+	}
+
+	// The tutorial weapon draw's result points at its back button and disables every other button; back leaves the
+	// result and gives the buttons back.
+	[Fact]
+	public void LeavingTheTutorialWeaponResultGivesTheButtonsBack()
+	{
+		UI_Gacha gacha = GachaTests.OpenGacha();
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(UICamera.Click(gacha.transform.Find("Button Tab Weapon").gameObject));
+		UI_GachaWeaponCrystal tutorial = gacha.GetComponentsInChildren<UI_GachaWeaponCrystal>().Single(c => c.WeaponInfo.Id == GachaWeaponInfoModel.Param.Info.GACHA_INDEX.TUTORIAL);
+		Assert.True(UICamera.Click(tutorial.transform.Find("Button Exec").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		common.CloseDialog(Dialog.Result.Yes);
+		UIButton tab = gacha.transform.Find("Button Tab Chara").GetComponent<UIButton>();
+		Assert.True(OutGameTests.RunUntil(() => !tab.isEnabled));
+
+		UI_GachaWeaponResult result = gacha.GetComponentInChildren<UI_GachaWeaponResult>();
+		Assert.True(UICamera.Click(result.m_ButtonBack.gameObject));
+		EngineLoop.Run(2);
+		Assert.True(result == null);
+		Assert.True(tab.isEnabled);
+		Assert.True(UICamera.Click(tab.gameObject));
+	}
+}
