@@ -174,6 +174,29 @@ partial class GameServer
 		return Ok(new JsonObject { ["lobbies"] = lobbies, ["friends"] = friends, ["refreshTime"] = 1 });
 	}
 
+	// The room's quest, generated once for all its members when the match starts: each member gets the same quest
+	// token, stages and monsters, its own continue token and the continue tokens of them all.
+	Reply CoopGenerate(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject room = CoopRooms[(string)send["id"] ?? string.Empty]?.AsObject();
+		if (room == null || !room["slots"].AsArray().Any(s => (int)s == UserId(user)))
+		{
+			return Fail(CoopErrors.NotFoundLobby);
+		}
+		if (room["generated"] == null)
+		{
+			var tokens = new JsonArray(room["slots"].AsArray().Where(s => (int)s != 0).Select(s => (JsonNode)new JsonObject { ["userId"] = (int)s, ["continueToken"] = Guid.NewGuid().ToString("N") }).ToArray());
+			room["generated"] = Battle(new JsonObject { ["qt"] = Guid.NewGuid().ToString("N"), ["stageDatas"] = Stages(3), ["userContinueTokens"] = tokens });
+		}
+		JsonObject generated = room["generated"].DeepClone().AsObject();
+		generated["ct"] = generated["userContinueTokens"].AsArray().First(t => (int)t["userId"] == UserId(user))["continueToken"].DeepClone();
+		return Ok(generated);
+	}
+
 	// The location of the player's quest list that the quest lies in.
 	static JsonNode Location(JsonObject user, int locationId) => QuestListOf(user)["locations"].AsArray().First(l => (int)l["locationId"] == locationId).DeepClone();
 

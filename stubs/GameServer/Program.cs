@@ -175,6 +175,7 @@ partial class GameServer
 			["ajax/coop/cancel"] = CoopCancel,
 			["ajax/coop/publish"] = CoopPublish,
 			["ajax/coop/publishlist"] = CoopPublishList,
+			["ajax/coop/coopgenerate"] = CoopGenerate,
 			["ajax/user/setname"] = UserSetName,
 			["ajax/friend/top"] = FriendTop,
 			["ajax/friend/followlist"] = FriendFollowList,
