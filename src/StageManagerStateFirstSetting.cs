@@ -61,7 +61,7 @@ public class StageManagerStateFirstSetting : StageManagerStateBase
 	/// </summary>
 	public void OnCompleteSetting()
 	{
-		// Setting is not in the shared list, so non-owners can also enter it.
-		owner.StateContext.SetState( new StageManagerStateSetting( owner ) );
+		// Not synced: in co-op every client enters Setting itself once its data is loaded.
+		owner.StateContext.SetState( new StageManagerStateSetting( owner ), false );
 	}
 }
