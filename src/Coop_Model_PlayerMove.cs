@@ -1,9 +1,16 @@
+using UnityEngine;
+
 /// <summary>
-/// プレイヤー移動
+/// プレイヤー移動: the speed and direction of the move and where it started.
 /// </summary>
 [StatePacket(typeof(PlayerStateMove), typeof(Coop_Model_PlayerMove.Converter))]
 public class Coop_Model_PlayerMove : Coop_Model_StatePacket
 {
+	public float speed;
+	public Vector3 direction;
+	public Vector3 position;
+	public bool isSkillWaiting;
+
 	public Coop_Model_PlayerMove()
 	{
 		packet_type = PACKET_TYPE.PLAYER_MOVE;
@@ -13,8 +20,11 @@ public class Coop_Model_PlayerMove : Coop_Model_StatePacket
 	{
 		public IState ToState(Coop_Model_StatePacket packet)
 		{
+			Coop_Model_PlayerMove move = (Coop_Model_PlayerMove)packet;
 			Player owner = (Player)Singleton<StageManager>.I.GetStageObject(packet.dest_object_id);
-			return new PlayerStateMove(owner);
+			PlayerStateMove state = new PlayerStateMove(owner);
+			state.Setup(move.speed, move.direction, move.position, move.isSkillWaiting);
+			return state;
 		}
 
 		public Coop_Model_StatePacket ToPacket(IState state)
@@ -22,6 +32,10 @@ public class Coop_Model_PlayerMove : Coop_Model_StatePacket
 			PlayerStateMove st = (PlayerStateMove)state;
 			Coop_Model_PlayerMove packet = new Coop_Model_PlayerMove();
 			packet.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(st.owner);
+			packet.speed = st.Speed;
+			packet.direction = st.Direction;
+			packet.position = st.PlayerPosition;
+			packet.isSkillWaiting = st.IsSkillWaiting;
 			return packet;
 		}
 	}

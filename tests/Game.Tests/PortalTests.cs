@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Net.Http;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -93,5 +94,48 @@ public class PortalTests : ScreenTest
 		Assert.Equal(UI_Portal.Place.MutualFollowerRoom, portal.CurrentPlace);
 		Assert.Equal(1, portal.transform.Find("Mutual Follower Room/List/Items").childCount);
 		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// The co-op battle's start between two CoopManagers: this player joins the other's room by taps; the other's
+	// manager, beside the game's, starts the match. This player generates the room's quest, goes in game, sets its
+	// stage up on its own and tells the owner, and the owner's stage-in takes it into the stage.
+	[Fact]
+	public void TheOwnersMatchStartTakesTheGuestIntoTheRoomsBattle()
+	{
+		string id = OpenRoomList(out UI_Portal portal);
+		Assert.True(UICamera.Click(portal.transform.Find("Mutual Follower Room/List/Items/0").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
+		CoopManager guest = Singleton<CoopManager>.I;
+		CoopManager owner = new GameObject("CoopManager owner").AddComponent<CoopManager>();
+		typeof(Singleton<CoopManager>).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, guest);
+		RoomModel.Param room = JSONSerializer.Deserialize<RoomModel.Param>(Post("ajax/coop/server", "{\"id\":\"" + id + "\"}").ToJsonString());
+		owner.SetupRoom(room, room.userLobby.hostUserId);
+		Assert.True(OutGameTests.RunUntil(() => owner.GetComponent<ValnetixWebSocket>().IsConnected() && owner.GetClientInfo(guest.GetLocalAccessId()) != null));
+
+		owner.SendRoomPacketBroadcast(new Coop_Model_MatchStart(), false, false);
+		Assert.True(RunLongUntil(() => owner.GetClientInfo(guest.GetLocalAccessId()).status == CoopManager.ClientStatus.SYNC_COMPLETE));
+		Assert.True(guest.IsInGame());
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/coop/coopgenerate"));
+		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.userContinueTokens.Count);
+		Assert.NotNull(guest.GetMySlot().continueToken);
+		Assert.IsType<StageManagerStateSetting>(Singleton<StageManager>.I.StateContext.CurrentState);
+
+		owner.SetSettingCompleteStatus();
+		var stageIn = new Coop_Model_StageManagerStageIn();
+		stageIn.dest_object_id = (int)Coop_Model_Base.DEST_OBJECT_ID.STAGE_MANAGER_ID;
+		owner.SendInGameStatePacketBroadcast(stageIn);
+		Assert.True(RunLongUntil(() => Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStatePlaying));
+		Assert.Equal(2, Singleton<InGameManager>.I.players.Count(player => player != null));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// The in-game loading and fades run on real time: a few seconds of frames.
+	static bool RunLongUntil(Func<bool> done)
+	{
+		for (int i = 0; i < 4 && !done(); i++)
+		{
+			OutGameTests.RunUntil(done);
+		}
+		return done();
 	}
 }
