@@ -80,14 +80,14 @@ partial class GameServer
 		return Ok(result);
 	}
 
-	// Join by invite code: the first open slot of the room.
+	// Join by invite code or by the room's number (the same five digits): the first open slot of the room.
 	Reply CoopApply(JsonObject user, JsonObject send)
 	{
 		if (user == null)
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		JsonObject room = CoopRooms.Select(r => r.Value.AsObject()).FirstOrDefault(r => (string)r["inviteCode"] == (string)send["inviteMultiCode"]);
+		JsonObject room = CoopRooms.Select(r => r.Value.AsObject()).FirstOrDefault(r => (string)r["inviteCode"] == ((string)send["inviteMultiCode"] ?? (string)send["partyNumber"]));
 		if (room == null)
 		{
 			return Fail(CoopErrors.NotFoundLobby);
@@ -264,6 +264,7 @@ partial class GameServer
 				["status"] = LobbyWaiting,
 				["questId"] = room["questId"].DeepClone(),
 				["hard"] = room["hard"].DeepClone(),
+				["partyNumber"] = room["inviteCode"].DeepClone(),
 			},
 			["questInfo"] = quest,
 			["locationInfo"] = Location(UserById((int)room["hostUserId"]), (int)quest["locationId"]),

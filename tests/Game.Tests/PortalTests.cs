@@ -129,6 +129,46 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
+	// A room found by its number: from the mission, difficulty and quest rows to the number pad; a wrong number is
+	// refused once, the room's own number joins it.
+	[Fact]
+	public void TheNumberPadRefusesAWrongRoomNumberAndJoinsByTheRoomsOwn()
+	{
+		OpenRoomList(out UI_Portal portal);
+		Assert.True(UICamera.Click(portal.transform.Find("Mutual Follower Room/Button Cancel").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.transform.Find("Top").gameObject.activeSelf));
+		Assert.True(UICamera.Click(portal.transform.Find("Top/Mission List New/List/0").gameObject));
+		Transform difficulty = portal.transform.Find("Difficulty/List/Items");
+		Assert.True(OutGameTests.RunUntil(() => difficulty.childCount > 0));
+		Assert.True(UICamera.Click(difficulty.GetChild(0).Find("Button BG").gameObject));
+		Transform quests = portal.transform.Find("Quest/List/Items");
+		Assert.True(OutGameTests.RunUntil(() => quests.Find("UI_QuestListItem(Clone)") != null));
+		Assert.True(UICamera.Click(quests.Find("UI_QuestListItem(Clone)/Button BG").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Select));
+		Assert.True(UICamera.Click(portal.transform.Find("Select/ButtonJoin").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Search));
+
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		foreach (string number in new[] { "99999", "00001" })
+		{
+			foreach (char digit in number)
+			{
+				Assert.True(UICamera.Click(portal.transform.Find("Search/Button" + digit).gameObject));
+			}
+			Assert.True(UICamera.Click(portal.transform.Find("Search/ButtonJoin").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog() || portal.CurrentPlace == UI_Portal.Place.Room));
+			if (number == "99999")
+			{
+				Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.PORTAL_FAILED_SEARCH), common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text);
+				Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+				Assert.True(OutGameTests.RunUntil(() => !common.IsOpenDialog()));
+			}
+		}
+		Assert.Equal(UI_Portal.Place.Room, portal.CurrentPlace);
+		Assert.Equal("00001", Singleton<CoopManager>.I.RoomInfo.userLobby.partyNumber);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
 	// The in-game loading and fades run on real time: a few seconds of frames.
 	static bool RunLongUntil(Func<bool> done)
 	{
