@@ -225,7 +225,7 @@ public class UI_PortalSelectMenu : MonoBehaviour
 				case App.Network.Error.ERR_COOP_APPLY_ERR_ALREADY_NO_SLOT:	errorMessage	= Singleton<MessageManager>.I.GetMessage(Message.Common_msg.PORTAL_FAILED_NO_SLOT); break;
 				default:								errorMessage = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.PORTAL_FAILED_JOIN); break;
 				}
-
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, errorMessage, null);
 			}
 		});
 		return;

@@ -80,14 +80,17 @@ partial class GameServer
 		return Ok(result);
 	}
 
-	// Join by invite code or by the room's number (the same five digits): the first open slot of the room.
+	// Join by invite code or by the room's number (the same five digits), or at random a room of the quest that is
+	// published to the player: the first open slot of the room.
 	Reply CoopApply(JsonObject user, JsonObject send)
 	{
 		if (user == null)
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		JsonObject room = CoopRooms.Select(r => r.Value.AsObject()).FirstOrDefault(r => (string)r["inviteCode"] == ((string)send["inviteMultiCode"] ?? (string)send["partyNumber"]));
+		JsonObject room = (bool?)send["isRandom"] == true
+			? CoopRooms.Select(r => r.Value.AsObject()).FirstOrDefault(r => (int)r["questId"] == ((int?)send["questId"] ?? 0) && IsPublishedTo(r, user))
+			: CoopRooms.Select(r => r.Value.AsObject()).FirstOrDefault(r => (string)r["inviteCode"] == ((string)send["inviteMultiCode"] ?? (string)send["partyNumber"]));
 		if (room == null)
 		{
 			return Fail(CoopErrors.NotFoundLobby);
@@ -154,8 +157,7 @@ partial class GameServer
 		foreach (JsonObject room in CoopRooms.Select(r => r.Value.AsObject()))
 		{
 			JsonObject host = UserById((int)room["hostUserId"]);
-			int publish = (int)room["publish"];
-			if (publish < 0 || publish == 1 && !(IsFollowing(host, UserId(user)) && IsFollowing(user, UserId(host))) || room["slots"].AsArray().Any(s => (int)s == UserId(user)) || !room["slots"].AsArray().Any(s => (int)s == 0))
+			if (!IsPublishedTo(room, user))
 			{
 				continue;
 			}
@@ -195,6 +197,14 @@ partial class GameServer
 		JsonObject generated = room["generated"].DeepClone().AsObject();
 		generated["ct"] = generated["userContinueTokens"].AsArray().First(t => (int)t["userId"] == UserId(user))["continueToken"].DeepClone();
 		return Ok(generated);
+	}
+
+	// A room with an open slot that its host published to the player, who is not in it.
+	bool IsPublishedTo(JsonObject room, JsonObject user)
+	{
+		JsonObject host = UserById((int)room["hostUserId"]);
+		int publish = (int)room["publish"];
+		return !(publish < 0 || publish == 1 && !(IsFollowing(host, UserId(user)) && IsFollowing(user, UserId(host))) || room["slots"].AsArray().Any(s => (int)s == UserId(user)) || !room["slots"].AsArray().Any(s => (int)s == 0));
 	}
 
 	// The location of the player's quest list that the quest lies in.
