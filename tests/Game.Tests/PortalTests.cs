@@ -129,10 +129,8 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
-	// A room found by its number: from the mission, difficulty and quest rows to the number pad; a wrong number is
-	// refused once, the room's own number joins it.
-	[Fact]
-	public void TheNumberPadRefusesAWrongRoomNumberAndJoinsByTheRoomsOwn()
+	// From the room list back to the top, then the mission, difficulty and quest rows to the quest's join choices.
+	UI_Portal OpenQuestSelect()
 	{
 		OpenRoomList(out UI_Portal portal);
 		Assert.True(UICamera.Click(portal.transform.Find("Mutual Follower Room/Button Cancel").gameObject));
@@ -145,6 +143,38 @@ public class PortalTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => quests.Find("UI_QuestListItem(Clone)") != null));
 		Assert.True(UICamera.Click(quests.Find("UI_QuestListItem(Clone)/Button BG").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Select));
+		return portal;
+	}
+
+	// A random join finds no room once the other player closed its own, and tells so; it joins the room that the
+	// other player opens again.
+	[Fact]
+	public void ARandomJoinTellsWhenNoRoomIsOpenAndJoinsAPublishedOne()
+	{
+		UI_Portal portal = OpenQuestSelect();
+		string id = (string)Post("ajax/coop/server", "{\"id\":\"1\"}")["userLobby"]["id"];
+		Post("ajax/coop/cancel", "{\"id\":\"" + id + "\",\"gt\":0}");
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(UICamera.Click(portal.transform.Find("Select/ButtonRandom").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.PORTAL_FAILED_SEARCH), common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => !common.IsOpenDialog()));
+
+		id = (string)Post("ajax/coop/create", "{\"questId\":1,\"gt\":0}")["userLobby"]["id"];
+		Post("ajax/coop/publish", "{\"id\":\"" + id + "\",\"isFollow\":0,\"gt\":0}");
+		Assert.True(UICamera.Click(portal.transform.Find("Select/ButtonRandom").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
+		Assert.Equal(id, Singleton<CoopManager>.I.RoomInfo.userLobby.id);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// A room found by its number: from the mission, difficulty and quest rows to the number pad; a wrong number is
+	// refused once, the room's own number joins it.
+	[Fact]
+	public void TheNumberPadRefusesAWrongRoomNumberAndJoinsByTheRoomsOwn()
+	{
+		UI_Portal portal = OpenQuestSelect();
 		Assert.True(UICamera.Click(portal.transform.Find("Select/ButtonJoin").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Search));
 
