@@ -80,14 +80,17 @@ partial class GameServer
 		return Ok(result);
 	}
 
-	// Join by invite code: the first open slot of the room.
+	// Join by invite code or by the room's number (the same five digits), or at random a room of the quest that is
+	// published to the player: the first open slot of the room.
 	Reply CoopApply(JsonObject user, JsonObject send)
 	{
 		if (user == null)
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		JsonObject room = CoopRooms.Select(r => r.Value.AsObject()).FirstOrDefault(r => (string)r["inviteCode"] == (string)send["inviteMultiCode"]);
+		JsonObject room = (bool?)send["isRandom"] == true
+			? CoopRooms.Select(r => r.Value.AsObject()).FirstOrDefault(r => (int)r["questId"] == ((int?)send["questId"] ?? 0) && IsPublishedTo(r, user))
+			: CoopRooms.Select(r => r.Value.AsObject()).FirstOrDefault(r => (string)r["inviteCode"] == ((string)send["inviteMultiCode"] ?? (string)send["partyNumber"]));
 		if (room == null)
 		{
 			return Fail(CoopErrors.NotFoundLobby);
@@ -154,8 +157,7 @@ partial class GameServer
 		foreach (JsonObject room in CoopRooms.Select(r => r.Value.AsObject()))
 		{
 			JsonObject host = UserById((int)room["hostUserId"]);
-			int publish = (int)room["publish"];
-			if (publish < 0 || publish == 1 && !(IsFollowing(host, UserId(user)) && IsFollowing(user, UserId(host))) || room["slots"].AsArray().Any(s => (int)s == UserId(user)) || !room["slots"].AsArray().Any(s => (int)s == 0))
+			if (!IsPublishedTo(room, user))
 			{
 				continue;
 			}
@@ -172,6 +174,37 @@ partial class GameServer
 			friends.Add(FriendInfo(user, host));
 		}
 		return Ok(new JsonObject { ["lobbies"] = lobbies, ["friends"] = friends, ["refreshTime"] = 1 });
+	}
+
+	// The room's quest, generated once for all its members when the match starts: each member gets the same quest
+	// token, stages and monsters, its own continue token and the continue tokens of them all.
+	Reply CoopGenerate(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject room = CoopRooms[(string)send["id"] ?? string.Empty]?.AsObject();
+		if (room == null || !room["slots"].AsArray().Any(s => (int)s == UserId(user)))
+		{
+			return Fail(CoopErrors.NotFoundLobby);
+		}
+		if (room["generated"] == null)
+		{
+			var tokens = new JsonArray(room["slots"].AsArray().Where(s => (int)s != 0).Select(s => (JsonNode)new JsonObject { ["userId"] = (int)s, ["continueToken"] = Guid.NewGuid().ToString("N") }).ToArray());
+			room["generated"] = Battle(new JsonObject { ["qt"] = Guid.NewGuid().ToString("N"), ["stageDatas"] = Stages(3), ["userContinueTokens"] = tokens });
+		}
+		JsonObject generated = room["generated"].DeepClone().AsObject();
+		generated["ct"] = generated["userContinueTokens"].AsArray().First(t => (int)t["userId"] == UserId(user))["continueToken"].DeepClone();
+		return Ok(generated);
+	}
+
+	// A room with an open slot that its host published to the player, who is not in it.
+	bool IsPublishedTo(JsonObject room, JsonObject user)
+	{
+		JsonObject host = UserById((int)room["hostUserId"]);
+		int publish = (int)room["publish"];
+		return !(publish < 0 || publish == 1 && !(IsFollowing(host, UserId(user)) && IsFollowing(user, UserId(host))) || room["slots"].AsArray().Any(s => (int)s == UserId(user)) || !room["slots"].AsArray().Any(s => (int)s == 0));
 	}
 
 	// The location of the player's quest list that the quest lies in.
@@ -241,6 +274,7 @@ partial class GameServer
 				["status"] = LobbyWaiting,
 				["questId"] = room["questId"].DeepClone(),
 				["hard"] = room["hard"].DeepClone(),
+				["partyNumber"] = room["inviteCode"].DeepClone(),
 			},
 			["questInfo"] = quest,
 			["locationInfo"] = Location(UserById((int)room["hostUserId"]), (int)quest["locationId"]),

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Net.Http;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -93,5 +94,118 @@ public class PortalTests : ScreenTest
 		Assert.Equal(UI_Portal.Place.MutualFollowerRoom, portal.CurrentPlace);
 		Assert.Equal(1, portal.transform.Find("Mutual Follower Room/List/Items").childCount);
 		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// The co-op battle's start between two CoopManagers: this player joins the other's room by taps; the other's
+	// manager, beside the game's, starts the match. This player generates the room's quest, goes in game, sets its
+	// stage up on its own and tells the owner, and the owner's stage-in takes it into the stage.
+	[Fact]
+	public void TheOwnersMatchStartTakesTheGuestIntoTheRoomsBattle()
+	{
+		string id = OpenRoomList(out UI_Portal portal);
+		Assert.True(UICamera.Click(portal.transform.Find("Mutual Follower Room/List/Items/0").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
+		CoopManager guest = Singleton<CoopManager>.I;
+		CoopManager owner = new GameObject("CoopManager owner").AddComponent<CoopManager>();
+		typeof(Singleton<CoopManager>).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, guest);
+		RoomModel.Param room = JSONSerializer.Deserialize<RoomModel.Param>(Post("ajax/coop/server", "{\"id\":\"" + id + "\"}").ToJsonString());
+		owner.SetupRoom(room, room.userLobby.hostUserId);
+		Assert.True(OutGameTests.RunUntil(() => owner.GetComponent<ValnetixWebSocket>().IsConnected() && owner.GetClientInfo(guest.GetLocalAccessId()) != null));
+
+		owner.SendRoomPacketBroadcast(new Coop_Model_MatchStart(), false, false);
+		Assert.True(RunLongUntil(() => owner.GetClientInfo(guest.GetLocalAccessId()).status == CoopManager.ClientStatus.SYNC_COMPLETE));
+		Assert.True(guest.IsInGame());
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/coop/coopgenerate"));
+		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.userContinueTokens.Count);
+		Assert.NotNull(guest.GetMySlot().continueToken);
+		Assert.IsType<StageManagerStateSetting>(Singleton<StageManager>.I.StateContext.CurrentState);
+
+		owner.SetSettingCompleteStatus();
+		var stageIn = new Coop_Model_StageManagerStageIn();
+		stageIn.dest_object_id = (int)Coop_Model_Base.DEST_OBJECT_ID.STAGE_MANAGER_ID;
+		owner.SendInGameStatePacketBroadcast(stageIn);
+		Assert.True(RunLongUntil(() => Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStatePlaying));
+		Assert.Equal(2, Singleton<InGameManager>.I.players.Count(player => player != null));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// From the room list back to the top, then the mission, difficulty and quest rows to the quest's join choices.
+	UI_Portal OpenQuestSelect()
+	{
+		OpenRoomList(out UI_Portal portal);
+		Assert.True(UICamera.Click(portal.transform.Find("Mutual Follower Room/Button Cancel").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.transform.Find("Top").gameObject.activeSelf));
+		Assert.True(UICamera.Click(portal.transform.Find("Top/Mission List New/List/0").gameObject));
+		Transform difficulty = portal.transform.Find("Difficulty/List/Items");
+		Assert.True(OutGameTests.RunUntil(() => difficulty.childCount > 0));
+		Assert.True(UICamera.Click(difficulty.GetChild(0).Find("Button BG").gameObject));
+		Transform quests = portal.transform.Find("Quest/List/Items");
+		Assert.True(OutGameTests.RunUntil(() => quests.Find("UI_QuestListItem(Clone)") != null));
+		Assert.True(UICamera.Click(quests.Find("UI_QuestListItem(Clone)/Button BG").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Select));
+		return portal;
+	}
+
+	// A random join finds no room once the other player closed its own, and tells so; it joins the room that the
+	// other player opens again.
+	[Fact]
+	public void ARandomJoinTellsWhenNoRoomIsOpenAndJoinsAPublishedOne()
+	{
+		UI_Portal portal = OpenQuestSelect();
+		string id = (string)Post("ajax/coop/server", "{\"id\":\"1\"}")["userLobby"]["id"];
+		Post("ajax/coop/cancel", "{\"id\":\"" + id + "\",\"gt\":0}");
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(UICamera.Click(portal.transform.Find("Select/ButtonRandom").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.PORTAL_FAILED_SEARCH), common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => !common.IsOpenDialog()));
+
+		id = (string)Post("ajax/coop/create", "{\"questId\":1,\"gt\":0}")["userLobby"]["id"];
+		Post("ajax/coop/publish", "{\"id\":\"" + id + "\",\"isFollow\":0,\"gt\":0}");
+		Assert.True(UICamera.Click(portal.transform.Find("Select/ButtonRandom").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
+		Assert.Equal(id, Singleton<CoopManager>.I.RoomInfo.userLobby.id);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// A room found by its number: from the mission, difficulty and quest rows to the number pad; a wrong number is
+	// refused once, the room's own number joins it.
+	[Fact]
+	public void TheNumberPadRefusesAWrongRoomNumberAndJoinsByTheRoomsOwn()
+	{
+		UI_Portal portal = OpenQuestSelect();
+		Assert.True(UICamera.Click(portal.transform.Find("Select/ButtonJoin").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Search));
+
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		foreach (string number in new[] { "99999", "00001" })
+		{
+			foreach (char digit in number)
+			{
+				Assert.True(UICamera.Click(portal.transform.Find("Search/Button" + digit).gameObject));
+			}
+			Assert.True(UICamera.Click(portal.transform.Find("Search/ButtonJoin").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog() || portal.CurrentPlace == UI_Portal.Place.Room));
+			if (number == "99999")
+			{
+				Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.PORTAL_FAILED_SEARCH), common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text);
+				Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+				Assert.True(OutGameTests.RunUntil(() => !common.IsOpenDialog()));
+			}
+		}
+		Assert.Equal(UI_Portal.Place.Room, portal.CurrentPlace);
+		Assert.Equal("00001", Singleton<CoopManager>.I.RoomInfo.userLobby.partyNumber);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// The in-game loading and fades run on real time: a few seconds of frames.
+	static bool RunLongUntil(Func<bool> done)
+	{
+		for (int i = 0; i < 4 && !done(); i++)
+		{
+			OutGameTests.RunUntil(done);
+		}
+		return done();
 	}
 }
