@@ -30,7 +30,7 @@ public class UserController : UserControllerBase
 
 	protected override void OnTouch(Vector2 pos)
 	{
-		if (IsInvalidOnTouch() || (CanControll == false && owner.IsActingAction()))
+		if (IsInvalidOnTouch() || CanControll == false)
 		{
 			return;
 		}
@@ -66,7 +66,7 @@ public class UserController : UserControllerBase
 	/// </summary>
 	protected override void OnShortTap(Vector2 pos)
 	{
-		if (IsInvalidOnTouch() || (CanControll == false && owner.IsActingAction()))
+		if (IsInvalidOnTouch() || CanControll == false)
 		{
 			return;
 		}

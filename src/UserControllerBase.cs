@@ -80,6 +80,7 @@ public class UserControllerBase : ControllerBase
 		direction.y = 0f;
 		owner.MoveDirection = direction.normalized;
 		owner.TargetRotate = Util.LookRotation(direction);
+		owner.MoveSpeed = owner.GetRunSpeed();
 		owner.Move();
 	}
 }

@@ -214,8 +214,22 @@ namespace UnityEngine
 		{
 			if (m_Destroyed) return;
 			if (m_InScene && activeInHierarchy) Deactivate();
+			// Every script of the hierarchy hears OnDestroy while the rest of the hierarchy still stands.
+			SendDestroyMessages();
 			DestroyHierarchy();
 			m_Transform.SetParentRaw(null);
+		}
+
+		void SendDestroyMessages()
+		{
+			foreach (Transform child in m_Transform.m_Children.ToArray())
+			{
+				child.m_GameObject.SendDestroyMessages();
+			}
+			foreach (Component component in m_Components.ToArray())
+			{
+				if (component is MonoBehaviour behaviour && !behaviour.m_Destroyed) behaviour.SendDestroyMessages();
+			}
 		}
 
 		void DestroyHierarchy()

@@ -15,6 +15,7 @@ namespace UnityEngine
 		internal bool m_Awoken;
 		internal bool m_Started;
 		bool m_OnEnableSent;
+		bool m_OnDestroySent;
 
 		internal void AwakeAndEnable()
 		{
@@ -55,15 +56,24 @@ namespace UnityEngine
 			}
 		}
 
-		internal void DestroyBehaviour()
+		internal void SendDestroyMessages()
 		{
-			if (m_Destroyed) return;
 			if (m_OnEnableSent)
 			{
 				m_OnEnableSent = false;
 				SendEngineMessage("OnDisable");
 			}
-			if (m_Awoken) SendEngineMessage("OnDestroy");
+			if (m_Awoken && !m_OnDestroySent)
+			{
+				m_OnDestroySent = true;
+				SendEngineMessage("OnDestroy");
+			}
+		}
+
+		internal void DestroyBehaviour()
+		{
+			if (m_Destroyed) return;
+			SendDestroyMessages();
 			m_Destroyed = true;
 			Coroutine.StopWhere(coroutine => coroutine.m_Owner == this);
 			EngineLoop.RemoveBehaviour(this);

@@ -19,7 +19,9 @@ namespace UnityEngine
 			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
 			if (source == null)
 			{
+				// A data asset is copied by value: its serialized fields' lists and objects are its own.
 				Object copy = original.CloneShallow();
+				CopyFields(original, copy, new Dictionary<object, object>(ReferenceEqualityComparer.Instance) { [original] = copy }, 0);
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}

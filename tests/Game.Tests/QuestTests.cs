@@ -99,4 +99,24 @@ public class QuestTests : ScreenTest
 		Assert.True(RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/complete"));
 	}
+
+	// A drag on the field is the virtual stick: the player runs the stick's way while the finger stays down.
+	[Fact]
+	public void ADragOnTheFieldWalksThePlayer()
+	{
+		StartQuest();
+		Player player = Singleton<CharacterManager>.I.myChara as Player;
+		Vector3 start = player.transform.position;
+		InputFeed.PressMouse(new Vector3(400, 300, 0));
+		EngineLoop.RunFrame();
+		InputFeed.MoveMouse(new Vector3(400, 380, 0));
+		EngineLoop.Run(20);
+		Assert.True(player.transform.position.z - start.z > 1f);
+		InputFeed.ReleaseMouse(new Vector3(400, 380, 0));
+		EngineLoop.Run(2);
+		Vector3 stopped = player.transform.position;
+		EngineLoop.Run(10);
+		Assert.Equal(stopped, player.transform.position);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
 }
