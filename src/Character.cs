@@ -1012,13 +1012,6 @@ public class Character : StageObject
 		HasBadStatusKiller = false;
 	}
 
-	public float GetBadStatusKillerRate(int status)
-	{
-		float rate;
-		BadStatusKiller.TryGetValue(status, out rate);
-		return rate;
-	}
-
 	public void ForEachStatus(System.Action<CharacterStatus> action)
 	{
 		foreach (CharacterStatus status in statusList.ToArray())
@@ -1398,11 +1391,6 @@ public class Character : StageObject
 			RemoveStatus(characterStatus);
 			Destroy(characterStatus);
 		}
-	}
-
-	public List<CharacterStatus> GetStatusList()
-	{
-		return statusList;
 	}
 
 	/// <summary>

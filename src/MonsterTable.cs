@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Reflection;
 
 /// <summary>
 /// モンスターテーブル. Built from the monsters of the generated quest; skills holds the nonzero
@@ -52,38 +53,24 @@ public class MonsterTable
 		foreach (QuestGenerateModel.Monster monster in quest.monsters)
 		{
 			Data data = new Data();
+			// Each field takes the monster's field or property of its name; the four below are named otherwise.
+			foreach (FieldInfo field in typeof(Data).GetFields())
+			{
+				FieldInfo sourceField = typeof(QuestGenerateModel.Monster).GetField(field.Name);
+				PropertyInfo sourceProperty = typeof(QuestGenerateModel.Monster).GetProperty(field.Name);
+				if (sourceField != null)
+				{
+					field.SetValue(data, sourceField.GetValue(monster));
+				}
+				else if (sourceProperty != null)
+				{
+					field.SetValue(data, sourceProperty.GetValue(monster, null));
+				}
+			}
 			data.monsterId = monster.id;
 			data.monsterName = monster.name;
-			data.fireBlock = monster.fireBlock;
-			data.waterBlock = monster.waterBlock;
-			data.thunderBlock = monster.thunderBlock;
-			data.darkBlock = monster.darkBlock;
-			data.lightBlock = monster.lightBlock;
-			data.slashBlock = monster.slashBlock;
-			data.beatBlock = monster.beatBlock;
-			data.stabBlock = monster.stabBlock;
-			data.magicBlock = monster.magicBlock;
 			data.sensorRadius = monster.range;
 			data.sensorAngle = monster.angle;
-			data.speed = monster.speed;
-			data.knockBack1 = monster.knockBack1;
-			data.knockBack2 = monster.knockBack2;
-			data.knockBack3 = monster.knockBack3;
-			data.faint = monster.faint;
-			data.flame = monster.flame;
-			data.slow = monster.slow;
-			data.shock = monster.shock;
-			data.poison = monster.poison;
-			data.dark = monster.dark;
-			data.freeze = monster.freeze;
-			data.sleep = monster.sleep;
-			data.modelId = monster.modelId;
-			data.height = monster.height;
-			data.shaderType = monster.shaderType;
-			data.skillBlock = monster.skillBlock;
-			data.race = monster.race;
-			data.race2 = monster.race2;
-			data.race3 = monster.race3;
 			int[] skillIds = { monster.skillId1, monster.skillId2, monster.skillId3, monster.skillId4, monster.skillId5, monster.skillId6,
 				monster.skillId7, monster.skillId8, monster.skillId9, monster.skillId10, monster.skillId11, monster.skillId12 };
 			foreach (int skillId in skillIds)

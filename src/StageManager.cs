@@ -74,7 +74,6 @@ public class StageManager : Singleton<StageManager>
 	private Dictionary<int, StageObject> objectsById = new Dictionary<int, StageObject>();
 	private Dictionary<StageObject, int> idsByObject = new Dictionary<StageObject, int>();
 	private int nextObjectId = 1;
-	private float keptTime = 0f;
 	private float stageStartTime = 0f;
 	private Dictionary<int, StageEvent> eventsById = new Dictionary<int, StageEvent>();
 	private HashSet<int> triggeredEventIds = new HashSet<int>();
@@ -777,13 +776,7 @@ public class StageManager : Singleton<StageManager>
 
 	public void ClearKeepTime()
 	{
-		keptTime = 0f;
 		stageStartTime = Time.time;
-	}
-
-	public float GetStageTime()
-	{
-		return keptTime + (Time.time - stageStartTime);
 	}
 
 	public void StopWarp()

@@ -147,6 +147,17 @@ public class UserController : UserControllerBase
 		}
 	}
 
+	/// <summary>
+	/// 死亡: in single play the stage asks whether to continue.
+	/// </summary>
+	public override void Dead()
+	{
+		if (Singleton<StageManager>.IsValid() && !Singleton<CoopManager>.I.IsCoop)
+		{
+			Singleton<StageManager>.I.StateContext.SetState(new StageManagerStateContinue(Singleton<StageManager>.I));
+		}
+	}
+
 	void Update()
 	{
 		if (isTouchUpRequested)

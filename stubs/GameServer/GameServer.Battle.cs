@@ -20,10 +20,12 @@ partial class GameServer
 	// A quest's fight, on its first stage: one small monster (id 1000) of the shipped monster AI (ai 100, AI_Common00),
 	// whose normal attack (skill 100) is one hit in front (attack 1, the action act_00010100); each weapon type's first
 	// normal attack (type * 10000 + 100) is that same hit.
-	static JsonObject Battle(JsonObject generated)
+	// Each quest's monster is as strong as its quest id times the first's.
+	static JsonObject Battle(JsonObject generated, int questId = 1)
 	{
 		JsonObject stage = generated["stageDatas"].AsArray()[0].AsObject();
-		stage["stageEnemyParams"] = new JsonArray(new JsonObject { ["smonId"] = 1, ["monsterId"] = 1000, ["hp"] = 100, ["maxHp"] = 100, ["atk"] = 10, ["def"] = 5, ["hit"] = 10, ["agi"] = 10, ["ai"] = 100, ["level"] = 1, ["scale"] = 1, ["motionSpeed"] = 1, ["exp"] = 10, ["gold"] = 10 });
+		int hp = 100 * (questId == DreamQuestId ? 1 : questId);
+		stage["stageEnemyParams"] = new JsonArray(new JsonObject { ["smonId"] = 1, ["monsterId"] = 1000, ["hp"] = hp, ["maxHp"] = hp, ["atk"] = 10, ["def"] = 5, ["hit"] = 10, ["agi"] = 10, ["ai"] = 100, ["level"] = 1, ["scale"] = 1, ["motionSpeed"] = 1, ["exp"] = 10, ["gold"] = 10 });
 		stage["stageEnemies"] = new JsonArray(new JsonObject { ["id"] = 1, ["spawnId"] = 1, ["smonId"] = 1, ["group"] = 1 });
 		generated["monsters"] = new JsonArray(new JsonObject { ["id"] = 1000, ["modelId"] = 1000, ["name"] = "Monster" });
 		generated["actionSkills"] = new JsonArray(Enumerable.Range(0, WeaponTypeNames.Length + 1).Select(type => (JsonNode)new JsonObject { ["skillId"] = type * 10000 + 100, ["atkId1"] = 1 }).ToArray());
@@ -32,4 +34,74 @@ partial class GameServer
 	}
 
 	Reply QuestDropItemList(JsonObject user, JsonObject send) => Ok(new JsonObject { ["drops"] = Drops() });
+
+	// A continue costs crystals; a player without them is refused.
+	const int ContinueCost = 5;
+
+	Reply QuestContinue(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject status = user["userStatus"].AsObject();
+		if ((int)status["crystal"] < ContinueCost)
+		{
+			return Fail(CrystalNotEnough);
+		}
+		status["crystal"] = (int)status["crystal"] - ContinueCost;
+		return Ok(new JsonObject { ["crystal"] = (int)status["crystal"], ["ct"] = NewToken(), ["userContinueTokens"] = new JsonArray() });
+	}
+
+	// Level n ends at 100 × n experience.
+	static int ExpNext(int level) => 100 * level;
+
+	static JsonArray ExpInfos(int level) => new(Enumerable.Range(1, level + 1).Select(l => (JsonNode)new JsonObject { ["level"] = l, ["expPrev"] = ExpNext(l - 1), ["expNext"] = ExpNext(l) }).ToArray());
+
+	// Each enemy defeated gives 10 experience; the level goes up as each level's end is passed.
+	static void PayExp(JsonObject user, int defeated)
+	{
+		JsonObject status = user["userStatus"].AsObject();
+		int exp = ((int?)status["exp"] ?? 0) + 10 * defeated;
+		int level = (int)status["level"];
+		while (exp >= ExpNext(level))
+		{
+			level++;
+		}
+		status["exp"] = exp;
+		status["level"] = level;
+		status["expPrev"] = ExpNext(level - 1);
+		status["expNext"] = ExpNext(level);
+	}
+
+	// The quest that the player's last generate started, if this token is its own, is cleared.
+	static void ClearQuest(JsonObject user, string token)
+	{
+		if (user["playing"] is JsonObject playing && (string)playing["qt"] == token)
+		{
+			JsonArray cleared = user["clearedQuests"] as JsonArray ?? new JsonArray();
+			if (!cleared.Any(id => (int)id == (int)playing["questId"]))
+			{
+				cleared.Add((int)playing["questId"]);
+			}
+			user["clearedQuests"] = cleared.DeepClone();
+			user.Remove("playing");
+		}
+	}
+
+	static bool IsCleared(JsonObject user, int questId) => user?["clearedQuests"] is JsonArray cleared && cleared.Any(id => (int)id == questId);
+
+	// A cleared quest can be skipped; an area whose quests are all cleared is Cleared (3) and offers its hard quests.
+	static JsonObject QuestOf(JsonObject user, int questId, int areaId)
+	{
+		JsonObject quest = Quest(questId, areaId);
+		if (IsCleared(user, questId))
+		{
+			quest["questStatus"] = 4;
+			quest["canQuestSkip"] = 1;
+		}
+		return quest;
+	}
+
+	static int AreaStatus(JsonObject user, int areaId) => AreaQuests[areaId].All(questId => IsCleared(user, questId)) ? 3 : 1;
 }

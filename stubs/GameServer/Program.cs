@@ -139,6 +139,8 @@ partial class GameServer
 			["ajax/explore/list"] = ExploreList,
 			["ajax/quest/complete"] = QuestComplete,
 			["ajax/quest/dropitemlist"] = QuestDropItemList,
+			["ajax/quest/continueone"] = QuestContinue,
+			["ajax/quest/continueall"] = QuestContinue,
 			["ajax/quest/retire"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone() }),
 			["ajax/area/list"] = AreaList,
 			["ajax/world/list"] = (user, send) => Ok(new JsonObject { ["worlds"] = new JsonArray(World(1, user)) }),
@@ -323,7 +325,7 @@ partial class GameServer
 			["region"] = (int?)send["region"] ?? 0,
 			["tutorialStep"] = (int?)send["step"] ?? 0,
 			["userInfo"] = new JsonObject { ["id"] = id, ["name"] = string.Empty, ["languageFlag"] = (int?)send["languageId"] ?? 0, ["justTouchLimit"] = WeaponTypeValues(0) },
-			["userStatus"] = new JsonObject { ["level"] = 1, ["gold"] = 0, ["crystal"] = 0, ["soul"] = 0, ["deckNo"] = 0, ["maxCost"] = 20, ["maxWeapon"] = 100, ["maxFollow"] = 20 },
+			["userStatus"] = new JsonObject { ["level"] = 1, ["exp"] = 0, ["expPrev"] = 0, ["expNext"] = ExpNext(1), ["gold"] = 0, ["crystal"] = 0, ["soul"] = 0, ["deckNo"] = 0, ["maxCost"] = 20, ["maxWeapon"] = 100, ["maxFollow"] = 20 },
 			["cards"] = new JsonArray(StarterCard("1")),
 			["weapons"] = new JsonArray(Weapon(1, uwId)),
 			["accessories"] = new JsonArray(),
@@ -432,12 +434,14 @@ partial class GameServer
 		return Ok(new JsonObject { ["success"] = 1 });
 	}
 
-	// The world of this stand-in: one area with one location and one quest.
-	static JsonObject Quest(int questId) => new()
+	// The world of this stand-in: areas 1 and 2, each with one location and its quests.
+	static readonly Dictionary<int, int[]> AreaQuests = new() { [1] = new[] { 1, 2 }, [2] = new[] { 7 } };
+
+	static JsonObject Quest(int questId, int locationId = 1) => new()
 	{
 		["questId"] = questId,
 		["name"] = "Quest " + questId,
-		["locationId"] = 1,
+		["locationId"] = locationId,
 		["appear"] = 1,
 		["questStatus"] = 1,
 		["teamBp"] = 100,
@@ -482,11 +486,17 @@ partial class GameServer
 
 	Reply QuestGenerate(JsonObject user, JsonObject send)
 	{
-		if ((int?)send["qid"] is int questId && questId != 1 && questId != DreamQuestId)
+		int questId = (int?)send["qid"] ?? 1;
+		if (questId != DreamQuestId && !AreaQuests.Values.Any(quests => quests.Contains(questId)))
 		{
 			return Fail(Errors.QuestNotOpen);
 		}
-		return Ok(Battle(new JsonObject { ["qt"] = (string)send["qt"] ?? string.Empty, ["ct"] = string.Empty, ["stageDatas"] = Stages(3) }));
+		string token = string.IsNullOrEmpty((string)send["qt"]) ? NewToken() : (string)send["qt"];
+		if (user != null)
+		{
+			user["playing"] = new JsonObject { ["qt"] = token, ["questId"] = questId };
+		}
+		return Ok(Battle(new JsonObject { ["qt"] = token, ["ct"] = NewToken(), ["stageDatas"] = Stages(3), ["continueCostList"] = new JsonObject { ["one"] = ContinueCost, ["all"] = ContinueCost } }, questId));
 	}
 
 	// A cleared quest pays the gold and souls the game reports picking up; the stock comes back as
@@ -501,8 +511,10 @@ partial class GameServer
 		JsonObject status = user["userStatus"].AsObject();
 		status["gold"] = (int)status["gold"] + ((int?)send["gold"] ?? 0);
 		status["soul"] = (int)status["soul"] + ((int?)send["soul"] ?? 0);
+		PayExp(user, ((JsonArray)send["destroyEnemyIds"])?.Count ?? 0);
+		ClearQuest(user, (string)send["qt"]);
 		JsonObject result = Stock(user);
-		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone() };
+		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone(), ["expInfos"] = ExpInfos((int)status["level"]) };
 		return Ok(result);
 	}
 
@@ -512,16 +524,16 @@ partial class GameServer
 	{
 		["id"] = worldId,
 		["name"] = "World",
-		["areas"] = new JsonArray(new JsonObject { ["areaId"] = 1, ["name"] = "Area 1", ["questList"] = QuestListOf(user) }),
+		["areas"] = new JsonArray(AreaQuests.Keys.Select(areaId => (JsonNode)new JsonObject { ["areaId"] = areaId, ["name"] = "Area " + areaId, ["questList"] = QuestListOf(user, areaId) }).ToArray()),
 	};
 
-	Reply QuestList(JsonObject user, JsonObject send) => (int?)send["aid"] is int areaId && areaId != 1 ? Fail(Errors.QuestNotOpen) : Ok(QuestListOf(user));
+	Reply QuestList(JsonObject user, JsonObject send) => AreaQuests.ContainsKey((int?)send["aid"] ?? 1) ? Ok(QuestListOf(user, (int?)send["aid"] ?? 1)) : Fail(Errors.QuestNotOpen);
 
-	static JsonObject QuestListOf(JsonObject user) => new()
+	static JsonObject QuestListOf(JsonObject user, int areaId = 1) => new()
 	{
-		["areaStatus"] = 1,
-		["locations"] = new JsonArray(new JsonObject { ["locationId"] = 1, ["name"] = "Location 1", ["bgImg"] = "loc_001" }),
-		["quests"] = new JsonArray(Quest(1)),
+		["areaStatus"] = AreaStatus(user, areaId),
+		["locations"] = new JsonArray(new JsonObject { ["locationId"] = areaId, ["name"] = "Location " + areaId, ["bgImg"] = "loc_00" + areaId }),
+		["quests"] = new JsonArray(AreaQuests[areaId].Select(questId => (JsonNode)QuestOf(user, questId, areaId)).ToArray()),
 		["friends"] = new JsonArray(),
 	};
 

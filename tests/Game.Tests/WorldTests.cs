@@ -16,18 +16,18 @@ public class WorldTests : ScreenTest
 			&& UnityEngine.Object.FindObjectOfType<UI_World>() != null && UnityEngine.Object.FindObjectOfType<UI_World>().transform.Find("Area List").childCount > 0));
 		Assert.True(area == null);
 
-		// The server's one world holds area 1, the only area of the first page.
+		// The server's one world holds areas 1 and 2, the first page.
 		Transform list = UnityEngine.Object.FindObjectOfType<UI_World>().transform.Find("Area List");
-		Assert.Equal(1, list.childCount);
-		Assert.Equal("Area 1", list.GetChild(0).GetComponentInChildren<UILabel>().text);
+		Assert.Equal(2, list.childCount);
+		Assert.Equal("Area 2", list.GetChild(1).GetComponentInChildren<UILabel>().text);
 
 		Singleton<GlobalDataManager>.I.m_CurrentArea = null;
-		Assert.True(UICamera.Click(list.GetChild(0).gameObject));
+		Assert.True(UICamera.Click(list.GetChild(1).gameObject));
 		Assert.True(OutGameTests.RunUntil(() => manager.GetCurrentScene() == OutGameManager.Scene.Area && !manager.IsChangingScene()
 			&& UnityEngine.Object.FindObjectOfType<UI_Area>() != null));
 		Assert.Null(UnityEngine.Object.FindObjectOfType<UI_World>());
-		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_CurrentArea.areaId);
-		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_CommonSaveData.lastAreaId);
+		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_CurrentArea.areaId);
+		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_CommonSaveData.lastAreaId);
 		Assert.Equal("", errors.ToString());
 	}
 }
