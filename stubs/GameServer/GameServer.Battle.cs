@@ -20,11 +20,11 @@ partial class GameServer
 	// A quest's fight, on its first stage: one small monster (id 1000) of the shipped monster AI (ai 100, AI_Common00),
 	// whose normal attack (skill 100) is one hit in front (attack 1, the action act_00010100); each weapon type's first
 	// normal attack (type * 10000 + 100) is that same hit.
-	// Each quest's monster is as strong as its quest id times the first's.
+	// Every other quest's monster has twice the first's hp.
 	static JsonObject Battle(JsonObject generated, int questId = 1)
 	{
 		JsonObject stage = generated["stageDatas"].AsArray()[0].AsObject();
-		int hp = 100 * (questId == DreamQuestId ? 1 : questId);
+		int hp = 100 + 100 * ((questId - 1) % 2);
 		stage["stageEnemyParams"] = new JsonArray(new JsonObject { ["smonId"] = 1, ["monsterId"] = 1000, ["hp"] = hp, ["maxHp"] = hp, ["atk"] = 10, ["def"] = 5, ["hit"] = 10, ["agi"] = 10, ["ai"] = 100, ["level"] = 1, ["scale"] = 1, ["motionSpeed"] = 1, ["exp"] = 10, ["gold"] = 10 });
 		stage["stageEnemies"] = new JsonArray(new JsonObject { ["id"] = 1, ["spawnId"] = 1, ["smonId"] = 1, ["group"] = 1 });
 		generated["monsters"] = new JsonArray(new JsonObject { ["id"] = 1000, ["modelId"] = 1000, ["name"] = "Monster" });
@@ -58,11 +58,11 @@ partial class GameServer
 
 	static JsonArray ExpInfos(int level) => new(Enumerable.Range(1, level + 1).Select(l => (JsonNode)new JsonObject { ["level"] = l, ["expPrev"] = ExpNext(l - 1), ["expNext"] = ExpNext(l) }).ToArray());
 
-	// Each enemy defeated gives 10 experience; the level goes up as each level's end is passed.
-	static void PayExp(JsonObject user, int defeated)
+	// The level goes up as each level's end is passed.
+	static void PayExp(JsonObject user, int gained)
 	{
 		JsonObject status = user["userStatus"].AsObject();
-		int exp = ((int?)status["exp"] ?? 0) + 10 * defeated;
+		int exp = ((int?)status["exp"] ?? 0) + gained;
 		int level = (int)status["level"];
 		while (exp >= ExpNext(level))
 		{
@@ -74,11 +74,12 @@ partial class GameServer
 		status["expNext"] = ExpNext(level);
 	}
 
-	// The quest that the player's last generate started, if this token is its own, is cleared.
+	// The quest that the player's last generate started, if this token is its own, is cleared and pays its experience.
 	static void ClearQuest(JsonObject user, string token)
 	{
 		if (user["playing"] is JsonObject playing && (string)playing["qt"] == token)
 		{
+			PayExp(user, (int)playing["exp"]);
 			JsonArray cleared = user["clearedQuests"] as JsonArray ?? new JsonArray();
 			if (!cleared.Any(id => (int)id == (int)playing["questId"]))
 			{

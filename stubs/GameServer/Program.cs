@@ -492,11 +492,14 @@ partial class GameServer
 			return Fail(Errors.QuestNotOpen);
 		}
 		string token = string.IsNullOrEmpty((string)send["qt"]) ? NewToken() : (string)send["qt"];
+		JsonObject generated = Battle(new JsonObject { ["qt"] = token, ["ct"] = NewToken(), ["stageDatas"] = Stages(3), ["continueCostList"] = new JsonObject { ["one"] = ContinueCost, ["all"] = ContinueCost } }, questId);
 		if (user != null)
 		{
-			user["playing"] = new JsonObject { ["qt"] = token, ["questId"] = questId };
+			// The quest pays the experience of its stages' enemies when it is cleared.
+			int exp = generated["stageDatas"].AsArray().Sum(stage => stage["stageEnemyParams"]?.AsArray().Sum(enemy => (int)enemy["exp"]) ?? 0);
+			user["playing"] = new JsonObject { ["qt"] = token, ["questId"] = questId, ["exp"] = exp };
 		}
-		return Ok(Battle(new JsonObject { ["qt"] = token, ["ct"] = NewToken(), ["stageDatas"] = Stages(3), ["continueCostList"] = new JsonObject { ["one"] = ContinueCost, ["all"] = ContinueCost } }, questId));
+		return Ok(generated);
 	}
 
 	// A cleared quest pays the gold and souls the game reports picking up; the stock comes back as
@@ -511,7 +514,6 @@ partial class GameServer
 		JsonObject status = user["userStatus"].AsObject();
 		status["gold"] = (int)status["gold"] + ((int?)send["gold"] ?? 0);
 		status["soul"] = (int)status["soul"] + ((int?)send["soul"] ?? 0);
-		PayExp(user, ((JsonArray)send["destroyEnemyIds"])?.Count ?? 0);
 		ClearQuest(user, (string)send["qt"]);
 		JsonObject result = Stock(user);
 		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone(), ["expInfos"] = ExpInfos((int)status["level"]) };

@@ -75,10 +75,10 @@ public class QuestTests : ScreenTest
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/retire"));
 	}
 
-	[Fact]
-	public void ThePlayersTapsKillTheMonsterAndTheQuestClearsToTheResult()
+	// Taps on the field kill the stage's monster; the quest clears through its stages into the result, whose
+	// next and OK buttons go back to the area screen.
+	static UI_Result KillTheMonsterToTheResult()
 	{
-		StartQuest();
 		Monster monster = Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>());
 		Player player = Singleton<CharacterManager>.I.myChara as Player;
 		player.transform.position = monster.transform.position - monster.transform.forward;
@@ -98,7 +98,32 @@ public class QuestTests : ScreenTest
 		Assert.True(RunLongUntil(() => Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateStageClear));
 		Assert.Equal(Singleton<InGameManager>.I.generate.stageDatas[2].stageId, Singleton<InGameManager>.I.currentStageId);
 		Assert.True(RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));
+		UI_Result result = UnityEngine.Object.FindObjectOfType<UI_Result>();
+		EngineLoop.Run(60);
+		return result;
+	}
+
+	static void LeaveTheResult(UI_Result result)
+	{
+		Assert.True(UICamera.Click(result.transform.Find("Button Player Next").gameObject));
+		EngineLoop.Run(30);
+		Assert.True(UICamera.Click(result.transform.Find("Reward Dialog/Content/Button OK").gameObject));
+		Assert.True(RunLongUntil(() => Singleton<OutGameManager>.IsValid() && UnityEngine.Object.FindObjectOfType<UI_Area>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+	}
+
+	[Fact]
+	public void ThePlayersTapsKillTheMonsterAndTheQuestClearsToTheResult()
+	{
+		StartQuest();
+		UI_Result result = KillTheMonsterToTheResult();
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/complete"));
+		// The monster's 10 experience of the first level's 100.
+		Assert.Equal("10", result.transform.Find("Label Exp").GetComponent<UILabel>().text);
+		Assert.Equal("90", result.transform.Find("Label Exp At").GetComponent<UILabel>().text);
+		LeaveTheResult(result);
+		// Back on the area screen the cleared quest can be skipped.
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests.Any(quest => quest.questId == 1 && quest.canQuestSkip == 1)));
+		Assert.Equal(string.Empty, errors.ToString());
 	}
 
 	// A drag on the field is the virtual stick: the player runs the stick's way while the finger stays down.
