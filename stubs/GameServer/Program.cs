@@ -534,7 +534,7 @@ partial class GameServer
 	static JsonObject QuestListOf(JsonObject user, int areaId = 1) => new()
 	{
 		["areaStatus"] = AreaStatus(user, areaId),
-		["locations"] = new JsonArray(new JsonObject { ["locationId"] = areaId, ["name"] = "Location " + areaId, ["bgImg"] = "loc_00" + areaId }),
+		["locations"] = new JsonArray(new JsonObject { ["locationId"] = areaId, ["name"] = "Location " + areaId, ["bgImg"] = "loc_001" }),
 		["quests"] = new JsonArray(AreaQuests[areaId].Select(questId => (JsonNode)QuestOf(user, questId, areaId)).ToArray()),
 		["friends"] = new JsonArray(),
 	};

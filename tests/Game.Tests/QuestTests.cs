@@ -10,7 +10,7 @@ using Xunit;
 public class QuestTests : ScreenTest
 {
 	// The in-game fades run on real time: a few seconds of frames.
-	static bool RunLongUntil(Func<bool> done)
+	internal static bool RunLongUntil(Func<bool> done)
 	{
 		for (int i = 0; i < 4 && !done(); i++)
 		{
@@ -34,12 +34,15 @@ public class QuestTests : ScreenTest
 	// From the area screen into the first quest's battle with the first helper and the deck.
 	static void StartQuest()
 	{
-		UI_Area area = OutGameTests.OpenArea();
+		StartQuest(OutGameTests.OpenArea());
+	}
+
+	internal static void StartQuest(UI_Area area)
+	{
 		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
 		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_AreaLocation>().transform.Find("Sprite").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > 0 && !overAll.activeSelf));
 		UI_QuestListItem quest = area.m_LocationInfo.m_QuestListItems[0];
-		Assert.Equal("Quest 1", quest.m_Quest.name);
 
 		Assert.True(UICamera.Click(quest.transform.Find("Button BG").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count > 0 && !overAll.activeSelf));
@@ -77,7 +80,7 @@ public class QuestTests : ScreenTest
 
 	// Taps on the field kill the stage's monster; the quest clears through its stages into the result, whose
 	// next and OK buttons go back to the area screen.
-	static UI_Result KillTheMonsterToTheResult()
+	internal static UI_Result KillTheMonsterToTheResult()
 	{
 		Monster monster = Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>());
 		Player player = Singleton<CharacterManager>.I.myChara as Player;
@@ -103,7 +106,7 @@ public class QuestTests : ScreenTest
 		return result;
 	}
 
-	static void LeaveTheResult(UI_Result result)
+	internal static void LeaveTheResult(UI_Result result)
 	{
 		Assert.True(UICamera.Click(result.transform.Find("Button Player Next").gameObject));
 		EngineLoop.Run(30);

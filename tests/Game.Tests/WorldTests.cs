@@ -30,4 +30,26 @@ public class WorldTests : ScreenTest
 		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_CommonSaveData.lastAreaId);
 		Assert.Equal("", errors.ToString());
 	}
+
+	// Quest 7 of area 2, reached through the world map and cleared, brings the review dialog on the way back to the
+	// area; its back button closes it.
+	[Fact]
+	public void ClearingQuestSevenOfAreaTwoOpensTheReviewDialog()
+	{
+		UI_Area area = OutGameTests.OpenArea();
+		OutGameManager manager = Singleton<OutGameManager>.I;
+		Assert.True(UICamera.Click(area.transform.Find("Map/Buttons/Button (btn_back) Map").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_World>() != null && UnityEngine.Object.FindObjectOfType<UI_World>().transform.Find("Area List").childCount > 1));
+		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_World>().transform.Find("Area List").GetChild(1).gameObject));
+		Assert.True(OutGameTests.RunUntil(() => manager.GetCurrentScene() == OutGameManager.Scene.Area && !manager.IsChangingScene() && UnityEngine.Object.FindObjectOfType<UI_AreaLocation>() != null));
+		QuestTests.StartQuest(UnityEngine.Object.FindObjectOfType<UI_Area>());
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"qid\":7,"));
+		Assert.Null(UnityEngine.Object.FindObjectOfType<UI_ReviewDialog>());
+		QuestTests.LeaveTheResult(QuestTests.KillTheMonsterToTheResult());
+		Assert.True(QuestTests.RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_ReviewDialog>() != null));
+		UI_ReviewDialog review = UnityEngine.Object.FindObjectOfType<UI_ReviewDialog>();
+		Assert.True(UICamera.Click(review.transform.Find("Anchor/Button Back").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => review == null));
+		Assert.Equal("", errors.ToString());
+	}
 }
