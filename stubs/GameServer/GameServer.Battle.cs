@@ -105,4 +105,53 @@ partial class GameServer
 	}
 
 	static int AreaStatus(JsonObject user, int areaId) => AreaQuests[areaId].All(questId => IsCleared(user, questId)) ? 3 : 1;
+
+	// A retired quest ends unpaid: its token is spent.
+	Reply QuestRetire(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		if (user["playing"] is JsonObject playing && (string)playing["qt"] == (string)send["qt"])
+		{
+			user.Remove("playing");
+		}
+		return Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone() });
+	}
+
+	// The talk before (baType 0) or after (1) a quest's battle is marked read.
+	Reply QuestTalkRead(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonArray read = user["talksRead"] as JsonArray ?? new JsonArray();
+		read.Add(((int?)send["qid"] ?? 0) + "_" + ((int?)send["baType"] ?? 0));
+		user["talksRead"] = read.DeepClone();
+		return Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone(), ["presentNum"] = 0 });
+	}
+
+	// A cleared quest is swept with skip tickets (item 9900110): it pays as if it were played.
+	const int SkipTicketItemId = 9900110;
+
+	Reply QuestSkipComplete(JsonObject user, JsonObject send)
+	{
+		int questId = (int?)send["qid"] ?? 0;
+		int tickets = (int?)send["ticketNum"] ?? 0;
+		JsonNode stock = user?["items"].AsArray().FirstOrDefault(item => (int)item["iId"] == SkipTicketItemId);
+		if (user == null || !IsCleared(user, questId) || tickets <= 0 || stock == null || (int)stock["num"] < tickets)
+		{
+			return Fail(Errors.ItemNotUse);
+		}
+		stock["num"] = (int)stock["num"] - tickets;
+		JsonNode before = user["userStatus"].DeepClone();
+		user["playing"] = new JsonObject { ["qt"] = (string)send["qt"], ["questId"] = questId, ["exp"] = 10 * tickets };
+		ClearQuest(user, (string)send["qt"]);
+		JsonObject result = Stock(user);
+		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = user["userStatus"].DeepClone(), ["expInfos"] = ExpInfos((int)user["userStatus"]["level"]) };
+		result["achievements"] = new JsonArray();
+		return Ok(result);
+	}
 }

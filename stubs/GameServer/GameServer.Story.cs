@@ -75,4 +75,115 @@ partial class GameServer
 			["isWeaponEditOpen"] = true,
 		});
 	}
+
+	// The explore deck dn (1..3) of the player's state.
+	static JsonObject ExploreDeck(JsonObject user, JsonObject send) => Explore(user)["userExplores"].AsArray().Select(deck => deck.AsObject()).FirstOrDefault(deck => (int)deck["deckNo"] == ((int?)send["dn"] ?? 0));
+
+	// ueid0..ueid3: the deck's units by place, taken from the player's decks; "-1" for an empty place.
+	static void SetExploreUnits(JsonObject user, JsonObject deck, JsonObject send)
+	{
+		var units = new JsonArray();
+		for (int order = 0; order < 4; order++)
+		{
+			string ueId = (string)send["ueid" + order] ?? "-1";
+			JsonNode unit = user["decks"].AsArray().SelectMany(d => d["units"].AsArray()).FirstOrDefault(u => (string)u["ueId"] == ueId);
+			if (unit != null)
+			{
+				JsonNode placed = unit.DeepClone();
+				placed["order"] = order;
+				units.Add(placed);
+			}
+		}
+		deck["deck"] = new JsonObject { ["units"] = units };
+	}
+
+	static JsonObject ExploreReply(JsonObject user) => new()
+	{
+		["cards"] = user["cards"].DeepClone(),
+		["userExplores"] = Explore(user)["userExplores"].DeepClone(),
+		["userStatus"] = user["userStatus"].DeepClone(),
+	};
+
+	Reply ExploreUpdateDeck(JsonObject user, JsonObject send)
+	{
+		JsonObject deck = user == null ? null : ExploreDeck(user, send);
+		if (deck == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		SetExploreUnits(user, deck, send);
+		return Ok(ExploreReply(user));
+	}
+
+	// A deck sets out on an explore for the explore's duration.
+	Reply ExploreStart(JsonObject user, JsonObject send)
+	{
+		JsonObject deck = user == null ? null : ExploreDeck(user, send);
+		JsonNode explore = Explores().FirstOrDefault(e => (int)e["id"] == ((int?)send["exId"] ?? 0));
+		if (deck == null || explore == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		SetExploreUnits(user, deck, send);
+		DateTime now = DateTime.UtcNow;
+		deck["exploreId"] = (int)explore["id"];
+		deck["status"] = 1;
+		deck["startDate"] = now.ToString("s");
+		deck["endDate"] = (now + TimeSpan.Parse((string)explore["duration"])).ToString("s");
+		return Ok(ExploreReply(user));
+	}
+
+	// Shortening ends the explore now for a crystal each 600 seconds left (crystalPerSeconds), refused without them.
+	Reply ExploreShorten(JsonObject user, JsonObject send)
+	{
+		JsonObject deck = user == null ? null : ExploreDeck(user, send);
+		if (deck == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		double rest = (DateTime.Parse((string)deck["endDate"]) - DateTime.UtcNow).TotalSeconds;
+		int cost = Math.Max(0, (int)Math.Ceiling(rest / 600));
+		JsonObject status = user["userStatus"].AsObject();
+		if ((int)status["crystal"] < cost)
+		{
+			return Fail(CrystalNotEnough);
+		}
+		status["crystal"] = (int)status["crystal"] - cost;
+		deck["endDate"] = DateTime.UtcNow.ToString("s");
+		return Ok(ExploreReply(user));
+	}
+
+	// An explore whose time is over pays its gold and the deck stands by again; cancel: 1 or a retire ends it unpaid.
+	Reply ExploreComplete(JsonObject user, JsonObject send)
+	{
+		JsonObject deck = user == null ? null : ExploreDeck(user, send);
+		if (deck == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		bool paid = (int?)send["cancel"] != 1 && (int)deck["status"] == 1 && DateTime.Parse((string)deck["endDate"]) <= DateTime.UtcNow;
+		int money = paid ? 100 : 0;
+		JsonObject status = user["userStatus"].AsObject();
+		status["gold"] = (int)status["gold"] + money;
+		deck["status"] = 0;
+		deck["exploreId"] = 0;
+		JsonObject result = ExploreReply(user);
+		result["retReward"] = new JsonObject { ["getMoney"] = money, ["rank"] = paid ? 1 : 0 };
+		result["weapons"] = user["weapons"].DeepClone();
+		result["items"] = user["items"].DeepClone();
+		result["userCards"] = new JsonArray();
+		return Ok(result);
+	}
+
+	Reply ExploreCancel(JsonObject user, JsonObject send)
+	{
+		JsonObject deck = user == null ? null : ExploreDeck(user, send);
+		if (deck == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		deck["status"] = 0;
+		deck["exploreId"] = 0;
+		return Ok(ExploreReply(user));
+	}
 }

@@ -137,11 +137,18 @@ partial class GameServer
 			["ajax/quest/getdream"] = QuestGetDream,
 			["ajax/quest/generate"] = QuestGenerate,
 			["ajax/explore/list"] = ExploreList,
+			["ajax/explore/updatedeck"] = ExploreUpdateDeck,
+			["ajax/explore/start"] = ExploreStart,
+			["ajax/explore/shorten"] = ExploreShorten,
+			["ajax/explore/complete"] = ExploreComplete,
+			["ajax/explore/cancel"] = ExploreCancel,
 			["ajax/quest/complete"] = QuestComplete,
 			["ajax/quest/dropitemlist"] = QuestDropItemList,
 			["ajax/quest/continueone"] = QuestContinue,
 			["ajax/quest/continueall"] = QuestContinue,
-			["ajax/quest/retire"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone() }),
+			["ajax/quest/retire"] = QuestRetire,
+			["ajax/quest/talkread"] = QuestTalkRead,
+			["ajax/quest/skipcomplete"] = QuestSkipComplete,
 			["ajax/area/list"] = AreaList,
 			["ajax/world/list"] = (user, send) => Ok(new JsonObject { ["worlds"] = new JsonArray(World(1, user)) }),
 			["ajax/quest/eventlist"] = (user, send) => Ok(new JsonObject { ["events"] = new JsonArray(), ["quests"] = new JsonArray() }),
@@ -270,7 +277,7 @@ partial class GameServer
 		result["userStatus"] = user["userStatus"].DeepClone();
 		result["isResetUser"] = 0;
 		result["enableFollowMatch"] = 1;
-		result["isExploreOpen"] = false;
+		result["isExploreOpen"] = true;
 		result["exploreTutorial"] = false;
 		result["recommendUpdate"] = false;
 		result["lKeys"] = new JsonArray();

@@ -19,13 +19,6 @@ public class QuestTests : ScreenTest
 		return done();
 	}
 
-	// Coming back from the quest set the out-game scene's first screen to the area; the next test starts at the title.
-	public override void Dispose()
-	{
-		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
-		base.Dispose();
-	}
-
 	static bool IsPlaying()
 	{
 		return Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStatePlaying;

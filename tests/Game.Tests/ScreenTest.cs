@@ -17,8 +17,10 @@ public abstract class ScreenTest : IDisposable
 		Console.SetError(errors);
 	}
 
+	// Coming back from a quest sets the out-game scene's first screen to the area; the next test starts at the title.
 	public virtual void Dispose()
 	{
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
 		EngineLoop.Reset();
 		Console.SetError(m_ConsoleError);
 		server.Dispose();
