@@ -27,7 +27,7 @@ partial class GameServer
 		int hp = 100 + 100 * ((questId - 1) % 2);
 		stage["stageEnemyParams"] = new JsonArray(new JsonObject { ["smonId"] = 1, ["monsterId"] = 1000, ["hp"] = hp, ["maxHp"] = hp, ["atk"] = 10, ["def"] = 5, ["hit"] = 10, ["agi"] = 10, ["ai"] = 100, ["level"] = 1, ["scale"] = 1, ["motionSpeed"] = 1, ["exp"] = 10, ["gold"] = 10 });
 		stage["stageEnemies"] = new JsonArray(new JsonObject { ["id"] = 1, ["spawnId"] = 1, ["smonId"] = 1, ["group"] = 1 });
-		generated["monsters"] = new JsonArray(new JsonObject { ["id"] = 1000, ["modelId"] = 1000, ["name"] = "Monster" });
+		generated["monsters"] = new JsonArray(new JsonObject { ["id"] = 1000, ["modelId"] = 1000, ["name"] = "Monster", ["range"] = 10, ["angle"] = 240 });
 		generated["actionSkills"] = new JsonArray(Enumerable.Range(0, WeaponTypeNames.Length + 1).Select(type => (JsonNode)new JsonObject { ["skillId"] = type * 10000 + 100, ["atkId1"] = 1 }).ToArray());
 		generated["attacks"] = new JsonArray(new JsonObject { ["atkId"] = 1, ["actId"] = "act_00010100", ["hits"] = new JsonArray(new JsonObject()) });
 		return generated;
