@@ -41,6 +41,12 @@ public class QuestTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count > 0 && !overAll.activeSelf));
 		Assert.True(UICamera.Click(area.m_FriendInfo.m_FriendListItems[0].transform.Find("Button BG").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_DeckInfo.m_DeckListItems.Count > 0 && !overAll.activeSelf));
+		// The quest's info window turns to its detail and back.
+		Transform info = area.transform.Find("Deck/Quest Info");
+		Assert.True(UICamera.Click(info.Find("Window/DeckSelect QuestInfo").gameObject));
+		Assert.True(info.Find("Detail Window").gameObject.activeSelf && !info.Find("Window").gameObject.activeSelf);
+		Assert.True(UICamera.Click(info.Find("Detail Window/DeckSelect QuestInfo Detail").gameObject));
+		Assert.True(info.Find("Window").gameObject.activeSelf);
 		Assert.True(UICamera.Click(area.transform.Find("Deck/Button (btn_challenge) Deck").gameObject));
 
 		// The quest is generated with the chosen helper and the stage is set up with the party on it.
