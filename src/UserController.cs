@@ -30,7 +30,7 @@ public class UserController : UserControllerBase
 
 	protected override void OnTouch(Vector2 pos)
 	{
-		if (IsInvalidOnTouch() || (CanControll == false && owner.IsActingAction()))
+		if (IsInvalidOnTouch() || CanControll == false)
 		{
 			return;
 		}
@@ -66,7 +66,7 @@ public class UserController : UserControllerBase
 	/// </summary>
 	protected override void OnShortTap(Vector2 pos)
 	{
-		if (IsInvalidOnTouch() || (CanControll == false && owner.IsActingAction()))
+		if (IsInvalidOnTouch() || CanControll == false)
 		{
 			return;
 		}
@@ -144,6 +144,17 @@ public class UserController : UserControllerBase
 		if (virtualStick != null && owner.IsSkillBanned())
 		{
 			virtualStick.HideMoveCircleForced();
+		}
+	}
+
+	/// <summary>
+	/// 死亡: in single play the stage asks whether to continue.
+	/// </summary>
+	public override void Dead()
+	{
+		if (Singleton<StageManager>.IsValid() && !Singleton<CoopManager>.I.IsCoop)
+		{
+			Singleton<StageManager>.I.StateContext.SetState(new StageManagerStateContinue(Singleton<StageManager>.I));
 		}
 	}
 

@@ -141,9 +141,18 @@ partial class GameServer
 			["ajax/quest/getdream"] = QuestGetDream,
 			["ajax/quest/generate"] = QuestGenerate,
 			["ajax/explore/list"] = ExploreList,
+			["ajax/explore/updatedeck"] = ExploreUpdateDeck,
+			["ajax/explore/start"] = ExploreStart,
+			["ajax/explore/shorten"] = ExploreShorten,
+			["ajax/explore/complete"] = ExploreComplete,
+			["ajax/explore/cancel"] = ExploreCancel,
 			["ajax/quest/complete"] = QuestComplete,
 			["ajax/quest/dropitemlist"] = QuestDropItemList,
-			["ajax/quest/retire"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone() }),
+			["ajax/quest/continueone"] = QuestContinue,
+			["ajax/quest/continueall"] = QuestContinue,
+			["ajax/quest/retire"] = QuestRetire,
+			["ajax/quest/talkread"] = QuestTalkRead,
+			["ajax/quest/skipcomplete"] = QuestSkipComplete,
 			["ajax/area/list"] = AreaList,
 			["ajax/world/list"] = (user, send) => Ok(new JsonObject { ["worlds"] = new JsonArray(World(1, user)) }),
 			["ajax/quest/eventlist"] = (user, send) => Ok(new JsonObject { ["events"] = new JsonArray(), ["quests"] = new JsonArray() }),
@@ -305,7 +314,7 @@ partial class GameServer
 		result["userStatus"] = user["userStatus"].DeepClone();
 		result["isResetUser"] = 0;
 		result["enableFollowMatch"] = 1;
-		result["isExploreOpen"] = false;
+		result["isExploreOpen"] = true;
 		result["exploreTutorial"] = false;
 		result["recommendUpdate"] = false;
 		result["lKeys"] = new JsonArray();
@@ -360,7 +369,7 @@ partial class GameServer
 			["uh"] = NewToken(),
 			["region"] = (int?)send["region"] ?? 0,
 			["userInfo"] = new JsonObject { ["id"] = id, ["name"] = string.Empty, ["languageFlag"] = (int?)send["languageId"] ?? 0, ["justTouchLimit"] = WeaponTypeValues(0) },
-			["userStatus"] = new JsonObject { ["level"] = 1, ["gold"] = 0, ["crystal"] = 0, ["soul"] = 0, ["deckNo"] = 0, ["maxCost"] = 20, ["maxWeapon"] = 100, ["maxFollow"] = 20, ["bulkdownload"] = true, ["tutorial"] = new JsonObject { ["step"] = TutorialStep.CreateUser } },
+			["userStatus"] = new JsonObject { ["level"] = 1, ["exp"] = 0, ["expPrev"] = 0, ["expNext"] = ExpNext(1), ["gold"] = 0, ["crystal"] = 0, ["soul"] = 0, ["deckNo"] = 0, ["maxCost"] = 20, ["maxWeapon"] = 100, ["maxFollow"] = 20, ["bulkdownload"] = true, ["tutorial"] = new JsonObject { ["step"] = TutorialStep.CreateUser } },
 			["cards"] = new JsonArray(StarterCard("1")),
 			["weapons"] = new JsonArray(Weapon(1, uwId)),
 			["accessories"] = new JsonArray(),
@@ -469,13 +478,15 @@ partial class GameServer
 		return Ok(new JsonObject { ["success"] = 1 });
 	}
 
-	// The world of this stand-in: one area with one location and two quests; the first one's helper is an
-	// NPC, the second one's are the players.
-	static JsonObject Quest(int questId) => new()
+	// The world of this stand-in: areas 1 and 2, each with one location and its quests; quest 1's helper is an
+	// NPC, the others' are the players.
+	static readonly Dictionary<int, int[]> AreaQuests = new() { [1] = new[] { 1, 2 }, [2] = new[] { 7 } };
+
+	static JsonObject Quest(int questId, int locationId = 1) => new()
 	{
 		["questId"] = questId,
 		["name"] = "Quest " + questId,
-		["locationId"] = 1,
+		["locationId"] = locationId,
 		["appear"] = 1,
 		["questStatus"] = 1,
 		["teamBp"] = 100,
@@ -520,15 +531,21 @@ partial class GameServer
 
 	Reply QuestGenerate(JsonObject user, JsonObject send)
 	{
-		if ((int?)send["qid"] is int questId && questId != 1 && questId != 2 && questId != DreamQuestId)
+		int questId = (int?)send["qid"] ?? 1;
+		if (questId != DreamQuestId && !AreaQuests.Values.Any(quests => quests.Contains(questId)))
 		{
 			return Fail(Errors.QuestNotOpen);
 		}
+		string token = string.IsNullOrEmpty((string)send["qt"]) ? NewToken() : (string)send["qt"];
+		JsonObject generated = Battle(new JsonObject { ["qt"] = token, ["ct"] = NewToken(), ["stageDatas"] = Stages(3), ["continueCostList"] = new JsonObject { ["one"] = ContinueCost, ["all"] = ContinueCost } }, questId);
 		if (user != null)
 		{
-			user["generatedQuestId"] = (int?)send["qid"] ?? 0;
+			user["generatedQuestId"] = questId;
+			// The quest pays the experience of its stages' enemies when it is cleared.
+			int exp = generated["stageDatas"].AsArray().Sum(stage => stage["stageEnemyParams"]?.AsArray().Sum(enemy => (int)enemy["exp"]) ?? 0);
+			user["playing"] = new JsonObject { ["qt"] = token, ["questId"] = questId, ["exp"] = exp };
 		}
-		return Ok(Battle(new JsonObject { ["qt"] = (string)send["qt"] ?? string.Empty, ["ct"] = string.Empty, ["stageDatas"] = Stages(3) }));
+		return Ok(generated);
 	}
 
 	// A cleared quest pays the gold and souls the game reports picking up; the stock comes back as
@@ -544,8 +561,9 @@ partial class GameServer
 		JsonObject status = user["userStatus"].AsObject();
 		status["gold"] = (int)status["gold"] + ((int?)send["gold"] ?? 0);
 		status["soul"] = (int)status["soul"] + ((int?)send["soul"] ?? 0);
+		ClearQuest(user, (string)send["qt"]);
 		JsonObject result = Stock(user);
-		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone() };
+		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone(), ["expInfos"] = ExpInfos((int)status["level"]) };
 		return Ok(result);
 	}
 
@@ -555,16 +573,16 @@ partial class GameServer
 	{
 		["id"] = worldId,
 		["name"] = "World",
-		["areas"] = new JsonArray(new JsonObject { ["areaId"] = 1, ["name"] = "Area 1", ["questList"] = QuestListOf(user) }),
+		["areas"] = new JsonArray(AreaQuests.Keys.Select(areaId => (JsonNode)new JsonObject { ["areaId"] = areaId, ["name"] = "Area " + areaId, ["questList"] = QuestListOf(user, areaId) }).ToArray()),
 	};
 
-	Reply QuestList(JsonObject user, JsonObject send) => (int?)send["aid"] is int areaId && areaId != 1 ? Fail(Errors.QuestNotOpen) : Ok(QuestListOf(user));
+	Reply QuestList(JsonObject user, JsonObject send) => AreaQuests.ContainsKey((int?)send["aid"] ?? 1) ? Ok(QuestListOf(user, (int?)send["aid"] ?? 1)) : Fail(Errors.QuestNotOpen);
 
-	JsonObject QuestListOf(JsonObject user) => new()
+	JsonObject QuestListOf(JsonObject user, int areaId = 1) => new()
 	{
-		["areaStatus"] = 1,
-		["locations"] = new JsonArray(new JsonObject { ["locationId"] = 1, ["name"] = "Location 1", ["bgImg"] = "loc_001" }),
-		["quests"] = new JsonArray(Quest(1), Quest(2)),
+		["areaStatus"] = AreaStatus(user, areaId),
+		["locations"] = new JsonArray(new JsonObject { ["locationId"] = areaId, ["name"] = "Location " + areaId, ["bgImg"] = "loc_001" }),
+		["quests"] = new JsonArray(AreaQuests[areaId].Select(questId => (JsonNode)QuestOf(user, questId, areaId)).ToArray()),
 		["friends"] = user == null ? new JsonArray() : Helpers(user),
 	};
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -9,20 +10,13 @@ using Xunit;
 public class QuestTests : ScreenTest
 {
 	// The in-game fades run on real time: a few seconds of frames.
-	static bool RunLongUntil(Func<bool> done)
+	internal static bool RunLongUntil(Func<bool> done)
 	{
 		for (int i = 0; i < 4 && !done(); i++)
 		{
 			OutGameTests.RunUntil(done);
 		}
 		return done();
-	}
-
-	// Coming back from the quest set the out-game scene's first screen to the area; the next test starts at the title.
-	public override void Dispose()
-	{
-		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
-		base.Dispose();
 	}
 
 	static bool IsPlaying()
@@ -33,17 +27,26 @@ public class QuestTests : ScreenTest
 	// From the area screen into the first quest's battle with the first helper and the deck.
 	static void StartQuest()
 	{
-		UI_Area area = OutGameTests.OpenArea();
+		StartQuest(OutGameTests.OpenArea());
+	}
+
+	internal static void StartQuest(UI_Area area)
+	{
 		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
 		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_AreaLocation>().transform.Find("Sprite").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > 0 && !overAll.activeSelf));
 		UI_QuestListItem quest = area.m_LocationInfo.m_QuestListItems[0];
-		Assert.Equal("Quest 1", quest.m_Quest.name);
 
 		Assert.True(UICamera.Click(quest.transform.Find("Button BG").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count > 0 && !overAll.activeSelf));
 		Assert.True(UICamera.Click(area.m_FriendInfo.m_FriendListItems[0].transform.Find("Button BG").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_DeckInfo.m_DeckListItems.Count > 0 && !overAll.activeSelf));
+		// The quest's info window turns to its detail and back.
+		Transform info = area.transform.Find("Deck/Quest Info");
+		Assert.True(UICamera.Click(info.Find("Window/DeckSelect QuestInfo").gameObject));
+		Assert.True(info.Find("Detail Window").gameObject.activeSelf && !info.Find("Window").gameObject.activeSelf);
+		Assert.True(UICamera.Click(info.Find("Detail Window/DeckSelect QuestInfo Detail").gameObject));
+		Assert.True(info.Find("Window").gameObject.activeSelf);
 		Assert.True(UICamera.Click(area.transform.Find("Deck/Button (btn_challenge) Deck").gameObject));
 
 		// The quest is generated with the chosen helper and the stage is set up with the party on it.
@@ -74,10 +77,10 @@ public class QuestTests : ScreenTest
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/retire"));
 	}
 
-	[Fact]
-	public void ThePlayersTapsKillTheMonsterAndTheQuestClearsToTheResult()
+	// Taps on the field kill the stage's monster; the quest clears through its stages into the result, whose
+	// next and OK buttons go back to the area screen.
+	internal static UI_Result KillTheMonsterToTheResult()
 	{
-		StartQuest();
 		Monster monster = Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>());
 		Player player = Singleton<CharacterManager>.I.myChara as Player;
 		player.transform.position = monster.transform.position - monster.transform.forward;
@@ -97,6 +100,76 @@ public class QuestTests : ScreenTest
 		Assert.True(RunLongUntil(() => Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateStageClear));
 		Assert.Equal(Singleton<InGameManager>.I.generate.stageDatas[2].stageId, Singleton<InGameManager>.I.currentStageId);
 		Assert.True(RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));
+		UI_Result result = UnityEngine.Object.FindObjectOfType<UI_Result>();
+		EngineLoop.Run(60);
+		return result;
+	}
+
+	internal static void LeaveTheResult(UI_Result result)
+	{
+		Assert.True(UICamera.Click(result.transform.Find("Button Player Next").gameObject));
+		EngineLoop.Run(30);
+		Assert.True(UICamera.Click(result.transform.Find("Reward Dialog/Content/Button OK").gameObject));
+		Assert.True(RunLongUntil(() => Singleton<OutGameManager>.IsValid() && UnityEngine.Object.FindObjectOfType<UI_Area>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+	}
+
+	[Fact]
+	public void ThePlayersTapsKillTheMonsterAndTheQuestClearsToTheResult()
+	{
+		StartQuest();
+		UI_Result result = KillTheMonsterToTheResult();
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/complete"));
+		// The monster's 10 experience of the first level's 100.
+		Assert.Equal("10", result.transform.Find("Label Exp").GetComponent<UILabel>().text);
+		Assert.Equal("90", result.transform.Find("Label Exp At").GetComponent<UILabel>().text);
+		LeaveTheResult(result);
+		// Back on the area screen the cleared quest can be skipped.
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests.Any(quest => quest.questId == 1 && quest.canQuestSkip == 1)));
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// A drag on the field is the virtual stick: the player runs the stick's way while the finger stays down.
+	[Fact]
+	public void ADragOnTheFieldWalksThePlayer()
+	{
+		StartQuest();
+		Player player = Singleton<CharacterManager>.I.myChara as Player;
+		Vector3 start = player.transform.position;
+		InputFeed.PressMouse(new Vector3(400, 300, 0));
+		EngineLoop.RunFrame();
+		InputFeed.MoveMouse(new Vector3(400, 380, 0));
+		EngineLoop.Run(20);
+		Assert.True(player.transform.position.z - start.z > 1f);
+		InputFeed.ReleaseMouse(new Vector3(400, 380, 0));
+		EngineLoop.Run(2);
+		Vector3 stopped = player.transform.position;
+		EngineLoop.Run(10);
+		Assert.Equal(stopped, player.transform.position);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// The monster's blows kill the player standing before it: the stage asks to continue, and a player without
+	// crystals is refused and offered the crystal shop; declining it asks again.
+	[Fact]
+	public void ThePlayerKilledByTheMonsterIsOfferedAContinueThatWantsCrystals()
+	{
+		StartQuest();
+		Monster monster = Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>());
+		Player player = Singleton<CharacterManager>.I.myChara as Player;
+		player.transform.position = monster.transform.position + monster.transform.forward;
+		Assert.True(RunLongUntil(() => Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateContinue && player.IsDead()));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Func<string> body = () => common.GetComponentsInChildren<UILabel>().FirstOrDefault(label => label.name == "Label Body" && label.gameObject.activeInHierarchy)?.text;
+		Func<GameObject> yes = () => common.GetComponentsInChildren<UIButton>().First(button => button.name == "Button Yes" && button.gameObject.activeInHierarchy).gameObject;
+		Assert.True(OutGameTests.RunUntil(() => body() == "CONTINUE_QUESTION_SINGLE"));
+		Assert.True(UICamera.Click(yes()));
+		Assert.True(OutGameTests.RunUntil(() => body() == "CONTINUE_DESIDE_CONFIRMATION"));
+		Assert.True(UICamera.Click(yes()));
+		Assert.True(OutGameTests.RunUntil(() => body() == "CMN_CRYSTAL_SHORTAGE_AND_BUY"));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/continueone"));
+		Assert.True(UICamera.Click(common.GetComponentsInChildren<UIButton>().First(button => button.name == "Button No" && button.gameObject.activeInHierarchy).gameObject));
+		Assert.True(OutGameTests.RunUntil(() => body() == "CONTINUE_QUESTION_SINGLE"));
+		Assert.True(player.IsDead());
+		Assert.Equal(string.Empty, errors.ToString());
 	}
 }
