@@ -46,7 +46,7 @@ public class UI_UserStatus : MonoBehaviour
 		m_LabelExp.text = string.Format("{0}/{1}", userStatus.exp - userStatus.expPrev, range);
 		m_ExpBar.value = range > 0 ? Mathf.Clamp01((float)(userStatus.exp - userStatus.expPrev) / range) : 1f;
 		m_LabelBpName.text = userStatus.bpName;
-		m_LabelMoney.text = userStatus.money.ToString();
+		m_LabelMoney.text = userStatus.gold.ToString();
 		m_LabelSoul.text = userStatus.soul.ToString();
 		m_LabelCrystal.text = userStatus.crystal.ToString();
 		m_LabelLeaderName.text = leader == null ? string.Empty : leader.FullName;

@@ -1,5 +1,5 @@
 // Stand-in for the game's API server, the account's part: the present box (the player's "presents", one
-// PresentModel entry each, an item present carrying its item), the serial codes the server state holds under
+// PresentModel entry each, an item present carrying its item; a card received joins the decks), the serial codes the server state holds under
 // "serials" (each with its code and the presents it puts in the box, once a player), the birthday and the
 // parental lock password kept on the player, the login stamp card the player's state holds, and the sale of
 // items from the stock.
@@ -8,10 +8,13 @@ using System.Text.Json.Nodes;
 partial class GameServer
 {
 	const int PresentPageSize = 10;
+	const int PresentTypeCard = 1;
 	const int PresentTypeGold = 2;
 	const int PresentTypeCrystal = 5;
 	const int PresentTypeItem = 8;
 	const int PresentTypeSoul = 9;
+	const int PresentTypeWeapon = 6;
+	const int PresentTypeAccessory = 110;
 
 	static JsonArray Presents(JsonObject user) => (user["presents"] ??= new JsonArray()).AsArray();
 
@@ -42,6 +45,10 @@ partial class GameServer
 		JsonArray presents = Presents(user);
 		JsonObject status = user["userStatus"].AsObject();
 		int received = 0;
+		var cards = new JsonArray();
+		var weapons = new JsonArray();
+		var accessories = new JsonArray();
+		var units = new JsonArray();
 		foreach (JsonObject present in presents.Select(p => p.AsObject()).Where(p => ids.Contains((string)p["id"])).ToList())
 		{
 			string[] val = ((string)present["val"] ?? "0").Split(',');
@@ -59,6 +66,24 @@ partial class GameServer
 			case PresentTypeItem:
 				AddItem(user, present["item"]?.AsObject() ?? new JsonObject { ["iId"] = int.Parse(val[0]) }, val.Length > 1 ? int.Parse(val[1]) : 1);
 				break;
+			// val: the card id and rarity.
+			case PresentTypeCard:
+				JsonObject card = RarityCard(NextStockId(user, "cards", "ucId"), (int.Parse(val[0]), (string)present["name"] ?? string.Empty, int.Parse(val[1])));
+				units.Add(JoinCard(user, card).DeepClone());
+				cards.Add(card.DeepClone());
+				break;
+			// val: the weapon id and level.
+			case PresentTypeWeapon:
+				JsonObject weapon = InnWeapon(int.Parse(val[0]), NextStockId(user, "weapons", "uwId"), int.Parse(val[1]));
+				user["weapons"].AsArray().Add(weapon);
+				weapons.Add(weapon.DeepClone());
+				break;
+			// val: the accessory id; the present's name names it.
+			case PresentTypeAccessory:
+				var accessory = new JsonObject { ["uaId"] = NextStockId(user, "accessories", "uaId"), ["aId"] = int.Parse(val[0]), ["name"] = (string)present["name"] ?? string.Empty, ["rar"] = 1 };
+				user["accessories"].AsArray().Add(accessory);
+				accessories.Add(accessory.DeepClone());
+				break;
 			default:
 				continue;
 			}
@@ -69,10 +94,10 @@ partial class GameServer
 		{
 			["receivePresentNum"] = received,
 			["userStatus"] = status.DeepClone(),
-			["userCards"] = new JsonArray(),
-			["userWeapons"] = new JsonArray(),
-			["userAccessories"] = new JsonArray(),
-			["units"] = new JsonArray(),
+			["userCards"] = cards,
+			["userWeapons"] = weapons,
+			["userAccessories"] = accessories,
+			["units"] = units,
 		});
 	}
 

@@ -1,8 +1,8 @@
 // Part of the API server stand-in: the gacha. Two lists in the shape of the game's GachaMaster and
 // GachaWeaponInfoModel.Param.Info: a character and a weapon gacha paid in crystals, and the tutorial
 // gacha of each kind (id 100), which costs nothing and is drawn once per player. A draw takes its
-// crystals, puts the drawn card or weapon into the player's stock and answers it with the crystals
-// left. No crystals are sold here, so a new player can draw only the tutorial gachas.
+// crystals, puts the drawn card or weapon into the player's stock (a card joins every deck, out of
+// the hand) and answers it with the crystals left. No crystals are sold here, so a new player can draw only the tutorial gachas.
 using System.Text.Json.Nodes;
 
 partial class GameServer
@@ -16,7 +16,8 @@ partial class GameServer
 	const int WeaponJewelSingleId = 1;
 	const int JewelSinglePrice = 5;
 
-	// The cards a character gacha gives; a card id carries its weapon type in the hundred-thousands digit.
+	// The cards a character gacha gives; a card id carries its weapon type in the hundred-thousands digit,
+	// and a card wears its weapon type's model (ply_10t00000).
 	static readonly (int cardId, string name, int rarity)[] CharaGachaCards =
 	{
 		(10100100, "Swordsman", 3), (10200100, "Axeman", 3), (10300100, "Archer", 3), (10400100, "Mage", 3),
@@ -80,19 +81,49 @@ partial class GameServer
 			return refused;
 		}
 		var drawn = CharaGachaCards[s_GachaRandom.Next(CharaGachaCards.Length)];
-		JsonObject card = Card(NextStockId(user, "cards", "ucId"), drawn.cardId);
-		card["name"] = drawn.name;
-		card["rar"] = drawn.rarity;
-		card["heroFlag"] = 0;
-		user["cards"].AsArray().Add(card);
+		JsonObject card = RarityCard(NextStockId(user, "cards", "ucId"), drawn);
+		JsonObject unit = JoinCard(user, card);
 		return Ok(new JsonObject
 		{
 			["crystal"] = (int)user["userStatus"]["crystal"],
 			["presentNum"] = 0,
 			["repullNum"] = 0,
-			["units"] = new JsonArray(new JsonObject { ["ucId"] = card["ucId"].DeepClone() }),
+			["units"] = new JsonArray(unit.DeepClone()),
 			["userCards"] = new JsonArray(card.DeepClone()),
+			["decks"] = user["decks"].DeepClone(),
 		});
+	}
+
+	// A card that is not the player's own hero: its weapon type's model, with the cost and tribes the
+	// lists show and values that grow with its rarity.
+	static JsonObject RarityCard(string ucId, (int cardId, string name, int rarity) kind)
+	{
+		JsonObject card = Card(ucId, kind.cardId);
+		card["modelId"] = kind.cardId / 100000 * 100000;
+		card["name"] = kind.name;
+		card["rar"] = kind.rarity;
+		card["heroFlag"] = 0;
+		card["cost"] = 5 + kind.rarity;
+		card["tribeName1"] = string.Empty;
+		card["tribeName2"] = string.Empty;
+		foreach (string value in new[] { "hp", "sp", "atk", "def", "hit", "agi" })
+		{
+			card[value] = (int)card[value] * (kind.rarity + 1) / 2;
+		}
+		return card;
+	}
+
+	// A new card joins the stock and every deck, out of the hand, carrying its type's default weapon;
+	// its unit's ueId is its ucId.
+	static JsonObject JoinCard(JsonObject user, JsonObject card)
+	{
+		user["cards"].AsArray().Add(card);
+		JsonObject unit = DeckUnit((string)card["ucId"], (string)card["ucId"], "0", -1);
+		foreach (JsonNode deck in user["decks"].AsArray())
+		{
+			deck["units"].AsArray().Add(unit.DeepClone());
+		}
+		return unit;
 	}
 
 	Reply GachaWeaponExe(JsonObject user, JsonObject send)
@@ -121,7 +152,7 @@ partial class GameServer
 		});
 	}
 
-	// The detail of one of the player's cards: its id and description.
+	// The detail of one of the player's cards: its id, description, voice and the leader and action skills it holds.
 	Reply DeckUserCardDetail(JsonObject user, JsonObject send)
 	{
 		if (user == null)
@@ -129,6 +160,11 @@ partial class GameServer
 			return Fail(Errors.AuthFailed);
 		}
 		JsonNode card = user["cards"].AsArray().FirstOrDefault(c => (string)c["ucId"] == (string)send["ucId"]);
-		return Ok(new JsonObject { ["cardDetail"] = new JsonObject { ["cId"] = (int?)card?["cId"] ?? 0, ["text"] = (string)card?["desc"] ?? string.Empty } });
+		var detail = new JsonObject { ["cId"] = (int?)card?["cId"] ?? 0, ["text"] = (string)card?["desc"] ?? string.Empty };
+		foreach (var field in card?.AsObject().Where(f => f.Key == "cvName" || f.Key.StartsWith("ls") || f.Key.StartsWith("as")).ToList() ?? new())
+		{
+			detail[field.Key] = field.Value?.DeepClone();
+		}
+		return Ok(new JsonObject { ["cardDetail"] = detail });
 	}
 }

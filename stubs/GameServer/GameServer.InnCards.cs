@@ -48,23 +48,11 @@ partial class GameServer
 		return Ok(Stock(user));
 	}
 
-	// The cards the trade gives, for TradeMaterialCount cards of rarity 4 or more (or listed items); sword
-	// users that wear the starter card's model.
+	// The cards the trade gives, for TradeMaterialCount cards of rarity 4 or more (or listed items): sword
+	// users.
 	static readonly (int cardId, string name, int rarity)[] TradeCards = { (10100200, "Knight", 4), (10100300, "Swordmaster", 4) };
 	const int TradeMaterialCount = 2;
 	static readonly int[] TradeMaterialItemIds = { };
-
-	// A card of the trade, with the cost and tribes the lists show.
-	static JsonObject TradeCard(string ucId, (int cardId, string name, int rarity) prize)
-	{
-		JsonObject card = StarterCard(ucId);
-		card["cId"] = prize.cardId;
-		card["modelId"] = StarterCardId;
-		card["name"] = prize.name;
-		card["rar"] = prize.rarity;
-		card["heroFlag"] = 0;
-		return card;
-	}
 
 	Reply CardTradeList(JsonObject user, JsonObject send)
 	{
@@ -75,7 +63,7 @@ partial class GameServer
 		var list = new JsonArray();
 		foreach (var prize in TradeCards)
 		{
-			list.Add(TradeCard("0", prize));
+			list.Add(RarityCard("0", prize));
 		}
 		return Ok(new JsonObject
 		{
@@ -127,8 +115,8 @@ partial class GameServer
 			}
 		}
 		var prize = TradeCards.First(t => t.cardId == cardId);
-		JsonObject traded = TradeCard(NextStockId(user, "cards", "ucId"), prize);
-		cards.Add(traded);
+		JsonObject traded = RarityCard(NextStockId(user, "cards", "ucId"), prize);
+		JoinCard(user, traded);
 		JsonObject result = Stock(user);
 		result["tradeCard"] = traded.DeepClone();
 		return Ok(result);

@@ -1,0 +1,73 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+// What the gacha and the present box give joins the player's party: a drawn character is taken into the hand
+// from the deck edit's unit menu; cards, weapons and accessories received from the box serve the inn's trades
+// and equipment; the status screen shows the gold the player holds.
+public class PartyTests : ScreenTest
+{
+	// The cards, weapons, accessory and gold that the day's bonus puts into a new player's box.
+	public PartyTests() : base("{\"nextUserId\": 1, \"users\": {}, \"dailyBonus\": ["
+		+ "{\"type\": 1, \"val\": \"10100200,4\", \"name\": \"Knight\"}, {\"type\": 1, \"val\": \"10300100,4\", \"name\": \"Archer\"},"
+		+ " {\"type\": 6, \"val\": \"20004,1,4\", \"name\": \"Axe+++\"}, {\"type\": 6, \"val\": \"30004,1,4\", \"name\": \"Bow+++\"},"
+		+ " {\"type\": 110, \"val\": \"1\", \"name\": \"Ring\"}, {\"type\": 2, \"val\": \"375\", \"name\": \"375 Gold\"}]}")
+	{
+	}
+
+	static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+
+	// A new player's first start (the day's bonus closed by a tap), then a start as the player the device now
+	// holds, which loads the default weapons on its way to the area screen.
+	static UI_Menu OpenArea()
+	{
+		UI_Title title = OutGameTests.OpenTitle();
+		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_DailyBonus>() != null));
+		InputFeed.PressMouse(Vector3.zero);
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_DailyBonus>() == null));
+		InputFeed.ReleaseMouse(Vector3.zero);
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_Area>() != null));
+		EngineLoop.Reset();
+		OutGameTests.Boot();
+		UI_Common common = null;
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_Area>() != null && (common = Singleton<UIManager>.I.CommonUI).IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => !Find<UI_Area>().transform.Find("m_OverAll").gameObject.activeSelf && !Singleton<OutGameManager>.I.IsChangingScene()));
+		return Singleton<OutGameManager>.I.Menu;
+	}
+
+	[Fact]
+	public void ADrawnCharacterShowsAndJoinsTheHandFromTheDeckEdit()
+	{
+		UI_Menu menu = OpenArea();
+		Assert.True(UICamera.Click(menu.transform.Find("Button (btn_bottom_gacha)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_GachaCharaCrystal>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+		UI_GachaCharaCrystal tutorial = Object.FindObjectsOfType<UI_GachaCharaCrystal>().Single(c => c.m_GachaMaster.id == (int)GachaMaster.GACHA_INDEX.TUTORIAL);
+		Assert.True(UICamera.Click(tutorial.transform.Find("Button Exec").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_GachaCharaResult>()?.GetComponentInChildren<Player>() != null));
+		UI_GachaCharaResult result = Find<UI_GachaCharaResult>();
+		CardModel.Param drawn = Singleton<GlobalDataManager>.I.m_Player.stockCards.Last();
+		Assert.Equal(drawn.name, result.transform.Find("Chara/Label Name").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(result.transform.Find("Button Back").gameObject));
+		EngineLoop.Run(5);
+		Assert.True(result == null);
+
+		Assert.True(UICamera.Click(menu.transform.Find("Button (btn_bottom_deck)").gameObject));
+		UI_Inn inn = null;
+		Assert.True(OutGameTests.RunUntil(() => (inn = Singleton<OutGameManager>.I.Inn) != null && InnTests.InnState(inn) == UI_Inn.State.InnTop));
+		Assert.True(UICamera.Click(inn.MenuInnTop.ButtonDeckEdit.gameObject));
+		UI_UnitEditList list = inn.GetComponentsInChildren<UI_UnitEditList>(true)[0];
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.InnCardEdit && list.StockUnitListItems.Any(i => i.gameObject.activeInHierarchy)));
+		Assert.True(UICamera.Click(list.StockUnitListItems.Single(i => i.m_Unit.ucId == drawn.ucId).gameObject));
+		Transform join = null;
+		Assert.True(OutGameTests.RunUntil(() => (join = list.transform.Find("UI_UnitMenu(Clone)/Button Join")) != null && join.gameObject.activeInHierarchy));
+		Assert.True(UICamera.Click(join.gameObject));
+		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.InnTop));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"ueid1\":\"" + drawn.ucId + "\""));
+		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.units.Single(u => u.ucId == drawn.ucId).order);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+}
