@@ -150,6 +150,8 @@ public class ExploreCutScene : MonoBehaviour
     // 再生
     IEnumerator PlayCutScene()
     {
+        m_Cut01_Obj = Instantiate(m_Assets.results[m_CutScenePath].asset) as GameObject;
+        m_BgObj = Instantiate(m_Assets.results[envPathMap[m_EnvType]].asset) as GameObject;
 
         foreach (var rc in m_userExplore.deck.HandUnits.Select((v, i) => new { v, i }))
         {

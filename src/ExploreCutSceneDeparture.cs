@@ -76,6 +76,8 @@ public class ExploreCutSceneDeparture : MonoBehaviour
     // 再生
     IEnumerator PlayCutScene()
     {
+        m_Cut_Obj = Instantiate(m_Assets.results[m_CutScenePath].asset) as GameObject;
+
         foreach (var rc in m_userExplore.deck.HandUnits.Select((v, i) => new { v, i }))
         {
             SetUpPlayers(rc.v, rc.i);

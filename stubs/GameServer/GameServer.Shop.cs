@@ -41,6 +41,17 @@ partial class GameServer
 		(3, 101, 2, "Fire Rune", "A rune of fire.", CategoryGroupRune, 10, "Fire Runes", ItemTypeRune, 200),
 	};
 
+	// The stock entry of the shop's item sId.
+	static JsonObject ShopItem(int sId)
+	{
+		var item = ShopItems.First(i => i.sId == sId);
+		return new JsonObject
+		{
+			["iId"] = item.iId, ["name"] = item.name, ["text"] = item.text, ["price"] = item.price,
+			["cGroup"] = item.cGroup, ["cId"] = item.cId, ["cName"] = item.cName, ["itemType"] = item.itemType,
+		};
+	}
+
 	static Reply ItemShopList(JsonObject user, JsonObject send)
 	{
 		if (user == null)
@@ -69,11 +80,7 @@ partial class GameServer
 			return Fail(CrystalNotEnough);
 		}
 		status["crystal"] = (int)status["crystal"] - item.crystal * num;
-		AddItem(user, new JsonObject
-		{
-			["iId"] = item.iId, ["name"] = item.name, ["text"] = item.text, ["price"] = item.price,
-			["cGroup"] = item.cGroup, ["cId"] = item.cId, ["cName"] = item.cName, ["itemType"] = item.itemType,
-		}, num);
+		AddItem(user, ShopItem(item.sId), num);
 		return Ok(new JsonObject { ["crystal"] = (int)status["crystal"], ["items"] = user["items"].DeepClone() });
 	}
 

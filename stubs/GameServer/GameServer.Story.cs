@@ -1,6 +1,7 @@
 // Part of the API server stand-in: the story's quests (the dream quest and the first quest's
 // helper and stages) and the explores, each player's explore decks kept under "explore" in the
-// player's state.
+// player's state: an empty deck stands ended, a filled one by until it sets out, and one whose time
+// is up (or shortened for crystals) waits to be completed; completing or cancelling empties it.
 using System.Text.Json.Nodes;
 
 partial class GameServer
@@ -28,35 +29,90 @@ partial class GameServer
 	}
 
 	// The explores a fresh server offers.
-	static JsonArray Explores() => new(new JsonObject
+	static JsonArray Explores() => new(ExploreOffer(1, "A walk around the town"), ExploreOffer(2, "A look at the forest"));
+
+	static JsonObject ExploreOffer(int id, string description) => new()
 	{
-		["id"] = 1,
-		["name"] = "Explore 1",
+		["id"] = id,
+		["name"] = "Explore " + id,
 		["recoText"] = "Any unit",
-		["description"] = "A walk around the town",
+		["description"] = description,
 		["requester"] = "Guide",
 		["duration"] = "1:00:00",
 		["status"] = 1,
-		["difficulty"] = 1,
+		["difficulty"] = id,
 		["rewardItems"] = new JsonArray(),
 		["isNew"] = 1,
-	});
+	};
 
-	// The player's three explore decks, all standing by until one sets out.
+	// UserExploreModel.Param.Status
+	const int ExploreStatusStandby = 0;
+	const int ExploreStatusProgress = 1;
+	const int ExploreStatusComplete = 2;
+	const int ExploreStatusEnd = 4;
+	// ERR_EXPLORE_CRYSTAL_INVALID
+	const int ExploreCrystalInvalid = 145;
+	const int ExploreCrystalPerSeconds = 600;
+	const int ExploreRewardGold = 100;
+	// The shop's gold coin, which an explore finds.
+	const int ExploreRewardShopItem = 1;
+
+	// The player's three explore decks (numbered from 100), all empty until one is filled.
 	static JsonObject Explore(JsonObject user)
 	{
 		if (user["explore"] == null)
 		{
 			var decks = new JsonArray();
-			for (int deckNo = 1; deckNo <= 3; deckNo++)
+			for (int deckNo = 100; deckNo <= 102; deckNo++)
 			{
-				string now = DateTime.UtcNow.ToString("s");
-				decks.Add(new JsonObject { ["exploreId"] = 0, ["deckNo"] = deckNo, ["status"] = 0, ["startDate"] = now, ["endDate"] = now, ["deck"] = new JsonObject { ["units"] = new JsonArray() } });
+				decks.Add(EmptyExploreDeck(deckNo));
 			}
 			user["explore"] = new JsonObject { ["userExplores"] = decks };
 		}
+		// A deck whose time is up waits to be completed.
+		foreach (JsonNode deck in user["explore"]["userExplores"].AsArray())
+		{
+			if ((int)deck["status"] == ExploreStatusProgress && DateTime.Parse((string)deck["endDate"]) <= DateTime.UtcNow)
+			{
+				deck["status"] = ExploreStatusComplete;
+			}
+		}
 		return user["explore"].AsObject();
 	}
+
+	static JsonObject EmptyExploreDeck(int deckNo)
+	{
+		string now = DateTime.UtcNow.ToString("s");
+		return new JsonObject { ["exploreId"] = 0, ["deckNo"] = deckNo, ["status"] = ExploreStatusEnd, ["startDate"] = now, ["endDate"] = now, ["deck"] = new JsonObject { ["units"] = new JsonArray() } };
+	}
+
+	static JsonObject ExploreDeck(JsonObject user, JsonObject send) =>
+		Explore(user)["userExplores"].AsArray().Select(d => d.AsObject()).FirstOrDefault(d => (int)d["deckNo"] == ((int?)send["dn"] ?? 0));
+
+	// The player's cards, each marked when it stands in an explore deck and when that deck is out.
+	static JsonArray ExploreCards(JsonObject user)
+	{
+		JsonArray cards = user["cards"].DeepClone().AsArray();
+		foreach (JsonNode deck in Explore(user)["userExplores"].AsArray())
+		{
+			foreach (JsonNode unit in deck["deck"]["units"].AsArray())
+			{
+				JsonNode card = cards.FirstOrDefault(c => (string)c["ucId"] == (string)unit["ucId"]);
+				if (card != null)
+				{
+					card["isInExploreDeck"] = 1;
+					card["isInExplore"] = (int)deck["status"] == ExploreStatusProgress || (int)deck["status"] == ExploreStatusComplete ? 1 : 0;
+				}
+			}
+		}
+		return cards;
+	}
+
+	static JsonObject ExploreReply(JsonObject user) => new()
+	{
+		["userExplores"] = Explore(user)["userExplores"].DeepClone(),
+		["cards"] = ExploreCards(user),
+	};
 
 	Reply ExploreList(JsonObject user, JsonObject send)
 	{
@@ -64,15 +120,115 @@ partial class GameServer
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		return Ok(new JsonObject
+		JsonObject result = ExploreReply(user);
+		result["weightLv"] = 1;
+		result["weightRarity"] = 10;
+		result["crystalPerSeconds"] = ExploreCrystalPerSeconds;
+		result["explores"] = Explores();
+		result["isWeaponEditOpen"] = true;
+		return Ok(result);
+	}
+
+	// dn: the explore deck; ueid0..ueid3: the units of the party decks that fill its places, "-1" for an empty one.
+	Reply ExploreUpdateDeck(JsonObject user, JsonObject send)
+	{
+		JsonObject deck = user == null ? null : ExploreDeck(user, send);
+		if (deck == null || (int)deck["status"] != ExploreStatusEnd && (int)deck["status"] != ExploreStatusStandby)
 		{
-			["weightLv"] = 1,
-			["weightRarity"] = 10,
-			["crystalPerSeconds"] = 600,
-			["explores"] = Explores(),
-			["userExplores"] = Explore(user)["userExplores"].DeepClone(),
-			["cards"] = user["cards"].DeepClone(),
-			["isWeaponEditOpen"] = true,
-		});
+			return Fail(user == null ? Errors.AuthFailed : ErrDeckNotUpdate);
+		}
+		var units = new JsonArray();
+		for (int order = 0; order < 4; order++)
+		{
+			string ueId = (string)send["ueid" + order] ?? "-1";
+			JsonNode unit = user["decks"].AsArray().SelectMany(d => d["units"].AsArray()).FirstOrDefault(u => (string)u["ueId"] == ueId);
+			if (unit != null)
+			{
+				JsonNode placed = unit.DeepClone();
+				placed["order"] = order;
+				units.Add(placed);
+			}
+		}
+		deck["deck"]["units"] = units;
+		deck["status"] = units.Count == 0 ? ExploreStatusEnd : ExploreStatusStandby;
+		return Ok(ExploreReply(user));
+	}
+
+	// dn: the deck that sets out on the explore exId.
+	Reply ExploreStart(JsonObject user, JsonObject send)
+	{
+		JsonObject deck = user == null ? null : ExploreDeck(user, send);
+		JsonNode explore = Explores().FirstOrDefault(e => (int)e["id"] == ((int?)send["exId"] ?? 0));
+		if (deck == null || explore == null || (int)deck["status"] != ExploreStatusStandby)
+		{
+			return Fail(user == null ? Errors.AuthFailed : ErrDeckNotUpdate);
+		}
+		DateTime now = DateTime.UtcNow;
+		deck["exploreId"] = (int)explore["id"];
+		deck["status"] = ExploreStatusProgress;
+		deck["startDate"] = now.ToString("s");
+		deck["endDate"] = (now + TimeSpan.Parse((string)explore["duration"])).ToString("s");
+		return Ok(ExploreReply(user));
+	}
+
+	// dn: the deck out; useCrystal: what the player pays, one crystal for each started ten minutes left.
+	Reply ExploreShorten(JsonObject user, JsonObject send)
+	{
+		JsonObject deck = user == null ? null : ExploreDeck(user, send);
+		if (deck == null || (int)deck["status"] != ExploreStatusProgress)
+		{
+			return Fail(user == null ? Errors.AuthFailed : ExploreCrystalInvalid);
+		}
+		JsonObject status = user["userStatus"].AsObject();
+		int need = (int)Math.Ceiling((DateTime.Parse((string)deck["endDate"]) - DateTime.UtcNow).TotalSeconds / ExploreCrystalPerSeconds);
+		int useCrystal = (int?)send["useCrystal"] ?? 0;
+		if (useCrystal < need || useCrystal > (int)status["crystal"])
+		{
+			return Fail(ExploreCrystalInvalid);
+		}
+		status["crystal"] = (int)status["crystal"] - useCrystal;
+		deck["endDate"] = DateTime.UtcNow.ToString("s");
+		deck["status"] = ExploreStatusComplete;
+		return Ok(new JsonObject { ["userStatus"] = status.DeepClone(), ["userExplores"] = Explore(user)["userExplores"].DeepClone() });
+	}
+
+	// dn: the deck whose explore is done; it brings its gold and a coin home and stands empty again.
+	Reply ExploreComplete(JsonObject user, JsonObject send)
+	{
+		JsonObject deck = user == null ? null : ExploreDeck(user, send);
+		if (deck == null || (int)deck["status"] != ExploreStatusComplete)
+		{
+			return Fail(user == null ? Errors.AuthFailed : ErrDeckNotUpdate);
+		}
+		JsonObject status = user["userStatus"].AsObject();
+		status["gold"] = (int)status["gold"] + ExploreRewardGold;
+		JsonObject item = ShopItem(ExploreRewardShopItem);
+		AddItem(user, item, 1);
+		ReplaceExploreDeck(user, deck);
+		JsonObject result = ExploreReply(user);
+		result["retReward"] = new JsonObject { ["getMoney"] = ExploreRewardGold, ["getItems"] = new JsonArray((int)item["iId"]), ["rank"] = 1 };
+		result["weapons"] = user["weapons"].DeepClone();
+		result["items"] = user["items"].DeepClone();
+		result["userCards"] = new JsonArray();
+		result["userStatus"] = status.DeepClone();
+		return Ok(result);
+	}
+
+	// dn: the deck called back before its explore is done; it stands empty again.
+	Reply ExploreCancel(JsonObject user, JsonObject send)
+	{
+		JsonObject deck = user == null ? null : ExploreDeck(user, send);
+		if (deck == null || (int)deck["status"] != ExploreStatusProgress)
+		{
+			return Fail(user == null ? Errors.AuthFailed : ErrDeckNotUpdate);
+		}
+		ReplaceExploreDeck(user, deck);
+		return Ok(ExploreReply(user));
+	}
+
+	static void ReplaceExploreDeck(JsonObject user, JsonObject deck)
+	{
+		JsonArray decks = Explore(user)["userExplores"].AsArray();
+		decks[decks.IndexOf(deck)] = EmptyExploreDeck((int)deck["deckNo"]);
 	}
 }

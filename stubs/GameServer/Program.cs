@@ -140,6 +140,11 @@ partial class GameServer
 			["ajax/quest/getdream"] = QuestGetDream,
 			["ajax/quest/generate"] = QuestGenerate,
 			["ajax/explore/list"] = ExploreList,
+			["ajax/explore/updatedeck"] = ExploreUpdateDeck,
+			["ajax/explore/start"] = ExploreStart,
+			["ajax/explore/shorten"] = ExploreShorten,
+			["ajax/explore/complete"] = ExploreComplete,
+			["ajax/explore/cancel"] = ExploreCancel,
 			["ajax/quest/complete"] = QuestComplete,
 			["ajax/quest/dropitemlist"] = QuestDropItemList,
 			["ajax/quest/retire"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone() }),
@@ -280,7 +285,7 @@ partial class GameServer
 		result["userStatus"] = user["userStatus"].DeepClone();
 		result["isResetUser"] = 0;
 		result["enableFollowMatch"] = 1;
-		result["isExploreOpen"] = false;
+		result["isExploreOpen"] = true;
 		result["exploreTutorial"] = false;
 		result["recommendUpdate"] = false;
 		result["lKeys"] = new JsonArray();
@@ -605,6 +610,7 @@ partial class GameServer
 			["userCityBuildingArr"] = city["buildings"].DeepClone(),
 			["keepList"] = CityKeepList(user).DeepClone(),
 			["walkCardArr"] = CityWalkCards(user),
+			["isExploreOpen"] = true,
 		});
 	}
 

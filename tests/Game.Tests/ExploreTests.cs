@@ -1,0 +1,108 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+// The explore screen from the area's explore button, on a server whose day's bonus gives crystals and a character:
+// the character fills an explore deck, sets out, comes back early for crystals and is welcomed home; then it sets
+// out on another explore and is called back.
+public class ExploreTests : ScreenTest
+{
+	public ExploreTests() : base("{\"nextUserId\": 1, \"users\": {}, \"dailyBonus\": [{\"type\": 5, \"val\": \"10\", \"name\": \"10 Crystals\"},"
+		+ " {\"type\": 1, \"val\": \"10100200,4\", \"name\": \"Knight\"}]}")
+	{
+	}
+
+	UI_Common Common => Singleton<UIManager>.I.CommonUI;
+
+	void Tap(Transform root, string path)
+	{
+		Assert.True(OutGameTests.RunUntil(() => root.Find(path) != null && root.Find(path).gameObject.activeInHierarchy), path + errors);
+		Assert.True(UICamera.Click(root.Find(path).gameObject), path);
+	}
+
+	// Answers the dialog that comes up with its button.
+	void Answer(string button)
+	{
+		Assert.True(OutGameTests.RunUntil(() => Common.IsOpenDialog() && Common.CurrentDialog.transform.Find("Anchor/" + button).gameObject.activeInHierarchy), button + errors);
+		Assert.True(UICamera.Click(Common.CurrentDialog.transform.Find("Anchor/" + button).gameObject));
+	}
+
+	// Opens the list and taps the explore of that name: its request stands over the decks.
+	void ChooseExplore(Transform menu, string name)
+	{
+		UI_ExploreListItem item = null;
+		Assert.True(OutGameTests.RunUntil(() => menu.Find("List").gameObject.activeSelf
+			&& (item = menu.Find("List/Panel").GetComponentsInChildren<UI_ExploreListItem>().FirstOrDefault(i => i.transform.Find("Label Name").GetComponent<UILabel>().text == name)) != null), errors.ToString());
+		Assert.True(UICamera.Click(item.gameObject));
+		Assert.True(menu.Find("Deck").gameObject.activeSelf);
+	}
+
+	// Fills the chosen deck with the recommended unit and sends it out.
+	void SetOut(Transform menu)
+	{
+		Tap(menu, "Deck/ButtonCardEdit");
+		Tap(menu, "DeckEdit/Button Recommend");
+		Tap(menu, "DeckEdit/Button Decide");
+		Assert.True(OutGameTests.RunUntil(() => menu.Find("Deck").gameObject.activeSelf && !menu.Find("DeckEdit").gameObject.activeSelf));
+		Tap(menu, "Deck/Button (btn_challenge) Deck");
+		Answer("Button OK");
+	}
+
+	[Fact]
+	public void AnExploreIsStartedShortenedCompletedAndAnotherRetired()
+	{
+		// The explore opens to a player the title knows: the presents are received on the first start, the explore
+		// button stands on the area after the next.
+		ShopTests.OpenAreaWithPresentsReceived(2);
+		EngineLoop.Reset();
+		OutGameTests.Boot();
+		Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_Area>() != null && Common.IsOpenDialog()));
+		Answer("Button No");
+		UI_Area area = Object.FindObjectOfType<UI_Area>();
+		Assert.True(OutGameTests.RunUntil(() => area.m_MapInfo.m_ButtonExplore.gameObject.activeInHierarchy));
+		Assert.True(UICamera.Click(area.m_MapInfo.m_ButtonExplore.gameObject));
+		OutGameManager manager = Singleton<OutGameManager>.I;
+		Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_Explore>() != null && !manager.IsChangingScene()));
+		Transform menu = Object.FindObjectOfType<UI_Explore>().transform.Find("Menu");
+		Tap(menu, "Top/TopBtn");
+
+		ChooseExplore(menu, "Explore 1");
+		SetOut(menu);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/explore/updatedeck") && line.Contains("\"ueid0\":\"2\""));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/explore/start") && line.Contains("\"exId\":1"));
+
+		// An hour left: six crystals of the ten bring it back at once.
+		ChooseExplore(menu, "Explore 1");
+		Tap(menu, "Deck/Button (btn_fasten) Deck");
+		Tap(menu, "SkipMenu/Dialog/Button Action");
+		Answer("Button Yes");
+		Answer("Button OK");
+		Assert.Equal(4, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
+
+		// Tapped now, the explore is completed: its gold comes home, the result's OK opens the list again.
+		Transform list = menu.Find("List/Panel");
+		Assert.True(OutGameTests.RunUntil(() => menu.Find("List").gameObject.activeSelf));
+		Assert.True(UICamera.Click(list.GetComponentsInChildren<UI_ExploreListItem>().Single(i => i.exploreId == 1).gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_ExploreResult>() != null), errors.ToString());
+		UI_ExploreResult result = Object.FindObjectOfType<UI_ExploreResult>();
+		Assert.True(OutGameTests.RunUntil(() => result.transform.Find("Button OK").gameObject.activeSelf));
+		Assert.Equal("100", result.transform.Find("Gold/Label Gold").GetComponent<UILabel>().text);
+		Tap(result.transform, "Button OK");
+		UI_Explore explore = menu.GetComponentInParent<UI_Explore>();
+		Assert.True(OutGameTests.RunUntil(() => explore == null && Object.FindObjectOfType<UI_Explore>() != null && !manager.IsChangingScene()));
+		menu = Object.FindObjectOfType<UI_Explore>().transform.Find("Menu");
+		Assert.Equal(100, Singleton<GlobalDataManager>.I.m_Player.status.gold);
+
+		// Another explore: the same unit sets out again and is called back.
+		ChooseExplore(menu, "Explore 2");
+		SetOut(menu);
+		ChooseExplore(menu, "Explore 2");
+		Tap(menu, "Deck/Button (btn_retire) Deck");
+		Answer("Button Yes");
+		Answer("Button OK");
+		Assert.True(OutGameTests.RunUntil(() => menu.Find("List").gameObject.activeSelf));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/explore/cancel") && line.Contains("\"dn\":100"));
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+}
