@@ -13,33 +13,33 @@ public class ExploreTests : ScreenTest
 	{
 	}
 
-	UI_Common Common => Singleton<UIManager>.I.CommonUI;
+	static UI_Common Common => Singleton<UIManager>.I.CommonUI;
 
-	void Tap(Transform root, string path)
+	static void Tap(Transform root, string path)
 	{
-		Assert.True(OutGameTests.RunUntil(() => root.Find(path) != null && root.Find(path).gameObject.activeInHierarchy), path + errors);
+		Assert.True(OutGameTests.RunUntil(() => root.Find(path) != null && root.Find(path).gameObject.activeInHierarchy), path);
 		Assert.True(UICamera.Click(root.Find(path).gameObject), path);
 	}
 
 	// Answers the dialog that comes up with its button.
-	void Answer(string button)
+	static void Answer(string button)
 	{
-		Assert.True(OutGameTests.RunUntil(() => Common.IsOpenDialog() && Common.CurrentDialog.transform.Find("Anchor/" + button).gameObject.activeInHierarchy), button + errors);
+		Assert.True(OutGameTests.RunUntil(() => Common.IsOpenDialog() && Common.CurrentDialog.transform.Find("Anchor/" + button).gameObject.activeInHierarchy), button);
 		Assert.True(UICamera.Click(Common.CurrentDialog.transform.Find("Anchor/" + button).gameObject));
 	}
 
 	// Opens the list and taps the explore of that name: its request stands over the decks.
-	void ChooseExplore(Transform menu, string name)
+	static void ChooseExplore(Transform menu, string name)
 	{
 		UI_ExploreListItem item = null;
 		Assert.True(OutGameTests.RunUntil(() => menu.Find("List").gameObject.activeSelf
-			&& (item = menu.Find("List/Panel").GetComponentsInChildren<UI_ExploreListItem>().FirstOrDefault(i => i.transform.Find("Label Name").GetComponent<UILabel>().text == name)) != null), errors.ToString());
+			&& (item = menu.Find("List/Panel").GetComponentsInChildren<UI_ExploreListItem>().FirstOrDefault(i => i.transform.Find("Label Name").GetComponent<UILabel>().text == name)) != null));
 		Assert.True(UICamera.Click(item.gameObject));
 		Assert.True(menu.Find("Deck").gameObject.activeSelf);
 	}
 
 	// Fills the chosen deck with the recommended unit and sends it out.
-	void SetOut(Transform menu)
+	static void SetOut(Transform menu)
 	{
 		Tap(menu, "Deck/ButtonCardEdit");
 		Tap(menu, "DeckEdit/Button Recommend");
@@ -49,12 +49,11 @@ public class ExploreTests : ScreenTest
 		Answer("Button OK");
 	}
 
-	[Fact]
-	public void AnExploreIsStartedShortenedCompletedAndAnotherRetired()
+	// The explore opens to a player the title knows: the presents are received on the first start, the explore
+	// button stands on the area after the next; it opens the explore screen and its list: its menu.
+	static Transform OpenExplore(int presents)
 	{
-		// The explore opens to a player the title knows: the presents are received on the first start, the explore
-		// button stands on the area after the next.
-		ShopTests.OpenAreaWithPresentsReceived(2);
+		ShopTests.OpenAreaWithPresentsReceived(presents);
 		EngineLoop.Reset();
 		OutGameTests.Boot();
 		Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_Area>() != null && Common.IsOpenDialog()));
@@ -62,10 +61,17 @@ public class ExploreTests : ScreenTest
 		UI_Area area = Object.FindObjectOfType<UI_Area>();
 		Assert.True(OutGameTests.RunUntil(() => area.m_MapInfo.m_ButtonExplore.gameObject.activeInHierarchy));
 		Assert.True(UICamera.Click(area.m_MapInfo.m_ButtonExplore.gameObject));
-		OutGameManager manager = Singleton<OutGameManager>.I;
-		Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_Explore>() != null && !manager.IsChangingScene()));
+		Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_Explore>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
 		Transform menu = Object.FindObjectOfType<UI_Explore>().transform.Find("Menu");
 		Tap(menu, "Top/TopBtn");
+		return menu;
+	}
+
+	[Fact]
+	public void AnExploreIsStartedShortenedCompletedAndAnotherRetired()
+	{
+		Transform menu = OpenExplore(2);
+		OutGameManager manager = Singleton<OutGameManager>.I;
 
 		ChooseExplore(menu, "Explore 1");
 		SetOut(menu);
@@ -84,7 +90,7 @@ public class ExploreTests : ScreenTest
 		Transform list = menu.Find("List/Panel");
 		Assert.True(OutGameTests.RunUntil(() => menu.Find("List").gameObject.activeSelf));
 		Assert.True(UICamera.Click(list.GetComponentsInChildren<UI_ExploreListItem>().Single(i => i.exploreId == 1).gameObject));
-		Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_ExploreResult>() != null), errors.ToString());
+		Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_ExploreResult>() != null));
 		UI_ExploreResult result = Object.FindObjectOfType<UI_ExploreResult>();
 		Assert.True(OutGameTests.RunUntil(() => result.transform.Find("Button OK").gameObject.activeSelf));
 		Assert.Equal("100", result.transform.Find("Gold/Label Gold").GetComponent<UILabel>().text);
@@ -104,5 +110,34 @@ public class ExploreTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => menu.Find("List").gameObject.activeSelf));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/explore/cancel") && line.Contains("\"dn\":100"));
 		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// On a server whose day's bonus gives the character alone: the explore out cannot be shortened for want of crystals.
+	public class WithoutCrystals : ScreenTest
+	{
+		public WithoutCrystals() : base("{\"nextUserId\": 1, \"users\": {}, \"dailyBonus\": [{\"type\": 1, \"val\": \"10100200,4\", \"name\": \"Knight\"}]}")
+		{
+		}
+
+		[Fact]
+		public void AShortenWithoutTheCrystalsOffersTheShopAndSendsNothing()
+		{
+			Transform menu = OpenExplore(1);
+			ChooseExplore(menu, "Explore 1");
+			SetOut(menu);
+			ChooseExplore(menu, "Explore 1");
+			Tap(menu, "Deck/Button (btn_fasten) Deck");
+			Assert.Equal("6", menu.Find("SkipMenu/Dialog/Label Crystal").GetComponent<UILabel>().text);
+			// Confirmed, the shortage is told and the crystal shop offered; declined, nothing is sent.
+			Tap(menu, "SkipMenu/Dialog/Button Action");
+			Answer("Button Yes");
+			Assert.True(OutGameTests.RunUntil(() => Common.IsOpenDialog() && Common.CurrentDialog.transform.Find("Anchor/Button No").gameObject.activeInHierarchy
+				&& Common.CurrentDialog.GetComponentsInChildren<UILabel>().Any(l => l.text == "CMN_CRYSTAL_SHORTAGE_AND_BUY")));
+			Answer("Button No");
+			Tap(menu, "SkipMenu/Dialog/Button Close");
+			Assert.False(menu.Find("SkipMenu").gameObject.activeSelf);
+			Assert.DoesNotContain(server.Requests, line => line.StartsWith("ajax/explore/shorten"));
+			Assert.Equal(string.Empty, errors.ToString());
+		}
 	}
 }
