@@ -666,6 +666,7 @@ partial class GameServer
 			["userCityBuildingArr"] = city["buildings"].DeepClone(),
 			["keepList"] = CityKeepList(user).DeepClone(),
 			["walkCardArr"] = CityWalkCards(user),
+			["isExploreOpen"] = true,
 		});
 	}
 
