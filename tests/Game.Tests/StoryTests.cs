@@ -60,11 +60,8 @@ public class StoryTests : ScreenTest
 	public void TheAreaOpensTheExploreListFromTheServer()
 	{
 		OutGameTests.OpenArea();
-		GlobalDataManager data = Singleton<GlobalDataManager>.I;
-		data.isExploreOpen = true;
-		data.m_Config.isShowExploreShortCut = true;
+		Singleton<GlobalDataManager>.I.m_Config.isShowExploreShortCut = true;
 		OutGameManager manager = Singleton<OutGameManager>.I;
-		manager.ChangeScene(OutGameManager.Scene.Area);
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && !manager.IsChangingScene()
 			&& UnityEngine.Object.FindObjectOfType<UI_Area>().m_MapInfo.m_ButtonExplore.gameObject.activeInHierarchy));
 		UI_Area area = UnityEngine.Object.FindObjectOfType<UI_Area>();

@@ -18,6 +18,10 @@ public class TutorialTests : ScreenTest
 	{
 		UI_Title title = OutGameTests.OpenTitle();
 		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		// The start-up download ends with its dialog, whose OK goes on.
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Dream>() != null));
 		Assert.Equal(Tutorial.Step.CreateUser, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
 		Assert.True(OutGameTests.RunUntil(InDreamQuest));
