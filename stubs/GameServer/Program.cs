@@ -478,8 +478,8 @@ partial class GameServer
 		return Ok(new JsonObject { ["success"] = 1 });
 	}
 
-	// The world of this stand-in: areas 1 and 2, each with one location and its quests; quest 1's helper is an
-	// NPC, the others' are the players.
+	// The world of this stand-in: areas 1 and 2, each with one location and its quests; quest 2's helpers are
+	// the players, the others' is an NPC.
 	static readonly Dictionary<int, int[]> AreaQuests = new() { [1] = new[] { 1, 2 }, [2] = new[] { 7 } };
 
 	static JsonObject Quest(int questId, int locationId = 1) => new()
@@ -490,7 +490,7 @@ partial class GameServer
 		["appear"] = 1,
 		["questStatus"] = 1,
 		["teamBp"] = 100,
-		["npc"] = questId == 1 ? Npcs() : new JsonArray(),
+		["npc"] = questId == 2 ? new JsonArray() : Npcs(),
 	};
 
 	static JsonObject Card(string ucId, int cardId) => WithTalkEvents(cardId, new JsonObject
