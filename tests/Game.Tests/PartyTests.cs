@@ -38,6 +38,87 @@ public class PartyTests : ScreenTest
 		return Singleton<OutGameManager>.I.Menu;
 	}
 
+	// The area with a name given, then the box's presents all received.
+	static UI_Menu ReceivePresents()
+	{
+		UI_Menu menu = OpenArea();
+		UI_InputUserName input = Find<UI_InputUserName>();
+		input.transform.Find("Input Name").GetComponent<UIInput>().value = "Hero";
+		Assert.True(UICamera.Click(input.transform.Find("Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.info.IsModiedName));
+		Assert.True(UICamera.Click(menu.transform.Find("Button Present").gameObject));
+		UI_Present present = Find<UI_Present>();
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => present.transform.Find("Panel Present List").childCount == 6));
+		Assert.True(UICamera.Click(present.transform.Find("Button Receive All").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog() && Singleton<GlobalDataManager>.I.m_Player.status.gold == 375));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => present.transform.Find("Label Not Found").gameObject.activeSelf));
+		Assert.True(UICamera.Click(present.transform.Find("Button Close").gameObject));
+		return menu;
+	}
+
+	// The inn's weapon shop top.
+	static UI_Inn OpenWeaponTop(UI_Menu menu)
+	{
+		Assert.True(UICamera.Click(menu.transform.Find("Button (btn_bottom_deck)").gameObject));
+		UI_Inn inn = null;
+		Assert.True(OutGameTests.RunUntil(() => (inn = Singleton<OutGameManager>.I.Inn) != null && InnTests.InnState(inn) == UI_Inn.State.InnTop));
+		Assert.True(UICamera.Click(inn.MenuInnTop.ButtonWeapon.gameObject));
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.WeaponTop));
+		return inn;
+	}
+
+	// Taps the item of a weapon list once its picture is in.
+	static void Tap(UI_WeaponEditListItem item)
+	{
+		Assert.True(OutGameTests.RunUntil(() => item.m_TextureImage.gameObject.activeSelf));
+		Assert.True(UICamera.Click(item.transform.Find("Button").gameObject));
+	}
+
+	// The box's cards join the decks, its weapons and accessory go into the stock; the status shows the gold.
+	[Fact]
+	public void TheBoxGivesCardsWeaponsAndAnAccessoryAndTheStatusShowsTheGold()
+	{
+		UI_Menu menu = ReceivePresents();
+		PlayerModel.Param player = Singleton<GlobalDataManager>.I.m_Player;
+		Assert.Equal(new[] { "Hero", "Knight", "Archer" }, player.stockCards.Select(c => c.name));
+		Assert.Equal(3, player.CurrentDeck.units.Count(u => u.Card != null));
+		Assert.Equal(new[] { "Sword", "Axe+++", "Bow+++" }, player.stockWeapons.Select(w => w.name));
+		Assert.Equal("Ring", player.stockAccessories.Single().name);
+
+		Assert.True(UICamera.Click(menu.transform.Find("Button Status").gameObject));
+		Assert.Equal("375", Find<UI_UserStatus>().transform.Find("Label Money").GetComponent<UILabel>().text);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// Two step-4 weapons from the box pay for a step-4 weapon of the trade.
+	[Fact]
+	public void TwoTradeWeaponsFromTheBoxPayForAPrize()
+	{
+		UI_Inn inn = OpenWeaponTop(ReceivePresents());
+		Assert.True(UICamera.Click(inn.MenuWeaponTop.transform.Find("Button (Trade) WeaponTop").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => inn.GetComponentsInChildren<UI_WeaponEditListItem>().Length == 8));
+		UI_WeaponEditList list = inn.GetComponentsInChildren<UI_WeaponEditList>().Single();
+		Tap(list.GetComponentsInChildren<UI_WeaponEditListItem>().First(i => i.m_Weapon.name == "Rod+++"));
+		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => list.mMode == UI_WeaponEditList.MODE.TRADE_MATERIAL && list.GetComponentsInChildren<UI_WeaponEditListItem>().Length == 2));
+		foreach (UI_WeaponEditListItem material in list.GetComponentsInChildren<UI_WeaponEditListItem>())
+		{
+			Tap(material);
+		}
+		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+		UI_WeaponTradeDetail detail = null;
+		Assert.True(OutGameTests.RunUntil(() => (detail = inn.GetComponentInChildren<UI_WeaponTradeDetail>()) != null));
+		Assert.True(UICamera.Click(detail.transform.Find("Button OK").gameObject));
+		PlayerModel.Param player = Singleton<GlobalDataManager>.I.m_Player;
+		Assert.True(OutGameTests.RunUntil(() => player.stockWeapons.Any(w => w.name == "Rod+++")));
+		Assert.Equal(new[] { "Sword", "Rod+++" }, player.stockWeapons.Select(w => w.name));
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
 	[Fact]
 	public void ADrawnCharacterShowsAndJoinsTheHandFromTheDeckEdit()
 	{
