@@ -119,6 +119,36 @@ public class PartyTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// The box's accessory is worn by the leader: deck edit, the leader's unit menu, its weapon, then its accessory.
+	[Fact]
+	public void TheLeaderWearsTheAccessoryFromTheBox()
+	{
+		Assert.True(UICamera.Click(ReceivePresents().transform.Find("Button (btn_bottom_deck)").gameObject));
+		UI_Inn inn = null;
+		Assert.True(OutGameTests.RunUntil(() => (inn = Singleton<OutGameManager>.I.Inn) != null && InnTests.InnState(inn) == UI_Inn.State.InnTop));
+		Assert.True(UICamera.Click(inn.MenuInnTop.ButtonDeckEdit.gameObject));
+		UI_UnitEditList list = inn.GetComponentsInChildren<UI_UnitEditList>(true)[0];
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.InnCardEdit && list.StockUnitListItems.Any(i => i.gameObject.activeInHierarchy)));
+		Assert.True(UICamera.Click(list.StockUnitListItems.Single(i => i.m_Unit.Name == "Hero").gameObject));
+		Transform weapon = null;
+		Assert.True(OutGameTests.RunUntil(() => (weapon = list.transform.Find("UI_UnitMenu(Clone)/Button Weapon Change")) != null && weapon.gameObject.activeInHierarchy));
+		Assert.True(UICamera.Click(weapon.gameObject));
+		UI_WeaponEditList weapons = null;
+		Assert.True(OutGameTests.RunUntil(() => (weapons = inn.GetComponentsInChildren<UI_WeaponEditList>().FirstOrDefault()) != null));
+		Assert.True(UICamera.Click(weapons.transform.Find("Anchor WeaponName/Button Accessory").gameObject));
+		UI_AccessoryEquipList accessories = null;
+		Assert.True(OutGameTests.RunUntil(() => (accessories = inn.GetComponentInChildren<UI_AccessoryEquipList>()) != null && accessories.GetComponentsInChildren<UI_AccessoryListItem>().Any(i => i.gameObject.activeInHierarchy)));
+		UI_AccessoryListItem ring = accessories.GetComponentsInChildren<UI_AccessoryListItem>().Single(i => i.m_Accessory.name == "Ring");
+		// An item answers taps once its thumbnail is in.
+		EngineLoop.Run(10);
+		Assert.True(UICamera.Click(ring.gameObject));
+		Assert.True(UICamera.Click(accessories.transform.Find("Anchor Bottom/Sprite Footer BG 1/Button Decide").gameObject));
+		string uaId = Singleton<GlobalDataManager>.I.m_Player.stockAccessories.Single().uaId;
+		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/deck/updateattachment") && line.Contains("\"uaid\":\"" + uaId + "\""))));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.Accessory.uaId == uaId));
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
 	[Fact]
 	public void ADrawnCharacterShowsAndJoinsTheHandFromTheDeckEdit()
 	{
