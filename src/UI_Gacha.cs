@@ -251,21 +251,7 @@ public class UI_Gacha : UIController
 		{
 			return true;
 		}
-		Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_CRYSTAL_SHORTAGE_AND_BUY), (Dialog.Result sel) =>
-		{
-			if (sel == Dialog.Result.Yes)
-			{
-				GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_Purchase")) as GameObject;
-				obj.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
-				obj.transform.localScale = Vector3.one;
-				obj.transform.localPosition = Vector3.zero;
-				UI_Purchase purchase = obj.GetComponent<UI_Purchase>();
-				purchase.m_OnClose = (bool bPurchased) =>
-				{
-					Destroy(purchase.gameObject);
-				};
-			}
-		}, false);
+		OpenCrystalShortageDialog();
 		return false;
 	}
 

@@ -369,7 +369,7 @@ partial class GameServer
 			["uh"] = NewToken(),
 			["region"] = (int?)send["region"] ?? 0,
 			["userInfo"] = new JsonObject { ["id"] = id, ["name"] = string.Empty, ["languageFlag"] = (int?)send["languageId"] ?? 0, ["justTouchLimit"] = WeaponTypeValues(0) },
-			["userStatus"] = new JsonObject { ["level"] = 1, ["exp"] = 0, ["expPrev"] = 0, ["expNext"] = ExpNext(1), ["gold"] = 0, ["crystal"] = 0, ["soul"] = 0, ["deckNo"] = 0, ["maxCost"] = 20, ["maxWeapon"] = 100, ["maxFollow"] = 20, ["bulkdownload"] = true, ["tutorial"] = new JsonObject { ["step"] = TutorialStep.CreateUser } },
+			["userStatus"] = new JsonObject { ["level"] = 1, ["exp"] = 0, ["expPrev"] = 0, ["expNext"] = ExpNext(1), ["gold"] = 0, ["crystal"] = 0, ["soul"] = 0, ["deckNo"] = 0, ["maxCost"] = 20, ["maxWeapon"] = 100, ["maxFollow"] = 20, ["bulkdownload"] = true, ["isAccessoryOpen"] = true, ["tutorial"] = new JsonObject { ["step"] = TutorialStep.CreateUser } },
 			["cards"] = new JsonArray(StarterCard("1")),
 			["weapons"] = new JsonArray(Weapon(1, uwId)),
 			["accessories"] = new JsonArray(),

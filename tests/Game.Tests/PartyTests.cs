@@ -18,11 +18,11 @@ public class PartyTests : ScreenTest
 
 	static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
-	// A new player's first start (the day's bonus closed by a tap), then a start as the player the device now
+	// A first start past the tutorial (the day's bonus closed by a tap), then a start as the player the device now
 	// holds, which loads the default weapons on its way to the area screen.
 	static UI_Menu OpenArea()
 	{
-		UI_Title title = OutGameTests.OpenTitle();
+		UI_Title title = OutGameTests.OpenTitleAfterTutorial();
 		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => Find<UI_DailyBonus>() != null));
 		InputFeed.PressMouse(Vector3.zero);
