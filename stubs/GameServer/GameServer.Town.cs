@@ -430,6 +430,27 @@ partial class GameServer
 		return Ok(new JsonObject { ["completeTradeShopItem"] = (int)trade["id"], ["userStatus"] = user["userStatus"].DeepClone(), ["items"] = user["items"].DeepClone() });
 	}
 
+	// The buildings that a rank-up from levelBefore to levelAfter opens or lets grow, by the master's buildable
+	// table: the kind, its highest level and its number before (null for a new kind) and after.
+	JsonArray OpenBuildList(int levelBefore, int levelAfter)
+	{
+		var openBuildList = new JsonArray();
+		JsonArray buildable = m_TownMaster["cityBuildableMasterArr"].AsArray();
+		foreach (int bId in buildable.Select(b => (int)b["bId"]).Distinct())
+		{
+			JsonNode before = buildable.LastOrDefault(b => (int)b["bId"] == bId && (int)b["level"] <= levelBefore);
+			JsonNode after = buildable.LastOrDefault(b => (int)b["bId"] == bId && (int)b["level"] <= levelAfter);
+			if (after == null || after == before)
+			{
+				continue;
+			}
+			JsonNode building = m_TownMaster["cityBuildingMasterArr"].AsArray().First(b => (int)b["bId"] == bId);
+			Func<JsonNode, JsonNode> state = entry => entry == null ? null : new JsonObject { ["level"] = (int)entry["bLevel"], ["num"] = (int)entry["bNum"], ["modelId"] = (string)MasterLevel(bId, (int)entry["bLevel"])?["modelId"] ?? string.Empty };
+			openBuildList.Add(new JsonObject { ["bId"] = bId, ["name"] = (string)building["name"], ["before"] = state(before), ["after"] = state(after) });
+		}
+		return openBuildList;
+	}
+
 	// An object of the town removed by its id.
 	Reply CityDelete(JsonObject user, JsonObject send)
 	{

@@ -564,6 +564,7 @@ partial class GameServer
 		ClearQuest(user, (string)send["qt"]);
 		JsonObject result = Stock(user);
 		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone(), ["expInfos"] = ExpInfos((int)status["level"]) };
+		result["openBuildList"] = OpenBuildList((int)before["level"], (int)status["level"]);
 		return Ok(result);
 	}
 
@@ -724,6 +725,7 @@ partial class GameServer
 			return Fail(Errors.CrystalNotEnough);
 		}
 		Complete(building);
+		// A completion pays no experience here, so the player's rank and the buildings it opens stay.
 		return Ok(CityChanged(user, new JsonObject { ["regionId"] = 1, ["openBuildList"] = new JsonArray() }));
 	}
 

@@ -10,9 +10,11 @@ public class TownTests : ScreenTest
 	static bool RunUntil(Func<bool> done) => OutGameTests.RunUntil(done);
 
 	// The start to the area screen with a new player, then the menu's town button.
-	internal static TownManager OpenTown()
+	internal static TownManager OpenTown() => OpenTown(() => OutGameTests.OpenArea());
+
+	internal static TownManager OpenTown(Action openArea)
 	{
-		OutGameTests.OpenArea();
+		openArea();
 		// A cleared quest pays the gold that buildings cost.
 		bool paid = false;
 		Singleton<NetworkManager>.I.Request<QuestCompleteSendParam, QuestCompleteModel>("ajax/quest/complete", new QuestCompleteSendParam { gold = 1000 }, ret =>
@@ -382,5 +384,49 @@ public class TownTests : ScreenTest
 		Assert.Contains(Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr, o => o.bId == 6);
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/compose user=1 {\"baseId\":" + first.Info.ubId + ",\"buildingId\":6,"));
 		Assert.Equal("", errors.ToString());
+	}
+
+	[Fact]
+	public void ACancelledConstructionLeavesTheTownAndGivesItsGoldBack()
+	{
+		TownManager town = OpenTown();
+		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
+		Building house = Place(town, "House", 1);
+		int ubId = house.Info.ubId;
+
+		TapField(house);
+		Tap(town, "BuildingMenu/Base/Button Cancel");
+		ClickDialog("Button Yes");
+		Assert.True(RunUntil(() => house == null && Singleton<GlobalDataManager>.I.m_Player.status.gold == gold));
+		Assert.DoesNotContain(Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr, o => o.ubId == ubId);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/cancel user=1 {\"ubId\":" + ubId));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// On a server whose day's bonus is 20 crystals, received from the present box.
+	public class WithCrystals : ScreenTest
+	{
+		public WithCrystals() : base("{\"nextUserId\": 1, \"users\": {}, \"dailyBonus\": [{\"type\": 5, \"val\": \"20\", \"name\": \"20 Crystals\"}]}")
+		{
+		}
+
+		[Fact]
+		public void SkippingAConstructionPaysItsCrystalsAndFinishesIt()
+		{
+			TownManager town = OpenTown(() => ShopTests.OpenAreaWithPresentsReceived(1));
+			Building house = Place(town, "House", 1);
+			Assert.Equal(20, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
+
+			TapField(house);
+			Tap(town, "BuildingMenu/Base/Button Complete");
+			int need = town.TownPanel.transform.Find("UI_BuildingSkip").GetComponent<BuildingSkipMenu>().GetNeedCristal();
+			Tap(town, "UI_BuildingSkip/Button Skip");
+			Assert.True(RunUntil(() => house.StateContext.CurrentState is BuildingStateConstructionComplete));
+			TapField(house);
+			Assert.True(RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.Find(o => o.ubId == house.Info.ubId).status == (int)Refer.TownBuildingStatusType.Complecated));
+			Assert.Equal(20 - need, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
+			Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/complete user=1 {\"ubId\":" + house.Info.ubId + ",\"bUseCrystal\":1"));
+			Assert.Equal("", errors.ToString());
+		}
 	}
 }
