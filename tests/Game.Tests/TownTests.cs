@@ -333,7 +333,7 @@ public class TownTests : ScreenTest
 	}
 
 	[Fact]
-	public void TheMissionBoardOpensTheTownMissions()
+	public void TheMissionBoardOpensTheTownMissionsWhereAMissionsRewardIsTaken()
 	{
 		TownManager town = OpenTown();
 		Building board = town.Buildings.Find(o => o.IsTownMissionBoard());
@@ -342,6 +342,14 @@ public class TownTests : ScreenTest
 		Assert.False(town.BuildingMenu.gameObject.activeSelf);
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/citymission/list"));
 
+		// The board opens the day's missions; the cleared one pays its gold.
+		Transform daily = UnityEngine.Object.FindObjectOfType<UI_TownMission>().transform;
+		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
+		Assert.True(RunUntil(() => daily.Find("Daily").GetComponentInChildren<UI_TownMissionListItem>() != null));
+		Assert.True(UICamera.Click(daily.Find("Daily").GetComponentInChildren<UI_TownMissionListItem>().transform.Find("Sprite BG (Clear)").gameObject));
+		ClickDialog("Button OK");
+		Assert.True(RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.status.gold == gold + 100));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/citymission/complete user=1 {\"page\":0,\"type\":1,\"ids\":[\"1\"]}"));
 		Assert.Equal("", errors.ToString());
 	}
 
