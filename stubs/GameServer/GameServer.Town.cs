@@ -258,7 +258,7 @@ partial class GameServer
 		return Ok(new JsonObject { ["userStatus"] = status.DeepClone(), ["addMoney"] = money });
 	}
 
-	// A building torn down leaves the town for the gold its level names.
+	// A building is torn down for the gold its level names, over its level's time; its completion takes it away.
 	Reply CityDestroy(JsonObject user, JsonObject send)
 	{
 		JsonObject building = user == null ? null : CityBuilding(user, (int?)send["ubId"] ?? 0);
@@ -266,12 +266,14 @@ partial class GameServer
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		if (!Pay(user, "gold", (int?)MasterLevel((int)building["bId"], (int)building["bLevel"])?["money"] ?? 0))
+		JsonNode level = MasterLevel((int)building["bId"], (int)building["bLevel"]);
+		if (!Pay(user, "gold", (int?)level?["money"] ?? 0))
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		City(user)["buildings"].AsArray().Remove(building);
 		building["status"] = 2;
+		building["buildRestTime"] = TimeSpan.FromSeconds((int?)level?["time"] ?? 0).ToString();
+		building["updatedTime"] = DateTime.Now.ToString("s");
 		JsonObject result = building.DeepClone().AsObject();
 		result["userStatus"] = user["userStatus"].DeepClone();
 		result["items"] = user["items"].DeepClone();

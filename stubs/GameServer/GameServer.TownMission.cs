@@ -24,7 +24,7 @@ partial class GameServer
 	{
 		new("1", TownMissionDaily, "Log in today", 1, 100, 0, 0, user => 1),
 		new("2", TownMissionQuest, "Reach rank 2", 2, 300, TownMissionJumpQuest, 1, user => (int)user["userStatus"]["level"]),
-		new("3", TownMissionTown, "Build a building", 1, 200, TownMissionJumpTown, 0, user => City(user)["buildings"].AsArray().Count - 2),
+		new("3", TownMissionTown, "Build a building", 1, 200, TownMissionJumpTown, 0, user => City(user)["buildings"].AsArray().Count(b => (int)b["ubId"] >= CityFirstBuiltUbId)),
 	};
 
 	static string Today() => DateTime.Now.ToString("yyyy-MM-dd");

@@ -631,10 +631,16 @@ partial class GameServer
 		{
 			var town = new JsonObject { ["ubId"] = 1, ["bId"] = 0, ["bLevel"] = 1, ["posX"] = 5, ["posZ"] = 5, ["status"] = 1, ["rotation"] = 0, ["updatedTime"] = DateTime.Now.ToString("s") };
 			var board = new JsonObject { ["ubId"] = 2, ["bId"] = 2, ["bLevel"] = 1, ["posX"] = 8, ["posZ"] = 2, ["status"] = 1, ["rotation"] = 0, ["updatedTime"] = DateTime.Now.ToString("s") };
-			user["city"] = new JsonObject { ["nextUbId"] = 3, ["buildings"] = new JsonArray(town, board) };
+			// The town's gate, and a rock that blocks the ground until it is torn down.
+			var gate = new JsonObject { ["ubId"] = 3, ["bId"] = 8, ["bLevel"] = 1, ["posX"] = 8, ["posZ"] = 8, ["status"] = 1, ["rotation"] = 0, ["updatedTime"] = DateTime.Now.ToString("s") };
+			var rock = new JsonObject { ["ubId"] = 4, ["bId"] = 7, ["bLevel"] = 1, ["posX"] = 10, ["posZ"] = 4, ["status"] = 1, ["rotation"] = 0, ["updatedTime"] = DateTime.Now.ToString("s") };
+			user["city"] = new JsonObject { ["nextUbId"] = CityFirstBuiltUbId, ["buildings"] = new JsonArray(town, board, gate, rock) };
 		}
 		return user["city"].AsObject();
 	}
+
+	// The ubIds below this one are the buildings every town starts with.
+	const int CityFirstBuiltUbId = 5;
 
 	static JsonObject CityBuilding(JsonObject user, int ubId) => City(user)["buildings"].AsArray().Select(b => b.AsObject()).FirstOrDefault(b => (int)b["ubId"] == ubId);
 
@@ -723,6 +729,11 @@ partial class GameServer
 		if (crystal > 0 && (((int?)send["bUseCrystal"] ?? 0) == 0 || !Pay(user, "crystal", crystal)))
 		{
 			return Fail(Errors.CrystalNotEnough);
+		}
+		// A building torn down leaves the town once its time is up.
+		if ((int)building["status"] == 2)
+		{
+			City(user)["buildings"].AsArray().Remove(building);
 		}
 		Complete(building);
 		// A completion pays no experience here, so the player's rank and the buildings it opens stay.

@@ -49,6 +49,17 @@ public class TownTests : ScreenTest
 		EngineLoop.Run(2);
 	}
 
+	// A finger touches the ground of the cell (x, z) and lifts.
+	static void TapGround(int x, int z)
+	{
+		Assert.True(RunUntil(() => !Singleton<TownManager>.I.IsRegulateUI));
+		Vector3 screen = Singleton<CameraManager>.I.root3D.WorldToScreenPoint(new Vector3((x + 0.5f) * Building.GridSize, 0f, (z + 0.5f) * Building.GridSize));
+		InputFeed.PressMouse(screen);
+		EngineLoop.RunFrame();
+		InputFeed.ReleaseMouse(screen);
+		EngineLoop.Run(2);
+	}
+
 	// The shop's button, a category, a building's row: the building stands in move mode, and Decide sends it to
 	// the carpenters.
 	static Building Place(TownManager town, string category, int bId)
@@ -306,12 +317,12 @@ public class TownTests : ScreenTest
 		TravelListMenu list = OpenTravelList(town);
 		Assert.True(UICamera.Click(list.transform.Find("Grid/0").gameObject));
 		Assert.True(RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.NowPlayingMode == TownManager.PlayingMode.Odekake && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
-		Assert.Equal(2, Singleton<TownManager>.I.Data.userCityBuildingArr.Count);
+		Assert.Equal(4, Singleton<TownManager>.I.Data.userCityBuildingArr.Count);
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/friendinfo user=1 {\"friendUserId\":2}"));
 
 		Tap(Singleton<TownManager>.I, "OdekakeMenu/Button Return");
 		Assert.True(RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.NowPlayingMode == TownManager.PlayingMode.MyHome && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
-		Assert.Equal(3, Singleton<TownManager>.I.Data.userCityBuildingArr.Count);
+		Assert.Equal(5, Singleton<TownManager>.I.Data.userCityBuildingArr.Count);
 		Assert.Equal("", errors.ToString());
 	}
 
@@ -411,19 +422,75 @@ public class TownTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
-	// On a server whose day's bonus is 20 crystals, received from the present box.
+	[Fact]
+	public void ATownsRockIsTornDownForItsGold()
+	{
+		TownManager town = OpenTown();
+		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
+		Building rock = town.Buildings.Find(o => o.Data.category == (int)Building.BuildType.WALL);
+		int ubId = rock.Info.ubId;
+
+		TapField(rock);
+		Assert.Equal("50", town.BuildingMenu.transform.Find("Base/Button Destroy/ValueItem/ValueLabel").GetComponent<UILabel>().text);
+		Tap(town, "BuildingMenu/Base/Button Destroy");
+		Assert.True(RunUntil(() => rock.StateContext.CurrentState is BuildingStateConstructionComplete));
+		Assert.Equal(gold - 50, Singleton<GlobalDataManager>.I.m_Player.status.gold);
+		TapField(rock);
+		Assert.True(RunUntil(() => rock == null));
+		Assert.DoesNotContain(Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr, o => o.ubId == ubId);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/destroy user=1 {\"ubId\":" + ubId + "}"));
+		Assert.Equal("", errors.ToString());
+	}
+
+	[Fact]
+	public void AGateTurnedInItsMenuSendsItsDirectionWhenTheMenuCloses()
+	{
+		TownManager town = OpenTown();
+		Building gate = town.Buildings.Find(o => o.Data.category == (int)Building.BuildType.GATE);
+
+		TapField(gate);
+		Tap(town, "BuildingMenu/Base/Button Rotate");
+		Assert.Equal(Refer.TownDirectionType.Type1, gate.DirectionType);
+		Assert.DoesNotContain(server.Requests, line => line.StartsWith("ajax/city/setrotation"));
+		TapGround(3, 2);
+		Assert.False(town.BuildingMenu.gameObject.activeSelf);
+		Assert.True(RunUntil(() => gate.Info.rotation == (int)Refer.TownDirectionType.Type1));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/setrotation user=1 {\"ubId\":[" + gate.Info.ubId + "],\"rotation\":[1]}"));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// On a server whose day's bonus is 60 crystals, received from the present box.
 	public class WithCrystals : ScreenTest
 	{
-		public WithCrystals() : base("{\"nextUserId\": 1, \"users\": {}, \"dailyBonus\": [{\"type\": 5, \"val\": \"20\", \"name\": \"20 Crystals\"}]}")
+		public WithCrystals() : base("{\"nextUserId\": 1, \"users\": {}, \"dailyBonus\": [{\"type\": 5, \"val\": \"60\", \"name\": \"60 Crystals\"}]}")
 		{
+		}
+
+		static TownManager OpenTown() => TownTests.OpenTown(() => ShopTests.OpenAreaWithPresentsReceived(1));
+
+		[Fact]
+		public void AnotherCarpenterIsHiredForCrystals()
+		{
+			TownManager town = OpenTown();
+			Transform menu = town.TownPanel.transform.Find("UI_CarpenterMenu/Menu");
+			Assert.Equal("0/1", menu.Find("Label Num").GetComponent<UILabel>().text);
+			Assert.Equal("50", menu.Find("Button Add/Label Crystal").GetComponent<UILabel>().text);
+
+			Tap(town, "UI_CarpenterMenu/Menu/Button Add");
+			ClickDialog("Button OK");
+			Assert.True(RunUntil(() => menu.Find("Label Num").GetComponent<UILabel>().text == "0/2"));
+			Assert.Equal(2, Singleton<GlobalDataManager>.I.m_Player.town.carpenterNum);
+			Assert.Equal(10, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
+			Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/carpenter user=1 {\"nowCarpenterNum\":1,\"nowCrystal\":60}"));
+			Assert.Equal("", errors.ToString());
 		}
 
 		[Fact]
 		public void SkippingAConstructionPaysItsCrystalsAndFinishesIt()
 		{
-			TownManager town = OpenTown(() => ShopTests.OpenAreaWithPresentsReceived(1));
+			TownManager town = OpenTown();
 			Building house = Place(town, "House", 1);
-			Assert.Equal(20, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
+			Assert.Equal(60, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
 
 			TapField(house);
 			Tap(town, "BuildingMenu/Base/Button Complete");
@@ -432,7 +499,7 @@ public class TownTests : ScreenTest
 			Assert.True(RunUntil(() => house.StateContext.CurrentState is BuildingStateConstructionComplete));
 			TapField(house);
 			Assert.True(RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.Find(o => o.ubId == house.Info.ubId).status == (int)Refer.TownBuildingStatusType.Complecated));
-			Assert.Equal(20 - need, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
+			Assert.Equal(60 - need, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
 			Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/complete user=1 {\"ubId\":" + house.Info.ubId + ",\"bUseCrystal\":1"));
 			Assert.Equal("", errors.ToString());
 		}
