@@ -108,7 +108,10 @@ partial class GameServer
 		return walkers;
 	}
 
-	// The first greeting of the day raises the card's love.
+	// The talks 0..4 that a card's love opens, one a point of love.
+	const int LoveTalkEvents = 5;
+
+	// The first greeting of the day raises the card's love, which opens its next talk.
 	Reply CityGreet(JsonObject user, JsonObject send)
 	{
 		if (user == null)
@@ -130,6 +133,13 @@ partial class GameServer
 		{
 			city["greeted"][(string)card["ucId"]] = today;
 			card["love"] = ((int?)card["love"] ?? 0) + 1;
+			for (int i = 0; i < Math.Min((int)card["love"], LoveTalkEvents); i++)
+			{
+				if ((int?)card["talkEventName" + i + "Status"] == 0)
+				{
+					card["talkEventName" + i + "Status"] = 1;
+				}
+			}
 		}
 		return Ok(new JsonObject { ["card"] = card.DeepClone(), ["achievements"] = new JsonArray() });
 	}
@@ -380,15 +390,16 @@ partial class GameServer
 		return Ok(new JsonObject { ["card"] = card.DeepClone(), ["items"] = user["items"].DeepClone(), ["walkCard"] = walkCard.DeepClone() });
 	}
 
-	// A card's town talk has been seen.
+	// A card's first open talk has been seen.
 	Reply CityEndTalkEvent(JsonObject user, JsonObject send)
 	{
 		JsonObject card = user?["cards"].AsArray().Select(c => c.AsObject()).FirstOrDefault(c => (string)c["ucId"] == (string)send["ucId"]);
-		if (card == null)
+		int talk = Enumerable.Range(0, 8).FirstOrDefault(i => (int?)card?["talkEventName" + i + "Status"] == 1, -1);
+		if (card == null || talk < 0)
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		card["townTalkEnd"] = 1;
+		card["talkEventName" + talk + "Status"] = 2;
 		return Ok(new JsonObject { ["card"] = card.DeepClone(), ["achievements"] = new JsonArray() });
 	}
 

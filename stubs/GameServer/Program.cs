@@ -511,7 +511,8 @@ partial class GameServer
 		["comboNum"] = 3,
 	});
 
-	// A card carries its eight story talks (talkEventName0..7), locked until its story opens them.
+	// A card carries its eight story talks (talkEventName0..7), locked until its story opens them, and the love
+	// that its first five talks take (loveMax).
 	static JsonObject WithTalkEvents(int cardId, JsonObject card)
 	{
 		for (int i = 0; i < 8; i++)
@@ -519,6 +520,7 @@ partial class GameServer
 			card["talkEventName" + i] = "talk_card_" + cardId + "_" + i;
 			card["talkEventName" + i + "Status"] = 0;
 		}
+		card["loveMax"] = LoveTalkEvents;
 		return card;
 	}
 

@@ -238,8 +238,18 @@ public class TownTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// A finger touches the walking citizen and lifts.
+	static void TapCitizen(TownCharacter citizen)
+	{
+		Assert.True(RunUntil(() => !Singleton<TownManager>.I.IsRegulateUI));
+		Vector3 screen = Singleton<CameraManager>.I.root3D.WorldToScreenPoint(citizen.transform.position + Vector3.up);
+		InputFeed.PressMouse(screen);
+		InputFeed.ReleaseMouse(screen);
+		EngineLoop.Run(2);
+	}
+
 	[Fact]
-	public void TheDecksCardsWalkTheTownAndATappedOneIsGreetedOnceADay()
+	public void TheDecksCardsWalkTheTownAndATappedOneIsGreetedOnceADayAndTellsItsTalk()
 	{
 		TownManager town = OpenTown();
 		TownCharacter citizen = UnityEngine.Object.FindObjectOfType<TownCharacter>();
@@ -247,11 +257,15 @@ public class TownTests : ScreenTest
 		Assert.Equal(0, citizen.GreetFlag);
 		Assert.Contains(Singleton<GlobalDataManager>.I.m_Player.decks[0].units, o => o.Card.UcId == citizen.Card.UcId);
 
-		citizen.OnSelectPlayer();
-		Assert.True(RunUntil(() => !town.IsRegulateUI && server.Requests.Exists(line => line.StartsWith("ajax/city/greet user=1 {\"ucId\":\"" + citizen.Card.UcId + "\"}"))));
+		TapCitizen(citizen);
+		Assert.True(RunUntil(() => server.Requests.Exists(line => line.StartsWith("ajax/city/greet user=1 {\"ucId\":\"" + citizen.Card.UcId + "\"}"))));
 		Assert.True(RunUntil(() => citizen.Card.love == 1));
 		Assert.Equal(1, citizen.GreetFlag);
-		citizen.OnSelectPlayer();
+		// The love opens the card's first talk, which plays and is reported seen.
+		Assert.True(RunUntil(() => server.Requests.Exists(line => line.StartsWith("ajax/city/endtalkevent user=1 {\"ucId\":\"" + citizen.Card.UcId + "\"}"))));
+		Assert.True(RunUntil(() => !town.IsRegulateUI && citizen.Card.talkEventName0Status == 2));
+		Assert.False(citizen.HasActiveEvent());
+		TapCitizen(citizen);
 		EngineLoop.Run(5);
 		Assert.Single(server.Requests.FindAll(line => line.StartsWith("ajax/city/greet")));
 		Assert.Equal("", errors.ToString());
