@@ -473,6 +473,46 @@ public class TownTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// A player whose cards have seen four of their five talks and have one point of love left to their most.
+	void OpenTownWithCardsNearTheirMostLove() => OpenTown(() =>
+	{
+		OutGameTests.OpenArea();
+		server.Restart(state =>
+		{
+			foreach (System.Text.Json.Nodes.JsonNode card in state["users"]["1"]["cards"].AsArray())
+			{
+				card["love"] = 4;
+				for (int i = 0; i < 4; i++)
+				{
+					card["talkEventName" + i + "Status"] = 2;
+				}
+			}
+		});
+	});
+
+	[Fact]
+	public void ACitizenWithItsMostLoveAfterItsLastTalkEvolvesThroughTheGiftMenu()
+	{
+		OpenTownWithCardsNearTheirMostLove();
+		TownManager town = Singleton<TownManager>.I;
+		TownCharacter citizen = UnityEngine.Object.FindObjectOfType<TownCharacter>();
+		int cardId = citizen.Card.cId;
+
+		TapCitizen(citizen);
+		Assert.True(RunUntil(() => town.GiftMenu.gameObject.activeInHierarchy));
+		Assert.True(UICamera.Click(town.GiftMenu.transform.Find("Button OK").gameObject));
+		UI_CharaEvolu evolution = null;
+		Assert.True(RunUntil(() => (evolution = UnityEngine.Object.FindObjectOfType<UI_CharaEvolu>()) != null));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/evolution user=1 {\"ucId\":\"" + citizen.Card.UcId + "\"}"));
+		Assert.Equal(cardId + 1, town.EvoluCardId);
+
+		// A tap goes back to the town, which tells the evolution.
+		Assert.True(UICamera.Click(evolution.gameObject));
+		ClickDialog("Button OK");
+		Assert.True(RunUntil(() => !Singleton<TownManager>.I.IsEvolu));
+		Assert.Equal("", errors.ToString());
+	}
+
 	// On a server whose day's bonus is 60 crystals, received from the present box.
 	public class WithCrystals : ScreenTest
 	{
