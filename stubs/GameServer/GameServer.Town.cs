@@ -424,7 +424,8 @@ partial class GameServer
 		return Ok(new JsonObject { ["timeInfo"] = DateTime.Now.ToString("s"), ["tradeShopItem"] = shop?["tradeShopItem"]?.DeepClone() ?? new JsonArray(), ["requirementMyItem"] = new JsonArray() });
 	}
 
-	// A trade that the building does not list, or whose items the player lacks, is refused.
+	// A trade that the building does not list, or whose gold the player lacks, is refused; a trade made gives the
+	// item its master entry names.
 	Reply CityExeShopTrade(JsonObject user, JsonObject send)
 	{
 		JsonNode shop = m_TownMaster["cityTradeShopBuildingMasterArr"]?.AsArray().FirstOrDefault(t => (int)t["bId"] == ((int?)send["bId"] ?? 0));
@@ -439,6 +440,11 @@ partial class GameServer
 			{
 				return Fail(Errors.TradeItemNotEnough);
 			}
+		}
+		JsonNode reward = trade["reward"];
+		if (reward != null && (int)reward["type"] == TradeRewardItem)
+		{
+			AddItem(user, ShopItem(ShopItems.First(i => i.iId == (int)reward["id"]).sId), (int)reward["num"]);
 		}
 		return Ok(new JsonObject { ["completeTradeShopItem"] = (int)trade["id"], ["userStatus"] = user["userStatus"].DeepClone(), ["items"] = user["items"].DeepClone() });
 	}
@@ -463,6 +469,9 @@ partial class GameServer
 		}
 		return openBuildList;
 	}
+
+	// TradeShopListModel.TradeItemInfo.IconType.Item.
+	const int TradeRewardItem = 8;
 
 	// An object of the town removed by its id.
 	Reply CityDelete(JsonObject user, JsonObject send)

@@ -473,6 +473,32 @@ public class TownTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	[Fact]
+	public void AFinishedTradePostTradesGoldForACoin()
+	{
+		TownManager town = OpenTown();
+		Building post = Place(town, "House", 9);
+		Finish(town, post);
+		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
+
+		TapField(post);
+		Tap(town, "BuildingMenu/Base/Button TradeShop");
+		UI_TradeShopListItem item = null;
+		Assert.True(RunUntil(() => (item = UnityEngine.Object.FindObjectOfType<UI_TradeShopListItem>()) != null && !Singleton<UIManager>.I.CommonUI.FrontalCollider));
+		Assert.Equal("Gold Coin", item.transform.Find("Label Name").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(item.transform.Find("Button Trade").gameObject));
+		ClickDialog("Button Yes");
+		ClickDialog("Button OK");
+		Assert.Equal(gold - 100, Singleton<GlobalDataManager>.I.m_Player.status.gold);
+		Assert.Contains(Singleton<GlobalDataManager>.I.m_Player.stockItems, o => o.iId == 201 && o.num == 1);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/exeshoptrade user=1 {\"id\":1,\"bId\":9,"));
+
+		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_TradeShop>().transform.Find("Button Close").gameObject));
+		EngineLoop.Run(2);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<UI_TradeShop>());
+		Assert.Equal("", errors.ToString());
+	}
+
 	// A player whose cards have seen four of their five talks and have one point of love left to their most.
 	void OpenTownWithCardsNearTheirMostLove() => OpenTown(() =>
 	{
