@@ -112,6 +112,10 @@ public partial class TownManager : Singleton<TownManager> {
 				yield return StartCoroutine(Build(building, null));
 			}
 		}
+		// Those under construction follow: SetInfoToBuilding resumes their construction or finishes it.
+		foreach (TownModel.BuiltBuildingInfo building in Data.userCityBuildingArr.FindAll(o => o.status == Building.Status.Construction)) {
+			yield return StartCoroutine(Build(building, null));
+		}
 
 		Singleton<OutGameManager>.I.Menu.OpenTopMenu();
 		Singleton<OutGameManager>.I.Menu.OpenBottomMenu();

@@ -320,10 +320,10 @@ public class TownTests : ScreenTest
 	}
 
 	[Fact]
-	public void AFollowedPlayersTownIsVisitedAndLeft()
+	public void AFollowedPlayersTownIsVisitedAndLeftForTheTownWithItsConstruction()
 	{
 		TownManager town = OpenTown();
-		Place(town, "House", 1);
+		int house = Place(town, "House", 1).Info.ubId;
 		// The default weapons, which the title fetches on a registered player's start, arm the friend's walkers.
 		bool armed = false;
 		Singleton<NetworkManager>.I.Request<DefaultWeaponModel>(DefaultWeaponModel.URL, ret => { Singleton<GlobalDataManager>.I.m_Environment.defaultWeapons = ret.result; armed = true; });
@@ -337,6 +337,8 @@ public class TownTests : ScreenTest
 		Tap(Singleton<TownManager>.I, "OdekakeMenu/Button Return");
 		Assert.True(RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.NowPlayingMode == TownManager.PlayingMode.MyHome && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
 		Assert.Equal(5, Singleton<TownManager>.I.Data.userCityBuildingArr.Count);
+		// The house under construction stands again in the town.
+		Assert.Contains(Singleton<TownManager>.I.Buildings, o => o.Info.ubId == house);
 		Assert.Equal("", errors.ToString());
 	}
 
