@@ -49,7 +49,7 @@ public class TownTests : ScreenTest
 		EngineLoop.Run(2);
 	}
 
-	// A finger touches the ground of the cell (x, z) and lifts.
+	// A finger touches the ground of the cell (x, z), away from the region where the citizens stand, and lifts.
 	static void TapGround(int x, int z)
 	{
 		Assert.True(RunUntil(() => !Singleton<TownManager>.I.IsRegulateUI));
@@ -468,7 +468,7 @@ public class TownTests : ScreenTest
 		Tap(town, "BuildingMenu/Base/Button Rotate");
 		Assert.Equal(Refer.TownDirectionType.Type1, gate.DirectionType);
 		Assert.DoesNotContain(server.Requests, line => line.StartsWith("ajax/city/setrotation"));
-		TapGround(3, 2);
+		TapGround(11, 0);
 		Assert.False(town.BuildingMenu.gameObject.activeSelf);
 		Assert.True(RunUntil(() => gate.Info.rotation == (int)Refer.TownDirectionType.Type1));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/setrotation user=1 {\"ubId\":[" + gate.Info.ubId + "],\"rotation\":[1]}"));
