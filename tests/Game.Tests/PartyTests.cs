@@ -8,11 +8,12 @@ using Xunit;
 // and equipment; the status screen shows the gold the player holds.
 public class PartyTests : ScreenTest
 {
-	// The cards, weapons, accessory and gold that the day's bonus puts into a new player's box.
+	// The cards, weapons, accessory, limit break stone and gold that the day's bonus puts into a new player's box.
 	public PartyTests() : base("{\"nextUserId\": 1, \"users\": {}, \"dailyBonus\": ["
 		+ "{\"type\": 1, \"val\": \"10100200,4\", \"name\": \"Knight\"}, {\"type\": 1, \"val\": \"10300100,4\", \"name\": \"Archer\"},"
 		+ " {\"type\": 6, \"val\": \"20004,1,4\", \"name\": \"Axe+++\"}, {\"type\": 6, \"val\": \"30004,1,4\", \"name\": \"Bow+++\"},"
-		+ " {\"type\": 110, \"val\": \"1\", \"name\": \"Ring\"}, {\"type\": 2, \"val\": \"375\", \"name\": \"375 Gold\"}]}")
+		+ " {\"type\": 110, \"val\": \"1\", \"name\": \"Ring\"}, {\"type\": 2, \"val\": \"375\", \"name\": \"375 Gold\"},"
+		+ " {\"type\": 8, \"val\": \"1001,1\", \"name\": \"Limit Break Stone\", \"item\": {\"iId\": 1001, \"name\": \"Limit Break Stone\"}}]}")
 	{
 	}
 
@@ -49,7 +50,7 @@ public class PartyTests : ScreenTest
 		Assert.True(UICamera.Click(menu.transform.Find("Button Present").gameObject));
 		UI_Present present = Find<UI_Present>();
 		UI_Common common = Singleton<UIManager>.I.CommonUI;
-		Assert.True(OutGameTests.RunUntil(() => present.transform.Find("Panel Present List").childCount == 6));
+		Assert.True(OutGameTests.RunUntil(() => present.transform.Find("Panel Present List").childCount == 7));
 		Assert.True(UICamera.Click(present.transform.Find("Button Receive All").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
 		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
@@ -60,12 +61,19 @@ public class PartyTests : ScreenTest
 		return menu;
 	}
 
-	// The inn's weapon shop top.
-	static UI_Inn OpenWeaponTop(UI_Menu menu)
+	// The inn's top by the menu's deck button.
+	static UI_Inn OpenInn(UI_Menu menu)
 	{
 		Assert.True(UICamera.Click(menu.transform.Find("Button (btn_bottom_deck)").gameObject));
 		UI_Inn inn = null;
 		Assert.True(OutGameTests.RunUntil(() => (inn = Singleton<OutGameManager>.I.Inn) != null && InnTests.InnState(inn) == UI_Inn.State.InnTop));
+		return inn;
+	}
+
+	// The inn's weapon shop top.
+	static UI_Inn OpenWeaponTop(UI_Menu menu)
+	{
+		UI_Inn inn = OpenInn(menu);
 		Assert.True(UICamera.Click(inn.MenuInnTop.ButtonWeapon.gameObject));
 		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.WeaponTop));
 		return inn;
@@ -179,6 +187,30 @@ public class PartyTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.InnTop));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"ueid1\":\"" + drawn.ucId + "\""));
 		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.units.Single(u => u.ucId == drawn.ucId).order);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// The box's limit break stone breaks the leader's limit on its enhance tree: the rune's stone asked for and
+	// given, the card comes back with one limit break more and the stone is spent.
+	[Fact]
+	public void TheStoneFromTheBoxBreaksTheLeadersLimit()
+	{
+		UI_Inn inn = OpenInn(ReceivePresents());
+		Assert.True(UICamera.Click(inn.GetComponentInChildren<UI_UnitBar>().m_ButtonSoulBoard.gameObject));
+		UI_UnitEnhanceTree tree = null;
+		Assert.True(OutGameTests.RunUntil(() => (tree = inn.GetComponentInChildren<UI_UnitEnhanceTree>()) != null && tree.m_UnitEnhanceTreeItems.Count == 4));
+		Assert.True(UICamera.Click(tree.m_Menu.limitBreakButton.gameObject));
+		Transform rune = tree.m_Menu.m_UI_UnitEnhanceLimitBreakDetail.transform.Find("Button Rune 0");
+		Assert.Equal("1/1", rune.Find("Label Num").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(rune.gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+
+		PlayerModel.Param player = Singleton<GlobalDataManager>.I.m_Player;
+		Assert.True(OutGameTests.RunUntil(() => player.CurrentDeck.HandLeaderUnit.Card.exceedCnt == 1 && tree.m_Menu.gameObject.activeSelf));
+		Assert.Equal(0, player.GetStockItemNum(1001));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/exceed"));
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 }
