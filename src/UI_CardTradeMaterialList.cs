@@ -849,9 +849,8 @@ public class UI_CardTradeMaterialList :UI_UnitSelectList
 	}
 
 	/// <summary>
-	/// Closes the sort list first, then reports the result before clearing. ToList copies the
-	/// four-entry array, empty slots included, so Clear does not empty the list the caller
-	/// receives.
+	/// Closes the sort list first, then reports the result before clearing. The filled slots are
+	/// copied, so Clear does not empty the list the caller receives.
 	/// </summary>
 	public override void Close(bool isDecide)
 	{
@@ -860,7 +859,7 @@ public class UI_CardTradeMaterialList :UI_UnitSelectList
 		{
 			if( m_OnSelected != null )
 			{
-				List<CardTradeMaterial> materials = m_SelectMaterials.ToList();
+				List<CardTradeMaterial> materials = m_SelectMaterials.Where(mat => mat != null).ToList();
 				m_OnSelected(materials);
 			}
 		}else{

@@ -96,7 +96,7 @@ partial class GameServer
 	}
 
 	// A card that is not the player's own hero: its weapon type's model, with the cost and tribes the
-	// lists show and values that grow with its rarity.
+	// lists show and values that grow with its rarity; one of the card trade's rarity may pay for a trade.
 	static JsonObject RarityCard(string ucId, (int cardId, string name, int rarity) kind)
 	{
 		JsonObject card = Card(ucId, kind.cardId);
@@ -107,6 +107,7 @@ partial class GameServer
 		card["cost"] = 5 + kind.rarity;
 		card["tribeName1"] = string.Empty;
 		card["tribeName2"] = string.Empty;
+		card["tradeType"] = kind.rarity >= TradeMaterialRarity ? TradeTypeAllow : 0;
 		foreach (string value in new[] { "hp", "sp", "atk", "def", "hit", "agi" })
 		{
 			card[value] = (int)card[value] * (kind.rarity + 1) / 2;

@@ -53,6 +53,10 @@ partial class GameServer
 	// users.
 	static readonly (int cardId, string name, int rarity)[] TradeCards = { (10100200, "Knight", 4), (10100300, "Swordmaster", 4) };
 	const int TradeMaterialCount = 2;
+	const int TradeMaterialRarity = 4;
+	// A card's tradeType: 1 it may pay for a trade, 2 the trade gave it.
+	const int TradeTypeAllow = 1;
+	const int TradeTypeExchanged = 2;
 	static readonly int[] TradeMaterialItemIds = { };
 
 	Reply CardTradeList(JsonObject user, JsonObject send)
@@ -91,7 +95,7 @@ partial class GameServer
 		JsonNode[] materialItems = itemIds.Select(id => items.FirstOrDefault(item => (int)item["iId"] == id)).ToArray();
 		bool inHand = ucIds.Any(id => user["decks"].AsArray().SelectMany(d => d["units"].AsArray()).Any(u => (string)u["ucId"] == id && (int)u["order"] >= 0));
 		if (!TradeCards.Any(t => t.cardId == cardId) || ucIds.Length + itemIds.Length < TradeMaterialCount || ucIds.Distinct().Count() != ucIds.Length || inHand
-			|| materialCards.Any(card => card == null || (int)card["rar"] < 4) || materialItems.Any(item => item == null || !TradeMaterialItemIds.Contains((int)item["iId"]) || (int)item["num"] < materialItems.Count(same => same == item)))
+			|| materialCards.Any(card => card == null || (int?)card["tradeType"] != TradeTypeAllow) || materialItems.Any(item => item == null || !TradeMaterialItemIds.Contains((int)item["iId"]) || (int)item["num"] < materialItems.Count(same => same == item)))
 		{
 			return Fail(ErrDeckNotTradeCard);
 		}
@@ -117,6 +121,7 @@ partial class GameServer
 		}
 		var prize = TradeCards.First(t => t.cardId == cardId);
 		JsonObject traded = RarityCard(NextStockId(user, "cards", "ucId"), prize);
+		traded["tradeType"] = TradeTypeExchanged;
 		JoinCard(user, traded);
 		JsonObject result = Stock(user);
 		result["tradeCard"] = traded.DeepClone();

@@ -8,12 +8,13 @@ using Xunit;
 // and equipment; the status screen shows the gold the player holds.
 public class PartyTests : ScreenTest
 {
-	// The cards, weapons, accessory, limit break stone and gold that the day's bonus puts into a new player's box.
+	// The cards, weapons (two swords, one at its level cap), accessory, limit break stone and gold that the day's bonus puts into a new player's box.
 	public PartyTests() : base("{\"nextUserId\": 1, \"users\": {}, \"dailyBonus\": ["
 		+ "{\"type\": 1, \"val\": \"10100200,4\", \"name\": \"Knight\"}, {\"type\": 1, \"val\": \"10300100,4\", \"name\": \"Archer\"},"
 		+ " {\"type\": 6, \"val\": \"20004,1,4\", \"name\": \"Axe+++\"}, {\"type\": 6, \"val\": \"30004,1,4\", \"name\": \"Bow+++\"},"
-		+ " {\"type\": 110, \"val\": \"1\", \"name\": \"Ring\"}, {\"type\": 2, \"val\": \"375\", \"name\": \"375 Gold\"},"
-		+ " {\"type\": 8, \"val\": \"1001,1\", \"name\": \"Limit Break Stone\", \"item\": {\"iId\": 1001, \"name\": \"Limit Break Stone\"}}]}")
+		+ " {\"type\": 110, \"val\": \"1\", \"name\": \"Ring\"}, {\"type\": 2, \"val\": \"875\", \"name\": \"875 Gold\"},"
+		+ " {\"type\": 8, \"val\": \"1001,1\", \"name\": \"Limit Break Stone\", \"item\": {\"iId\": 1001, \"name\": \"Limit Break Stone\"}},"
+		+ " {\"type\": 6, \"val\": \"10001,10,1\", \"name\": \"Sword\"}, {\"type\": 6, \"val\": \"10001,1,1\", \"name\": \"Sword\"}]}")
 	{
 	}
 
@@ -50,11 +51,11 @@ public class PartyTests : ScreenTest
 		Assert.True(UICamera.Click(menu.transform.Find("Button Present").gameObject));
 		UI_Present present = Find<UI_Present>();
 		UI_Common common = Singleton<UIManager>.I.CommonUI;
-		Assert.True(OutGameTests.RunUntil(() => present.transform.Find("Panel Present List").childCount == 7));
+		Assert.True(OutGameTests.RunUntil(() => present.transform.Find("Panel Present List").childCount == 9));
 		Assert.True(UICamera.Click(present.transform.Find("Button Receive All").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
 		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
-		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog() && Singleton<GlobalDataManager>.I.m_Player.status.gold == 375));
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog() && Singleton<GlobalDataManager>.I.m_Player.status.gold == 875));
 		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => present.transform.Find("Label Not Found").gameObject.activeSelf));
 		Assert.True(UICamera.Click(present.transform.Find("Button Close").gameObject));
@@ -94,11 +95,11 @@ public class PartyTests : ScreenTest
 		PlayerModel.Param player = Singleton<GlobalDataManager>.I.m_Player;
 		Assert.Equal(new[] { "Hero", "Knight", "Archer" }, player.stockCards.Select(c => c.name));
 		Assert.Equal(3, player.CurrentDeck.units.Count(u => u.Card != null));
-		Assert.Equal(new[] { "Sword", "Axe+++", "Bow+++" }, player.stockWeapons.Select(w => w.name));
+		Assert.Equal(new[] { "Sword", "Axe+++", "Bow+++", "Sword", "Sword" }, player.stockWeapons.Select(w => w.name));
 		Assert.Equal("Ring", player.stockAccessories.Single().name);
 
 		Assert.True(UICamera.Click(menu.transform.Find("Button Status").gameObject));
-		Assert.Equal("375", Find<UI_UserStatus>().transform.Find("Label Money").GetComponent<UILabel>().text);
+		Assert.Equal("875", Find<UI_UserStatus>().transform.Find("Label Money").GetComponent<UILabel>().text);
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
@@ -123,7 +124,7 @@ public class PartyTests : ScreenTest
 		Assert.True(UICamera.Click(detail.transform.Find("Button OK").gameObject));
 		PlayerModel.Param player = Singleton<GlobalDataManager>.I.m_Player;
 		Assert.True(OutGameTests.RunUntil(() => player.stockWeapons.Any(w => w.name == "Rod+++")));
-		Assert.Equal(new[] { "Sword", "Rod+++" }, player.stockWeapons.Select(w => w.name));
+		Assert.Equal(new[] { "Sword", "Sword", "Sword", "Rod+++" }, player.stockWeapons.Select(w => w.name));
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
@@ -211,6 +212,86 @@ public class PartyTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => player.CurrentDeck.HandLeaderUnit.Card.exceedCnt == 1 && tree.m_Menu.gameObject.activeSelf));
 		Assert.Equal(0, player.GetStockItemNum(1001));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/exceed"));
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// Drags a stock item of a list onto a slot as a finger does: the touch goes down on the item, moves to the
+	// middle of the slot's collider and lifts there.
+	static void Drag(UI_UnitListItem item, BoxCollider slot)
+	{
+		Camera camera = Singleton<UIManager>.I.UICamera.camera;
+		Vector3 to = camera.WorldToScreenPoint(slot.transform.TransformPoint(slot.center));
+		InputFeed.PressMouse(camera.WorldToScreenPoint(item.transform.position));
+		UICamera.Notify(item.gameObject, "OnPress", true);
+		EngineLoop.Run(1);
+		InputFeed.MoveMouse(to);
+		EngineLoop.Run(1);
+		UICamera.Notify(item.gameObject, "OnDragOut", item.gameObject);
+		UICamera.Notify(item.gameObject, "OnPress", false);
+		InputFeed.ReleaseMouse(to);
+		EngineLoop.Run(1);
+	}
+
+	// The box's Knight and Archer, dragged into the material slots, pay for a Swordmaster: the detail's OK sends
+	// them, the result shows the new card and its back goes to the inn's top with the card in the stock.
+	[Fact]
+	public void TwoCardsFromTheBoxDraggedIntoTheSlotsPayForACardTrade()
+	{
+		UI_Inn inn = OpenInn(ReceivePresents());
+		Assert.True(UICamera.Click(inn.MenuInnTop.transform.Find("Pivot Chara Trade/Button (CharaTrade) Inn").gameObject));
+		UI_CardTradePrizeList prizes = inn.GetComponentsInChildren<UI_CardTradePrizeList>(true).Single();
+		Assert.True(OutGameTests.RunUntil(() => prizes.gameObject.activeInHierarchy && prizes.GetComponentsInChildren<UI_UnitListItem>().Length == 2));
+		Assert.True(UICamera.Click(prizes.GetComponentsInChildren<UI_UnitListItem>().Single(i => i.m_Unit.Card.name == "Swordmaster").gameObject));
+		Assert.True(UICamera.Click(prizes.transform.Find("Button Decide").gameObject));
+
+		UI_CardTradeMaterialList materials = inn.GetComponentsInChildren<UI_CardTradeMaterialList>(true).Single();
+		UI_UnitListItem[] stock = null;
+		// The slots drop in and the stock rises before a drag lands.
+		Assert.True(OutGameTests.RunUntil(() => materials.gameObject.activeInHierarchy && (stock = materials.GetComponentsInChildren<UI_UnitListItem>().Where(i => i.m_Unit?.Card.rar >= 4).ToArray()).Length == 2
+			&& materials.transform.Find("Slots/Slot 3").localPosition.y == 0f));
+		Drag(stock[0], materials.transform.Find("Slots/Slot 0/Empty0").GetComponent<BoxCollider>());
+		Drag(stock[1], materials.transform.Find("Slots/Slot 1/Empty1").GetComponent<BoxCollider>());
+		Assert.Equal("2", materials.transform.Find("Label HeadLine Num").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(materials.transform.Find("Button Decide").gameObject));
+		UI_CardTradeDetail detail = null;
+		Assert.True(OutGameTests.RunUntil(() => (detail = inn.GetComponentInChildren<UI_CardTradeDetail>()) != null));
+		Assert.True(UICamera.Click(detail.transform.Find("Button OK").gameObject));
+
+		UI_CardTradeResult result = null;
+		// The result stands the new card's character once its detail has come.
+		Assert.True(OutGameTests.RunUntil(() => (result = inn.GetComponentInChildren<UI_CardTradeResult>()) != null && result.GetComponentInChildren<Player>() != null));
+		Assert.Equal("Swordmaster", result.transform.Find("Chara/Label Name").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(result.transform.Find("Button Back").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.InnTop));
+		Assert.Equal(new[] { "Hero", "Swordmaster" }, Singleton<GlobalDataManager>.I.m_Player.stockCards.Select(c => c.name));
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// The box's sword at its level cap evolves for the box's other sword and 500 gold: the detail's OK asked and
+	// answered, the result shows the Sword+ that takes its place in the stock, and its OK goes back to the list.
+	[Fact]
+	public void TheSwordAtItsCapFromTheBoxEvolvesForTheOtherSword()
+	{
+		UI_Inn inn = OpenWeaponTop(ReceivePresents());
+		PlayerModel.Param player = Singleton<GlobalDataManager>.I.m_Player;
+		Assert.True(UICamera.Click(inn.MenuWeaponTop.transform.Find("Button (Evolution) WeaponTop").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.WeaponEvolution));
+		UI_WeaponEditList list = inn.GetComponentsInChildren<UI_WeaponEditList>().Single();
+		Tap(list.GetComponentsInChildren<UI_WeaponEditListItem>().Single(i => i.m_Weapon.level == 10));
+		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+		UI_WeaponDetail detail = null;
+		Assert.True(OutGameTests.RunUntil(() => (detail = list.GetComponentInChildren<UI_WeaponDetail>()) != null));
+		Assert.True(UICamera.Click(detail.transform.Find("Button OK").gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+
+		UI_WeaponEvolutionResult result = null;
+		Assert.True(OutGameTests.RunUntil(() => (result = Find<UI_WeaponEvolutionResult>()) != null && result.transform.Find("Label Name").GetComponent<UILabel>().text == "Sword+"));
+		Assert.True(UICamera.Click(result.transform.Find("Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.WeaponEvolution));
+		Assert.Equal(new[] { "Sword", "Axe+++", "Bow+++", "Sword+" }, player.stockWeapons.Select(w => w.name));
+		Assert.Equal(375, player.status.gold);
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 }
