@@ -103,7 +103,16 @@ public class PartyTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
-	// Two step-4 weapons from the box pay for a step-4 weapon of the trade.
+	// The weapon shop's result shows the weapon made, and its OK goes back to the shop's list.
+	static void CloseResult(UI_Inn inn, string weapon, UI_Inn.State list)
+	{
+		UI_WeaponEvolutionResult result = null;
+		Assert.True(OutGameTests.RunUntil(() => (result = Find<UI_WeaponEvolutionResult>()) != null && result.transform.Find("Label Name").GetComponent<UILabel>().text == weapon));
+		Assert.True(UICamera.Click(result.transform.Find("Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == list));
+	}
+
+	// Two step-4 weapons from the box pay for a step-4 weapon of the trade, which the result shows.
 	[Fact]
 	public void TwoTradeWeaponsFromTheBoxPayForAPrize()
 	{
@@ -123,7 +132,7 @@ public class PartyTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => (detail = inn.GetComponentInChildren<UI_WeaponTradeDetail>()) != null));
 		Assert.True(UICamera.Click(detail.transform.Find("Button OK").gameObject));
 		PlayerModel.Param player = Singleton<GlobalDataManager>.I.m_Player;
-		Assert.True(OutGameTests.RunUntil(() => player.stockWeapons.Any(w => w.name == "Rod+++")));
+		CloseResult(inn, "Rod+++", UI_Inn.State.WeaponTrade);
 		Assert.Equal(new[] { "Sword", "Sword", "Sword", "Rod+++" }, player.stockWeapons.Select(w => w.name));
 		Assert.Equal(string.Empty, errors.ToString());
 	}
@@ -286,10 +295,7 @@ public class PartyTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
 		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
 
-		UI_WeaponEvolutionResult result = null;
-		Assert.True(OutGameTests.RunUntil(() => (result = Find<UI_WeaponEvolutionResult>()) != null && result.transform.Find("Label Name").GetComponent<UILabel>().text == "Sword+"));
-		Assert.True(UICamera.Click(result.transform.Find("Button OK").gameObject));
-		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.WeaponEvolution));
+		CloseResult(inn, "Sword+", UI_Inn.State.WeaponEvolution);
 		Assert.Equal(new[] { "Sword", "Axe+++", "Bow+++", "Sword+" }, player.stockWeapons.Select(w => w.name));
 		Assert.Equal(375, player.status.gold);
 		Assert.Equal(string.Empty, errors.ToString());
