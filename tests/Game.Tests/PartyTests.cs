@@ -8,13 +8,14 @@ using Xunit;
 // and equipment; the status screen shows the gold the player holds.
 public class PartyTests : ScreenTest
 {
-	// The cards, weapons (two swords, one at its level cap), accessory, limit break stone and gold that the day's bonus puts into a new player's box.
+	// The cards, weapons (two swords, one at its level cap), accessory, limit break stone, souls and gold that the day's bonus puts into a new player's box.
 	public PartyTests() : base("{\"nextUserId\": 1, \"users\": {}, \"dailyBonus\": ["
 		+ "{\"type\": 1, \"val\": \"10100200,4\", \"name\": \"Knight\"}, {\"type\": 1, \"val\": \"10300100,4\", \"name\": \"Archer\"},"
 		+ " {\"type\": 6, \"val\": \"20004,1,4\", \"name\": \"Axe+++\"}, {\"type\": 6, \"val\": \"30004,1,4\", \"name\": \"Bow+++\"},"
 		+ " {\"type\": 110, \"val\": \"1\", \"name\": \"Ring\"}, {\"type\": 2, \"val\": \"875\", \"name\": \"875 Gold\"},"
 		+ " {\"type\": 8, \"val\": \"1001,1\", \"name\": \"Limit Break Stone\", \"item\": {\"iId\": 1001, \"name\": \"Limit Break Stone\"}},"
-		+ " {\"type\": 6, \"val\": \"10001,10,1\", \"name\": \"Sword\"}, {\"type\": 6, \"val\": \"10001,1,1\", \"name\": \"Sword\"}]}")
+		+ " {\"type\": 6, \"val\": \"10001,10,1\", \"name\": \"Sword\"}, {\"type\": 6, \"val\": \"10001,1,1\", \"name\": \"Sword\"},"
+		+ " {\"type\": 9, \"val\": \"40\", \"name\": \"40 Soul\"}]}")
 	{
 	}
 
@@ -51,7 +52,7 @@ public class PartyTests : ScreenTest
 		Assert.True(UICamera.Click(menu.transform.Find("Button Present").gameObject));
 		UI_Present present = Find<UI_Present>();
 		UI_Common common = Singleton<UIManager>.I.CommonUI;
-		Assert.True(OutGameTests.RunUntil(() => present.transform.Find("Panel Present List").childCount == 9));
+		Assert.True(OutGameTests.RunUntil(() => present.transform.Find("Panel Present List").childCount == 10));
 		Assert.True(UICamera.Click(present.transform.Find("Button Receive All").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
 		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
@@ -200,15 +201,38 @@ public class PartyTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// The box's souls open the leader's ATK node on its enhance tree: the unopened HP node before it is opened with
+	// it, for both their souls, and the card's parameters rise; back brings the inn's top again.
+	[Fact]
+	public void TheSoulsFromTheBoxOpenANodeOfTheLeadersTree()
+	{
+		UI_Inn inn = OpenInn(ReceivePresents());
+		UI_UnitEnhanceTree tree = EnhanceTests.OpenTree(inn);
+		Assert.Equal(new[] { "HP +20", "ATK +5", "DEF +5", "Combo +1" }, tree.labelRoot.GetComponentsInChildren<UI_UnitEnhanceTreeItemLabel>().Select(l => l.text.text));
+		UI_UnitEnhanceTreeItem attack = tree.m_UnitEnhanceTreeItems.Single(i => i.m_Skill.no == 2);
+		Assert.True(UICamera.Click(attack.gameObject));
+		UI_UnitEnhanceDetail detail = tree.m_Menu.m_UI_UnitEnhanceDetail;
+		Assert.Equal("HP +20\nATK +5", detail.transform.Find("Label Effect Names").GetComponent<UILabel>().text);
+		Assert.Equal("30", detail.transform.Find("Label Soul").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(detail.transform.Find("Button Normal").gameObject));
+
+		Assert.True(OutGameTests.RunUntil(() => attack.m_Skill.IsLearned() && attack.m_PrevItem.m_Skill.IsLearned() && tree.m_Menu.menus[0].parameters[3].currentValue.text == "120"));
+		PlayerModel.Param player = Singleton<GlobalDataManager>.I.m_Player;
+		Assert.Equal(10, player.status.soul);
+		Assert.Equal(20, (int)player.stockCards.Single(c => c.ucId == "1").addHp);
+		Assert.Equal(120, tree.m_Unit.SkilledHP);
+		Assert.True(UICamera.Click(tree.m_Menu.m_ButtonBack));
+		Assert.True(OutGameTests.RunUntil(() => tree == null && InnTests.InnState(inn) == UI_Inn.State.InnTop));
+		Assert.True(inn.InnBG.activeSelf);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
 	// The box's limit break stone breaks the leader's limit on its enhance tree: the rune's stone asked for and
 	// given, the card comes back with one limit break more and the stone is spent.
 	[Fact]
 	public void TheStoneFromTheBoxBreaksTheLeadersLimit()
 	{
-		UI_Inn inn = OpenInn(ReceivePresents());
-		Assert.True(UICamera.Click(inn.GetComponentInChildren<UI_UnitBar>().m_ButtonSoulBoard.gameObject));
-		UI_UnitEnhanceTree tree = null;
-		Assert.True(OutGameTests.RunUntil(() => (tree = inn.GetComponentInChildren<UI_UnitEnhanceTree>()) != null && tree.m_UnitEnhanceTreeItems.Count == 4));
+		UI_UnitEnhanceTree tree = EnhanceTests.OpenTree(OpenInn(ReceivePresents()));
 		Assert.True(UICamera.Click(tree.m_Menu.limitBreakButton.gameObject));
 		Transform rune = tree.m_Menu.m_UI_UnitEnhanceLimitBreakDetail.transform.Find("Button Rune 0");
 		Assert.Equal("1/1", rune.Find("Label Num").GetComponent<UILabel>().text);
