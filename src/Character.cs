@@ -1411,7 +1411,8 @@ public class Character : StageObject
 
 	/// <summary>
 	/// 状態異常の付与. Each ailment the hit carries takes hold with its gain as the chance in
-	/// percent, less the block of this defence; a forced hit always takes hold.
+	/// percent, scaled by the block of this defence (its rate in percent: 100 as the gain is, 0
+	/// never, as a passive skill's invalidity sets it); a forced hit always takes hold.
 	/// </summary>
 	public virtual void Status(StatusData status)
 	{
@@ -1449,7 +1450,7 @@ public class Character : StageObject
 	private T TryAddAilment<T>(Refer.Status? kind, int gain, int block, bool isForceHit, AttackTable.HitData hit) where T : CharacterStatus
 	{
 		int harding = kind.HasValue ? statusAilments.GetHarding(kind.Value) : 0;
-		if (isForceHit == false && (gain <= 0 || Random.Range(0, 100) >= gain - block - harding))
+		if (isForceHit == false && (gain <= 0 || Random.Range(0, 100) >= gain * block / 100 - harding))
 		{
 			return null;
 		}
@@ -1595,6 +1596,18 @@ public class Character : StageObject
 		DamageData damage = ac.CreateDamageData(defence, isBackAttack);
 		damage.HitObjName = hitObj != null ? hitObj.name : string.Empty;
 		return damage;
+	}
+
+	/// <summary>
+	/// 攻撃を受けた結果で攻撃者のSPを増やす: a player's hit on a character gives that player SP.
+	/// </summary>
+	protected override void UpdatePlayerSp(DamageData damage, int damageValue)
+	{
+		Player player = damage.Attacker as Player;
+		if (player != null)
+		{
+			player.AddSpByHitDamage(damage, damageValue);
+		}
 	}
 
 	public override int Damage(DamageData damage)

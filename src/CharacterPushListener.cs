@@ -7,4 +7,12 @@ using UnityEngine;
 public class CharacterPushListener : MonoBehaviour
 {
 	public Character parentChara;
+
+	void Start()
+	{
+		if (parentChara == null)
+		{
+			parentChara = GetComponentInParent<Character>();
+		}
+	}
 }

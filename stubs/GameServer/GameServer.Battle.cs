@@ -17,19 +17,34 @@ partial class GameServer
 		["getOrnaments"] = new JsonArray(),
 	};
 
-	// A quest's fight, on its first stage: one small monster (id 1000) of the shipped monster AI (ai 100, AI_Common00),
-	// whose normal attack (skill 100) is one hit in front (attack 1, the action act_00010100); each weapon type's first
-	// normal attack (type * 10000 + 100) is that same hit.
-	// Every other quest's monster has twice the first's hp.
-	static JsonObject Battle(JsonObject generated, int questId = 1)
+	// The quests' data (Quests.json, beside this program): each quest's stages with their enemies, treasure boxes,
+	// switches and doors, and the monsters, attacks and action skills of its fight; a quest that the data does not
+	// hold (a co-op room's) has the plain fight of quest 0. The players' skills stand in every quest: each weapon
+	// type's first normal attack (type * 10000 + 100) is one hit in front (attack 1, the action act_00010100), and
+	// the cards' action skill (asId1) the data's skill 1.
+	static readonly JsonObject QuestData = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Quests.json"))).AsObject();
+
+	static JsonObject QuestDataOf(int questId) => (QuestData["quests"][questId.ToString()] ?? QuestData["quests"]["0"]).AsObject();
+
+	static JsonObject Battle(JsonObject generated, int questId = 0)
 	{
-		JsonObject stage = generated["stageDatas"].AsArray()[0].AsObject();
-		int hp = 100 + 100 * ((questId - 1) % 2);
-		stage["stageEnemyParams"] = new JsonArray(new JsonObject { ["smonId"] = 1, ["monsterId"] = 1000, ["hp"] = hp, ["maxHp"] = hp, ["atk"] = 10, ["def"] = 5, ["hit"] = 10, ["agi"] = 10, ["ai"] = 100, ["level"] = 1, ["scale"] = 1, ["motionSpeed"] = 1, ["exp"] = 10, ["gold"] = 10 });
-		stage["stageEnemies"] = new JsonArray(new JsonObject { ["id"] = 1, ["spawnId"] = 1, ["smonId"] = 1, ["group"] = 1 });
-		generated["monsters"] = new JsonArray(new JsonObject { ["id"] = 1000, ["modelId"] = 1000, ["name"] = "Monster", ["range"] = 10, ["angle"] = 240 });
-		generated["actionSkills"] = new JsonArray(Enumerable.Range(0, WeaponTypeNames.Length + 1).Select(type => (JsonNode)new JsonObject { ["skillId"] = type * 10000 + 100, ["atkId1"] = 1 }).ToArray());
-		generated["attacks"] = new JsonArray(new JsonObject { ["atkId"] = 1, ["actId"] = "act_00010100", ["hits"] = new JsonArray(new JsonObject()) });
+		JsonObject quest = QuestDataOf(questId);
+		var stages = new JsonArray();
+		foreach (JsonNode stage in quest["stageDatas"].AsArray())
+		{
+			JsonObject stageData = stage.DeepClone().AsObject();
+			stageData["stageId"] = stages.Count + 1;
+			stages.Add(stageData);
+		}
+		generated["stageDatas"] = stages;
+		generated["monsters"] = QuestData["monsters"].DeepClone();
+		generated["attacks"] = new JsonArray(QuestData["attacks"].AsArray().Concat(quest["attacks"].AsArray()).Select(attack => attack.DeepClone()).ToArray());
+		JsonArray skills = new JsonArray(QuestData["actionSkills"].AsArray().Concat(quest["actionSkills"].AsArray()).Select(skill => skill.DeepClone()).ToArray());
+		foreach (int type in Enumerable.Range(1, WeaponTypeNames.Length))
+		{
+			skills.Add(new JsonObject { ["skillId"] = type * 10000 + 100, ["atkId1"] = 1 });
+		}
+		generated["actionSkills"] = skills;
 		return generated;
 	}
 

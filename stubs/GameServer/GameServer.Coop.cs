@@ -192,7 +192,7 @@ partial class GameServer
 		if (room["generated"] == null)
 		{
 			var tokens = new JsonArray(room["slots"].AsArray().Where(s => (int)s != 0).Select(s => (JsonNode)new JsonObject { ["userId"] = (int)s, ["continueToken"] = Guid.NewGuid().ToString("N") }).ToArray());
-			room["generated"] = Battle(new JsonObject { ["qt"] = Guid.NewGuid().ToString("N"), ["stageDatas"] = Stages(3), ["userContinueTokens"] = tokens });
+			room["generated"] = Battle(new JsonObject { ["qt"] = Guid.NewGuid().ToString("N"), ["userContinueTokens"] = tokens });
 		}
 		JsonObject generated = room["generated"].DeepClone().AsObject();
 		generated["ct"] = generated["userContinueTokens"].AsArray().First(t => (int)t["userId"] == UserId(user))["continueToken"].DeepClone();

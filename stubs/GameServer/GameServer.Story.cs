@@ -1,5 +1,5 @@
 // Part of the API server stand-in: the story's quests (the dream quest and the first quest's
-// helper and stages) and the explores, each player's explore decks kept under "explore" in the
+// helper) and the explores, each player's explore decks kept under "explore" in the
 // player's state: an empty deck stands ended, a filled one by until it sets out, and one whose time
 // is up (or shortened for crystals) waits to be completed; completing or cancelling empties it.
 using System.Text.Json.Nodes;
@@ -16,17 +16,6 @@ partial class GameServer
 		["card"] = Card("0", 100001),
 		["weapon"] = Weapon(1, "0"),
 	});
-
-	// A generated quest's stages, one after another; the game numbers stages from 1.
-	static JsonArray Stages(int count)
-	{
-		var stages = new JsonArray();
-		for (int stageId = 1; stageId <= count; stageId++)
-		{
-			stages.Add(new JsonObject { ["stageId"] = stageId, ["mapId"] = 1 });
-		}
-		return stages;
-	}
 
 	// The explores a fresh server offers.
 	static JsonArray Explores() => new(ExploreOffer(1, "A walk around the town"), ExploreOffer(2, "A look at the forest"));

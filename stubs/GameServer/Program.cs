@@ -509,6 +509,7 @@ partial class GameServer
 		["hit"] = 10,
 		["agi"] = 10,
 		["comboNum"] = 3,
+		["asId1"] = 1,
 	});
 
 	// A card carries its eight story talks (talkEventName0..7), locked until its story opens them.
@@ -537,7 +538,7 @@ partial class GameServer
 			return Fail(Errors.QuestNotOpen);
 		}
 		string token = string.IsNullOrEmpty((string)send["qt"]) ? NewToken() : (string)send["qt"];
-		JsonObject generated = Battle(new JsonObject { ["qt"] = token, ["ct"] = NewToken(), ["stageDatas"] = Stages(3), ["continueCostList"] = new JsonObject { ["one"] = ContinueCost, ["all"] = ContinueCost } }, questId);
+		JsonObject generated = Battle(new JsonObject { ["qt"] = token, ["ct"] = NewToken(), ["continueCostList"] = new JsonObject { ["one"] = ContinueCost, ["all"] = ContinueCost } }, questId);
 		if (user != null)
 		{
 			user["generatedQuestId"] = questId;

@@ -75,8 +75,9 @@ public class BattleTests : EngineTest
 	[Fact]
 	public void PoisonHitPoisonsTicksAndWearsOff()
 	{
-		// A sure poison of 3 a tick for 5 seconds.
+		// A sure poison of 3 a tick for 5 seconds, on a monster that poison takes as it is.
 		var quest = new QuestGenerateModel.Param();
+		quest.monsters.Add(new QuestGenerateModel.Monster { id = 1000, poison = 100 });
 		quest.attacks.Add(Attack(2, new QuestGenerateModel.Attack.HitInfo { stat = (int)Refer.AbnormalState.Poison, statGain = 100, statVal1 = 3, statVal2 = 5 }));
 		CharacterManager cm = Managers(quest);
 		Monster monster = PopMonster(cm, 100);

@@ -77,28 +77,30 @@ public class QuestTests : ScreenTest
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/retire"));
 	}
 
-	// Taps on the field kill the stage's monster; the quest clears through its stages into the result, whose
-	// next and OK buttons go back to the area screen.
+	// Taps on the field kill each stage's monster, the player standing before it; the quest clears through its
+	// stages into the result, whose next and OK buttons go back to the area screen.
 	internal static UI_Result KillTheMonsterToTheResult()
 	{
-		Monster monster = Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>());
 		Player player = Singleton<CharacterManager>.I.myChara as Player;
-		player.transform.position = monster.transform.position - monster.transform.forward;
-		player.transform.rotation = monster.transform.rotation;
 		// A short tap on the field is the player's normal attack; each attack ends before the next tap.
 		int taps = 0;
-		for (; taps < 20 && !monster.IsDead(); taps++)
+		for (; taps < 60 && !(Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateStageClear); taps++)
 		{
+			Monster monster = UnityEngine.Object.FindObjectsOfType<Monster>().FirstOrDefault(m => !m.IsDead());
+			if (monster != null)
+			{
+				player.transform.position = monster.transform.position - monster.transform.forward;
+				player.transform.rotation = monster.transform.rotation;
+			}
 			InputFeed.PressMouse(new Vector3(400, 300, 0));
 			EngineLoop.RunFrame();
 			InputFeed.ReleaseMouse(new Vector3(400, 300, 0));
 			EngineLoop.Run(30);
 		}
-		Assert.True(monster.IsDead());
 		Assert.True(taps > 1);
 		// With the stage's enemies dead play goes on through the quest's next stages and the last one clears.
 		Assert.True(RunLongUntil(() => Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateStageClear));
-		Assert.Equal(Singleton<InGameManager>.I.generate.stageDatas[2].stageId, Singleton<InGameManager>.I.currentStageId);
+		Assert.Equal(Singleton<InGameManager>.I.generate.stageDatas.Last().stageId, Singleton<InGameManager>.I.currentStageId);
 		Assert.True(RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));
 		UI_Result result = UnityEngine.Object.FindObjectOfType<UI_Result>();
 		EngineLoop.Run(60);
@@ -119,9 +121,9 @@ public class QuestTests : ScreenTest
 		StartQuest();
 		UI_Result result = KillTheMonsterToTheResult();
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/complete"));
-		// The monster's 10 experience of the first level's 100.
-		Assert.Equal("10", result.transform.Find("Label Exp").GetComponent<UILabel>().text);
-		Assert.Equal("90", result.transform.Find("Label Exp At").GetComponent<UILabel>().text);
+		// The two stages' monsters' 10 and 5 experience of the first level's 100.
+		Assert.Equal("15", result.transform.Find("Label Exp").GetComponent<UILabel>().text);
+		Assert.Equal("85", result.transform.Find("Label Exp At").GetComponent<UILabel>().text);
 		LeaveTheResult(result);
 		// Back on the area screen the cleared quest can be skipped.
 		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests.Any(quest => quest.questId == 1 && quest.canQuestSkip == 1)));
