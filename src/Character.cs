@@ -946,6 +946,29 @@ public class Character : StageObject
 	/// <summary>
 	/// 撃破の記録. The stage's record of this enemy is emptied, so it does not come again.
 	/// </summary>
+	/// <summary>
+	/// 敵の落とし物: an enemy drops its gold, souls and the drops of its data once (not one whose
+	/// data is marked dropped, as summons and copies are).
+	/// </summary>
+	private void DropEnemyItems()
+	{
+		if (stageEnemyData == null || stageEnemyData.isItemDroped)
+		{
+			return;
+		}
+		stageEnemyData.isItemDroped = true;
+		items.Clear();
+		AddItem(Refer.ItemType.Gold, 0, stageEnemyData.param.gold);
+		AddItem(Refer.ItemType.Soul, 0, stageEnemyData.param.aether);
+		QuestGenerateModel.Stage.Enemy data = stageEnemyData.data;
+		AddItem(Refer.ItemType.Card, data.cardId, 1);
+		AddItem(Refer.ItemType.Weapon, data.weaponId, 1);
+		AddItem(Refer.ItemType.Item, data.itemId, 1);
+		AddItem(Refer.ItemType.TownDecoration, data.ornamentId, 1);
+		DropItems(items.ToArray());
+		items.Clear();
+	}
+
 	protected void DeathEnemyRecode()
 	{
 		if (stageEnemyData != null)
@@ -1729,6 +1752,7 @@ public class Character : StageObject
 	public virtual void Death()
 	{
 		Hp = 0;
+		DropEnemyItems();
 		DeathEnemyRecode();
 		if (controller != null)
 		{

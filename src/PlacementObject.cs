@@ -139,11 +139,6 @@ public class PlacementObject : StageObject
 	}
 
 	/// <summary>
-	/// 落とすアイテム.
-	/// </summary>
-	protected List<Item> items = new List<Item>();
-
-	/// <summary>
 	/// 当たったときに再生するアニメーション.
 	/// </summary>
 	public Animation bwg;
@@ -568,23 +563,6 @@ public class PlacementObject : StageObject
 	}
 
 	/// <summary>
-	/// Adds an item when it has an id (cards, weapons, runes, decorations) or a number (gold, soul).
-	/// </summary>
-	protected void AddItem(Refer.ItemType type, int id, int num)
-	{
-		bool hasId = type == Refer.ItemType.Card || type == Refer.ItemType.Weapon || type == Refer.ItemType.Item || type == Refer.ItemType.TownDecoration;
-		if ((hasId && id <= 0) || num <= 0)
-		{
-			return;
-		}
-		Item item = new Item();
-		item.type = type;
-		item.id = id;
-		item.num = num;
-		items.Add(item);
-	}
-
-	/// <summary>
 	/// HP回復アイテム. total is shared out among count spheres, each worth at least 1.
 	/// </summary>
 	protected List<Item> CreateHpDropItems(int total, int count)
@@ -617,55 +595,6 @@ public class PlacementObject : StageObject
 			list.Add(item);
 		}
 		return list;
-	}
-
-	/// <summary>
-	/// アイテムを落とす. Each item is lent from the pool of its prefab, starts at the object's
-	/// centre and goes on the stage's drop list.
-	/// </summary>
-	protected void DropItems(Item[] dropItems)
-	{
-		foreach (Item item in dropItems)
-		{
-			GameObject prefab = Resources.Load(GetDropItemPrefabPath(item.type)) as GameObject;
-			if (prefab == null)
-			{
-				continue;
-			}
-			CachedObject cached = Singleton<CachedObjectManager>.I.BorrowObject(prefab);
-			DropItem drop = cached as DropItem;
-			if (drop == null)
-			{
-				continue;
-			}
-			drop.transform.position = GetCenterPosition();
-			drop.m_Item.type = item.type;
-			drop.m_Item.name = item.name;
-			drop.m_Item.id = item.id;
-			drop.m_Item.num = item.num;
-			drop.m_Item.target = item.target;
-			if (Singleton<StageManager>.IsValid())
-			{
-				Singleton<StageManager>.I.dropItems.Add(drop);
-			}
-		}
-	}
-
-	private static string GetDropItemPrefabPath(Refer.ItemType type)
-	{
-		switch (type)
-		{
-		case Refer.ItemType.Gold:
-			return "Item/Prefabs/coins";
-		case Refer.ItemType.Soul:
-			return "Item/Prefabs/soul";
-		case Refer.ItemType.Sp:
-			return "Item/Prefabs/SphereSP";
-		case Refer.ItemType.Hp:
-			return "Item/Prefabs/SphereHP";
-		default:
-			return "Item/Prefabs/cards";
-		}
 	}
 
 	#endregion Drop

@@ -372,6 +372,23 @@ public class StageObject : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Adds an item when it has an id (cards, weapons, runes, decorations) or a number (gold, soul).
+	/// </summary>
+	protected void AddItem(Refer.ItemType type, int id, int num)
+	{
+		bool hasId = type == Refer.ItemType.Card || type == Refer.ItemType.Weapon || type == Refer.ItemType.Item || type == Refer.ItemType.TownDecoration;
+		if ((hasId && id <= 0) || num <= 0)
+		{
+			return;
+		}
+		Item item = new Item();
+		item.type = type;
+		item.id = id;
+		item.num = num;
+		items.Add(item);
+	}
+
 	public Vector3 GetCenterPosition()
 	{
 		return myTransform.position + Vector3.up * (Height * 0.5f);

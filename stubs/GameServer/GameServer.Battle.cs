@@ -7,16 +7,6 @@ partial class GameServer
 	// One value a weapon type, in WeaponTypeNames' order: the per-weapon tables of the player's info.
 	static JsonArray WeaponTypeValues(float value) => new(WeaponTypeNames.Select(name => (JsonNode)value).ToArray());
 
-	// What a quest can drop: this stand-in's quests drop nothing.
-	static JsonObject Drops() => new()
-	{
-		["getItems"] = new JsonArray(),
-		["getCards"] = new JsonArray(),
-		["getWeapons"] = new JsonArray(),
-		["getAccessories"] = new JsonArray(),
-		["getOrnaments"] = new JsonArray(),
-	};
-
 	// The quests' data (Quests.json, beside this program): each quest's stages with their enemies, treasure boxes,
 	// switches and doors, and the monsters, attacks and action skills of its fight; a quest that the data does not
 	// hold (a co-op room's) has the plain fight of quest 0. The players' skills stand in every quest: each weapon
@@ -48,7 +38,39 @@ partial class GameServer
 		return generated;
 	}
 
-	Reply QuestDropItemList(JsonObject user, JsonObject send) => Ok(new JsonObject { ["drops"] = Drops() });
+	// A quest pays the experience of its stages' enemies when it is cleared.
+	static int QuestExp(int questId) => QuestDataOf(questId)["stageDatas"].AsArray().Sum(stage => stage["stageEnemyParams"]?.AsArray().Sum(enemy => (int)enemy["exp"]) ?? 0);
+
+	// The items that a quest's treasure boxes and enemies can drop, by its data.
+	static int[] QuestItemIds(int questId) => QuestDataOf(questId)["stageDatas"].AsArray()
+		.SelectMany(stage => (stage["stageTreasures"]?.AsArray() ?? new JsonArray()).Concat(stage["stageEnemies"]?.AsArray() ?? new JsonArray()))
+		.Select(drop => (int?)drop["itemId"] ?? 0).Where(itemId => itemId > 0).ToArray();
+
+	Reply QuestDropItemList(JsonObject user, JsonObject send) => Ok(new JsonObject
+	{
+		["drops"] = new JsonObject
+		{
+			["getItems"] = new JsonArray(QuestItemIds((int?)send["qid"] ?? 0).Select(itemId => (JsonNode)itemId).ToArray()),
+			["getCards"] = new JsonArray(),
+			["getWeapons"] = new JsonArray(),
+			["getAccessories"] = new JsonArray(),
+			["getOrnaments"] = new JsonArray(),
+		},
+	});
+
+	// The items that the game reports picking up in the quest that this token started are paid, as far as its
+	// data holds them; the data's item list gives their stock entries.
+	static void PayDrops(JsonObject user, JsonObject send)
+	{
+		if (user["playing"] is JsonObject playing && (string)playing["qt"] == (string)send["qt"])
+		{
+			int[] held = QuestItemIds((int)playing["questId"]);
+			foreach (int itemId in (send["itemIds"]?.AsArray() ?? new JsonArray()).Select(id => (int)id).Where(held.Contains))
+			{
+				AddItem(user, QuestData["items"].AsArray().First(item => (int)item["iId"] == itemId).AsObject(), 1);
+			}
+		}
+	}
 
 	// A continue costs crystals; a player without them is refused.
 	const int ContinueCost = 5;
@@ -162,7 +184,7 @@ partial class GameServer
 		}
 		stock["num"] = (int)stock["num"] - tickets;
 		JsonNode before = user["userStatus"].DeepClone();
-		user["playing"] = new JsonObject { ["qt"] = (string)send["qt"], ["questId"] = questId, ["exp"] = 10 * tickets };
+		user["playing"] = new JsonObject { ["qt"] = (string)send["qt"], ["questId"] = questId, ["exp"] = QuestExp(questId) * tickets };
 		ClearQuest(user, (string)send["qt"]);
 		JsonObject result = Stock(user);
 		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = user["userStatus"].DeepClone(), ["expInfos"] = ExpInfos((int)user["userStatus"]["level"]) };

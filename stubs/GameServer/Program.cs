@@ -542,9 +542,7 @@ partial class GameServer
 		if (user != null)
 		{
 			user["generatedQuestId"] = questId;
-			// The quest pays the experience of its stages' enemies when it is cleared.
-			int exp = generated["stageDatas"].AsArray().Sum(stage => stage["stageEnemyParams"]?.AsArray().Sum(enemy => (int)enemy["exp"]) ?? 0);
-			user["playing"] = new JsonObject { ["qt"] = token, ["questId"] = questId, ["exp"] = exp };
+			user["playing"] = new JsonObject { ["qt"] = token, ["questId"] = questId, ["exp"] = QuestExp(questId) };
 		}
 		return Ok(generated);
 	}
@@ -562,6 +560,7 @@ partial class GameServer
 		JsonObject status = user["userStatus"].AsObject();
 		status["gold"] = (int)status["gold"] + ((int?)send["gold"] ?? 0);
 		status["soul"] = (int)status["soul"] + ((int?)send["soul"] ?? 0);
+		PayDrops(user, send);
 		ClearQuest(user, (string)send["qt"]);
 		JsonObject result = Stock(user);
 		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone(), ["expInfos"] = ExpInfos((int)status["level"]) };

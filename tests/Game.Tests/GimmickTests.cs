@@ -13,7 +13,6 @@ public class GimmickTests : EngineTest
 		Manager<CachedObjectManager>();
 		Manager<SoundManager>();
 		new GameObject("TimeManager").AddComponent<TimeManager>();
-		((GameObject)Resources.Load("Item/Prefabs/cards")).AddComponent<DropItem>();
 
 		var boxObj = new GameObject("box");
 		boxObj.AddComponent<BoxCollider>();

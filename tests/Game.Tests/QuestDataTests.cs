@@ -23,6 +23,20 @@ public class QuestDataTests : ScreenTest
 		EngineLoop.Run(30);
 	}
 
+	// Taps before the stage's treasure box break it; its skip ticket drops and is picked up.
+	static void BreakTheTreasureBox(Player player)
+	{
+		TreasureBox box = Assert.Single(UnityEngine.Object.FindObjectsOfType<TreasureBox>());
+		player.transform.position = box.transform.position + Vector3.right;
+		player.transform.rotation = Quaternion.LookRotation(Vector3.left);
+		for (int taps = 0; taps < 10 && !box.inGameTreasureBox.isOpened; taps++)
+		{
+			Tap();
+		}
+		Assert.True(box.inGameTreasureBox.isOpened);
+		Assert.True(OutGameTests.RunUntil(() => Singleton<InGameManager>.I.result.itemIds.Count == 1));
+	}
+
 	// The skill button uses the card's skill for its SP, the player's hits fill the SP again, and the monster's
 	// blows poison the player.
 	[Fact]
@@ -56,7 +70,6 @@ public class QuestDataTests : ScreenTest
 		Player player = StartTheFirstQuest();
 		Door door = Assert.Single(UnityEngine.Object.FindObjectsOfType<Door>());
 		PushSwitch pushSwitch = Assert.Single(UnityEngine.Object.FindObjectsOfType<PushSwitch>());
-		TreasureBox box = Assert.Single(UnityEngine.Object.FindObjectsOfType<TreasureBox>());
 		Assert.False(door.IsOpen);
 		// A drag to the right walks the player onto the switch.
 		InputFeed.PressMouse(new Vector3(400, 300, 0));
@@ -66,13 +79,39 @@ public class QuestDataTests : ScreenTest
 		InputFeed.ReleaseMouse(new Vector3(480, 300, 0));
 		Assert.True(OutGameTests.RunUntil(() => door.IsOpen));
 
-		player.transform.position = box.transform.position + Vector3.right;
-		player.transform.rotation = Quaternion.LookRotation(Vector3.left);
-		for (int taps = 0; taps < 10 && !box.inGameTreasureBox.isOpened; taps++)
-		{
-			Tap();
-		}
-		Assert.True(box.inGameTreasureBox.isOpened);
+		BreakTheTreasureBox(player);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// The cleared quest is swept with the skip ticket that its treasure box gave: the quest list's skip button opens
+	// the sweep, whose start pays the quest at once and shows its result, which goes back to the area.
+	[Fact]
+	public void TheClearedQuestIsSweptWithTheTicketItsTreasureBoxGave()
+	{
+		BreakTheTreasureBox(StartTheFirstQuest());
+		QuestTests.LeaveTheResult(QuestTests.KillTheMonsterToTheResult());
+		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_Player.GetStockItemNum(9900110));
+		UI_Area area = UnityEngine.Object.FindObjectOfType<UI_Area>();
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_AreaLocation>() != null));
+		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_AreaLocation>().transform.Find("Sprite").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > 0 && !area.transform.Find("m_OverAll").gameObject.activeSelf));
+		Assert.True(UICamera.Click(area.m_LocationInfo.m_QuestListItems[0].transform.Find("Sprite QuestSkip").gameObject));
+		UI_QuestSkip sweep = UnityEngine.Object.FindObjectOfType<UI_QuestSkip>();
+		Assert.Equal("x1", sweep.transform.Find("Label Have Ticket").GetComponent<UILabel>().text);
+		Assert.False(UICamera.Click(sweep.transform.Find("Button Start").gameObject));
+		Assert.True(UICamera.Click(sweep.transform.Find("Button Plus").gameObject));
+		Assert.True(UICamera.Click(sweep.transform.Find("Button Start").gameObject));
+		Assert.True(QuestTests.RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/skipcomplete") && line.Contains("\"ticketNum\":1"));
+		UI_Result result = UnityEngine.Object.FindObjectOfType<UI_Result>();
+		EngineLoop.Run(60);
+		// The sweep pays the quest's 15 experience again: 30 of the first level's 100.
+		Assert.Equal("30", result.transform.Find("Label Exp").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(result.transform.Find("Button Player Next").gameObject));
+		EngineLoop.Run(30);
+		Assert.True(UICamera.Click(result.transform.Find("Reward Dialog/Content/Button OK").gameObject));
+		Assert.True(QuestTests.RunLongUntil(() => result == null && sweep == null));
+		Assert.Equal(0, Singleton<GlobalDataManager>.I.m_Player.GetStockItemNum(9900110));
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 }

@@ -124,6 +124,9 @@ public class QuestTests : ScreenTest
 		// The two stages' monsters' 10 and 5 experience of the first level's 100.
 		Assert.Equal("15", result.transform.Find("Label Exp").GetComponent<UILabel>().text);
 		Assert.Equal("85", result.transform.Find("Label Exp At").GetComponent<UILabel>().text);
+		// Their dropped gold (10 and 5) and souls (5 and 5), picked up, are added to the player's.
+		Assert.Equal("15", result.transform.Find("Label Gold Add").GetComponent<UILabel>().text);
+		Assert.Equal("10", result.transform.Find("Label Soul Add").GetComponent<UILabel>().text);
 		LeaveTheResult(result);
 		// Back on the area screen the cleared quest can be skipped.
 		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests.Any(quest => quest.questId == 1 && quest.canQuestSkip == 1)));
