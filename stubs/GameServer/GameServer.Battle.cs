@@ -16,7 +16,8 @@ partial class GameServer
 
 	static JsonObject QuestDataOf(int questId) => (QuestData["quests"][questId.ToString()] ?? QuestData["quests"]["0"]).AsObject();
 
-	static JsonObject Battle(JsonObject generated, int questId = 0)
+	// On the hard difficulty (hard 1) a quest's enemies have twice the hp, attack and experience.
+	static JsonObject Battle(JsonObject generated, int questId = 0, int hard = 0)
 	{
 		JsonObject quest = QuestDataOf(questId);
 		var stages = new JsonArray();
@@ -24,6 +25,13 @@ partial class GameServer
 		{
 			JsonObject stageData = stage.DeepClone().AsObject();
 			stageData["stageId"] = stages.Count + 1;
+			foreach (JsonNode enemy in stageData["stageEnemyParams"]?.AsArray() ?? new JsonArray())
+			{
+				foreach (string value in new[] { "hp", "maxHp", "atk", "exp" })
+				{
+					enemy[value] = (int)enemy[value] * (1 + hard);
+				}
+			}
 			stages.Add(stageData);
 		}
 		generated["stageDatas"] = stages;
@@ -39,7 +47,7 @@ partial class GameServer
 	}
 
 	// A quest pays the experience of its stages' enemies when it is cleared.
-	static int QuestExp(int questId) => QuestDataOf(questId)["stageDatas"].AsArray().Sum(stage => stage["stageEnemyParams"]?.AsArray().Sum(enemy => (int)enemy["exp"]) ?? 0);
+	static int QuestExp(int questId, int hard = 0) => QuestDataOf(questId)["stageDatas"].AsArray().Sum(stage => stage["stageEnemyParams"]?.AsArray().Sum(enemy => (int)enemy["exp"]) ?? 0) * (1 + hard);
 
 	// The items that a quest's treasure boxes and enemies can drop, by its data.
 	static int[] QuestItemIds(int questId) => QuestDataOf(questId)["stageDatas"].AsArray()

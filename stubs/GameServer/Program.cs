@@ -537,12 +537,13 @@ partial class GameServer
 		{
 			return Fail(Errors.QuestNotOpen);
 		}
+		int hard = (int?)send["hard"] ?? 0;
 		string token = string.IsNullOrEmpty((string)send["qt"]) ? NewToken() : (string)send["qt"];
-		JsonObject generated = Battle(new JsonObject { ["qt"] = token, ["ct"] = NewToken(), ["continueCostList"] = new JsonObject { ["one"] = ContinueCost, ["all"] = ContinueCost } }, questId);
+		JsonObject generated = Battle(new JsonObject { ["qt"] = token, ["ct"] = NewToken(), ["continueCostList"] = new JsonObject { ["one"] = ContinueCost, ["all"] = ContinueCost } }, questId, hard);
 		if (user != null)
 		{
 			user["generatedQuestId"] = questId;
-			user["playing"] = new JsonObject { ["qt"] = token, ["questId"] = questId, ["exp"] = QuestExp(questId) };
+			user["playing"] = new JsonObject { ["qt"] = token, ["questId"] = questId, ["exp"] = QuestExp(questId, hard) };
 		}
 		return Ok(generated);
 	}
@@ -573,7 +574,7 @@ partial class GameServer
 	{
 		["id"] = worldId,
 		["name"] = "World",
-		["areas"] = new JsonArray(AreaQuests.Keys.Select(areaId => (JsonNode)new JsonObject { ["areaId"] = areaId, ["name"] = "Area " + areaId, ["questList"] = QuestListOf(user, areaId) }).ToArray()),
+		["areas"] = new JsonArray(AreaQuests.Keys.Select(areaId => (JsonNode)new JsonObject { ["areaId"] = areaId, ["name"] = "Area " + areaId, ["hasAreaCleard"] = AreaStatus(user, areaId) == 3, ["questList"] = QuestListOf(user, areaId) }).ToArray()),
 	};
 
 	Reply QuestList(JsonObject user, JsonObject send) => AreaQuests.ContainsKey((int?)send["aid"] ?? 1) ? Ok(QuestListOf(user, (int?)send["aid"] ?? 1)) : Fail(Errors.QuestNotOpen);

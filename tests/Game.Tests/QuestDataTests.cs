@@ -114,4 +114,28 @@ public class QuestDataTests : ScreenTest
 		Assert.Equal(0, Singleton<GlobalDataManager>.I.m_Player.GetStockItemNum(9900110));
 		Assert.Equal(string.Empty, errors.ToString());
 	}
+
+	// Area 2's one quest gives another battle than the first quest's; cleared, it clears the area, which offers its
+	// hard difficulty: the difficulty button turns the area to hard, where the quest's monster has twice the hp.
+	[Fact]
+	public void AnotherQuestsBattleClearsItsAreaWhichOffersTheHardDifficulty()
+	{
+		QuestTests.StartQuest(WorldTests.OpenAreaTwo());
+		Assert.Equal(150, Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>()).Hp);
+		QuestTests.LeaveTheResult(QuestTests.KillTheMonsterToTheResult());
+		Assert.True(QuestTests.RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_ReviewDialog>() != null));
+		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_ReviewDialog>().transform.Find("Anchor/Button Back").gameObject));
+
+		UI_Area area = UnityEngine.Object.FindObjectOfType<UI_Area>();
+		OutGameManager manager = Singleton<OutGameManager>.I;
+		Transform normal = area.transform.Find("Map/Buttons/Difficult Button/Normal");
+		Assert.True(OutGameTests.RunUntil(() => normal.gameObject.activeInHierarchy));
+		Assert.True(UICamera.Click(normal.gameObject));
+		Assert.True(OutGameTests.RunUntil(() => area == null && UnityEngine.Object.FindObjectOfType<UI_AreaLocation>() != null && !manager.IsChangingScene()));
+		Assert.Equal(AreaModel.Param.Difficulty.Hard, Singleton<GlobalDataManager>.I.m_CommonSaveData.LastQuestDifficulty);
+		QuestTests.StartQuest(UnityEngine.Object.FindObjectOfType<UI_Area>());
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"qid\":7,") && line.Contains("\"hard\":1"));
+		Assert.Equal(300, Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>()).Hp);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
 }

@@ -33,8 +33,8 @@ public class WorldTests : ScreenTest
 
 	// Quest 7 of area 2, reached through the world map and cleared, brings the review dialog on the way back to the
 	// area; its back button closes it.
-	[Fact]
-	public void ClearingQuestSevenOfAreaTwoOpensTheReviewDialog()
+	// Area 2, reached from the area screen through the world map.
+	internal static UI_Area OpenAreaTwo()
 	{
 		UI_Area area = OutGameTests.OpenArea();
 		OutGameManager manager = Singleton<OutGameManager>.I;
@@ -42,7 +42,13 @@ public class WorldTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_World>() != null && UnityEngine.Object.FindObjectOfType<UI_World>().transform.Find("Area List").childCount > 1));
 		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_World>().transform.Find("Area List").GetChild(1).gameObject));
 		Assert.True(OutGameTests.RunUntil(() => manager.GetCurrentScene() == OutGameManager.Scene.Area && !manager.IsChangingScene() && UnityEngine.Object.FindObjectOfType<UI_AreaLocation>() != null));
-		QuestTests.StartQuest(UnityEngine.Object.FindObjectOfType<UI_Area>());
+		return UnityEngine.Object.FindObjectOfType<UI_Area>();
+	}
+
+	[Fact]
+	public void ClearingQuestSevenOfAreaTwoOpensTheReviewDialog()
+	{
+		QuestTests.StartQuest(OpenAreaTwo());
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"qid\":7,"));
 		Assert.Null(UnityEngine.Object.FindObjectOfType<UI_ReviewDialog>());
 		QuestTests.LeaveTheResult(QuestTests.KillTheMonsterToTheResult());
