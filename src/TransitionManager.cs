@@ -130,6 +130,11 @@ public class TransitionManager : Singleton<TransitionManager>
 			yield return null;
 			elapsed += Singleton<TimeManager>.I.RealTimeSpan;
 		}
+		// Even a fade of no time ends on a later frame than the call that started it.
+		if (time <= 0f)
+		{
+			yield return null;
+		}
 
 		if (fadeId == m_FadeId)
 		{

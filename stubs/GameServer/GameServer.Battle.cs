@@ -54,6 +54,19 @@ partial class GameServer
 		.SelectMany(stage => (stage["stageTreasures"]?.AsArray() ?? new JsonArray()).Concat(stage["stageEnemies"]?.AsArray() ?? new JsonArray()))
 		.Select(drop => (int?)drop["itemId"] ?? 0).Where(itemId => itemId > 0).ToArray();
 
+	// The event locations of the data and their quests, which stand in the first of them.
+	static int[] EventQuestIds => QuestData["events"]["quests"].AsArray().Select(questId => (int)questId).ToArray();
+
+	Reply QuestEventList(JsonObject user, JsonObject send)
+	{
+		JsonArray locations = QuestData["events"]["locations"].AsArray();
+		return Ok(new JsonObject
+		{
+			["events"] = locations.DeepClone(),
+			["quests"] = new JsonArray(EventQuestIds.Select(questId => (JsonNode)QuestOf(user, questId, (int)locations[0]["locationId"])).ToArray()),
+		});
+	}
+
 	Reply QuestDropItemList(JsonObject user, JsonObject send) => Ok(new JsonObject
 	{
 		["drops"] = new JsonObject

@@ -16,6 +16,7 @@ partial class GameServer
 	const int TownMissionTown = 3;
 	const int TownMissionJumpQuest = 4;
 	const int TownMissionJumpTown = 1;
+	const int TownMissionJumpEventQuest = 6;
 	const int TownMissionRewardGold = 2;
 
 	record TownMission(string Id, int Type, string Name, int Goal, int Gold, int JumpType, int JumpTarget, Func<JsonObject, int> Progress);
@@ -25,6 +26,7 @@ partial class GameServer
 		new("1", TownMissionDaily, "Log in today", 1, 100, 0, 0, user => 1),
 		new("2", TownMissionQuest, "Reach rank 2", 2, 300, TownMissionJumpQuest, 1, user => (int)user["userStatus"]["level"]),
 		new("3", TownMissionTown, "Build a building", 1, 200, TownMissionJumpTown, 0, user => City(user)["buildings"].AsArray().Count - 2),
+		new("4", TownMissionQuest, "Clear the event quest", 1, 300, TownMissionJumpEventQuest, 0, user => EventQuestIds.Count(questId => IsCleared(user, questId))),
 	};
 
 	static string Today() => DateTime.Now.ToString("yyyy-MM-dd");

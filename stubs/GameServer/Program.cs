@@ -155,7 +155,7 @@ partial class GameServer
 			["ajax/quest/skipcomplete"] = QuestSkipComplete,
 			["ajax/area/list"] = AreaList,
 			["ajax/world/list"] = (user, send) => Ok(new JsonObject { ["worlds"] = new JsonArray(World(1, user)) }),
-			["ajax/quest/eventlist"] = (user, send) => Ok(new JsonObject { ["events"] = new JsonArray(), ["quests"] = new JsonArray() }),
+			["ajax/quest/eventlist"] = QuestEventList,
 			["ajax/user/loginstampget"] = LoginStamp,
 			["ajax/crusade/info"] = (user, send) => Ok(new JsonObject { ["eventId"] = CrusadeEventId }),
 			["ajax/crusade/event"] = CrusadeEvent,
@@ -533,7 +533,7 @@ partial class GameServer
 	Reply QuestGenerate(JsonObject user, JsonObject send)
 	{
 		int questId = (int?)send["qid"] ?? 1;
-		if (questId != DreamQuestId && !AreaQuests.Values.Any(quests => quests.Contains(questId)))
+		if (questId != DreamQuestId && !AreaQuests.Values.Any(quests => quests.Contains(questId)) && !EventQuestIds.Contains(questId))
 		{
 			return Fail(Errors.QuestNotOpen);
 		}

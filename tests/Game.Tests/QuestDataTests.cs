@@ -138,4 +138,27 @@ public class QuestDataTests : ScreenTest
 		Assert.Equal(300, Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>()).Hp);
 		Assert.Equal(string.Empty, errors.ToString());
 	}
+
+	// The event quest mission's jump turns the area to its events: the server's event location leads to its
+	// quest, which gives a battle of its own.
+	[Fact]
+	public void TheEventMissionsJumpOpensTheEventLocationsQuest()
+	{
+		OutGameTests.OpenArea();
+		Assert.True(UICamera.Click(Singleton<OutGameManager>.I.Menu.transform.Find("Button Achievement").gameObject));
+		Func<UI_TownMissionListItem> mission = () => UnityEngine.Object.FindObjectsOfType<UI_TownMissionListItem>().FirstOrDefault(item => item.transform.Find("Sprite BG (Normal)/Label Title").GetComponent<UILabel>().text == "Clear the event quest");
+		Assert.True(OutGameTests.RunUntil(() => mission() != null));
+		Assert.True(UICamera.Click(mission().transform.Find("Sprite BG (Normal)/Button Jump").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_EventLocationListItem>() != null));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/eventlist"));
+		UI_EventLocationListItem location = UnityEngine.Object.FindObjectOfType<UI_EventLocationListItem>();
+		Assert.Equal("Event Location", location.m_LabelName.text);
+		// Once the list has slid in, a tap on the location opens its quests.
+		Assert.True(OutGameTests.RunUntil(() => location.GetComponent<iTween>() == null));
+		Assert.True(UICamera.Click(location.transform.Find("Button BG").gameObject));
+		QuestTests.StartListedQuest(UnityEngine.Object.FindObjectOfType<UI_Area>());
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"qid\":8,"));
+		Assert.Equal(250, Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>()).Hp);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
 }

@@ -32,8 +32,14 @@ public class QuestTests : ScreenTest
 
 	internal static void StartQuest(UI_Area area)
 	{
-		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
 		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_AreaLocation>().transform.Find("Sprite").gameObject));
+		StartListedQuest(area);
+	}
+
+	// The first quest of the location's list, with the first helper and the deck.
+	internal static void StartListedQuest(UI_Area area)
+	{
+		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
 		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > 0 && !overAll.activeSelf));
 		UI_QuestListItem quest = area.m_LocationInfo.m_QuestListItems[0];
 
