@@ -946,6 +946,29 @@ public class Character : StageObject
 	/// <summary>
 	/// 撃破の記録. The stage's record of this enemy is emptied, so it does not come again.
 	/// </summary>
+	/// <summary>
+	/// 敵の落とし物: an enemy drops its gold, souls and the drops of its data once (not one whose
+	/// data is marked dropped, as summons and copies are).
+	/// </summary>
+	private void DropEnemyItems()
+	{
+		if (stageEnemyData == null || stageEnemyData.isItemDroped)
+		{
+			return;
+		}
+		stageEnemyData.isItemDroped = true;
+		items.Clear();
+		AddItem(Refer.ItemType.Gold, 0, stageEnemyData.param.gold);
+		AddItem(Refer.ItemType.Soul, 0, stageEnemyData.param.aether);
+		QuestGenerateModel.Stage.Enemy data = stageEnemyData.data;
+		AddItem(Refer.ItemType.Card, data.cardId, 1);
+		AddItem(Refer.ItemType.Weapon, data.weaponId, 1);
+		AddItem(Refer.ItemType.Item, data.itemId, 1);
+		AddItem(Refer.ItemType.TownDecoration, data.ornamentId, 1);
+		DropItems(items.ToArray());
+		items.Clear();
+	}
+
 	protected void DeathEnemyRecode()
 	{
 		if (stageEnemyData != null)
@@ -1411,7 +1434,8 @@ public class Character : StageObject
 
 	/// <summary>
 	/// 状態異常の付与. Each ailment the hit carries takes hold with its gain as the chance in
-	/// percent, less the block of this defence; a forced hit always takes hold.
+	/// percent, scaled by the block of this defence (its rate in percent: 100 as the gain is, 0
+	/// never, as a passive skill's invalidity sets it); a forced hit always takes hold.
 	/// </summary>
 	public virtual void Status(StatusData status)
 	{
@@ -1449,7 +1473,7 @@ public class Character : StageObject
 	private T TryAddAilment<T>(Refer.Status? kind, int gain, int block, bool isForceHit, AttackTable.HitData hit) where T : CharacterStatus
 	{
 		int harding = kind.HasValue ? statusAilments.GetHarding(kind.Value) : 0;
-		if (isForceHit == false && (gain <= 0 || Random.Range(0, 100) >= gain - block - harding))
+		if (isForceHit == false && (gain <= 0 || Random.Range(0, 100) >= gain * block / 100 - harding))
 		{
 			return null;
 		}
@@ -1597,6 +1621,18 @@ public class Character : StageObject
 		return damage;
 	}
 
+	/// <summary>
+	/// 攻撃を受けた結果で攻撃者のSPを増やす: a player's hit on a character gives that player SP.
+	/// </summary>
+	protected override void UpdatePlayerSp(DamageData damage, int damageValue)
+	{
+		Player player = damage.Attacker as Player;
+		if (player != null)
+		{
+			player.AddSpByHitDamage(damage, damageValue);
+		}
+	}
+
 	public override int Damage(DamageData damage)
 	{
 		if (IsDead())
@@ -1716,6 +1752,7 @@ public class Character : StageObject
 	public virtual void Death()
 	{
 		Hp = 0;
+		DropEnemyItems();
 		DeathEnemyRecode();
 		if (controller != null)
 		{

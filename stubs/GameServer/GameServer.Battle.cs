@@ -7,33 +7,91 @@ partial class GameServer
 	// One value a weapon type, in WeaponTypeNames' order: the per-weapon tables of the player's info.
 	static JsonArray WeaponTypeValues(float value) => new(WeaponTypeNames.Select(name => (JsonNode)value).ToArray());
 
-	// What a quest can drop: this stand-in's quests drop nothing.
-	static JsonObject Drops() => new()
-	{
-		["getItems"] = new JsonArray(),
-		["getCards"] = new JsonArray(),
-		["getWeapons"] = new JsonArray(),
-		["getAccessories"] = new JsonArray(),
-		["getOrnaments"] = new JsonArray(),
-	};
+	// The quests' data (Quests.json, beside this program): each quest's stages with their enemies, treasure boxes,
+	// switches and doors, and the monsters, attacks and action skills of its fight; a quest that the data does not
+	// hold (a co-op room's) has the plain fight of quest 0. The players' skills stand in every quest: each weapon
+	// type's first normal attack (type * 10000 + 100) is one hit in front (attack 1, the action act_00010100), and
+	// the cards' action skill (asId1) the data's skill 1.
+	static readonly JsonObject QuestData = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Quests.json"))).AsObject();
 
-	// A quest's fight, on its first stage: one small monster (id 1000) of the shipped monster AI (ai 100, AI_Common00),
-	// whose normal attack (skill 100) is one hit in front (attack 1, the action act_00010100); each weapon type's first
-	// normal attack (type * 10000 + 100) is that same hit.
-	// Every other quest's monster has twice the first's hp.
-	static JsonObject Battle(JsonObject generated, int questId = 1)
+	static JsonObject QuestDataOf(int questId) => (QuestData["quests"][questId.ToString()] ?? QuestData["quests"]["0"]).AsObject();
+
+	// On the hard difficulty (hard 1) a quest's enemies have twice the hp, attack and experience.
+	static JsonObject Battle(JsonObject generated, int questId = 0, int hard = 0)
 	{
-		JsonObject stage = generated["stageDatas"].AsArray()[0].AsObject();
-		int hp = 100 + 100 * ((questId - 1) % 2);
-		stage["stageEnemyParams"] = new JsonArray(new JsonObject { ["smonId"] = 1, ["monsterId"] = 1000, ["hp"] = hp, ["maxHp"] = hp, ["atk"] = 10, ["def"] = 5, ["hit"] = 10, ["agi"] = 10, ["ai"] = 100, ["level"] = 1, ["scale"] = 1, ["motionSpeed"] = 1, ["exp"] = 10, ["gold"] = 10 });
-		stage["stageEnemies"] = new JsonArray(new JsonObject { ["id"] = 1, ["spawnId"] = 1, ["smonId"] = 1, ["group"] = 1 });
-		generated["monsters"] = new JsonArray(new JsonObject { ["id"] = 1000, ["modelId"] = 1000, ["name"] = "Monster", ["range"] = 10, ["angle"] = 240 });
-		generated["actionSkills"] = new JsonArray(Enumerable.Range(0, WeaponTypeNames.Length + 1).Select(type => (JsonNode)new JsonObject { ["skillId"] = type * 10000 + 100, ["atkId1"] = 1 }).ToArray());
-		generated["attacks"] = new JsonArray(new JsonObject { ["atkId"] = 1, ["actId"] = "act_00010100", ["hits"] = new JsonArray(new JsonObject()) });
+		JsonObject quest = QuestDataOf(questId);
+		var stages = new JsonArray();
+		foreach (JsonNode stage in quest["stageDatas"].AsArray())
+		{
+			JsonObject stageData = stage.DeepClone().AsObject();
+			stageData["stageId"] = stages.Count + 1;
+			foreach (JsonNode enemy in stageData["stageEnemyParams"]?.AsArray() ?? new JsonArray())
+			{
+				foreach (string value in new[] { "hp", "maxHp", "atk", "exp" })
+				{
+					enemy[value] = (int)enemy[value] * (1 + hard);
+				}
+			}
+			stages.Add(stageData);
+		}
+		generated["stageDatas"] = stages;
+		generated["monsters"] = QuestData["monsters"].DeepClone();
+		generated["attacks"] = new JsonArray(QuestData["attacks"].AsArray().Concat(quest["attacks"].AsArray()).Select(attack => attack.DeepClone()).ToArray());
+		JsonArray skills = new JsonArray(QuestData["actionSkills"].AsArray().Concat(quest["actionSkills"].AsArray()).Select(skill => skill.DeepClone()).ToArray());
+		foreach (int type in Enumerable.Range(1, WeaponTypeNames.Length))
+		{
+			skills.Add(new JsonObject { ["skillId"] = type * 10000 + 100, ["atkId1"] = 1 });
+		}
+		generated["actionSkills"] = skills;
 		return generated;
 	}
 
-	Reply QuestDropItemList(JsonObject user, JsonObject send) => Ok(new JsonObject { ["drops"] = Drops() });
+	// A quest pays the experience of its stages' enemies when it is cleared.
+	static int QuestExp(int questId, int hard = 0) => QuestDataOf(questId)["stageDatas"].AsArray().Sum(stage => stage["stageEnemyParams"]?.AsArray().Sum(enemy => (int)enemy["exp"]) ?? 0) * (1 + hard);
+
+	// The items that a quest's treasure boxes and enemies can drop, by its data.
+	static int[] QuestItemIds(int questId) => QuestDataOf(questId)["stageDatas"].AsArray()
+		.SelectMany(stage => (stage["stageTreasures"]?.AsArray() ?? new JsonArray()).Concat(stage["stageEnemies"]?.AsArray() ?? new JsonArray()))
+		.Select(drop => (int?)drop["itemId"] ?? 0).Where(itemId => itemId > 0).ToArray();
+
+	// The event locations of the data and their quests, which stand in the first of them.
+	static int[] EventQuestIds => QuestData["events"]["quests"].AsArray().Select(questId => (int)questId).ToArray();
+
+	Reply QuestEventList(JsonObject user, JsonObject send)
+	{
+		JsonArray locations = QuestData["events"]["locations"].AsArray();
+		return Ok(new JsonObject
+		{
+			["events"] = locations.DeepClone(),
+			["quests"] = new JsonArray(EventQuestIds.Select(questId => (JsonNode)QuestOf(user, questId, (int)locations[0]["locationId"])).ToArray()),
+		});
+	}
+
+	Reply QuestDropItemList(JsonObject user, JsonObject send) => Ok(new JsonObject
+	{
+		["drops"] = new JsonObject
+		{
+			["getItems"] = new JsonArray(QuestItemIds((int?)send["qid"] ?? 0).Select(itemId => (JsonNode)itemId).ToArray()),
+			["getCards"] = new JsonArray(),
+			["getWeapons"] = new JsonArray(),
+			["getAccessories"] = new JsonArray(),
+			["getOrnaments"] = new JsonArray(),
+		},
+	});
+
+	// The items that the game reports picking up in the quest that this token started are paid, as far as its
+	// data holds them; the data's item list gives their stock entries.
+	static void PayDrops(JsonObject user, JsonObject send)
+	{
+		if (user["playing"] is JsonObject playing && (string)playing["qt"] == (string)send["qt"])
+		{
+			int[] held = QuestItemIds((int)playing["questId"]);
+			foreach (int itemId in (send["itemIds"]?.AsArray() ?? new JsonArray()).Select(id => (int)id).Where(held.Contains))
+			{
+				AddItem(user, QuestData["items"].AsArray().First(item => (int)item["iId"] == itemId).AsObject(), 1);
+			}
+		}
+	}
 
 	// A continue costs crystals; a player without them is refused.
 	const int ContinueCost = 5;
@@ -147,7 +205,7 @@ partial class GameServer
 		}
 		stock["num"] = (int)stock["num"] - tickets;
 		JsonNode before = user["userStatus"].DeepClone();
-		user["playing"] = new JsonObject { ["qt"] = (string)send["qt"], ["questId"] = questId, ["exp"] = 10 * tickets };
+		user["playing"] = new JsonObject { ["qt"] = (string)send["qt"], ["questId"] = questId, ["exp"] = QuestExp(questId) * tickets };
 		ClearQuest(user, (string)send["qt"]);
 		JsonObject result = Stock(user);
 		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = user["userStatus"].DeepClone(), ["expInfos"] = ExpInfos((int)user["userStatus"]["level"]) };

@@ -155,7 +155,7 @@ partial class GameServer
 			["ajax/quest/skipcomplete"] = QuestSkipComplete,
 			["ajax/area/list"] = AreaList,
 			["ajax/world/list"] = (user, send) => Ok(new JsonObject { ["worlds"] = new JsonArray(World(1, user)) }),
-			["ajax/quest/eventlist"] = (user, send) => Ok(new JsonObject { ["events"] = new JsonArray(), ["quests"] = new JsonArray() }),
+			["ajax/quest/eventlist"] = QuestEventList,
 			["ajax/user/loginstampget"] = LoginStamp,
 			["ajax/crusade/info"] = (user, send) => Ok(new JsonObject { ["eventId"] = CrusadeEventId }),
 			["ajax/crusade/event"] = CrusadeEvent,
@@ -509,6 +509,7 @@ partial class GameServer
 		["hit"] = 10,
 		["agi"] = 10,
 		["comboNum"] = 3,
+		["asId1"] = 1,
 	});
 
 	// A card carries its eight story talks (talkEventName0..7), locked until its story opens them, and the love
@@ -534,18 +535,17 @@ partial class GameServer
 	Reply QuestGenerate(JsonObject user, JsonObject send)
 	{
 		int questId = (int?)send["qid"] ?? 1;
-		if (questId != DreamQuestId && !AreaQuests.Values.Any(quests => quests.Contains(questId)))
+		if (questId != DreamQuestId && !AreaQuests.Values.Any(quests => quests.Contains(questId)) && !EventQuestIds.Contains(questId))
 		{
 			return Fail(Errors.QuestNotOpen);
 		}
+		int hard = (int?)send["hard"] ?? 0;
 		string token = string.IsNullOrEmpty((string)send["qt"]) ? NewToken() : (string)send["qt"];
-		JsonObject generated = Battle(new JsonObject { ["qt"] = token, ["ct"] = NewToken(), ["stageDatas"] = Stages(3), ["continueCostList"] = new JsonObject { ["one"] = ContinueCost, ["all"] = ContinueCost } }, questId);
+		JsonObject generated = Battle(new JsonObject { ["qt"] = token, ["ct"] = NewToken(), ["continueCostList"] = new JsonObject { ["one"] = ContinueCost, ["all"] = ContinueCost } }, questId, hard);
 		if (user != null)
 		{
 			user["generatedQuestId"] = questId;
-			// The quest pays the experience of its stages' enemies when it is cleared.
-			int exp = generated["stageDatas"].AsArray().Sum(stage => stage["stageEnemyParams"]?.AsArray().Sum(enemy => (int)enemy["exp"]) ?? 0);
-			user["playing"] = new JsonObject { ["qt"] = token, ["questId"] = questId, ["exp"] = exp };
+			user["playing"] = new JsonObject { ["qt"] = token, ["questId"] = questId, ["exp"] = QuestExp(questId, hard) };
 		}
 		return Ok(generated);
 	}
@@ -563,6 +563,7 @@ partial class GameServer
 		JsonObject status = user["userStatus"].AsObject();
 		status["gold"] = (int)status["gold"] + ((int?)send["gold"] ?? 0);
 		status["soul"] = (int)status["soul"] + ((int?)send["soul"] ?? 0);
+		PayDrops(user, send);
 		ClearQuest(user, (string)send["qt"]);
 		JsonObject result = Stock(user);
 		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone(), ["expInfos"] = ExpInfos((int)status["level"]) };
@@ -576,7 +577,7 @@ partial class GameServer
 	{
 		["id"] = worldId,
 		["name"] = "World",
-		["areas"] = new JsonArray(AreaQuests.Keys.Select(areaId => (JsonNode)new JsonObject { ["areaId"] = areaId, ["name"] = "Area " + areaId, ["questList"] = QuestListOf(user, areaId) }).ToArray()),
+		["areas"] = new JsonArray(AreaQuests.Keys.Select(areaId => (JsonNode)new JsonObject { ["areaId"] = areaId, ["name"] = "Area " + areaId, ["hasAreaCleard"] = AreaStatus(user, areaId) == 3, ["questList"] = QuestListOf(user, areaId) }).ToArray()),
 	};
 
 	Reply QuestList(JsonObject user, JsonObject send) => AreaQuests.ContainsKey((int?)send["aid"] ?? 1) ? Ok(QuestListOf(user, (int?)send["aid"] ?? 1)) : Fail(Errors.QuestNotOpen);
