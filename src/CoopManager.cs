@@ -393,7 +393,7 @@ public class CoopManager : Singleton<CoopManager>
 		SlotList = slots;
 		if (RoomInfo.publishInfo != null)
 		{
-			slotPublish = new int[] { RoomInfo.publishInfo.slotState1, RoomInfo.publishInfo.slotState2, RoomInfo.publishInfo.slotState3, 0 };
+			slotPublish = new int[] { 0, RoomInfo.publishInfo.slotState1, RoomInfo.publishInfo.slotState2, RoomInfo.publishInfo.slotState3 };
 			availableNum = RoomInfo.publishInfo.availableNum;
 		}
 	}
@@ -1307,6 +1307,12 @@ public class CoopManager : Singleton<CoopManager>
 			break;
 		case PACKET_TYPE.CONTINUE:
 			SetTargetTokens(((Coop_Model_Continue)packet).userContinueTokens);
+			break;
+		case PACKET_TYPE.CLIENT_ACTION:
+			if (sender != null && SlotList[sender.slotIndex].lobbyPlayer != null)
+			{
+				SlotList[sender.slotIndex].lobbyPlayer.PlayEmotion((Refer.EmotionType)((Coop_Model_ClientAction)packet).actionId);
+			}
 			break;
 		}
 	}

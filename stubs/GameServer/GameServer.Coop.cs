@@ -22,25 +22,32 @@ partial class GameServer
 
 	JsonObject CoopRooms => (m_State["coopRooms"] ??= new JsonObject()).AsObject();
 
+	// Every area's quests, each in its area's location; a quest's difficulty (its stars) is its area's number: the
+	// later area is the harder.
 	Reply CoopQuestList(JsonObject user, JsonObject send)
 	{
 		if (user == null)
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		JsonObject quests = QuestListOf(user);
+		var coopLists = new JsonArray();
 		var coopQuests = new JsonArray();
-		foreach (JsonNode quest in quests["quests"].AsArray())
+		foreach (int areaId in AreaQuests.Keys)
 		{
-			JsonObject coopQuest = quest.DeepClone().AsObject();
-			coopQuest["listId"] = quest["locationId"].DeepClone();
-			coopQuest["areaId"] = 1;
-			coopQuest["difficulty"] = 1;
-			coopQuests.Add(coopQuest);
+			JsonObject quests = QuestListOf(user, areaId);
+			coopLists.Add(quests["locations"][0].DeepClone());
+			foreach (JsonNode quest in quests["quests"].AsArray())
+			{
+				JsonObject coopQuest = quest.DeepClone().AsObject();
+				coopQuest["listId"] = quest["locationId"].DeepClone();
+				coopQuest["areaId"] = areaId;
+				coopQuest["difficulty"] = areaId;
+				coopQuests.Add(coopQuest);
+			}
 		}
 		return Ok(new JsonObject
 		{
-			["coopLists"] = quests["locations"].DeepClone(),
+			["coopLists"] = coopLists,
 			["coopQuests"] = coopQuests,
 			["publishListOpen"] = true,
 			["enableOnlineMatch"] = true,
@@ -91,10 +98,25 @@ partial class GameServer
 		JsonObject room = (bool?)send["isRandom"] == true
 			? CoopRooms.Select(r => r.Value.AsObject()).FirstOrDefault(r => (int)r["questId"] == ((int?)send["questId"] ?? 0) && IsPublishedTo(r, user))
 			: CoopRooms.Select(r => r.Value.AsObject()).FirstOrDefault(r => (string)r["inviteCode"] == ((string)send["inviteMultiCode"] ?? (string)send["partyNumber"]));
-		if (room == null)
+		return room == null ? Fail(CoopErrors.NotFoundLobby) : Join(user, room);
+	}
+
+	// The area map's multi-battle button: a room of one of the area's quests, at the difficulty asked, published to
+	// the player.
+	Reply CoopJoinNormal(JsonObject user, JsonObject send)
+	{
+		if (user == null)
 		{
-			return Fail(CoopErrors.NotFoundLobby);
+			return Fail(Errors.AuthFailed);
 		}
+		int[] quests = AreaQuests.GetValueOrDefault((int?)send["areaId"] ?? 0, new int[0]);
+		JsonObject room = CoopRooms.Select(r => r.Value.AsObject()).FirstOrDefault(r => quests.Contains((int)r["questId"]) && (int)r["hard"] == ((int?)send["hard"] ?? 0) && IsPublishedTo(r, user));
+		return room == null ? Fail(CoopErrors.NotFoundLobby) : Join(user, room);
+	}
+
+	// The player takes the room's first open slot, unless already in it.
+	Reply Join(JsonObject user, JsonObject room)
+	{
 		JsonArray slots = room["slots"].AsArray();
 		if (!slots.Any(s => (int)s == UserId(user)))
 		{
@@ -161,8 +183,7 @@ partial class GameServer
 			{
 				continue;
 			}
-			JsonObject quest = Quest((int)room["questId"]);
-			quest["difficulty"] = 1;
+			JsonObject quest = RoomQuest(room);
 			lobbies.Add(new JsonObject
 			{
 				["hostUserId"] = room["hostUserId"].DeepClone(),
@@ -207,8 +228,17 @@ partial class GameServer
 		return !(publish < 0 || publish == 1 && !(IsFollowing(host, UserId(user)) && IsFollowing(user, UserId(host))) || room["slots"].AsArray().Any(s => (int)s == UserId(user)) || !room["slots"].AsArray().Any(s => (int)s == 0));
 	}
 
-	// The location of the player's quest list that the quest lies in.
-	JsonNode Location(JsonObject user, int locationId) => QuestListOf(user)["locations"].AsArray().First(l => (int)l["locationId"] == locationId).DeepClone();
+	// The room's quest in its area's location, with its difficulty as the quest list gives it.
+	static JsonObject RoomQuest(JsonObject room)
+	{
+		int areaId = AreaQuests.First(area => area.Value.Contains((int)room["questId"])).Key;
+		JsonObject quest = Quest((int)room["questId"], areaId);
+		quest["difficulty"] = areaId;
+		return quest;
+	}
+
+	// The location of the player's quest list that the quest lies in (each area has one location, of its number).
+	JsonNode Location(JsonObject user, int locationId) => QuestListOf(user, locationId)["locations"].AsArray().First(l => (int)l["locationId"] == locationId).DeepClone();
 
 	// Takes the player out of every room; a room its host leaves is closed.
 	void LeaveRooms(JsonObject user)
@@ -263,7 +293,13 @@ partial class GameServer
 				});
 		}
 		int published = (int)room["publish"];
-		JsonObject quest = Quest((int)room["questId"]);
+		JsonObject quest = RoomQuest(room);
+		// slotState1..3: the guests' slots, 1 while the room is published and the slot open.
+		var publishInfo = new JsonObject { ["availableNum"] = published < 0 ? 0 : room["slots"].AsArray().Count(s => (int)s == 0) };
+		for (int i = 1; i < SlotMax; i++)
+		{
+			publishInfo["slotState" + i] = published >= 0 && (int)room["slots"][i] == 0 ? 1 : 0;
+		}
 		return new JsonObject
 		{
 			["userLobby"] = new JsonObject
@@ -275,10 +311,11 @@ partial class GameServer
 				["questId"] = room["questId"].DeepClone(),
 				["hard"] = room["hard"].DeepClone(),
 				["partyNumber"] = room["inviteCode"].DeepClone(),
+				["createPartyVersion"] = 1,
 			},
 			["questInfo"] = quest,
 			["locationInfo"] = Location(UserById((int)room["hostUserId"]), (int)quest["locationId"]),
-			["publishInfo"] = new JsonObject { ["availableNum"] = published < 0 ? 0 : room["slots"].AsArray().Count(s => (int)s == 0) },
+			["publishInfo"] = publishInfo,
 		};
 	}
 }

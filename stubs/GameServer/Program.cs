@@ -201,6 +201,7 @@ partial class GameServer
 			["ajax/coop/questlist"] = CoopQuestList,
 			["ajax/coop/create"] = CoopCreate,
 			["ajax/coop/apply"] = CoopApply,
+			["ajax/coop/joinnormal"] = CoopJoinNormal,
 			["ajax/coop/server"] = CoopServer,
 			["ajax/coop/cancel"] = CoopCancel,
 			["ajax/coop/publish"] = CoopPublish,
@@ -490,6 +491,7 @@ partial class GameServer
 		["appear"] = 1,
 		["questStatus"] = 1,
 		["teamBp"] = 100,
+		["multiFlag"] = 1,
 		["npc"] = questId == 2 ? new JsonArray() : Npcs(),
 	};
 
@@ -584,6 +586,7 @@ partial class GameServer
 		["locations"] = new JsonArray(new JsonObject { ["locationId"] = areaId, ["name"] = "Location " + areaId, ["bgImg"] = "loc_001" }),
 		["quests"] = new JsonArray(AreaQuests[areaId].Select(questId => (JsonNode)QuestOf(user, questId, areaId)).ToArray()),
 		["friends"] = user == null ? new JsonArray() : Helpers(user),
+		["multiFlag"] = 1,
 	};
 
 	Reply ReminderWcat(JsonObject user, JsonObject send)

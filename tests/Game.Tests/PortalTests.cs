@@ -41,7 +41,7 @@ public class PortalTests : ScreenTest
 			&& UnityEngine.Object.FindObjectOfType<UI_Portal>() != null && UnityEngine.Object.FindObjectOfType<UI_Portal>().transform.Find("Top").gameObject.activeSelf));
 		portal = UnityEngine.Object.FindObjectOfType<UI_Portal>();
 		// The top menu lists the co-op missions that the server answered.
-		Assert.Equal(new[] { "Location 1" }, portal.transform.Find("Top/Mission List New/List").GetComponentsInChildren<UILabel>().Select(label => label.text));
+		Assert.Equal(new[] { "Location 1", "Location 2" }, portal.transform.Find("Top/Mission List New/List").GetComponentsInChildren<UILabel>().Select(label => label.text));
 
 		Assert.True(UICamera.Click(portal.transform.Find("Top/Button Room List").gameObject));
 		Transform rooms = portal.transform.Find("Mutual Follower Room/List/Items");
@@ -196,6 +196,27 @@ public class PortalTests : ScreenTest
 		}
 		Assert.Equal(UI_Portal.Place.Room, portal.CurrentPlace);
 		Assert.Equal("00001", Singleton<CoopManager>.I.RoomInfo.userLobby.partyNumber);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// The area map's multi-battle button joins a room of the area's quests that another player opened, and shows its
+	// number.
+	[Fact]
+	public void TheAreasMultiBattleButtonJoinsARoomOfTheArea()
+	{
+		Post("ajax/user/regist", "{\"d\":\"other\",\"region\":0}");
+		Post("ajax/user/setname", "{\"name\":\"Host\"}");
+		JsonObject room = Post("ajax/coop/create", "{\"questId\":2,\"gt\":0}");
+		Post("ajax/coop/publish", "{\"id\":\"" + (string)room["userLobby"]["id"] + "\",\"isFollow\":0,\"gt\":0}");
+
+		UI_Area area = OutGameTests.OpenArea();
+		GameObject button = area.transform.Find("Map/Buttons/Button Coop").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => button.activeInHierarchy));
+		Assert.True(UICamera.Click(button));
+		UILabel number = area.transform.Find("Coop/Party Number/Label").GetComponent<UILabel>();
+		Assert.True(OutGameTests.RunUntil(() => number.text == (string)room["userLobby"]["partyNumber"]));
+		Assert.Equal((string)room["userLobby"]["id"], Singleton<CoopManager>.I.RoomInfo.userLobby.id);
+		Assert.Equal("Host", area.transform.Find("Coop/Party Slots/Slot 0/Player/Label Name").GetComponent<UILabel>().text);
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
