@@ -98,9 +98,9 @@ public class PortalTests : ScreenTest
 
 	// The co-op battle's start between two CoopManagers: this player joins the other's room by taps; the other's
 	// manager, beside the game's, starts the match. This player generates the room's quest, goes in game, sets its
-	// stage up on its own and tells the owner, and the owner's stage-in takes it into the stage.
-	[Fact]
-	public void TheOwnersMatchStartTakesTheGuestIntoTheRoomsBattle()
+	// stage up on its own and tells the owner, and the owner's stage-in takes it into the stage. Answers the owner's
+	// manager.
+	CoopManager StartCoopBattle()
 	{
 		string id = OpenRoomList(out UI_Portal portal);
 		Assert.True(UICamera.Click(portal.transform.Find("Mutual Follower Room/List/Items/0").gameObject));
@@ -125,7 +125,46 @@ public class PortalTests : ScreenTest
 		stageIn.dest_object_id = (int)Coop_Model_Base.DEST_OBJECT_ID.STAGE_MANAGER_ID;
 		owner.SendInGameStatePacketBroadcast(stageIn);
 		Assert.True(RunLongUntil(() => Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStatePlaying));
+		return owner;
+	}
+
+	[Fact]
+	public void TheOwnersMatchStartTakesTheGuestIntoTheRoomsBattle()
+	{
+		StartCoopBattle();
 		Assert.Equal(2, Singleton<InGameManager>.I.players.Count(player => player != null));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// In the co-op battle this player's drag and tap reach the owner's manager as the player's move and action,
+	// addressed to this player's character; the owner's move and attack, sent through the relay, walk and swing
+	// the owner's character on this player's field.
+	[Fact]
+	public void EachPlayerSeesTheOthersMovesAndAttacks()
+	{
+		CoopManager owner = StartCoopBattle();
+		Player mine = (Player)Singleton<CharacterManager>.I.myChara;
+		Player theirs = Singleton<InGameManager>.I.players.First(player => player != null && player != mine);
+		InputFeed.PressMouse(new Vector3(400, 300, 0));
+		EngineLoop.RunFrame();
+		InputFeed.MoveMouse(new Vector3(400, 380, 0));
+		EngineLoop.Run(10);
+		InputFeed.ReleaseMouse(new Vector3(400, 380, 0));
+		EngineLoop.Run(30);
+		InputFeed.PressMouse(new Vector3(400, 300, 0));
+		EngineLoop.RunFrame();
+		InputFeed.ReleaseMouse(new Vector3(400, 300, 0));
+		Assert.True(OutGameTests.RunUntil(() => mine.PacketReceiver.packets.Any(packet => packet is Coop_Model_PlayerMove) && mine.PacketReceiver.packets.Any(packet => packet is Coop_Model_PlayerAction)), errors.ToString());
+
+		Vector3 start = theirs.transform.position;
+		var move = new Coop_Model_PlayerMove { speed = 5f, direction = Vector3.forward, position = start };
+		move.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(theirs);
+		owner.SendInGameStatePacketBroadcast(move);
+		Assert.True(OutGameTests.RunUntil(() => theirs.transform.position.z - start.z > 1f), errors.ToString());
+		var attack = new Coop_Model_PlayerAction { skillId = theirs.GetNormalAttackSkillId(0), initialPosition = theirs.transform.position };
+		attack.dest_object_id = move.dest_object_id;
+		owner.SendInGameStatePacketBroadcast(attack);
+		Assert.True(OutGameTests.RunUntil(() => theirs.StateContext.CurrentState is PlayerStateAction), errors.ToString());
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
