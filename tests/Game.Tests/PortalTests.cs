@@ -259,6 +259,36 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
+	// This player creates a room of the quest and opens it to its followers only: the other player finds it only
+	// once the two follow each other, and the room's open slots wait for a follower.
+	[Fact]
+	public void ARoomOpenedToFollowersIsListedForAMutualFollowerOnly()
+	{
+		UI_Portal portal = OpenQuestSelect();
+		Assert.True(UICamera.Click(portal.transform.Find("Select/ButtonCreate").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
+		GameObject online = portal.transform.Find("Room/Button Online 4").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => online.activeInHierarchy && online.GetComponent<UIButton>().isEnabled));
+		Assert.True(UICamera.Click(online));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Transform dialog = portal.transform.Find("Room/Open Online Dialog");
+		Assert.True(OutGameTests.RunUntil(() => dialog.gameObject.activeInHierarchy));
+		Assert.True(UICamera.Click(dialog.Find("FollowRandomMatching").gameObject));
+		GameObject waiting = portal.transform.Find("Room/Messages/Publish 1").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => waiting.activeSelf));
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.PORTAL_WAIT_FOLLOWER), waiting.GetComponent<UILabel>().text);
+		Assert.False(portal.transform.Find("Room/Messages/Publish 0").gameObject.activeSelf);
+
+		string mine = Singleton<CoopManager>.I.RoomInfo.userLobby.id;
+		Post("ajax/coop/cancel", "{\"id\":\"1\",\"gt\":0}");
+		Assert.Empty(Post("ajax/coop/publishlist", "{}")["lobbies"].AsArray());
+		Post("ajax/friend/mutualfollow", "{\"targetCode\":\"" + Singleton<GlobalDataManager>.I.m_Player.info.id + "\"}");
+		Assert.Equal(mine, (string)Post("ajax/coop/apply", "{\"isRandom\":true,\"questId\":" + Singleton<CoopManager>.I.RoomInfo.userLobby.questId + "}")["userLobby"]["id"]);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
 	// The in-game loading and fades run on real time: a few seconds of frames.
 	static bool RunLongUntil(Func<bool> done)
 	{
