@@ -96,8 +96,8 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
-	// The co-op battle's start between two CoopManagers: this player joins the other's room by taps; the other's
-	// manager, beside the game's, starts the match. This player generates the room's quest, goes in game, sets its
+	// The co-op battle's start between two CoopManagers: this player joins the other's room and readies by taps; the
+	// other's manager, beside the game's, starts the match. This player generates the room's quest, goes in game, sets its
 	// stage up on its own and tells the owner, and the owner's stage-in takes it into the stage. Answers the owner's
 	// manager.
 	CoopManager StartCoopBattle()
@@ -111,6 +111,9 @@ public class PortalTests : ScreenTest
 		RoomModel.Param room = JSONSerializer.Deserialize<RoomModel.Param>(Post("ajax/coop/server", "{\"id\":\"" + id + "\"}").ToJsonString());
 		owner.SetupRoom(room, room.userLobby.hostUserId);
 		Assert.True(OutGameTests.RunUntil(() => owner.GetComponent<ValnetixWebSocket>().IsConnected() && owner.GetClientInfo(guest.GetLocalAccessId()) != null));
+		// The guest's decide tells the owner it is ready.
+		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Decide").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => owner.GetClientInfo(guest.GetLocalAccessId()).status == CoopManager.ClientStatus.READY));
 
 		owner.SendRoomPacketBroadcast(new Coop_Model_MatchStart(), false, false);
 		Assert.True(RunLongUntil(() => owner.GetClientInfo(guest.GetLocalAccessId()).status == CoopManager.ClientStatus.SYNC_COMPLETE));
