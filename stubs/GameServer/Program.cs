@@ -491,7 +491,6 @@ partial class GameServer
 		["appear"] = 1,
 		["questStatus"] = 1,
 		["teamBp"] = 100,
-		["multiFlag"] = 1,
 		["npc"] = questId == 2 ? new JsonArray() : Npcs(),
 	};
 

@@ -262,6 +262,39 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
+	// This player creates a room by taps and the other player's manager joins it and readies; the owner's decide asks
+	// the guest to accept, and the guest's accept starts the match: the owner generates the room's quest and goes in
+	// game. (The guest's manager stands for a player that starts on its own side: it does not start here.)
+	[Fact]
+	public void TheOwnersDecideStartsTheMatchOnceTheGuestAccepts()
+	{
+		UI_Portal portal = OpenQuestSelect();
+		Assert.True(UICamera.Click(portal.transform.Find("Select/ButtonCreate").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
+		CoopManager owner = Singleton<CoopManager>.I;
+		RoomModel.Param room = JSONSerializer.Deserialize<RoomModel.Param>(Post("ajax/coop/apply", "{\"partyNumber\":\"" + owner.RoomInfo.userLobby.partyNumber + "\"}").ToJsonString());
+		CoopManager guest = new GameObject("CoopManager guest").AddComponent<CoopManager>();
+		typeof(Singleton<CoopManager>).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, owner);
+		guest.SetupRoom(room, room.userLobby.slotInfos[1].userInfo.userId);
+		FieldInfo phase = typeof(CoopManager).GetField("m_Phase", BindingFlags.Instance | BindingFlags.NonPublic);
+		phase.SetValue(guest, Enum.Parse(phase.FieldType, "InGame"));
+		Assert.True(OutGameTests.RunUntil(() => owner.GetClientInfo(guest.GetLocalAccessId()) != null && guest.GetComponent<ValnetixWebSocket>().IsConnected()));
+		guest.GetLocalClientInfo().status = CoopManager.ClientStatus.READY;
+		guest.SendRoomPacketBroadcast(new Coop_Model_ClientStatus { status = (int)CoopManager.ClientStatus.READY }, false, false);
+
+		GameObject decide = portal.transform.Find("Room/Button Decide").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => decide.GetComponent<UIButton>().isEnabled));
+		Assert.True(UICamera.Click(decide));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.COOP_CONFIRM_READY_START), common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/coop/coopgenerate"))), errors.ToString());
+		Assert.True(owner.IsInGame());
+		Assert.True(RunLongUntil(() => Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateSetting));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
 	// This player creates a room of the quest and opens it to its followers only: the other player finds it only
 	// once the two follow each other, and the room's open slots wait for a follower.
 	[Fact]
