@@ -85,9 +85,10 @@ public class StateContext<T> : IStateContext where T : UnityEngine.MonoBehaviour
 		// Makes the next Update call Start on the new state before its Update.
 		isChanged = true;
 
-		// Broadcast only in co-op, only for states the subclass accepts in isSyncState (the base
-		// accepts none), and only if the caller did not pass isRequiredSync = false.
-		if (state != null && Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop && isSyncState(state) && isRequiredSync) {
+		// Broadcast only in co-op on a stage (a character out of game, such as the lobby's unit edit, has no stage
+		// object id), only for states the subclass accepts in isSyncState (the base accepts none), and only if the
+		// caller did not pass isRequiredSync = false.
+		if (state != null && Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop && Singleton<StageManager>.IsValid() && isSyncState(state) && isRequiredSync) {
 			SendState(state);
 		}
 	}

@@ -295,6 +295,18 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
+	// In this player's room the weapon button opens the weapon edit with the leader standing in it.
+	[Fact]
+	public void TheRoomsWeaponButtonOpensTheWeaponEdit()
+	{
+		UI_Portal portal = OpenQuestSelect();
+		Assert.True(UICamera.Click(portal.transform.Find("Select/ButtonCreate").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
+		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Weapon").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_WeaponEditList>() != null && UnityEngine.Object.FindObjectOfType<Player>() != null));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
 	// This player creates a room of the quest and opens it to its followers only: the other player finds it only
 	// once the two follow each other, and the room's open slots wait for a follower.
 	[Fact]
