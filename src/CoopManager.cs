@@ -227,6 +227,10 @@ public class CoopManager : Singleton<CoopManager>
 			m_Socket.Close();
 		}
 		IsCoop = false;
+		if (SlotList != null)
+		{
+			DestroyLobbyPlayers();
+		}
 		RoomInfo = new RoomModel.Param();
 		SlotList = new SlotInfo[SLOT_MAX];
 		for (int i = 0; i < SLOT_MAX; i++)
@@ -390,11 +394,50 @@ public class CoopManager : Singleton<CoopManager>
 				slots[old.clientInfo.slotIndex].status = RoomModel.SlotInfo.Status.APPLIED;
 			}
 		}
+		// A lobby character stays while its member stays in the lobby's slot.
+		for (int i = 0; i < SLOT_MAX; i++)
+		{
+			if (slots[i].lobbyPlayer != null && !(m_Phase == Phase.Lobby && slots[i].clientInfo != null && SlotList[i].clientInfo != null && slots[i].clientInfo.accessId == SlotList[i].clientInfo.accessId))
+			{
+				Destroy(slots[i].lobbyPlayer.gameObject);
+				slots[i].lobbyPlayer = null;
+			}
+		}
 		SlotList = slots;
+		for (int i = 0; i < SLOT_MAX; i++)
+		{
+			if (m_Phase == Phase.Lobby && slots[i].lobbyPlayer == null && slots[i].clientInfo != null && slots[i].clientInfo.UnitParam != null)
+			{
+				StartCoroutine(PopLobbyPlayer(i));
+			}
+		}
 		if (RoomInfo.publishInfo != null)
 		{
 			slotPublish = new int[] { 0, RoomInfo.publishInfo.slotState1, RoomInfo.publishInfo.slotState2, RoomInfo.publishInfo.slotState3 };
 			availableNum = RoomInfo.publishInfo.availableNum;
+		}
+	}
+
+	/// <summary>
+	/// The member of the slot stands in the lobby as its character, which plays the member's emotions; a slot
+	/// filled anew while the character loads makes its own.
+	/// </summary>
+	private IEnumerator PopLobbyPlayer(int slotIndex)
+	{
+		SlotInfo slot = SlotList[slotIndex];
+		yield return StartCoroutine(Singleton<CharacterManager>.I.LoadUnitForPortalLobby(slot.clientInfo.UnitParam));
+		if (slot == SlotList[slotIndex] && slot.lobbyPlayer == null)
+		{
+			slot.lobbyPlayer = Singleton<CharacterManager>.I.PopPotalLobbyCharacter(slot.clientInfo.UnitParam, Vector3.right * slotIndex, Quaternion.identity, LayerMask.NameToLayer("Player"));
+		}
+	}
+
+	private void DestroyLobbyPlayers()
+	{
+		foreach (SlotInfo slot in SlotList.Where(slot => slot.lobbyPlayer != null))
+		{
+			Destroy(slot.lobbyPlayer.gameObject);
+			slot.lobbyPlayer = null;
 		}
 	}
 
@@ -782,6 +825,7 @@ public class CoopManager : Singleton<CoopManager>
 		}
 		StopRefreshRoomInfo();
 		m_Phase = Phase.InGame;
+		DestroyLobbyPlayers();
 		ClientInfo local = GetLocalClientInfo();
 		if (local != null)
 		{

@@ -171,6 +171,28 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
+	// In the room the members stand as their characters; an emotion tapped by this player is played by its
+	// character at the other player's side.
+	[Fact]
+	public void AnEmotionTappedInTheRoomIsPlayedByTheSendersCharacterAtTheOther()
+	{
+		string id = OpenRoomList(out UI_Portal portal);
+		Assert.True(UICamera.Click(portal.transform.Find("Mutual Follower Room/List/Items/0").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
+		CoopManager guest = Singleton<CoopManager>.I;
+		CoopManager owner = new GameObject("CoopManager owner").AddComponent<CoopManager>();
+		typeof(Singleton<CoopManager>).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, guest);
+		RoomModel.Param room = JSONSerializer.Deserialize<RoomModel.Param>(Post("ajax/coop/server", "{\"id\":\"" + id + "\"}").ToJsonString());
+		owner.SetupRoom(room, room.userLobby.hostUserId);
+		Assert.True(OutGameTests.RunUntil(() => owner.GetComponent<ValnetixWebSocket>().IsConnected() && owner.SlotList[1].lobbyPlayer != null && guest.SlotList[0].lobbyPlayer != null));
+		Player character = owner.SlotList[1].lobbyPlayer;
+
+		Assert.True(UICamera.Click(portal.transform.Find("Room/Emotion/Menu Button").gameObject));
+		Assert.True(UICamera.Click(portal.transform.Find("Room/Emotion/BG/Banzai").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => character.StateContext.CurrentState is CharacterStateAction));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
 	// From the room list back to the top, then the mission, difficulty and quest rows to the quest's join choices.
 	UI_Portal OpenQuestSelect()
 	{
