@@ -96,21 +96,31 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
-	// The co-op battle's start between two CoopManagers: this player joins the other's room and readies by taps; the
-	// other's manager, beside the game's, starts the match. This player generates the room's quest, goes in game, sets its
-	// stage up on its own and tells the owner, and the owner's stage-in takes it into the stage. Answers the owner's
-	// manager.
-	CoopManager StartCoopBattle()
+	// This player joins the other's room from the room list by taps; the other's manager, beside the game's, sets the
+	// room up as its owner. Answers the owner's manager once it knows this player.
+	CoopManager JoinBesideTheOwnersManager(out UI_Portal portal)
 	{
-		string id = OpenRoomList(out UI_Portal portal);
+		string id = OpenRoomList(out portal);
+		UI_Portal shown = portal;
 		Assert.True(UICamera.Click(portal.transform.Find("Mutual Follower Room/List/Items/0").gameObject));
-		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
+		Assert.True(OutGameTests.RunUntil(() => shown.CurrentPlace == UI_Portal.Place.Room));
 		CoopManager guest = Singleton<CoopManager>.I;
 		CoopManager owner = new GameObject("CoopManager owner").AddComponent<CoopManager>();
 		typeof(Singleton<CoopManager>).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, guest);
 		RoomModel.Param room = JSONSerializer.Deserialize<RoomModel.Param>(Post("ajax/coop/server", "{\"id\":\"" + id + "\"}").ToJsonString());
 		owner.SetupRoom(room, room.userLobby.hostUserId);
 		Assert.True(OutGameTests.RunUntil(() => owner.GetComponent<ValnetixWebSocket>().IsConnected() && owner.GetClientInfo(guest.GetLocalAccessId()) != null));
+		return owner;
+	}
+
+	// The co-op battle's start between two CoopManagers: this player joins the other's room and readies by taps; the
+	// other's manager, beside the game's, starts the match. This player generates the room's quest, goes in game, sets its
+	// stage up on its own and tells the owner, and the owner's stage-in takes it into the stage. Answers the owner's
+	// manager.
+	CoopManager StartCoopBattle()
+	{
+		CoopManager owner = JoinBesideTheOwnersManager(out UI_Portal portal);
+		CoopManager guest = Singleton<CoopManager>.I;
 		// The guest's decide tells the owner it is ready.
 		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Decide").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => owner.GetClientInfo(guest.GetLocalAccessId()).status == CoopManager.ClientStatus.READY));
@@ -176,15 +186,8 @@ public class PortalTests : ScreenTest
 	[Fact]
 	public void AnEmotionTappedInTheRoomIsPlayedByTheSendersCharacterAtTheOther()
 	{
-		string id = OpenRoomList(out UI_Portal portal);
-		Assert.True(UICamera.Click(portal.transform.Find("Mutual Follower Room/List/Items/0").gameObject));
-		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
-		CoopManager guest = Singleton<CoopManager>.I;
-		CoopManager owner = new GameObject("CoopManager owner").AddComponent<CoopManager>();
-		typeof(Singleton<CoopManager>).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, guest);
-		RoomModel.Param room = JSONSerializer.Deserialize<RoomModel.Param>(Post("ajax/coop/server", "{\"id\":\"" + id + "\"}").ToJsonString());
-		owner.SetupRoom(room, room.userLobby.hostUserId);
-		Assert.True(OutGameTests.RunUntil(() => owner.GetComponent<ValnetixWebSocket>().IsConnected() && owner.SlotList[1].lobbyPlayer != null && guest.SlotList[0].lobbyPlayer != null));
+		CoopManager owner = JoinBesideTheOwnersManager(out UI_Portal portal);
+		Assert.True(OutGameTests.RunUntil(() => owner.SlotList[1].lobbyPlayer != null && Singleton<CoopManager>.I.SlotList[0].lobbyPlayer != null));
 		Player character = owner.SlotList[1].lobbyPlayer;
 
 		Assert.True(UICamera.Click(portal.transform.Find("Room/Emotion/Menu Button").gameObject));
