@@ -266,8 +266,8 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
-	// The area map's multi-battle button joins a room of the area's quests that another player opened, and shows its
-	// number.
+	// The area map's multi-battle button joins a room of the area's quests that another player opened and shows its
+	// number; the room's yes readies this player.
 	[Fact]
 	public void TheAreasMultiBattleButtonJoinsARoomOfTheArea()
 	{
@@ -284,6 +284,9 @@ public class PortalTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => number.text == (string)room["userLobby"]["partyNumber"]));
 		Assert.Equal((string)room["userLobby"]["id"], Singleton<CoopManager>.I.RoomInfo.userLobby.id);
 		Assert.Equal("Host", area.transform.Find("Coop/Party Slots/Slot 0/Player/Label Name").GetComponent<UILabel>().text);
+		// The guest's yes readies it.
+		Assert.True(UICamera.Click(area.transform.Find("Coop/Button (btn_coop_yes)").gameObject));
+		Assert.Equal(CoopManager.ClientStatus.READY, Singleton<CoopManager>.I.GetLocalClientInfo().status);
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
