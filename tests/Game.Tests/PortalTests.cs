@@ -41,7 +41,7 @@ public class PortalTests : ScreenTest
 			&& UnityEngine.Object.FindObjectOfType<UI_Portal>() != null && UnityEngine.Object.FindObjectOfType<UI_Portal>().transform.Find("Top").gameObject.activeSelf));
 		portal = UnityEngine.Object.FindObjectOfType<UI_Portal>();
 		// The top menu lists the co-op missions that the server answered.
-		Assert.Equal(new[] { "Location 1" }, portal.transform.Find("Top/Mission List New/List").GetComponentsInChildren<UILabel>().Select(label => label.text));
+		Assert.Equal(new[] { "Location 1", "Location 2" }, portal.transform.Find("Top/Mission List New/List").GetComponentsInChildren<UILabel>().Select(label => label.text));
 
 		Assert.True(UICamera.Click(portal.transform.Find("Top/Button Room List").gameObject));
 		Transform rooms = portal.transform.Find("Mutual Follower Room/List/Items");
@@ -96,21 +96,34 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
-	// The co-op battle's start between two CoopManagers: this player joins the other's room by taps; the other's
-	// manager, beside the game's, starts the match. This player generates the room's quest, goes in game, sets its
-	// stage up on its own and tells the owner, and the owner's stage-in takes it into the stage.
-	[Fact]
-	public void TheOwnersMatchStartTakesTheGuestIntoTheRoomsBattle()
+	// This player joins the other's room from the room list by taps; the other's manager, beside the game's, sets the
+	// room up as its owner. Answers the owner's manager once it knows this player.
+	CoopManager JoinBesideTheOwnersManager(out UI_Portal portal)
 	{
-		string id = OpenRoomList(out UI_Portal portal);
+		string id = OpenRoomList(out portal);
+		UI_Portal shown = portal;
 		Assert.True(UICamera.Click(portal.transform.Find("Mutual Follower Room/List/Items/0").gameObject));
-		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
+		Assert.True(OutGameTests.RunUntil(() => shown.CurrentPlace == UI_Portal.Place.Room));
 		CoopManager guest = Singleton<CoopManager>.I;
 		CoopManager owner = new GameObject("CoopManager owner").AddComponent<CoopManager>();
 		typeof(Singleton<CoopManager>).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, guest);
 		RoomModel.Param room = JSONSerializer.Deserialize<RoomModel.Param>(Post("ajax/coop/server", "{\"id\":\"" + id + "\"}").ToJsonString());
 		owner.SetupRoom(room, room.userLobby.hostUserId);
 		Assert.True(OutGameTests.RunUntil(() => owner.GetComponent<ValnetixWebSocket>().IsConnected() && owner.GetClientInfo(guest.GetLocalAccessId()) != null));
+		return owner;
+	}
+
+	// The co-op battle's start between two CoopManagers: this player joins the other's room and readies by taps; the
+	// other's manager, beside the game's, starts the match. This player generates the room's quest, goes in game, sets its
+	// stage up on its own and tells the owner, and the owner's stage-in takes it into the stage. Answers the owner's
+	// manager.
+	CoopManager StartCoopBattle()
+	{
+		CoopManager owner = JoinBesideTheOwnersManager(out UI_Portal portal);
+		CoopManager guest = Singleton<CoopManager>.I;
+		// The guest's decide tells the owner it is ready.
+		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Decide").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => owner.GetClientInfo(guest.GetLocalAccessId()).status == CoopManager.ClientStatus.READY));
 
 		owner.SendRoomPacketBroadcast(new Coop_Model_MatchStart(), false, false);
 		Assert.True(RunLongUntil(() => owner.GetClientInfo(guest.GetLocalAccessId()).status == CoopManager.ClientStatus.SYNC_COMPLETE));
@@ -125,7 +138,61 @@ public class PortalTests : ScreenTest
 		stageIn.dest_object_id = (int)Coop_Model_Base.DEST_OBJECT_ID.STAGE_MANAGER_ID;
 		owner.SendInGameStatePacketBroadcast(stageIn);
 		Assert.True(RunLongUntil(() => Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStatePlaying));
+		return owner;
+	}
+
+	[Fact]
+	public void TheOwnersMatchStartTakesTheGuestIntoTheRoomsBattle()
+	{
+		StartCoopBattle();
 		Assert.Equal(2, Singleton<InGameManager>.I.players.Count(player => player != null));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// In the co-op battle this player's drag and tap reach the owner's manager as the player's move and action,
+	// addressed to this player's character; the owner's move and attack, sent through the relay, walk and swing
+	// the owner's character on this player's field.
+	[Fact]
+	public void EachPlayerSeesTheOthersMovesAndAttacks()
+	{
+		CoopManager owner = StartCoopBattle();
+		Player mine = (Player)Singleton<CharacterManager>.I.myChara;
+		Player theirs = Singleton<InGameManager>.I.players.First(player => player != null && player != mine);
+		InputFeed.PressMouse(new Vector3(400, 300, 0));
+		EngineLoop.RunFrame();
+		InputFeed.MoveMouse(new Vector3(400, 380, 0));
+		EngineLoop.Run(10);
+		InputFeed.ReleaseMouse(new Vector3(400, 380, 0));
+		EngineLoop.Run(30);
+		InputFeed.PressMouse(new Vector3(400, 300, 0));
+		EngineLoop.RunFrame();
+		InputFeed.ReleaseMouse(new Vector3(400, 300, 0));
+		Assert.True(OutGameTests.RunUntil(() => mine.PacketReceiver.packets.Any(packet => packet is Coop_Model_PlayerMove) && mine.PacketReceiver.packets.Any(packet => packet is Coop_Model_PlayerAction)), errors.ToString());
+
+		Vector3 start = theirs.transform.position;
+		var move = new Coop_Model_PlayerMove { speed = 5f, direction = Vector3.forward, position = start };
+		move.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(theirs);
+		owner.SendInGameStatePacketBroadcast(move);
+		Assert.True(OutGameTests.RunUntil(() => theirs.transform.position.z - start.z > 1f), errors.ToString());
+		var attack = new Coop_Model_PlayerAction { skillId = theirs.GetNormalAttackSkillId(0), initialPosition = theirs.transform.position };
+		attack.dest_object_id = move.dest_object_id;
+		owner.SendInGameStatePacketBroadcast(attack);
+		Assert.True(OutGameTests.RunUntil(() => theirs.StateContext.CurrentState is PlayerStateAction), errors.ToString());
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// In the room the members stand as their characters; an emotion tapped by this player is played by its
+	// character at the other player's side.
+	[Fact]
+	public void AnEmotionTappedInTheRoomIsPlayedByTheSendersCharacterAtTheOther()
+	{
+		CoopManager owner = JoinBesideTheOwnersManager(out UI_Portal portal);
+		Assert.True(OutGameTests.RunUntil(() => owner.SlotList[1].lobbyPlayer != null && Singleton<CoopManager>.I.SlotList[0].lobbyPlayer != null));
+		Player character = owner.SlotList[1].lobbyPlayer;
+
+		Assert.True(UICamera.Click(portal.transform.Find("Room/Emotion/Menu Button").gameObject));
+		Assert.True(UICamera.Click(portal.transform.Find("Room/Emotion/BG/Banzai").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => character.StateContext.CurrentState is CharacterStateAction));
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
@@ -196,6 +263,105 @@ public class PortalTests : ScreenTest
 		}
 		Assert.Equal(UI_Portal.Place.Room, portal.CurrentPlace);
 		Assert.Equal("00001", Singleton<CoopManager>.I.RoomInfo.userLobby.partyNumber);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// The area map's multi-battle button joins a room of the area's quests that another player opened and shows its
+	// number; the room's yes readies this player.
+	[Fact]
+	public void TheAreasMultiBattleButtonJoinsARoomOfTheArea()
+	{
+		Post("ajax/user/regist", "{\"d\":\"other\",\"region\":0}");
+		Post("ajax/user/setname", "{\"name\":\"Host\"}");
+		JsonObject room = Post("ajax/coop/create", "{\"questId\":2,\"gt\":0}");
+		Post("ajax/coop/publish", "{\"id\":\"" + (string)room["userLobby"]["id"] + "\",\"isFollow\":0,\"gt\":0}");
+
+		UI_Area area = OutGameTests.OpenArea();
+		GameObject button = area.transform.Find("Map/Buttons/Button Coop").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => button.activeInHierarchy));
+		Assert.True(UICamera.Click(button));
+		UILabel number = area.transform.Find("Coop/Party Number/Label").GetComponent<UILabel>();
+		Assert.True(OutGameTests.RunUntil(() => number.text == (string)room["userLobby"]["partyNumber"]));
+		Assert.Equal((string)room["userLobby"]["id"], Singleton<CoopManager>.I.RoomInfo.userLobby.id);
+		Assert.Equal("Host", area.transform.Find("Coop/Party Slots/Slot 0/Player/Label Name").GetComponent<UILabel>().text);
+		// The guest's yes readies it.
+		Assert.True(UICamera.Click(area.transform.Find("Coop/Button (btn_coop_yes)").gameObject));
+		Assert.Equal(CoopManager.ClientStatus.READY, Singleton<CoopManager>.I.GetLocalClientInfo().status);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// This player creates a room by taps and the other player's manager joins it and readies; the owner's decide asks
+	// the guest to accept, and the guest's accept starts the match: the owner generates the room's quest and goes in
+	// game. (The guest's manager stands for a player that starts on its own side: it does not start here.)
+	[Fact]
+	public void TheOwnersDecideStartsTheMatchOnceTheGuestAccepts()
+	{
+		UI_Portal portal = OpenQuestSelect();
+		Assert.True(UICamera.Click(portal.transform.Find("Select/ButtonCreate").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
+		CoopManager owner = Singleton<CoopManager>.I;
+		RoomModel.Param room = JSONSerializer.Deserialize<RoomModel.Param>(Post("ajax/coop/apply", "{\"partyNumber\":\"" + owner.RoomInfo.userLobby.partyNumber + "\"}").ToJsonString());
+		CoopManager guest = new GameObject("CoopManager guest").AddComponent<CoopManager>();
+		typeof(Singleton<CoopManager>).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, owner);
+		guest.SetupRoom(room, room.userLobby.slotInfos[1].userInfo.userId);
+		FieldInfo phase = typeof(CoopManager).GetField("m_Phase", BindingFlags.Instance | BindingFlags.NonPublic);
+		phase.SetValue(guest, Enum.Parse(phase.FieldType, "InGame"));
+		Assert.True(OutGameTests.RunUntil(() => owner.GetClientInfo(guest.GetLocalAccessId()) != null && guest.GetComponent<ValnetixWebSocket>().IsConnected()));
+		guest.GetLocalClientInfo().status = CoopManager.ClientStatus.READY;
+		guest.SendRoomPacketBroadcast(new Coop_Model_ClientStatus { status = (int)CoopManager.ClientStatus.READY }, false, false);
+
+		GameObject decide = portal.transform.Find("Room/Button Decide").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => decide.GetComponent<UIButton>().isEnabled));
+		Assert.True(UICamera.Click(decide));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.COOP_CONFIRM_READY_START), common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/coop/coopgenerate"))), errors.ToString());
+		Assert.True(owner.IsInGame());
+		Assert.True(RunLongUntil(() => Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateSetting));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// In this player's room the weapon button opens the weapon edit with the leader standing in it.
+	[Fact]
+	public void TheRoomsWeaponButtonOpensTheWeaponEdit()
+	{
+		UI_Portal portal = OpenQuestSelect();
+		Assert.True(UICamera.Click(portal.transform.Find("Select/ButtonCreate").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
+		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Weapon").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_WeaponEditList>() != null && UnityEngine.Object.FindObjectOfType<Player>() != null));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// This player creates a room of the quest and opens it to its followers only: the other player finds it only
+	// once the two follow each other, and the room's open slots wait for a follower.
+	[Fact]
+	public void ARoomOpenedToFollowersIsListedForAMutualFollowerOnly()
+	{
+		UI_Portal portal = OpenQuestSelect();
+		Assert.True(UICamera.Click(portal.transform.Find("Select/ButtonCreate").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
+		GameObject online = portal.transform.Find("Room/Button Online 4").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => online.activeInHierarchy && online.GetComponent<UIButton>().isEnabled));
+		Assert.True(UICamera.Click(online));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Transform dialog = portal.transform.Find("Room/Open Online Dialog");
+		Assert.True(OutGameTests.RunUntil(() => dialog.gameObject.activeInHierarchy));
+		Assert.True(UICamera.Click(dialog.Find("FollowRandomMatching").gameObject));
+		GameObject waiting = portal.transform.Find("Room/Messages/Publish 1").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => waiting.activeSelf));
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.PORTAL_WAIT_FOLLOWER), waiting.GetComponent<UILabel>().text);
+		Assert.False(portal.transform.Find("Room/Messages/Publish 0").gameObject.activeSelf);
+
+		string mine = Singleton<CoopManager>.I.RoomInfo.userLobby.id;
+		Post("ajax/coop/cancel", "{\"id\":\"1\",\"gt\":0}");
+		Assert.Empty(Post("ajax/coop/publishlist", "{}")["lobbies"].AsArray());
+		Post("ajax/friend/mutualfollow", "{\"targetCode\":\"" + Singleton<GlobalDataManager>.I.m_Player.info.id + "\"}");
+		Assert.Equal(mine, (string)Post("ajax/coop/apply", "{\"isRandom\":true,\"questId\":" + Singleton<CoopManager>.I.RoomInfo.userLobby.questId + "}")["userLobby"]["id"]);
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
