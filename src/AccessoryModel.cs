@@ -1,6 +1,7 @@
 /*
- * One accessory: its ids, rarity, sale price and up to three automatic skills, and the paths of
- * its images, which are built from the accessory id as the weapon's are.
+ * One accessory: its ids, rarity, sale price, the parameters it adds to the card that wears it,
+ * up to three automatic skills, and the paths of its images, which are built from the accessory
+ * id as the weapon's are.
  */
 using System;
 
@@ -19,6 +20,13 @@ public class AccessoryModel : BaseModel
 		public int rar;							// レアリティ
 		public int sMoney;						// 売却額
 		public bool favorite;
+
+		// 装備したカードに加わるパラメーター
+		public int hp;
+		public int sp;
+		public int atk;
+		public int def;
+		public int hit;
 
 		public int sId1;
 		public int sType1;

@@ -2,7 +2,8 @@
  * One deck slot: a card with the weapon and accessory it carries. The server sends the ids; the
  * card, weapon and accessory objects are looked up in the player's stock on first read. The
  * parameters shown and used in battle are the card's, plus the weapon's, plus what the unit's
- * enhance tree adds (sent by the server), plus the town's and the guild's rates.
+ * enhance tree adds (sent by the server), plus the town's and the guild's rates, plus the
+ * accessory's.
  */
 using System;
 using System.Collections.Generic;
@@ -259,20 +260,17 @@ public class UnitModel : BaseModel
 		public int SkillAddHit { get { return skillAddHit; } }
 		public int SkillAddAgi { get { return skillAddAgi; } }
 
-		/// <summary>
-		/// The accessory carries no parameters of its own; its skills act as passive skills.
-		/// </summary>
 		public int SkilledHPWithoutAcs { get { return BaseHP + SkillAddHP + TownAddHP; } }
 		public int SkilledSPWithoutAcs { get { return BaseSP + SkillAddSP + TownAddSP; } }
 		public int SkilledAtkWithoutAcs { get { return BaseAtk + SkillAddAtk + TownAddAtk; } }
 		public int SkilledDefWithoutAcs { get { return BaseDef + SkillAddDef + TownAddDef; } }
 		public int SkilledHitWithoutAcs { get { return BaseHit + SkillAddHit + TownAddHit; } }
 
-		public int SkilledHP { get { return SkilledHPWithoutAcs; } }
-		public int SkilledSP { get { return SkilledSPWithoutAcs; } }
-		public int SkilledAtk { get { return SkilledAtkWithoutAcs; } }
-		public int SkilledDef { get { return SkilledDefWithoutAcs; } }
-		public int SkilledHit { get { return SkilledHitWithoutAcs; } }
+		public int SkilledHP { get { return SkilledHPWithoutAcs + Accessory.hp; } }
+		public int SkilledSP { get { return SkilledSPWithoutAcs + Accessory.sp; } }
+		public int SkilledAtk { get { return SkilledAtkWithoutAcs + Accessory.atk; } }
+		public int SkilledDef { get { return SkilledDefWithoutAcs + Accessory.def; } }
+		public int SkilledHit { get { return SkilledHitWithoutAcs + Accessory.hit; } }
 		public int SkilledAgi { get { return BaseAgi + SkillAddAgi + TownAddAgi; } }
 
 		public int SkilledTotalParam
@@ -298,12 +296,20 @@ public class UnitModel : BaseModel
 		public int def { get { return SkilledDef; } }
 
 		/// <summary>
-		/// What equipping accessory would add to the card's parameters: nothing, since accessory
-		/// data carries no parameters.
+		/// What equipping accessory would add to the card's parameters; none for no accessory.
 		/// </summary>
 		public CardModel.Param GetAccessoryAddParameter(AccessoryModel.Param accessory)
 		{
-			return new CardModel.Param();
+			CardModel.Param add = new CardModel.Param();
+			if (accessory != null)
+			{
+				add.hp = accessory.hp;
+				add.sp = accessory.sp;
+				add.atk = accessory.atk;
+				add.def = accessory.def;
+				add.hit = accessory.hit;
+			}
+			return add;
 		}
 
 		// 限界突破後の値

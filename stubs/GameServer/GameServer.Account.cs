@@ -80,7 +80,7 @@ partial class GameServer
 				break;
 			// val: the accessory id; the present's name names it.
 			case PresentTypeAccessory:
-				var accessory = new JsonObject { ["uaId"] = NextStockId(user, "accessories", "uaId"), ["aId"] = int.Parse(val[0]), ["name"] = (string)present["name"] ?? string.Empty, ["rar"] = 1 };
+				JsonObject accessory = InnAccessory(int.Parse(val[0]), NextStockId(user, "accessories", "uaId"), (string)present["name"] ?? string.Empty);
 				user["accessories"].AsArray().Add(accessory);
 				accessories.Add(accessory.DeepClone());
 				break;

@@ -1,5 +1,5 @@
-// Stand-in for the game's API server, the inn's card side: the weapon and accessory a unit carries,
-// and the card trade, which takes the material cards and items and gives the chosen card.
+// Stand-in for the game's API server, the inn's card side: the accessory master, the weapon and accessory a
+// unit carries, and the card trade, which takes the material cards and items and gives the chosen card.
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -8,6 +8,16 @@ partial class GameServer
 	// The numbers behind the game's App.Network.Error names of these routes.
 	const int ErrDeckNotTradeCard = 149;
 	const int ErrDeckNoSetWeapon = 154;
+
+	// The accessory master: the parameters an accessory adds to the card that wears it (accessory 1 and no other).
+	static readonly (int aId, int hp, int sp, int atk, int def, int hit)[] AccessoryMaster = { (1, 50, 0, 10, 5, 0) };
+
+	// An accessory of id aId with its master values and the player's accessory id uaId.
+	static JsonObject InnAccessory(int aId, string uaId, string name)
+	{
+		var master = AccessoryMaster.FirstOrDefault(a => a.aId == aId);
+		return new JsonObject { ["uaId"] = uaId, ["aId"] = aId, ["name"] = name, ["rar"] = 1, ["hp"] = master.hp, ["sp"] = master.sp, ["atk"] = master.atk, ["def"] = master.def, ["hit"] = master.hit };
+	}
 
 	// The deck units of the player that stand for the sent ueid.
 	static JsonObject[] DeckUnits(JsonObject user, string ueId) =>

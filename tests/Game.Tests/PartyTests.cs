@@ -142,6 +142,10 @@ public class PartyTests : ScreenTest
 		// An item answers taps once its thumbnail is in.
 		EngineLoop.Run(10);
 		Assert.True(UICamera.Click(ring.gameObject));
+		// The ring's parameters from the accessory master: HP +50, attack +10.
+		Transform status = accessories.transform.Find("Anchor UnitParam/Sprite Status BG/Scaler");
+		Assert.Equal("+50", status.Find("Status Hp/Sprite (pl_commonbg)/Label Hp Value").GetComponent<UILabel>().text);
+		Assert.Equal("+10", status.Find("Status Atk/Sprite (pl_commonbg)/Label Atk Value").GetComponent<UILabel>().text);
 		Assert.True(UICamera.Click(accessories.transform.Find("Anchor Bottom/Sprite Footer BG 1/Button Decide").gameObject));
 		string uaId = Singleton<GlobalDataManager>.I.m_Player.stockAccessories.Single().uaId;
 		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/deck/updateattachment") && line.Contains("\"uaid\":\"" + uaId + "\""))));
