@@ -195,25 +195,8 @@ public class ExploreSkipMenu : MonoBehaviour
 				// open.
 				if (GetNeedCristal() > Singleton<GlobalDataManager>.I.m_Player.status.crystal)
 				{
-					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_CRYSTAL_SHORTAGE_AND_BUY),(Dialog.Result finisher) =>
-                    {
-                        if (finisher == Dialog.Result.Yes)
-                        {
-                            // クリスタル購入へ
-                            GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_Purchase")) as GameObject;
-                            obj.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
-                            obj.transform.localScale = Vector3.one;
-                            obj.transform.localPosition = Vector3.zero;
-
-                            UI_Purchase purchase = obj.GetComponent<UI_Purchase>();
-                            // The purchase screen destroys itself on close whether or not a
-                            // purchase was made, and this menu stays open.
-                            purchase.m_OnClose = (bool bPurchased) =>
-                            {
-                                Destroy(purchase.gameObject);
-                            };
-                        }
-                    }, false);
+					// クリスタル購入へ: this menu stays open.
+					UIController.OpenCrystalShortageDialog();
 				}
 				else
 				{

@@ -63,8 +63,8 @@ public class UIController : MonoBehaviour
 		} );
 	}
 
-	// クリスタル不足: Yes opens the crystal shop, which destroys itself when closed.
-	protected void OpenCrystalShortageDialog()
+	// クリスタル不足: Yes opens the crystal shop, which destroys itself when closed, whether or not a purchase was made.
+	public static void OpenCrystalShortageDialog()
 	{
 		Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_CRYSTAL_SHORTAGE_AND_BUY), (Dialog.Result result) =>
 		{
