@@ -375,8 +375,8 @@ public partial class UI_Area : UIController
 	}
 
 	/// <summary>
-	/// Loads the world, the area and its quest list, the map's assets and the day's bonus, builds
-	/// the locations and reports the opening; then shows the event list in event mode and the map
+	/// Loads the world, the area and its quest list, the map's assets, the leader who walks the map
+	/// and the day's bonus, builds the locations and reports the opening; then shows the event list in event mode and the map
 	/// otherwise. An area change asked for by the event list (m_ChangeAreaId) is taken here.
 	/// </summary>
 	IEnumerator Open_Impl(Action<bool> onComplete)
@@ -419,6 +419,12 @@ public partial class UI_Area : UIController
 			paths.Add(gacha.getEffectPrefabString());
 		}
 		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(paths, this, (AssetsModel assets) => m_Resources = assets));
+
+		// マップを歩くリーダー
+		yield return StartCoroutine(Singleton<CharacterManager>.I.LoadLeaderUnitArea());
+		m_MapInfo.m_Character = Singleton<CharacterManager>.I.PopAreaCharacter(Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit, Vector3.zero, Quaternion.identity, m_MapInfo.m_CharacterAdjust.layer);
+		m_MapInfo.m_Character.transform.parent = m_MapInfo.m_CharacterAdjust.transform;
+		m_MapInfo.m_Character.transform.localPosition = Vector3.zero;
 
 		// 合戦情報
 		bool isCrusadeReceived = false;

@@ -45,20 +45,42 @@ public class BonusTests : ScreenTest
 		{
 		}
 
-		[Fact]
-		public void TheCrusadeButtonOpensTheServersEvent()
+		static UI_Area OpenCrusade()
 		{
 			UI_Area area = OutGameTests.OpenArea();
 			GameObject button = area.transform.Find("Map/Buttons/Button Crusade").gameObject;
 			Assert.True(button.activeSelf);
 			Assert.True(UICamera.Click(button));
 			Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.isCrusade));
+			return area;
+		}
+
+		[Fact]
+		public void TheCrusadeButtonOpensTheServersEvent()
+		{
+			UI_Area area = OpenCrusade();
 			Assert.Equal("Titan", area.transform.Find("Crusade/Label BossName").GetComponent<UILabel>().text);
 			Assert.Equal("40", area.transform.Find("Crusade/Label MonseterLevel").GetComponent<UILabel>().text);
 			Assert.Equal("1", area.transform.Find("Crusade/Label Floor").GetComponent<UILabel>().text);
 			Assert.True(UICamera.Click(area.transform.Find("Crusade/Button Reward").gameObject));
 			Assert.NotNull(Object.FindObjectOfType<UI_GuildRankingReward>());
 			Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/guild/rankingrewardlist") && line.Contains("\"rankingId\":7"))));
+			Assert.Equal("", errors.ToString());
+		}
+
+		// The crusade page's back button leads back to the area map (the leader idle again), whose crusade button
+		// opens the page anew.
+		[Fact]
+		public void TheCrusadePagesBackButtonLeadsBackToTheMap()
+		{
+			UI_Area area = OpenCrusade();
+			Assert.True(UICamera.Click(area.transform.Find("Crusade/Button (btn_back) Crusade").gameObject));
+			Assert.False(Singleton<GlobalDataManager>.I.isCrusade);
+			Assert.False(string.IsNullOrEmpty(area.m_MapInfo.m_Character.currentAnimationName));
+			Assert.True(OutGameTests.RunUntil(() => !area.transform.Find("m_OverAll").gameObject.activeSelf));
+			Assert.True(UICamera.Click(area.transform.Find("Map/Buttons/Button Crusade").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.isCrusade));
+			Assert.Equal(2, server.Requests.Count(line => line.StartsWith("ajax/crusade/event")));
 			Assert.Equal("", errors.ToString());
 		}
 	}
