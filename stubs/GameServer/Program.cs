@@ -159,6 +159,7 @@ partial class GameServer
 			["ajax/user/loginstampget"] = LoginStamp,
 			["ajax/crusade/info"] = (user, send) => Ok(new JsonObject { ["eventId"] = CrusadeEventId }),
 			["ajax/crusade/event"] = CrusadeEvent,
+			["ajax/crusade/cardlist"] = CrusadeCardList,
 			["ajax/quest/list"] = QuestList,
 			["ajax/city/info"] = CityInfo,
 			["ajax/city/build"] = CityBuild,

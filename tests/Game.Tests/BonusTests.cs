@@ -83,6 +83,24 @@ public class BonusTests : ScreenTest
 			Assert.Equal(2, server.Requests.Count(line => line.StartsWith("ajax/crusade/event")));
 			Assert.Equal("", errors.ToString());
 		}
+
+		// The crusade page's party button opens the crusade's party list with the player's cards and their HP and SP
+		// gauges; cancelled, it leaves the crusade page.
+		[Fact]
+		public void TheCrusadePartyListsThePlayersCards()
+		{
+			UI_Area area = OpenCrusade();
+			Assert.True(UICamera.Click(area.transform.Find("Crusade/Button Party").gameObject));
+			UI_UnitCrusadeList party = null;
+			Assert.True(OutGameTests.RunUntil(() => (party = Object.FindObjectOfType<UI_UnitCrusadeList>()) != null && party.StockUnitListItems.Any(i => i.gameObject.activeInHierarchy)));
+			UI_UnitListItem hero = party.StockUnitListItems.First(i => i.gameObject.activeInHierarchy);
+			Assert.Equal("Hero", hero.m_Unit.Name);
+			Assert.True(hero.transform.Find("HP SP").gameObject.activeSelf);
+			Assert.True(UICamera.Click(party.transform.Find("Button Cancel").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_UnitCrusadeList>() == null));
+			Assert.True(Singleton<GlobalDataManager>.I.isCrusade);
+			Assert.Equal("", errors.ToString());
+		}
 	}
 
 	// A crusade event past its endDate is not held: the area map shows no crusade button.
