@@ -100,6 +100,37 @@ public class SocialTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
+	// A guild that takes players by approval is asked to take the player from its info screen, whose join button
+	// then stays off; the info screen closes by its button. Once the master approves, the guild is the player's.
+	[Fact]
+	public void AJoinRequestFromTheGuildsInfoIsApprovedByItsMaster()
+	{
+		OutGameTests.OpenArea();
+		using (var client = new HttpClient())
+		{
+			GameServerProcess.Post(client, "ajax/user/regist", "{}");
+			int guildId = (int)GameServerProcess.Post(client, "ajax/guild/create", "{\"name\":\"Rangers\",\"needRank\":1,\"acceptType\":1}")["result"]["guildInfo"]["id"];
+
+			Click(Menu, "Button Guild");
+			Assert.True(OutGameTests.RunUntil(() => Find<UI_GuildListItem>() != null));
+			Click(Find<UI_GuildListItem>(), "Button BG");
+			Assert.True(OutGameTests.RunUntil(() => Find<UI_GuildShowInfo>() != null));
+			UI_GuildShowInfo info = Find<UI_GuildShowInfo>();
+			Click(info, "Button Join");
+			Assert.True(OutGameTests.RunUntil(() => !info.transform.Find("Button Join").GetComponent<UIButton>().isEnabled));
+			Assert.Equal(0, Singleton<GlobalDataManager>.I.m_Player.status.guildId);
+			Click(Find<UI_FriendGuild>(), "Button Close");
+			Assert.True(OutGameTests.RunUntil(() => Find<UI_Guild>() == null));
+
+			string approval = "{\"guildId\":" + guildId + ",\"targetUserId\":" + Singleton<GlobalDataManager>.I.m_Player.info.id + ",\"isApprove\":1}";
+			Assert.Equal(0, (int)GameServerProcess.Post(client, "ajax/guild/approvaljoin", approval)["error"]);
+		}
+		Click(Menu, "Button Guild");
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_GuildShowInfo>() != null && Find<UI_MyGuild>() != null));
+		Assert.Equal("Rangers", Text(Find<UI_GuildShowInfo>(), "Label Name"));
+		Assert.Equal("", errors.ToString());
+	}
+
 	// The game's player makes a guild through the game's own request, as the create tab sends it.
 	internal static int CreateGuild(string name, GuildInfoModel.GuildAcceptType acceptType)
 	{
