@@ -83,7 +83,7 @@ public class UI_ItemShop : MonoBehaviour
 		int num = row.GetComponentInChildren<UI_NumSelector>().Value;
 		if (shopItem.crystal * num > Singleton<GlobalDataManager>.I.m_Player.status.crystal)
 		{
-			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_CRYSTAL_SHORTAGE_AND_BUY), null, false);
+			UIController.OpenCrystalShortageDialog();
 			return;
 		}
 		RequestBuy(shopItem, num);

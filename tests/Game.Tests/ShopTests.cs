@@ -89,11 +89,12 @@ public class ShopTests : ScreenTest
 		Assert.Equal("Gold Coin", grid.GetChild(0).Find("Label Name").GetComponent<UILabel>().text);
 		Assert.Equal("3", grid.GetChild(0).Find("Label Price").GetComponent<UILabel>().text);
 
-		// A new player has no crystals: the shortage is shown and nothing is bought.
+		// A new player has no crystals: the shortage is shown with the crystal shop offered, declined, and nothing
+		// is bought.
 		Assert.True(UICamera.Click(grid.GetChild(0).Find("Button Buy").gameObject));
 		UI_Common common = Singleton<UIManager>.I.CommonUI;
 		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
-		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
 		Assert.DoesNotContain(server.Requests, line => line.StartsWith("ajax/item/buyitembycrystal"));
 
 		Assert.True(UICamera.Click(shop.transform.Find("Button Back").gameObject));
@@ -121,7 +122,7 @@ public class ShopTests : ScreenTest
 			Assert.True(UICamera.Click(row.Find("Button Buy").gameObject));
 			UI_Common common = Singleton<UIManager>.I.CommonUI;
 			Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
-			Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+			Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
 			Assert.True(OutGameTests.RunUntil(() => !common.IsOpenDialog()));
 			Assert.True(UICamera.Click(row.Find("Num Selector/Minus 1").gameObject));
 			Assert.True(UICamera.Click(row.Find("Num Selector/Minus 1").gameObject));
