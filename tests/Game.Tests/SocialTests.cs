@@ -162,7 +162,7 @@ public class SocialTests : ScreenTest
 	public void TheMasterEditsTheGuild()
 	{
 		OutGameTests.OpenArea();
-		int guildId = CreateGuild("Knights", GuildInfoModel.GuildAcceptType.Public);
+		CreateGuild("Knights", GuildInfoModel.GuildAcceptType.Public);
 		UI_EditGuild edit = OpenEditGuild();
 		Assert.Equal("Knights", Text(edit, "Label Name"));
 		Assert.True(edit.transform.Find("Edit").gameObject.activeSelf);
@@ -175,13 +175,10 @@ public class SocialTests : ScreenTest
 		CloseDialogs(Message.Common_msg.GUILD_EDIT_GUILD_COMPLETE);
 		Assert.True(OutGameTests.RunUntil(() => Find<UI_Guild>() == null));
 
-		using (var client = new HttpClient())
-		{
-			GameServerProcess.Post(client, "ajax/user/regist", "{}");
-			var guild = GameServerProcess.Post(client, "ajax/guild/show", "{\"guildId\":" + guildId + "}")["result"]["baseInfo"];
-			Assert.Equal("Raids on Sunday", (string)guild["description"]);
-			Assert.Equal(1, (int)guild["acceptType"]);
-		}
+		// Opened again, the editor shows the kept change.
+		edit = OpenEditGuild();
+		Assert.Equal("GUILD_ACCEPTTYPE_APPROVE", Text(edit, "Edit/Label Accept Type"));
+		Assert.Equal("Raids on Sunday", Text(edit, "Edit/Input Description/Label"));
 		Assert.Equal("", errors.ToString());
 	}
 
@@ -208,11 +205,11 @@ public class SocialTests : ScreenTest
 			Click(item, "Request Join Guild/Button Yes");
 			// The scout board is read again, the request gone.
 			Assert.True(OutGameTests.RunUntil(() => item == null && board.transform.Find("Party/Label Empty").gameObject.activeSelf));
-
-			var mine = GameServerProcess.Post(client, "ajax/guild/showmyguild", "{}")["result"]["guildInfo"]["baseInfo"];
-			Assert.Equal(guildId, (int)mine["id"]);
-			Assert.Equal(2, (int)mine["memberCount"]);
 		}
+		// The guild's info counts the new member.
+		Click(Menu, "Button Guild");
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_GuildShowInfo>() != null));
+		Assert.Equal("2/30", Text(Find<UI_GuildShowInfo>(), "Label Member Count"));
 		Assert.Equal("", errors.ToString());
 	}
 
@@ -243,15 +240,19 @@ public class SocialTests : ScreenTest
 			CloseDialogs(Message.Common_msg.GUILD_WITHDRAW_MEMBER_CONFIRM);
 			CloseDialogs(Message.Common_msg.GUILD_DISMISS_GUILD_COMPLETE);
 			Assert.True(OutGameTests.RunUntil(() => Find<UI_Guild>() == null));
-			Assert.Null(GameServerProcess.Post(client, "ajax/guild/showmyguild", "{}")["result"]["guildInfo"]);
 
-			Click(OpenEditGuild(), "Member Edit/Button Withdraw");
+			edit = OpenEditGuild();
+			Assert.Equal("1/30", Text(Find<UI_GuildShowInfo>(), "Label Member Count"));
+			Click(edit, "Member Edit/Button Withdraw");
 			CloseDialogs(Message.Common_msg.GUILD_WITHDRAW_CONFIRM);
 			CloseDialogs(Message.Common_msg.GUILD_WITHDRAW_GUILD_COMPLETE);
 			Assert.True(OutGameTests.RunUntil(() => Find<UI_Guild>() == null));
 			Assert.Equal(0, Singleton<GlobalDataManager>.I.m_Player.status.guildId);
-			Assert.Empty(GameServerProcess.Post(client, "ajax/guild/search", "{\"name\":\"Knights\"}")["result"]["guildList"].AsArray());
 		}
+		// The guild search finds no guild.
+		Click(Menu, "Button Guild");
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_GuildSearch>() != null && server.Requests.Any(line => line.StartsWith("ajax/guild/search")) && !Common.FrontalCollider));
+		Assert.Null(Find<UI_GuildListItem>());
 		Assert.Equal("", errors.ToString());
 	}
 
