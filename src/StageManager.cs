@@ -438,7 +438,16 @@ public class StageManager : Singleton<StageManager>
 		{
 			foreach (StageEvent.SaveData data in stage.map.Events)
 			{
-				CreateStageEvent<StageEvent>(data);
+				TouchWarpBox.SaveData warp = data as TouchWarpBox.SaveData;
+				if (warp == null)
+				{
+					CreateStageEvent<StageEvent>(data);
+					continue;
+				}
+				TouchWarpBox box = CreateStageEvent<TouchWarpBox>(data);
+				box.boxId = warp.boxId;
+				box.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+				box.SetupWarpPointEffect();
 			}
 			foreach (EnemySpawnPoint.SaveData data in stage.map.EnemySpawnPoints)
 			{
@@ -451,10 +460,27 @@ public class StageManager : Singleton<StageManager>
 				CreateStageEvent<TreasureBoxSpawnPoint>(data).treasureId = data.treasureId;
 			}
 		}
-		// The party comes in with the first stage, at the field's origin.
-		if (Singleton<CharacterManager>.I.myChara == null)
+		// The party comes in with the first stage, at the field's origin; on a later stage it comes out of
+		// the warp box of StartEventId, or stands at the origin.
+		Character myChara = Singleton<CharacterManager>.I.myChara;
+		if (myChara == null)
 		{
 			yield return StartCoroutine(Singleton<InGameManager>.I.PopAsyncPlayers(field.transform, false));
+		}
+		else
+		{
+			TouchWarpBox start = stageObjects.Find(o => o is TouchWarpBox && ((TouchWarpBox)o).boxId == StartEventId) as TouchWarpBox;
+			foreach (Character friend in Singleton<InGameManager>.I.friends)
+			{
+				if (start != null)
+				{
+					PlaceBehind(start, friend);
+				}
+				else
+				{
+					friend.myTransform.position = field.transform.position;
+				}
+			}
 		}
 		yield return null;
 		onComplete();
@@ -622,19 +648,11 @@ public class StageManager : Singleton<StageManager>
 				}
 			}
 		}
-		// 全滅: with all the stage's enemies dead the last stage clears, any other stage goes on to the
-		// next (the room owner decides for the co-op clients).
-		if (!isForce && stage.enemies.TrueForAll(o => !o.IsAlive) && (!Singleton<CoopManager>.I.IsCoop || Singleton<CoopManager>.I.IsRoomOwner()))
+		// 全滅: with all the last stage's enemies dead the quest clears (the room owner decides for the co-op
+		// clients); the player leaves any other stage through its warp box.
+		if (!isForce && Singleton<InGameManager>.I.IsLastStage() && stage.enemies.TrueForAll(o => !o.IsAlive) && (!Singleton<CoopManager>.I.IsCoop || Singleton<CoopManager>.I.IsRoomOwner()))
 		{
-			if (Singleton<InGameManager>.I.IsLastStage())
-			{
-				stateContext.SetState(new StageManagerStateStageClear(this), true);
-			}
-			else
-			{
-				List<QuestGenerateModel.Stage> stages = Singleton<InGameManager>.I.generate.stageDatas;
-				ChangeStage(stages[stages.FindIndex(o => o.stageId == stage.data.stageId) + 1].stageId, -1, Vector3.forward);
-			}
+			stateContext.SetState(new StageManagerStateStageClear(this), true);
 		}
 	}
 
@@ -692,12 +710,17 @@ public class StageManager : Singleton<StageManager>
 			TouchWarpBox target = stageObject as TouchWarpBox;
 			if (target != null && target.boxId == warp.moveId)
 			{
-				Transform to = target.myTransform;
-				obj.myTransform.position = to.position - to.forward.normalized * (to.localScale.z + 0.42f);
-				obj.myTransform.rotation = to.rotation * Quaternion.Euler(0f, 180f, 0f);
+				PlaceBehind(target, obj);
 				return;
 			}
 		}
+	}
+
+	private static void PlaceBehind(TouchWarpBox box, StageObject obj)
+	{
+		Transform to = box.myTransform;
+		obj.myTransform.position = to.position - to.forward.normalized * (to.localScale.z + 0.42f);
+		obj.myTransform.rotation = to.rotation * Quaternion.Euler(0f, 180f, 0f);
 	}
 
 	#endregion Warp

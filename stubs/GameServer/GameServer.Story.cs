@@ -17,13 +17,19 @@ partial class GameServer
 		["weapon"] = Weapon(1, "0"),
 	});
 
-	// A generated quest's stages, one after another; the game numbers stages from 1.
+	// A generated quest's stages, one after another; the game numbers stages from 1. The warp box 1 of
+	// each map but the last one's leads to the next stage.
 	static JsonArray Stages(int count)
 	{
 		var stages = new JsonArray();
 		for (int stageId = 1; stageId <= count; stageId++)
 		{
-			stages.Add(new JsonObject { ["stageId"] = stageId, ["mapId"] = 1 });
+			var warps = new JsonArray();
+			if (stageId < count)
+			{
+				warps.Add(new JsonObject { ["spawnId"] = 1, ["warpStageId"] = stageId + 1, ["moveId"] = -1 });
+			}
+			stages.Add(new JsonObject { ["stageId"] = stageId, ["mapId"] = 1, ["stageWarps"] = warps });
 		}
 		return stages;
 	}

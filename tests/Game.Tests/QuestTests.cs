@@ -96,7 +96,11 @@ public class QuestTests : ScreenTest
 		}
 		Assert.True(monster.IsDead());
 		Assert.True(taps > 1);
-		// With the stage's enemies dead play goes on through the quest's next stages and the last one clears.
+		// The player walks through the warp boxes to the quest's last stage, which clears with its enemies dead.
+		while (!Singleton<InGameManager>.I.IsLastStage())
+		{
+			FieldTests.WalkIntoTheWarp();
+		}
 		Assert.True(RunLongUntil(() => Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateStageClear));
 		Assert.Equal(Singleton<InGameManager>.I.generate.stageDatas[2].stageId, Singleton<InGameManager>.I.currentStageId);
 		Assert.True(RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));

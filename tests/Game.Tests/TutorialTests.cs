@@ -29,11 +29,16 @@ public class TutorialTests : ScreenTest
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/defaultweapon"));
 
 		Assert.True(OutGameTests.RunUntil(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying));
-		// Each stage's monster falls to normal attacks, the player standing in front of it.
+		// Each stage's monster falls to normal attacks, the player standing in front of it; the player walks into the
+		// warp box to the next stage.
 		for (int taps = 0; taps < 200 && !(StageManager.I.StateContext.CurrentState is StageManagerStateResult); taps++)
 		{
 			Monster monster = UnityEngine.Object.FindObjectsOfType<Monster>().FirstOrDefault(m => !m.IsDead());
-			if (monster != null && Singleton<CharacterManager>.I.myChara != null)
+			if (monster == null && !Singleton<InGameManager>.I.IsLastStage() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying)
+			{
+				FieldTests.WalkIntoTheWarp();
+			}
+			else if (monster != null && Singleton<CharacterManager>.I.myChara != null)
 			{
 				Singleton<CharacterManager>.I.myChara.transform.position = monster.transform.position - monster.transform.forward;
 				Singleton<CharacterManager>.I.myChara.transform.rotation = monster.transform.rotation;
