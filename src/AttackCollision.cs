@@ -188,8 +188,9 @@ public class AttackCollision : MonoBehaviour
 		{
 			return;
 		}
+		// A character's attack hurts the other team's characters only (the action layers' rule).
 		Character chara = other.GetComponentInParent<Character>();
-		if (chara == null || chara == attacker || hitObjects.Contains(chara))
+		if (chara == null || chara == attacker || hitObjects.Contains(chara) || (attacker is Character && attacker.TeamID == chara.TeamID))
 		{
 			return;
 		}

@@ -201,7 +201,10 @@ public class Character : StageObject
 	public float OrchestraBuffBoostRate = 0f;
 	public float BadStatusAddUpRate = 0f;
 	public float AddHatePlus = 0f;
-	public float AddHateRatio = 0f;
+	/// <summary>
+	/// The hate that a point of damage this character deals gives; a passive skill's rate adds to it.
+	/// </summary>
+	public float AddHateRatio = 1f;
 	public bool IsGravity = true;
 	public bool IsNPC = false;
 	public bool IsInvalidDirection = false;
@@ -482,13 +485,12 @@ public class Character : StageObject
 		SetupDefaultShader();
 	}
 
+	/// <summary>
+	/// An action begins: the sensor stays, for the controllers choose their targets with it after the action
+	/// (ChoiceTarget, the darkness's radius); nothing of it is drawn to clear.
+	/// </summary>
 	public void CleanupSensorArea()
 	{
-		if (SensorArea != null)
-		{
-			Destroy(SensorArea.gameObject);
-			SensorArea = null;
-		}
 	}
 
 	/// <summary>
@@ -496,7 +498,7 @@ public class Character : StageObject
 	/// </summary>
 	public void SetupSensorArea(Color color, float degree, float radius)
 	{
-		CleanupSensorArea();
+		EraseAngleArea(SensorArea);
 		SensorArea = CreateAngleArea(radius, degree, 0f, color);
 		SensorArea.name = "SensorArea";
 	}

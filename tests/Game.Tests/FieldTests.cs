@@ -12,22 +12,41 @@ public class FieldTests : ScreenTest
 		get { return Singleton<StageManager>.I; }
 	}
 
-	// A drag from the field's middle toward the current stage's warp box, held until the stage changes.
-	internal static void WalkIntoTheWarp()
+	// A drag from the field's middle toward a point on the field, held until done.
+	internal static void Walk(Vector3 to, System.Func<bool> done)
 	{
-		int stageId = Singleton<InGameManager>.I.currentStageId;
-		TouchWarpBox box = Stage.stageObjects.OfType<TouchWarpBox>().First();
-		Vector3 way = box.transform.position - Singleton<CharacterManager>.I.myChara.transform.position;
+		Vector3 way = to - Singleton<CharacterManager>.I.myChara.transform.position;
 		way.y = 0f;
 		way = way.normalized * 80f;
 		InputFeed.PressMouse(new Vector3(400, 300, 0));
 		EngineLoop.RunFrame();
 		InputFeed.MoveMouse(new Vector3(400 + way.x, 300 + way.z, 0));
-		Assert.True(OutGameTests.RunUntil(() => Stage.StateContext.CurrentState is StageManagerStateStageChange));
+		Assert.True(OutGameTests.RunUntil(done));
 		InputFeed.ReleaseMouse(new Vector3(400 + way.x, 300 + way.z, 0));
-		// The next stage is set and play goes on (the last stage, left without enemies, clears at once).
+		EngineLoop.RunFrame();
+	}
+
+	// The player walks into the current stage's warp box; the next stage is set and play goes on (the last stage,
+	// left without enemies, clears at once).
+	internal static void WalkIntoTheWarp()
+	{
+		int stageId = Singleton<InGameManager>.I.currentStageId;
+		Walk(Stage.stageObjects.OfType<TouchWarpBox>().First().transform.position, () => Stage.StateContext.CurrentState is StageManagerStateStageChange);
 		Assert.True(QuestTests.RunLongUntil(() => !(Stage.StateContext.CurrentState is StageManagerStateStageChange || Stage.StateContext.CurrentState is StageManagerStateSetting || Stage.StateContext.CurrentState is StageManagerStateStageIn)));
 		Assert.NotEqual(stageId, Singleton<InGameManager>.I.currentStageId);
+	}
+
+	static void Tap()
+	{
+		InputFeed.PressMouse(new Vector3(400, 300, 0));
+		EngineLoop.RunFrame();
+		InputFeed.ReleaseMouse(new Vector3(400, 300, 0));
+		EngineLoop.Run(30);
+	}
+
+	static float Distance(Component a, Component b)
+	{
+		return Vector3.Distance(a.transform.position, b.transform.position);
 	}
 
 	[Fact]
@@ -43,4 +62,102 @@ public class FieldTests : ScreenTest
 		Assert.Equal(2, Singleton<InGameManager>.I.currentStageId);
 		Assert.Equal(string.Empty, errors.ToString());
 	}
+
+	// The player walks up behind the monster and strikes it, then walks away: the monster turns to the player and
+	// walks after it.
+	[Fact]
+	public void AMonsterStruckFromBehindWalksAfterThePlayer()
+	{
+		QuestTests.StartQuest(OutGameTests.OpenArea());
+		Monster monster = UnityEngine.Object.FindObjectsOfType<Monster>().Single();
+		Character player = Singleton<CharacterManager>.I.myChara;
+		Vector3 spawn = monster.transform.position;
+		Assert.True(Vector3.Dot(monster.transform.forward, player.transform.position - spawn) < 0f);
+		Walk(spawn, () => Distance(player, monster) < 1.5f);
+		Tap();
+		Assert.True(monster.Hp < monster.MaxHp);
+		Assert.Same(player, monster.TargetObject);
+		Walk(spawn + new Vector3(-6, 0, -6), () => Vector3.Distance(monster.transform.position, spawn) > 1f);
+		Assert.True(Vector3.Dot(monster.transform.position - spawn, player.transform.position - spawn) > 0f);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// The helper goes for the monster that hurt its leader and kills it while the player stands aside.
+	[Fact]
+	public void TheHelperFightsTheMonsterThatHurtThePlayer()
+	{
+		QuestTests.StartQuest(OutGameTests.OpenArea());
+		Monster monster = UnityEngine.Object.FindObjectsOfType<Monster>().Single();
+		Character player = Singleton<CharacterManager>.I.myChara;
+		Character helper = Singleton<InGameManager>.I.friends.Single(friend => friend.controller is FriendAIController);
+		Walk(monster.transform.position, () => player.Hp < player.MaxHp);
+		Walk(new Vector3(-8, 0, 0), () => player.transform.position.x < -7f);
+		Assert.Same(monster, helper.TargetObject);
+		Assert.True(QuestTests.RunLongUntil(() => monster.IsDead()));
+		Assert.True(Distance(helper, monster) < 3f);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// Each player's cards and crystals in the API server stand-in's state file: a test's fixture.
+	static void SetPlayers(string field, int value)
+	{
+		GameServerProcess.Current.Restart(state =>
+		{
+			foreach (var user in state["users"].AsObject())
+			{
+				if (field == "crystal")
+				{
+					user.Value["userStatus"]["crystal"] = value;
+					continue;
+				}
+				foreach (var card in user.Value["cards"].AsArray())
+				{
+					card[field] = value;
+				}
+			}
+		});
+	}
+
+	// A weak hero dies by the monster's blows and the stage asks to continue: without crystals the continue is
+	// refused and the crystal shop offered; declined, the question comes again, and with crystals the continue is
+	// paid and the hero stands again to play on.
+	[Fact]
+	public void TheKilledPlayerContinuesForCrystalsAfterARefusal()
+	{
+		// The device reads the hero at the title: the game starts again on the weakened state.
+		OutGameTests.OpenTitleAfterTutorial();
+		SetPlayers("hp", 20);
+		EngineLoop.Reset();
+		QuestTests.StartQuest(OutGameTests.EnterArea(OutGameTests.OpenTitle()));
+		Monster monster = UnityEngine.Object.FindObjectsOfType<Monster>().Single();
+		Character player = Singleton<CharacterManager>.I.myChara;
+		Walk(monster.transform.position, () => Distance(player, monster) < 1.5f);
+		Tap();
+		Assert.True(QuestTests.RunLongUntil(() => Stage.StateContext.CurrentState is StageManagerStateContinue && player.IsDead()));
+
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		System.Func<string> body = () => common.GetComponentsInChildren<UILabel>().FirstOrDefault(label => label.name == "Label Body" && label.gameObject.activeInHierarchy)?.text;
+		System.Func<string, GameObject> button = name => common.GetComponentsInChildren<UIButton>().First(b => b.name == name && b.gameObject.activeInHierarchy).gameObject;
+		Assert.True(OutGameTests.RunUntil(() => body() == "CONTINUE_QUESTION_SINGLE"));
+		Assert.True(UICamera.Click(button("Button Yes")));
+		Assert.True(OutGameTests.RunUntil(() => body() == "CONTINUE_DESIDE_CONFIRMATION"));
+		Assert.True(UICamera.Click(button("Button Yes")));
+		Assert.True(OutGameTests.RunUntil(() => body() == "CMN_CRYSTAL_SHORTAGE_AND_BUY"));
+		Assert.True(UICamera.Click(button("Button No")));
+		Assert.True(OutGameTests.RunUntil(() => body() == "CONTINUE_QUESTION_SINGLE"));
+		Assert.True(player.IsDead());
+
+		SetPlayers("crystal", 5);
+		Assert.True(UICamera.Click(button("Button Yes")));
+		Assert.True(OutGameTests.RunUntil(() => body() == "CONTINUE_DESIDE_CONFIRMATION"));
+		Assert.True(UICamera.Click(button("Button Yes")));
+		Assert.True(QuestTests.RunLongUntil(() => Stage.StateContext.CurrentState is StageManagerStatePlaying));
+		Assert.Equal(2, server.Requests.Count(line => line.StartsWith("ajax/quest/continueone")));
+		Character revived = Singleton<CharacterManager>.I.myChara;
+		Assert.False(revived.IsDead());
+		Assert.Equal(revived.MaxHp, revived.Hp);
+		Assert.Equal(0, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
 }
+

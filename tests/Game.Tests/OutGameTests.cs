@@ -75,7 +75,11 @@ public class OutGameTests : ScreenTest
 	// area screen stands with its menus.
 	internal static UI_Area OpenArea()
 	{
-		UI_Title title = OpenTitleAfterTutorial();
+		return EnterArea(OpenTitleAfterTutorial());
+	}
+
+	internal static UI_Area EnterArea(UI_Title title)
+	{
 		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
 		UI_Common common = Singleton<UIManager>.I.CommonUI;
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && common.IsOpenDialog()));

@@ -49,8 +49,10 @@ public class QuestTests : ScreenTest
 		Assert.True(info.Find("Window").gameObject.activeSelf);
 		Assert.True(UICamera.Click(area.transform.Find("Deck/Button (btn_challenge) Deck").gameObject));
 
-		// The quest is generated with the chosen helper and the stage is set up with the party on it.
+		// The quest is generated with the chosen helper and the stage is set up with the party on it; the screen fades in.
 		Assert.True(RunLongUntil(IsPlaying));
+		Assert.True(RunLongUntil(() => Singleton<UIManager>.I.CommonUI.FadeTexture.color.a <= 0f));
+		EngineLoop.RunFrame();
 	}
 
 	[Fact]
@@ -149,31 +151,6 @@ public class QuestTests : ScreenTest
 		Vector3 stopped = player.transform.position;
 		EngineLoop.Run(10);
 		Assert.Equal(stopped, player.transform.position);
-		Assert.Equal(string.Empty, errors.ToString());
-	}
-
-	// The monster's blows kill the player standing before it: the stage asks to continue, and a player without
-	// crystals is refused and offered the crystal shop; declining it asks again.
-	[Fact]
-	public void ThePlayerKilledByTheMonsterIsOfferedAContinueThatWantsCrystals()
-	{
-		StartQuest();
-		Monster monster = Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>());
-		Player player = Singleton<CharacterManager>.I.myChara as Player;
-		player.transform.position = monster.transform.position + monster.transform.forward;
-		Assert.True(RunLongUntil(() => Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateContinue && player.IsDead()));
-		UI_Common common = Singleton<UIManager>.I.CommonUI;
-		Func<string> body = () => common.GetComponentsInChildren<UILabel>().FirstOrDefault(label => label.name == "Label Body" && label.gameObject.activeInHierarchy)?.text;
-		Func<GameObject> yes = () => common.GetComponentsInChildren<UIButton>().First(button => button.name == "Button Yes" && button.gameObject.activeInHierarchy).gameObject;
-		Assert.True(OutGameTests.RunUntil(() => body() == "CONTINUE_QUESTION_SINGLE"));
-		Assert.True(UICamera.Click(yes()));
-		Assert.True(OutGameTests.RunUntil(() => body() == "CONTINUE_DESIDE_CONFIRMATION"));
-		Assert.True(UICamera.Click(yes()));
-		Assert.True(OutGameTests.RunUntil(() => body() == "CMN_CRYSTAL_SHORTAGE_AND_BUY"));
-		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/continueone"));
-		Assert.True(UICamera.Click(common.GetComponentsInChildren<UIButton>().First(button => button.name == "Button No" && button.gameObject.activeInHierarchy).gameObject));
-		Assert.True(OutGameTests.RunUntil(() => body() == "CONTINUE_QUESTION_SINGLE"));
-		Assert.True(player.IsDead());
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 }
