@@ -159,5 +159,24 @@ public class FieldTests : ScreenTest
 		Assert.Equal(0, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
 		Assert.Equal(string.Empty, errors.ToString());
 	}
-}
 
+	// In the dream a new player's hero (the dream's card and its sword) walks up to the monster and is hurt by it:
+	// its feet and its weapon's colour are found on its model, with no error.
+	[Fact]
+	public void TheDreamsHeroWalksAndIsHurtWithoutAnError()
+	{
+		UI_Title title = OutGameTests.OpenTitle();
+		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		Assert.True(QuestTests.RunLongUntil(() => StageManager.IsValid() && Stage.StateContext.CurrentState is StageManagerStatePlaying));
+		Assert.True(QuestTests.RunLongUntil(() => Singleton<UIManager>.I.CommonUI.FadeTexture.color.a <= 0f));
+		Monster monster = UnityEngine.Object.FindObjectsOfType<Monster>().First();
+		Character player = Singleton<CharacterManager>.I.myChara;
+		Walk(monster.transform.position, () => Distance(player, monster) < 1.5f);
+		Tap();
+		Assert.True(OutGameTests.RunUntil(() => player.Hp < player.MaxHp));
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+}
