@@ -98,22 +98,14 @@ public class FieldTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
-	// Each player's cards and crystals in the API server stand-in's state file: a test's fixture.
-	static void SetPlayers(string field, int value)
+	// Each player in the API server stand-in's state file, edited as a test's fixture.
+	static void EditPlayers(System.Action<System.Text.Json.Nodes.JsonNode> edit)
 	{
 		GameServerProcess.Current.Restart(state =>
 		{
 			foreach (var user in state["users"].AsObject())
 			{
-				if (field == "crystal")
-				{
-					user.Value["userStatus"]["crystal"] = value;
-					continue;
-				}
-				foreach (var card in user.Value["cards"].AsArray())
-				{
-					card[field] = value;
-				}
+				edit(user.Value);
 			}
 		});
 	}
@@ -126,7 +118,13 @@ public class FieldTests : ScreenTest
 	{
 		// The device reads the hero at the title: the game starts again on the weakened state.
 		OutGameTests.OpenTitleAfterTutorial();
-		SetPlayers("hp", 20);
+		EditPlayers(user =>
+		{
+			foreach (var card in user["cards"].AsArray())
+			{
+				card["hp"] = 20;
+			}
+		});
 		EngineLoop.Reset();
 		QuestTests.StartQuest(OutGameTests.EnterArea(OutGameTests.OpenTitle()));
 		Monster monster = UnityEngine.Object.FindObjectsOfType<Monster>().Single();
@@ -147,7 +145,7 @@ public class FieldTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => body() == "CONTINUE_QUESTION_SINGLE"));
 		Assert.True(player.IsDead());
 
-		SetPlayers("crystal", 5);
+		EditPlayers(user => user["userStatus"]["crystal"] = 5);
 		Assert.True(UICamera.Click(button("Button Yes")));
 		Assert.True(OutGameTests.RunUntil(() => body() == "CONTINUE_DESIDE_CONFIRMATION"));
 		Assert.True(UICamera.Click(button("Button Yes")));
