@@ -34,6 +34,11 @@ partial class GameServer
 			}
 			stages.Add(stageData);
 		}
+		// The warp box 1 of each map but the last one's leads to the next stage.
+		foreach (JsonNode stageData in stages.Take(stages.Count - 1))
+		{
+			stageData["stageWarps"] = new JsonArray(new JsonObject { ["spawnId"] = 1, ["warpStageId"] = (int)stageData["stageId"] + 1, ["moveId"] = -1 });
+		}
 		generated["stageDatas"] = stages;
 		generated["monsters"] = QuestData["monsters"].DeepClone();
 		generated["attacks"] = new JsonArray(QuestData["attacks"].AsArray().Concat(quest["attacks"].AsArray()).Select(attack => attack.DeepClone()).ToArray());

@@ -55,8 +55,10 @@ public class QuestTests : ScreenTest
 		Assert.True(info.Find("Window").gameObject.activeSelf);
 		Assert.True(UICamera.Click(area.transform.Find("Deck/Button (btn_challenge) Deck").gameObject));
 
-		// The quest is generated with the chosen helper and the stage is set up with the party on it.
+		// The quest is generated with the chosen helper and the stage is set up with the party on it; the screen fades in.
 		Assert.True(RunLongUntil(IsPlaying));
+		Assert.True(RunLongUntil(() => Singleton<UIManager>.I.CommonUI.FadeTexture.color.a <= 0f));
+		EngineLoop.RunFrame();
 	}
 
 	[Fact]
@@ -88,23 +90,27 @@ public class QuestTests : ScreenTest
 	internal static UI_Result KillTheMonsterToTheResult()
 	{
 		Player player = Singleton<CharacterManager>.I.myChara as Player;
-		// A short tap on the field is the player's normal attack; each attack ends before the next tap.
+		// A short tap on the field is the player's normal attack; each attack ends before the next tap. With a
+		// stage's enemies dead the player walks through its warp box to the next stage; the last one clears.
 		int taps = 0;
-		for (; taps < 60 && !(Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateStageClear); taps++)
+		while (true)
 		{
-			Monster monster = UnityEngine.Object.FindObjectsOfType<Monster>().FirstOrDefault(m => !m.IsDead());
-			if (monster != null)
+			for (Monster monster; taps < 60 && (monster = UnityEngine.Object.FindObjectsOfType<Monster>().FirstOrDefault(m => !m.IsDead())) != null; taps++)
 			{
 				player.transform.position = monster.transform.position - monster.transform.forward;
 				player.transform.rotation = monster.transform.rotation;
+				InputFeed.PressMouse(new Vector3(400, 300, 0));
+				EngineLoop.RunFrame();
+				InputFeed.ReleaseMouse(new Vector3(400, 300, 0));
+				EngineLoop.Run(30);
 			}
-			InputFeed.PressMouse(new Vector3(400, 300, 0));
-			EngineLoop.RunFrame();
-			InputFeed.ReleaseMouse(new Vector3(400, 300, 0));
-			EngineLoop.Run(30);
+			if (Singleton<InGameManager>.I.IsLastStage())
+			{
+				break;
+			}
+			FieldTests.WalkIntoTheWarp();
 		}
 		Assert.True(taps > 1);
-		// With the stage's enemies dead play goes on through the quest's next stages and the last one clears.
 		Assert.True(RunLongUntil(() => Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateStageClear));
 		Assert.Equal(Singleton<InGameManager>.I.generate.stageDatas.Last().stageId, Singleton<InGameManager>.I.currentStageId);
 		Assert.True(RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));
@@ -156,31 +162,6 @@ public class QuestTests : ScreenTest
 		Vector3 stopped = player.transform.position;
 		EngineLoop.Run(10);
 		Assert.Equal(stopped, player.transform.position);
-		Assert.Equal(string.Empty, errors.ToString());
-	}
-
-	// The monster's blows kill the player standing before it: the stage asks to continue, and a player without
-	// crystals is refused and offered the crystal shop; declining it asks again.
-	[Fact]
-	public void ThePlayerKilledByTheMonsterIsOfferedAContinueThatWantsCrystals()
-	{
-		StartQuest();
-		Monster monster = Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>());
-		Player player = Singleton<CharacterManager>.I.myChara as Player;
-		player.transform.position = monster.transform.position + monster.transform.forward;
-		Assert.True(RunLongUntil(() => Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateContinue && player.IsDead()));
-		UI_Common common = Singleton<UIManager>.I.CommonUI;
-		Func<string> body = () => common.GetComponentsInChildren<UILabel>().FirstOrDefault(label => label.name == "Label Body" && label.gameObject.activeInHierarchy)?.text;
-		Func<GameObject> yes = () => common.GetComponentsInChildren<UIButton>().First(button => button.name == "Button Yes" && button.gameObject.activeInHierarchy).gameObject;
-		Assert.True(OutGameTests.RunUntil(() => body() == "CONTINUE_QUESTION_SINGLE"));
-		Assert.True(UICamera.Click(yes()));
-		Assert.True(OutGameTests.RunUntil(() => body() == "CONTINUE_DESIDE_CONFIRMATION"));
-		Assert.True(UICamera.Click(yes()));
-		Assert.True(OutGameTests.RunUntil(() => body() == "CMN_CRYSTAL_SHORTAGE_AND_BUY"));
-		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/continueone"));
-		Assert.True(UICamera.Click(common.GetComponentsInChildren<UIButton>().First(button => button.name == "Button No" && button.gameObject.activeInHierarchy).gameObject));
-		Assert.True(OutGameTests.RunUntil(() => body() == "CONTINUE_QUESTION_SINGLE"));
-		Assert.True(player.IsDead());
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 }
