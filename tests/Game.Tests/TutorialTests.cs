@@ -11,7 +11,7 @@ public class TutorialTests : ScreenTest
 
 	// Tap to start registers the player at CreateUser: the start-up download gives way to the dream, which takes the
 	// weapon types' default weapons and goes into the dream quest. The player's taps clear its stages, and the quest's
-	// complete brings the next step, Quest1st. Started again, the device's player resumes there: the same tap leads
+	// complete brings the next step, Quest1st, and the result leads on through the intro into the first quest. Started again, the device's player resumes there: the same tap leads
 	// into the dream again (Quest1st is still the dream's step), without registering anew.
 	[Fact]
 	public void ANewPlayerClearsTheDreamAndResumesAtTheNextStepOnTheNextStart()
@@ -46,7 +46,20 @@ public class TutorialTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/complete"));
 		Assert.Equal(Tutorial.Step.Quest1st, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+		// The result's next and OK lead on to the intro (its prologue and cut scene, logged once as step 45) and
+		// into the first quest.
+		UI_Result result = UnityEngine.Object.FindObjectOfType<UI_Result>();
+		EngineLoop.Run(60);
+		Assert.True(UICamera.Click(result.transform.Find("Button Player Next").gameObject));
+		EngineLoop.Run(30);
+		Assert.True(UICamera.Click(result.transform.Find("Reward Dialog/Content/Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<OutGameManager>.IsValid() && Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Intro));
+		Assert.True(QuestTests.RunLongUntil(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"qid\":1,"));
+		Assert.Single(server.Requests, line => line.StartsWith("ajax/user/tutorialsteplog") && line.Contains("\"step\":45"));
 
+		// Started again, as ScreenTest's end does.
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
 		EngineLoop.Reset();
 		title = OutGameTests.OpenTitle();
 		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsInGameFirstQuestTutorial());
