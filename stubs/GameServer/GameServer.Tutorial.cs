@@ -20,12 +20,20 @@ static class TutorialStep
 	public const int DeckSelect = 165;
 	public const int Quest6th = 170;
 	public const int Town = 190;
+	public const int World = 220;
+	public const int Complete = 230;
+	// The later tutorials' end flags, kept in the step past Complete as the game's Tutorial reads them.
+	public const int TownEnd = 1 << 9;
+	public const int LearnSkillEnd = 1 << 10;
+	public const int GuildEnable = 1 << 14;
 }
 
 partial class GameServer
 {
 	// The step that clearing the quest of a tutorial step leads to: the dream, then the first quest (both at
-	// Quest1st), the second, third and fifth quests, the portal's quest and the sixth.
+	// Quest1st), the second, third and fifth quests, the portal's quest and the sixth, and the quest that the Town
+	// step leads to, which clears area 1. TownBuildStart and TownBuildWait are passed: the game runs the town's build
+	// tutorial only after the tutorial, on the device's own flags, and shows a player at those steps no way on.
 	static readonly Dictionary<int, int> TutorialQuestClears = new()
 	{
 		[TutorialStep.CreateUser] = TutorialStep.Quest1st,
@@ -35,6 +43,7 @@ partial class GameServer
 		[TutorialStep.Quest5th] = TutorialStep.GachaChara,
 		[TutorialStep.DeckSelect] = TutorialStep.Quest6th,
 		[TutorialStep.Quest6th] = TutorialStep.Town,
+		[TutorialStep.Town] = TutorialStep.World,
 	};
 
 	static int Step(JsonObject user) => (int?)user["userStatus"]["tutorial"]?["step"] ?? -1;
@@ -56,6 +65,30 @@ partial class GameServer
 		if (!dreamAgain && TutorialQuestClears.TryGetValue(Step(user), out int next))
 		{
 			MoveTutorial(user, Step(user), next);
+		}
+	}
+
+	// A cleared area 1 brings its clear talk, which the game plays in the town while the tutorial is at World.
+	static JsonObject AreaClear(JsonObject user, int areaId) => areaId == 1 && AreaStatus(user, areaId) == 3 ? new JsonObject { ["areaTalkEventName"] = "talk_area_01_clear" } : null;
+
+	// At World the game takes the player to the town, which plays area 1's clear talk and then points at the world map:
+	// the tutorial's last stage. Complete carries the soul board's end (its skill was learned at UnitEnhance) and the
+	// guild opened (Tutorial.GUILD_ENABLE_RANK is 1).
+	Reply OwnCityInfo(JsonObject user, JsonObject send)
+	{
+		if (user != null)
+		{
+			MoveTutorial(user, TutorialStep.World, TutorialStep.Complete | TutorialStep.LearnSkillEnd | TutorialStep.GuildEnable);
+		}
+		return CityInfo(user, send);
+	}
+
+	// After the tutorial the town's own tutorial ends with its first building finished (the game's last town talk).
+	static void EndTownTutorial(JsonObject user)
+	{
+		if (Step(user) >= TutorialStep.Complete)
+		{
+			user["userStatus"]["tutorial"]["step"] = Step(user) | TutorialStep.TownEnd;
 		}
 	}
 }

@@ -160,7 +160,7 @@ partial class GameServer
 			["ajax/crusade/info"] = (user, send) => Ok(new JsonObject { ["eventId"] = CrusadeEventId }),
 			["ajax/crusade/event"] = CrusadeEvent,
 			["ajax/quest/list"] = QuestList,
-			["ajax/city/info"] = CityInfo,
+			["ajax/city/info"] = OwnCityInfo,
 			["ajax/city/build"] = CityBuild,
 			["ajax/city/complete"] = CityComplete,
 			["ajax/city/move"] = CityMove,
@@ -583,6 +583,7 @@ partial class GameServer
 		["areaStatus"] = AreaStatus(user, areaId),
 		["locations"] = new JsonArray(new JsonObject { ["locationId"] = areaId, ["name"] = "Location " + areaId, ["bgImg"] = "loc_001" }),
 		["quests"] = new JsonArray(AreaQuests[areaId].Select(questId => (JsonNode)QuestOf(user, questId, areaId)).ToArray()),
+		["areaClear"] = AreaClear(user, areaId),
 		["friends"] = user == null ? new JsonArray() : Helpers(user),
 	};
 
@@ -724,6 +725,7 @@ partial class GameServer
 			return Fail(Errors.CrystalNotEnough);
 		}
 		Complete(building);
+		EndTownTutorial(user);
 		return Ok(CityChanged(user, new JsonObject { ["regionId"] = 1, ["openBuildList"] = new JsonArray() }));
 	}
 

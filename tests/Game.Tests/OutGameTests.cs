@@ -55,16 +55,22 @@ public class OutGameTests : ScreenTest
 	}
 
 	// The title of a player that has passed the tutorial with a new player's resources: registered, put outside the
-	// tutorial in the server's state file, its account on the device. NotTutorial, not Complete: Complete carries none
-	// of the later tutorials' end flags (soul board, town, guild, boost), which NotTutorial reads as all set.
+	// tutorial in the server's state file, its account on the device. NotTutorial, not Complete: Complete carries not
+	// all of the later tutorials' end flags (town, guild, boost), which NotTutorial reads as all set.
 	internal static UI_Title OpenTitleAfterTutorial()
+	{
+		return OpenTitleOf(user => user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial);
+	}
+
+	// The title of a player registered with a new player's resources, whose state in the server's file edit sets.
+	internal static UI_Title OpenTitleOf(Action<JsonNode> edit)
 	{
 		using (var handler = new HttpClientHandler())
 		using (var client = new HttpClient(handler))
 		{
 			JsonObject answer = GameServerProcess.Post(client, "ajax/user/regist", "{}");
 			string session = handler.CookieContainer.GetCookies(new Uri(NetworkManager.APP_HOST))["sid"].Value;
-			GameServerProcess.Current.Restart(state => state["users"][answer["result"]["userId"].ToString()]["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial);
+			GameServerProcess.Current.Restart(state => edit(state["users"][answer["result"]["userId"].ToString()]));
 			SaveData.SetData(SaveData.Key.Account, new GlobalDataManager.Account { token = "sid=" + session, userHash = (string)answer["result"]["uh"] });
 			SaveData.Save();
 		}

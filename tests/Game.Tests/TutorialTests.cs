@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -59,13 +60,64 @@ public class TutorialTests : ScreenTest
 		Assert.Single(server.Requests, line => line.StartsWith("ajax/user/tutorialsteplog") && line.Contains("\"step\":45"));
 
 		// Started again, as ScreenTest's end does.
-		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
 		EngineLoop.Reset();
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
 		title = OutGameTests.OpenTitle();
 		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsInGameFirstQuestTutorial());
 		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Dream>() != null));
 		Assert.Single(server.Requests, line => line.StartsWith("ajax/user/regist"));
+	}
+
+	// At the Town step the quest tutorial goes on: the quest that clears area 1 brings World, and back from its result
+	// the area's clear talk takes the player to the town, which appears with the talk and goes back to the area.
+	// The town's appearance is the last stage: the next start finds the tutorial Complete, with the soul board's end
+	// and the guild opened, the town's own tutorial still to come.
+	[Fact]
+	public void TheQuestThatClearsAreaOneAtTheTownStepLeadsThroughTheTownToComplete()
+	{
+		UI_Title title = OutGameTests.OpenTitleOf(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.Town;
+			user["clearedQuests"] = new JsonArray(2);
+		});
+		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && common.IsOpenDialog()));
+		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsQuestTutorial());
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
+		// The tutorial's fingers lead to the location, its first quest, the first helper and the deck's challenge.
+		UI_Area area = UnityEngine.Object.FindObjectOfType<UI_Area>();
+		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
+		Assert.True(UICamera.Click(area.GetComponentInChildren<UI_AreaLocation>().transform.Find("Sprite").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > 0 && !overAll.activeSelf));
+		Assert.True(UICamera.Click(area.m_LocationInfo.m_QuestListItems[0].transform.Find("Button BG").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count > 0 && !overAll.activeSelf));
+		Assert.True(UICamera.Click(area.m_FriendInfo.m_FriendListItems[0].transform.Find("Button BG").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => area.m_DeckInfo.m_DeckListItems.Count > 0 && !overAll.activeSelf));
+		Assert.True(UICamera.Click(area.transform.Find("Deck/Button (btn_challenge) Deck").gameObject));
+		Assert.True(QuestTests.RunLongUntil(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying));
+		UI_Result result = QuestTests.KillTheMonsterToTheResult();
+		Assert.Equal(Tutorial.Step.World, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+
+		Assert.True(UICamera.Click(result.transform.Find("Button Player Next").gameObject));
+		EngineLoop.Run(30);
+		Assert.True(UICamera.Click(result.transform.Find("Reward Dialog/Content/Button OK").gameObject));
+		Assert.True(QuestTests.RunLongUntil(() => UnityEngine.Object.FindObjectOfType<TownManager>() != null));
+		// Back in the area, a finger points at the world map's button.
+		Assert.True(QuestTests.RunLongUntil(() => Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsLocationTalk("talk_area_01_clear")
+			&& UnityEngine.Object.FindObjectOfType<UI_Area>()?.transform.Find("Map/Buttons/Button (btn_back) Map/UI_Finger(Clone)") != null));
+
+		EngineLoop.Reset();
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
+		OutGameTests.Boot();
+		Tutorial tutorial = null;
+		Assert.True(OutGameTests.RunUntil(() => (tutorial = Singleton<GlobalDataManager>.I.m_Tutorial).step > (int)Tutorial.Step.Complete));
+		Assert.False(tutorial.IsTutorial());
+		Assert.Equal(Tutorial.Step.Complete, (Tutorial.Step)(tutorial.step & 0xff));
+		Assert.True(tutorial.IsSoulBoradEnd() && tutorial.IsEnableGuild());
+		Assert.False(tutorial.IsTownEnd() || tutorial.IsGuildEnd());
+		Assert.True(tutorial.IsTownBuildStartTutorial());
 	}
 
 	// The tutorial weapon draw's result points at its back button and disables every other button; back leaves the
