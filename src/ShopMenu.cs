@@ -47,6 +47,11 @@ public class ShopMenu : MonoBehaviour
 		m_CategoryObject.SetActive(true);
 		m_ShopBuildingList.gameObject.SetActive(false);
 		UpdateDisplay();
+		// The town's build tutorial points at the shop alone and then at the gold mine's row: its list opens at once.
+		if (m_IsTutorial)
+		{
+			OpenList(Category.Resource);
+		}
 	}
 
 	/// <summary>

@@ -201,6 +201,10 @@ partial class GameServer
 		user["userStatus"]["guildId"] = guildId;
 		user["userStatus"]["isJoinGuild"] = guildId != 0;
 		user["guildRole"] = role;
+		if (guildId != 0)
+		{
+			EndLaterTutorial(user, TutorialStep.GuildEnd);
+		}
 	}
 
 	// A join (or a join request) is refused for a guild that takes no one, is full, or asks a

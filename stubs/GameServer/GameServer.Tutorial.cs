@@ -25,7 +25,10 @@ static class TutorialStep
 	// The later tutorials' end flags, kept in the step past Complete as the game's Tutorial reads them.
 	public const int TownEnd = 1 << 9;
 	public const int LearnSkillEnd = 1 << 10;
+	public const int GuildEnd = 1 << 13;
 	public const int GuildEnable = 1 << 14;
+	public const int GuildQuestEnd = 1 << 16;
+	public const int GuildQuestId = 7;
 }
 
 partial class GameServer
@@ -57,10 +60,14 @@ partial class GameServer
 		}
 	}
 
-	// A cleared quest moves a tutorial step on; the dream, played again at Quest1st by a player that
-	// stopped after it, does not take the first quest's place.
+	// A cleared quest moves a tutorial step on, or after the tutorial ends the guild quest's; the dream, played again
+	// at Quest1st by a player that stopped after it, does not take the first quest's place.
 	static void ClearTutorialQuest(JsonObject user)
 	{
+		if ((int?)user["generatedQuestId"] == TutorialStep.GuildQuestId && (bool?)user["userStatus"]["isJoinGuild"] == true)
+		{
+			EndLaterTutorial(user, TutorialStep.GuildQuestEnd);
+		}
 		bool dreamAgain = Step(user) == TutorialStep.Quest1st && (int?)user["generatedQuestId"] == DreamQuestId;
 		if (!dreamAgain && TutorialQuestClears.TryGetValue(Step(user), out int next))
 		{
@@ -83,12 +90,13 @@ partial class GameServer
 		return CityInfo(user, send);
 	}
 
-	// After the tutorial the town's own tutorial ends with its first building finished (the game's last town talk).
-	static void EndTownTutorial(JsonObject user)
+	// After the tutorial, a later tutorial's end: the town's with its first building finished (the game's last town
+	// talk follows), the guild's with a guild joined or made, the guild quest's with its quest cleared in a guild.
+	static void EndLaterTutorial(JsonObject user, int flag)
 	{
 		if (Step(user) >= TutorialStep.Complete)
 		{
-			user["userStatus"]["tutorial"]["step"] = Step(user) | TutorialStep.TownEnd;
+			user["userStatus"]["tutorial"]["step"] = Step(user) | flag;
 		}
 	}
 }

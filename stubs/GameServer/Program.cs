@@ -725,7 +725,7 @@ partial class GameServer
 			return Fail(Errors.CrystalNotEnough);
 		}
 		Complete(building);
-		EndTownTutorial(user);
+		EndLaterTutorial(user, TutorialStep.TownEnd);
 		return Ok(CityChanged(user, new JsonObject { ["regionId"] = 1, ["openBuildList"] = new JsonArray() }));
 	}
 

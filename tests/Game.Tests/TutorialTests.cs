@@ -120,6 +120,49 @@ public class TutorialTests : ScreenTest
 		Assert.True(tutorial.IsTownBuildStartTutorial());
 	}
 
+	// After the tutorial the town's own tutorial points at the shop; the gold mine built there and finished ends it: the
+	// status carries the town's end, and the town's last tutorial talk is read by taps.
+	[Fact]
+	public void TheFirstBuildingFinishedAfterTheTutorialEndsTheTownsTutorial()
+	{
+		UI_Title title = OutGameTests.OpenTitleOf(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.Complete | 1 << 10 | 1 << 14;
+			user["userStatus"]["gold"] = 1000;
+		});
+		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
+		Assert.True(UICamera.Click(Singleton<OutGameManager>.I.Menu.transform.Find("Button (btn_bottom_simcity)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
+		TownManager town = Singleton<TownManager>.I;
+		Tutorial tutorial = Singleton<GlobalDataManager>.I.m_Tutorial;
+		Assert.True(tutorial.IsTownBuildStartTutorial());
+		Assert.True(OutGameTests.RunUntil(() => town.TownPanel.transform.Find("MainMenu/Button Shop/UI_Finger(Clone)") != null));
+
+		TownTests.Tap(town, "MainMenu/Button Shop");
+		TownTests.Tap(town, "MainMenu/ShopMenu/List/Panel/" + (int)Building.Type.GoldMine + "/Button Build");
+		Building mine = town.GetTargetBuilding();
+		TownTests.Tap(town, "BuildingMoveMenu/Buttons/Button Decide");
+		Assert.True(OutGameTests.RunUntil(() => mine.Info != null && mine.Info.ubId > 0));
+		System.Threading.Thread.Sleep(mine.GetBuildingInfo().time * 1000);
+		// Finished, the gold mine wears the tutorial's finger.
+		Assert.True(OutGameTests.RunUntil(() => mine.transform.Find("UI_Finger3D(Clone)") != null));
+		Assert.False(Singleton<GlobalDataManager>.I.m_Tutorial.IsTownEnd());
+		TownTests.TapField(mine);
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.IsTownEnd() && common.IsOpenDialog()));
+		// The completion's dialog closed, the talk's pages are tapped through.
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>() != null));
+		for (int taps = 0; taps < 12 && UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>() != null; taps++)
+		{
+			Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>().transform.Find("BG Collider").gameObject));
+			EngineLoop.Run(10);
+		}
+		Assert.True(Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial("town_build_complete"));
+	}
+
 	// The tutorial weapon draw's result points at its back button and disables every other button; back leaves the
 	// result and gives the buttons back.
 	[Fact]
