@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -69,6 +70,32 @@ public class TutorialTests : ScreenTest
 		Assert.Single(server.Requests, line => line.StartsWith("ajax/user/regist"));
 	}
 
+	// Complete as the server leaves it: the soul board's end and the guild opened.
+	const int AfterTheTutorial = (int)Tutorial.Step.Complete | 1 << 10 | 1 << 14;
+
+	// The device's player, its state in the server's file set by edit, taps to start and answers the area screen's
+	// first question.
+	static UI_Area StartAt(Action<JsonNode> edit)
+	{
+		UI_Title title = OutGameTests.OpenTitleOf(edit);
+		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
+		return UnityEngine.Object.FindObjectOfType<UI_Area>();
+	}
+
+	// A tutorial talk comes, and taps on it turn its pages to its end.
+	static void ReadTheTalk()
+	{
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>() != null));
+		for (int taps = 0; taps < 12 && UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>() != null; taps++)
+		{
+			Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>().transform.Find("BG Collider").gameObject));
+			EngineLoop.Run(10);
+		}
+	}
+
 	// At the Town step the quest tutorial goes on: the quest that clears area 1 brings World, and back from its result
 	// the area's clear talk takes the player to the town, which appears with the talk and goes back to the area.
 	// The town's appearance is the last stage: the next start finds the tutorial Complete, with the soul board's end
@@ -76,18 +103,13 @@ public class TutorialTests : ScreenTest
 	[Fact]
 	public void TheQuestThatClearsAreaOneAtTheTownStepLeadsThroughTheTownToComplete()
 	{
-		UI_Title title = OutGameTests.OpenTitleOf(user =>
+		UI_Area area = StartAt(user =>
 		{
 			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.Town;
 			user["clearedQuests"] = new JsonArray(2);
 		});
-		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
-		UI_Common common = Singleton<UIManager>.I.CommonUI;
-		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && common.IsOpenDialog()));
 		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsQuestTutorial());
-		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
 		// The tutorial's fingers lead to the location, its first quest, the first helper and the deck's challenge.
-		UI_Area area = UnityEngine.Object.FindObjectOfType<UI_Area>();
 		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
 		Assert.True(UICamera.Click(area.GetComponentInChildren<UI_AreaLocation>().transform.Find("Sprite").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > 0 && !overAll.activeSelf));
@@ -125,15 +147,12 @@ public class TutorialTests : ScreenTest
 	[Fact]
 	public void TheFirstBuildingFinishedAfterTheTutorialEndsTheTownsTutorial()
 	{
-		UI_Title title = OutGameTests.OpenTitleOf(user =>
+		StartAt(user =>
 		{
-			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.Complete | 1 << 10 | 1 << 14;
+			user["userStatus"]["tutorial"]["step"] = AfterTheTutorial;
 			user["userStatus"]["gold"] = 1000;
 		});
-		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
 		UI_Common common = Singleton<UIManager>.I.CommonUI;
-		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && common.IsOpenDialog()));
-		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
 		Assert.True(UICamera.Click(Singleton<OutGameManager>.I.Menu.transform.Find("Button (btn_bottom_simcity)").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
 		TownManager town = Singleton<TownManager>.I;
@@ -154,13 +173,38 @@ public class TutorialTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.IsTownEnd() && common.IsOpenDialog()));
 		// The completion's dialog closed, the talk's pages are tapped through.
 		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
-		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>() != null));
-		for (int taps = 0; taps < 12 && UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>() != null; taps++)
-		{
-			Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>().transform.Find("BG Collider").gameObject));
-			EngineLoop.Run(10);
-		}
+		ReadTheTalk();
 		Assert.True(Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial("town_build_complete"));
+	}
+
+	// After the tutorial the guild opens with its own tutorial: a talk in the area, read by taps, points at the guild
+	// button; the guild made there ends it, which the next start's status carries.
+	[Fact]
+	public void TheGuildMadeAfterTheTutorialEndsTheGuildsTutorial()
+	{
+		StartAt(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = AfterTheTutorial;
+			user["userStatus"]["crystal"] = 50;
+		});
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		ReadTheTalk();
+		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
+		Assert.True(OutGameTests.RunUntil(() => menu.GuildButton.transform.Find("UI_Finger(Clone)") != null));
+		Assert.True(UICamera.Click(menu.GuildButton));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_NewGuild>() != null));
+		UI_NewGuild newGuild = UnityEngine.Object.FindObjectOfType<UI_NewGuild>();
+		Assert.True(UICamera.Click(newGuild.transform.Find("Button Tab Create").gameObject));
+		newGuild.transform.Find("Create/Input Name").GetComponent<UIInput>().value = "Knights";
+		Assert.True(UICamera.Click(newGuild.transform.Find("Create/Button Create").gameObject));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/guild/create"))));
+
+		EngineLoop.Reset();
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
+		OutGameTests.Boot();
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.step > (int)Tutorial.Step.Complete));
+		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsGuildEnd());
 	}
 
 	// The tutorial weapon draw's result points at its back button and disables every other button; back leaves the
