@@ -161,7 +161,7 @@ partial class GameServer
 			["ajax/crusade/event"] = CrusadeEvent,
 			["ajax/crusade/cardlist"] = CrusadeCardList,
 			["ajax/quest/list"] = QuestList,
-			["ajax/city/info"] = CityInfo,
+			["ajax/city/info"] = OwnCityInfo,
 			["ajax/city/build"] = CityBuild,
 			["ajax/city/complete"] = CityComplete,
 			["ajax/city/move"] = CityMove,
@@ -589,6 +589,7 @@ partial class GameServer
 		["areaStatus"] = AreaStatus(user, areaId),
 		["locations"] = new JsonArray(new JsonObject { ["locationId"] = areaId, ["name"] = "Location " + areaId, ["bgImg"] = "loc_001" }),
 		["quests"] = new JsonArray(AreaQuests[areaId].Select(questId => (JsonNode)QuestOf(user, questId, areaId)).ToArray()),
+		["areaClear"] = AreaClear(user, areaId),
 		["friends"] = user == null ? new JsonArray() : Helpers(user),
 		["multiFlag"] = 1,
 	};
@@ -742,6 +743,7 @@ partial class GameServer
 			City(user)["buildings"].AsArray().Remove(building);
 		}
 		Complete(building);
+		EndLaterTutorial(user, TutorialStep.TownEnd);
 		// A completion pays no experience here, so the player's rank and the buildings it opens stay.
 		return Ok(CityChanged(user, new JsonObject { ["regionId"] = 1, ["openBuildList"] = new JsonArray() }));
 	}

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -11,7 +13,7 @@ public class TutorialTests : ScreenTest
 
 	// Tap to start registers the player at CreateUser: the start-up download gives way to the dream, which takes the
 	// weapon types' default weapons and goes into the dream quest. The player's taps clear its stages, and the quest's
-	// complete brings the next step, Quest1st. Started again, the device's player resumes there: the same tap leads
+	// complete brings the next step, Quest1st, and the result leads on through the intro into the first quest. Started again, the device's player resumes there: the same tap leads
 	// into the dream again (Quest1st is still the dream's step), without registering anew.
 	[Fact]
 	public void ANewPlayerClearsTheDreamAndResumesAtTheNextStepOnTheNextStart()
@@ -51,13 +53,163 @@ public class TutorialTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/complete"));
 		Assert.Equal(Tutorial.Step.Quest1st, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+		// The result's next and OK lead on to the intro (its prologue and cut scene, logged once as step 45) and
+		// into the first quest.
+		UI_Result result = UnityEngine.Object.FindObjectOfType<UI_Result>();
+		EngineLoop.Run(60);
+		Assert.True(UICamera.Click(result.transform.Find("Button Player Next").gameObject));
+		EngineLoop.Run(30);
+		Assert.True(UICamera.Click(result.transform.Find("Reward Dialog/Content/Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<OutGameManager>.IsValid() && Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Intro));
+		Assert.True(QuestTests.RunLongUntil(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"qid\":1,"));
+		Assert.Single(server.Requests, line => line.StartsWith("ajax/user/tutorialsteplog") && line.Contains("\"step\":45"));
 
+		// Started again, as ScreenTest's end does.
 		EngineLoop.Reset();
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
 		title = OutGameTests.OpenTitle();
 		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsInGameFirstQuestTutorial());
 		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Dream>() != null));
 		Assert.Single(server.Requests, line => line.StartsWith("ajax/user/regist"));
+	}
+
+	// Complete as the server leaves it: the soul board's end and the guild opened.
+	const int AfterTheTutorial = (int)Tutorial.Step.Complete | 1 << 10 | 1 << 14;
+
+	// The device's player, its state in the server's file set by edit, taps to start and answers the area screen's
+	// first question.
+	static UI_Area StartAt(Action<JsonNode> edit)
+	{
+		UI_Title title = OutGameTests.OpenTitleOf(edit);
+		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
+		return UnityEngine.Object.FindObjectOfType<UI_Area>();
+	}
+
+	// A tutorial talk comes, and taps on it turn its pages to its end.
+	static void ReadTheTalk()
+	{
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>() != null));
+		for (int taps = 0; taps < 12 && UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>() != null; taps++)
+		{
+			Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>().transform.Find("BG Collider").gameObject));
+			EngineLoop.Run(10);
+		}
+	}
+
+	// At the Town step the quest tutorial goes on: the quest that clears area 1 brings World, and back from its result
+	// the area's clear talk takes the player to the town, which appears with the talk and goes back to the area.
+	// The town's appearance is the last stage: the next start finds the tutorial Complete, with the soul board's end
+	// and the guild opened, the town's own tutorial still to come.
+	[Fact]
+	public void TheQuestThatClearsAreaOneAtTheTownStepLeadsThroughTheTownToComplete()
+	{
+		UI_Area area = StartAt(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.Town;
+			user["clearedQuests"] = new JsonArray(2);
+		});
+		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsQuestTutorial());
+		// The tutorial's fingers lead to the location, its first quest, the first helper and the deck's challenge.
+		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
+		Assert.True(UICamera.Click(area.GetComponentInChildren<UI_AreaLocation>().transform.Find("Sprite").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > 0 && !overAll.activeSelf));
+		Assert.True(UICamera.Click(area.m_LocationInfo.m_QuestListItems[0].transform.Find("Button BG").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count > 0 && !overAll.activeSelf));
+		Assert.True(UICamera.Click(area.m_FriendInfo.m_FriendListItems[0].transform.Find("Button BG").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => area.m_DeckInfo.m_DeckListItems.Count > 0 && !overAll.activeSelf));
+		Assert.True(UICamera.Click(area.transform.Find("Deck/Button (btn_challenge) Deck").gameObject));
+		Assert.True(QuestTests.RunLongUntil(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying));
+		UI_Result result = QuestTests.KillTheMonsterToTheResult();
+		Assert.Equal(Tutorial.Step.World, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+
+		Assert.True(UICamera.Click(result.transform.Find("Button Player Next").gameObject));
+		EngineLoop.Run(30);
+		Assert.True(UICamera.Click(result.transform.Find("Reward Dialog/Content/Button OK").gameObject));
+		Assert.True(QuestTests.RunLongUntil(() => UnityEngine.Object.FindObjectOfType<TownManager>() != null));
+		// Back in the area, a finger points at the world map's button.
+		Assert.True(QuestTests.RunLongUntil(() => Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsLocationTalk("talk_area_01_clear")
+			&& UnityEngine.Object.FindObjectOfType<UI_Area>()?.transform.Find("Map/Buttons/Button (btn_back) Map/UI_Finger(Clone)") != null));
+
+		EngineLoop.Reset();
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
+		OutGameTests.Boot();
+		Tutorial tutorial = null;
+		Assert.True(OutGameTests.RunUntil(() => (tutorial = Singleton<GlobalDataManager>.I.m_Tutorial).step > (int)Tutorial.Step.Complete));
+		Assert.False(tutorial.IsTutorial());
+		Assert.Equal(Tutorial.Step.Complete, (Tutorial.Step)(tutorial.step & 0xff));
+		Assert.True(tutorial.IsSoulBoradEnd() && tutorial.IsEnableGuild());
+		Assert.False(tutorial.IsTownEnd() || tutorial.IsGuildEnd());
+		Assert.True(tutorial.IsTownBuildStartTutorial());
+	}
+
+	// After the tutorial the town's own tutorial points at the shop; the gold mine built there and finished ends it: the
+	// status carries the town's end, and the town's last tutorial talk is read by taps.
+	[Fact]
+	public void TheFirstBuildingFinishedAfterTheTutorialEndsTheTownsTutorial()
+	{
+		StartAt(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = AfterTheTutorial;
+			user["userStatus"]["gold"] = 1000;
+		});
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(UICamera.Click(Singleton<OutGameManager>.I.Menu.transform.Find("Button (btn_bottom_simcity)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
+		TownManager town = Singleton<TownManager>.I;
+		Tutorial tutorial = Singleton<GlobalDataManager>.I.m_Tutorial;
+		Assert.True(tutorial.IsTownBuildStartTutorial());
+		Assert.True(OutGameTests.RunUntil(() => town.TownPanel.transform.Find("MainMenu/Button Shop/UI_Finger(Clone)") != null));
+
+		TownTests.Tap(town, "MainMenu/Button Shop");
+		TownTests.Tap(town, "MainMenu/ShopMenu/List/Panel/" + (int)Building.Type.GoldMine + "/Button Build");
+		Building mine = town.GetTargetBuilding();
+		TownTests.Tap(town, "BuildingMoveMenu/Buttons/Button Decide");
+		Assert.True(OutGameTests.RunUntil(() => mine.Info != null && mine.Info.ubId > 0));
+		System.Threading.Thread.Sleep(mine.GetBuildingInfo().time * 1000);
+		// Finished, the gold mine wears the tutorial's finger.
+		Assert.True(OutGameTests.RunUntil(() => mine.transform.Find("UI_Finger3D(Clone)") != null));
+		Assert.False(Singleton<GlobalDataManager>.I.m_Tutorial.IsTownEnd());
+		TownTests.TapField(mine);
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.IsTownEnd() && common.IsOpenDialog()));
+		// The completion's dialog closed, the talk's pages are tapped through.
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		ReadTheTalk();
+		Assert.True(Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial("town_build_complete"));
+	}
+
+	// After the tutorial the guild opens with its own tutorial: a talk in the area, read by taps, points at the guild
+	// button; the guild made there ends it, which the next start's status carries.
+	[Fact]
+	public void TheGuildMadeAfterTheTutorialEndsTheGuildsTutorial()
+	{
+		StartAt(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = AfterTheTutorial;
+			user["userStatus"]["crystal"] = 50;
+		});
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		ReadTheTalk();
+		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
+		Assert.True(OutGameTests.RunUntil(() => menu.GuildButton.transform.Find("UI_Finger(Clone)") != null));
+		Assert.True(UICamera.Click(menu.GuildButton));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_NewGuild>() != null));
+		UI_NewGuild newGuild = UnityEngine.Object.FindObjectOfType<UI_NewGuild>();
+		Assert.True(UICamera.Click(newGuild.transform.Find("Button Tab Create").gameObject));
+		newGuild.transform.Find("Create/Input Name").GetComponent<UIInput>().value = "Knights";
+		Assert.True(UICamera.Click(newGuild.transform.Find("Create/Button Create").gameObject));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/guild/create"))));
+
+		EngineLoop.Reset();
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
+		OutGameTests.Boot();
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.step > (int)Tutorial.Step.Complete));
+		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsGuildEnd());
 	}
 
 	// The tutorial weapon draw's result points at its back button and disables every other button; back leaves the
