@@ -35,12 +35,21 @@ public class TownTests : ScreenTest
 		EngineLoop.Run(2);
 	}
 
-	// A finger touches the top of the building's middle, which no building in front hides, and lifts.
+	// A finger touches the top of the building where no building in front hides it and no citizen stands on the
+	// line under the finger (a touch on a citizen greets it instead), and lifts.
 	internal static void TapField(Building building)
 	{
-		Assert.True(RunUntil(() => !Singleton<TownManager>.I.IsRegulateUI));
-		Vector3 middle = building.transform.position + new Vector3(building.Data.gridX * Building.GridSize / 2f, Building.GridSize * 0.9f, building.Data.gridZ * Building.GridSize / 2f);
-		Vector3 screen = Singleton<CameraManager>.I.root3D.WorldToScreenPoint(middle);
+		Camera camera = Singleton<CameraManager>.I.root3D;
+		Vector3 screen = Vector3.zero;
+		bool Free(float x, float z)
+		{
+			screen = camera.WorldToScreenPoint(building.transform.position + new Vector3(building.Data.gridX * Building.GridSize * x, Building.GridSize * 0.9f, building.Data.gridZ * Building.GridSize * z));
+			Ray ray = camera.ScreenPointToRay(screen);
+			return Physics.Raycast(ray, out RaycastHit top, Mathf.Infinity, 1 << LayerMask.NameToLayer("StageObject")) && top.collider.GetComponentInParent<Building>() == building
+				&& !Array.Exists(Physics.SphereCastAll(ray.origin, Building.GridSize / 4f, ray.direction, Mathf.Infinity, 1 << LayerMask.NameToLayer("Friend")), hit => hit.collider.GetComponentInParent<TownCitizenController>() != null);
+		}
+		float[] places = { 0.5f, 0.2f, 0.8f };
+		Assert.True(RunUntil(() => !Singleton<TownManager>.I.IsRegulateUI && Array.Exists(places, x => Array.Exists(places, z => Free(x, z)))));
 		InputFeed.PressMouse(screen);
 		EngineLoop.RunFrame();
 		InputFeed.ReleaseMouse(screen);
