@@ -25,12 +25,17 @@ public class AccountTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => !Singleton<UIManager>.I.CommonUI.FrontalCollider));
 	}
 
-	static void ClickDialogOK()
+	// Taps the OK of the dialog once it can be tapped (a dialog opened over another waits for that one's close);
+	// answers the dialog's text.
+	static string ClickDialogOK()
 	{
 		UI_Common common = Singleton<UIManager>.I.CommonUI;
-		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
-		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		GameObject ok = common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog() && ok.activeInHierarchy && ok.GetComponent<Collider>().enabled));
+		string body = common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text;
+		Assert.True(UICamera.Click(ok));
 		EngineLoop.Run(2);
+		return body;
 	}
 
 	[Fact]
@@ -106,11 +111,8 @@ public class AccountTests : ScreenTest
 			Transform item = serial.transform.Find("Grid").GetChild(index);
 			item.Find("Input Serial").GetComponent<UIInput>().value = code;
 			Click(item.GetComponent<UI_SerialCodeListItem>(), "Button (Send) Serial");
-			UI_Common common = Singleton<UIManager>.I.CommonUI;
-			Assert.True(common.IsOpenDialog());
-			string body = common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text;
-			ClickDialogOK();
-			return body;
+			Assert.True(Singleton<UIManager>.I.CommonUI.IsOpenDialog());
+			return ClickDialogOK();
 		}
 
 		[Fact]
