@@ -156,6 +156,8 @@ partial class GameServer
 	static bool IsCleared(JsonObject user, int questId) => user?["clearedQuests"] is JsonArray cleared && cleared.Any(id => (int)id == questId);
 
 	// A cleared quest can be skipped; an area whose quests are all cleared is Cleared (3) and offers its hard quests.
+	// Outside the tutorial (before its first step or past its end) a quest is open for co-op (multiFlag): its helper
+	// list offers a room first.
 	static JsonObject QuestOf(JsonObject user, int questId, int areaId)
 	{
 		JsonObject quest = Quest(questId, areaId);
@@ -163,6 +165,10 @@ partial class GameServer
 		{
 			quest["questStatus"] = 4;
 			quest["canQuestSkip"] = 1;
+		}
+		if (user != null && (Step(user) < TutorialStep.CreateUser || Step(user) >= TutorialStep.Complete))
+		{
+			quest["multiFlag"] = 1;
 		}
 		return quest;
 	}

@@ -95,9 +95,11 @@ public class BoardTests : ScreenTest
 		SocialTests.Click(Find<UI_AreaLocation>(), "Sprite");
 		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count == 2 && !overAll.activeSelf));
 		SocialTests.Click(area.m_LocationInfo.m_QuestListItems[1], "Button BG");
-		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count == 2 && !overAll.activeSelf));
-		Assert.Equal(new[] { "Rival", "Stranger" }, area.m_FriendInfo.m_FriendListItems.Select(item => item.m_FriendInfo.userInfo.name));
-		SocialTests.Click(area.m_FriendInfo.m_FriendListItems[0], "Button BG");
+		// The quest's co-op row comes first, then the helpers.
+		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count == 3 && !overAll.activeSelf));
+		Assert.Null(area.m_FriendInfo.m_FriendListItems[0].m_FriendInfo);
+		Assert.Equal(new[] { "Rival", "Stranger" }, area.m_FriendInfo.m_FriendListItems.Skip(1).Select(item => item.m_FriendInfo.userInfo.name));
+		SocialTests.Click(area.m_FriendInfo.m_FriendListItems[1], "Button BG");
 		Assert.True(OutGameTests.RunUntil(() => area.m_DeckInfo.m_DeckListItems.Count > 0 && !overAll.activeSelf));
 		Assert.Equal("Rival", Singleton<GlobalDataManager>.I.m_HelperInfo.userInfo.name);
 		Assert.True(Singleton<GlobalDataManager>.I.m_HelperInfo.following);

@@ -290,6 +290,24 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
+	// With no room of the area open, the multi-battle button creates one of the area's quests open for co-op, with
+	// this player as its owner.
+	[Fact]
+	public void TheAreasMultiBattleButtonCreatesARoomWhenNoneIsOpen()
+	{
+		UI_Area area = OutGameTests.OpenArea();
+		GameObject button = area.transform.Find("Map/Buttons/Button Coop").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => button.activeInHierarchy));
+		Assert.True(UICamera.Click(button));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<CoopManager>.I.IsCoop && Singleton<CoopManager>.I.RoomInfo != null), errors.ToString());
+		Assert.True(Singleton<CoopManager>.I.IsRoomOwner());
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/coop/create"));
+		UILabel number = area.transform.Find("Coop/Party Number/Label").GetComponent<UILabel>();
+		Assert.True(OutGameTests.RunUntil(() => number.text == Singleton<CoopManager>.I.RoomInfo.userLobby.partyNumber));
+		Assert.False(Singleton<UIManager>.I.CommonUI.IsOpenDialog());
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
 	// This player creates a room by taps and the other player's manager joins it and readies; the owner's decide asks
 	// the guest to accept, and the guest's accept starts the match: the owner generates the room's quest and goes in
 	// game. (The guest's manager stands for a player that starts on its own side: it does not start here.)

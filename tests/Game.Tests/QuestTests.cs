@@ -36,7 +36,7 @@ public class QuestTests : ScreenTest
 		StartListedQuest(area);
 	}
 
-	// The first quest of the location's list, with the first helper and the deck.
+	// The first quest of the location's list, with the first helper (after the quest's co-op row) and the deck.
 	internal static void StartListedQuest(UI_Area area)
 	{
 		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
@@ -45,7 +45,7 @@ public class QuestTests : ScreenTest
 
 		Assert.True(UICamera.Click(quest.transform.Find("Button BG").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count > 0 && !overAll.activeSelf));
-		Assert.True(UICamera.Click(area.m_FriendInfo.m_FriendListItems[0].transform.Find("Button BG").gameObject));
+		Assert.True(UICamera.Click(area.m_FriendInfo.m_FriendListItems.First(item => item.m_FriendInfo != null).transform.Find("Button BG").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_DeckInfo.m_DeckListItems.Count > 0 && !overAll.activeSelf));
 		// The quest's info window turns to its detail and back.
 		Transform info = area.transform.Find("Deck/Quest Info");
