@@ -504,7 +504,8 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 		SaveData.SetData(SaveData.Key.Account, m_Account);
 		SaveData.SetData(SaveData.Key.CommonSaveData, m_CommonSaveData);
 		SaveData.SetData(SaveData.Key.Config, m_Config);
-		if (Singleton<InGameManager>.IsValid())
+		// A co-op battle is not taken up again alone on the next start.
+		if (Singleton<InGameManager>.IsValid() && !(Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop))
 		{
 			SaveData.SetData(SaveData.Key.InGame, Singleton<InGameManager>.I.CreateSavedata());
 		}

@@ -146,6 +146,8 @@ public class PortalTests : ScreenTest
 	{
 		StartCoopBattle();
 		Assert.Equal(2, Singleton<InGameManager>.I.players.Count(player => player != null));
+		// The co-op battle is not kept as a quest to take up again alone on the next start.
+		Assert.Null(SaveData.GetData<InGameManager.SaveData>(SaveData.Key.InGame));
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
