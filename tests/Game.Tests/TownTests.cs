@@ -165,11 +165,11 @@ public class TownTests : ScreenTest
 
 	static void ClickDialog(string button)
 	{
+		// The dialog that stands once the one before has closed (a dialog opened over another waits for its close).
 		UI_Common common = Singleton<UIManager>.I.CommonUI;
-		Assert.True(RunUntil(() => common.IsOpenDialog()));
-		GameObject yes = common.CurrentDialog.transform.Find("Anchor/" + button).gameObject;
-		Assert.True(RunUntil(() => yes.GetComponent<Collider>().enabled));
-		Assert.True(UICamera.Click(yes));
+		GameObject target = null;
+		Assert.True(RunUntil(() => common.IsOpenDialog() && (target = common.CurrentDialog.transform.Find("Anchor/" + button)?.gameObject) != null && target.activeInHierarchy && target.GetComponent<Collider>().enabled));
+		Assert.True(UICamera.Click(target));
 		EngineLoop.Run(2);
 	}
 
