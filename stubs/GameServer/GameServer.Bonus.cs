@@ -92,6 +92,13 @@ partial class GameServer
 		return Ok(new JsonObject { ["crusadeStatus"] = status });
 	}
 
+	// The rewards of the crusade's ranking, as the state file lists them under the crusade.
+	Reply GuildRankingRewardList(JsonObject user, JsonObject send)
+	{
+		JsonNode crusade = (int?)m_State["crusade"]?["rankingId"] == (int?)send["rankingId"] ? m_State["crusade"] : null;
+		return Ok(new JsonObject { ["rankingRewardList"] = crusade?["rankingRewardList"]?.DeepClone() ?? new JsonArray(), ["totalRewardList"] = crusade?["totalRewardList"]?.DeepClone() ?? new JsonArray() });
+	}
+
 	// Every card of the player's stock enters the held crusade with its full HP and SP; the crusade deck starts empty.
 	Reply CrusadeCardList(JsonObject user, JsonObject send)
 	{

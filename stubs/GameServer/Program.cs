@@ -235,7 +235,7 @@ partial class GameServer
 			["ajax/guild/delegatesubmaster"] = (user, send) => GuildSetSubMaster(user, send, GuildRoleMember, GuildRoleSubMaster),
 			["ajax/guild/removesubmaster"] = (user, send) => GuildSetSubMaster(user, send, GuildRoleSubMaster, GuildRoleMember),
 			["ajax/guild/rankinglist"] = GuildRankingList,
-			["ajax/guild/rankingrewardlist"] = (user, send) => Ok(new JsonObject { ["rankingRewardList"] = new JsonArray(), ["totalRewardList"] = new JsonArray() }),
+			["ajax/guild/rankingrewardlist"] = GuildRankingRewardList,
 			["ajax/guild/coopactivity"] = (user, send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["success"] = 1 }),
 			["ajax/board/list"] = BoardList,
 			["ajax/board/post"] = BoardPost,

@@ -41,9 +41,13 @@ public class BonusTests : ScreenTest
 	public class Crusade : ScreenTest
 	{
 		public Crusade() : base("{\"nextUserId\": 1, \"users\": {}, \"crusade\": {\"eventId\": 3, \"rankingId\": 7, \"eventInfo\": {\"endDate\": \"2099-01-01 00:00:00\", \"resetDate\": \"2000-01-01 00:00:00\", \"isOpen\": 1},"
-			+ " \"bossMonster\": {\"name\": \"Titan\", \"level\": 40, \"hp\": 300, \"maxHp\": 1200}}}")
+			+ " \"bossMonster\": {\"name\": \"Titan\", \"level\": 40, \"hp\": 300, \"maxHp\": 1200},"
+			+ " \"rankingRewardList\": [{\"fromRank\": 1, \"toRank\": 3, \"boxRarity\": 0, \"rewards\": [{\"type\": 5, \"num\": 50}]}],"
+			+ " \"totalRewardList\": [{\"point\": 100, \"rewardName\": \"Crystals\", \"boxRarity\": 2, \"rewards\": [{\"type\": 5, \"num\": 10}]}]}}")
 		{
 		}
+
+		static string[] RewardRows(UI_GuildRankingReward rewards) => rewards.transform.Find("List/Grid").Cast<Transform>().Select(row => row.Find("Label Condition").GetComponent<UILabel>().text).ToArray();
 
 		static UI_Area OpenCrusade()
 		{
@@ -63,8 +67,15 @@ public class BonusTests : ScreenTest
 			Assert.Equal("40", area.transform.Find("Crusade/Label MonseterLevel").GetComponent<UILabel>().text);
 			Assert.Equal("1", area.transform.Find("Crusade/Label Floor").GetComponent<UILabel>().text);
 			Assert.True(UICamera.Click(area.transform.Find("Crusade/Button Reward").gameObject));
-			Assert.NotNull(Object.FindObjectOfType<UI_GuildRankingReward>());
+			UI_GuildRankingReward rewards = Object.FindObjectOfType<UI_GuildRankingReward>();
 			Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/guild/rankingrewardlist") && line.Contains("\"rankingId\":7"))));
+			// The ranking's rows, then the total points' rows on their tab; the close button leaves the crusade page.
+			Assert.True(OutGameTests.RunUntil(() => RewardRows(rewards).SequenceEqual(new[] { "1-3" })));
+			Assert.True(UICamera.Click(rewards.transform.Find("Button Tab Total").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => RewardRows(rewards).SequenceEqual(new[] { "100pt Crystals" })));
+			Assert.True(UICamera.Click(rewards.transform.Find("Button Close").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => rewards == null));
+			Assert.False(area.m_CrusadeInfo.m_ColliderBG.gameObject.activeSelf);
 			Assert.Equal("", errors.ToString());
 		}
 
