@@ -69,7 +69,7 @@ public class BonusTests : ScreenTest
 			Assert.True(UICamera.Click(area.transform.Find("Crusade/Button Reward").gameObject));
 			UI_GuildRankingReward rewards = Object.FindObjectOfType<UI_GuildRankingReward>();
 			Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/guild/rankingrewardlist") && line.Contains("\"rankingId\":7"))));
-			// The ranking's rows, then the total points' rows on their tab; the close button leaves the crusade page.
+			// The ranking's rows, then the total points' rows on their tab; the close button closes the list and uncovers the crusade page.
 			Assert.True(OutGameTests.RunUntil(() => RewardRows(rewards).SequenceEqual(new[] { "1-3" })));
 			Assert.True(UICamera.Click(rewards.transform.Find("Button Tab Total").gameObject));
 			Assert.True(OutGameTests.RunUntil(() => RewardRows(rewards).SequenceEqual(new[] { "100pt Crystals" })));
