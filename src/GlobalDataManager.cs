@@ -113,9 +113,9 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 			public bool IsTownBuilding(string name) { return townBuildings.Contains(name); }
 
 			/// <summary>
-			/// The rune (soul board) has been met once its introduction was read.
+			/// The rune has been met once the player holds one: the inn's soul board tutorial follows.
 			/// </summary>
-			public bool IsMetRune() { return IsTutorial("unit_soulboard_start"); }
+			public bool IsMetRune() { return Singleton<GlobalDataManager>.I.m_Player.stockItems.Exists(item => item.CategoryGroup_ == ItemModel.Param.CategoryGroup.Rune); }
 		}
 
 		/// <summary>

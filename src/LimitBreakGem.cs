@@ -1,6 +1,7 @@
 /*
  * A limit-break gem on the unit's soul board (also the start gem in its centre). The tree sets
- * its state through ChangeState: a valid gem is lit, an invalid one dimmed.
+ * its state through ChangeState: a valid gem is lit, an invalid one dimmed. The start gem, which
+ * the tree hands itself, opens the tree's next node to learn when tapped.
  */
 using UnityEngine;
 
@@ -15,6 +16,10 @@ public class LimitBreakGem : MonoBehaviour {
 
 	public void ChangeState(bool isValid) {
 		this.isValid = isValid;
+	}
+
+	void OnClick() {
+		m_Tree.AutoLevelUp();
 	}
 
 	void Update () {

@@ -212,6 +212,8 @@ partial class GameServer
 		JsonNode before = user["userStatus"].DeepClone();
 		user["playing"] = new JsonObject { ["qt"] = (string)send["qt"], ["questId"] = questId, ["exp"] = QuestExp(questId) * tickets };
 		ClearQuest(user, (string)send["qt"]);
+		// The first sweep ends the boost tutorial, which the quest's skip panel runs until then.
+		EndLaterTutorial(user, TutorialStep.BoostEnd);
 		JsonObject result = Stock(user);
 		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = user["userStatus"].DeepClone(), ["expInfos"] = ExpInfos((int)user["userStatus"]["level"]) };
 		result["achievements"] = new JsonArray();

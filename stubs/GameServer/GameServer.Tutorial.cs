@@ -27,6 +27,7 @@ static class TutorialStep
 	public const int LearnSkillEnd = 1 << 10;
 	public const int GuildEnd = 1 << 13;
 	public const int GuildEnable = 1 << 14;
+	public const int BoostEnd = 1 << 15;
 	public const int GuildQuestEnd = 1 << 16;
 	public const int GuildQuestId = 7;
 }
@@ -68,6 +69,12 @@ partial class GameServer
 		{
 			EndLaterTutorial(user, TutorialStep.GuildQuestEnd);
 		}
+		// The quest of the UnitEnhance step brings the player's first rune: the game's tutorial, which led there as a
+		// quest tutorial, leads on to the inn's soul board once a rune is met.
+		if (Step(user) == TutorialStep.UnitEnhance && !user["items"].AsArray().Any(item => (int?)item["cGroup"] == CategoryGroupRune))
+		{
+			AddItem(user, ShopItem(ShopItems.First(item => item.cGroup == CategoryGroupRune).sId), 1);
+		}
 		bool dreamAgain = Step(user) == TutorialStep.Quest1st && (int?)user["generatedQuestId"] == DreamQuestId;
 		if (!dreamAgain && TutorialQuestClears.TryGetValue(Step(user), out int next))
 		{
@@ -91,7 +98,8 @@ partial class GameServer
 	}
 
 	// After the tutorial, a later tutorial's end: the town's with its first building finished (the game's last town
-	// talk follows), the guild's with a guild joined or made, the guild quest's with its quest cleared in a guild.
+	// talk follows), the guild's with a guild joined or made, the guild quest's with its quest cleared in a guild, the
+	// boost's with the first sweep.
 	static void EndLaterTutorial(JsonObject user, int flag)
 	{
 		if (Step(user) >= TutorialStep.Complete)

@@ -101,6 +101,55 @@ public class TutorialTests : ScreenTest
 		}
 	}
 
+	// The quest tutorial's fingers lead to the location, its first quest, the first helper and the deck's challenge;
+	// the player's taps clear the quest to its result.
+	static UI_Result PlayTheTutorialsQuest(UI_Area area)
+	{
+		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsQuestTutorial());
+		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
+		Assert.True(UICamera.Click(area.GetComponentInChildren<UI_AreaLocation>().transform.Find("Sprite").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > 0 && !overAll.activeSelf));
+		Assert.True(UICamera.Click(area.m_LocationInfo.m_QuestListItems[0].transform.Find("Button BG").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count > 0 && !overAll.activeSelf));
+		Assert.True(UICamera.Click(area.m_FriendInfo.m_FriendListItems[0].transform.Find("Button BG").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => area.m_DeckInfo.m_DeckListItems.Count > 0 && !overAll.activeSelf));
+		Assert.True(UICamera.Click(area.transform.Find("Deck/Button (btn_challenge) Deck").gameObject));
+		Assert.True(QuestTests.RunLongUntil(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying));
+		return QuestTests.KillTheMonsterToTheResult();
+	}
+
+	// At UnitEnhance the quest tutorial leads to a quest, which brings the player's first rune; back in the area the
+	// inn's button, which the tutorial had shut, is opened by the inn tutorial's finger and leads to the inn's soul board talk and its finger on the
+	// soul board button, the tree's talk to its start gem, and the node it opens, learned with the quest's souls,
+	// brings Quest3rd: back from the tree the finger points at the quests again.
+	[Fact]
+	public void TheRuneMetInTheUnitEnhanceStepsQuestLeadsThroughTheInnsSoulBoardToTheThirdQuest()
+	{
+		UI_Area area = StartAt(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.UnitEnhance;
+			user["clearedQuests"] = new JsonArray(1, 2);
+		});
+		QuestTests.LeaveTheResult(PlayTheTutorialsQuest(area));
+		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
+		GameObject innButton = menu.transform.Find("Button (btn_bottom_deck)").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => innButton.GetComponent<UIButton>().isEnabled));
+		Assert.True(UICamera.Click(innButton));
+		ReadTheTalk();
+		UI_Inn inn = UnityEngine.Object.FindObjectOfType<UI_Inn>();
+		GameObject soulBoard = inn.GetComponentInChildren<UI_UnitBar>().m_ButtonSoulBoard.gameObject;
+		Assert.NotNull(soulBoard.transform.Find("UI_Finger(Clone)"));
+		UI_UnitEnhanceTree tree = EnhanceTests.OpenTree(inn);
+		ReadTheTalk();
+		Assert.True(UICamera.Click(tree.m_StartItem));
+		Assert.True(OutGameTests.RunUntil(() => tree.m_Menu.m_UI_UnitEnhanceDetail != null));
+		Assert.True(UICamera.Click(tree.m_Menu.m_UI_UnitEnhanceDetail.transform.Find("Button Normal").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep == Tutorial.Step.Quest3rd));
+		ReadTheTalk();
+		Assert.True(UICamera.Click(tree.m_Menu.m_ButtonBack));
+		Assert.True(OutGameTests.RunUntil(() => menu.transform.Find("Button (btn_bottom_quest)/UI_Finger(Clone)") != null));
+	}
+
 	// At the Town step the quest tutorial goes on: the quest that clears area 1 brings World, and back from its result
 	// the area's clear talk takes the player to the town, which appears with the talk and goes back to the area.
 	// The town's appearance is the last stage: the next start finds the tutorial Complete, with the soul board's end
@@ -113,18 +162,7 @@ public class TutorialTests : ScreenTest
 			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.Town;
 			user["clearedQuests"] = new JsonArray(2);
 		});
-		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsQuestTutorial());
-		// The tutorial's fingers lead to the location, its first quest, the first helper and the deck's challenge.
-		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
-		Assert.True(UICamera.Click(area.GetComponentInChildren<UI_AreaLocation>().transform.Find("Sprite").gameObject));
-		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > 0 && !overAll.activeSelf));
-		Assert.True(UICamera.Click(area.m_LocationInfo.m_QuestListItems[0].transform.Find("Button BG").gameObject));
-		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count > 0 && !overAll.activeSelf));
-		Assert.True(UICamera.Click(area.m_FriendInfo.m_FriendListItems[0].transform.Find("Button BG").gameObject));
-		Assert.True(OutGameTests.RunUntil(() => area.m_DeckInfo.m_DeckListItems.Count > 0 && !overAll.activeSelf));
-		Assert.True(UICamera.Click(area.transform.Find("Deck/Button (btn_challenge) Deck").gameObject));
-		Assert.True(QuestTests.RunLongUntil(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying));
-		UI_Result result = QuestTests.KillTheMonsterToTheResult();
+		UI_Result result = PlayTheTutorialsQuest(area);
 		Assert.Equal(Tutorial.Step.World, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
 
 		Assert.True(UICamera.Click(result.transform.Find("Button Player Next").gameObject));
