@@ -46,6 +46,12 @@ public class UI_Gacha : UIController
 		{
 			RequestWeaponGachaInfo(() =>
 			{
+				// The weapon gacha's tutorial opens on its tab, the finger on the tutorial gacha's button.
+				if (Singleton<GlobalDataManager>.I.m_Tutorial.IsGachaWeaponTutorial())
+				{
+					ChangeTab(false);
+					m_WeaponCrystals.Find(c => c.WeaponInfo.Id == GachaWeaponInfoModel.Param.Info.GACHA_INDEX.TUTORIAL).CreateFinger();
+				}
 				if (onComplete != null)
 				{
 					onComplete(true);
