@@ -82,6 +82,27 @@ partial class GameServer
 		}
 	}
 
+	// At the steps where the game's area map walks the player on to the area's next location (Quest5th, DeckEdit and
+	// DeckSelect, Quest6th), area 1 has a second location past the first, with a quest of its own (the plain fight)
+	// where the quest tutorial's fingers lead: area 1's second quest offers no helper to a lone player, and the first
+	// is the one that clears the area at the Town step.
+	const int TutorialWalkLocationId = 11;
+	const int TutorialWalkQuestId = 3;
+
+	static bool IsTutorialWalk(JsonObject user, int areaId) => areaId == 1 && user != null && Step(user) >= TutorialStep.Quest5th && Step(user) <= TutorialStep.Quest6th;
+
+	static JsonArray Locations(JsonObject user, int areaId)
+	{
+		var locations = new JsonArray(new JsonObject { ["locationId"] = areaId, ["name"] = "Location " + areaId, ["bgImg"] = "loc_001" });
+		if (IsTutorialWalk(user, areaId))
+		{
+			locations.Add(new JsonObject { ["locationId"] = TutorialWalkLocationId, ["name"] = "Location " + TutorialWalkLocationId, ["bgImg"] = "loc_001", ["posX"] = 200, ["prevLocationId"] = areaId });
+		}
+		return locations;
+	}
+
+	static IEnumerable<JsonNode> TutorialWalkQuests(JsonObject user, int areaId) => IsTutorialWalk(user, areaId) ? new[] { QuestOf(user, TutorialWalkQuestId, TutorialWalkLocationId) } : new JsonNode[0];
+
 	// A cleared area 1 brings its clear talk, which the game plays in the town while the tutorial is at World.
 	static JsonObject AreaClear(JsonObject user, int areaId) => areaId == 1 && AreaStatus(user, areaId) == 3 ? new JsonObject { ["areaTalkEventName"] = "talk_area_01_clear" } : null;
 

@@ -537,7 +537,7 @@ partial class GameServer
 	Reply QuestGenerate(JsonObject user, JsonObject send)
 	{
 		int questId = (int?)send["qid"] ?? 1;
-		if (questId != DreamQuestId && !AreaQuests.Values.Any(quests => quests.Contains(questId)) && !EventQuestIds.Contains(questId))
+		if (questId != DreamQuestId && !AreaQuests.Values.Any(quests => quests.Contains(questId)) && !EventQuestIds.Contains(questId) && questId != TutorialWalkQuestId)
 		{
 			return Fail(Errors.QuestNotOpen);
 		}
@@ -587,8 +587,8 @@ partial class GameServer
 	JsonObject QuestListOf(JsonObject user, int areaId = 1) => new()
 	{
 		["areaStatus"] = AreaStatus(user, areaId),
-		["locations"] = new JsonArray(new JsonObject { ["locationId"] = areaId, ["name"] = "Location " + areaId, ["bgImg"] = "loc_001" }),
-		["quests"] = new JsonArray(AreaQuests[areaId].Select(questId => (JsonNode)QuestOf(user, questId, areaId)).ToArray()),
+		["locations"] = Locations(user, areaId),
+		["quests"] = new JsonArray(AreaQuests[areaId].Select(questId => (JsonNode)QuestOf(user, questId, areaId)).Concat(TutorialWalkQuests(user, areaId)).ToArray()),
 		["areaClear"] = AreaClear(user, areaId),
 		["friends"] = user == null ? new JsonArray() : Helpers(user),
 		["multiFlag"] = 1,

@@ -107,7 +107,9 @@ public class TutorialTests : ScreenTest
 	{
 		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsQuestTutorial());
 		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
-		Assert.True(UICamera.Click(area.GetComponentInChildren<UI_AreaLocation>().transform.Find("Sprite").gameObject));
+		UI_AreaLocation location = null;
+		Assert.True(OutGameTests.RunUntil(() => (location = area.GetComponentsInChildren<UI_AreaLocation>().SingleOrDefault(l => l.transform.Find("UI_Finger(Clone)") != null)) != null));
+		Assert.True(UICamera.Click(location.transform.Find("Sprite").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > 0 && !overAll.activeSelf));
 		Assert.True(UICamera.Click(area.m_LocationInfo.m_QuestListItems[0].transform.Find("Button BG").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count > 0 && !overAll.activeSelf));
@@ -271,5 +273,24 @@ public class TutorialTests : ScreenTest
 		Assert.True(result == null);
 		Assert.True(tab.isEnabled);
 		Assert.True(UICamera.Click(tab.gameObject));
+	}
+
+	// At DeckSelect, with the deck as the gacha's character left it, the quest tutorial leads through the location,
+	// quest, helper and deck to a quest whose clear brings Quest6th; back in the area the new ally's talk is read and
+	// the sixth quest, led the same way, brings Town, whose finger points at the quests again.
+	[Fact]
+	public void TheDeckSelectAndSixthQuestsLeadToTheTownStep()
+	{
+		UI_Area area = StartAt(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.DeckSelect;
+			user["clearedQuests"] = new JsonArray(2);
+		});
+		QuestTests.LeaveTheResult(PlayTheTutorialsQuest(area));
+		Assert.Equal(Tutorial.Step.Quest6th, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+		ReadTheTalk();
+		QuestTests.LeaveTheResult(PlayTheTutorialsQuest(UnityEngine.Object.FindObjectOfType<UI_Area>()));
+		Assert.Equal(Tutorial.Step.Town, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+		Assert.True(OutGameTests.RunUntil(() => Singleton<OutGameManager>.I.Menu.transform.Find("Button (btn_bottom_quest)/UI_Finger(Clone)") != null));
 	}
 }
