@@ -291,6 +291,8 @@ public class TutorialTests : ScreenTest
 		ReadTheTalk();
 		QuestTests.LeaveTheResult(PlayTheTutorialsQuest(UnityEngine.Object.FindObjectOfType<UI_Area>()));
 		Assert.Equal(Tutorial.Step.Town, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
-		Assert.True(OutGameTests.RunUntil(() => Singleton<OutGameManager>.I.Menu.transform.Find("Button (btn_bottom_quest)/UI_Finger(Clone)") != null));
+		// Area 1's one location again, which the finger points at.
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>()?.transform.Find("Map/3D Root/UI_AreaLocation(Clone)0/UI_Finger(Clone)") != null));
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<UI_AreaLocation>());
 	}
 }
