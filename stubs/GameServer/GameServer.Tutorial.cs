@@ -101,7 +101,17 @@ partial class GameServer
 		return locations;
 	}
 
-	static IEnumerable<JsonNode> TutorialWalkQuests(JsonObject user, int areaId) => IsTutorialWalk(user, areaId) ? new[] { QuestOf(user, TutorialWalkQuestId, TutorialWalkLocationId) } : new JsonNode[0];
+	static IEnumerable<JsonNode> TutorialWalkQuests(JsonObject user, int areaId)
+	{
+		if (!IsTutorialWalk(user, areaId))
+		{
+			return new JsonNode[0];
+		}
+		// Its quest follows no other (appear), so the game's map shows the new location appear.
+		JsonObject quest = QuestOf(user, TutorialWalkQuestId, TutorialWalkLocationId);
+		quest["appear"] = 0;
+		return new[] { quest };
+	}
 
 	// A cleared area 1 brings its clear talk, which the game plays in the town while the tutorial is at World.
 	static JsonObject AreaClear(JsonObject user, int areaId) => areaId == 1 && AreaStatus(user, areaId) == 3 ? new JsonObject { ["areaTalkEventName"] = "talk_area_01_clear" } : null;

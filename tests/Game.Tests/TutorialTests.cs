@@ -275,9 +275,10 @@ public class TutorialTests : ScreenTest
 		Assert.True(UICamera.Click(tab.gameObject));
 	}
 
-	// At DeckSelect, with the deck as the gacha's character left it, the quest tutorial leads through the location,
-	// quest, helper and deck to a quest whose clear brings Quest6th; back in the area the new ally's talk is read and
-	// the sixth quest, led the same way, brings Town, whose finger points at the quests again.
+	// At DeckSelect, with the gacha's character in the deck, the area's map walks the player on to area 1's next
+	// location, where the quest tutorial's fingers lead to a quest whose clear brings Quest6th; back in the area the
+	// new ally's talk is read by taps over the finger, and the sixth quest, led the same way, brings Town: back in the
+	// area its finger points at area 1's one location again.
 	[Fact]
 	public void TheDeckSelectAndSixthQuestsLeadToTheTownStep()
 	{
@@ -285,14 +286,23 @@ public class TutorialTests : ScreenTest
 		{
 			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.DeckSelect;
 			user["clearedQuests"] = new JsonArray(2);
+			JsonNode drawn = user["cards"][0].DeepClone();
+			drawn["ucId"] = "2";
+			drawn["cId"] = 10200100;
+			drawn["modelId"] = 10200100;
+			drawn["heroFlag"] = 0;
+			user["cards"].AsArray().Add(drawn);
+			user["decks"][0]["units"].AsArray().Add(new JsonObject { ["ueId"] = "2", ["ucId"] = "2", ["uwId"] = "0", ["uaId"] = "0", ["order"] = 1 });
 		});
+		Transform walker = area.transform.Find("Map/3D Root/Character Adjust");
+		Assert.True(OutGameTests.RunUntil(() => area.GetComponentsInChildren<UI_AreaLocation>().Length == 2
+			&& Vector3.Distance(walker.localPosition, area.GetComponentsInChildren<UI_AreaLocation>()[1].transform.localPosition) < 100f));
 		QuestTests.LeaveTheResult(PlayTheTutorialsQuest(area));
 		Assert.Equal(Tutorial.Step.Quest6th, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
 		ReadTheTalk();
 		QuestTests.LeaveTheResult(PlayTheTutorialsQuest(UnityEngine.Object.FindObjectOfType<UI_Area>()));
 		Assert.Equal(Tutorial.Step.Town, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
-		// Area 1's one location again, which the finger points at.
-		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>()?.transform.Find("Map/3D Root/UI_AreaLocation(Clone)0/UI_Finger(Clone)") != null));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_AreaLocation>()?.transform.Find("UI_Finger(Clone)") != null));
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<UI_AreaLocation>());
 	}
 }
