@@ -12,7 +12,7 @@ public class DeckUpdateEquipmentModel : BaseModel
 	[Serializable]
 	public class Param : DeckAllListModel.Param
 	{
-		
+		public UserStatusModel.Param userStatus = new UserStatusModel.Param();
 	}
 }
 

@@ -19,5 +19,6 @@ public class GachaWeaponExeModel : BaseModel
 		public int presentCnt;
 		public List<WeaponModel.Param> weapons = new List<WeaponModel.Param>();
 		public List<DeckModel.Param> decks = new List<DeckModel.Param>();
+		public UserStatusModel.Param userStatus = new UserStatusModel.Param();
 	}
 }

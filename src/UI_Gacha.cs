@@ -207,6 +207,8 @@ public class UI_Gacha : UIController
 			{
 				Singleton<GlobalDataManager>.I.m_Player.stockWeapons.AddRange(ret.result.weapons);
 			}
+			// The status carries the tutorial's step, which the tutorial draw moves on.
+			Singleton<GlobalDataManager>.I.m_Player.status = ret.result.userStatus;
 			UpdatePlayer(ret.result.crystal, ret.result.presentNum, ret.result.decks);
 
 			Action<bool> onClose = (isOnceMore) =>
@@ -215,6 +217,11 @@ public class UI_Gacha : UIController
 				if (isOnceMore)
 				{
 					ExecuteWeaponGacha(info);
+				}
+				else if (Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial())
+				{
+					// The bottom menu's finger leads on to the tutorial's next step.
+					Singleton<OutGameManager>.I.Menu.OpenBottomMenu();
 				}
 			};
 			if (info.num > 1)

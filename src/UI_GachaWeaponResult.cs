@@ -67,8 +67,6 @@ public class UI_GachaWeaponResult : UIController {
 		}
 		DestroySimpleTalk();
 		DestroyFinger();
-		// The tutorial's finger on the back button disabled every other button: they come back with it.
-		DestroyFinger(true);
 	}
 
 	/// <summary>
@@ -493,6 +491,8 @@ public class UI_GachaWeaponResult : UIController {
 	/// false tells the owner to leave the result screen.
 	/// </summary>
 	void OnButtonBack() {
+		// The tutorial's finger on the back button disabled every other button: they come back with it, before the owner's next finger.
+		DestroyFinger(true);
 		if (completeCallback != null) {
 			completeCallback(false);
 		}

@@ -873,8 +873,9 @@ public class UI_UnitEnhanceTree : UIController
         info.m_PageInfos.Add(pf);
 
         m_SimpleTalk.Open(info, new System.Action(() => {
-            // The tutorial end flag is stored when the last page closes.
+            // The tutorial end flags are stored when the last page closes.
             Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_end");
+            Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_learn_end");
             DestroySimpleTalk();
         }));
 

@@ -139,6 +139,7 @@ partial class GameServer
 		{
 			return refused;
 		}
+		// The tutorial draw moves the step on, which the answer's status carries.
 		MoveTutorial(user, TutorialStep.GachaWeapon, TutorialStep.WeaponEquip);
 		// The tutorial draw gives a weapon that the deck's leader can carry.
 		JsonNode leader = user["decks"][(int)user["userStatus"]["deckNo"]]["units"].AsArray().First(u => (int)u["order"] == 0);
@@ -152,6 +153,7 @@ partial class GameServer
 			["presentNum"] = 0,
 			["presentCnt"] = 0,
 			["weapons"] = new JsonArray(weapon.DeepClone()),
+			["userStatus"] = user["userStatus"].DeepClone(),
 		});
 	}
 

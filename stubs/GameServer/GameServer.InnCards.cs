@@ -24,7 +24,7 @@ partial class GameServer
 		user["decks"].AsArray().SelectMany(d => d["units"].AsArray()).Select(u => u.AsObject()).Where(u => (string)u["ueId"] == ueId).ToArray();
 
 	// ueid: the unit; uwid: a weapon of the stock, taken from any other unit that carried it, which is left
-	// with its type's default weapon (uwId "0").
+	// with its type's default weapon (uwId "0"). The answer carries the status, whose tutorial step the equip moves on.
 	Reply UpdateEquipment(JsonObject user, JsonObject send)
 	{
 		if (user == null)
@@ -56,7 +56,9 @@ partial class GameServer
 		{
 			unit["uwId"] = uwId;
 		}
-		return Ok(Stock(user));
+		JsonObject result = Stock(user);
+		result["userStatus"] = user["userStatus"].DeepClone();
+		return Ok(result);
 	}
 
 	// The cards the trade gives, for TradeMaterialCount cards of rarity 4 or more (or listed items): sword

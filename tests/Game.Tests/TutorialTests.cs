@@ -272,4 +272,59 @@ public class TutorialTests : ScreenTest
 		Assert.True(tab.isEnabled);
 		Assert.True(UICamera.Click(tab.gameObject));
 	}
+
+	// At GachaWeapon the area's talk points at the gacha, which opens on the weapon tab with the finger on the tutorial
+	// draw; the drawn weapon's result talks of equipping it and points at back, which brings WeaponEquip, and the menu's
+	// finger leads to the inn and its unit's weapon change. The drawn weapon chosen there, the finger on the decide,
+	// whose tap brings WeaponEnhance: back at the inn's top the finger points at the weapon shop.
+	[Fact]
+	public void TheWeaponDrawnAtTheGachaWeaponStepIsEquippedAtTheInnToTheWeaponEnhanceStep()
+	{
+		StartAt(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.GachaWeapon;
+			user["clearedQuests"] = new JsonArray(1, 2);
+		});
+		// The device holds the soul board tutorial's flags, as its end at UnitEnhance leaves them.
+		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_start");
+		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_learn_end");
+		ReadTheTalk();
+		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
+		GameObject gachaButton = menu.transform.Find("Button (btn_bottom_gacha)").gameObject;
+		Assert.NotNull(gachaButton.transform.Find("UI_Finger(Clone)"));
+		Assert.True(UICamera.Click(gachaButton));
+		Assert.True(OutGameTests.RunUntil(() => !Singleton<OutGameManager>.I.IsChangingScene() && UnityEngine.Object.FindObjectOfType<UI_Gacha>()?.GetComponentsInChildren<UI_GachaWeaponCrystal>().Length > 0));
+		UI_Gacha gacha = UnityEngine.Object.FindObjectOfType<UI_Gacha>();
+		GameObject exec = gacha.GetComponentsInChildren<UI_GachaWeaponCrystal>().Single(c => c.WeaponInfo.Id == GachaWeaponInfoModel.Param.Info.GACHA_INDEX.TUTORIAL).transform.Find("Button Exec").gameObject;
+		Assert.NotNull(exec.transform.Find("UI_Finger(Clone)"));
+		Assert.True(UICamera.Click(exec));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		ReadTheTalk();
+		UI_GachaWeaponResult result = gacha.GetComponentInChildren<UI_GachaWeaponResult>();
+		Assert.NotNull(result.m_ButtonBack.transform.Find("UI_Finger(Clone)"));
+		Assert.Equal(Tutorial.Step.WeaponEquip, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+		WeaponModel.Param drawn = Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Last();
+		Assert.True(UICamera.Click(result.m_ButtonBack.gameObject));
+
+		GameObject innButton = menu.transform.Find("Button (btn_bottom_deck)").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => innButton.transform.Find("UI_Finger(Clone)") != null));
+		Assert.True(UICamera.Click(innButton));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<OutGameManager>.I.Inn != null && InnTests.InnState(Singleton<OutGameManager>.I.Inn) == UI_Inn.State.InnTop));
+		UI_Inn inn = Singleton<OutGameManager>.I.Inn;
+		GameObject weaponChange = inn.GetComponentInChildren<UI_UnitBar>().m_ButtonChangeWeapon.gameObject;
+		Assert.True(OutGameTests.RunUntil(() => weaponChange.transform.Find("UI_Finger(Clone)") != null));
+		Assert.True(UICamera.Click(weaponChange));
+		UI_WeaponEditList list = null;
+		Assert.True(OutGameTests.RunUntil(() => (list = inn.GetComponentsInChildren<UI_WeaponEditList>().SingleOrDefault(l => l.mMode == UI_WeaponEditList.MODE.EQUIPMENT)) != null
+			&& list.GetComponentsInChildren<UI_WeaponEditListItem>().Any(i => i.m_Weapon.uwId == drawn.uwId && i.m_TextureImage.gameObject.activeSelf)));
+		Assert.True(UICamera.Click(list.GetComponentsInChildren<UI_WeaponEditListItem>().Single(i => i.m_Weapon.uwId == drawn.uwId).transform.Find("Button").gameObject));
+		GameObject decide = list.transform.Find("Button Decide").gameObject;
+		Assert.NotNull(decide.transform.Find("UI_Finger(Clone)"));
+		Assert.True(UICamera.Click(decide));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep == Tutorial.Step.WeaponEnhance
+			&& inn.MenuInnTop.ButtonWeapon.transform.Find("UI_Finger(Clone)") != null));
+		Assert.Equal(drawn.uwId, Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.Weapon.uwId);
+	}
 }
