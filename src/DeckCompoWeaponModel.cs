@@ -1,5 +1,5 @@
 /*
- * Enhancing a weapon: the weapon as it now stands and the money left.
+ * Enhancing a weapon: the weapon as it now stands, the money left and the player's status (its tutorial step).
  */
 using System;
 
@@ -14,5 +14,6 @@ public class DeckCompoWeaponModel : BaseModel
 	{
 		public WeaponModel.Param weapon = new WeaponModel.Param();
 		public int money;
+		public UserStatusModel.Param userStatus = new UserStatusModel.Param();
 	}
 }

@@ -349,6 +349,8 @@ public partial class UI_Inn
 
 						// 手持ち更新
 						Singleton<GlobalDataManager>.I.m_Player.status.gold = ret.result.money;
+						// The tutorial's enhance moves its step, which the talk after it reads.
+						Singleton<GlobalDataManager>.I.m_Player.status.tutorial = ret.result.userStatus.tutorial;
 						// Gold is written before this refresh so the top menu shows the new
 						// amount.
 						Singleton<OutGameManager>.I.Menu.RefreshTopMenu();

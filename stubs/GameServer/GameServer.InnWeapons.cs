@@ -1,9 +1,9 @@
 // Part of the API server stand-in: the inn's weapon shop. The weapons' master is a rule of the weapon id
 // (type * 10000 + step): step s has rarity s, level cap 10 * s and evolves into step s + 1 up to step
 // 4, with one spare weapon of its own id and gold; a weapon's attack, enhance cost and sell price
-// follow its step and level. Enhancing pays the gold of each level gone up; selling removes the
-// weapons and pays their prices; evolving takes the materials and gold and gives the next step; the
-// trade gives a step-4 weapon of any type for two step-4 weapons.
+// follow its step and level. Enhancing pays the gold of each level gone up (the tutorial's is free);
+// selling removes the weapons and pays their prices; evolving takes the materials and gold and gives
+// the next step; the trade gives a step-4 weapon of any type for two step-4 weapons.
 using System.Text.Json.Nodes;
 
 partial class GameServer
@@ -106,7 +106,6 @@ partial class GameServer
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		MoveTutorial(user, TutorialStep.WeaponEnhance, TutorialStep.Quest5th);
 		JsonObject weapon = FindWeapon(user, (string)send["uwId"]);
 		if (weapon == null)
 		{
@@ -114,15 +113,17 @@ partial class GameServer
 		}
 		int level = (int)weapon["level"];
 		int up = Math.Clamp((int?)send["up"] ?? 0, 0, (int)weapon["levelMax"] - level);
-		int cost = Enumerable.Range(level, up).Sum(l => (int)WeaponLevel((int)weapon["wId"], l)["cMoney"]);
+		// The tutorial's enhance is free, as the game's enhance detail shows it.
+		int cost = Step(user) == TutorialStep.WeaponEnhance ? 0 : Enumerable.Range(level, up).Sum(l => (int)WeaponLevel((int)weapon["wId"], l)["cMoney"]);
 		JsonObject status = user["userStatus"].AsObject();
 		if (up == 0 || up != (int?)send["up"] || (int)status["gold"] < cost)
 		{
 			return Fail(ErrDeckNotUpdate);
 		}
+		MoveTutorial(user, TutorialStep.WeaponEnhance, TutorialStep.Quest5th);
 		status["gold"] = (int)status["gold"] - cost;
 		SetWeaponLevel(weapon, level + up);
-		return Ok(new JsonObject { ["weapon"] = weapon.DeepClone(), ["money"] = (int)status["gold"] });
+		return Ok(new JsonObject { ["weapon"] = weapon.DeepClone(), ["money"] = (int)status["gold"], ["userStatus"] = status.DeepClone() });
 	}
 
 	Reply DeckSellWeapon(JsonObject user, JsonObject send)

@@ -272,4 +272,61 @@ public class TutorialTests : ScreenTest
 		Assert.True(tab.isEnabled);
 		Assert.True(UICamera.Click(tab.gameObject));
 	}
+
+	// At WeaponEnhance, with the stock the equip step leaves (the tutorial draw's sword on the leader, the first sword
+	// spare) and the soul board's talks read on the device, the inn's button leads to the enhance talk and fingers on
+	// the weapon shop, its enhance, the equipped sword and OK; the free enhance brings Quest5th, and the talk after it
+	// hands on to the quest tutorial's fingers. The fifth quest's clear brings GachaChara: back in the area its talk
+	// points at the gacha.
+	[Fact]
+	public void TheWeaponEnhanceStepLeadsThroughTheFifthQuestToTheCharacterGacha()
+	{
+		UI_Title title = OutGameTests.OpenTitleOf(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.WeaponEnhance;
+			user["clearedQuests"] = new JsonArray(1);
+			JsonNode drawn = user["weapons"][0].DeepClone();
+			drawn["uwId"] = "2";
+			user["weapons"].AsArray().Add(drawn);
+			user["decks"][0]["units"][0]["uwId"] = "2";
+		});
+		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_start");
+		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_learn_end");
+		OutGameTests.EnterArea(title);
+		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
+		Assert.True(UICamera.Click(menu.transform.Find("Button (btn_bottom_deck)").gameObject));
+		ReadTheTalk();
+		UI_Inn inn = Singleton<OutGameManager>.I.Inn;
+		Assert.NotNull(inn.MenuInnTop.ButtonWeapon.transform.Find("UI_Finger(Clone)"));
+		Assert.True(UICamera.Click(inn.MenuInnTop.ButtonWeapon.gameObject));
+		GameObject enhance = inn.MenuWeaponTop.ButtonEnhance.gameObject;
+		Assert.True(OutGameTests.RunUntil(() => enhance.transform.Find("UI_Finger(Clone)") != null));
+		Assert.True(UICamera.Click(enhance));
+		UI_WeaponEditList list = null;
+		Assert.True(OutGameTests.RunUntil(() => (list = inn.GetComponentInChildren<UI_WeaponEditList>()) != null && list.GetComponentsInChildren<UI_WeaponEditListItem>().Length == 2));
+		UI_WeaponEditListItem equipped = list.GetComponentsInChildren<UI_WeaponEditListItem>().Single(item => item.m_Weapon.uwId == "2");
+		Assert.True(OutGameTests.RunUntil(() => equipped.transform.Find("UI_Finger(Clone)") != null && equipped.m_TextureImage.gameObject.activeSelf));
+		Assert.True(UICamera.Click(equipped.transform.Find("Button").gameObject));
+		GameObject decide = list.transform.Find("Button Decide").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => decide.transform.Find("UI_Finger(Clone)") != null));
+		Assert.True(UICamera.Click(decide));
+		UI_WeaponEnhanceDetail detail = null;
+		Assert.True(OutGameTests.RunUntil(() => (detail = list.GetComponentInChildren<UI_WeaponEnhanceDetail>()) != null));
+		GameObject ok = detail.transform.Find("Button OK").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => ok.transform.Find("UI_Finger(Clone)") != null));
+		Assert.True(UICamera.Click(ok));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep == Tutorial.Step.Quest5th));
+		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.Weapon.level);
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_WeaponEnhanceResult>() != null));
+		EngineLoop.Run(2);
+		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_WeaponEnhanceResult>().transform.Find("Button Close").gameObject));
+		ReadTheTalk();
+		GameObject questButton = menu.transform.Find("Button (btn_bottom_quest)").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => questButton.transform.Find("UI_Finger(Clone)") != null));
+		Assert.True(UICamera.Click(questButton));
+		Assert.True(QuestTests.RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+	}
 }
