@@ -328,5 +328,12 @@ public class TutorialTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => questButton.transform.Find("UI_Finger(Clone)") != null));
 		Assert.True(UICamera.Click(questButton));
 		Assert.True(QuestTests.RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+		UI_Area area = UnityEngine.Object.FindObjectOfType<UI_Area>();
+		Assert.True(OutGameTests.RunUntil(() => !area.transform.Find("m_OverAll").gameObject.activeSelf));
+		UI_Result result = PlayTheTutorialsQuest(area);
+		Assert.Equal(Tutorial.Step.GachaChara, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+		QuestTests.LeaveTheResult(result);
+		ReadTheTalk();
+		Assert.True(OutGameTests.RunUntil(() => Singleton<OutGameManager>.I.Menu.transform.Find("Button (btn_bottom_gacha)/UI_Finger(Clone)") != null));
 	}
 }
