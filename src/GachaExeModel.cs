@@ -29,6 +29,7 @@ public class GachaExeModel : BaseModel
 		public List<PresentItem> presentItems = new List<PresentItem>();
 		public List<OrderItem> order = new List<OrderItem>();
 		public List<DeckModel.Param> decks = new List<DeckModel.Param>();
+		public UserStatusModel.Param userStatus = new UserStatusModel.Param();
 	}
 
 	public class PresentItem

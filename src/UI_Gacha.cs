@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
@@ -46,6 +47,11 @@ public class UI_Gacha : UIController
 		{
 			RequestWeaponGachaInfo(() =>
 			{
+				// The character gacha's tutorial points at the tutorial gacha's button on the first tab.
+				if (Singleton<GlobalDataManager>.I.m_Tutorial.IsGachaCharaExecTutorial())
+				{
+					m_CharaCrystals.Find(c => c.m_GachaMaster.Id == GachaMaster.GACHA_INDEX.TUTORIAL).CreateFinger();
+				}
 				// The weapon gacha's tutorial opens on its tab, the finger on the tutorial gacha's button.
 				if (Singleton<GlobalDataManager>.I.m_Tutorial.IsGachaWeaponTutorial())
 				{
@@ -157,14 +163,21 @@ public class UI_Gacha : UIController
 					player.stockCards.Add(card);
 				}
 			}
+			// The status carries the tutorial's step, which the tutorial draw moves on.
+			player.status = ret.result.userStatus;
 			UpdatePlayer(ret.result.crystal, ret.result.presentNum, ret.result.decks);
 
 			Action<bool> onClose = (isOnceMore) =>
 			{
+				GameObject closed = m_Result;
 				CloseResult();
 				if (isOnceMore)
 				{
 					ExecuteCharaGacha(gm);
+				}
+				else if (Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial())
+				{
+					StartCoroutine(OpenBottomMenuAfter(closed));
 				}
 			};
 			if (gm.num > 1)
@@ -246,6 +259,19 @@ public class UI_Gacha : UIController
 			player.RefreshDecks();
 		}
 		Singleton<OutGameManager>.I.Menu.RefreshTopMenu();
+	}
+
+	/// <summary>
+	/// The bottom menu's finger leads on to the tutorial's next step once the result, gone at a frame's end, has
+	/// given the buttons back.
+	/// </summary>
+	private IEnumerator OpenBottomMenuAfter(GameObject result)
+	{
+		while (result != null)
+		{
+			yield return null;
+		}
+		Singleton<OutGameManager>.I.Menu.OpenBottomMenu();
 	}
 
 	/// <summary>

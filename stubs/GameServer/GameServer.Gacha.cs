@@ -92,6 +92,7 @@ partial class GameServer
 			["units"] = new JsonArray(unit.DeepClone()),
 			["userCards"] = new JsonArray(card.DeepClone()),
 			["decks"] = user["decks"].DeepClone(),
+			["userStatus"] = user["userStatus"].DeepClone(),
 		});
 	}
 
