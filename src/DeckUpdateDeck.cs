@@ -14,7 +14,7 @@ public class DeckUpdateDeck : BaseModel
     [Serializable]
     public class Param : DeckAllListModel.Param
     {
-
+        public UserStatusModel.Param userStatus = new UserStatusModel.Param();
     }
 }
 

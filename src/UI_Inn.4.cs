@@ -397,6 +397,8 @@ public partial class UI_Inn : UIController
 					Singleton<GlobalDataManager>.I.m_Player.stockCards = ret.result.cards;
 					Singleton<GlobalDataManager>.I.m_Player.decks = ret.result.decks;
 					Singleton<GlobalDataManager>.I.m_Player.RefreshDecks();
+					// The status carries the tutorial's step, which the deck edit moves on.
+					Singleton<GlobalDataManager>.I.m_Player.status = ret.result.userStatus;
 
 					if( onComplete != null ){
 						onComplete(true);

@@ -873,8 +873,10 @@ public class UI_UnitEnhanceTree : UIController
         info.m_PageInfos.Add(pf);
 
         m_SimpleTalk.Open(info, new System.Action(() => {
-            // The tutorial end flag is stored when the last page closes.
+            // The tutorial's end flags are stored when the last page closes; the learn end keeps the inn from
+            // starting the soul board tutorial over.
             Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_end");
+            Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_learn_end");
             DestroySimpleTalk();
         }));
 

@@ -1,6 +1,7 @@
 // Stand-in for the game's API server, the inn's part: the party a new player starts with (the player
 // character's card, 10100000, a sword user, carrying the first weapon and leading the deck) and the
-// deck edit, which puts the sent units in the hand in the order sent and takes the others out of it.
+// deck edit, which puts the sent units in the hand in the order sent and takes the others out of it,
+// moves the tutorial's DeckEdit step on and answers the status with the stock.
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -40,7 +41,6 @@ partial class GameServer
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		MoveTutorial(user, TutorialStep.DeckEdit, TutorialStep.DeckSelect);
 		JsonArray decks = user["decks"].AsArray();
 		int deckNo = (int?)send["dn"] ?? -1;
 		if (deckNo < 0 || deckNo >= decks.Count)
@@ -59,6 +59,9 @@ partial class GameServer
 			unit["order"] = Array.IndexOf(hand, (string)unit["ueId"]);
 		}
 		user["userStatus"]["deckNo"] = deckNo;
-		return Ok(Stock(user));
+		MoveTutorial(user, TutorialStep.DeckEdit, TutorialStep.DeckSelect);
+		JsonObject stock = Stock(user);
+		stock["userStatus"] = user["userStatus"].DeepClone();
+		return Ok(stock);
 	}
 }

@@ -272,4 +272,56 @@ public class TutorialTests : ScreenTest
 		Assert.True(tab.isEnabled);
 		Assert.True(UICamera.Click(tab.gameObject));
 	}
+
+	// At GachaChara the area's talk and the menu's finger lead to the gacha, whose finger points at the tutorial draw;
+	// its result brings DeckEdit, and back from it the finger leads to the inn, on a device that has been through the
+	// soul board tutorial. The deck edit takes the drawn character into the hand, and its Decide brings DeckSelect,
+	// with the finger on the quests.
+	[Fact]
+	public void TheCharacterDrawnAtGachaCharaJoinsTheHandInTheInnsDeckEditToDeckSelect()
+	{
+		var device = new GlobalDataManager.CommonSaveData();
+		foreach (string flag in new[] { "unit_soulboard_start", "unit_soulboard_learn_start", "unit_soulboard_end", "unit_soulboard_learn_end" })
+		{
+			device.read.SetTutorial(flag);
+		}
+		SaveData.SetData(SaveData.Key.CommonSaveData, device);
+		StartAt(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.GachaChara;
+			user["clearedQuests"] = new JsonArray(1, 2);
+		});
+		ReadTheTalk();
+		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
+		GameObject gachaButton = menu.transform.Find("Button (btn_bottom_gacha)").gameObject;
+		Assert.NotNull(gachaButton.transform.Find("UI_Finger(Clone)"));
+		Assert.True(UICamera.Click(gachaButton));
+		UI_GachaCharaCrystal tutorial = null;
+		Assert.True(OutGameTests.RunUntil(() => (tutorial = UnityEngine.Object.FindObjectsOfType<UI_GachaCharaCrystal>().FirstOrDefault(c => c.transform.Find("Button Exec/UI_Finger(Clone)") != null)) != null));
+		Assert.Equal(GachaMaster.GACHA_INDEX.TUTORIAL, tutorial.m_GachaMaster.Id);
+		Assert.True(UICamera.Click(tutorial.transform.Find("Button Exec").gameObject));
+		UI_GachaCharaResult result = null;
+		Assert.True(OutGameTests.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<UI_GachaCharaResult>())?.transform.Find("Button Back/UI_Finger(Clone)") != null));
+		Assert.Equal(Tutorial.Step.DeckEdit, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+		CardModel.Param drawn = Singleton<GlobalDataManager>.I.m_Player.stockCards.Last();
+		Assert.True(UICamera.Click(result.transform.Find("Button Back").gameObject));
+
+		GameObject innButton = menu.transform.Find("Button (btn_bottom_deck)").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => innButton.transform.Find("UI_Finger(Clone)") != null && innButton.GetComponent<UIButton>().isEnabled));
+		Assert.True(UICamera.Click(innButton));
+		UI_Inn inn = null;
+		Assert.True(OutGameTests.RunUntil(() => (inn = Singleton<OutGameManager>.I.Inn) != null && InnTests.InnState(inn) == UI_Inn.State.InnTop));
+		Assert.Null(UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>());
+		Assert.True(UICamera.Click(inn.MenuInnTop.ButtonDeckEdit.gameObject));
+		UI_UnitEditList list = inn.GetComponentsInChildren<UI_UnitEditList>(true)[0];
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.InnCardEdit && list.StockUnitListItems.Any(i => i.gameObject.activeInHierarchy)));
+		Assert.True(UICamera.Click(list.StockUnitListItems.Single(i => i.m_Unit.ucId == drawn.ucId).gameObject));
+		Transform join = null;
+		Assert.True(OutGameTests.RunUntil(() => (join = list.transform.Find("UI_UnitMenu(Clone)/Button Join")) != null && join.gameObject.activeInHierarchy));
+		Assert.True(UICamera.Click(join.gameObject));
+		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep == Tutorial.Step.DeckSelect
+			&& menu.transform.Find("Button (btn_bottom_quest)/UI_Finger(Clone)") != null));
+		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.units.Single(u => u.ucId == drawn.ucId).order);
+	}
 }
