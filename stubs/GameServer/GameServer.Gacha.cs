@@ -80,10 +80,19 @@ partial class GameServer
 		{
 			return refused;
 		}
+		bool tutorialDraw = Step(user) == TutorialStep.GachaChara;
 		MoveTutorial(user, TutorialStep.GachaChara, TutorialStep.DeckEdit);
 		var drawn = CharaGachaCards[s_GachaRandom.Next(CharaGachaCards.Length)];
 		JsonObject card = RarityCard(NextStockId(user, "cards", "ucId"), drawn);
 		JsonObject unit = JoinCard(user, card);
+		// The tutorial's draw joins the current deck's hand: the game's tutorial keeps the player's taps off the deck
+		// edit's lists, and shows the hand it finds there.
+		if (tutorialDraw)
+		{
+			JsonArray units = user["decks"][(int)user["userStatus"]["deckNo"]]["units"].AsArray();
+			unit["order"] = units.Count(u => (int)u["order"] >= 0);
+			units[units.Count - 1]["order"] = (int)unit["order"];
+		}
 		return Ok(new JsonObject
 		{
 			["crystal"] = (int)user["userStatus"]["crystal"],

@@ -274,11 +274,11 @@ public class TutorialTests : ScreenTest
 	}
 
 	// At GachaChara the area's talk and the menu's finger lead to the gacha, whose finger points at the tutorial draw;
-	// its result brings DeckEdit, and back from it the finger leads to the inn, on a device that has been through the
-	// soul board tutorial. The deck edit takes the drawn character into the hand, and its Decide brings DeckSelect,
-	// with the finger on the quests.
+	// the drawn character joins the hand and its result brings DeckEdit. Back from it the finger leads to the inn, on a
+	// device that has been through the soul board tutorial, whose deck edit shows the hand; its Decide sends it and
+	// brings DeckSelect, with the finger on the quests.
 	[Fact]
-	public void TheCharacterDrawnAtGachaCharaJoinsTheHandInTheInnsDeckEditToDeckSelect()
+	public void TheCharacterDrawnAtGachaCharaIsSentWithTheHandFromTheInnsDeckEditToDeckSelect()
 	{
 		var device = new GlobalDataManager.CommonSaveData();
 		foreach (string flag in new[] { "unit_soulboard_start", "unit_soulboard_learn_start", "unit_soulboard_end", "unit_soulboard_learn_end" })
@@ -314,14 +314,11 @@ public class TutorialTests : ScreenTest
 		Assert.Null(UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>());
 		Assert.True(UICamera.Click(inn.MenuInnTop.ButtonDeckEdit.gameObject));
 		UI_UnitEditList list = inn.GetComponentsInChildren<UI_UnitEditList>(true)[0];
-		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.InnCardEdit && list.StockUnitListItems.Any(i => i.gameObject.activeInHierarchy)));
-		Assert.True(UICamera.Click(list.StockUnitListItems.Single(i => i.m_Unit.ucId == drawn.ucId).gameObject));
-		Transform join = null;
-		Assert.True(OutGameTests.RunUntil(() => (join = list.transform.Find("UI_UnitMenu(Clone)/Button Join")) != null && join.gameObject.activeInHierarchy));
-		Assert.True(UICamera.Click(join.gameObject));
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.InnCardEdit && list.SelectUnitListItems[1].gameObject.activeInHierarchy));
+		Assert.Equal(drawn.ucId, list.SelectUnitListItems[1].m_Unit.ucId);
 		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep == Tutorial.Step.DeckSelect
 			&& menu.transform.Find("Button (btn_bottom_quest)/UI_Finger(Clone)") != null));
-		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.units.Single(u => u.ucId == drawn.ucId).order);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"ueid1\":\"" + drawn.ucId + "\""));
 	}
 }
