@@ -2,7 +2,8 @@
 // GachaWeaponInfoModel.Param.Info: a character and a weapon gacha paid in crystals, and the tutorial
 // gacha of each kind (id 100), which costs nothing and is drawn once per player. A draw takes its
 // crystals, puts the drawn card or weapon into the player's stock (a card joins every deck, out of
-// the hand) and answers it with the crystals left. No crystals are sold here, so a new player can draw only the tutorial gachas.
+// the hand; the tutorial's character draw into the current deck's hand) and answers it with the
+// crystals left and the status. No crystals are sold here, so a new player can draw only the tutorial gachas.
 using System.Text.Json.Nodes;
 
 partial class GameServer
