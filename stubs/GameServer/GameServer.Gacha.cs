@@ -2,7 +2,8 @@
 // GachaWeaponInfoModel.Param.Info: a character and a weapon gacha paid in crystals, and the tutorial
 // gacha of each kind (id 100), which costs nothing and is drawn once per player. A draw takes its
 // crystals, puts the drawn card or weapon into the player's stock (a card joins every deck, out of
-// the hand) and answers it with the crystals left. No crystals are sold here, so a new player can draw only the tutorial gachas.
+// the hand; the tutorial's character draw into the current deck's hand) and answers it with the
+// crystals left and the status. No crystals are sold here, so a new player can draw only the tutorial gachas.
 using System.Text.Json.Nodes;
 
 partial class GameServer
@@ -80,10 +81,19 @@ partial class GameServer
 		{
 			return refused;
 		}
+		bool tutorialDraw = Step(user) == TutorialStep.GachaChara;
 		MoveTutorial(user, TutorialStep.GachaChara, TutorialStep.DeckEdit);
 		var drawn = CharaGachaCards[s_GachaRandom.Next(CharaGachaCards.Length)];
 		JsonObject card = RarityCard(NextStockId(user, "cards", "ucId"), drawn);
 		JsonObject unit = JoinCard(user, card);
+		// The tutorial's draw joins the current deck's hand: the game's tutorial keeps the player's taps off the deck
+		// edit's lists, and shows the hand it finds there.
+		if (tutorialDraw)
+		{
+			JsonArray units = user["decks"][(int)user["userStatus"]["deckNo"]]["units"].AsArray();
+			unit["order"] = units.Count(u => (int)u["order"] >= 0);
+			units[units.Count - 1]["order"] = (int)unit["order"];
+		}
 		return Ok(new JsonObject
 		{
 			["crystal"] = (int)user["userStatus"]["crystal"],
@@ -92,6 +102,7 @@ partial class GameServer
 			["units"] = new JsonArray(unit.DeepClone()),
 			["userCards"] = new JsonArray(card.DeepClone()),
 			["decks"] = user["decks"].DeepClone(),
+			["userStatus"] = user["userStatus"].DeepClone(),
 		});
 	}
 
@@ -139,6 +150,7 @@ partial class GameServer
 		{
 			return refused;
 		}
+		// The tutorial draw moves the step on, which the answer's status carries.
 		MoveTutorial(user, TutorialStep.GachaWeapon, TutorialStep.WeaponEquip);
 		// The tutorial draw gives a weapon that the deck's leader can carry.
 		JsonNode leader = user["decks"][(int)user["userStatus"]["deckNo"]]["units"].AsArray().First(u => (int)u["order"] == 0);
@@ -152,6 +164,7 @@ partial class GameServer
 			["presentNum"] = 0,
 			["presentCnt"] = 0,
 			["weapons"] = new JsonArray(weapon.DeepClone()),
+			["userStatus"] = user["userStatus"].DeepClone(),
 		});
 	}
 

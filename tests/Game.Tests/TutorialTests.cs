@@ -275,6 +275,173 @@ public class TutorialTests : ScreenTest
 		Assert.True(UICamera.Click(tab.gameObject));
 	}
 
+	// At GachaWeapon the area's talk points at the gacha, which opens on the weapon tab with the finger on the tutorial
+	// draw; the drawn weapon's result talks of equipping it and points at back, which brings WeaponEquip, and the menu's
+	// finger leads to the inn and its unit's weapon change. The drawn weapon chosen there, the finger on the decide,
+	// whose tap brings WeaponEnhance: back at the inn's top the finger points at the weapon shop.
+	[Fact]
+	public void TheWeaponDrawnAtTheGachaWeaponStepIsEquippedAtTheInnToTheWeaponEnhanceStep()
+	{
+		StartAt(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.GachaWeapon;
+			user["clearedQuests"] = new JsonArray(1, 2);
+		});
+		// The device holds the soul board tutorial's flags, as its end at UnitEnhance leaves them.
+		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_start");
+		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_learn_end");
+		ReadTheTalk();
+		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
+		GameObject gachaButton = menu.transform.Find("Button (btn_bottom_gacha)").gameObject;
+		Assert.NotNull(gachaButton.transform.Find("UI_Finger(Clone)"));
+		Assert.True(UICamera.Click(gachaButton));
+		Assert.True(OutGameTests.RunUntil(() => !Singleton<OutGameManager>.I.IsChangingScene() && UnityEngine.Object.FindObjectOfType<UI_Gacha>()?.GetComponentsInChildren<UI_GachaWeaponCrystal>().Length > 0));
+		UI_Gacha gacha = UnityEngine.Object.FindObjectOfType<UI_Gacha>();
+		GameObject exec = gacha.GetComponentsInChildren<UI_GachaWeaponCrystal>().Single(c => c.WeaponInfo.Id == GachaWeaponInfoModel.Param.Info.GACHA_INDEX.TUTORIAL).transform.Find("Button Exec").gameObject;
+		Assert.NotNull(exec.transform.Find("UI_Finger(Clone)"));
+		Assert.True(UICamera.Click(exec));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		ReadTheTalk();
+		UI_GachaWeaponResult result = gacha.GetComponentInChildren<UI_GachaWeaponResult>();
+		Assert.NotNull(result.m_ButtonBack.transform.Find("UI_Finger(Clone)"));
+		Assert.Equal(Tutorial.Step.WeaponEquip, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+		WeaponModel.Param drawn = Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Last();
+		Assert.True(UICamera.Click(result.m_ButtonBack.gameObject));
+
+		GameObject innButton = menu.transform.Find("Button (btn_bottom_deck)").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => innButton.transform.Find("UI_Finger(Clone)") != null));
+		Assert.True(UICamera.Click(innButton));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<OutGameManager>.I.Inn != null && InnTests.InnState(Singleton<OutGameManager>.I.Inn) == UI_Inn.State.InnTop));
+		UI_Inn inn = Singleton<OutGameManager>.I.Inn;
+		GameObject weaponChange = inn.GetComponentInChildren<UI_UnitBar>().m_ButtonChangeWeapon.gameObject;
+		Assert.True(OutGameTests.RunUntil(() => weaponChange.transform.Find("UI_Finger(Clone)") != null));
+		Assert.True(UICamera.Click(weaponChange));
+		UI_WeaponEditList list = null;
+		Assert.True(OutGameTests.RunUntil(() => (list = inn.GetComponentsInChildren<UI_WeaponEditList>().SingleOrDefault(l => l.mMode == UI_WeaponEditList.MODE.EQUIPMENT)) != null
+			&& list.GetComponentsInChildren<UI_WeaponEditListItem>().Any(i => i.m_Weapon.uwId == drawn.uwId && i.m_TextureImage.gameObject.activeSelf)));
+		Assert.True(UICamera.Click(list.GetComponentsInChildren<UI_WeaponEditListItem>().Single(i => i.m_Weapon.uwId == drawn.uwId).transform.Find("Button").gameObject));
+		GameObject decide = list.transform.Find("Button Decide").gameObject;
+		Assert.NotNull(decide.transform.Find("UI_Finger(Clone)"));
+		Assert.True(UICamera.Click(decide));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep == Tutorial.Step.WeaponEnhance
+			&& inn.MenuInnTop.ButtonWeapon.transform.Find("UI_Finger(Clone)") != null));
+		Assert.Equal(drawn.uwId, Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.Weapon.uwId);
+	}
+
+	// At WeaponEnhance, with the stock the equip step leaves (the tutorial draw's sword on the leader, the first sword
+	// spare) and the soul board's talks read on the device, the inn's button leads to the enhance talk and fingers on
+	// the weapon shop, its enhance, the equipped sword and OK; the free enhance brings Quest5th, and the talk after it
+	// hands on to the quest tutorial's fingers. The fifth quest's clear brings GachaChara: back in the area its talk
+	// points at the gacha.
+	[Fact]
+	public void TheWeaponEnhanceStepLeadsThroughTheFifthQuestToTheCharacterGacha()
+	{
+		UI_Title title = OutGameTests.OpenTitleOf(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.WeaponEnhance;
+			user["clearedQuests"] = new JsonArray(1);
+			JsonNode drawn = user["weapons"][0].DeepClone();
+			drawn["uwId"] = "2";
+			user["weapons"].AsArray().Add(drawn);
+			user["decks"][0]["units"][0]["uwId"] = "2";
+		});
+		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_start");
+		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_learn_end");
+		OutGameTests.EnterArea(title);
+		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
+		Assert.True(UICamera.Click(menu.transform.Find("Button (btn_bottom_deck)").gameObject));
+		ReadTheTalk();
+		UI_Inn inn = Singleton<OutGameManager>.I.Inn;
+		Assert.NotNull(inn.MenuInnTop.ButtonWeapon.transform.Find("UI_Finger(Clone)"));
+		Assert.True(UICamera.Click(inn.MenuInnTop.ButtonWeapon.gameObject));
+		GameObject enhance = inn.MenuWeaponTop.ButtonEnhance.gameObject;
+		Assert.True(OutGameTests.RunUntil(() => enhance.transform.Find("UI_Finger(Clone)") != null));
+		Assert.True(UICamera.Click(enhance));
+		UI_WeaponEditList list = null;
+		Assert.True(OutGameTests.RunUntil(() => (list = inn.GetComponentInChildren<UI_WeaponEditList>()) != null && list.GetComponentsInChildren<UI_WeaponEditListItem>().Length == 2));
+		UI_WeaponEditListItem equipped = list.GetComponentsInChildren<UI_WeaponEditListItem>().Single(item => item.m_Weapon.uwId == "2");
+		Assert.True(OutGameTests.RunUntil(() => equipped.transform.Find("UI_Finger(Clone)") != null && equipped.m_TextureImage.gameObject.activeSelf));
+		Assert.True(UICamera.Click(equipped.transform.Find("Button").gameObject));
+		GameObject decide = list.transform.Find("Button Decide").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => decide.transform.Find("UI_Finger(Clone)") != null));
+		Assert.True(UICamera.Click(decide));
+		UI_WeaponEnhanceDetail detail = null;
+		Assert.True(OutGameTests.RunUntil(() => (detail = list.GetComponentInChildren<UI_WeaponEnhanceDetail>()) != null));
+		GameObject ok = detail.transform.Find("Button OK").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => ok.transform.Find("UI_Finger(Clone)") != null));
+		Assert.True(UICamera.Click(ok));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep == Tutorial.Step.Quest5th));
+		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.Weapon.level);
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_WeaponEnhanceResult>() != null));
+		EngineLoop.Run(2);
+		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_WeaponEnhanceResult>().transform.Find("Button Close").gameObject));
+		ReadTheTalk();
+		GameObject questButton = menu.transform.Find("Button (btn_bottom_quest)").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => questButton.transform.Find("UI_Finger(Clone)") != null));
+		Assert.True(UICamera.Click(questButton));
+		Assert.True(QuestTests.RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+		UI_Area area = UnityEngine.Object.FindObjectOfType<UI_Area>();
+		Assert.True(OutGameTests.RunUntil(() => !area.transform.Find("m_OverAll").gameObject.activeSelf));
+		UI_Result result = PlayTheTutorialsQuest(area);
+		Assert.Equal(Tutorial.Step.GachaChara, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+		QuestTests.LeaveTheResult(result);
+		ReadTheTalk();
+		Assert.True(OutGameTests.RunUntil(() => Singleton<OutGameManager>.I.Menu.transform.Find("Button (btn_bottom_gacha)/UI_Finger(Clone)") != null));
+	}
+	// At GachaChara the area's talk and the menu's finger lead to the gacha, whose finger points at the tutorial draw;
+	// the drawn character joins the hand and its result brings DeckEdit. Back from it the finger leads to the inn, on a
+	// device that has been through the soul board tutorial, whose deck edit shows the hand; its Decide sends it and
+	// brings DeckSelect, with the finger on the quests.
+	[Fact]
+	public void TheCharacterDrawnAtGachaCharaIsSentWithTheHandFromTheInnsDeckEditToDeckSelect()
+	{
+		var device = new GlobalDataManager.CommonSaveData();
+		foreach (string flag in new[] { "unit_soulboard_start", "unit_soulboard_learn_start", "unit_soulboard_end", "unit_soulboard_learn_end" })
+		{
+			device.read.SetTutorial(flag);
+		}
+		SaveData.SetData(SaveData.Key.CommonSaveData, device);
+		StartAt(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.GachaChara;
+			user["clearedQuests"] = new JsonArray(1, 2);
+		});
+		ReadTheTalk();
+		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
+		GameObject gachaButton = menu.transform.Find("Button (btn_bottom_gacha)").gameObject;
+		Assert.NotNull(gachaButton.transform.Find("UI_Finger(Clone)"));
+		Assert.True(UICamera.Click(gachaButton));
+		UI_GachaCharaCrystal tutorial = null;
+		Assert.True(OutGameTests.RunUntil(() => (tutorial = UnityEngine.Object.FindObjectsOfType<UI_GachaCharaCrystal>().FirstOrDefault(c => c.transform.Find("Button Exec/UI_Finger(Clone)") != null)) != null));
+		Assert.Equal(GachaMaster.GACHA_INDEX.TUTORIAL, tutorial.m_GachaMaster.Id);
+		Assert.True(UICamera.Click(tutorial.transform.Find("Button Exec").gameObject));
+		UI_GachaCharaResult result = null;
+		Assert.True(OutGameTests.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<UI_GachaCharaResult>())?.transform.Find("Button Back/UI_Finger(Clone)") != null));
+		Assert.Equal(Tutorial.Step.DeckEdit, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+		CardModel.Param drawn = Singleton<GlobalDataManager>.I.m_Player.stockCards.Last();
+		Assert.True(UICamera.Click(result.transform.Find("Button Back").gameObject));
+
+		GameObject innButton = menu.transform.Find("Button (btn_bottom_deck)").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => innButton.transform.Find("UI_Finger(Clone)") != null && innButton.GetComponent<UIButton>().isEnabled));
+		Assert.True(UICamera.Click(innButton));
+		UI_Inn inn = null;
+		Assert.True(OutGameTests.RunUntil(() => (inn = Singleton<OutGameManager>.I.Inn) != null && InnTests.InnState(inn) == UI_Inn.State.InnTop));
+		Assert.Null(UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>());
+		Assert.True(UICamera.Click(inn.MenuInnTop.ButtonDeckEdit.gameObject));
+		UI_UnitEditList list = inn.GetComponentsInChildren<UI_UnitEditList>(true)[0];
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.InnCardEdit && list.SelectUnitListItems[1].gameObject.activeInHierarchy));
+		Assert.Equal(drawn.ucId, list.SelectUnitListItems[1].m_Unit.ucId);
+		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep == Tutorial.Step.DeckSelect
+			&& menu.transform.Find("Button (btn_bottom_quest)/UI_Finger(Clone)") != null));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"ueid1\":\"" + drawn.ucId + "\""));
+	}
+
 	// At DeckSelect, with the gacha's character in the deck, the area's map walks the player on to area 1's next
 	// location, where the quest tutorial's fingers lead to a quest whose clear brings Quest6th; back in the area the
 	// new ally's talk is read by taps over the finger, and the sixth quest, led the same way, brings Town: back in the
