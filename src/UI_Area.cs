@@ -453,6 +453,10 @@ public partial class UI_Area : UIController
 		{
 			ChangePlace(Place.Map);
 		}
+		// The menus that the scene change closed open as the other screens open theirs, after the place's change has
+		// reset the buttons, so that the bottom menu's tutorial finger and the button it opens stay.
+		Singleton<OutGameManager>.I.Menu.OpenTopMenu();
+		Singleton<OutGameManager>.I.Menu.OpenBottomMenu();
 	}
 
 	/// <summary>

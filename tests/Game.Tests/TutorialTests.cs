@@ -119,7 +119,7 @@ public class TutorialTests : ScreenTest
 	}
 
 	// At UnitEnhance the quest tutorial leads to a quest, which brings the player's first rune; back in the area the
-	// inn's button, which the tutorial had shut, is opened by the inn tutorial's finger and leads to the inn's soul board talk and its finger on the
+	// inn's button, which the tutorial had shut, wears the inn tutorial's finger, which opens it, and leads to the inn's soul board talk and its finger on the
 	// soul board button, the tree's talk to its start gem, and the node it opens, learned with the quest's souls,
 	// brings Quest3rd: back from the tree the finger points at the quests again.
 	[Fact]
@@ -133,7 +133,7 @@ public class TutorialTests : ScreenTest
 		QuestTests.LeaveTheResult(PlayTheTutorialsQuest(area));
 		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
 		GameObject innButton = menu.transform.Find("Button (btn_bottom_deck)").gameObject;
-		Assert.True(OutGameTests.RunUntil(() => innButton.GetComponent<UIButton>().isEnabled));
+		Assert.True(OutGameTests.RunUntil(() => innButton.transform.Find("UI_Finger(Clone)") != null && innButton.GetComponent<UIButton>().isEnabled));
 		Assert.True(UICamera.Click(innButton));
 		ReadTheTalk();
 		UI_Inn inn = UnityEngine.Object.FindObjectOfType<UI_Inn>();
@@ -271,5 +271,21 @@ public class TutorialTests : ScreenTest
 		Assert.True(result == null);
 		Assert.True(tab.isEnabled);
 		Assert.True(UICamera.Click(tab.gameObject));
+	}
+
+	// At Quest2nd the quest tutorial's fingers lead to a quest, whose clear brings UnitEnhance; back in the area, the
+	// rune not yet met, the quest tutorial's finger points at the location again.
+	[Fact]
+	public void TheQuestClearedAtQuest2ndLeadsBackToTheAreaAtUnitEnhance()
+	{
+		UI_Area area = StartAt(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.Quest2nd;
+			user["clearedQuests"] = new JsonArray(1);
+		});
+		QuestTests.LeaveTheResult(PlayTheTutorialsQuest(area));
+		Assert.Equal(Tutorial.Step.UnitEnhance, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+		area = UnityEngine.Object.FindObjectOfType<UI_Area>();
+		Assert.True(OutGameTests.RunUntil(() => area.GetComponentInChildren<UI_AreaLocation>()?.transform.Find("UI_Finger(Clone)") != null));
 	}
 }
