@@ -18,6 +18,8 @@ public class UI_Explore : UIController
 
 	public override void Open(Action<bool> onComplete)
 	{
+		Singleton<OutGameManager>.I.Menu.OpenTopMenu();
+		Singleton<OutGameManager>.I.Menu.OpenBottomMenu();
 		m_ExploreMenu.Owner = this;
 		m_ExploreMenu.Open(() =>
 		{

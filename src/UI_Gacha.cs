@@ -41,6 +41,8 @@ public class UI_Gacha : UIController
 
 	public override void Open(Action<bool> onComplete)
 	{
+		Singleton<OutGameManager>.I.Menu.OpenTopMenu();
+		Singleton<OutGameManager>.I.Menu.OpenBottomMenu();
 		ChangeTab(true);
 		RequestGachaInfo(() =>
 		{

@@ -86,8 +86,10 @@ public class BoardTests : ScreenTest
 		using HttpClient stranger = Player("Stranger");
 		using HttpClient rival = Player("Rival", ("ajax/board/post", "{\"roomType\":1,\"roomId\":1,\"message\":\"Hi\"}"));
 		SocialTests.Click(FollowAPostsWriter(), "Button Close");
-		// The quest button enters the area again, which lists the helpers anew.
-		SocialTests.Click(Menu, "Button (btn_bottom_quest)");
+		// The world map's first area enters the area again, which lists the helpers anew.
+		SocialTests.Click(area, "Map/Buttons/Button (btn_back) Map");
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_World>()?.transform.Find("Area List").childCount > 0));
+		Assert.True(UICamera.Click(Find<UI_World>().transform.Find("Area List").GetChild(0).gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area == null && Find<UI_Area>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
 		area = Find<UI_Area>();
 		GameObject overAll = area.transform.Find("m_OverAll").gameObject;

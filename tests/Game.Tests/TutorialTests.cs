@@ -106,12 +106,25 @@ public class TutorialTests : ScreenTest
 	static UI_Result PlayTheTutorialsQuest(UI_Area area)
 	{
 		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsQuestTutorial());
+		OpenTheHelpers(area);
+		return ChallengeWith(area, area.m_FriendInfo.m_FriendListItems[0]);
+	}
+
+	// Taps on the location and its first quest open the quest's helpers.
+	static void OpenTheHelpers(UI_Area area)
+	{
 		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
 		Assert.True(UICamera.Click(area.GetComponentInChildren<UI_AreaLocation>().transform.Find("Sprite").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > 0 && !overAll.activeSelf));
 		Assert.True(UICamera.Click(area.m_LocationInfo.m_QuestListItems[0].transform.Find("Button BG").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count > 0 && !overAll.activeSelf));
-		Assert.True(UICamera.Click(area.m_FriendInfo.m_FriendListItems[0].transform.Find("Button BG").gameObject));
+	}
+
+	// The helper and the deck's challenge start the quest, which the player's taps clear to its result.
+	static UI_Result ChallengeWith(UI_Area area, UI_FriendListItem helper)
+	{
+		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
+		Assert.True(UICamera.Click(helper.transform.Find("Button BG").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_DeckInfo.m_DeckListItems.Count > 0 && !overAll.activeSelf));
 		Assert.True(UICamera.Click(area.transform.Find("Deck/Button (btn_challenge) Deck").gameObject));
 		Assert.True(QuestTests.RunLongUntil(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying));
@@ -287,5 +300,32 @@ public class TutorialTests : ScreenTest
 		Assert.Equal(Tutorial.Step.UnitEnhance, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
 		area = UnityEngine.Object.FindObjectOfType<UI_Area>();
 		Assert.True(OutGameTests.RunUntil(() => area.GetComponentInChildren<UI_AreaLocation>()?.transform.Find("UI_Finger(Clone)") != null));
+	}
+
+	// After the tutorial, in a guild whose tutorial has ended, the guild quest's tutorial talks at the helpers of the
+	// guild quest (quest 7, in area 2) and points at a helper; the quest cleared ends it, which the next start's status
+	// carries.
+	[Fact]
+	public void TheGuildQuestClearedInAGuildEndsTheGuildQuestsTutorial()
+	{
+		UI_Area area = WorldTests.OpenAreaTwo(OutGameTests.EnterArea(OutGameTests.OpenTitleOf(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = AfterTheTutorial | 1 << 13;
+			user["userStatus"]["isJoinGuild"] = true;
+		})));
+		Assert.False(Singleton<GlobalDataManager>.I.m_Tutorial.IsGuildQuestEnd());
+		OpenTheHelpers(area);
+		ReadTheTalk();
+		UI_FriendListItem helper = area.m_FriendInfo.m_FriendListItems[1];
+		Assert.NotNull(helper.transform.Find("UI_Finger(Clone)"));
+		QuestTests.LeaveTheResult(ChallengeWith(area, helper));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"qid\":7,"));
+
+		EngineLoop.Reset();
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
+		OutGameTests.Boot();
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.step > (int)Tutorial.Step.Complete));
+		Assert.True(Singleton<GlobalDataManager>.I.m_Player.status.isJoinGuild);
+		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsGuildQuestEnd());
 	}
 }

@@ -33,10 +33,14 @@ public class WorldTests : ScreenTest
 
 	// Quest 7 of area 2, reached through the world map and cleared, brings the review dialog on the way back to the
 	// area; its back button closes it.
-	// Area 2, reached from the area screen through the world map.
 	internal static UI_Area OpenAreaTwo()
 	{
-		UI_Area area = OutGameTests.OpenArea();
+		return OpenAreaTwo(OutGameTests.OpenArea());
+	}
+
+	// Area 2, reached from the area screen through the world map.
+	internal static UI_Area OpenAreaTwo(UI_Area area)
+	{
 		OutGameManager manager = Singleton<OutGameManager>.I;
 		Assert.True(UICamera.Click(area.transform.Find("Map/Buttons/Button (btn_back) Map").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_World>() != null && UnityEngine.Object.FindObjectOfType<UI_World>().transform.Find("Area List").childCount > 1));
