@@ -106,14 +106,27 @@ public class TutorialTests : ScreenTest
 	static UI_Result PlayTheTutorialsQuest(UI_Area area)
 	{
 		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsQuestTutorial());
+		OpenTheHelpers(area);
+		return ChallengeWith(area, area.m_FriendInfo.m_FriendListItems[0]);
+	}
+
+	// Taps on the location and its first quest open the quest's helpers.
+	static void OpenTheHelpers(UI_Area area)
+	{
 		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
-		UI_AreaLocation location = null;
-		Assert.True(OutGameTests.RunUntil(() => (location = area.GetComponentsInChildren<UI_AreaLocation>().SingleOrDefault(l => l.transform.Find("UI_Finger(Clone)") != null)) != null));
-		Assert.True(UICamera.Click(location.transform.Find("Sprite").gameObject));
+		// The map's last location, which the quest tutorial's finger points at, once the map stands.
+		Assert.True(OutGameTests.RunUntil(() => !overAll.activeSelf));
+		Assert.True(UICamera.Click(area.GetComponentsInChildren<UI_AreaLocation>().Last().transform.Find("Sprite").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > 0 && !overAll.activeSelf));
 		Assert.True(UICamera.Click(area.m_LocationInfo.m_QuestListItems[0].transform.Find("Button BG").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count > 0 && !overAll.activeSelf));
-		Assert.True(UICamera.Click(area.m_FriendInfo.m_FriendListItems[0].transform.Find("Button BG").gameObject));
+	}
+
+	// The helper and the deck's challenge start the quest, which the player's taps clear to its result.
+	static UI_Result ChallengeWith(UI_Area area, UI_FriendListItem helper)
+	{
+		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
+		Assert.True(UICamera.Click(helper.transform.Find("Button BG").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_DeckInfo.m_DeckListItems.Count > 0 && !overAll.activeSelf));
 		Assert.True(UICamera.Click(area.transform.Find("Deck/Button (btn_challenge) Deck").gameObject));
 		Assert.True(QuestTests.RunLongUntil(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying));
@@ -121,7 +134,7 @@ public class TutorialTests : ScreenTest
 	}
 
 	// At UnitEnhance the quest tutorial leads to a quest, which brings the player's first rune; back in the area the
-	// inn's button, which the tutorial had shut, is opened by the inn tutorial's finger and leads to the inn's soul board talk and its finger on the
+	// inn's button, which the tutorial had shut, wears the inn tutorial's finger, which opens it, and leads to the inn's soul board talk and its finger on the
 	// soul board button, the tree's talk to its start gem, and the node it opens, learned with the quest's souls,
 	// brings Quest3rd: back from the tree the finger points at the quests again.
 	[Fact]
@@ -135,7 +148,7 @@ public class TutorialTests : ScreenTest
 		QuestTests.LeaveTheResult(PlayTheTutorialsQuest(area));
 		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
 		GameObject innButton = menu.transform.Find("Button (btn_bottom_deck)").gameObject;
-		Assert.True(OutGameTests.RunUntil(() => innButton.GetComponent<UIButton>().isEnabled));
+		Assert.True(OutGameTests.RunUntil(() => innButton.transform.Find("UI_Finger(Clone)") != null && innButton.GetComponent<UIButton>().isEnabled));
 		Assert.True(UICamera.Click(innButton));
 		ReadTheTalk();
 		UI_Inn inn = UnityEngine.Object.FindObjectOfType<UI_Inn>();
@@ -440,6 +453,49 @@ public class TutorialTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep == Tutorial.Step.DeckSelect
 			&& menu.transform.Find("Button (btn_bottom_quest)/UI_Finger(Clone)") != null));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"ueid1\":\"" + drawn.ucId + "\""));
+	}
+
+	// At Quest2nd the quest tutorial's fingers lead to a quest, whose clear brings UnitEnhance; back in the area, the
+	// rune not yet met, the quest tutorial's finger points at the location again.
+	[Fact]
+	public void TheQuestClearedAtQuest2ndLeadsBackToTheAreaAtUnitEnhance()
+	{
+		UI_Area area = StartAt(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.Quest2nd;
+			user["clearedQuests"] = new JsonArray(1);
+		});
+		QuestTests.LeaveTheResult(PlayTheTutorialsQuest(area));
+		Assert.Equal(Tutorial.Step.UnitEnhance, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+		area = UnityEngine.Object.FindObjectOfType<UI_Area>();
+		Assert.True(OutGameTests.RunUntil(() => area.GetComponentInChildren<UI_AreaLocation>()?.transform.Find("UI_Finger(Clone)") != null));
+	}
+
+	// After the tutorial, in a guild whose tutorial has ended, the guild quest's tutorial talks at the helpers of the
+	// guild quest (quest 7, in area 2) and points at a helper; the quest cleared ends it, which the next start's status
+	// carries.
+	[Fact]
+	public void TheGuildQuestClearedInAGuildEndsTheGuildQuestsTutorial()
+	{
+		UI_Area area = WorldTests.OpenAreaTwo(OutGameTests.EnterArea(OutGameTests.OpenTitleOf(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = AfterTheTutorial | 1 << 13;
+			user["userStatus"]["isJoinGuild"] = true;
+		})));
+		Assert.False(Singleton<GlobalDataManager>.I.m_Tutorial.IsGuildQuestEnd());
+		OpenTheHelpers(area);
+		ReadTheTalk();
+		UI_FriendListItem helper = area.m_FriendInfo.m_FriendListItems[1];
+		Assert.NotNull(helper.transform.Find("UI_Finger(Clone)"));
+		QuestTests.LeaveTheResult(ChallengeWith(area, helper));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"qid\":7,"));
+
+		EngineLoop.Reset();
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
+		OutGameTests.Boot();
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Tutorial.step > (int)Tutorial.Step.Complete));
+		Assert.True(Singleton<GlobalDataManager>.I.m_Player.status.isJoinGuild);
+		Assert.True(Singleton<GlobalDataManager>.I.m_Tutorial.IsGuildQuestEnd());
 	}
 
 	// At DeckSelect, with the gacha's character in the deck, the area's map walks the player on to area 1's next
