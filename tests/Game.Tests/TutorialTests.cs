@@ -78,16 +78,25 @@ public class TutorialTests : ScreenTest
 	// Complete as the server leaves it: the soul board's end and the guild opened.
 	const int AfterTheTutorial = (int)Tutorial.Step.Complete | 1 << 10 | 1 << 14;
 
-	// The device's player, its state in the server's file set by edit, taps to start and answers the area screen's
-	// first question.
-	static UI_Area StartAt(Action<JsonNode> edit)
+	// The flags that the soul board's tutorial at UnitEnhance leaves on the device.
+	static readonly string[] SoulBoardRead = { "unit_soulboard_start", "unit_soulboard_learn_start", "unit_soulboard_end", "unit_soulboard_learn_end" };
+
+	// The device's player, its state in the server's file set by edit, taps to start. The device has been in the area
+	// before, where it answered the graphics question, and holds the tutorial flags given.
+	static UI_Area StartAt(Action<JsonNode> edit, params string[] deviceFlags)
 	{
+		var device = new GlobalDataManager.CommonSaveData { isGraphicsRecommended = true };
+		foreach (string flag in deviceFlags)
+		{
+			device.read.SetTutorial(flag);
+		}
+		SaveData.SetData(SaveData.Key.CommonSaveData, device);
 		UI_Title title = OutGameTests.OpenTitleOf(edit);
 		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
-		UI_Common common = Singleton<UIManager>.I.CommonUI;
-		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && common.IsOpenDialog()));
-		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
-		return UnityEngine.Object.FindObjectOfType<UI_Area>();
+		UI_Area area = null;
+		Assert.True(OutGameTests.RunUntil(() => (area = UnityEngine.Object.FindObjectOfType<UI_Area>()) != null
+			&& !area.transform.Find("m_OverAll").gameObject.activeSelf && !Singleton<OutGameManager>.I.IsChangingScene()));
+		return area;
 	}
 
 	// A tutorial talk comes, and taps on it turn its pages to its end.
@@ -297,10 +306,7 @@ public class TutorialTests : ScreenTest
 		{
 			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.GachaWeapon;
 			user["clearedQuests"] = new JsonArray(1, 2);
-		});
-		// The device holds the soul board tutorial's flags, as its end at UnitEnhance leaves them.
-		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_start");
-		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_learn_end");
+		}, SoulBoardRead);
 		ReadTheTalk();
 		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
 		GameObject gachaButton = menu.transform.Find("Button (btn_bottom_gacha)").gameObject;
@@ -349,7 +355,7 @@ public class TutorialTests : ScreenTest
 	[Fact]
 	public void TheWeaponEnhanceStepLeadsThroughTheFifthQuestToTheCharacterGacha()
 	{
-		UI_Title title = OutGameTests.OpenTitleOf(user =>
+		StartAt(user =>
 		{
 			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.WeaponEnhance;
 			user["clearedQuests"] = new JsonArray(1);
@@ -357,10 +363,7 @@ public class TutorialTests : ScreenTest
 			drawn["uwId"] = "2";
 			user["weapons"].AsArray().Add(drawn);
 			user["decks"][0]["units"][0]["uwId"] = "2";
-		});
-		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_start");
-		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_learn_end");
-		OutGameTests.EnterArea(title);
+		}, SoulBoardRead);
 		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
 		Assert.True(UICamera.Click(menu.transform.Find("Button (btn_bottom_deck)").gameObject));
 		ReadTheTalk();
@@ -411,17 +414,11 @@ public class TutorialTests : ScreenTest
 	[Fact]
 	public void TheCharacterDrawnAtGachaCharaIsSentWithTheHandFromTheInnsDeckEditToDeckSelect()
 	{
-		var device = new GlobalDataManager.CommonSaveData();
-		foreach (string flag in new[] { "unit_soulboard_start", "unit_soulboard_learn_start", "unit_soulboard_end", "unit_soulboard_learn_end" })
-		{
-			device.read.SetTutorial(flag);
-		}
-		SaveData.SetData(SaveData.Key.CommonSaveData, device);
 		StartAt(user =>
 		{
 			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.GachaChara;
 			user["clearedQuests"] = new JsonArray(1, 2);
-		});
+		}, SoulBoardRead);
 		ReadTheTalk();
 		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
 		GameObject gachaButton = menu.transform.Find("Button (btn_bottom_gacha)").gameObject;
