@@ -1,6 +1,7 @@
 // Stand-in for the game's API server, the inn's part: the party a new player starts with (the player
-// character's card, 10100000, a sword user, carrying the first weapon and leading the deck) and the
-// deck edit, which puts the sent units in the hand in the order sent and takes the others out of it.
+// character's card, 10100000, a sword user, carrying its type's default weapon (uwId "0") and leading
+// the deck) and the deck edit, which puts the sent units in the hand in the order sent and takes the others
+// out of it.
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;

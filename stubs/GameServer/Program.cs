@@ -364,7 +364,6 @@ partial class GameServer
 		}
 		int id = (int)m_State["nextUserId"];
 		m_State["nextUserId"] = id + 1;
-		string uwId = "1";
 		user = new JsonObject
 		{
 			["session"] = NewToken(),
@@ -373,10 +372,10 @@ partial class GameServer
 			["userInfo"] = new JsonObject { ["id"] = id, ["name"] = string.Empty, ["languageFlag"] = (int?)send["languageId"] ?? 0, ["justTouchLimit"] = WeaponTypeValues(0) },
 			["userStatus"] = new JsonObject { ["level"] = 1, ["exp"] = 0, ["expPrev"] = 0, ["expNext"] = ExpNext(1), ["gold"] = 0, ["crystal"] = 0, ["soul"] = 0, ["deckNo"] = 0, ["maxCost"] = 20, ["maxWeapon"] = 100, ["maxFollow"] = 20, ["bulkdownload"] = true, ["isAccessoryOpen"] = true, ["tutorial"] = new JsonObject { ["step"] = TutorialStep.CreateUser } },
 			["cards"] = new JsonArray(StarterCard("1")),
-			["weapons"] = new JsonArray(Weapon(1, uwId)),
+			["weapons"] = new JsonArray(),
 			["accessories"] = new JsonArray(),
 			["items"] = new JsonArray(),
-			["decks"] = new JsonArray(new JsonObject { ["units"] = new JsonArray(DeckUnit("1", "1", uwId, 0)) }),
+			["decks"] = new JsonArray(new JsonObject { ["units"] = new JsonArray(DeckUnit("1", "1", "0", 0)) }),
 		};
 		Users[id.ToString()] = user;
 		return new Reply(Errors.None, Login(user)) { SetSession = (string)user["session"] };

@@ -30,7 +30,7 @@ public class NetworkTests : ScreenTest
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/user/regist"));
 		Assert.Equal(1, data.m_Player.info.id);
 		Assert.Equal(1, data.m_Player.status.level);
-		Assert.Single(data.m_Player.stockWeapons);
+		Assert.Single(data.m_Player.stockCards);
 		Assert.False(string.IsNullOrEmpty(data.m_Account.userHash));
 		// The session cookie the server handed out is kept as the account token.
 		Assert.StartsWith("sid=", data.m_Account.token);

@@ -275,8 +275,8 @@ public class TutorialTests : ScreenTest
 
 	// At GachaWeapon the area's talk points at the gacha, which opens on the weapon tab with the finger on the tutorial
 	// draw; the drawn weapon's result talks of equipping it and points at back, which brings WeaponEquip, and the menu's
-	// finger leads to the inn and its unit's weapon change. The drawn weapon chosen there, the finger on the decide,
-	// whose tap brings WeaponEnhance: back at the inn's top the finger points at the weapon shop.
+	// finger leads to the inn and its unit's weapon change, whose list's finger points at the drawn weapon. That chosen,
+	// the finger on the decide, whose tap brings WeaponEnhance: back at the inn's top the finger points at the weapon shop.
 	[Fact]
 	public void TheWeaponDrawnAtTheGachaWeaponStepIsEquippedAtTheInnToTheWeaponEnhanceStep()
 	{
@@ -317,9 +317,11 @@ public class TutorialTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => weaponChange.transform.Find("UI_Finger(Clone)") != null));
 		Assert.True(UICamera.Click(weaponChange));
 		UI_WeaponEditList list = null;
+		UI_WeaponEditListItem pointed = null;
 		Assert.True(OutGameTests.RunUntil(() => (list = inn.GetComponentsInChildren<UI_WeaponEditList>().SingleOrDefault(l => l.mMode == UI_WeaponEditList.MODE.EQUIPMENT)) != null
-			&& list.GetComponentsInChildren<UI_WeaponEditListItem>().Any(i => i.m_Weapon.uwId == drawn.uwId && i.m_TextureImage.gameObject.activeSelf)));
-		Assert.True(UICamera.Click(list.GetComponentsInChildren<UI_WeaponEditListItem>().Single(i => i.m_Weapon.uwId == drawn.uwId).transform.Find("Button").gameObject));
+			&& (pointed = list.GetComponentsInChildren<UI_WeaponEditListItem>().SingleOrDefault(i => i.transform.Find("UI_Finger(Clone)") != null)) != null
+			&& pointed.m_TextureImage.gameObject.activeSelf));
+		Assert.True(UICamera.Click(pointed.transform.Find("Button").gameObject));
 		GameObject decide = list.transform.Find("Button Decide").gameObject;
 		Assert.NotNull(decide.transform.Find("UI_Finger(Clone)"));
 		Assert.True(UICamera.Click(decide));
