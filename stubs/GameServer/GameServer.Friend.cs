@@ -34,7 +34,7 @@ partial class GameServer
 
 	JsonObject UserById(int userId) => Users[userId.ToString()]?.AsObject();
 
-	// A player as the game's FriendInfo reads it, seen by user.
+	// A player as the game's FriendInfo reads it, seen by user; one without a stock weapon carries its card's type's default.
 	static JsonObject FriendInfo(JsonObject user, JsonObject friend) => new()
 	{
 		["following"] = IsFollowing(user, UserId(friend)),
@@ -42,7 +42,7 @@ partial class GameServer
 		["userInfo"] = new JsonObject { ["id"] = UserId(friend), ["name"] = friend["userInfo"]["name"].DeepClone() },
 		["userStatus"] = new JsonObject { ["level"] = friend["userStatus"]["level"].DeepClone(), ["guildId"] = GuildIdOf(friend) },
 		["card"] = friend["cards"].AsArray().FirstOrDefault()?.DeepClone() ?? new JsonObject(),
-		["weapon"] = friend["weapons"].AsArray().FirstOrDefault()?.DeepClone() ?? new JsonObject(),
+		["weapon"] = friend["weapons"].AsArray().FirstOrDefault()?.DeepClone() ?? Weapon((int)friend["cards"][0]["cId"] / 100000 % 10, "0"),
 	};
 
 	// The helpers a quest offers: the players user follows, then the other players, as the game's
