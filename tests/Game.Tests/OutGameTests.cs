@@ -57,8 +57,13 @@ public class OutGameTests : ScreenTest
 	// The title of a player that has passed the tutorial with a new player's resources: registered, put outside the
 	// tutorial in the server's state file, its account on the device. NotTutorial, not Complete: Complete carries not
 	// all of the later tutorials' end flags (town, guild, boost), which NotTutorial reads as all set.
-	// Its hero carries the sword drawn at the tutorial's gacha (uwId "1"): the server's default sword with that id.
 	internal static UI_Title OpenTitleAfterTutorial()
+	{
+		return OpenTitleOf(WithTheDrawnSword(user => user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial));
+	}
+
+	// The edit, then the hero given the sword drawn at the tutorial's gacha (uwId "1"): the server's default sword with that id.
+	internal static Action<JsonNode> WithTheDrawnSword(Action<JsonNode> edit)
 	{
 		JsonNode sword;
 		using (var client = new HttpClient())
@@ -66,12 +71,12 @@ public class OutGameTests : ScreenTest
 			sword = GameServerProcess.Post(client, "ajax/deck/defaultweapon", "{}")["result"]["weapons"][0].DeepClone();
 		}
 		sword["uwId"] = "1";
-		return OpenTitleOf(user =>
+		return user =>
 		{
-			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
+			edit(user);
 			user["weapons"].AsArray().Add(sword);
 			user["decks"][0]["units"][0]["uwId"] = "1";
-		});
+		};
 	}
 
 	// The title of a player registered with a new player's resources, whose state in the server's file edit sets.

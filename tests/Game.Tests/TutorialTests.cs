@@ -349,23 +349,19 @@ public class TutorialTests : ScreenTest
 		Assert.Equal(drawn.uwId, Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.Weapon.uwId);
 	}
 
-	// At WeaponEnhance, with the stock the equip step leaves (the tutorial draw's sword on the leader, the first sword
-	// spare) and the soul board's talks read on the device, the inn's button leads to the enhance talk and fingers on
-	// the weapon shop, its enhance, the equipped sword and OK; the free enhance brings Quest5th, and the talk after it
-	// hands on to the quest tutorial's fingers. The fifth quest's clear brings GachaChara: back in the area its talk
+	// At WeaponEnhance, with the stock the equip step leaves (the tutorial draw's sword on the leader) and the soul
+	// board's talks read on the device, the inn's button leads to the enhance talk and fingers on the weapon shop, its
+	// enhance, the equipped sword and OK; the free enhance brings Quest5th, and the talk after it hands on to the quest
+	// tutorial's fingers. The fifth quest's clear brings GachaChara: back in the area its talk
 	// points at the gacha.
 	[Fact]
 	public void TheWeaponEnhanceStepLeadsThroughTheFifthQuestToTheCharacterGacha()
 	{
-		StartAt(user =>
+		StartAt(OutGameTests.WithTheDrawnSword(user =>
 		{
 			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.WeaponEnhance;
 			user["clearedQuests"] = new JsonArray(1);
-			JsonNode drawn = user["weapons"][0].DeepClone();
-			drawn["uwId"] = "2";
-			user["weapons"].AsArray().Add(drawn);
-			user["decks"][0]["units"][0]["uwId"] = "2";
-		}, SoulBoardRead);
+		}), SoulBoardRead);
 		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
 		Assert.True(UICamera.Click(menu.transform.Find("Button (btn_bottom_deck)").gameObject));
 		ReadTheTalk();
@@ -376,9 +372,11 @@ public class TutorialTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => enhance.transform.Find("UI_Finger(Clone)") != null));
 		Assert.True(UICamera.Click(enhance));
 		UI_WeaponEditList list = null;
-		Assert.True(OutGameTests.RunUntil(() => (list = inn.GetComponentInChildren<UI_WeaponEditList>()) != null && list.GetComponentsInChildren<UI_WeaponEditListItem>().Length == 2));
-		UI_WeaponEditListItem equipped = list.GetComponentsInChildren<UI_WeaponEditListItem>().Single(item => item.m_Weapon.uwId == "2");
-		Assert.True(OutGameTests.RunUntil(() => equipped.transform.Find("UI_Finger(Clone)") != null && equipped.m_TextureImage.gameObject.activeSelf));
+		UI_WeaponEditListItem equipped = null;
+		Assert.True(OutGameTests.RunUntil(() => (list = inn.GetComponentInChildren<UI_WeaponEditList>()) != null
+			&& (equipped = list.GetComponentsInChildren<UI_WeaponEditListItem>().SingleOrDefault(item => item.transform.Find("UI_Finger(Clone)") != null)) != null
+			&& equipped.m_TextureImage.gameObject.activeSelf));
+		Assert.Equal("1", equipped.m_Weapon.uwId);
 		Assert.True(UICamera.Click(equipped.transform.Find("Button").gameObject));
 		GameObject decide = list.transform.Find("Button Decide").gameObject;
 		Assert.True(OutGameTests.RunUntil(() => decide.transform.Find("UI_Finger(Clone)") != null));
