@@ -78,16 +78,25 @@ public class TutorialTests : ScreenTest
 	// Complete as the server leaves it: the soul board's end and the guild opened.
 	const int AfterTheTutorial = (int)Tutorial.Step.Complete | 1 << 10 | 1 << 14;
 
-	// The device's player, its state in the server's file set by edit, taps to start and answers the area screen's
-	// first question.
-	static UI_Area StartAt(Action<JsonNode> edit)
+	// The flags that the soul board's tutorial at UnitEnhance leaves on the device.
+	static readonly string[] SoulBoardRead = { "unit_soulboard_start", "unit_soulboard_learn_start", "unit_soulboard_end", "unit_soulboard_learn_end" };
+
+	// The device's player, its state in the server's file set by edit, taps to start. The device has been in the area
+	// before, where it answered the graphics question, and holds the tutorial flags given.
+	static UI_Area StartAt(Action<JsonNode> edit, params string[] deviceFlags)
 	{
+		var device = new GlobalDataManager.CommonSaveData { isGraphicsRecommended = true };
+		foreach (string flag in deviceFlags)
+		{
+			device.read.SetTutorial(flag);
+		}
+		SaveData.SetData(SaveData.Key.CommonSaveData, device);
 		UI_Title title = OutGameTests.OpenTitleOf(edit);
 		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
-		UI_Common common = Singleton<UIManager>.I.CommonUI;
-		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && common.IsOpenDialog()));
-		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
-		return UnityEngine.Object.FindObjectOfType<UI_Area>();
+		UI_Area area = null;
+		Assert.True(OutGameTests.RunUntil(() => (area = UnityEngine.Object.FindObjectOfType<UI_Area>()) != null
+			&& !area.transform.Find("m_OverAll").gameObject.activeSelf && !Singleton<OutGameManager>.I.IsChangingScene()));
+		return area;
 	}
 
 	// A tutorial talk comes, and taps on it turn its pages to its end.
@@ -290,8 +299,8 @@ public class TutorialTests : ScreenTest
 
 	// At GachaWeapon the area's talk points at the gacha, which opens on the weapon tab with the finger on the tutorial
 	// draw; the drawn weapon's result talks of equipping it and points at back, which brings WeaponEquip, and the menu's
-	// finger leads to the inn and its unit's weapon change. The drawn weapon chosen there, the finger on the decide,
-	// whose tap brings WeaponEnhance: back at the inn's top the finger points at the weapon shop.
+	// finger leads to the inn and its unit's weapon change, whose list's finger points at the drawn weapon. That chosen,
+	// the finger on the decide, whose tap brings WeaponEnhance: back at the inn's top the finger points at the weapon shop.
 	[Fact]
 	public void TheWeaponDrawnAtTheGachaWeaponStepIsEquippedAtTheInnToTheWeaponEnhanceStep()
 	{
@@ -299,10 +308,7 @@ public class TutorialTests : ScreenTest
 		{
 			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.GachaWeapon;
 			user["clearedQuests"] = new JsonArray(1, 2);
-		});
-		// The device holds the soul board tutorial's flags, as its end at UnitEnhance leaves them.
-		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_start");
-		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_learn_end");
+		}, SoulBoardRead);
 		ReadTheTalk();
 		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
 		GameObject gachaButton = menu.transform.Find("Button (btn_bottom_gacha)").gameObject;
@@ -332,9 +338,11 @@ public class TutorialTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => weaponChange.transform.Find("UI_Finger(Clone)") != null));
 		Assert.True(UICamera.Click(weaponChange));
 		UI_WeaponEditList list = null;
+		UI_WeaponEditListItem pointed = null;
 		Assert.True(OutGameTests.RunUntil(() => (list = inn.GetComponentsInChildren<UI_WeaponEditList>().SingleOrDefault(l => l.mMode == UI_WeaponEditList.MODE.EQUIPMENT)) != null
-			&& list.GetComponentsInChildren<UI_WeaponEditListItem>().Any(i => i.m_Weapon.uwId == drawn.uwId && i.m_TextureImage.gameObject.activeSelf)));
-		Assert.True(UICamera.Click(list.GetComponentsInChildren<UI_WeaponEditListItem>().Single(i => i.m_Weapon.uwId == drawn.uwId).transform.Find("Button").gameObject));
+			&& (pointed = list.GetComponentsInChildren<UI_WeaponEditListItem>().SingleOrDefault(i => i.transform.Find("UI_Finger(Clone)") != null)) != null
+			&& pointed.m_TextureImage.gameObject.activeSelf));
+		Assert.True(UICamera.Click(pointed.transform.Find("Button").gameObject));
 		GameObject decide = list.transform.Find("Button Decide").gameObject;
 		Assert.NotNull(decide.transform.Find("UI_Finger(Clone)"));
 		Assert.True(UICamera.Click(decide));
@@ -343,26 +351,19 @@ public class TutorialTests : ScreenTest
 		Assert.Equal(drawn.uwId, Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.Weapon.uwId);
 	}
 
-	// At WeaponEnhance, with the stock the equip step leaves (the tutorial draw's sword on the leader, the first sword
-	// spare) and the soul board's talks read on the device, the inn's button leads to the enhance talk and fingers on
-	// the weapon shop, its enhance, the equipped sword and OK; the free enhance brings Quest5th, and the talk after it
-	// hands on to the quest tutorial's fingers. The fifth quest's clear brings GachaChara: back in the area its talk
+	// At WeaponEnhance, with the stock the equip step leaves (the tutorial draw's sword on the leader) and the soul
+	// board's talks read on the device, the inn's button leads to the enhance talk and fingers on the weapon shop, its
+	// enhance, the equipped sword and OK; the free enhance brings Quest5th, and the talk after it hands on to the quest
+	// tutorial's fingers. The fifth quest's clear brings GachaChara: back in the area its talk
 	// points at the gacha.
 	[Fact]
 	public void TheWeaponEnhanceStepLeadsThroughTheFifthQuestToTheCharacterGacha()
 	{
-		UI_Title title = OutGameTests.OpenTitleOf(user =>
+		StartAt(OutGameTests.WithTheDrawnSword(user =>
 		{
 			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.WeaponEnhance;
 			user["clearedQuests"] = new JsonArray(1);
-			JsonNode drawn = user["weapons"][0].DeepClone();
-			drawn["uwId"] = "2";
-			user["weapons"].AsArray().Add(drawn);
-			user["decks"][0]["units"][0]["uwId"] = "2";
-		});
-		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_start");
-		Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("unit_soulboard_learn_end");
-		OutGameTests.EnterArea(title);
+		}), SoulBoardRead);
 		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
 		Assert.True(UICamera.Click(menu.transform.Find("Button (btn_bottom_deck)").gameObject));
 		ReadTheTalk();
@@ -373,9 +374,11 @@ public class TutorialTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => enhance.transform.Find("UI_Finger(Clone)") != null));
 		Assert.True(UICamera.Click(enhance));
 		UI_WeaponEditList list = null;
-		Assert.True(OutGameTests.RunUntil(() => (list = inn.GetComponentInChildren<UI_WeaponEditList>()) != null && list.GetComponentsInChildren<UI_WeaponEditListItem>().Length == 2));
-		UI_WeaponEditListItem equipped = list.GetComponentsInChildren<UI_WeaponEditListItem>().Single(item => item.m_Weapon.uwId == "2");
-		Assert.True(OutGameTests.RunUntil(() => equipped.transform.Find("UI_Finger(Clone)") != null && equipped.m_TextureImage.gameObject.activeSelf));
+		UI_WeaponEditListItem equipped = null;
+		Assert.True(OutGameTests.RunUntil(() => (list = inn.GetComponentInChildren<UI_WeaponEditList>()) != null
+			&& (equipped = list.GetComponentsInChildren<UI_WeaponEditListItem>().SingleOrDefault(item => item.transform.Find("UI_Finger(Clone)") != null)) != null
+			&& equipped.m_TextureImage.gameObject.activeSelf));
+		Assert.Equal("1", equipped.m_Weapon.uwId);
 		Assert.True(UICamera.Click(equipped.transform.Find("Button").gameObject));
 		GameObject decide = list.transform.Find("Button Decide").gameObject;
 		Assert.True(OutGameTests.RunUntil(() => decide.transform.Find("UI_Finger(Clone)") != null));
@@ -413,17 +416,11 @@ public class TutorialTests : ScreenTest
 	[Fact]
 	public void TheCharacterDrawnAtGachaCharaIsSentWithTheHandFromTheInnsDeckEditToDeckSelect()
 	{
-		var device = new GlobalDataManager.CommonSaveData();
-		foreach (string flag in new[] { "unit_soulboard_start", "unit_soulboard_learn_start", "unit_soulboard_end", "unit_soulboard_learn_end" })
-		{
-			device.read.SetTutorial(flag);
-		}
-		SaveData.SetData(SaveData.Key.CommonSaveData, device);
 		StartAt(user =>
 		{
 			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.GachaChara;
 			user["clearedQuests"] = new JsonArray(1, 2);
-		});
+		}, SoulBoardRead);
 		ReadTheTalk();
 		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
 		GameObject gachaButton = menu.transform.Find("Button (btn_bottom_gacha)").gameObject;
