@@ -170,6 +170,11 @@ partial class GameServer
 		{
 			quest["multiFlag"] = 1;
 		}
+		else if (user != null)
+		{
+			// In the tutorial a new player follows no one: each quest offers the NPC.
+			quest["npc"] = Npcs();
+		}
 		return quest;
 	}
 

@@ -36,8 +36,9 @@ partial class GameServer
 {
 	// The step that clearing the quest of a tutorial step leads to: the dream, then the first quest (both at
 	// Quest1st), the second, third and fifth quests, the portal's quest and the sixth, and the quest that the Town
-	// step leads to, which clears area 1. TownBuildStart and TownBuildWait are passed: the game runs the town's build
-	// tutorial only after the tutorial, on the device's own flags, and shows a player at those steps no way on.
+	// step leads to, after which area 1's clear talk takes the player to the town. TownBuildStart and TownBuildWait
+	// are passed: the game runs the town's build tutorial only after the tutorial, on the device's own flags, and
+	// shows a player at those steps no way on.
 	static readonly Dictionary<int, int> TutorialQuestClears = new()
 	{
 		[TutorialStep.CreateUser] = TutorialStep.Quest1st,
@@ -84,12 +85,17 @@ partial class GameServer
 
 	// At the steps where the game's area map walks the player on to the area's next location (Quest5th, DeckEdit and
 	// DeckSelect, Quest6th), area 1 has a second location past the first, with a quest of its own (the plain fight)
-	// where the quest tutorial's fingers lead: area 1's second quest offers no helper to a lone player, and the first
-	// is the one that clears the area at the Town step.
+	// where the quest tutorial's fingers lead.
 	const int TutorialWalkLocationId = 11;
 	const int TutorialWalkQuestId = 3;
 
 	static bool IsTutorialWalk(JsonObject user, int areaId) => areaId == 1 && user != null && Step(user) >= TutorialStep.Quest5th && Step(user) <= TutorialStep.Quest6th;
+
+	// In the tutorial an area's quests not yet cleared come first: the quest tutorial's finger points at the first row,
+	// the next quest to play. So the Quest2nd step plays area 1's second quest, and area 1 stands cleared, with its
+	// clear talk, when the Town step's quest brings World.
+	static IEnumerable<int> TutorialOrder(JsonObject user, int[] quests) => user != null && Step(user) >= TutorialStep.CreateUser && Step(user) < TutorialStep.Complete
+		? quests.OrderBy(questId => IsCleared(user, questId)) : quests;
 
 	static JsonArray Locations(JsonObject user, int areaId)
 	{

@@ -587,7 +587,7 @@ partial class GameServer
 	{
 		["areaStatus"] = AreaStatus(user, areaId),
 		["locations"] = Locations(user, areaId),
-		["quests"] = new JsonArray(AreaQuests[areaId].Select(questId => (JsonNode)QuestOf(user, questId, areaId)).Concat(TutorialWalkQuests(user, areaId)).ToArray()),
+		["quests"] = new JsonArray(TutorialOrder(user, AreaQuests[areaId]).Select(questId => (JsonNode)QuestOf(user, questId, areaId)).Concat(TutorialWalkQuests(user, areaId)).ToArray()),
 		["areaClear"] = AreaClear(user, areaId),
 		["friends"] = user == null ? new JsonArray() : Helpers(user),
 		["multiFlag"] = 1,

@@ -145,6 +145,25 @@ public class QuestTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// A quest whose experience passes the level's end plays the rank-up over the result, which goes on when it ends and
+	// leads back to the area.
+	[Fact]
+	public void AQuestThatPassesTheLevelsEndPlaysTheRankUpOverTheResult()
+	{
+		StartQuest(OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
+			user["userStatus"]["exp"] = 90;
+		}))));
+		UI_Result result = KillTheMonsterToTheResult();
+		Assert.True(RunLongUntil(() => result.GetComponentInChildren<UI_RankUp>() != null));
+		Assert.True(RunLongUntil(() => result.GetComponentInChildren<UI_RankUp>() == null));
+		Assert.True(RunLongUntil(() => result.transform.Find("Button Player Next").gameObject.activeInHierarchy));
+		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_Player.status.level);
+		LeaveTheResult(result);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
 	// A drag on the field is the virtual stick: the player runs the stick's way while the finger stays down.
 	[Fact]
 	public void ADragOnTheFieldWalksThePlayer()

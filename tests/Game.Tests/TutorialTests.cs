@@ -174,17 +174,17 @@ public class TutorialTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => menu.transform.Find("Button (btn_bottom_quest)/UI_Finger(Clone)") != null));
 	}
 
-	// At the Town step the quest tutorial goes on: the quest that clears area 1 brings World, and back from its result
-	// the area's clear talk takes the player to the town, which appears with the talk and goes back to the area.
-	// The town's appearance is the last stage: the next start finds the tutorial Complete, with the soul board's end
-	// and the guild opened, the town's own tutorial still to come.
+	// At the Town step, area 1 cleared by the quests before, the quest tutorial goes on: its quest brings World, and
+	// back from its result the area's clear talk takes the player to the town, which appears with the talk and goes
+	// back to the area. The town's appearance is the last stage: the next start finds the tutorial Complete, with the
+	// soul board's end and the guild opened, the town's own tutorial still to come.
 	[Fact]
-	public void TheQuestThatClearsAreaOneAtTheTownStepLeadsThroughTheTownToComplete()
+	public void TheTownStepsQuestLeadsThroughTheTownToComplete()
 	{
 		UI_Area area = StartAt(user =>
 		{
 			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.Town;
-			user["clearedQuests"] = new JsonArray(2);
+			user["clearedQuests"] = new JsonArray(1, 2);
 		});
 		UI_Result result = PlayTheTutorialsQuest(area);
 		Assert.Equal(Tutorial.Step.World, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
@@ -452,8 +452,9 @@ public class TutorialTests : ScreenTest
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"ueid1\":\"" + drawn.ucId + "\""));
 	}
 
-	// At Quest2nd the quest tutorial's fingers lead to a quest, whose clear brings UnitEnhance; back in the area, the
-	// rune not yet met, the quest tutorial's finger points at the location again.
+	// At Quest2nd the quest tutorial's fingers lead to area 1's quest not yet cleared, the second, with the NPC as its
+	// helper; its clear brings UnitEnhance. Back in the area, the rune not yet met, the quest tutorial's finger points
+	// at the location again.
 	[Fact]
 	public void TheQuestClearedAtQuest2ndLeadsBackToTheAreaAtUnitEnhance()
 	{
@@ -463,6 +464,7 @@ public class TutorialTests : ScreenTest
 			user["clearedQuests"] = new JsonArray(1);
 		});
 		QuestTests.LeaveTheResult(PlayTheTutorialsQuest(area));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"qid\":2,"));
 		Assert.Equal(Tutorial.Step.UnitEnhance, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
 		area = UnityEngine.Object.FindObjectOfType<UI_Area>();
 		Assert.True(OutGameTests.RunUntil(() => area.GetComponentInChildren<UI_AreaLocation>()?.transform.Find("UI_Finger(Clone)") != null));
