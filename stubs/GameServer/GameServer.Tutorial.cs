@@ -76,6 +76,12 @@ partial class GameServer
 		{
 			AddItem(user, ShopItem(ShopItems.First(item => item.cGroup == CategoryGroupRune).sId), 1);
 		}
+		// The DeckSelect step's quest brings the ally of the game's first meeting at Quest6th (card 20600000), whose
+		// party join the area shows.
+		if (Step(user) == TutorialStep.DeckSelect)
+		{
+			JoinCard(user, RarityCard(NextStockId(user, "cards", "ucId"), (AllyCardId, "Lancer", 3)));
+		}
 		bool dreamAgain = Step(user) == TutorialStep.Quest1st && (int?)user["generatedQuestId"] == DreamQuestId;
 		if (!dreamAgain && TutorialQuestClears.TryGetValue(Step(user), out int next))
 		{
@@ -87,6 +93,7 @@ partial class GameServer
 	// DeckSelect, Quest6th), area 1 has a second location past the first, with a quest of its own (the plain fight)
 	// where the quest tutorial's fingers lead.
 	const int TutorialWalkLocationId = 11;
+	const int AllyCardId = 20600000;
 	const int TutorialWalkQuestId = 3;
 
 	static bool IsTutorialWalk(JsonObject user, int areaId) => areaId == 1 && user != null && Step(user) >= TutorialStep.Quest5th && Step(user) <= TutorialStep.Quest6th;

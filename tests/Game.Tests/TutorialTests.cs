@@ -498,9 +498,9 @@ public class TutorialTests : ScreenTest
 	}
 
 	// At DeckSelect, with the gacha's character in the deck, the area's map walks the player on to area 1's next
-	// location, where the quest tutorial's fingers lead to a quest whose clear brings Quest6th; back in the area the
-	// new ally's talk is read by taps over the finger, and the sixth quest, led the same way, brings Town: back in the
-	// area its finger points at area 1's one location again.
+	// location, where the quest tutorial's fingers lead to a quest whose clear brings Quest6th and the new ally; back in
+	// the area her party join plays and her talk is read by taps over the finger, and the sixth quest, led the same
+	// way, brings Town: back in the area its finger points at area 1's one location again.
 	[Fact]
 	public void TheDeckSelectAndSixthQuestsLeadToTheTownStep()
 	{
@@ -521,6 +521,7 @@ public class TutorialTests : ScreenTest
 			&& Vector3.Distance(walker.localPosition, area.GetComponentsInChildren<UI_AreaLocation>()[1].transform.localPosition) < 100f));
 		QuestTests.LeaveTheResult(PlayTheTutorialsQuest(area));
 		Assert.Equal(Tutorial.Step.Quest6th, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
+		Assert.Contains(Singleton<GlobalDataManager>.I.m_Player.stockCards, card => card.cId == 20600000);
 		ReadTheTalk();
 		QuestTests.LeaveTheResult(PlayTheTutorialsQuest(UnityEngine.Object.FindObjectOfType<UI_Area>()));
 		Assert.Equal(Tutorial.Step.Town, Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep);
