@@ -946,9 +946,6 @@ public class Character : StageObject
 	}
 
 	/// <summary>
-	/// 撃破の記録. The stage's record of this enemy is emptied, so it does not come again.
-	/// </summary>
-	/// <summary>
 	/// 敵の落とし物: an enemy drops its gold, souls and the drops of its data once (not one whose
 	/// data is marked dropped, as summons and copies are).
 	/// </summary>
@@ -971,6 +968,9 @@ public class Character : StageObject
 		items.Clear();
 	}
 
+	/// <summary>
+	/// 撃破の記録. The stage's record of this enemy is emptied, so it does not come again.
+	/// </summary>
 	protected void DeathEnemyRecode()
 	{
 		if (stageEnemyData != null)

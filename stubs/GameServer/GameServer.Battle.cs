@@ -166,14 +166,14 @@ partial class GameServer
 			quest["questStatus"] = 4;
 			quest["canQuestSkip"] = 1;
 		}
-		if (user != null && (Step(user) < TutorialStep.CreateUser || Step(user) >= TutorialStep.Complete))
-		{
-			quest["multiFlag"] = 1;
-		}
-		else if (user != null)
+		if (InTutorial(user))
 		{
 			// In the tutorial a new player follows no one: each quest offers the NPC.
 			quest["npc"] = Npcs();
+		}
+		else if (user != null)
+		{
+			quest["multiFlag"] = 1;
 		}
 		return quest;
 	}

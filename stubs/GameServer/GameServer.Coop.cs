@@ -238,7 +238,7 @@ partial class GameServer
 	}
 
 	// The location of the player's quest list that the quest lies in (each area has one location, of its number).
-	JsonNode Location(JsonObject user, int locationId) => QuestListOf(user, locationId)["locations"].AsArray().First(l => (int)l["locationId"] == locationId).DeepClone();
+	static JsonNode Location(JsonObject user, int locationId) => Locations(user, locationId).First(l => (int)l["locationId"] == locationId).DeepClone();
 
 	// Takes the player out of every room; a room its host leaves is closed.
 	void LeaveRooms(JsonObject user)

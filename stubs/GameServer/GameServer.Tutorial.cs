@@ -53,6 +53,9 @@ partial class GameServer
 
 	static int Step(JsonObject user) => (int?)user["userStatus"]["tutorial"]?["step"] ?? -1;
 
+	// A player between the tutorial's first step and its end.
+	static bool InTutorial(JsonObject user) => user != null && Step(user) >= TutorialStep.CreateUser && Step(user) < TutorialStep.Complete;
+
 	// Moves the player's step from one stage to the next; a player at another step stays where it is.
 	static void MoveTutorial(JsonObject user, int from, int to)
 	{
@@ -101,8 +104,7 @@ partial class GameServer
 	// In the tutorial an area's quests not yet cleared come first: the quest tutorial's finger points at the first row,
 	// the next quest to play. So the Quest2nd step plays area 1's second quest, and area 1 stands cleared, with its
 	// clear talk, when the Town step's quest brings World.
-	static IEnumerable<int> TutorialOrder(JsonObject user, int[] quests) => user != null && Step(user) >= TutorialStep.CreateUser && Step(user) < TutorialStep.Complete
-		? quests.OrderBy(questId => IsCleared(user, questId)) : quests;
+	static IEnumerable<int> TutorialOrder(JsonObject user, int[] quests) => InTutorial(user) ? quests.OrderBy(questId => IsCleared(user, questId)) : quests;
 
 	static JsonArray Locations(JsonObject user, int areaId)
 	{

@@ -409,6 +409,7 @@ public class TutorialTests : ScreenTest
 		ReadTheTalk();
 		Assert.True(OutGameTests.RunUntil(() => Singleton<OutGameManager>.I.Menu.transform.Find("Button (btn_bottom_gacha)/UI_Finger(Clone)") != null));
 	}
+
 	// At GachaChara the area's talk and the menu's finger lead to the gacha, whose finger points at the tutorial draw;
 	// the drawn character joins the hand and its result brings DeckEdit. Back from it the finger leads to the inn, on a
 	// device that has been through the soul board tutorial, whose deck edit shows the hand; its Decide sends it and
