@@ -186,9 +186,16 @@ public class TownTests : ScreenTest
 	public void AStoredBuildingLeavesTheMapForTheStorage()
 	{
 		TownManager town = OpenTown();
+		// The info window stands hidden until a building's info is tapped, and its Close hides it again.
+		Assert.False(town.BuildingInfoMenu.gameObject.activeInHierarchy);
 		Building house = Place(town, "House", 1);
 		Finish(town, house);
 		int ubId = house.Info.ubId;
+		TapField(house);
+		Tap(town, "BuildingMenu/Base/Button Info");
+		Tap(town, "BuildingInfo/Dialog/Button Close");
+		Assert.False(town.BuildingInfoMenu.gameObject.activeInHierarchy);
+		Assert.Null(town.GetTargetBuilding());
 
 		Store(town, house);
 		Assert.StartsWith("House", town.BuildingInfoMenu.transform.Find("Dialog/Label Title").GetComponent<UILabel>().text);
