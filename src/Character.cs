@@ -2053,8 +2053,12 @@ public class Character : StageObject
 		return Skill(skillId);
 	}
 
+	/// <summary>
+	/// The action's end is the end of the skill that PlaySkill started: the next skill may start.
+	/// </summary>
 	public virtual void OnActionEnd(ActionSkillTable.Data skill)
 	{
+		IsSkillPlaying = false;
 	}
 
 	public virtual void OnActionEndAfter(IState state)

@@ -112,7 +112,10 @@ public class UserController : UserControllerBase
 		Player p = player;
 		if (p != null)
 		{
-			p.PlaySkill(skillId, skillType);
+			if (p.IsEnablePlaySkill(skillId))
+			{
+				p.PlaySkill(skillId, skillType);
+			}
 		}
 		else
 		{
