@@ -541,7 +541,8 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 	}
 
 	/// <summary>
-	/// The area to go back to from an event area: the last area of the current world.
+	/// The area to go back to from an event area: the last area of the current world that is not an event area, kept
+	/// as the last area, which the area screen opens.
 	/// </summary>
 	public void SetCurrentAreaFromPost()
 	{
@@ -549,8 +550,9 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 		{
 			return;
 		}
-		AreaModel.Param area = m_CurrentWorld.areas.Find(a => a.areaId == m_CommonSaveData.lastAreaId);
+		AreaModel.Param area = m_CurrentWorld.areas.FindLast(a => !a.IsEvent);
 		m_CurrentArea = area ?? m_CurrentWorld.areas[0];
+		m_CommonSaveData.lastAreaId = m_CurrentArea.areaId;
 	}
 
 	public void RefreshExploreDeck()

@@ -578,7 +578,7 @@ partial class GameServer
 	{
 		["id"] = worldId,
 		["name"] = "World",
-		["areas"] = new JsonArray(AreaQuests.Keys.Select(areaId => (JsonNode)new JsonObject { ["areaId"] = areaId, ["name"] = "Area " + areaId, ["hasAreaCleard"] = AreaStatus(user, areaId) == 3, ["questList"] = QuestListOf(user, areaId) }).ToArray()),
+		["areas"] = new JsonArray(AreaQuests.Keys.Select(areaId => (JsonNode)new JsonObject { ["areaId"] = areaId, ["name"] = "Area " + areaId, ["isEvent"] = m_State["eventAreaIds"]?.AsArray().Any(id => (int)id == areaId) == true ? 1 : 0, ["hasAreaCleard"] = AreaStatus(user, areaId) == 3, ["questList"] = QuestListOf(user, areaId) }).ToArray()),
 	};
 
 	Reply QuestList(JsonObject user, JsonObject send) => AreaQuests.ContainsKey((int?)send["aid"] ?? 1) ? Ok(QuestListOf(user, (int?)send["aid"] ?? 1)) : Fail(Errors.QuestNotOpen);

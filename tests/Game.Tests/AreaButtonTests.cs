@@ -1,0 +1,89 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The area screen's buttons by taps: the back buttons of a location, the helpers, the deck and the event list, the
+// deck's drop list, the exit of an event area (area 2, which the server's state marks so) and the map's town-mission
+// button.
+public class AreaButtonTests : ScreenTest
+{
+	public AreaButtonTests() : base("{\"nextUserId\": 1, \"users\": {}, \"eventAreaIds\": [2]}")
+	{
+	}
+
+	// Runs frames until the area screen has changed to the place and let its input go.
+	static bool At(UI_Area area, string place)
+	{
+		FieldInfo current = typeof(UI_Area).GetField("m_CurrentPlace", BindingFlags.Instance | BindingFlags.NonPublic);
+		return OutGameTests.RunUntil(() => current.GetValue(area).ToString() == place && !area.transform.Find("m_OverAll").gameObject.activeSelf);
+	}
+
+	static void Tap(UI_Area area, string path)
+	{
+		Assert.True(UICamera.Click(area.transform.Find(path).gameObject));
+	}
+
+	[Fact]
+	public void TheBackButtonsLeadFromTheDeckAndTheHelpersToTheLocationAndTheMapAndTheDeckShowsTheDrop()
+	{
+		UI_Area area = OutGameTests.OpenArea();
+		GameObject location = UnityEngine.Object.FindObjectOfType<UI_AreaLocation>().transform.Find("Sprite").gameObject;
+		Assert.True(UICamera.Click(location));
+		Assert.True(At(area, "Location"));
+		Tap(area, "Location/Button (btn_back) Location");
+		Assert.True(At(area, "Map"));
+
+		Assert.True(UICamera.Click(location));
+		Assert.True(At(area, "Location"));
+		Assert.True(UICamera.Click(area.m_LocationInfo.m_QuestListItems[0].transform.Find("Button BG").gameObject));
+		Assert.True(At(area, "Friend"));
+		Tap(area, "Friend/Button (btn_back) Friend");
+		Assert.True(At(area, "Location"));
+
+		Assert.True(UICamera.Click(area.m_LocationInfo.m_QuestListItems[0].transform.Find("Button BG").gameObject));
+		Assert.True(At(area, "Friend"));
+		Assert.True(UICamera.Click(area.m_FriendInfo.m_FriendListItems.First(item => item.m_FriendInfo != null).transform.Find("Button BG").gameObject));
+		Assert.True(At(area, "Deck"));
+		// Quest 1's drop, the skip ticket, stands in the drop list's first place.
+		Transform locator = area.transform.Find("Deck/Quest Drop List/Locator 1");
+		Assert.True(OutGameTests.RunUntil(() => locator.GetComponentInChildren<UI_ResultDropItem>()?.m_Texture.mainTexture != null));
+		Assert.Equal("item_9900110", locator.GetComponentInChildren<UI_ResultDropItem>().m_Texture.mainTexture.name);
+		// Past the tutorial's guild end the deck goes back to the helpers.
+		Tap(area, "Deck/Button (btn_back) Deck");
+		Assert.True(At(area, "Friend"));
+		Assert.Equal("", errors.ToString());
+	}
+
+	[Fact]
+	public void TheEventExitLeadsToTheLastAreaTheTownMissionButtonOpensTheMissionsAndTheEventListGoesBackToTheMap()
+	{
+		UI_Area area = WorldTests.OpenAreaTwo();
+		Assert.True(At(area, "Map"));
+		Assert.True(area.m_MapInfo.m_ButtonEventExit.gameObject.activeSelf && !area.m_MapInfo.m_ButtonWorld.gameObject.activeSelf);
+		OutGameManager manager = Singleton<OutGameManager>.I;
+		Tap(area, "Map/Buttons/Button (btn_back) EventExit");
+		Assert.True(OutGameTests.RunUntil(() => area == null && UnityEngine.Object.FindObjectOfType<UI_Area>() != null && !manager.IsChangingScene()));
+		area = UnityEngine.Object.FindObjectOfType<UI_Area>();
+		Assert.True(At(area, "Map"));
+		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_CurrentArea.areaId);
+		Assert.True(area.m_MapInfo.m_ButtonWorld.gameObject.activeSelf);
+
+		// The button as the options' shortcut shows it.
+		area.m_MapInfo.m_ButtonTownMission.SetActive(true);
+		Tap(area, "Map/Buttons/Button Town Mission");
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_TownMissionListItem>() != null));
+
+		// The event quest mission's jump opens the event list, whose back button goes to the map.
+		Assert.True(UICamera.Click(manager.Menu.transform.Find("Button Achievement").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UI_TownMissionListItem>().Any(item => item.transform.Find("Sprite BG (Normal)/Label Title").GetComponent<UILabel>().text == "Clear the event quest")));
+		UI_TownMissionListItem mission = UnityEngine.Object.FindObjectsOfType<UI_TownMissionListItem>().First(item => item.transform.Find("Sprite BG (Normal)/Label Title").GetComponent<UILabel>().text == "Clear the event quest");
+		Assert.True(UICamera.Click(mission.transform.Find("Sprite BG (Normal)/Button Jump").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_EventLocationListItem>() != null && !manager.IsChangingScene()));
+		area = UnityEngine.Object.FindObjectOfType<UI_Area>();
+		Assert.True(At(area, "EventSelect"));
+		Tap(area, "Event Select/Button (btn_back) EventSelect");
+		Assert.True(At(area, "Map"));
+		Assert.Equal("", errors.ToString());
+	}
+}
