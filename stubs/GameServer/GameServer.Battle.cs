@@ -207,7 +207,7 @@ partial class GameServer
 		return Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone(), ["presentNum"] = 0 });
 	}
 
-	// A cleared quest is swept with skip tickets (item 9900110): it pays as if it were played.
+	// A cleared quest is swept with skip tickets (item 9900110): it pays as if it were played, the experience boost too.
 	const int SkipTicketItemId = 9900110;
 
 	Reply QuestSkipComplete(JsonObject user, JsonObject send)
@@ -222,12 +222,14 @@ partial class GameServer
 		stock["num"] = (int)stock["num"] - tickets;
 		JsonNode before = user["userStatus"].DeepClone();
 		user["playing"] = new JsonObject { ["qt"] = (string)send["qt"], ["questId"] = questId, ["exp"] = QuestExp(questId) * tickets };
+		int expBoost = BoostQuestExp(user, (string)send["qt"]);
 		ClearQuest(user, (string)send["qt"]);
 		// The first sweep ends the boost tutorial, which the quest's skip panel runs until then.
 		EndLaterTutorial(user, TutorialStep.BoostEnd);
 		JsonObject result = Stock(user);
 		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = user["userStatus"].DeepClone(), ["expInfos"] = ExpInfos((int)user["userStatus"]["level"]) };
 		result["achievements"] = new JsonArray();
+		result["boostFlag"] = new JsonObject { ["exp"] = expBoost };
 		return Ok(result);
 	}
 }

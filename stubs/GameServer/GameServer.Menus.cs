@@ -1,4 +1,6 @@
-// Stand-in for the game's API server, the menu's part: the rest-bonus refills on sale for crystals
+// Stand-in for the game's API server, the menu's part: the rest bonus, whose time (restBonusPoints,
+// in seconds) grows as time passes and makes an item each restBonusSecondsPerItem, up to its maximum
+// items; a clear uses an item for more experience. The rest-bonus refills on sale for crystals
 // (the game's RestBonusRefillMaster rows; a refill bought fills that many items' time of the player's
 // rest bonus, up to its maximum), and the purchase stopper a player turns on and off in the
 // options, kept as the player's userInfo.stopperSet.
@@ -26,6 +28,43 @@ partial class GameServer
 	// The rest bonus a player starts with: its maximum items and the seconds each item takes.
 	const int RestBonusMaxItems = 5;
 	const int RestBonusSecondsPerItem = 600;
+
+	// The player's rest bonus brought to now: the seconds passed since it was last counted are added to its time, and
+	// the status carries the items that time makes (restBonusCurrentItems) and the seconds until the next one.
+	static void RestBonus(JsonObject user)
+	{
+		JsonObject status = user["userStatus"].AsObject();
+		int maxItems = (int?)status["restBonusMaxItem"] ?? RestBonusMaxItems;
+		int secondsPerItem = (int?)status["restBonusSecondsPerItem"] ?? RestBonusSecondsPerItem;
+		DateTime now = DateTime.UtcNow;
+		DateTime counted = user["restBonusCounted"] == null ? now : DateTime.Parse((string)user["restBonusCounted"]);
+		int passed = (int)(now - counted).TotalSeconds;
+		int points = Math.Min(((int?)status["restBonusPoints"] ?? 0) + passed, maxItems * secondsPerItem);
+		user["restBonusCounted"] = (points == maxItems * secondsPerItem ? now : counted.AddSeconds(passed)).ToString("yyyy-MM-dd HH:mm:ss");
+		status["restBonusMaxItem"] = maxItems;
+		status["restBonusSecondsPerItem"] = secondsPerItem;
+		status["restBonusPoints"] = points;
+		status["restBonusCurrentItems"] = points / secondsPerItem;
+		status["restBonusSecondsUntilNext"] = points == maxItems * secondsPerItem ? 0 : secondsPerItem - points % secondsPerItem;
+	}
+
+	// How much more experience a clear pays for a rest-bonus item.
+	const int RestBonusAdditionalPercentage = 50;
+
+	// The quest that this token plays, cleared while the rest bonus has an item, uses it and pays RestBonusAdditionalPercentage
+	// more experience: the percentage, else 0.
+	static int UseRestBonus(JsonObject user, string token)
+	{
+		JsonObject status = user["userStatus"].AsObject();
+		if (!(user["playing"] is JsonObject playing) || (string)playing["qt"] != token || (int)status["restBonusCurrentItems"] == 0)
+		{
+			return 0;
+		}
+		playing["exp"] = (int)playing["exp"] * (100 + RestBonusAdditionalPercentage) / 100;
+		status["restBonusPoints"] = (int)status["restBonusPoints"] - (int)status["restBonusSecondsPerItem"];
+		RestBonus(user);
+		return RestBonusAdditionalPercentage;
+	}
 
 	// The refill id, paid from the player's crystals.
 	static Reply RestBonusRefillPurchase(JsonObject user, JsonObject send)

@@ -1,7 +1,7 @@
 // The API server stand-in's shop: the crystal packs on sale and the item shop. The packs are listed,
 // but billing answers unpaid, so none is ever bought (ajax/gold/canpurchase refuses). The item shop's
 // items are paid from the player's crystals and go into the stock; a boost item of the stock is used up
-// into the player's experience boost.
+// into the player's experience boost, which raises the experience of a clear and a sweep while it lasts.
 using System.Text.Json.Nodes;
 
 partial class GameServer
@@ -104,5 +104,17 @@ partial class GameServer
 		JsonObject status = user["userStatus"].AsObject();
 		status["boostInfo"] = new JsonObject { ["exp"] = new JsonObject { ["itemId"] = item["iId"].DeepClone(), ["boostRatio"] = 2, ["endDate"] = DateTime.UtcNow.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss") } };
 		return Ok(new JsonObject { ["userStatus"] = status.DeepClone(), ["items"] = user["items"].DeepClone() });
+	}
+
+	// While the experience boost lasts, the quest that this token plays pays its ratio of experience: the ratio, else 0.
+	static int BoostQuestExp(JsonObject user, string token)
+	{
+		JsonNode boost = user["userStatus"]["boostInfo"]?["exp"];
+		if (!(user["playing"] is JsonObject playing) || (string)playing["qt"] != token || boost == null || DateTime.Parse((string)boost["endDate"]) <= DateTime.UtcNow)
+		{
+			return 0;
+		}
+		playing["exp"] = (int)playing["exp"] * (int)boost["boostRatio"];
+		return (int)boost["boostRatio"];
 	}
 }

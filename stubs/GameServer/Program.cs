@@ -271,6 +271,11 @@ partial class GameServer
 			context.Response.StatusCode = 404;
 			return;
 		}
+		// The rest bonus grows with the time passed: each answer carries it as it stands now.
+		if (user != null)
+		{
+			RestBonus(user);
+		}
 		// While the state file holds the maintenance flag, every request is answered with the maintenance error.
 		Reply reply = (bool?)m_State["maintenance"] == true ? Fail(Errors.Maintenance) : route(user, send);
 		Save();
@@ -551,8 +556,8 @@ partial class GameServer
 		return Ok(generated);
 	}
 
-	// A cleared quest pays the gold and souls the game reports picking up; the stock comes back as
-	// it now stands.
+	// A cleared quest pays the gold and souls the game reports picking up, and its experience raised by the
+	// experience boost and a rest-bonus item; the stock comes back as it now stands.
 	Reply QuestComplete(JsonObject user, JsonObject send)
 	{
 		if (user == null)
@@ -565,10 +570,14 @@ partial class GameServer
 		status["gold"] = (int)status["gold"] + ((int?)send["gold"] ?? 0);
 		status["soul"] = (int)status["soul"] + ((int?)send["soul"] ?? 0);
 		PayDrops(user, send);
+		int expBoost = BoostQuestExp(user, (string)send["qt"]);
+		int restBonus = UseRestBonus(user, (string)send["qt"]);
 		ClearQuest(user, (string)send["qt"]);
 		JsonObject result = Stock(user);
 		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone(), ["expInfos"] = ExpInfos((int)status["level"]) };
 		result["openBuildList"] = OpenBuildList((int)before["level"], (int)status["level"]);
+		result["boostFlag"] = new JsonObject { ["exp"] = expBoost };
+		result["restBonusAdditionalPercentage"] = restBonus;
 		return Ok(result);
 	}
 

@@ -48,6 +48,15 @@ public class ItemTests : ScreenTest
 	public void AnExpBoostIsUsedAndStartsTheBoost()
 	{
 		UI_ItemList list = OpenItemList();
+		UI_ConsumptionItemTab consumption = UseABoost(list);
+		Assert.True(Singleton<GlobalDataManager>.I.m_Player.status.boostInfo.exp.ValidateWithDateTime());
+		Assert.EndsWith("2", Count(consumption));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// The consumption tab's first item, the boost, used by its use button: the tab.
+	static UI_ConsumptionItemTab UseABoost(UI_ItemList list)
+	{
 		Assert.True(UICamera.Click(list.transform.Find("Button Consumption").gameObject));
 		UI_ConsumptionItemTab consumption = null;
 		Assert.True(OutGameTests.RunUntil(() => (consumption = list.GetComponentInChildren<UI_ConsumptionItemTab>()) != null && consumption.GetComponentInChildren<UI_ItemListItemButton>() != null));
@@ -62,8 +71,26 @@ public class ItemTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog() && common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject.activeInHierarchy));
 		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => !use.gameObject.activeSelf));
-		Assert.True(Singleton<GlobalDataManager>.I.m_Player.status.boostInfo.exp.ValidateWithDateTime());
-		Assert.EndsWith("2", Count(consumption));
+		return consumption;
+	}
+
+	// While the boost lasts, a clear and a sweep of the first quest pay twice its 15 experience, and their results show
+	// the boost's logo.
+	[Fact]
+	public void TheBoostDoublesTheExperienceOfAClearAndASweep()
+	{
+		UI_ItemList list = OpenItemList();
+		UseABoost(list);
+		Assert.True(UICamera.Click(list.transform.Find("Button Back").gameObject));
+		QuestTests.StartQuest(Object.FindObjectOfType<UI_Area>());
+		QuestDataTests.BreakTheTreasureBox(Singleton<CharacterManager>.I.myChara as Player);
+		UI_Result result = QuestTests.KillTheMonsterToTheResult();
+		Assert.Equal("30", result.transform.Find("Label Exp").GetComponent<UILabel>().text);
+		Assert.NotNull(result.transform.Find("Place Logo Boost 1").GetChild(0).GetComponent<LogoItemBoost>());
+		QuestTests.LeaveTheResult(result);
+		result = QuestDataTests.SweepTheFirstQuest();
+		Assert.Equal("60", result.transform.Find("Label Exp").GetComponent<UILabel>().text);
+		Assert.NotNull(result.transform.Find("Place Logo Boost 1").GetChild(0).GetComponent<LogoItemBoost>());
 		Assert.Equal("", errors.ToString());
 	}
 }

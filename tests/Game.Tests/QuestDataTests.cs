@@ -24,7 +24,7 @@ public class QuestDataTests : ScreenTest
 	}
 
 	// Taps before the stage's treasure box break it; its skip ticket drops and is picked up.
-	static void BreakTheTreasureBox(Player player)
+	internal static void BreakTheTreasureBox(Player player)
 	{
 		TreasureBox box = Assert.Single(UnityEngine.Object.FindObjectsOfType<TreasureBox>());
 		player.transform.position = box.transform.position + Vector3.right;
@@ -83,14 +83,9 @@ public class QuestDataTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
-	// The cleared quest is swept with the skip ticket that its treasure box gave: the quest list's skip button opens
-	// the sweep, whose start pays the quest at once and shows its result, which goes back to the area.
-	[Fact]
-	public void TheClearedQuestIsSweptWithTheTicketItsTreasureBoxGave()
+	// Back on the area screen, the first quest's skip button opens the sweep, which the one ticket held starts: its result.
+	internal static UI_Result SweepTheFirstQuest()
 	{
-		BreakTheTreasureBox(StartTheFirstQuest());
-		QuestTests.LeaveTheResult(QuestTests.KillTheMonsterToTheResult());
-		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_Player.GetStockItemNum(9900110));
 		UI_Area area = UnityEngine.Object.FindObjectOfType<UI_Area>();
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_AreaLocation>() != null));
 		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_AreaLocation>().transform.Find("Sprite").gameObject));
@@ -102,9 +97,21 @@ public class QuestDataTests : ScreenTest
 		Assert.True(UICamera.Click(sweep.transform.Find("Button Plus").gameObject));
 		Assert.True(UICamera.Click(sweep.transform.Find("Button Start").gameObject));
 		Assert.True(QuestTests.RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));
-		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/skipcomplete") && line.Contains("\"ticketNum\":1"));
-		UI_Result result = UnityEngine.Object.FindObjectOfType<UI_Result>();
 		EngineLoop.Run(60);
+		return UnityEngine.Object.FindObjectOfType<UI_Result>();
+	}
+
+	// The cleared quest is swept with the skip ticket that its treasure box gave: the quest list's skip button opens
+	// the sweep, whose start pays the quest at once and shows its result, which goes back to the area.
+	[Fact]
+	public void TheClearedQuestIsSweptWithTheTicketItsTreasureBoxGave()
+	{
+		BreakTheTreasureBox(StartTheFirstQuest());
+		QuestTests.LeaveTheResult(QuestTests.KillTheMonsterToTheResult());
+		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_Player.GetStockItemNum(9900110));
+		UI_Result result = SweepTheFirstQuest();
+		UI_QuestSkip sweep = UnityEngine.Object.FindObjectOfType<UI_QuestSkip>();
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/skipcomplete") && line.Contains("\"ticketNum\":1"));
 		// The sweep pays the quest's 15 experience again: 30 of the first level's 100.
 		Assert.Equal("30", result.transform.Find("Label Exp").GetComponent<UILabel>().text);
 		Assert.True(UICamera.Click(result.transform.Find("Button Player Next").gameObject));

@@ -136,6 +136,8 @@ public class QuestTests : ScreenTest
 		// The two stages' monsters' 10 and 5 experience of the first level's 100.
 		Assert.Equal("15", result.transform.Find("Label Exp").GetComponent<UILabel>().text);
 		Assert.Equal("85", result.transform.Find("Label Exp At").GetComponent<UILabel>().text);
+		// Without a boost or a rest-bonus item the result shows no logo of them.
+		Assert.Equal(0, result.transform.Find("Place Logo Boost 1").childCount);
 		// Their dropped gold (10 and 5) and souls (5 and 5), picked up, are added to the player's.
 		Assert.Equal("15", result.transform.Find("Label Gold Add").GetComponent<UILabel>().text);
 		Assert.Equal("10", result.transform.Find("Label Soul Add").GetComponent<UILabel>().text);

@@ -140,6 +140,41 @@ public class ShopTests : ScreenTest
 			Assert.EndsWith("9", runes.GetComponentInChildren<UI_ItemListItemButton>().transform.Find("m_LabelNum").GetComponent<UILabel>().text);
 			Assert.Equal("", errors.ToString());
 		}
+
+		// The five-item refill fills the rest bonus; the next clear uses an item for half again the quest's 15
+		// experience and its result shows the rest bonus's logo; the top menu then shows four of five items and the
+		// ten minutes until the next.
+		[Fact]
+		public void AClearUsesAnItemOfTheRestBonusRefilled()
+		{
+			UI_Menu menu = OpenAreaWithPresentsReceived(1);
+			Assert.True(UICamera.Click(menu.transform.Find("Button Rest Refill").gameObject));
+			Transform items = UnityEngine.Object.FindObjectOfType<UI_RestBonusRefill>().transform.Find("Panel Item List");
+			Assert.True(OutGameTests.RunUntil(() => items.childCount == 2));
+			BuyRefill(items.GetChild(1));
+			QuestTests.StartQuest(UnityEngine.Object.FindObjectOfType<UI_Area>());
+			UI_Result result = QuestTests.KillTheMonsterToTheResult();
+			Assert.Equal("22", result.transform.Find("Label Exp").GetComponent<UILabel>().text);
+			Assert.Equal("logo_restbonus_050(Clone)", result.transform.Find("Place Logo Boost 1").GetChild(0).name);
+			QuestTests.LeaveTheResult(result);
+			Transform top = Singleton<OutGameManager>.I.Menu.transform.Find("m_TopMenu");
+			Assert.True(OutGameTests.RunUntil(() => top.Find("m_LabelRestItems").GetComponent<UILabel>().text == "4"));
+			Assert.Equal("5", top.Find("m_LabelMaxRest").GetComponent<UILabel>().text);
+			Assert.Equal("10:00", top.Find("m_LabelRestTimer").GetComponent<UILabel>().text);
+			Assert.Equal("", errors.ToString());
+		}
+	}
+
+	// A refill of the list bought: its confirmation and the success answered.
+	static void BuyRefill(Transform item)
+	{
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(UICamera.Click(item.gameObject));
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog() && common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject.activeInHierarchy));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_RestBonusRefill>() == null));
 	}
 
 	// On a server whose day's bonus is 3 crystals: the 5-crystal refill is refused, the 1-crystal one is bought
@@ -166,14 +201,10 @@ public class ShopTests : ScreenTest
 			Assert.True(OutGameTests.RunUntil(() => !common.IsOpenDialog()));
 			Assert.DoesNotContain(server.Requests, line => line.StartsWith("ajax/restbonusrefill/purchaserefill"));
 
-			Assert.True(UICamera.Click(items.GetChild(0).gameObject));
-			Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
-			Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
-			Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog() && common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject.activeInHierarchy));
-			Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
-			Assert.True(OutGameTests.RunUntil(() => refill == null));
+			BuyRefill(items.GetChild(0));
 			Assert.Equal(2, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
-			Assert.Equal(600, Singleton<GlobalDataManager>.I.m_Player.status.restBonusPoints);
+			// One item's time, with the seconds that the rest bonus grew since the player came.
+			Assert.InRange(Singleton<GlobalDataManager>.I.m_Player.status.restBonusPoints, 600, 1199);
 			Assert.Equal(5, Singleton<GlobalDataManager>.I.m_Player.status.restBonusMaxItem);
 			Assert.Equal("", errors.ToString());
 		}
