@@ -215,7 +215,7 @@ public class ConfigModel : BaseModel
 
 		public bool isValidSkillProduction = true;
 		public bool isShowExploreShortCut = true;
-		public bool isShowTownMissionShortCut = true;
+		public bool isShowTownMissionShortCut;
 		public bool isAlwaysRandomMatching;
 		public bool isLowMemoryMode;
 

@@ -477,6 +477,7 @@ public partial class UI_Area : UIController
 			if (ret.Error == App.Network.Error.SUCCESS)
 			{
 				Singleton<GlobalDataManager>.I.m_CurrentArea.questList = ret.result;
+				Singleton<GlobalDataManager>.I.isShowTownMissionShortCut = ret.result.showTownMission == 1;
 				m_LocationInfo.m_Quests = ret.result.quests;
 				m_FriendInfo.m_HelperInfos = ret.result.friends;
 				m_NewsId = ret.result.newsId;

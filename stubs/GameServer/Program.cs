@@ -591,6 +591,8 @@ partial class GameServer
 		["areaClear"] = AreaClear(user, areaId),
 		["friends"] = user == null ? new JsonArray() : Helpers(user),
 		["multiFlag"] = 1,
+		// The town missions are shown where the player's town has its town mission board (bId 2).
+		["showTownMission"] = user != null && City(user)["buildings"].AsArray().Any(b => (int)b["bId"] == 2) ? 1 : 0,
 	};
 
 	Reply ReminderWcat(JsonObject user, JsonObject send)

@@ -5,7 +5,7 @@ using Xunit;
 
 // The area screen's buttons by taps: the back buttons of a location, the helpers, the deck and the event list, the
 // deck's drop list, the exit of an event area (area 2, which the server's state marks so) and the map's town-mission
-// button.
+// button, which the options' shortcut shows.
 public class AreaButtonTests : ScreenTest
 {
 	public AreaButtonTests() : base("{\"nextUserId\": 1, \"users\": {}, \"eventAreaIds\": [2]}")
@@ -69,8 +69,15 @@ public class AreaButtonTests : ScreenTest
 		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_CurrentArea.areaId);
 		Assert.True(area.m_MapInfo.m_ButtonWorld.gameObject.activeSelf);
 
-		// The button as the options' shortcut shows it.
-		area.m_MapInfo.m_ButtonTownMission.SetActive(true);
+		// The map hides the town-mission button; the options' shortcut toggle shows it, where the quest list offers it.
+		Assert.False(area.m_MapInfo.m_ButtonTownMission.activeSelf);
+		Assert.True(UICamera.Click(manager.Menu.transform.Find("Button Menu").gameObject));
+		Assert.True(UICamera.Click(manager.Menu.transform.Find("Common Menu/Button (Option) CommonMenu").gameObject));
+		Transform option = UnityEngine.Object.FindObjectOfType<UI_Option>().transform;
+		foreach (string path in new[] { "Button Short Cut", "Sub Option Short Cut/Short Cut TownMission/Toggle Short Cut TownMission", "Sub Option Short Cut/Button Back Short Cut", "Button Back" })
+		{
+			Assert.True(UICamera.Click(option.Find(path).gameObject));
+		}
 		Tap(area, "Map/Buttons/Button Town Mission");
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_TownMissionListItem>() != null));
 
