@@ -1462,6 +1462,10 @@ public class Character : StageObject
 		if (CanFaint() && status.FaintGain > 0 && Random.Range(0, 100) < status.FaintGain - block.faint - block.GetHarding(Refer.Status.Stun))
 		{
 			block.AddHarding(Refer.Status.Stun, HardingStep);
+			if (IsMyChara())
+			{
+				++Singleton<InGameManager>.I.result.TotalBadStatusNum;
+			}
 			Stun(null);
 		}
 	}
@@ -1482,6 +1486,10 @@ public class Character : StageObject
 		if (kind.HasValue)
 		{
 			statusAilments.AddHarding(kind.Value, HardingStep);
+		}
+		if (IsMyChara())
+		{
+			++Singleton<InGameManager>.I.result.TotalBadStatusNum;
 		}
 		return AddStatusComponent<T>(hit);
 	}
@@ -1646,6 +1654,11 @@ public class Character : StageObject
 		PlayDamageEffect(this, damage, damage.DamageValue, damage.ElementDamageValue, attackerPosition);
 		if (damageValue > 0)
 		{
+			if (IsMyChara())
+			{
+				++Singleton<InGameManager>.I.result.TotalDamageNum;
+				Singleton<InGameManager>.I.result.TotalDamageAmount += damageValue;
+			}
 			UpdatePlayerSp(damage, damageValue);
 			OnDamageReaction(damage);
 			if (controller != null)
@@ -1754,6 +1767,14 @@ public class Character : StageObject
 	public virtual void Death()
 	{
 		Hp = 0;
+		if (IsMyChara())
+		{
+			++Singleton<InGameManager>.I.result.TotalDeadNum;
+		}
+		else if (Singleton<CharacterManager>.I.IsHelper(this))
+		{
+			++Singleton<InGameManager>.I.result.TotalHelperDeadNum;
+		}
 		DropEnemyItems();
 		DeathEnemyRecode();
 		if (controller != null)
@@ -1766,8 +1787,23 @@ public class Character : StageObject
 		}
 	}
 
+	/// <summary>
+	/// 自キャラか: the quest's result counts the hits, ailments and deaths of the user's own character.
+	/// </summary>
+	private bool IsMyChara()
+	{
+		return Singleton<CharacterManager>.I.myChara == this;
+	}
+
+	/// <summary>
+	/// 死亡の完了: the character leaves the field and the manager's lists.
+	/// </summary>
 	public virtual void OnCompleteDead()
 	{
+		if (DepopCharacter != null)
+		{
+			DepopCharacter(this, true);
+		}
 	}
 
 	public override bool IsDead()

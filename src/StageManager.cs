@@ -775,6 +775,7 @@ public class StageManager : Singleton<StageManager>
 		player.RecoverAllAbnormalStatus();
 		player.Hp = player.MaxHp;
 		player.Idle();
+		++Singleton<InGameManager>.I.result.TotalReviveNum;
 		if (isSendPacket && Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop)
 		{
 			Coop_Model_Continue packet = new Coop_Model_Continue();

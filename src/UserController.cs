@@ -112,7 +112,14 @@ public class UserController : UserControllerBase
 		Player p = player;
 		if (p != null)
 		{
-			p.PlaySkill(skillId, skillType);
+			if (p.PlaySkill(skillId, skillType))
+			{
+				++Singleton<InGameManager>.I.result.TotalUseActionSkillNum;
+				if (ActionSkillTable.Datas[skillId].category == Refer.ActionSkillCategory.Heal)
+				{
+					++Singleton<InGameManager>.I.result.TotalUseHealActionSkillNum;
+				}
+			}
 		}
 		else
 		{

@@ -85,17 +85,20 @@ partial class GameServer
 	});
 
 	// The items that the game reports picking up in the quest that this token started are paid, as far as its
-	// data holds them; the data's item list gives their stock entries.
-	static void PayDrops(JsonObject user, JsonObject send)
+	// data holds them; the data's item list gives their stock entries. Answers the paid items' ids.
+	static JsonArray PayDrops(JsonObject user, JsonObject send)
 	{
+		JsonArray paid = new JsonArray();
 		if (user["playing"] is JsonObject playing && (string)playing["qt"] == (string)send["qt"])
 		{
 			int[] held = QuestItemIds((int)playing["questId"]);
 			foreach (int itemId in (send["itemIds"]?.AsArray() ?? new JsonArray()).Select(id => (int)id).Where(held.Contains))
 			{
 				AddItem(user, QuestData["items"].AsArray().First(item => (int)item["iId"] == itemId).AsObject(), 1);
+				paid.Add(itemId);
 			}
 		}
+		return paid;
 	}
 
 	// A continue costs crystals; a player without them is refused.

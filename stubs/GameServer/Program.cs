@@ -552,7 +552,7 @@ partial class GameServer
 	}
 
 	// A cleared quest pays the gold and souls the game reports picking up; the stock comes back as
-	// it now stands.
+	// it now stands, and the result's drops name the items paid.
 	Reply QuestComplete(JsonObject user, JsonObject send)
 	{
 		if (user == null)
@@ -564,11 +564,12 @@ partial class GameServer
 		JsonObject status = user["userStatus"].AsObject();
 		status["gold"] = (int)status["gold"] + ((int?)send["gold"] ?? 0);
 		status["soul"] = (int)status["soul"] + ((int?)send["soul"] ?? 0);
-		PayDrops(user, send);
+		JsonArray drops = PayDrops(user, send);
 		ClearQuest(user, (string)send["qt"]);
 		JsonObject result = Stock(user);
 		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone(), ["expInfos"] = ExpInfos((int)status["level"]) };
 		result["openBuildList"] = OpenBuildList((int)before["level"], (int)status["level"]);
+		result["retRewards"] = new JsonObject { ["drops"] = new JsonObject { ["getItems"] = drops } };
 		return Ok(result);
 	}
 

@@ -155,6 +155,9 @@ public class FieldTests : ScreenTest
 		Assert.False(revived.IsDead());
 		Assert.Equal(revived.MaxHp, revived.Hp);
 		Assert.Equal(0, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
+		// The quest's result counts the death and the revive.
+		Assert.Equal(1, (int)Singleton<InGameManager>.I.result.TotalDeadNum);
+		Assert.Equal(1, (int)Singleton<InGameManager>.I.result.TotalReviveNum);
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
