@@ -112,9 +112,13 @@ public class UserController : UserControllerBase
 		Player p = player;
 		if (p != null)
 		{
-			if (p.IsEnablePlaySkill(skillId))
+			if (p.IsEnablePlaySkill(skillId) && p.PlaySkill(skillId, skillType))
 			{
-				p.PlaySkill(skillId, skillType);
+				++Singleton<InGameManager>.I.result.TotalUseActionSkillNum;
+				if (ActionSkillTable.Datas[skillId].category == Refer.ActionSkillCategory.Heal)
+				{
+					++Singleton<InGameManager>.I.result.TotalUseHealActionSkillNum;
+				}
 			}
 		}
 		else

@@ -557,7 +557,8 @@ partial class GameServer
 	}
 
 	// A cleared quest pays the gold and souls the game reports picking up, and its experience raised by the
-	// experience boost and a rest-bonus item; the stock comes back as it now stands.
+	// experience boost and a rest-bonus item; the stock comes back as it now stands, and the result's drops name
+	// the items paid.
 	Reply QuestComplete(JsonObject user, JsonObject send)
 	{
 		if (user == null)
@@ -569,7 +570,7 @@ partial class GameServer
 		JsonObject status = user["userStatus"].AsObject();
 		status["gold"] = (int)status["gold"] + ((int?)send["gold"] ?? 0);
 		status["soul"] = (int)status["soul"] + ((int?)send["soul"] ?? 0);
-		PayDrops(user, send);
+		JsonArray drops = PayDrops(user, send);
 		int expBoost = BoostQuestExp(user, (string)send["qt"]);
 		int restBonus = UseRestBonus(user, (string)send["qt"]);
 		ClearQuest(user, (string)send["qt"]);
@@ -578,6 +579,7 @@ partial class GameServer
 		result["openBuildList"] = OpenBuildList((int)before["level"], (int)status["level"]);
 		result["boostFlag"] = new JsonObject { ["exp"] = expBoost };
 		result["restBonusAdditionalPercentage"] = restBonus;
+		result["retRewards"] = new JsonObject { ["drops"] = new JsonObject { ["getItems"] = drops } };
 		return Ok(result);
 	}
 
