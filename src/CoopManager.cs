@@ -855,6 +855,8 @@ public class CoopManager : Singleton<CoopManager>
 				Singleton<GlobalDataManager>.I.m_CurrentLocation = RoomInfo.locationInfo;
 			}
 			SetTargetTokens(ret.result.userContinueTokens);
+			// In the two-player game the other member's leader comes in as the buddy.
+			buddyPlayer = buddyInfo != null ? buddyInfo.UnitParams[0] : null;
 			Singleton<OutGameManager>.I.ChangeScene(OutGameManager.Scene.GoToInGame, true);
 		});
 	}

@@ -466,6 +466,8 @@ public class StageManager : Singleton<StageManager>
 		if (myChara == null)
 		{
 			yield return StartCoroutine(Singleton<InGameManager>.I.PopAsyncPlayers(field.transform, false));
+			// The interface's character icons take the party that came in.
+			Singleton<InGameManager>.I.SetupPlayersUI();
 		}
 		else
 		{

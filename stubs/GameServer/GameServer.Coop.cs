@@ -12,6 +12,8 @@ partial class GameServer
 	const int SlotWaiting = 10;
 	const int SlotApplied = 20;
 	const int LobbyWaiting = 10;
+	// The game type of the area map's multi-battle rooms (CoopManager.GameType.Single2p).
+	const int GameTypeSingle2p = 2;
 
 	static class CoopErrors
 	{
@@ -79,7 +81,9 @@ partial class GameServer
 			["hard"] = (int?)send["hard"] ?? 0,
 			["slots"] = slots,
 			["inviteCode"] = gameType + id.ToString("D4"),
-			["publish"] = -1,
+			// A room that the area map's multi-battle button makes is open to the next player's button at once; the
+			// portal's rooms wait for their host to publish them.
+			["publish"] = gameType == GameTypeSingle2p ? 0 : -1,
 		};
 		CoopRooms[id.ToString()] = room;
 		JsonObject result = Room(room);
@@ -213,9 +217,11 @@ partial class GameServer
 		if (room["generated"] == null)
 		{
 			var tokens = new JsonArray(room["slots"].AsArray().Where(s => (int)s != 0).Select(s => (JsonNode)new JsonObject { ["userId"] = (int)s, ["continueToken"] = Guid.NewGuid().ToString("N") }).ToArray());
-			room["generated"] = Battle(new JsonObject { ["qt"] = Guid.NewGuid().ToString("N"), ["userContinueTokens"] = tokens });
+			room["generated"] = Battle(new JsonObject { ["qt"] = Guid.NewGuid().ToString("N"), ["userContinueTokens"] = tokens }, (int)room["questId"], (int)room["hard"]);
 		}
 		JsonObject generated = room["generated"].DeepClone().AsObject();
+		// As quest/generate does: the member's clear of this token pays the room's quest.
+		user["playing"] = new JsonObject { ["qt"] = generated["qt"].DeepClone(), ["questId"] = room["questId"].DeepClone(), ["exp"] = QuestExp((int)room["questId"], (int)room["hard"]) };
 		generated["ct"] = generated["userContinueTokens"].AsArray().First(t => (int)t["userId"] == UserId(user))["continueToken"].DeepClone();
 		return Ok(generated);
 	}
@@ -228,9 +234,14 @@ partial class GameServer
 		return !(publish < 0 || publish == 1 && !(IsFollowing(host, UserId(user)) && IsFollowing(user, UserId(host))) || room["slots"].AsArray().Any(s => (int)s == UserId(user)) || !room["slots"].AsArray().Any(s => (int)s == 0));
 	}
 
-	// The room's quest in its area's location, with its difficulty as the quest list gives it.
+	// The room's quest in its area's location, with its difficulty as the quest list gives it; an event quest in the
+	// first event location, as the event list gives it.
 	static JsonObject RoomQuest(JsonObject room)
 	{
+		if (EventQuestIds.Contains((int)room["questId"]))
+		{
+			return Quest((int)room["questId"], (int)QuestData["events"]["locations"][0]["locationId"]);
+		}
 		int areaId = AreaQuests.First(area => area.Value.Contains((int)room["questId"])).Key;
 		JsonObject quest = Quest((int)room["questId"], areaId);
 		quest["difficulty"] = areaId;

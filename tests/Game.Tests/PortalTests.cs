@@ -25,13 +25,13 @@ public class PortalTests : ScreenTest
 	// Another player, straight through the API server.
 	JsonObject Post(string path, string body) => GameServerProcess.Post(other, path, body)["result"].AsObject();
 
-	// The other player, named Host, opens a room of quest 1 to everyone; this player goes from the area screen
-	// to the portal and opens its room list. Answers the room's id.
-	string OpenRoomList(out UI_Portal portal)
+	// The other player, named Host, opens a room of the quest (quest 1 unless told) to everyone; this player goes from
+	// the area screen to the portal and opens its room list. Answers the room's id.
+	string OpenRoomList(out UI_Portal portal, int questId = 1)
 	{
 		Post("ajax/user/regist", "{\"d\":\"other\",\"region\":0}");
 		Post("ajax/user/setname", "{\"name\":\"Host\"}");
-		string id = (string)Post("ajax/coop/create", "{\"questId\":1,\"gt\":0}")["userLobby"]["id"];
+		string id = (string)Post("ajax/coop/create", "{\"questId\":" + questId + ",\"gt\":0}")["userLobby"]["id"];
 		Post("ajax/coop/publish", "{\"id\":\"" + id + "\",\"isFollow\":0,\"gt\":0}");
 
 		OutGameTests.OpenArea();
@@ -98,9 +98,9 @@ public class PortalTests : ScreenTest
 
 	// This player joins the other's room from the room list by taps; the other's manager, beside the game's, sets the
 	// room up as its owner. Answers the owner's manager once it knows this player.
-	CoopManager JoinBesideTheOwnersManager(out UI_Portal portal)
+	CoopManager JoinBesideTheOwnersManager(out UI_Portal portal, int questId = 1)
 	{
-		string id = OpenRoomList(out portal);
+		string id = OpenRoomList(out portal, questId);
 		UI_Portal shown = portal;
 		Assert.True(UICamera.Click(portal.transform.Find("Mutual Follower Room/List/Items/0").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => shown.CurrentPlace == UI_Portal.Place.Room));
@@ -117,14 +117,44 @@ public class PortalTests : ScreenTest
 	// other's manager, beside the game's, starts the match. This player generates the room's quest, goes in game, sets its
 	// stage up on its own and tells the owner, and the owner's stage-in takes it into the stage. Answers the owner's
 	// manager.
-	CoopManager StartCoopBattle()
+	CoopManager StartCoopBattle(int questId = 1)
 	{
-		CoopManager owner = JoinBesideTheOwnersManager(out UI_Portal portal);
-		CoopManager guest = Singleton<CoopManager>.I;
+		CoopManager owner = JoinBesideTheOwnersManager(out UI_Portal portal, questId);
 		// The guest's decide tells the owner it is ready.
 		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Decide").gameObject));
-		Assert.True(OutGameTests.RunUntil(() => owner.GetClientInfo(guest.GetLocalAccessId()).status == CoopManager.ClientStatus.READY));
+		return EnterTheMatch(owner);
+	}
 
+	// The area map's two-player game: the other player's room of quest 2, made by its area's multi-battle button, which
+	// this player's button in the same area joins; its yes readies this player beside the owner's manager, which starts
+	// the match as above.
+	CoopManager StartTwoPlayerBattle()
+	{
+		// The other player has passed the tutorial's gacha: its leader holds the sword drawn there.
+		string otherId = Post("ajax/user/regist", "{\"d\":\"other\",\"region\":0}")["userId"].ToString();
+		Action<JsonNode> withTheSword = OutGameTests.WithTheDrawnSword(user => { });
+		server.Restart(state => withTheSword(state["users"][otherId]));
+		string id = (string)Post("ajax/coop/create", "{\"questId\":2,\"gt\":" + (int)CoopManager.GameType.Single2p + "}")["userLobby"]["id"];
+		UI_Area area = OutGameTests.OpenArea();
+		GameObject button = area.transform.Find("Map/Buttons/Button Coop").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => button.activeInHierarchy));
+		Assert.True(UICamera.Click(button));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<CoopManager>.I.RoomInfo?.userLobby?.id == id));
+		CoopManager guest = Singleton<CoopManager>.I;
+		CoopManager owner = new GameObject("CoopManager owner").AddComponent<CoopManager>();
+		typeof(Singleton<CoopManager>).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, guest);
+		owner.gameType = CoopManager.GameType.Single2p;
+		RoomModel.Param room = JSONSerializer.Deserialize<RoomModel.Param>(Post("ajax/coop/server", "{\"id\":\"" + id + "\"}").ToJsonString());
+		owner.SetupRoom(room, room.userLobby.hostUserId);
+		Assert.True(OutGameTests.RunUntil(() => owner.GetComponent<ValnetixWebSocket>().IsConnected() && owner.GetClientInfo(guest.GetLocalAccessId()) != null));
+		Assert.True(UICamera.Click(area.transform.Find("Coop/Button (btn_coop_yes)").gameObject));
+		return EnterTheMatch(owner);
+	}
+
+	CoopManager EnterTheMatch(CoopManager owner)
+	{
+		CoopManager guest = Singleton<CoopManager>.I;
+		Assert.True(OutGameTests.RunUntil(() => owner.GetClientInfo(guest.GetLocalAccessId()).status == CoopManager.ClientStatus.READY));
 		owner.SendRoomPacketBroadcast(new Coop_Model_MatchStart(), false, false);
 		Assert.True(RunLongUntil(() => owner.GetClientInfo(guest.GetLocalAccessId()).status == CoopManager.ClientStatus.SYNC_COMPLETE));
 		Assert.True(guest.IsInGame());
@@ -148,6 +178,43 @@ public class PortalTests : ScreenTest
 		Assert.Equal(2, Singleton<InGameManager>.I.players.Count(player => player != null));
 		// The co-op battle is not kept as a quest to take up again alone on the next start.
 		Assert.Null(SaveData.GetData<InGameManager.SaveData>(SaveData.Key.InGame));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// In the two-player battle of the area's room, quest 2's own monster stands, and the other's leader comes in as
+	// this player's buddy beside it, with its gauges.
+	[Fact]
+	public void TheAreasTwoPlayerBattleBringsTheOthersLeaderAsTheBuddy()
+	{
+		StartTwoPlayerBattle();
+		Assert.Equal(200, Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>()).Hp);
+		Assert.Same(Singleton<InGameManager>.I.buddyMembers[0], Singleton<InGameManager>.I.InGameUI.uiInGameHelper.Player);
+		EngineLoop.Run(30);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// The co-op battle plays the room's quest, the event quest 8 (one stage, a monster of 250 hp), to its result: its 30
+	// experience for this player, and the other member's clear of the same room pays it and marks the quest cleared.
+	[Fact]
+	public void TheCoopBattlePlaysTheRoomsQuestAndItsClearPaysEachMember()
+	{
+		CoopManager owner = StartCoopBattle(8);
+		Monster monster = Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>());
+		Assert.Equal(250, monster.Hp);
+		// Left with a blow's hp, as this player alone, whom the monster's blows may end first, would seldom bring it down.
+		monster.Hp = 1;
+		QuestTests.StrikeTheLiveMonsters(0);
+		Assert.True(monster.IsDead());
+		// The owner, whose field is cleared as well, clears the stage for its guest.
+		owner.SendInGameStatePacketBroadcast(new Coop_Model_StageManagerStageClear { dest_object_id = (int)Coop_Model_Base.DEST_OBJECT_ID.STAGE_MANAGER_ID });
+		Assert.True(RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));
+		UI_Result result = UnityEngine.Object.FindObjectOfType<UI_Result>();
+		Assert.True(OutGameTests.RunUntil(() => result.transform.Find("Label Exp").GetComponent<UILabel>().text == "30"));
+
+		string generated = Post("ajax/coop/coopgenerate", "{\"id\":\"" + Singleton<CoopManager>.I.RoomInfo.userLobby.id + "\"}")["qt"].ToString();
+		JsonObject status = Post("ajax/quest/complete", "{\"qt\":\"" + generated + "\"}")["userStatus"].AsObject();
+		Assert.Equal(30, (int)status["after"]["exp"] - (int)status["before"]["exp"]);
+		Assert.Equal(4, (int)Post("ajax/quest/eventlist", "{}")["quests"][0]["questStatus"]);
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
@@ -307,6 +374,10 @@ public class PortalTests : ScreenTest
 		UILabel number = area.transform.Find("Coop/Party Number/Label").GetComponent<UILabel>();
 		Assert.True(OutGameTests.RunUntil(() => number.text == Singleton<CoopManager>.I.RoomInfo.userLobby.partyNumber));
 		Assert.False(Singleton<UIManager>.I.CommonUI.IsOpenDialog());
+		// The other player's button in the same area finds this room.
+		Post("ajax/user/regist", "{\"d\":\"other\",\"region\":0}");
+		string found = (string)Post("ajax/coop/joinnormal", "{\"areaId\":" + Singleton<GlobalDataManager>.I.m_CurrentArea.areaId + ",\"hard\":0,\"gt\":" + (int)CoopManager.GameType.Single2p + "}")["userLobby"]["id"];
+		Assert.Equal(Singleton<CoopManager>.I.RoomInfo.userLobby.id, found);
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
@@ -340,6 +411,27 @@ public class PortalTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/coop/coopgenerate"))), errors.ToString());
 		Assert.True(owner.IsInGame());
 		Assert.True(RunLongUntil(() => Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateSetting));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// The event quest's co-op row, above its helpers, makes a room of the event quest; the other player joins it by
+	// its number.
+	[Fact]
+	public void TheEventQuestsCoopRowMakesARoomThatTheOtherJoins()
+	{
+		QuestDataTests.OpenEventLocation(server);
+		UI_Area area = UnityEngine.Object.FindObjectOfType<UI_Area>();
+		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > 0 && !overAll.activeSelf));
+		Assert.True(UICamera.Click(area.m_LocationInfo.m_QuestListItems[0].transform.Find("Button BG").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count > 0 && !overAll.activeSelf));
+		Assert.True(UICamera.Click(area.m_FriendInfo.m_FriendListItems.First(item => item.m_FriendInfo == null).transform.Find("Button BG").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<CoopManager>.I.RoomInfo?.userLobby != null), errors.ToString());
+		Assert.Equal(8, Singleton<CoopManager>.I.RoomInfo.userLobby.questId);
+		Assert.False(Singleton<UIManager>.I.CommonUI.IsOpenDialog());
+
+		Post("ajax/user/regist", "{\"d\":\"other\",\"region\":0}");
+		Assert.Equal(Singleton<CoopManager>.I.RoomInfo.userLobby.id, (string)Post("ajax/coop/apply", "{\"partyNumber\":\"" + Singleton<CoopManager>.I.RoomInfo.userLobby.partyNumber + "\"}")["userLobby"]["id"]);
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 

@@ -151,6 +151,16 @@ public class QuestDataTests : ScreenTest
 	[Fact]
 	public void TheEventMissionsJumpOpensTheEventLocationsQuest()
 	{
+		OpenEventLocation(server);
+		QuestTests.StartListedQuest(UnityEngine.Object.FindObjectOfType<UI_Area>());
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"qid\":8,"));
+		Assert.Equal(250, Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>()).Hp);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// From the area screen by the event quest mission's jump to the event location's quests.
+	internal static void OpenEventLocation(GameServerProcess server)
+	{
 		OutGameTests.OpenArea();
 		Assert.True(UICamera.Click(Singleton<OutGameManager>.I.Menu.transform.Find("Button Achievement").gameObject));
 		Func<UI_TownMissionListItem> mission = () => UnityEngine.Object.FindObjectsOfType<UI_TownMissionListItem>().FirstOrDefault(item => item.transform.Find("Sprite BG (Normal)/Label Title").GetComponent<UILabel>().text == "Clear the event quest");
@@ -163,9 +173,5 @@ public class QuestDataTests : ScreenTest
 		// Once the list has slid in, a tap on the location opens its quests.
 		Assert.True(OutGameTests.RunUntil(() => location.GetComponent<iTween>() == null));
 		Assert.True(UICamera.Click(location.transform.Find("Button BG").gameObject));
-		QuestTests.StartListedQuest(UnityEngine.Object.FindObjectOfType<UI_Area>());
-		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"qid\":8,"));
-		Assert.Equal(250, Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>()).Hp);
-		Assert.Equal(string.Empty, errors.ToString());
 	}
 }

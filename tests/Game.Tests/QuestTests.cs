@@ -89,21 +89,11 @@ public class QuestTests : ScreenTest
 	// stages into the result, whose next and OK buttons go back to the area screen.
 	internal static UI_Result KillTheMonsterToTheResult()
 	{
-		Player player = Singleton<CharacterManager>.I.myChara as Player;
-		// A short tap on the field is the player's normal attack; each attack ends before the next tap. With a
-		// stage's enemies dead the player walks through its warp box to the next stage; the last one clears.
+		// With a stage's enemies dead the player walks through its warp box to the next stage; the last one clears.
 		int taps = 0;
 		while (true)
 		{
-			for (Monster monster; taps < 60 && (monster = UnityEngine.Object.FindObjectsOfType<Monster>().FirstOrDefault(m => !m.IsDead())) != null; taps++)
-			{
-				player.transform.position = monster.transform.position - monster.transform.forward;
-				player.transform.rotation = monster.transform.rotation;
-				InputFeed.PressMouse(new Vector3(400, 300, 0));
-				EngineLoop.RunFrame();
-				InputFeed.ReleaseMouse(new Vector3(400, 300, 0));
-				EngineLoop.Run(30);
-			}
+			taps = StrikeTheLiveMonsters(taps);
 			if (Singleton<InGameManager>.I.IsLastStage())
 			{
 				break;
@@ -117,6 +107,23 @@ public class QuestTests : ScreenTest
 		UI_Result result = UnityEngine.Object.FindObjectOfType<UI_Result>();
 		EngineLoop.Run(60);
 		return result;
+	}
+
+	// A short tap on the field is the player's normal attack, from behind a live monster; each attack ends before the
+	// next tap. Taps on until the monsters are dead or 60 taps are made in all; answers the taps made.
+	internal static int StrikeTheLiveMonsters(int taps)
+	{
+		Player player = Singleton<CharacterManager>.I.myChara as Player;
+		for (Monster monster; taps < 60 && (monster = UnityEngine.Object.FindObjectsOfType<Monster>().FirstOrDefault(m => !m.IsDead())) != null; taps++)
+		{
+			player.transform.position = monster.transform.position - monster.transform.forward;
+			player.transform.rotation = monster.transform.rotation;
+			InputFeed.PressMouse(new Vector3(400, 300, 0));
+			EngineLoop.RunFrame();
+			InputFeed.ReleaseMouse(new Vector3(400, 300, 0));
+			EngineLoop.Run(30);
+		}
+		return taps;
 	}
 
 	internal static void LeaveTheResult(UI_Result result)
