@@ -89,7 +89,7 @@ partial class GameServer
 	static JsonArray PayDrops(JsonObject user, JsonObject send)
 	{
 		JsonArray paid = new JsonArray();
-		if (user["playing"] is JsonObject playing && (string)playing["qt"] == (string)send["qt"])
+		if (Playing(user, (string)send["qt"]) is JsonObject playing)
 		{
 			int[] held = QuestItemIds((int)playing["questId"]);
 			foreach (int itemId in (send["itemIds"]?.AsArray() ?? new JsonArray()).Select(id => (int)id).Where(held.Contains))
@@ -140,10 +140,13 @@ partial class GameServer
 		status["expNext"] = ExpNext(level);
 	}
 
+	// The quest that the player's last generate started, if this token is its own; else null.
+	static JsonObject Playing(JsonObject user, string token) => user["playing"] is JsonObject playing && (string)playing["qt"] == token ? playing : null;
+
 	// The quest that the player's last generate started, if this token is its own, is cleared and pays its experience.
 	static void ClearQuest(JsonObject user, string token)
 	{
-		if (user["playing"] is JsonObject playing && (string)playing["qt"] == token)
+		if (Playing(user, token) is JsonObject playing)
 		{
 			PayExp(user, (int)playing["exp"]);
 			JsonArray cleared = user["clearedQuests"] as JsonArray ?? new JsonArray();
@@ -190,7 +193,7 @@ partial class GameServer
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		if (user["playing"] is JsonObject playing && (string)playing["qt"] == (string)send["qt"])
+		if (Playing(user, (string)send["qt"]) != null)
 		{
 			user.Remove("playing");
 		}

@@ -39,13 +39,14 @@ partial class GameServer
 		DateTime now = DateTime.UtcNow;
 		DateTime counted = user["restBonusCounted"] == null ? now : DateTime.Parse((string)user["restBonusCounted"]);
 		int passed = (int)(now - counted).TotalSeconds;
-		int points = Math.Min(((int?)status["restBonusPoints"] ?? 0) + passed, maxItems * secondsPerItem);
-		user["restBonusCounted"] = (points == maxItems * secondsPerItem ? now : counted.AddSeconds(passed)).ToString("yyyy-MM-dd HH:mm:ss");
+		int full = maxItems * secondsPerItem;
+		int points = Math.Min(((int?)status["restBonusPoints"] ?? 0) + passed, full);
+		user["restBonusCounted"] = (points == full ? now : counted.AddSeconds(passed)).ToString("yyyy-MM-dd HH:mm:ss");
 		status["restBonusMaxItem"] = maxItems;
 		status["restBonusSecondsPerItem"] = secondsPerItem;
 		status["restBonusPoints"] = points;
 		status["restBonusCurrentItems"] = points / secondsPerItem;
-		status["restBonusSecondsUntilNext"] = points == maxItems * secondsPerItem ? 0 : secondsPerItem - points % secondsPerItem;
+		status["restBonusSecondsUntilNext"] = points == full ? 0 : secondsPerItem - points % secondsPerItem;
 	}
 
 	// How much more experience a clear pays for a rest-bonus item.
@@ -56,7 +57,7 @@ partial class GameServer
 	static int UseRestBonus(JsonObject user, string token)
 	{
 		JsonObject status = user["userStatus"].AsObject();
-		if (!(user["playing"] is JsonObject playing) || (string)playing["qt"] != token || (int)status["restBonusCurrentItems"] == 0)
+		if (!(Playing(user, token) is JsonObject playing) || (int)status["restBonusCurrentItems"] == 0)
 		{
 			return 0;
 		}

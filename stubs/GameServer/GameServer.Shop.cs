@@ -110,7 +110,7 @@ partial class GameServer
 	static int BoostQuestExp(JsonObject user, string token)
 	{
 		JsonNode boost = user["userStatus"]["boostInfo"]?["exp"];
-		if (!(user["playing"] is JsonObject playing) || (string)playing["qt"] != token || boost == null || DateTime.Parse((string)boost["endDate"]) <= DateTime.UtcNow)
+		if (!(Playing(user, token) is JsonObject playing) || boost == null || DateTime.Parse((string)boost["endDate"]) <= DateTime.UtcNow)
 		{
 			return 0;
 		}

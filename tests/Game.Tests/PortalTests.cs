@@ -104,9 +104,17 @@ public class PortalTests : ScreenTest
 		UI_Portal shown = portal;
 		Assert.True(UICamera.Click(portal.transform.Find("Mutual Follower Room/List/Items/0").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => shown.CurrentPlace == UI_Portal.Place.Room));
+		return TheOwnersManager(id);
+	}
+
+	// The other's manager, beside the game's, sets the room up as its owner, in the game type that the room was made
+	// for. Answers it once it knows this player.
+	CoopManager TheOwnersManager(string id, CoopManager.GameType gameType = CoopManager.GameType.Coop4)
+	{
 		CoopManager guest = Singleton<CoopManager>.I;
 		CoopManager owner = new GameObject("CoopManager owner").AddComponent<CoopManager>();
 		typeof(Singleton<CoopManager>).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, guest);
+		owner.gameType = gameType;
 		RoomModel.Param room = JSONSerializer.Deserialize<RoomModel.Param>(Post("ajax/coop/server", "{\"id\":\"" + id + "\"}").ToJsonString());
 		owner.SetupRoom(room, room.userLobby.hostUserId);
 		Assert.True(OutGameTests.RunUntil(() => owner.GetComponent<ValnetixWebSocket>().IsConnected() && owner.GetClientInfo(guest.GetLocalAccessId()) != null));
@@ -140,13 +148,7 @@ public class PortalTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => button.activeInHierarchy));
 		Assert.True(UICamera.Click(button));
 		Assert.True(OutGameTests.RunUntil(() => Singleton<CoopManager>.I.RoomInfo?.userLobby?.id == id));
-		CoopManager guest = Singleton<CoopManager>.I;
-		CoopManager owner = new GameObject("CoopManager owner").AddComponent<CoopManager>();
-		typeof(Singleton<CoopManager>).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, guest);
-		owner.gameType = CoopManager.GameType.Single2p;
-		RoomModel.Param room = JSONSerializer.Deserialize<RoomModel.Param>(Post("ajax/coop/server", "{\"id\":\"" + id + "\"}").ToJsonString());
-		owner.SetupRoom(room, room.userLobby.hostUserId);
-		Assert.True(OutGameTests.RunUntil(() => owner.GetComponent<ValnetixWebSocket>().IsConnected() && owner.GetClientInfo(guest.GetLocalAccessId()) != null));
+		CoopManager owner = TheOwnersManager(id, CoopManager.GameType.Single2p);
 		Assert.True(UICamera.Click(area.transform.Find("Coop/Button (btn_coop_yes)").gameObject));
 		return EnterTheMatch(owner);
 	}
