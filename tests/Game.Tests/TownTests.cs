@@ -302,6 +302,35 @@ public class TownTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	[Fact]
+	public void ABuildingsInfoShowsOnlyItsOwnStatusSection()
+	{
+		TownManager town = OpenTown();
+		Building house = Place(town, "House", 1);
+		Finish(town, house);
+		Transform dialog = town.BuildingInfoMenu.transform.Find("Dialog");
+		bool Shown(string section) => dialog.Find(section).gameObject.activeInHierarchy;
+
+		TapField(house);
+		Tap(town, "BuildingMenu/Base/Button Info");
+		Assert.True(Shown("Max Status/Deck"));
+		Assert.Equal(Singleton<GlobalDataManager>.I.m_Player.status.maxCost + "(+2)", dialog.Find("Max Status/Deck/Label Value").GetComponent<UILabel>().text);
+		Assert.False(Shown("Weapon Status") || Shown("Production Status"));
+		Tap(town, "BuildingInfo/Dialog/Button Close");
+
+		TapField(town.Buildings.Find(o => o.Data.category == (int)Building.BuildType.GATE));
+		Tap(town, "BuildingMenu/Base/Button Info");
+		Assert.False(Shown("Max Status/Deck") || Shown("Weapon Status") || Shown("Production Status"));
+		Tap(town, "BuildingInfo/Dialog/Button Close");
+
+		// The gold mine under construction: its production section, without the other two.
+		TapField(Place(town, "Resource", (int)Building.Type.GoldMine));
+		Tap(town, "BuildingMenu/Base/Button Info");
+		Assert.True(Shown("Production Status"));
+		Assert.False(Shown("Max Status") || Shown("Weapon Status"));
+		Assert.Equal("", errors.ToString());
+	}
+
 	// Another player, Mia (user 2), whom the player follows; the outing button then lists her town.
 	static TravelListMenu OpenTravelList(TownManager town)
 	{
