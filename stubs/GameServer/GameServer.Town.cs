@@ -176,6 +176,9 @@ partial class GameServer
 		building["productionTime"] = DateTime.Now.ToString("o");
 	}
 
+	// The production time a finished building has spent since it was last collected.
+	static TimeSpan SpendTime(JsonObject building) => DateTime.Now - DateTime.Parse((string)building["productionTime"]);
+
 	// The gold a finished building has produced since it was last collected, by its master level, and
 	// the collection starts again.
 	int Collect(JsonObject building)
@@ -185,7 +188,7 @@ partial class GameServer
 		{
 			return 0;
 		}
-		double minutes = (DateTime.Now - DateTime.Parse((string)building["productionTime"])).TotalMinutes;
+		double minutes = SpendTime(building).TotalMinutes;
 		building["productionTime"] = DateTime.Now.ToString("o");
 		return Math.Min((int?)level["addMoneyMax"] ?? 0, (int)(minutes * ((double?)level["addMoney"] ?? 0)));
 	}

@@ -675,6 +675,12 @@ partial class GameServer
 			city["shipThemeOrder"] = (int)send["shipThemeOrder"];
 		}
 		JsonNode region = m_TownMaster["cityRegionMasterArr"]?.AsArray().FirstOrDefault(r => (int)r["id"] == 1);
+		// Each finished building's production time so far, which its window counts on from as the collect pays.
+		JsonArray buildings = city["buildings"].DeepClone().AsArray();
+		foreach (JsonObject building in buildings.Select(b => b.AsObject()).Where(b => (int)b["status"] == 1 && b["productionTime"] != null))
+		{
+			building["spendTime"] = SpendTime(building).ToString();
+		}
 		return Ok(new JsonObject
 		{
 			["regionId"] = 1,
@@ -689,7 +695,7 @@ partial class GameServer
 			// 0: the town places its buildings one by one (Build), each with its model and info.
 			["buildNum"] = 0,
 			["shipThemeOrder"] = (int?)city["shipThemeOrder"] ?? 0,
-			["userCityBuildingArr"] = city["buildings"].DeepClone(),
+			["userCityBuildingArr"] = buildings,
 			["keepList"] = CityKeepList(user).DeepClone(),
 			["walkCardArr"] = CityWalkCards(user),
 			["isExploreOpen"] = true,

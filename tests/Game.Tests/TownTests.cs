@@ -375,6 +375,30 @@ public class TownTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// A gold mine full when the town opens: its window reads the gold that the collect then pays. A touch on a mine
+	// with gold collects it, so the mine is selected as the touch would select it.
+	[Fact]
+	public void AGoldMinesWindowAtTheTownsEntryShowsWhatTheCollectPays()
+	{
+		TownManager town = OpenTown(() =>
+		{
+			OutGameTests.OpenArea();
+			server.Restart(state => state["users"]["1"]["city"]["buildings"].AsArray().Add(new System.Text.Json.Nodes.JsonObject { ["ubId"] = 5, ["bId"] = (int)Building.Type.GoldMine, ["bLevel"] = 1, ["posX"] = 2, ["posZ"] = 2, ["status"] = 1, ["rotation"] = 0, ["updatedTime"] = DateTime.Now.ToString("s"), ["productionTime"] = DateTime.Now.AddMinutes(-10).ToString("o") }));
+		});
+		Building mine = town.Buildings.Find(o => o.Info.ubId == 5);
+		int max = mine.GetBuildingInfo().addMoneyMax;
+		town.SelectBuilding(mine);
+		Tap(town, "BuildingMenu/Base/Button Info");
+		string production = Array.Find(town.BuildingInfoMenu.GetComponentsInChildren<UILabel>(true), label => label.text.EndsWith("/" + max)).text;
+		Tap(town, "BuildingInfo/Dialog/Button Close");
+
+		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
+		TapField(mine);
+		Assert.True(RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.status.gold > gold));
+		Assert.Equal(Singleton<GlobalDataManager>.I.m_Player.status.gold - gold + "/" + max, production);
+		Assert.Equal("", errors.ToString());
+	}
+
 	[Fact]
 	public void TheMissionBoardOpensTheTownMissionsWhereAMissionsRewardIsTaken()
 	{
