@@ -159,7 +159,7 @@ public partial class UI_Area : UIController{
 														bool isExploreOpen = Singleton<GlobalDataManager>.I.isExploreOpen;
 														bool isShowExploreShortCut = Singleton<GlobalDataManager>.I.m_Config.isShowExploreShortCut;
 														this.m_MapInfo.m_ButtonExplore.gameObject.SetActive(isExploreOpen && isShowExploreShortCut);
-														bool active = false;
+														bool active = Singleton<GlobalDataManager>.I.isShowTownMissionShortCut && Singleton<GlobalDataManager>.I.m_Config.isShowTownMissionShortCut;
 														this.m_MapInfo.m_ButtonTownMission.SetActive(active);
 														// Only one difficulty control is used, chosen by
 														// IsSwitchBtnFlag, and it appears only once the area

@@ -1041,12 +1041,16 @@ public class UI_Menu : UIController
 		{
 			UnityEngine.Object.Destroy(this.m_TownMission.gameObject);
 			this.m_TownMission = null;
-			// isQuest skips the badge refresh and the building deselect. The callback runs in both
-			// cases, after the panel is gone.
+			// isQuest skips the badge refresh and the building deselect, which only a loaded town has
+			// (the area's button opens the missions without one). The callback runs in both cases,
+			// after the panel is gone.
 			if (!isQuest)
 			{
 				this.RefreshBadge();
-				Singleton<TownManager>.I.CancelSelectBuilding(null);
+				if (Singleton<TownManager>.IsValid())
+				{
+					Singleton<TownManager>.I.CancelSelectBuilding(null);
+				}
 			}
 			if (callback != null)
 			{

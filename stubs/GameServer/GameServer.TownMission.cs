@@ -48,6 +48,17 @@ partial class GameServer
 
 	static bool IsCleared(JsonObject user, TownMission mission) => !IsReceived(user, mission) && mission.Progress(user) >= mission.Goal;
 
+	static bool HasTownMissionClear(JsonObject user) => TownMissions.Any(m => IsCleared(user, m));
+
+	// While a cleared mission waits unreceived, the player's status carries the end of the missions' clear icon, a day
+	// on from the answer; else an empty date, which the game reads as past.
+	static JsonNode TownMissionClearExpire(JsonObject user)
+	{
+		string date = HasTownMissionClear(user) ? DateTime.Now.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") : string.Empty;
+		user["userStatus"]["townMissionClearExpire"] = new JsonObject { ["date"] = date };
+		return user["userStatus"]["townMissionClearExpire"].DeepClone();
+	}
+
 	static JsonObject TownMissionOf(JsonObject user, TownMission mission)
 	{
 		int progress = Math.Min(mission.Progress(user), mission.Goal);
@@ -106,7 +117,8 @@ partial class GameServer
 		JsonObject result = TownMissionPage(user, (int?)send["type"] ?? TownMissionDaily, (int?)send["page"] ?? 0);
 		result["hasTownMission"] = TownMissions.Any(m => !IsReceived(user, m)) ? 1 : 0;
 		result["hasTownMissionNew"] = 0;
-		result["hasTownMissionClear"] = TownMissions.Any(m => IsCleared(user, m)) ? 1 : 0;
+		result["hasTownMissionClear"] = HasTownMissionClear(user) ? 1 : 0;
+		result["townMissionClearExpire"] = TownMissionClearExpire(user);
 		if (user["townMissionAccessToken"] == null)
 		{
 			user["townMissionAccessToken"] = NewToken();
@@ -135,6 +147,7 @@ partial class GameServer
 			Received(user)[mission.Id] = Today();
 			completed++;
 		}
+		TownMissionClearExpire(user);
 		JsonObject result = TownMissionPage(user, (int?)send["type"] ?? TownMissionDaily, (int?)send["page"] ?? 0);
 		result["completeTownMissionNum"] = completed;
 		result["userStatus"] = status.DeepClone();

@@ -575,6 +575,8 @@ partial class GameServer
 		int restBonus = UseRestBonus(user, (string)send["qt"]);
 		ClearQuest(user, (string)send["qt"]);
 		JsonObject result = Stock(user);
+		result["hasTownMissionClear"] = HasTownMissionClear(user) ? 1 : 0;
+		result["townMissionClearExpire"] = TownMissionClearExpire(user);
 		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone(), ["expInfos"] = ExpInfos((int)status["level"]) };
 		result["openBuildList"] = OpenBuildList((int)before["level"], (int)status["level"]);
 		result["boostFlag"] = new JsonObject { ["exp"] = expBoost };
@@ -693,6 +695,7 @@ partial class GameServer
 			["keepList"] = CityKeepList(user).DeepClone(),
 			["walkCardArr"] = CityWalkCards(user),
 			["isExploreOpen"] = true,
+			["townMissionClearExpire"] = TownMissionClearExpire(user),
 		});
 	}
 

@@ -1,11 +1,13 @@
 using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using UnityEngine;
+using UnityEngine.Host;
 using Xunit;
 
 // The area screen's buttons by taps: the back buttons of a location, the helpers, the deck and the event list, the
 // deck's drop list, the exit of an event area (area 2, which the server's state marks so) and the map's town-mission
-// button, which the options' shortcut shows.
+// button, which the options' shortcut shows, with its clear icon while a cleared mission waits.
 public class AreaButtonTests : ScreenTest
 {
 	public AreaButtonTests() : base("{\"nextUserId\": 1, \"users\": {}, \"eventAreaIds\": [2]}")
@@ -22,6 +24,19 @@ public class AreaButtonTests : ScreenTest
 	static void Tap(UI_Area area, string path)
 	{
 		Assert.True(UICamera.Click(area.transform.Find(path).gameObject));
+	}
+
+	// The options' town-mission shortcut toggled on, which shows the map's town-mission button.
+	static void ShowTheTownMissionButton()
+	{
+		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
+		Assert.True(UICamera.Click(menu.transform.Find("Button Menu").gameObject));
+		Assert.True(UICamera.Click(menu.transform.Find("Common Menu/Button (Option) CommonMenu").gameObject));
+		Transform option = UnityEngine.Object.FindObjectOfType<UI_Option>().transform;
+		foreach (string path in new[] { "Button Short Cut", "Sub Option Short Cut/Short Cut TownMission/Toggle Short Cut TownMission", "Sub Option Short Cut/Button Back Short Cut", "Button Back" })
+		{
+			Assert.True(UICamera.Click(option.Find(path).gameObject));
+		}
 	}
 
 	[Fact]
@@ -71,13 +86,7 @@ public class AreaButtonTests : ScreenTest
 
 		// The map hides the town-mission button; the options' shortcut toggle shows it, where the quest list offers it.
 		Assert.False(area.m_MapInfo.m_ButtonTownMission.activeSelf);
-		Assert.True(UICamera.Click(manager.Menu.transform.Find("Button Menu").gameObject));
-		Assert.True(UICamera.Click(manager.Menu.transform.Find("Common Menu/Button (Option) CommonMenu").gameObject));
-		Transform option = UnityEngine.Object.FindObjectOfType<UI_Option>().transform;
-		foreach (string path in new[] { "Button Short Cut", "Sub Option Short Cut/Short Cut TownMission/Toggle Short Cut TownMission", "Sub Option Short Cut/Button Back Short Cut", "Button Back" })
-		{
-			Assert.True(UICamera.Click(option.Find(path).gameObject));
-		}
+		ShowTheTownMissionButton();
 		Tap(area, "Map/Buttons/Button Town Mission");
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_TownMissionListItem>() != null));
 
@@ -91,6 +100,43 @@ public class AreaButtonTests : ScreenTest
 		Assert.True(At(area, "EventSelect"));
 		Tap(area, "Event Select/Button (btn_back) EventSelect");
 		Assert.True(At(area, "Map"));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// A quest clear that passes rank 2 clears the rank mission (the day's login mission is received already): the map's
+	// town-mission button shows its clear icon, and once the mission is received the icon goes.
+	[Fact]
+	public void AQuestClearThatClearsATownMissionShowsTheClearIconUntilTheMissionIsReceived()
+	{
+		UI_Area area = OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
+			user["userStatus"]["exp"] = 90;
+			user["townMissions"] = new JsonObject { ["1"] = System.DateTime.Now.ToString("yyyy-MM-dd") };
+		})));
+		ShowTheTownMissionButton();
+		EngineLoop.RunFrame();
+		Assert.False(area.transform.Find("Map/Buttons/Button Town Mission/Clear").gameObject.activeSelf);
+
+		QuestTests.StartQuest(area);
+		UI_Result result = QuestTests.KillTheMonsterToTheResult();
+		QuestTests.PlayTheRankUp(result);
+		QuestTests.LeaveTheResult(result);
+		area = UnityEngine.Object.FindObjectOfType<UI_Area>();
+		Assert.True(At(area, "Map"));
+		GameObject clear = area.transform.Find("Map/Buttons/Button Town Mission/Clear").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => clear.activeInHierarchy));
+
+		Tap(area, "Map/Buttons/Button Town Mission");
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_TownMissionListItem>() != null));
+		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_TownMission>().transform.Find("Button Mission").gameObject));
+		System.Func<UI_TownMissionListItem> mission = () => UnityEngine.Object.FindObjectsOfType<UI_TownMissionListItem>().FirstOrDefault(item => item.transform.Find("Sprite BG (Clear)/Label Title").GetComponent<UILabel>().text == "Reach rank 2");
+		Assert.True(OutGameTests.RunUntil(() => mission() != null));
+		Assert.True(UICamera.Click(mission().transform.Find("Sprite BG (Clear)").gameObject));
+		SocialTests.CloseDialogs(Message.Common_msg.TOWN_MISSION_RESULT_RECEIVE);
+		Assert.True(OutGameTests.RunUntil(() => mission() == null));
+		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_TownMission>().transform.Find("Button Close").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => clear.transform.parent.gameObject.activeInHierarchy && !clear.activeSelf));
 		Assert.Equal("", errors.ToString());
 	}
 }

@@ -154,6 +154,14 @@ public class QuestTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// The rank-up plays over the result until it ends and the result goes on.
+	internal static void PlayTheRankUp(UI_Result result)
+	{
+		Assert.True(RunLongUntil(() => result.GetComponentInChildren<UI_RankUp>() != null));
+		Assert.True(RunLongUntil(() => result.GetComponentInChildren<UI_RankUp>() == null));
+		Assert.True(RunLongUntil(() => result.transform.Find("Button Player Next").gameObject.activeInHierarchy));
+	}
+
 	// A quest whose experience passes the level's end plays the rank-up over the result, which goes on when it ends and
 	// leads back to the area.
 	[Fact]
@@ -165,9 +173,7 @@ public class QuestTests : ScreenTest
 			user["userStatus"]["exp"] = 90;
 		}))));
 		UI_Result result = KillTheMonsterToTheResult();
-		Assert.True(RunLongUntil(() => result.GetComponentInChildren<UI_RankUp>() != null));
-		Assert.True(RunLongUntil(() => result.GetComponentInChildren<UI_RankUp>() == null));
-		Assert.True(RunLongUntil(() => result.transform.Find("Button Player Next").gameObject.activeInHierarchy));
+		PlayTheRankUp(result);
 		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_Player.status.level);
 		LeaveTheResult(result);
 		Assert.Equal(string.Empty, errors.ToString());
