@@ -862,13 +862,13 @@ public class CoopManager : Singleton<CoopManager>
 	}
 
 	/// <summary>
-	/// Ends the match: the socket to the relay is closed and play goes on alone.
+	/// Ends the match: the socket to the relay is closed and play goes on alone. The room is held until it is
+	/// left (LeaveRoom, CancelRoom).
 	/// </summary>
 	public void StopMatch(Action onComplete)
 	{
 		StopRefreshRoomInfo();
 		m_Socket.Close();
-		IsCoop = false;
 		if (onComplete != null)
 		{
 			onComplete();

@@ -15,7 +15,9 @@ public partial class StageManagerStateContext : StateContext <StageManager>
 		public const int PRE_MAIN = (int)StageManager.State.StageIn;
 		public const int MAIN = (int)StageManager.State.Playing;
 		public const int POST_MAIN = (int)StageManager.State.StageClear;
-		public const int END = (int)StageManager.State.QuestClear;
+		// A stage's end: its change to the next, which the owner hands its guests. The result comes after the match
+		// and is each client's own.
+		public const int END = (int)StageManager.State.StageChange;
 	}
 
 	/// <summary>

@@ -184,14 +184,44 @@ public class PortalTests : ScreenTest
 	}
 
 	// In the two-player battle of the area's room, quest 2's own monster stands, and the other's leader comes in as
-	// this player's buddy beside it, with its gauges.
+	// this player's buddy beside it, with its gauges. The clear carries the room's game type, and past the result this
+	// player leaves the room for the area; once the other has left too, the room is gone.
 	[Fact]
-	public void TheAreasTwoPlayerBattleBringsTheOthersLeaderAsTheBuddy()
+	public void TheAreasTwoPlayerBattleBringsTheOthersLeaderAsTheBuddyAndItsClearLeavesTheRoom()
+	{
+		CoopManager owner = StartTwoPlayerBattle();
+		Monster monster = Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>());
+		Assert.Equal(200, monster.Hp);
+		Assert.Same(Singleton<InGameManager>.I.buddyMembers[0], Singleton<InGameManager>.I.InGameUI.uiInGameHelper.Player);
+
+		string id = Singleton<CoopManager>.I.RoomInfo.userLobby.id;
+		monster.Hp = 1;
+		QuestTests.StrikeTheLiveMonsters(0);
+		Assert.True(monster.IsDead());
+		owner.SendInGameStatePacketBroadcast(new Coop_Model_StageManagerStageClear { dest_object_id = (int)Coop_Model_Base.DEST_OBJECT_ID.STAGE_MANAGER_ID });
+		Assert.True(RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/coop/complete") && line.Contains("\"gt\":" + (int)CoopManager.GameType.Single2p));
+		EngineLoop.Run(60);
+		QuestTests.LeaveTheResult(UnityEngine.Object.FindObjectOfType<UI_Result>());
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/coop/cancel"));
+		Post("ajax/coop/cancel", "{\"id\":\"" + id + "\",\"gt\":" + (int)CoopManager.GameType.Single2p + "}");
+		Assert.Null(Post("ajax/coop/server", "{\"id\":\"" + id + "\"}")["userLobby"]);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// Retiring from the area room's battle leaves the room and ends in the area.
+	[Fact]
+	public void ARetireFromTheAreasTwoPlayerBattleLeavesTheRoomForTheArea()
 	{
 		StartTwoPlayerBattle();
-		Assert.Equal(200, Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>()).Hp);
-		Assert.Same(Singleton<InGameManager>.I.buddyMembers[0], Singleton<InGameManager>.I.InGameUI.uiInGameHelper.Player);
-		EngineLoop.Run(30);
+		string id = Singleton<CoopManager>.I.RoomInfo.userLobby.id;
+		Assert.True(UICamera.Click(Singleton<InGameManager>.I.InGameUI.transform.Find("Button Pause").gameObject));
+		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_InGamePauseMenu>().transform.Find("Button Retire").gameObject));
+		Assert.True(UICamera.Click(Singleton<UIManager>.I.CommonUI.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Assert.True(RunLongUntil(() => Singleton<OutGameManager>.IsValid() && Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Area && !Singleton<OutGameManager>.I.IsChangingScene()));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/coop/cancel"));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/retire"));
+		Assert.Equal(1, Post("ajax/coop/server", "{\"id\":\"" + id + "\"}")["userLobby"]["slotInfos"].AsArray().Count(slot => (int)slot["status"] == (int)RoomModel.SlotInfo.Status.APPLIED));
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
@@ -212,11 +242,23 @@ public class PortalTests : ScreenTest
 		Assert.True(RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_Result>() != null));
 		UI_Result result = UnityEngine.Object.FindObjectOfType<UI_Result>();
 		Assert.True(OutGameTests.RunUntil(() => result.transform.Find("Label Exp").GetComponent<UILabel>().text == "30"));
+		// The clear carries the room's game type, and the result is the co-op one: the team's battle points stand in the
+		// sub-missions' place.
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/coop/complete") && line.Contains("\"gt\":0"));
+		Assert.True(result.transform.Find("Window Battle Point").gameObject.activeSelf);
+		Assert.False(result.transform.Find("Window Sub Mission").gameObject.activeSelf);
 
-		string generated = Post("ajax/coop/coopgenerate", "{\"id\":\"" + Singleton<CoopManager>.I.RoomInfo.userLobby.id + "\"}")["qt"].ToString();
-		JsonObject status = Post("ajax/quest/complete", "{\"qt\":\"" + generated + "\"}")["userStatus"].AsObject();
+		string id = Singleton<CoopManager>.I.RoomInfo.userLobby.id;
+		string generated = Post("ajax/coop/coopgenerate", "{\"id\":\"" + id + "\"}")["qt"].ToString();
+		JsonObject status = Post("ajax/coop/complete", "{\"qt\":\"" + generated + "\",\"gt\":0}")["userStatus"].AsObject();
 		Assert.Equal(30, (int)status["after"]["exp"] - (int)status["before"]["exp"]);
 		Assert.Equal(4, (int)Post("ajax/quest/eventlist", "{}")["quests"][0]["questStatus"]);
+		// Past the result this player leaves the room for the portal; once the other has left too, the room is gone.
+		Assert.True(RunLongUntil(() => result.transform.Find("Button Player Next").gameObject.activeInHierarchy));
+		QuestTests.LeaveTheResult(result, OutGameManager.Scene.Portal);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/coop/cancel"));
+		Post("ajax/coop/cancel", "{\"id\":\"" + id + "\",\"gt\":0}");
+		Assert.Null(Post("ajax/coop/server", "{\"id\":\"" + id + "\"}")["userLobby"]);
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 

@@ -126,12 +126,12 @@ public class QuestTests : ScreenTest
 		return taps;
 	}
 
-	internal static void LeaveTheResult(UI_Result result)
+	internal static void LeaveTheResult(UI_Result result, OutGameManager.Scene scene = OutGameManager.Scene.Area)
 	{
 		Assert.True(UICamera.Click(result.transform.Find("Button Player Next").gameObject));
 		EngineLoop.Run(30);
 		Assert.True(UICamera.Click(result.transform.Find("Reward Dialog/Content/Button OK").gameObject));
-		Assert.True(RunLongUntil(() => Singleton<OutGameManager>.IsValid() && UnityEngine.Object.FindObjectOfType<UI_Area>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+		Assert.True(RunLongUntil(() => Singleton<OutGameManager>.IsValid() && Singleton<OutGameManager>.I.GetCurrentScene() == scene && !Singleton<OutGameManager>.I.IsChangingScene()));
 	}
 
 	[Fact]
