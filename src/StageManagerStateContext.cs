@@ -14,8 +14,9 @@ public partial class StageManagerStateContext : StateContext <StageManager>
 		public const int SETUP = (int)StageManager.State.Setting;
 		public const int PRE_MAIN = (int)StageManager.State.StageIn;
 		public const int MAIN = (int)StageManager.State.Playing;
-		public const int POST_MAIN = (int)StageManager.State.StageClear;
-		public const int END = (int)StageManager.State.QuestClear;
+		public const int POST_MAIN = (int)StageManager.State.StageChange;
+		// The quest's end, which the owner hands its guests; the result comes after the match and is each client's own.
+		public const int END = (int)StageManager.State.StageClear;
 	}
 
 	/// <summary>
