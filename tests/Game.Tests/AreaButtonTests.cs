@@ -92,9 +92,8 @@ public class AreaButtonTests : ScreenTest
 
 		// The event quest mission's jump opens the event list, whose back button goes to the map.
 		Assert.True(UICamera.Click(manager.Menu.transform.Find("Button Achievement").gameObject));
-		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UI_TownMissionListItem>().Any(item => item.transform.Find("Sprite BG (Normal)/Label Title").GetComponent<UILabel>().text == "Clear the event quest")));
-		UI_TownMissionListItem mission = UnityEngine.Object.FindObjectsOfType<UI_TownMissionListItem>().First(item => item.transform.Find("Sprite BG (Normal)/Label Title").GetComponent<UILabel>().text == "Clear the event quest");
-		Assert.True(UICamera.Click(mission.transform.Find("Sprite BG (Normal)/Button Jump").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => QuestDataTests.TownMissionRow("Sprite BG (Normal)", "Clear the event quest") != null));
+		Assert.True(UICamera.Click(QuestDataTests.TownMissionRow("Sprite BG (Normal)", "Clear the event quest").transform.Find("Sprite BG (Normal)/Button Jump").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_EventLocationListItem>() != null && !manager.IsChangingScene()));
 		area = UnityEngine.Object.FindObjectOfType<UI_Area>();
 		Assert.True(At(area, "EventSelect"));
@@ -130,11 +129,10 @@ public class AreaButtonTests : ScreenTest
 		Tap(area, "Map/Buttons/Button Town Mission");
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_TownMissionListItem>() != null));
 		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_TownMission>().transform.Find("Button Mission").gameObject));
-		System.Func<UI_TownMissionListItem> mission = () => UnityEngine.Object.FindObjectsOfType<UI_TownMissionListItem>().FirstOrDefault(item => item.transform.Find("Sprite BG (Clear)/Label Title").GetComponent<UILabel>().text == "Reach rank 2");
-		Assert.True(OutGameTests.RunUntil(() => mission() != null));
-		Assert.True(UICamera.Click(mission().transform.Find("Sprite BG (Clear)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => QuestDataTests.TownMissionRow("Sprite BG (Clear)", "Reach rank 2") != null));
+		Assert.True(UICamera.Click(QuestDataTests.TownMissionRow("Sprite BG (Clear)", "Reach rank 2").transform.Find("Sprite BG (Clear)").gameObject));
 		SocialTests.CloseDialogs(Message.Common_msg.TOWN_MISSION_RESULT_RECEIVE);
-		Assert.True(OutGameTests.RunUntil(() => mission() == null));
+		Assert.True(OutGameTests.RunUntil(() => QuestDataTests.TownMissionRow("Sprite BG (Clear)", "Reach rank 2") == null));
 		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_TownMission>().transform.Find("Button Close").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => clear.transform.parent.gameObject.activeInHierarchy && !clear.activeSelf));
 		Assert.Equal("", errors.ToString());

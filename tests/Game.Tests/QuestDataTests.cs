@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Host;
@@ -158,14 +157,19 @@ public class QuestDataTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// The town missions' row of the title, on its background (Normal or Clear), if it is listed; else null.
+	internal static UI_TownMissionListItem TownMissionRow(string background, string title)
+	{
+		return UnityEngine.Object.FindObjectsOfType<UI_TownMissionListItem>().FirstOrDefault(item => item.transform.Find(background + "/Label Title").GetComponent<UILabel>().text == title);
+	}
+
 	// From the area screen by the event quest mission's jump to the event location's quests.
 	internal static void OpenEventLocation(GameServerProcess server)
 	{
 		OutGameTests.OpenArea();
 		Assert.True(UICamera.Click(Singleton<OutGameManager>.I.Menu.transform.Find("Button Achievement").gameObject));
-		Func<UI_TownMissionListItem> mission = () => UnityEngine.Object.FindObjectsOfType<UI_TownMissionListItem>().FirstOrDefault(item => item.transform.Find("Sprite BG (Normal)/Label Title").GetComponent<UILabel>().text == "Clear the event quest");
-		Assert.True(OutGameTests.RunUntil(() => mission() != null));
-		Assert.True(UICamera.Click(mission().transform.Find("Sprite BG (Normal)/Button Jump").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => TownMissionRow("Sprite BG (Normal)", "Clear the event quest") != null));
+		Assert.True(UICamera.Click(TownMissionRow("Sprite BG (Normal)", "Clear the event quest").transform.Find("Sprite BG (Normal)/Button Jump").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_EventLocationListItem>() != null));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/eventlist"));
 		UI_EventLocationListItem location = UnityEngine.Object.FindObjectOfType<UI_EventLocationListItem>();

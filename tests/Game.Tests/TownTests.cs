@@ -418,7 +418,7 @@ public class TownTests : ScreenTest
 		int max = mine.GetBuildingInfo().addMoneyMax;
 		town.SelectBuilding(mine);
 		Tap(town, "BuildingMenu/Base/Button Info");
-		string production = Array.Find(town.BuildingInfoMenu.GetComponentsInChildren<UILabel>(true), label => label.text.EndsWith("/" + max)).text;
+		string production = town.BuildingInfoMenu.transform.Find("Dialog/Production Status/Slider/Label Value").GetComponent<UILabel>().text;
 		Tap(town, "BuildingInfo/Dialog/Button Close");
 
 		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
