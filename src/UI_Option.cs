@@ -701,6 +701,7 @@ public class UI_Option : MonoBehaviour
 	private void UpdateHelperCursor()
 	{
 		bool flag = Singleton<GlobalDataManager>.I.m_Config.noHelperLocation == ConfigModel.Param.NoHelperLocation.Up;
+		SwitchButton(flag, m_SpriteNoHelperLocationUp, m_SpriteNoHelperLocationDown, m_SpriteNoHelperLocationCursor);
 	}
 
 	//----------------------------------------------------------------------------------------------

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -101,6 +102,73 @@ public class MenuTests : ScreenTest
 		Assert.True(UICamera.Click(refill.transform.Find("Button Close").gameObject));
 		EngineLoop.Run(2);
 		Assert.True(refill == null);
+		Assert.Equal("", errors.ToString());
+	}
+
+	// Each sub-menu of the options opens by its button and closes by its back button; their sliders (a tap along the
+	// bar, 100 wide), toggles and buttons set the config, which the low-memory switch's soft reset saves and the game
+	// reads back when it starts again.
+	[Fact]
+	public void TheOptionsSubMenusSetTheConfigThatTheGameReadsBackWhenItStartsAgain()
+	{
+		UI_Menu menu = OpenCommonMenu();
+		Assert.True(UICamera.Click(menu.transform.Find("Common Menu/Button (Option) CommonMenu").gameObject));
+		Transform option = UnityEngine.Object.FindObjectOfType<UI_Option>().transform;
+		void Tap(string path) => Assert.True(UICamera.Click(option.Find(path).gameObject));
+		void Slide(string path, float x) => Assert.True(UICamera.Click(option.Find(path).gameObject, option.Find(path).TransformPoint(new Vector3(x, 0f, 0f))));
+		void SubMenu(string button, string menuName, string back, System.Action use)
+		{
+			Tap(button);
+			Assert.True(option.Find(menuName).gameObject.activeSelf);
+			use();
+			Tap(menuName + "/" + back);
+			Assert.False(option.Find(menuName).gameObject.activeSelf);
+		}
+		SubMenu("Button Sound", "Sub Option Sound", "Button Back Sound", () =>
+		{
+			Slide("Sub Option Sound/Slider BGM", -20f);
+			Slide("Sub Option Sound/Slider SE", 40f);
+			Slide("Sub Option Sound/Slider Voice", 10f);
+			Tap("Sub Option Sound/Slider Voice/Slider Voice Thumb");
+		});
+		SubMenu("Button Camera", "Sub Option Camera", "Button Back Camera", () =>
+		{
+			Slide("Sub Option Camera/Slider Camera Rotate", -50f);
+			Slide("Sub Option Camera/Slider Camera Slide", 25f);
+			Slide("Sub Option Camera/Slider Camera Default Distance", 50f);
+			Tap("Sub Option Camera/Toggle CameraShake");
+			Tap("Sub Option Camera/Toggle CameraAttackHitZoomIn");
+			Tap("Sub Option Camera/Toggle CameraZoom");
+			Assert.False(option.Find("Sub Option Camera/Toggle CameraZoom/On").gameObject.activeSelf);
+		});
+		SubMenu("Button Screen", "Sub Option Screen", "Button Back Screen", () =>
+		{
+			Tap("Sub Option Screen/Toggle Screen Skill CutIn");
+			Tap("Sub Option Screen/Group Handedness/Button Handedness L");
+		});
+		SubMenu("Button Helper", "Sub Option Helper", "Button Helper Close", () => Tap("Sub Option Helper/Button NoHelper Location Down"));
+		Tap("Group Matching/Button Matching ON");
+		Tap("Button Quality");
+		Slide("Sub Option Quality/Group Quality FPS/Slider Quality FPS", -40f);
+		Assert.Equal(30, Application.targetFrameRate);
+		Tap("Sub Option Quality/Group Low Memory/BTN_LOWMEM_ON");
+		foreach (string button in new[] { "Button Yes", "Button OK" })
+		{
+			UI_Common common = Singleton<UIManager>.I.CommonUI;
+			Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog() && common.CurrentDialog.transform.Find("Anchor/" + button).gameObject.activeInHierarchy));
+			Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/" + button).gameObject));
+		}
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Config.isLowMemoryMode));
+
+		EngineLoop.Reset();
+		OutGameTests.Boot();
+		ConfigModel.Param config = Singleton<GlobalDataManager>.I.m_Config;
+		Assert.Equal(new[] { 0.3f, 0.9f, 0.6f, 0f, 0.75f, 1f, 0.1f }, new[] { config.volumeBgm, config.volumeSe, config.volumeVoice, config.cameraRotate, config.cameraSlide, config.cameraDefaultDistanceRate, config.qualityFPS }.Select(value => (float)System.Math.Round(value, 3)));
+		Assert.Equal(ConfigModel.Param.CameraShakeType.None, config.CameraShake);
+		Assert.False(config.cameraZoom || config.cameraAttackHitZoomIn || config.isValidSkillProduction);
+		Assert.Equal(ConfigModel.Param.HandednessType.L, config.handednessType);
+		Assert.Equal(ConfigModel.Param.NoHelperLocation.Down, config.noHelperLocation);
+		Assert.True(config.isAlwaysRandomMatching && config.isLowMemoryMode);
 		Assert.Equal("", errors.ToString());
 	}
 }

@@ -180,23 +180,74 @@ public class QuestTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// A drag on the field from its middle to the point, held for 20 frames; answers the player's way meanwhile.
+	static Vector3 DragTheStick(Vector3 to)
+	{
+		Vector3 start = Singleton<CharacterManager>.I.myChara.transform.position;
+		InputFeed.PressMouse(new Vector3(400, 300, 0));
+		EngineLoop.RunFrame();
+		InputFeed.MoveMouse(to);
+		EngineLoop.Run(20);
+		InputFeed.ReleaseMouse(to);
+		EngineLoop.Run(2);
+		return Singleton<CharacterManager>.I.myChara.transform.position - start;
+	}
+
 	// A drag on the field is the virtual stick: the player runs the stick's way while the finger stays down.
 	[Fact]
 	public void ADragOnTheFieldWalksThePlayer()
 	{
 		StartQuest();
 		Player player = Singleton<CharacterManager>.I.myChara as Player;
-		Vector3 start = player.transform.position;
-		InputFeed.PressMouse(new Vector3(400, 300, 0));
-		EngineLoop.RunFrame();
-		InputFeed.MoveMouse(new Vector3(400, 380, 0));
-		EngineLoop.Run(20);
-		Assert.True(player.transform.position.z - start.z > 1f);
-		InputFeed.ReleaseMouse(new Vector3(400, 380, 0));
-		EngineLoop.Run(2);
+		Assert.True(DragTheStick(new Vector3(400, 380, 0)).z > 1f);
 		Vector3 stopped = player.transform.position;
 		EngineLoop.Run(10);
 		Assert.Equal(stopped, player.transform.position);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// A quest started and paused by its pause button: the pause menu.
+	static UI_InGamePauseMenu PauseAQuest()
+	{
+		StartQuest();
+		Assert.True(UICamera.Click(Singleton<InGameManager>.I.InGameUI.transform.Find("Button Pause").gameObject));
+		return UnityEngine.Object.FindObjectOfType<UI_InGamePauseMenu>();
+	}
+
+	// The pause stops the quest, so the stick moves no one; the pause menu's close button resumes it.
+	[Fact]
+	public void ThePauseMenusCloseButtonResumesTheQuest()
+	{
+		UI_InGamePauseMenu pause = PauseAQuest();
+		Assert.Equal("Quest 1", pause.transform.Find("Label Mission").GetComponent<UILabel>().text);
+		Assert.Equal(Vector3.zero, DragTheStick(new Vector3(480, 300, 0)));
+
+		Assert.True(UICamera.Click(pause.transform.Find("Button Close").gameObject));
+		EngineLoop.Run(2);
+		Assert.True(pause == null);
+		Assert.True(DragTheStick(new Vector3(480, 300, 0)).x > 1f);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// The pause menu's option button opens the options over the battle; a setting changed there stays, and their back
+	// button returns to the pause menu.
+	[Fact]
+	public void ThePauseMenusOptionButtonOpensTheOptionsWhoseBackButtonReturnsToThePause()
+	{
+		UI_InGamePauseMenu pause = PauseAQuest();
+		Assert.True(UICamera.Click(pause.transform.Find("Button Option").gameObject));
+		UI_Option option = pause.Option;
+		Assert.True(UICamera.Click(option.transform.Find("Button Camera").gameObject));
+		// A tap on the rotation slider's bar, 30 to the right of its middle (its width is 100).
+		Transform slider = option.transform.Find("Sub Option Camera/Slider Camera Rotate");
+		Assert.True(UICamera.Click(slider.gameObject, slider.TransformPoint(new Vector3(30f, 0f, 0f))));
+		Assert.True(UICamera.Click(option.transform.Find("Sub Option Camera/Button Back Camera").gameObject));
+		Assert.True(UICamera.Click(option.transform.Find("Button Back").gameObject));
+		EngineLoop.Run(2);
+
+		Assert.True(option == null);
+		Assert.True(pause.gameObject.activeInHierarchy);
+		Assert.Equal(0.8f, Singleton<GlobalDataManager>.I.m_Config.cameraRotate, 3);
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 }

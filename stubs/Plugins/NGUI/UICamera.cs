@@ -29,6 +29,12 @@ public class UICamera : MonoBehaviour
 	// button that is not enabled).
 	public static bool Click(GameObject go)
 	{
+		return Click(go, go != null ? go.transform.position : Vector3.zero);
+	}
+
+	// Taps the object at a world point on it (a slider's bar takes its value from where the touch lands).
+	public static bool Click(GameObject go, Vector3 point)
+	{
 		if (go == null || !go.activeInHierarchy) return false;
 		Collider collider = go.GetComponent<Collider>();
 		if (collider != null && !collider.enabled) return false;
@@ -37,7 +43,7 @@ public class UICamera : MonoBehaviour
 			if (!button.isEnabled) return false;
 		}
 		hoveredObject = go;
-		lastHit = new RaycastHit { collider = collider, point = go.transform.position };
+		lastHit = new RaycastHit { collider = collider, point = point };
 		Notify(go, "OnPress", true);
 		Notify(go, "OnPress", false);
 		Notify(go, "OnClick", null);
