@@ -622,7 +622,14 @@ public class CoopManager : Singleton<CoopManager>
 		PlayerModel.Param player = Singleton<GlobalDataManager>.I.m_Player;
 		DeckUpdateDeckSendParam param = new DeckUpdateDeckSendParam();
 		param.dn = player.status.deckNo;
-		param.SetUeids(player.CurrentDeck.HandUnits.ToArray());
+		// The chosen unit leads; where it stood in the hand, the old leader takes its place.
+		UnitModel.Param[] hand = player.CurrentDeck.HandUnits.ToArray();
+		int place = Array.FindIndex(hand, unit => unit.UeId == ueId);
+		if (place > 0)
+		{
+			hand[place] = hand[0];
+		}
+		param.SetUeids(hand);
 		param.ueid0 = ueId.ToString();
 		Singleton<NetworkManager>.I.Request<DeckUpdateDeckSendParam, DeckUpdateDeck>(DeckUpdateDeck.URL, param, ret =>
 		{

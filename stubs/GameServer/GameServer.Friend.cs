@@ -200,6 +200,26 @@ partial class GameServer
 		return Ok(new JsonObject { ["targetUserId"] = targetUserId, ["targetUserName"] = target["userInfo"]["name"].DeepClone() });
 	}
 
+	// The player's own friend link, which carries its code (the player's user id) to another player's device, with
+	// the player's follows and followers counted against their maxima; the share message is the link alone.
+	Reply FriendFollowLink(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		return Ok(new JsonObject
+		{
+			["link"] = AppLink(AppArgFriendLink, UserId(user).ToString()),
+			["followMaxCnt"] = (int)user["userStatus"]["maxFollow"],
+			["followCnt"] = Follows(user).Count,
+			["notice"] = "Send your link to a player.<BR>Opened on its device, it follows you and you follow it back.",
+			["message"] = "{0}",
+			["openTwitter"] = 0,
+			["campaignInfo"] = new JsonObject { ["current"] = Followers(user).Count(), ["max"] = FriendFollowerMax },
+		});
+	}
+
 	// The name a player chose; the reply is the player's info, now marked as named.
 	Reply UserSetName(JsonObject user, JsonObject send)
 	{

@@ -218,6 +218,7 @@ partial class GameServer
 			["ajax/friend/unfollow"] = FriendUnfollow,
 			["ajax/friend/deletefollower"] = FriendDeleteFollower,
 			["ajax/friend/mutualfollow"] = FriendMutualFollow,
+			["ajax/friend/followlink"] = FriendFollowLink,
 			["ajax/restbonusrefill/info"] = RestBonusRefillInfo,
 			["ajax/restbonusrefill/purchaserefill"] = RestBonusRefillPurchase,
 			// Sign-in services: no SNS account is linked here, so none offers a log-in reward.
@@ -313,6 +314,13 @@ partial class GameServer
 
 	static string NewToken() => Convert.ToHexString(Guid.NewGuid().ToByteArray()).ToLowerInvariant();
 
+	// The links that players share, by the names of the game's app arguments: a device that opens one keeps the
+	// link's code (its last segment) under the preference key of the same name, which log-in's lKeys hands the game.
+	const string AppArgFriendLink = "friendlink";
+	const string AppArgInviteToMulti = "invitetomulti";
+
+	static string AppLink(string name, string code) => "app://" + name + "/" + code;
+
 	// The reply of register, check and log-in: the player's info, status and stock.
 	static JsonObject Login(JsonObject user)
 	{
@@ -326,7 +334,8 @@ partial class GameServer
 		result["isExploreOpen"] = true;
 		result["exploreTutorial"] = false;
 		result["recommendUpdate"] = false;
-		result["lKeys"] = new JsonArray();
+		// The app arguments: each link's name and the device's preference key that its code is kept under.
+		result["lKeys"] = new JsonArray(AppArgFriendLink + ":" + AppArgFriendLink, AppArgInviteToMulti + ":" + AppArgInviteToMulti);
 		result["achievements"] = new JsonArray();
 		return result;
 	}

@@ -81,6 +81,42 @@ public class FriendTests : ScreenTest
 		Assert.True(friend == null);
 	}
 
+	// A device that holds another player's friend-link code, under the key that log-in names, asks at the area
+	// whether to follow that player; yes makes the two follow each other. The common menu's mutual-follow button
+	// shows this player's own link, which Copy puts on the clipboard.
+	[Fact]
+	public void AFriendLinksCodeFollowsItsPlayerBackAndTheMenuShowsThePlayersOwnLink()
+	{
+		using var other = new HttpClient();
+		GameServerProcess.Post(other, "ajax/user/regist", "{\"region\":0}");
+		GameServerProcess.Post(other, "ajax/user/setname", "{\"name\":\"Linker\"}");
+		string link = (string)GameServerProcess.Post(other, "ajax/friend/followlink", "{}")["result"]["link"];
+		UI_Title title = OutGameTests.OpenTitleAfterTutorial(user => user["userInfo"]["modiedName"] = 1);
+		PlayerPrefs.SetString(GlobalDataManager.APPARGKEY_FRIENDLINK, link.Substring(link.LastIndexOf('/') + 1));
+		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => SocialTests.DialogSays(Message.Common_msg.MUTUALFOLLOW_CONFIRM)));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => SocialTests.DialogSays(Message.Common_msg.MUTUALFOLLOW_COMPLETE)));
+		int me = Singleton<GlobalDataManager>.I.m_Player.info.id;
+		foreach (string list in new[] { "ajax/friend/followlist", "ajax/friend/followerlist" })
+		{
+			Assert.Equal(me, (int)GameServerProcess.Post(other, list, "{\"page\":1}")["result"]["friendInfoList"][0]["userInfo"]["id"]);
+		}
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => SocialTests.DialogSays(Message.Common_msg.RECOMMEND_SETTING)));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
+
+		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
+		Assert.True(UICamera.Click(menu.transform.Find("Button Menu").gameObject));
+		Assert.True(UICamera.Click(menu.transform.Find("Common Menu/Button (MutualFollow) CommonMenu").gameObject));
+		Transform window = null;
+		Assert.True(OutGameTests.RunUntil(() => (window = menu.transform.Find("UI_MutualFollow(Clone)/Menu Base")) != null && window.gameObject.activeSelf));
+		Assert.True(UICamera.Click(window.Find("Button Copy").gameObject));
+		Assert.Equal(link.Substring(0, link.LastIndexOf('/') + 1) + me, GUIUtility.systemCopyBuffer);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
 	// A player without a name gets the locked message instead of the friend screen.
 	[Fact]
 	public void WithoutANameTheFriendButtonShowsTheLockedMessage()

@@ -57,9 +57,14 @@ public class OutGameTests : ScreenTest
 	// The title of a player that has passed the tutorial with a new player's resources: registered, put outside the
 	// tutorial in the server's state file, its account on the device. NotTutorial, not Complete: Complete carries not
 	// all of the later tutorials' end flags (town, guild, boost), which NotTutorial reads as all set.
-	internal static UI_Title OpenTitleAfterTutorial()
+	// edit, if given, then sets the player up further.
+	internal static UI_Title OpenTitleAfterTutorial(Action<JsonNode> edit = null)
 	{
-		return OpenTitleOf(WithTheDrawnSword(user => user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial));
+		return OpenTitleOf(WithTheDrawnSword(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
+			edit?.Invoke(user);
+		}));
 	}
 
 	// The edit, then the hero given the sword drawn at the tutorial's gacha (uwId "1"): the server's default sword with that id.
@@ -96,9 +101,9 @@ public class OutGameTests : ScreenTest
 
 	// Taps to start after the tutorial and answers the area screen's first question (the graphics setting): the
 	// area screen stands with its menus.
-	internal static UI_Area OpenArea()
+	internal static UI_Area OpenArea(Action<JsonNode> edit = null)
 	{
-		return EnterArea(OpenTitleAfterTutorial());
+		return EnterArea(OpenTitleAfterTutorial(edit));
 	}
 
 	internal static UI_Area EnterArea(UI_Title title)

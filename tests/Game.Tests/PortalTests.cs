@@ -26,15 +26,16 @@ public class PortalTests : ScreenTest
 	JsonObject Post(string path, string body) => GameServerProcess.Post(other, path, body)["result"].AsObject();
 
 	// The other player, named Host, opens a room of the quest (quest 1 unless told) to everyone; this player goes from
-	// the area screen to the portal and opens its room list. Answers the room's id.
-	string OpenRoomList(out UI_Portal portal, int questId = 1)
+	// the area screen to the portal and opens its room list (edit, if given, sets this player up first). Answers the
+	// room's id.
+	string OpenRoomList(out UI_Portal portal, int questId = 1, Action<JsonNode> edit = null)
 	{
 		Post("ajax/user/regist", "{\"d\":\"other\",\"region\":0}");
 		Post("ajax/user/setname", "{\"name\":\"Host\"}");
 		string id = (string)Post("ajax/coop/create", "{\"questId\":" + questId + ",\"gt\":0}")["userLobby"]["id"];
 		Post("ajax/coop/publish", "{\"id\":\"" + id + "\",\"isFollow\":0,\"gt\":0}");
 
-		OutGameTests.OpenArea();
+		OutGameTests.OpenArea(edit);
 		OutGameManager manager = Singleton<OutGameManager>.I;
 		Assert.True(UICamera.Click(manager.Menu.transform.Find("Button (btn_bottom_portal)").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => manager.GetCurrentScene() == OutGameManager.Scene.Portal && !manager.IsChangingScene()
@@ -98,9 +99,9 @@ public class PortalTests : ScreenTest
 
 	// This player joins the other's room from the room list by taps; the other's manager, beside the game's, sets the
 	// room up as its owner. Answers the owner's manager once it knows this player.
-	CoopManager JoinBesideTheOwnersManager(out UI_Portal portal, int questId = 1)
+	CoopManager JoinBesideTheOwnersManager(out UI_Portal portal, int questId = 1, Action<JsonNode> edit = null)
 	{
-		string id = OpenRoomList(out portal, questId);
+		string id = OpenRoomList(out portal, questId, edit);
 		UI_Portal shown = portal;
 		Assert.True(UICamera.Click(portal.transform.Find("Mutual Follower Room/List/Items/0").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => shown.CurrentPlace == UI_Portal.Place.Room));
@@ -488,6 +489,64 @@ public class PortalTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
 		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Weapon").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_WeaponEditList>() != null && UnityEngine.Object.FindObjectOfType<Player>() != null));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// The other player's room invites by a link whose code this device holds under the key that log-in names: the
+	// start enters the room at the portal, whose invite window shows the room's notice and link, and Copy puts the
+	// link on the clipboard.
+	[Fact]
+	public void ADeviceHoldingARoomsInviteCodeEntersTheRoomWhoseInviteCopiesTheLink()
+	{
+		Post("ajax/user/regist", "{\"d\":\"other\",\"region\":0}");
+		Post("ajax/user/setname", "{\"name\":\"Host\"}");
+		JsonObject lobby = Post("ajax/coop/create", "{\"questId\":1,\"gt\":0}")["userLobby"].AsObject();
+		string link = (string)lobby["inviteLink"];
+		UI_Title title = OutGameTests.OpenTitleAfterTutorial();
+		PlayerPrefs.SetString(GlobalDataManager.APPARGKEY_INVITETOMULTI, link.Substring(link.LastIndexOf('/') + 1));
+		Assert.True(UICamera.Click(title.transform.Find("Button (btn_start)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Portal>()?.CurrentPlace == UI_Portal.Place.Room));
+		Assert.Equal((string)lobby["id"], Singleton<CoopManager>.I.RoomInfo.userLobby.id);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/coop/apply") && line.Contains("\"inviteMultiCode\":\"" + lobby["partyNumber"] + "\""));
+
+		UI_Portal portal = UnityEngine.Object.FindObjectOfType<UI_Portal>();
+		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Invite").gameObject));
+		Transform invite = portal.transform.Find("Room/UI_InviteToMulti(Clone)/Menu Base");
+		Assert.Equal(((string)lobby["notice"]).Replace("<BR>", "\n"), invite.Find("Label Detail").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(invite.Find("Button Copy").gameObject));
+		Assert.Equal(link, GUIUtility.systemCopyBuffer);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// In the other player's room this player's Chara button opens the card list of its deck: the card chosen there
+	// leads the deck, stands in the room's slot and goes into the battle.
+	[Fact]
+	public void TheRoomsCharaButtonTakesTheChosenCardIntoTheRoomAndTheBattle()
+	{
+		CoopManager owner = JoinBesideTheOwnersManager(out UI_Portal portal, 1, user =>
+		{
+			// Its second card, in the hand as the tutorial's deck edit leaves it.
+			JsonNode lancer = user["cards"][0].DeepClone();
+			lancer["ucId"] = "2";
+			lancer["name"] = "Lancer";
+			user["cards"].AsArray().Add(lancer);
+			user["decks"][0]["units"].AsArray().Add(new JsonObject { ["ueId"] = "2", ["ucId"] = "2", ["uwId"] = "0", ["uaId"] = "0", ["order"] = 1 });
+		});
+		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Chara").gameObject));
+		UI_UnitCoopList list = null;
+		Assert.True(OutGameTests.RunUntil(() => (list = UnityEngine.Object.FindObjectOfType<UI_UnitCoopList>()) != null && list.StockUnitListItems.Any(i => i.gameObject.activeInHierarchy)));
+		Assert.True(UICamera.Click(list.StockUnitListItems.Single(i => i.m_Unit.Card.name == "Lancer").gameObject));
+		Transform join = null;
+		Assert.True(OutGameTests.RunUntil(() => (join = list.transform.Find("UI_UnitMenu(Clone)/Button Join")) != null && join.gameObject.activeInHierarchy));
+		Assert.True(UICamera.Click(join.gameObject));
+		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => list == null && Singleton<CoopManager>.I.RoomInfo.userLobby.slotInfos[1].userInfo.card.name == "Lancer"));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"ueid0\":\"2\",\"ueid1\":\"1\""));
+		Assert.Equal("Lancer", portal.transform.Find("Room/Slots/Slot 1/Player/Leader").GetComponentInChildren<UI_UnitListItem>().m_Unit.Card.name);
+
+		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Decide").gameObject));
+		EnterTheMatch(owner);
+		Assert.Equal("Lancer", ((Player)Singleton<CharacterManager>.I.myChara).unit.Card.name);
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
