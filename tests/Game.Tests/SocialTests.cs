@@ -256,6 +256,50 @@ public class SocialTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// The guild search's advanced search lists the guilds whose level and asked rank lie in its ranges; Reset sets
+	// the ranges back to all of them, and ranges that no guild meets leave the list empty.
+	[Fact]
+	public void TheAdvancedGuildSearchFindsGuildsByLevelAndRank()
+	{
+		int rangers = 0;
+		foreach ((string name, int rank) in new[] { ("Knights", 1), ("Rangers", 5) })
+		{
+			using var client = new HttpClient();
+			GameServerProcess.Post(client, "ajax/user/regist", "{}");
+			rangers = (int)GameServerProcess.Post(client, "ajax/guild/create", "{\"name\":\"" + name + "\",\"needRank\":" + rank + "}")["result"]["guildInfo"]["id"];
+		}
+		server.Restart(state => state["guilds"][rangers.ToString()]["level"] = 4);
+		OutGameTests.OpenArea();
+		Click(Menu, "Button Guild");
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_GuildSearch>() != null && server.Requests.Any(line => line.StartsWith("ajax/guild/search")) && !Common.FrontalCollider));
+		UI_GuildSearch search = Find<UI_GuildSearch>();
+		string[] Listed() => search.GetComponentsInChildren<UI_GuildListItem>().Select(item => Text(item, "Button BG/Label Name")).ToArray();
+		UI_GuildAdvancedSearch Search(params string[] levelsAndRanks)
+		{
+			Click(search, "Button Advanced Search");
+			UI_GuildAdvancedSearch advanced = search.GetComponentInChildren<UI_GuildAdvancedSearch>();
+			string[] inputs = { "Input Min Level", "Input Max Level", "Input Min Rank", "Input Max Rank" };
+			for (int i = 0; i < levelsAndRanks.Length; i++)
+			{
+				advanced.transform.Find(inputs[i]).GetComponent<UIInput>().value = levelsAndRanks[i];
+			}
+			return advanced;
+		}
+
+		Click(Search("3", "10", "5", "20"), "Button Search");
+		Assert.True(OutGameTests.RunUntil(() => Listed().SequenceEqual(new[] { "Rangers" })));
+		UI_GuildAdvancedSearch reset = Search();
+		Click(reset, "Button Reset");
+		Assert.Equal(new[] { "1", "100", "1", "100" }, reset.GetComponentsInChildren<UIInput>().Select(input => input.value));
+		Click(reset, "Button Search");
+		Assert.True(OutGameTests.RunUntil(() => Listed().SequenceEqual(new[] { "Knights", "Rangers" })));
+		Click(Search("50", "60"), "Button Search");
+		Assert.True(OutGameTests.RunUntil(() => Listed().Length == 0 && !Common.FrontalCollider));
+		Assert.Contains("\"minLevel\":50,\"maxLevel\":60", server.Requests.Last(line => line.StartsWith("ajax/guild/search")));
+		Assert.False(Common.IsOpenDialog());
+		Assert.Equal("", errors.ToString());
+	}
+
 	// The ranking tab of the player's guild lists the guilds in their order, no ranking event being held.
 	[Fact]
 	public void TheRankingTabListsTheGuilds()
