@@ -169,6 +169,27 @@ public class BoardTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// The return key in the global and the guild chat's input posts the text as Send does.
+	[Fact]
+	public void TheEnterKeyInTheChatsInputPostsItsText()
+	{
+		OutGameTests.OpenArea();
+		SocialTests.CreateGuild("Knights", GuildInfoModel.GuildAcceptType.Public);
+		UI_Board board = OpenBoard();
+		void Enter(string tab, string path, string text)
+		{
+			UIInput input = board.transform.Find(tab + "/Input").GetComponent<UIInput>();
+			Assert.True(OutGameTests.RunUntil(() => !Singleton<UIManager>.I.CommonUI.FrontalCollider));
+			input.value = text;
+			input.Submit();
+			Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith(path) && line.Contains("\"message\":\"" + text + "\"")) && input.value == ""));
+		}
+		Enter("Global", "ajax/board/post", "Hello all");
+		SocialTests.Click(board, "Button Tab Guild");
+		Enter("Guild", "ajax/board/guildpost", "Hello guild");
+		Assert.Equal("", errors.ToString());
+	}
+
 	// The master hands the guild to a member from the member list: the guild screen closes, and the player, a
 	// member now, leaves the guild that a master could leave only as its last member.
 	[Fact]
