@@ -169,18 +169,28 @@ partial class GameServer
 	}
 
 	// The detail of one of the player's cards: its id, description, voice and the leader and action skills it holds.
-	Reply DeckUserCardDetail(JsonObject user, JsonObject send)
+	Reply DeckUserCardDetail(JsonObject user, JsonObject send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["cardDetail"] = CardDetail(user, send) });
+
+	static JsonObject CardDetail(JsonObject user, JsonObject send)
 	{
-		if (user == null)
-		{
-			return Fail(Errors.AuthFailed);
-		}
 		JsonNode card = user["cards"].AsArray().FirstOrDefault(c => (string)c["ucId"] == (string)send["ucId"]);
 		var detail = new JsonObject { ["cId"] = (int?)card?["cId"] ?? 0, ["text"] = (string)card?["desc"] ?? string.Empty };
 		foreach (var field in card?.AsObject().Where(f => f.Key == "cvName" || f.Key.StartsWith("ls") || f.Key.StartsWith("as")).ToList() ?? new())
 		{
 			detail[field.Key] = field.Value?.DeepClone();
 		}
-		return Ok(new JsonObject { ["cardDetail"] = detail });
+		return detail;
+	}
+
+	// With weapon skills open, the detail also gives the skills' details (their ids, SP, ranges and descriptions) that
+	// the state file holds on the player's weapon of that wId, under "weaponDetail".
+	Reply DeckUserCardDetailWeaponSkill(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonNode weapon = user["weapons"].AsArray().FirstOrDefault(w => (int)w["wId"] == ((int?)send["wId"] ?? 0));
+		return Ok(new JsonObject { ["cardDetail"] = CardDetail(user, send), ["weaponDetail"] = weapon?["weaponDetail"]?.DeepClone() ?? new JsonObject() });
 	}
 }

@@ -199,6 +199,7 @@ partial class GameServer
 			["ajax/deck/weapontradelist"] = WeaponTradeList,
 			["ajax/deck/exeweapontrade"] = DeckTradeWeapon,
 			["ajax/deck/usercarddetail"] = DeckUserCardDetail,
+			["ajax/deck/usercarddetailweaponskill"] = DeckUserCardDetailWeaponSkill,
 			["ajax/coop/questlist"] = CoopQuestList,
 			["ajax/coop/create"] = CoopCreate,
 			["ajax/coop/apply"] = CoopApply,

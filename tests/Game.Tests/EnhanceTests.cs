@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -29,6 +30,45 @@ public class EnhanceTests : ScreenTest
 		Assert.True(UICamera.Click(detail.transform.Find("Button (btn_no)").gameObject));
 		Assert.False(detail.gameObject.activeInHierarchy);
 		Assert.True(manager.Menu.IsActiveBottomMenu());
+		Assert.Equal("", errors.ToString());
+	}
+
+	// With weapon skills open (the state's isWeaponSkillOpen), the unit's detail is the weapon-skill layout: it asks
+	// usercarddetailweaponskill for the details of the weapon's skills, which its skill button then shows.
+	[Fact]
+	public void WithWeaponSkillsOpenTheDetailShowsTheWeaponsSkills()
+	{
+		System.Action<JsonNode> withTheSword = OutGameTests.WithTheDrawnSword(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
+			user["userStatus"]["isWeaponSkillOpen"] = true;
+		});
+		UI_Inn inn = InnTests.OpenInn(() => OutGameTests.EnterArea(OutGameTests.OpenTitleOf(user =>
+		{
+			withTheSword(user);
+			JsonNode sword = user["weapons"][0];
+			sword["wsType1"] = 1;
+			sword["wsName1"] = "Cross Slash";
+			sword["wsType2"] = 2;
+			sword["wsName2"] = "Attack Up";
+			sword["weaponDetail"] = new JsonObject { ["wsId1"] = 101, ["wsSp1"] = 30, ["wsDesc1"] = "Two cuts in a cross" };
+		})));
+		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
+		Assert.True(UICamera.Click(inn.GetComponentInChildren<UI_UnitBar>().GetComponentInChildren<UI_UnitListItem>().gameObject));
+		Assert.Equal("UI_UnitDetail_v2(Clone)", menu.UnitDetail.name);
+		Transform weapon = menu.UnitDetail.transform.Find("Page Panel/Grid/Page Param/Weapon");
+		Assert.True(OutGameTests.RunUntil(() => weapon.gameObject.activeInHierarchy && weapon.Find("Label Name").GetComponent<UILabel>().text == "Sword"));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/usercarddetailweaponskill") && line.Contains("\"wId\":10001"));
+
+		Assert.True(UICamera.Click(weapon.Find("Button WeaponSkillDetail").gameObject));
+		Assert.True(menu.IsWeaponDetailOpen);
+		Transform skills = menu.GetComponentInChildren<UI_WeaponSkillDetail>().transform;
+		Assert.Equal("Cross Slash", skills.Find("Weapon Skills/Skill 1/Action/Label Name").GetComponent<UILabel>().text);
+		Assert.Equal("Two cuts in a cross", skills.Find("Weapon Skills/Skill 1/Action/Detail/Label Description").GetComponent<UILabel>().text);
+		Assert.Equal("30", skills.Find("Weapon Skills/Skill 1/Action/Detail/Label Cost").GetComponent<UILabel>().text);
+		Assert.Equal("Attack Up", skills.Find("Weapon Skills/Skill 2/Auto/Label Name").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(skills.Find("Button Close").gameObject));
+		Assert.False(menu.IsWeaponDetailOpen);
 		Assert.Equal("", errors.ToString());
 	}
 

@@ -13,9 +13,12 @@ public class InnTests : ScreenTest
 	}
 
 	// The area screen, then the inn's top by the menu's deck button.
-	internal static UI_Inn OpenInn()
+	internal static UI_Inn OpenInn() => OpenInn(() => OutGameTests.OpenArea());
+
+	// The inn's top by the deck button of the area screen that openArea reaches.
+	internal static UI_Inn OpenInn(System.Action openArea)
 	{
-		OutGameTests.OpenArea();
+		openArea();
 		OutGameManager manager = Singleton<OutGameManager>.I;
 		Assert.True(UICamera.Click(manager.Menu.transform.Find("Button (btn_bottom_deck)").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => manager.GetCurrentScene() == OutGameManager.Scene.Inn && manager.Inn != null && InnState(manager.Inn) == UI_Inn.State.InnTop));
