@@ -102,7 +102,9 @@ partial class GameServer
 			JsonNode card = user["cards"].AsArray().FirstOrDefault(c => (string)c["ucId"] == (string)unit["ucId"]);
 			if (card != null)
 			{
-				walkers.Add(new JsonObject { ["ucId"] = (string)card["ucId"], ["card"] = card.DeepClone(), ["greetFlag"] = (string)greeted?[(string)card["ucId"]] == today ? 1 : 0 });
+				// A card awakened once (evolveStep 1) whose state holds the items of its second awakening (costs2) offers it.
+				walkers.Add(new JsonObject { ["ucId"] = (string)card["ucId"], ["card"] = card.DeepClone(), ["greetFlag"] = (string)greeted?[(string)card["ucId"]] == today ? 1 : 0,
+					["evolveFlag2"] = (int?)card["evolveStep"] == 1 && card["costs2"] != null, ["costs2"] = card["costs2"]?.DeepClone() ?? new JsonArray() });
 			}
 		}
 		return walkers;
@@ -379,7 +381,8 @@ partial class GameServer
 		return Ok(new JsonObject { ["success"] = 1 });
 	}
 
-	// A walking card evolves: its card id steps to the next rarity, and its walker is sent back.
+	// A walking card evolves: its card id steps to the next rarity, and its walker is sent back. Its second
+	// awakening takes the items of its costs2 from the stock (refused where one is short) and moves its evolveStep to 2.
 	Reply CityEvolution(JsonObject user, JsonObject send)
 	{
 		JsonObject card = user?["cards"].AsArray().Select(c => c.AsObject()).FirstOrDefault(c => (string)c["ucId"] == (string)send["ucId"]);
@@ -387,8 +390,30 @@ partial class GameServer
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		card["cId"] = (int)card["cId"] + 1;
-		card["rar"] = (int)card["rar"] + 1;
+		if ((bool?)CityWalkCards(user).FirstOrDefault(w => (string)w["ucId"] == (string)card["ucId"])?["evolveFlag2"] == true)
+		{
+			var costs = card["costs2"].AsArray().Select(c => (iId: (int)c["iId"], num: (int)c["num"])).ToList();
+			JsonObject Held(int iId) => user["items"].AsArray().Select(i => i.AsObject()).FirstOrDefault(i => (int)i["iId"] == iId);
+			if (costs.Any(c => ((int?)Held(c.iId)?["num"] ?? 0) < c.num))
+			{
+				return Fail(Errors.TradeItemNotEnough);
+			}
+			foreach (var cost in costs)
+			{
+				JsonObject held = Held(cost.iId);
+				held["num"] = (int)held["num"] - cost.num;
+				if ((int)held["num"] <= 0)
+				{
+					user["items"].AsArray().Remove(held);
+				}
+			}
+			card["evolveStep"] = 2;
+		}
+		else
+		{
+			card["cId"] = (int)card["cId"] + 1;
+			card["rar"] = (int)card["rar"] + 1;
+		}
 		JsonNode walkCard = CityWalkCards(user).FirstOrDefault(w => (string)w["ucId"] == (string)card["ucId"]) ?? new JsonObject { ["ucId"] = (string)card["ucId"], ["card"] = card.DeepClone() };
 		return Ok(new JsonObject { ["card"] = card.DeepClone(), ["items"] = user["items"].DeepClone(), ["walkCard"] = walkCard.DeepClone() });
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -607,6 +608,40 @@ public class TownTests : ScreenTest
 		Assert.True(UICamera.Click(evolution.gameObject));
 		ClickDialog("Button OK");
 		Assert.True(RunUntil(() => !Singleton<TownManager>.I.IsEvolu));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// A citizen awakened once whose state holds the items of its second awakening (costs2) offers it after its seventh
+	// talk: the gift menu's second mode with its help button, and the awakening takes the items.
+	[Fact]
+	public void ACitizenAwakenedOnceAwakensASecondTimeForTheItemsItsStateNames()
+	{
+		OpenTown(() => OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
+			JsonNode card = user["cards"][0];
+			card["evolveStep"] = 1;
+			card["costs2"] = new JsonArray(new JsonObject { ["iId"] = 301, ["name"] = "Soul Stone", ["num"] = 2 });
+			for (int i = 0; i < 8; i++)
+			{
+				card["talkEventName" + i + "Status"] = i < 6 ? 2 : 1;
+			}
+			user["items"].AsArray().Add(new JsonObject { ["iId"] = 301, ["name"] = "Soul Stone", ["num"] = 3 });
+		}))));
+		TownManager town = Singleton<TownManager>.I;
+		TapCitizen(UnityEngine.Object.FindObjectOfType<TownCharacter>());
+		Assert.True(RunUntil(() => town.GiftMenu.gameObject.activeInHierarchy));
+		Assert.Equal("TOWN_EVO2_TITLE", town.GiftMenu.transform.Find("Label Title").GetComponent<UILabel>().text);
+		Assert.Equal("x 2", town.GiftMenu.transform.Find("Items/Item 0/Label Need").GetComponent<UILabel>().text);
+		// The help opens its page in the web view, which this build does not have.
+		Assert.True(UICamera.Click(town.GiftMenu.transform.Find("Button Help").gameObject));
+		Assert.True(town.GiftMenu.gameObject.activeInHierarchy);
+
+		Assert.True(UICamera.Click(town.GiftMenu.transform.Find("Button OK").gameObject));
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_CharaEvolu>() != null));
+		Assert.True(town.IsSecondEvolu);
+		Assert.Equal(2, (int)town.EvolutionCardAfter.evolveStep);
+		Assert.Contains(Singleton<GlobalDataManager>.I.m_Player.stockItems, o => o.iId == 301 && o.num == 1);
 		Assert.Equal("", errors.ToString());
 	}
 
