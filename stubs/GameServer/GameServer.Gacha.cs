@@ -39,10 +39,18 @@ partial class GameServer
 	}
 
 	Reply GachaInfo(JsonObject user, JsonObject send) => user == null ? Fail(Errors.AuthFailed)
-		: Ok(new JsonObject { ["gachaMasterList"] = GachaList(user, "chara", CharaJewelSingleId), ["termsRune"] = string.Empty });
+		: Ok(new JsonObject { ["gachaMasterList"] = WithAds(GachaList(user, "chara", CharaJewelSingleId), "cardAds"), ["termsRune"] = string.Empty });
 
 	Reply GachaWeaponInfo(JsonObject user, JsonObject send) => user == null ? Fail(Errors.AuthFailed)
-		: Ok(new JsonObject { ["gachaMasterList"] = GachaList(user, "weapon", WeaponJewelSingleId), ["termsRune"] = string.Empty });
+		: Ok(new JsonObject { ["gachaMasterList"] = WithAds(GachaList(user, "weapon", WeaponJewelSingleId), "weaponAds"), ["termsRune"] = string.Empty });
+
+	// The jewel gacha's banner shows the ads (cards or weapons) that the state's top level holds under that key; a
+	// fresh server has none.
+	JsonArray WithAds(JsonArray list, string ads)
+	{
+		list.Last()[ads] = m_State[ads]?.DeepClone() ?? new JsonArray();
+		return list;
+	}
 
 	// Takes the price of the listed gacha gachaId from the player's crystals; answers the refusal, or null when paid.
 	static Reply PayGacha(JsonObject user, string kind, int jewelSingleId, int gachaId)

@@ -69,4 +69,40 @@ public class GachaTests : ScreenTest
 		Assert.Equal(before, Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Count);
 		Assert.DoesNotContain(server.Requests, line => line.StartsWith("ajax/gacha/weaponexe"));
 	}
+
+	// On a server whose state holds the banner ads of the jewel gachas: two cards and two weapons.
+	public class WithAds : ScreenTest
+	{
+		public WithAds() : base("{\"nextUserId\": 1, \"users\": {}, \"cardAds\": [{\"cId\": 10100100, \"rar\": 3, \"name\": \"Swordsman\"}, {\"cId\": 10300100, \"rar\": 3, \"name\": \"Archer\"}],"
+			+ " \"weaponAds\": [{\"wId\": 10001, \"rar\": 1, \"name\": \"Sword\"}, {\"wId\": 20001, \"rar\": 1, \"name\": \"Axe\"}]}")
+		{
+		}
+
+		// The character banner shows each card ten seconds and its mode button brings the bust in front of the model;
+		// the weapon banner's arrows step through its weapons both ways, round from the first to the last.
+		[Fact]
+		public void TheJewelBannersStepThroughTheirAdsAndSwitchTheirMode()
+		{
+			UI_Gacha gacha = OpenGacha();
+			UI_GachaCharaCrystal chara = gacha.GetComponentsInChildren<UI_GachaCharaCrystal>().Single(c => c.m_GachaMaster.id == (int)GachaMaster.GACHA_INDEX.JUWEL_SINGLE);
+			UILabel card = chara.transform.Find("Information/Name/Label Name").GetComponent<UILabel>();
+			Assert.True(OutGameTests.RunUntil(() => card.text == "Swordsman"));
+			UITexture bust = chara.transform.Find("Information/Texture Bust").GetComponent<UITexture>();
+			Assert.Equal(4, bust.depth);
+			Assert.True(UICamera.Click(chara.transform.Find("Information/Button Mode").gameObject));
+			Assert.Equal(6, bust.depth);
+			Assert.True(OutGameTests.RunUntil(() => card.text == "Archer"));
+
+			Assert.True(UICamera.Click(gacha.transform.Find("Button Tab Weapon").gameObject));
+			UI_GachaWeaponCrystal weapon = gacha.GetComponentsInChildren<UI_GachaWeaponCrystal>().Single(c => c.WeaponInfo.Id == GachaWeaponInfoModel.Param.Info.GACHA_INDEX.JUWEL_SINGLE);
+			UILabel name = weapon.transform.Find("Information/Name/Label Name").GetComponent<UILabel>();
+			Assert.Equal("Sword", name.text);
+			Assert.True(UICamera.Click(weapon.transform.Find("Information/Button Next").gameObject));
+			Assert.Equal("Axe", name.text);
+			Assert.True(UICamera.Click(weapon.transform.Find("Information/Button Prev").gameObject));
+			Assert.True(UICamera.Click(weapon.transform.Find("Information/Button Prev").gameObject));
+			Assert.Equal("Axe", name.text);
+			Assert.Equal(string.Empty, errors.ToString());
+		}
+	}
 }
