@@ -1,7 +1,8 @@
 // Stand-in for the game's API server, the town mission routes: a few missions of each kind
 // (daily, quest, town), each reached from the player's state; a reached mission is cleared until
 // its gold is received, then achieved (a daily one until the next day). What a player received is
-// kept under "townMissions" in the player's state.
+// kept under "townMissions" in the player's state. The sum missions that the state's top level holds
+// ("sumTownMissions") count the other missions received and pay the rewards of their chest.
 using System.Text.Json.Nodes;
 
 partial class GameServer
@@ -18,16 +19,22 @@ partial class GameServer
 	const int TownMissionJumpTown = 1;
 	const int TownMissionJumpEventQuest = 6;
 	const int TownMissionRewardGold = 2;
+	const int TownMissionRewardSum = 11;
 
-	record TownMission(string Id, int Type, string Name, int Goal, int Gold, int JumpType, int JumpTarget, Func<JsonObject, int> Progress);
+	// A sum mission's Chest (1 bronze, 2 silver, 3 gold) and its rewards, Present, in the game's form: the chest, then
+	// ":type,num,0,id" a reward.
+	record TownMission(string Id, int Type, string Name, int Goal, int Gold, int JumpType, int JumpTarget, Func<JsonObject, int> Progress, int Chest = 0, string Present = null);
 
-	static readonly TownMission[] TownMissions =
+	static readonly TownMission[] GoldTownMissions =
 	{
 		new("1", TownMissionDaily, "Log in today", 1, 100, 0, 0, user => 1),
 		new("2", TownMissionQuest, "Reach rank 2", 2, 300, TownMissionJumpQuest, 1, user => (int)user["userStatus"]["level"]),
 		new("3", TownMissionTown, "Build a building", 1, 200, TownMissionJumpTown, 0, user => City(user)["buildings"].AsArray().Count(b => (int)b["ubId"] >= CityFirstBuiltUbId)),
 		new("4", TownMissionQuest, "Clear the event quest", 1, 300, TownMissionJumpEventQuest, 0, user => EventQuestIds.Count(questId => IsCleared(user, questId))),
 	};
+
+	IEnumerable<TownMission> TownMissions => GoldTownMissions.Concat((m_State["sumTownMissions"]?.AsArray() ?? new JsonArray()).Select(m => new TownMission((string)m["id"], (int)m["type"],
+		(string)m["name"], (int)m["goal"], 0, 0, 0, user => GoldTownMissions.Count(other => IsReceived(user, other)), (int)m["chest"], (string)m["present"])));
 
 	static string Today() => DateTime.Now.ToString("yyyy-MM-dd");
 
@@ -48,11 +55,11 @@ partial class GameServer
 
 	static bool IsCleared(JsonObject user, TownMission mission) => !IsReceived(user, mission) && mission.Progress(user) >= mission.Goal;
 
-	static bool HasTownMissionClear(JsonObject user) => TownMissions.Any(m => IsCleared(user, m));
+	bool HasTownMissionClear(JsonObject user) => TownMissions.Any(m => IsCleared(user, m));
 
 	// While a cleared mission waits unreceived, the player's status carries the end of the missions' clear icon, a day
 	// on from the answer; else an empty date, which the game reads as past.
-	static JsonNode TownMissionClearExpire(JsonObject user)
+	JsonNode TownMissionClearExpire(JsonObject user)
 	{
 		string date = HasTownMissionClear(user) ? DateTime.Now.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") : string.Empty;
 		user["userStatus"]["townMissionClearExpire"] = new JsonObject { ["date"] = date };
@@ -68,8 +75,9 @@ partial class GameServer
 			["name"] = mission.Name,
 			["progression"] = (float)progress / mission.Goal,
 			["status"] = progress + "/" + mission.Goal,
-			["type"] = TownMissionRewardGold,
-			["val"] = mission.Gold.ToString(),
+			["type"] = mission.Present == null ? TownMissionRewardGold : TownMissionRewardSum,
+			["val"] = (mission.Present == null ? mission.Gold : mission.Chest).ToString(),
+			["present"] = mission.Present ?? string.Empty,
 			["jumpType"] = mission.JumpType,
 			["jumpTarget"] = mission.JumpTarget,
 			["isCleared"] = IsCleared(user, mission) ? 1 : 0,
@@ -144,6 +152,18 @@ partial class GameServer
 		foreach (TownMission mission in missions.Where(m => IsCleared(user, m)))
 		{
 			status["gold"] = (int)status["gold"] + mission.Gold;
+			foreach (string[] reward in mission.Present?.Split(':').Skip(1).Select(r => r.Split(',')) ?? Enumerable.Empty<string[]>())
+			{
+				string paid = int.Parse(reward[0]) switch { PresentTypeGold => "gold", PresentTypeCrystal => "crystal", PresentTypeSoul => "soul", _ => null };
+				if (paid != null)
+				{
+					status[paid] = (int)status[paid] + int.Parse(reward[1]);
+				}
+				else if (int.Parse(reward[0]) == PresentTypeItem)
+				{
+					AddItem(user, new JsonObject { ["iId"] = int.Parse(reward[3]) }, int.Parse(reward[1]));
+				}
+			}
 			Received(user)[mission.Id] = Today();
 			completed++;
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Host;
@@ -687,6 +688,57 @@ public class TownTests : ScreenTest
 			Assert.True(RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.Find(o => o.ubId == house.Info.ubId).status == (int)Refer.TownBuildingStatusType.Complecated));
 			Assert.Equal(60 - need, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
 			Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/complete user=1 {\"ubId\":" + house.Info.ubId + ",\"bUseCrystal\":1"));
+			Assert.Equal("", errors.ToString());
+		}
+	}
+
+	// On a server whose state holds a sum mission of the day: a silver chest of two skip tickets and 500 gold, for one
+	// other mission received.
+	public class WithASumMission : ScreenTest
+	{
+		public WithASumMission() : base("{\"nextUserId\": 1, \"users\": {}, \"sumTownMissions\": [{\"id\": \"10\", \"type\": 1, \"name\": \"Receive a mission\", \"goal\": 1, \"chest\": 2, \"present\": \"2:8,2,0,9900110:2,500,0,0\"}]}")
+		{
+		}
+
+		// The day's missions, where the mission's row of the title stands on that background.
+		static UI_TownMissionListItem Row(string background, string title)
+		{
+			UI_TownMissionListItem row = null;
+			Assert.True(RunUntil(() => (row = UnityEngine.Object.FindObjectOfType<UI_TownMission>().transform.Find("Daily").GetComponentsInChildren<UI_TownMissionListItem>()
+				.FirstOrDefault(item => item.transform.Find(background).gameObject.activeSelf && item.transform.Find(background + "/Label Title").GetComponent<UILabel>().text == title)) != null));
+			return row;
+		}
+
+		static UI_ItemsDialog ItemsDialog(string title)
+		{
+			UI_ItemsDialog dialog = null;
+			Assert.True(RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<UI_ItemsDialog>()) != null));
+			Assert.Equal(title, dialog.transform.Find("Anchor/Label Title").GetComponent<UILabel>().text);
+			Assert.Equal(new[] { "×2", "×500" }, dialog.transform.Find("Anchor/Items").GetComponentsInChildren<UI_TownMissionIcon>().Select(icon => icon.transform.Find("m_LabelValue").GetComponent<UILabel>().text));
+			return dialog;
+		}
+
+		// Its chest shows its rewards (a gold mission's chest takes no tap); once the day's login mission is received, its
+		// receipt pays them.
+		[Fact]
+		public void ASumMissionsChestShowsItsRewardsWhichItsReceiptPays()
+		{
+			OutGameTests.OpenArea();
+			Assert.True(UICamera.Click(Singleton<OutGameManager>.I.Menu.transform.Find("Button Achievement").gameObject));
+			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_TownMission>() != null));
+			Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_TownMission>().transform.Find("Button Daily").gameObject));
+			Assert.False(UICamera.Click(Row("Sprite BG (Clear)", "Log in today").transform.Find("Chest").gameObject));
+			Assert.True(UICamera.Click(Row("Sprite BG (Normal)", "Receive a mission").transform.Find("Chest").gameObject));
+			Assert.True(UICamera.Click(ItemsDialog("ACHIEVEMENT_CHEST_SILVER").transform.Find("Anchor/Button OK").gameObject));
+
+			Assert.True(UICamera.Click(Row("Sprite BG (Clear)", "Log in today").transform.Find("Sprite BG (Clear)").gameObject));
+			ClickDialog("Button OK");
+			int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
+			Assert.True(UICamera.Click(Row("Sprite BG (Clear)", "Receive a mission").transform.Find("Sprite BG (Clear)").gameObject));
+			Assert.True(UICamera.Click(ItemsDialog("ACHIEVEMENT_CHEST_SILVER").transform.Find("Anchor/Button OK").gameObject));
+			Assert.True(RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.stockItems.Exists(item => item.iId == 9900110 && item.num == 2)));
+			Assert.Equal(gold + 500, Singleton<GlobalDataManager>.I.m_Player.status.gold);
+			Assert.Contains(server.Requests, line => line.StartsWith("ajax/citymission/complete user=1 {\"page\":0,\"type\":1,\"ids\":[\"10\"]}"));
 			Assert.Equal("", errors.ToString());
 		}
 	}
