@@ -947,7 +947,8 @@ public class Character : StageObject
 
 	/// <summary>
 	/// 敵の落とし物: an enemy drops its gold, souls and the drops of its data once (not one whose
-	/// data is marked dropped, as summons and copies are).
+	/// data is marked dropped, as summons and copies are); in a crusade it adds its points (scoreVal1)
+	/// to the crusade's gauge.
 	/// </summary>
 	private void DropEnemyItems()
 	{
@@ -966,6 +967,10 @@ public class Character : StageObject
 		AddItem(Refer.ItemType.TownDecoration, data.ornamentId, 1);
 		DropItems(items.ToArray());
 		items.Clear();
+		if (Singleton<InGameManager>.I.IsCrusade && (int)stageEnemyData.param.scoreVal1 > 0)
+		{
+			Singleton<InGameManager>.I.InGameUI.PlayAddCrusadePoint((int)stageEnemyData.param.scoreVal1, GetCenterPosition());
+		}
 	}
 
 	/// <summary>

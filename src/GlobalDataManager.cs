@@ -404,7 +404,7 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 	[NonSerialized]
 	public LocationModel.Param m_CurrentLocation = new LocationModel.Param();
 	[NonSerialized]
-	public QuestModel.Param m_CurrentQuest;
+	public QuestModel.Param m_CurrentQuest = new QuestModel.Param();
 	[NonSerialized]
 	public QuestGenerateModel.Param m_CurrentGeneratedQuest = new QuestGenerateModel.Param();
 	[NonSerialized]

@@ -37,7 +37,7 @@ public class UI_InGameCrusade : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Replaces the score rather than adding to it. Callers pass the running total.
+	/// Score's setter adds to the crusade's points, so this adds the points gained.
 	/// </summary>
 	public void AddScore(int score)
 	{

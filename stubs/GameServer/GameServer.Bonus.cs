@@ -28,11 +28,7 @@ partial class GameServer
 		var bonusList = new JsonArray();
 		foreach (JsonObject bonus in bonuses.Select(b => b.AsObject()))
 		{
-			JsonObject present = bonus.DeepClone().AsObject();
-			int id = (int?)user["nextPresentId"] ?? 1;
-			user["nextPresentId"] = id + 1;
-			present["id"] = id.ToString();
-			presents.Add(present);
+			GivePresent(user, bonus.DeepClone().AsObject());
 			string[] val = ((string)bonus["val"]).Split(',');
 			bonusList.Add(new JsonObject { ["type"] = bonus["type"].DeepClone(), ["iId"] = (int)bonus["type"] == PresentTypeItem ? int.Parse(val[0]) : 0, ["num"] = val.Length > 1 ? int.Parse(val[1]) : int.Parse(val[0]), ["name"] = bonus["name"].DeepClone() });
 		}
@@ -52,6 +48,15 @@ partial class GameServer
 		});
 	}
 
+	// The present goes into the player's box under the player's next present id.
+	static void GivePresent(JsonObject user, JsonObject present)
+	{
+		int id = (int?)user["nextPresentId"] ?? 1;
+		user["nextPresentId"] = id + 1;
+		present["id"] = id.ToString();
+		Presents(user).Add(present);
+	}
+
 	// The message comes escaped by the game as it stands inside a JSON string: it is kept as typed.
 	Reply OpinionPost(JsonObject user, JsonObject send)
 	{
@@ -69,9 +74,10 @@ partial class GameServer
 	}
 
 	// The event held: none when it is not open or its endDate (UTC) has passed.
-	int CrusadeEventId => (int?)m_State["crusade"]?["eventInfo"]?["isOpen"] == 1
-		&& DateTime.Parse((string)m_State["crusade"]["eventInfo"]["endDate"], null, System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal) > DateTime.UtcNow
-		? (int)m_State["crusade"]["eventId"] : 0;
+	int CrusadeEventId => (int?)m_State["crusade"]?["eventInfo"]?["isOpen"] == 1 && CrusadeDate("endDate") > DateTime.UtcNow ? (int)m_State["crusade"]["eventId"] : 0;
+
+	// A date of the event's info (UTC).
+	DateTime CrusadeDate(string name) => DateTime.Parse((string)m_State["crusade"]["eventInfo"][name], null, System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal);
 
 	Reply CrusadeEvent(JsonObject user, JsonObject send)
 	{

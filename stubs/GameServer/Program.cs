@@ -160,6 +160,12 @@ partial class GameServer
 			["ajax/crusade/info"] = (user, send) => Ok(new JsonObject { ["eventId"] = CrusadeEventId }),
 			["ajax/crusade/event"] = CrusadeEvent,
 			["ajax/crusade/cardlist"] = CrusadeCardList,
+			["ajax/crusade/generate"] = CrusadeGenerate,
+			["ajax/crusade/complete"] = CrusadeComplete,
+			["ajax/crusade/continueone"] = CrusadeContinue,
+			// A crusade floor's retire ends it unpaid, as a quest's; the player stays on that floor.
+			["ajax/crusade/retire"] = QuestRetire,
+			["ajax/crusade/reset"] = CrusadeReset,
 			["ajax/quest/list"] = QuestList,
 			["ajax/city/info"] = OwnCityInfo,
 			["ajax/city/build"] = CityBuild,
