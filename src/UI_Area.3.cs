@@ -215,6 +215,8 @@ public partial class UI_Area : UIController
 								GlobalDataManager.I.m_CommonSaveData.lastAreaId			= -1;
 								GlobalDataManager.I.m_CommonSaveData.lastLocationId		= -1;
 								GlobalDataManager.I.m_CommonSaveData.isCrusadeMode 		= true;
+								// A crusade floor is played alone, as the area's quests: its failure leads back to the area.
+								Singleton<NetworkManager>.I.m_IsOnlineMode						= false;
 
 								GlobalDataManager.I.m_HelperInfo								= null;
 								GlobalDataManager.I.isCrusade									= false;
