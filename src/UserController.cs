@@ -155,14 +155,24 @@ public class UserController : UserControllerBase
 	}
 
 	/// <summary>
-	/// 死亡: in single play the stage asks whether to continue.
+	/// 死亡: in single play with no living member to take over (Player.OnCompleteDead), the stage asks to continue.
 	/// </summary>
 	public override void Dead()
 	{
-		if (Singleton<StageManager>.IsValid() && !Singleton<CoopManager>.I.IsCoop)
+		if (Singleton<StageManager>.IsValid() && !Singleton<CoopManager>.I.IsCoop && !Singleton<CharacterManager>.I.SearchAliveFriends().Exists(friend => friend is Player))
 		{
 			Singleton<StageManager>.I.StateContext.SetState(new StageManagerStateContinue(Singleton<StageManager>.I));
 		}
+	}
+
+	/// <summary>
+	/// A member changed in or revived gets its controller at the end of its appear action, which locks the user's
+	/// input as every action's end does: the controller takes the input from its first frame.
+	/// </summary>
+	protected override void Start()
+	{
+		base.Start();
+		CanControll = true;
 	}
 
 	void Update()

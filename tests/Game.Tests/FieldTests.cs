@@ -99,7 +99,7 @@ public class FieldTests : ScreenTest
 	}
 
 	// Each player in the API server stand-in's state file, edited as a test's fixture.
-	static void EditPlayers(System.Action<System.Text.Json.Nodes.JsonNode> edit)
+	internal static void EditPlayers(System.Action<System.Text.Json.Nodes.JsonNode> edit)
 	{
 		GameServerProcess.Current.Restart(state =>
 		{
