@@ -33,10 +33,10 @@ public class UI_EditGuildFlag : MonoBehaviour
 		m_GuildFlag.SetData(m_FlagAccessory, m_FlagDesign, m_FlagColor);
 	}
 
-	// 範囲内で一周させる
+	// 範囲内で一周させる: the ids run from 1 to num.
 	private static int Step(int value, int step, int num)
 	{
-		return ((value + step) % num + num) % num;
+		return ((value - 1 + step) % num + num) % num + 1;
 	}
 
 	void OnButton(GameObject buttonObj)

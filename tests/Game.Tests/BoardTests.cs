@@ -153,19 +153,62 @@ public class BoardTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
-	// A member's post on the guild's board is read by the master on the guild tab.
-	[Fact]
-	public void AMembersGuildPostIsReadOnTheGuildTab()
+	// The master's guild, which Rook joins and posts on; the board opened on its guild tab.
+	static UI_Board OpenTheGuildTabWithAMembersPost()
 	{
 		OutGameTests.OpenArea();
 		int guildId = SocialTests.CreateGuild("Knights", GuildInfoModel.GuildAcceptType.Public);
 		using HttpClient rook = Player("Rook", ("ajax/guild/join", "{\"guildId\":" + guildId + "}"), ("ajax/board/guildpost", "{\"message\":\"Raid at nine\"}"));
 		UI_Board board = OpenBoard();
 		SocialTests.Click(board, "Button Tab Guild");
+		return board;
+	}
+
+	// A member's post on the guild's board is read by the master on the guild tab.
+	[Fact]
+	public void AMembersGuildPostIsReadOnTheGuildTab()
+	{
+		UI_Board board = OpenTheGuildTabWithAMembersPost();
 		Assert.True(OutGameTests.RunUntil(() => board.transform.Find("Guild").GetComponentInChildren<UI_BoardListItem>() != null));
 		UI_BoardListItem item = board.transform.Find("Guild").GetComponentInChildren<UI_BoardListItem>();
 		Assert.Equal("Rook", item.transform.Find("Text Balloon Other/Label Name").GetComponent<UILabel>().text);
 		Assert.Equal("Raid at nine", item.transform.Find("Text Balloon Other/m_MessageTextField").GetComponent<UI_FlexibleTextField>().text);
+		Assert.Equal("", errors.ToString());
+	}
+
+	// A tap on the icon of a member's post opens the unit detail of the poster's unit.
+	[Fact]
+	public void AGuildPostsIconOpensItsPostersUnitDetail()
+	{
+		UI_Board board = OpenTheGuildTabWithAMembersPost();
+		UI_BoardUnitListItem icon = null;
+		Assert.True(OutGameTests.RunUntil(() => (icon = board.transform.Find("Guild").GetComponentInChildren<UI_BoardUnitListItem>()) != null));
+		Assert.True(UICamera.Click(icon.gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_UnitDetail>() != null
+			&& server.Requests.Any(line => line.StartsWith("ajax/deck/usercarddetail") && line.Contains("\"ucId\":\"" + icon.m_Unit.ucId + "\""))));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// A member's unread post, made while the player was away, comes as a notice row when the menu opens; its tap opens
+	// the board on the guild tab.
+	[Fact]
+	public void ANoticeOfAMembersPostOpensTheGuildBoard()
+	{
+		using HttpClient rook = Player("Rook", ("ajax/guild/create", "{\"name\":\"Rangers\",\"needRank\":1,\"acceptType\":0}"),
+			("ajax/board/guildpost", "{\"message\":\"Raid at nine\"}"));
+		OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
+			user["userStatus"]["guildId"] = 1;
+			user["userStatus"]["isJoinGuild"] = true;
+			user["guildRole"] = 0;
+		})));
+		UI_BoardNotifyListItem row = null;
+		Assert.True(OutGameTests.RunUntil(() => (row = Find<UI_BoardNotifyListItem>()) != null));
+		Assert.Equal("Raid at nine", row.transform.Find("Message/Label Comment").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(row.gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_Board>()?.transform.Find("Guild").GetComponentInChildren<UI_BoardListItem>() != null));
+		Assert.True(Find<UI_Board>().transform.Find("Guild").gameObject.activeSelf);
 		Assert.Equal("", errors.ToString());
 	}
 

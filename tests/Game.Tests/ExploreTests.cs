@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -110,6 +111,43 @@ public class ExploreTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => menu.Find("List").gameObject.activeSelf));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/explore/cancel") && line.Contains("\"dn\":100"));
 		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// On a plain server, a player whose explore deck 100 waits with the party's leader in it, as when a unit set on an
+	// explore deck later joins the party: the deck card shows the unit, the warning tells of it and the challenge is off.
+	public class WithAMainPartyMember : ScreenTest
+	{
+		[Fact]
+		public void ADeckHoldingAMainPartyMemberWarnsAndKeepsTheChallengeOff()
+		{
+			System.Action<JsonNode> sword = OutGameTests.WithTheDrawnSword(user => user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial);
+			UI_Area area = OutGameTests.EnterArea(OutGameTests.OpenTitleOf(user =>
+			{
+				sword(user);
+				var decks = new JsonArray();
+				for (int deckNo = 100; deckNo <= 102; deckNo++)
+				{
+					var units = new JsonArray();
+					if (deckNo == 100)
+					{
+						units.Add(user["decks"][0]["units"][0].DeepClone());
+					}
+					decks.Add(new JsonObject { ["exploreId"] = 0, ["deckNo"] = deckNo, ["status"] = deckNo == 100 ? 0 : 4, ["startDate"] = "2020-01-01T00:00:00",
+						["endDate"] = "2020-01-01T00:00:00", ["deck"] = new JsonObject { ["units"] = units } });
+				}
+				user["explore"] = new JsonObject { ["userExplores"] = decks };
+			}));
+			Assert.True(UICamera.Click(area.m_MapInfo.m_ButtonExplore.gameObject));
+			Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_Explore>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+			Transform menu = Object.FindObjectOfType<UI_Explore>().transform.Find("Menu");
+			Tap(menu, "Top/TopBtn");
+			ChooseExplore(menu, "Explore 1");
+			UI_ExploreDeckListItem card = menu.Find("Deck/Scroll/Grid").GetComponentsInChildren<UI_ExploreDeckListItem>().Single(c => c.deckNo == 100);
+			Assert.Equal("1", card.transform.Find("Units/Unit 1").GetComponentInChildren<UI_UnitListItem>().m_Unit.ucId);
+			Assert.Equal("EXPLORE_ALERT_NORMAL_DECK", Common.transform.Find("m_LineDialogText").GetComponent<UILabel>().text);
+			Assert.False(menu.Find("Deck/Button (btn_challenge) Deck").GetComponent<UIButton>().isEnabled);
+			Assert.Equal(string.Empty, errors.ToString());
+		}
 	}
 
 	// On a server whose day's bonus gives the character alone: the explore out cannot be shortened for want of crystals.

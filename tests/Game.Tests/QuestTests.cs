@@ -180,6 +180,31 @@ public class QuestTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// A clear that lifts the player from rank 4 to 5 lists the buildings that the rank opens over the rank-up; its OK
+	// lets the rank-up end, and the result leads back to the area.
+	[Fact]
+	public void ARankUpThatOpensBuildingsListsThemUntilOK()
+	{
+		StartQuest(OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
+			user["userStatus"]["level"] = 4;
+			user["userStatus"]["exp"] = 390;
+			user["userStatus"]["expPrev"] = 300;
+			user["userStatus"]["expNext"] = 400;
+		}))));
+		UI_Result result = KillTheMonsterToTheResult();
+		UI_ResultOpenBuildingDialog dialog = null;
+		Assert.True(RunLongUntil(() => (dialog = result.GetComponentInChildren<UI_ResultOpenBuildingDialog>()) != null));
+		// The master's rank 5 raises the house's number and the aether well's and gold mine's level and number.
+		Assert.Equal(5, dialog.transform.Find("List/Grid").childCount);
+		Assert.True(UICamera.Click(dialog.transform.Find("Button OK").gameObject));
+		PlayTheRankUp(result);
+		Assert.Equal(5, Singleton<GlobalDataManager>.I.m_Player.status.level);
+		LeaveTheResult(result);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
 	// A drag on the field from its middle to the point, held for 20 frames; answers the player's way meanwhile.
 	static Vector3 DragTheStick(Vector3 to)
 	{

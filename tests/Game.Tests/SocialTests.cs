@@ -182,6 +182,75 @@ public class SocialTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// The editor's Edit, confirmed; the completion closes the guild screen.
+	static void SendTheEdit(UI_EditGuild edit)
+	{
+		Click(edit, "Edit/Button Edit");
+		CloseDialogs(Message.Common_msg.GUILD_EDIT_CONFIRM);
+		CloseDialogs(Message.Common_msg.GUILD_EDIT_GUILD_COMPLETE);
+	}
+
+	// The editor's country list: Back closes it as it was; a country picked shows on the editor and is sent by the edit.
+	[Fact]
+	public void TheMasterPicksTheGuildsCountryFromTheList()
+	{
+		OutGameTests.OpenArea();
+		CreateGuild("Knights", GuildInfoModel.GuildAcceptType.Public);
+		UI_EditGuild edit = OpenEditGuild();
+		Click(edit, "Edit/Button Country");
+		UI_GuildSelectCountry list = edit.GetComponentInChildren<UI_GuildSelectCountry>();
+		Click(list, "Button Back");
+		EngineLoop.RunFrame();
+		Assert.True(list == null);
+		Assert.Equal("Japan", Text(edit, "Edit/Label Country"));
+		Click(edit, "Edit/Button Country");
+		list = edit.GetComponentInChildren<UI_GuildSelectCountry>();
+		Assert.Equal("France", Text(list, "List/Grid/4/Label"));
+		Click(list, "List/Grid/4");
+		EngineLoop.RunFrame();
+		Assert.True(list == null);
+		Assert.Equal("France", Text(edit, "Edit/Label Country"));
+		SendTheEdit(edit);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/guild/edit") && line.Contains("\"country\":4,"));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// The flag editor steps the colour, design and accessory round from the first: OK keeps the flag on the editor,
+	// which the edit sends; Back drops what was stepped.
+	[Fact]
+	public void TheMasterStepsTheGuildsFlag()
+	{
+		OutGameTests.OpenArea();
+		CreateByTaps("Knights");
+		CloseDialogs(Message.Common_msg.GUILD_CREATE_GUILD_COMPLETE);
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_Guild>() == null));
+		UI_EditGuild edit = OpenEditGuild();
+		UI_GuildFlag flag = edit.transform.Find("Flag").GetComponentInChildren<UI_GuildFlag>();
+		Click(edit, "Edit/Button Flag");
+		UI_EditGuildFlag editor = edit.GetComponentInChildren<UI_EditGuildFlag>();
+		foreach (string button in new[] { "Button Color Prev", "Button Design Next", "Button Design Next", "Button Accessory Prev" })
+		{
+			Click(editor, button);
+		}
+		Assert.Equal("flag_design_3", editor.transform.Find("Flag/Design").GetComponent<UISprite>().spriteName);
+		Click(editor, "Button OK");
+		EngineLoop.RunFrame();
+		Assert.True(editor == null);
+		Assert.Equal("flag_accessory_7", flag.transform.Find("m_AccessoryImage").GetComponent<UISprite>().spriteName);
+		Assert.Equal(GuildInfoHelper.GetFlagColor(9), flag.transform.Find("m_DesignImage").GetComponent<UISprite>().color);
+
+		Click(edit, "Edit/Button Flag");
+		editor = edit.GetComponentInChildren<UI_EditGuildFlag>();
+		Click(editor, "Button Design Prev");
+		Click(editor, "Button Back");
+		EngineLoop.RunFrame();
+		Assert.True(editor == null);
+		Assert.Equal("flag_design_3", flag.transform.Find("m_DesignImage").GetComponent<UISprite>().spriteName);
+		SendTheEdit(edit);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/guild/edit") && line.Contains("\"flagColor\":9,\"flagDesign\":3,\"flagAccessory\":7"));
+		Assert.Equal("", errors.ToString());
+	}
+
 	// Another player asks to join a guild that takes players by approval; its master finds the request on the
 	// scout board and approves it, and the player is a member.
 	[Fact]
