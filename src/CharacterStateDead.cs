@@ -24,6 +24,8 @@ public class CharacterStateDead : CharacterStateStandStill
 	public override void Start()
 	{
 		base.Start();
+		// A co-op character that died at the client playing it is dead here too.
+		owner.Hp = 0;
 		owner.PlayMotionDie();
 	}
 

@@ -1011,19 +1011,50 @@ public class CoopManager : Singleton<CoopManager>
 	}
 
 	/// <summary>
-	/// A four-player character died; the quest fails when no one is left.
+	/// A four-player character died; the quest fails when no one is left, and the local player's own character is
+	/// offered the continue.
 	/// </summary>
 	public void OnCoopCharacterDeath(Player player)
 	{
-		CheckCoopQuestFailed();
+		if (!CheckCoopQuestFailed() && player == Singleton<CharacterManager>.I.myChara)
+		{
+			ShowCoopContinue(Array.IndexOf(Singleton<InGameManager>.I.players, player));
+		}
 	}
 
 	/// <summary>
-	/// The local party is down.
+	/// The local party is down: the quest fails when no one is left, else the character played last is offered the
+	/// continue.
 	/// </summary>
 	public void OnCoopPartyDeath()
 	{
-		CheckCoopQuestFailed();
+		if (!CheckCoopQuestFailed())
+		{
+			ShowCoopContinue(Singleton<InGameManager>.I.CurrentCharacterSlotNo);
+		}
+	}
+
+	/// <summary>
+	/// The co-op continue dialog while continues are left, else the retire dialog; a retire leaves as the pause's does.
+	/// </summary>
+	private void ShowCoopContinue(int playerId)
+	{
+		if (!canCoopContinue())
+		{
+			Singleton<UIManager>.I.CommonUI.OpenCoopRetireDialog(() => Singleton<StageManager>.I.RetireMission());
+			return;
+		}
+		Singleton<InGameManager>.I.ShowCoopContinueDialog(playerId, isContinued =>
+		{
+			if (isContinued)
+			{
+				IncrementMyCountinueCount();
+			}
+			else
+			{
+				Singleton<StageManager>.I.RetireMission();
+			}
+		});
 	}
 
 	/// <summary>
@@ -1352,7 +1383,15 @@ public class CoopManager : Singleton<CoopManager>
 			ProcessCharacterChange((Coop_Model_CharacterChange)packet);
 			break;
 		case PACKET_TYPE.CONTINUE:
-			SetTargetTokens(((Coop_Model_Continue)packet).userContinueTokens);
+			{
+				// Another client's character stands again here too.
+				Coop_Model_Continue continuePacket = (Coop_Model_Continue)packet;
+				SetTargetTokens(continuePacket.userContinueTokens);
+				if (Singleton<StageManager>.IsValid())
+				{
+					Singleton<StageManager>.I.RevivePlayer(continuePacket.playerId, false, continuePacket.userContinueTokens);
+				}
+			}
 			break;
 		case PACKET_TYPE.CLIENT_ACTION:
 			if (sender != null && SlotList[sender.slotIndex].lobbyPlayer != null)

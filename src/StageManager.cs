@@ -765,7 +765,7 @@ public class StageManager : Singleton<StageManager>
 
 	/// <summary>
 	/// 復活. The player of slot playerId comes back with full HP and no bad status; with
-	/// isSendPacket the other co-op clients get the continue and its tokens.
+	/// isSendPacket the continue is this client's: it counts, and the other co-op clients get it and its tokens.
 	/// </summary>
 	public Player RevivePlayer(int playerId, bool isSendPacket, List<QuestGenerateModel.UserContinueToken> tokens)
 	{
@@ -777,8 +777,13 @@ public class StageManager : Singleton<StageManager>
 		player.RecoverAllAbnormalStatus();
 		player.Hp = player.MaxHp;
 		player.Idle();
+		if (!isSendPacket)
+		{
+			// Another client's continue, told by its packet: that client counts it.
+			return player;
+		}
 		++Singleton<InGameManager>.I.result.TotalReviveNum;
-		if (isSendPacket && Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop)
+		if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop)
 		{
 			Coop_Model_Continue packet = new Coop_Model_Continue();
 			packet.playerId = playerId;

@@ -19,8 +19,12 @@ partial class GameServer
 	{
 		public const int AlreadyNoSlot = 190;
 		public const int CancelAlready = 191;
+		public const int OverMaxContinueCount = 193;
 		public const int NotFoundLobby = 194;
 	}
+
+	// The continues that each member of a room's quest may pay (the game shows those left).
+	const int CoopMaxContinueCount = 2;
 
 	JsonObject CoopRooms => (m_State["coopRooms"] ??= new JsonObject()).AsObject();
 
@@ -217,13 +221,55 @@ partial class GameServer
 		if (room["generated"] == null)
 		{
 			var tokens = new JsonArray(room["slots"].AsArray().Where(s => (int)s != 0).Select(s => (JsonNode)new JsonObject { ["userId"] = (int)s, ["continueToken"] = Guid.NewGuid().ToString("N") }).ToArray());
-			room["generated"] = Battle(new JsonObject { ["qt"] = Guid.NewGuid().ToString("N"), ["userContinueTokens"] = tokens }, (int)room["questId"], (int)room["hard"]);
+			room["generated"] = Battle(new JsonObject
+			{
+				["qt"] = Guid.NewGuid().ToString("N"),
+				["userContinueTokens"] = tokens,
+				["continueCostList"] = new JsonObject { ["one"] = ContinueCost, ["all"] = ContinueCost },
+				["maxContinueCount"] = CoopMaxContinueCount,
+			}, (int)room["questId"], (int)room["hard"]);
 		}
 		JsonObject generated = room["generated"].DeepClone().AsObject();
 		// As quest/generate does: the member's clear of this token pays the room's quest.
 		user["playing"] = new JsonObject { ["qt"] = generated["qt"].DeepClone(), ["questId"] = room["questId"].DeepClone(), ["exp"] = QuestExp((int)room["questId"], (int)room["hard"]) };
 		generated["ct"] = generated["userContinueTokens"].AsArray().First(t => (int)t["userId"] == UserId(user))["continueToken"].DeepClone();
 		return Ok(generated);
+	}
+
+	// A member's continue in the room's quest (of its own character, or of the member targetUserId names): paid in
+	// crystals as quest/continueone is, up to the room's most continues a member; the continued character's token is
+	// renewed, and the answer carries the tokens of all members.
+	Reply CoopContinue(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		JsonObject playing = Playing(user, (string)send["qt"]);
+		if (playing == null)
+		{
+			return Fail(CoopErrors.NotFoundLobby);
+		}
+		JsonObject status = user["userStatus"].AsObject();
+		int continues = (int?)playing["continues"] ?? 0;
+		if (continues >= CoopMaxContinueCount)
+		{
+			return Fail(CoopErrors.OverMaxContinueCount);
+		}
+		if ((int)status["crystal"] < ContinueCost)
+		{
+			return Fail(CrystalNotEnough);
+		}
+		status["crystal"] = (int)status["crystal"] - ContinueCost;
+		playing["continues"] = continues + 1;
+		int target = (int?)send["targetUserId"] is int targetUserId && targetUserId > 0 ? targetUserId : UserId(user);
+		JsonArray tokens = CoopRooms.Select(pair => pair.Value["generated"]).FirstOrDefault(generated => (string)generated?["qt"] == (string)send["qt"])?["userContinueTokens"].AsArray() ?? new JsonArray();
+		foreach (JsonNode token in tokens.Where(t => (int)t["userId"] == target))
+		{
+			token["continueToken"] = NewToken();
+		}
+		string ct = (string)tokens.FirstOrDefault(t => (int)t["userId"] == UserId(user))?["continueToken"] ?? NewToken();
+		return Ok(new JsonObject { ["crystal"] = (int)status["crystal"], ["ct"] = ct, ["userContinueTokens"] = tokens.DeepClone() });
 	}
 
 	// A room with an open slot that its host published to the player, who is not in it.

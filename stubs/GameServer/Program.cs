@@ -208,6 +208,8 @@ partial class GameServer
 			["ajax/coop/publish"] = CoopPublish,
 			["ajax/coop/publishlist"] = CoopPublishList,
 			["ajax/coop/coopgenerate"] = CoopGenerate,
+			["ajax/coop/continueone"] = CoopContinue,
+			["ajax/coop/continueall"] = CoopContinue,
 			// A member's clear of the room's quest, as quest/complete.
 			["ajax/coop/complete"] = QuestComplete,
 			["ajax/user/setname"] = UserSetName,

@@ -36,7 +36,7 @@ public class FieldTests : ScreenTest
 		Assert.NotEqual(stageId, Singleton<InGameManager>.I.currentStageId);
 	}
 
-	static void Tap()
+	internal static void Tap()
 	{
 		InputFeed.PressMouse(new Vector3(400, 300, 0));
 		EngineLoop.RunFrame();

@@ -262,6 +262,161 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
+	// Each player of the server holds that many crystals (the game reads them again at its next answer).
+	void GiveCrystals(int crystals)
+	{
+		server.Restart(state =>
+		{
+			foreach (var user in state["users"].AsObject())
+			{
+				user.Value["userStatus"]["crystal"] = crystals;
+			}
+		});
+	}
+
+	// This player's character, left with a blow's hp, walks up to the room's monster and strikes it, and the monster's
+	// blow takes it down.
+	static Player DownByTheMonster()
+	{
+		Player mine = (Player)Singleton<CharacterManager>.I.myChara;
+		mine.Hp = 1;
+		Monster monster = UnityEngine.Object.FindObjectsOfType<Monster>().First(m => !m.IsDead());
+		FieldTests.Walk(monster.transform.position, () => Vector3.Distance(mine.transform.position, monster.transform.position) < 1.5f);
+		FieldTests.Tap();
+		Assert.True(RunLongUntil(() => mine.IsDead()));
+		return mine;
+	}
+
+	// Whether one of the common interface's open lines or dialogs tells the text; its active button of that name.
+	static bool Shows(string text) => Singleton<UIManager>.I.CommonUI.GetComponentsInChildren<UILabel>().Any(label => label.name == "Label Body" && label.gameObject.activeInHierarchy && label.text == text);
+
+	static GameObject Button(string name) => Singleton<UIManager>.I.CommonUI.GetComponentsInChildren<UIButton>().First(button => button.name == name && button.gameObject.activeInHierarchy).gameObject;
+
+	// This player's party is down in the area's room: the co-op continue dialog asks at the room's cost with the
+	// continues left; Yes and Yes pay ajax/coop/continueone, and the character stands again and plays on.
+	[Fact]
+	public void APartyDownInTheAreasRoomContinuesForCrystalsAndPlaysOn()
+	{
+		CoopManager owner = StartTwoPlayerBattle();
+		GiveCrystals(5);
+		Player mine = DownByTheMonster();
+		Assert.True(RunLongUntil(() => Shows("CONTINUE_QUESTION\nCONTINUE_REMAIN_COUNT")));
+		Assert.Equal(5, Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.continueCostList.one);
+		Assert.Equal(2, Singleton<CoopManager>.I.GetRemainContinueCount());
+		Assert.True(UICamera.Click(Button("Button Yes")));
+		Assert.True(OutGameTests.RunUntil(() => Shows("CONTINUE_DESIDE_CONFIRMATION")));
+		Assert.True(UICamera.Click(Button("Button Yes")));
+		Assert.True(OutGameTests.RunUntil(() => mine.IsAlive()));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/coop/continueone"));
+		Assert.Equal(mine.MaxHp, mine.Hp);
+		Assert.Equal(0, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
+		Assert.Equal(1, Singleton<CoopManager>.I.GetRemainContinueCount());
+		Assert.False(Singleton<UIManager>.I.CommonUI.CoopContinueDialog.IsEnable());
+
+		Monster monster = Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>());
+		monster.Hp = 1;
+		QuestTests.StrikeTheLiveMonsters(0);
+		Assert.True(monster.IsDead());
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// In the portal's room the other's character goes down on this player's field and stands again with full hp when
+	// the other continues.
+	[Fact]
+	public void TheOthersCharacterDownInThePortalsRoomStandsAgainOnItsContinue()
+	{
+		CoopManager owner = StartCoopBattle();
+		Player theirs = Singleton<InGameManager>.I.players.First(player => player != null && player != Singleton<CharacterManager>.I.myChara);
+		int objectId = Singleton<StageManager>.I.GetStageObjectId(theirs);
+		owner.SendInGameStatePacketBroadcast(new Coop_Model_CharacterDead { dest_object_id = objectId });
+		Assert.True(RunLongUntil(() => theirs.IsDead()));
+		Assert.False(Singleton<UIManager>.I.CommonUI.CoopContinueDialog.IsEnable());
+
+		owner.SendInGameEventPacketBroadcast(new Coop_Model_Continue { playerId = Array.IndexOf(Singleton<InGameManager>.I.players, theirs) });
+		Assert.True(RunLongUntil(() => theirs.IsAlive()));
+		Assert.Equal(theirs.MaxHp, theirs.Hp);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// Without crystals the continue's Yes and Yes are refused with the shortage dialog; its No brings the co-op continue
+	// dialog back, the character still down.
+	[Fact]
+	public void AContinueInThePortalsRoomWithoutCrystalsShowsTheShortage()
+	{
+		StartCoopBattle();
+		Player mine = DownByTheMonster();
+		Assert.True(RunLongUntil(() => Shows("CONTINUE_QUESTION\nCONTINUE_REMAIN_COUNT")));
+		Assert.True(UICamera.Click(Button("Button Yes")));
+		Assert.True(UICamera.Click(Button("Button Yes")));
+		Assert.True(OutGameTests.RunUntil(() => Shows("CMN_CRYSTAL_SHORTAGE_AND_BUY")));
+		Assert.True(UICamera.Click(Button("Button No")));
+		Assert.True(OutGameTests.RunUntil(() => Shows("CONTINUE_QUESTION\nCONTINUE_REMAIN_COUNT")));
+		Assert.True(mine.IsDead());
+		Assert.Equal(2, Singleton<CoopManager>.I.GetRemainContinueCount());
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// The co-op continue dialog's Retire, once confirmed, leaves the area's room for the area as the pause's retire does.
+	[Fact]
+	public void TheContinueDialogsRetireLeavesTheAreasRoomForTheArea()
+	{
+		StartTwoPlayerBattle();
+		DownByTheMonster();
+		Assert.True(RunLongUntil(() => Singleton<UIManager>.I.CommonUI.CoopContinueDialog.transform.Find("Button Retire").gameObject.activeSelf));
+		Assert.True(UICamera.Click(Button("Button Retire")));
+		Assert.True(OutGameTests.RunUntil(() => Shows("CONTINUE_RETIRE_CONFIRMATION")));
+		Assert.True(UICamera.Click(Button("Button Yes")));
+		Assert.True(RunLongUntil(() => Singleton<OutGameManager>.IsValid() && Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Area && !Singleton<OutGameManager>.I.IsChangingScene()));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/coop/cancel"));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/retire"));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// With both of the room's continues paid, the next fall shows the retire line dialog, whose Retire leaves the
+	// portal's room for the portal.
+	[Fact]
+	public void WithNoContinueLeftTheRetireDialogLeavesThePortalsRoom()
+	{
+		StartCoopBattle();
+		GiveCrystals(10);
+		for (int continues = 0; continues < 2; continues++)
+		{
+			Player mine = DownByTheMonster();
+			Assert.True(RunLongUntil(() => Shows("CONTINUE_QUESTION\nCONTINUE_REMAIN_COUNT")));
+			Assert.True(UICamera.Click(Button("Button Yes")));
+			Assert.True(UICamera.Click(Button("Button Yes")));
+			Assert.True(OutGameTests.RunUntil(() => mine.IsAlive()));
+		}
+		DownByTheMonster();
+		Assert.True(RunLongUntil(() => Shows("PORTAL_NO_CONTINUE_DIALOG_MSG")));
+		Assert.False(Singleton<UIManager>.I.CommonUI.CoopContinueDialog.IsEnable());
+		Assert.True(UICamera.Click(Button("Button Retire")));
+		Assert.True(RunLongUntil(() => Singleton<OutGameManager>.IsValid() && Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Portal && !Singleton<OutGameManager>.I.IsChangingScene()));
+		Assert.Equal(2, server.Requests.Count(line => line.StartsWith("ajax/coop/continueone")));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/retire"));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// When the other's character falls too while this player's continue dialog waits, every player is down: the quest
+	// fails, the dialog goes, and past the defeat dialog this player is back in the area.
+	[Fact]
+	public void WhenEveryPlayerIsDownTheAreasRoomsQuestFails()
+	{
+		CoopManager owner = StartTwoPlayerBattle();
+		DownByTheMonster();
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(RunLongUntil(() => common.CoopContinueDialog.IsEnable()));
+		Player theirs = Singleton<InGameManager>.I.players.First(player => player != null && player != Singleton<CharacterManager>.I.myChara);
+		owner.SendInGameStatePacketBroadcast(new Coop_Model_CharacterDead { dest_object_id = Singleton<StageManager>.I.GetStageObjectId(theirs) });
+		Assert.True(RunLongUntil(() => Singleton<StageManager>.I.IsFailed));
+		Assert.False(common.CoopContinueDialog.IsEnable());
+		Assert.True(RunLongUntil(() => common.DefeatedDialog.gameObject.activeSelf));
+		Assert.True(UICamera.Click(common.DefeatedDialog.transform.Find("Button Close").gameObject));
+		Assert.True(RunLongUntil(() => Singleton<OutGameManager>.IsValid() && Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Area && !Singleton<OutGameManager>.I.IsChangingScene()));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/retire"));
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
 	// In the co-op battle this player's drag and tap reach the owner's manager as the player's move and action,
 	// addressed to this player's character; the owner's move and attack, sent through the relay, walk and swing
 	// the owner's character on this player's field.
