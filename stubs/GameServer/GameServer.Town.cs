@@ -179,9 +179,13 @@ partial class GameServer
 	// The production time a finished building has spent since it was last collected.
 	static TimeSpan SpendTime(JsonObject building) => DateTime.Now - DateTime.Parse((string)building["productionTime"]);
 
-	// The gold a finished building has produced since it was last collected, by its master level, and
-	// the collection starts again.
-	int Collect(JsonObject building)
+	// The building's resource in the master whose production is aether (Refer.BuildingResourceType.Soul).
+	const int ResourceSoul = 2;
+
+	// What a finished building has produced since it was last collected, by its master level, is paid into the
+	// player's status: gold, or aether (soul) where the building's resource is the soul; the collection starts
+	// again. Answers the gold paid.
+	int Collect(JsonObject user, JsonObject building)
 	{
 		JsonNode level = MasterLevel((int)building["bId"], (int)building["bLevel"]);
 		if (level == null || (int)building["status"] != 1 || building["productionTime"] == null)
@@ -190,7 +194,13 @@ partial class GameServer
 		}
 		double minutes = SpendTime(building).TotalMinutes;
 		building["productionTime"] = DateTime.Now.ToString("o");
-		return Math.Min((int?)level["addMoneyMax"] ?? 0, (int)(minutes * ((double?)level["addMoney"] ?? 0)));
+		bool soul = (int?)m_TownMaster["cityBuildingMasterArr"].AsArray().First(b => (int)b["bId"] == (int)building["bId"])["resourceType"] == ResourceSoul;
+		string rate = soul ? "addSoul" : "addMoney";
+		int value = Math.Min((int?)level[rate + "Max"] ?? 0, (int)(minutes * ((double?)level[rate] ?? 0)));
+		JsonObject status = user["userStatus"].AsObject();
+		string field = soul ? "soul" : "gold";
+		status[field] = (int)status[field] + value;
+		return soul ? 0 : value;
 	}
 
 	Reply CityMoney(JsonObject user, JsonObject send)
@@ -200,10 +210,8 @@ partial class GameServer
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		int money = Collect(building);
-		JsonObject status = user["userStatus"].AsObject();
-		status["gold"] = (int)status["gold"] + money;
-		return Ok(new JsonObject { ["userStatus"] = status.DeepClone(), ["addMoney"] = money });
+		int money = Collect(user, building);
+		return Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone(), ["addMoney"] = money });
 	}
 
 	Reply CityBulkMoneys(JsonObject user, JsonObject send)
@@ -212,16 +220,15 @@ partial class GameServer
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		JsonObject status = user["userStatus"].AsObject();
 		foreach (JsonNode ubId in send["ubIds"]?.AsArray() ?? new JsonArray())
 		{
 			JsonObject building = CityBuilding(user, (int)ubId);
 			if (building != null)
 			{
-				status["gold"] = (int)status["gold"] + Collect(building);
+				Collect(user, building);
 			}
 		}
-		return Ok(new JsonObject { ["userStatus"] = status.DeepClone() });
+		return Ok(new JsonObject { ["userStatus"] = user["userStatus"].DeepClone() });
 	}
 
 	// Building or levelling up at once: the level's crystals are paid and the building stands finished.

@@ -59,6 +59,17 @@ partial class GameServer
 		return user["userStatus"]["townMissionClearExpire"].DeepClone();
 	}
 
+	// The ids of the missions that the player's list has shown, under "townMissionsShown"; while one is not yet
+	// shown, the player's status carries the end of the missions' New icon, a day on from the answer, else an empty date.
+	static bool HasTownMissionNew(JsonObject user) => TownMissions.Any(m => user["townMissionsShown"]?.AsArray().Any(id => (string)id == m.Id) != true);
+
+	static JsonNode TownMissionNewExpire(JsonObject user)
+	{
+		string date = HasTownMissionNew(user) ? DateTime.Now.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") : string.Empty;
+		user["userStatus"]["townMissionNewExpire"] = new JsonObject { ["date"] = date };
+		return user["userStatus"]["townMissionNewExpire"].DeepClone();
+	}
+
 	static JsonObject TownMissionOf(JsonObject user, TownMission mission)
 	{
 		int progress = Math.Min(mission.Progress(user), mission.Goal);
@@ -116,7 +127,10 @@ partial class GameServer
 		}
 		JsonObject result = TownMissionPage(user, (int?)send["type"] ?? TownMissionDaily, (int?)send["page"] ?? 0);
 		result["hasTownMission"] = TownMissions.Any(m => !IsReceived(user, m)) ? 1 : 0;
-		result["hasTownMissionNew"] = 0;
+		// The list now shows every mission: no longer new.
+		result["hasTownMissionNew"] = HasTownMissionNew(user) ? 1 : 0;
+		user["townMissionsShown"] = new JsonArray(TownMissions.Select(m => (JsonNode)m.Id).ToArray());
+		result["townMissionNewExpire"] = TownMissionNewExpire(user);
 		result["hasTownMissionClear"] = HasTownMissionClear(user) ? 1 : 0;
 		result["townMissionClearExpire"] = TownMissionClearExpire(user);
 		if (user["townMissionAccessToken"] == null)

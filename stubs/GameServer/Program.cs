@@ -704,6 +704,8 @@ partial class GameServer
 			["walkCardArr"] = CityWalkCards(user),
 			["isExploreOpen"] = true,
 			["townMissionClearExpire"] = TownMissionClearExpire(user),
+			["hasTownMissionNew"] = HasTownMissionNew(user) ? 1 : 0,
+			["townMissionNewExpire"] = TownMissionNewExpire(user),
 		});
 	}
 

@@ -7,7 +7,8 @@ using Xunit;
 
 // The area screen's buttons by taps: the back buttons of a location, the helpers, the deck and the event list, the
 // deck's drop list, the exit of an event area (area 2, which the server's state marks so) and the map's town-mission
-// button, which the options' shortcut shows, with its clear icon while a cleared mission waits.
+// button, which the options' shortcut shows, with its clear icon while a cleared mission waits and its New icon until
+// the list has shown a new mission.
 public class AreaButtonTests : ScreenTest
 {
 	public AreaButtonTests() : base("{\"nextUserId\": 1, \"users\": {}, \"eventAreaIds\": [2]}")
@@ -135,6 +136,37 @@ public class AreaButtonTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => QuestDataTests.TownMissionRow("Sprite BG (Clear)", "Reach rank 2") == null));
 		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_TownMission>().transform.Find("Button Close").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => clear.transform.parent.gameObject.activeInHierarchy && !clear.activeSelf));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// Mission 4 is new to a player whose list has shown the others (the day's login is received): the town's answer
+	// brings the New icon to the map's button, and the list, once opened, takes it away.
+	[Fact]
+	public void ANewTownMissionShowsTheNewIconUntilTheListIsOpened()
+	{
+		UI_Area area = OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
+			user["townMissions"] = new JsonObject { ["1"] = System.DateTime.Now.ToString("yyyy-MM-dd") };
+			user["townMissionsShown"] = new JsonArray("1", "2", "3");
+		})));
+		ShowTheTownMissionButton();
+		EngineLoop.RunFrame();
+		Assert.False(area.transform.Find("Map/Buttons/Button Town Mission/New").gameObject.activeSelf);
+
+		OutGameManager manager = Singleton<OutGameManager>.I;
+		Assert.True(UICamera.Click(manager.Menu.transform.Find("Button (btn_bottom_simcity)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
+		Assert.True(UICamera.Click(manager.Menu.transform.Find("Button (btn_bottom_quest)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => (area = UnityEngine.Object.FindObjectOfType<UI_Area>()) != null && !manager.IsChangingScene()));
+		Assert.True(At(area, "Map"));
+		GameObject icon = area.transform.Find("Map/Buttons/Button Town Mission/New").gameObject;
+		Assert.True(OutGameTests.RunUntil(() => icon.activeInHierarchy));
+
+		Tap(area, "Map/Buttons/Button Town Mission");
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_TownMissionListItem>() != null));
+		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_TownMission>().transform.Find("Button Close").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => icon.transform.parent.gameObject.activeInHierarchy && !icon.activeSelf));
 		Assert.Equal("", errors.ToString());
 	}
 }

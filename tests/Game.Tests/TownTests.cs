@@ -287,6 +287,24 @@ public class TownTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// A citizen whose talk is open stands with its event balloon, whose tap greets it and plays the talk.
+	[Fact]
+	public void ACitizensBalloonPlaysItsOpenTalk()
+	{
+		TownManager town = OpenTown(() => OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
+			user["cards"][0]["talkEventName0Status"] = 1;
+		}))));
+		TownCharacter citizen = UnityEngine.Object.FindObjectOfType<TownCharacter>();
+		GameObject balloon = town.transform.Find("EventLogo(Clone)").gameObject;
+		Assert.True(RunUntil(() => balloon.activeSelf));
+		Assert.True(UICamera.Click(balloon));
+		Assert.True(RunUntil(() => server.Requests.Exists(line => line.StartsWith("ajax/city/endtalkevent user=1 {\"ucId\":\"1\"}"))));
+		Assert.True(RunUntil(() => citizen.Card.talkEventName0Status == 2 && !balloon.activeSelf));
+		Assert.Equal("", errors.ToString());
+	}
+
 	[Fact]
 	public void TheRecordButtonShowsThePlayersLimitsAndCloses()
 	{
@@ -295,10 +313,47 @@ public class TownTests : ScreenTest
 		UI_BrigadeStatus record = UnityEngine.Object.FindObjectOfType<UI_BrigadeStatus>();
 		Assert.NotNull(record);
 		Assert.Equal(Singleton<GlobalDataManager>.I.m_Player.status.maxCost + "(+0)", record.transform.Find("Panel Detail/Label Deck Max").GetComponent<UILabel>().text);
+		bool Shown(string page) => record.transform.Find(page).gameObject.activeSelf;
+		string Label(string path) => record.transform.Find(path).GetComponent<UILabel>().text;
 
-		record.SendMessage("OnButtonClose");
-		EngineLoop.Run(2);
+		// Each tab shows its own page; a weapon's button slides in that weapon's bonuses, a tribe's its own.
+		Tap(town, "UI_BrigadeStatus(Clone)/Button Weapon");
+		Assert.True(Shown("Panel Weapon") && !Shown("Panel Detail") && !Shown("Panel Tribe"));
+		Assert.Equal("TOWN_SWORD", Label("Panel Weapon/AddParam/Label Title"));
+		// The page slides in before a weapon's button answers.
+		Assert.True(RunUntil(() => record.transform.Find("Panel Weapon/AddParam").localPosition.x == 0f));
+		Tap(town, "UI_BrigadeStatus(Clone)/Panel Weapon/Button Axe");
+		Assert.True(RunUntil(() => Label("Panel Weapon/AddParam/Label Title") == "TOWN_AXE"));
+		Tap(town, "UI_BrigadeStatus(Clone)/Button Tribe");
+		Assert.True(Shown("Panel Tribe") && !Shown("Panel Weapon"));
+		Assert.Equal("Human", Label("Panel Tribe/AddParam/Label Title"));
+		Tap(town, "UI_BrigadeStatus(Clone)/Button Detail");
+		Assert.True(Shown("Panel Detail") && !Shown("Panel Tribe"));
+
+		Tap(town, "UI_BrigadeStatus(Clone)/Button Close");
 		Assert.Null(UnityEngine.Object.FindObjectOfType<UI_BrigadeStatus>());
+		Assert.Equal("", errors.ToString());
+	}
+
+	// The hide button takes the town's interface away; a tap on the town goes full screen, the next brings it back.
+	[Fact]
+	public void TheHideButtonTakesTheInterfaceAwayAndTapsBringItBack()
+	{
+		TownManager town = OpenTown();
+		GameObject shop = town.TownPanel.transform.Find("MainMenu/Button Shop").gameObject;
+		Tap(town, "MainMenu/Brigade/Button UIOff");
+		Assert.True(RunUntil(() => shop.transform.localScale == Vector3.zero));
+		Assert.True(town.isScreenShotMode);
+		foreach (bool hidden in new[] { true, false })
+		{
+			EngineLoop.Run(20);
+			InputFeed.PressMouse(new Vector3(300, 500, 0));
+			EngineLoop.RunFrame();
+			InputFeed.ReleaseMouse(new Vector3(300, 500, 0));
+			EngineLoop.Run(2);
+			Assert.Equal(hidden, town.isScreenShotMode);
+		}
+		Assert.True(RunUntil(() => shop.transform.localScale == Vector3.one));
 		Assert.Equal("", errors.ToString());
 	}
 
@@ -404,29 +459,36 @@ public class TownTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
-	// A gold mine full when the town opens: its window reads the gold that the collect then pays. A touch on a mine
-	// with gold collects it, so the mine is selected as the touch would select it.
-	[Fact]
-	public void AGoldMinesWindowAtTheTownsEntryShowsWhatTheCollectPays()
+	// A producing building of bId full when the town opens: its window reads what the collect then pays into the
+	// status's field that held reads. A touch on a building with produce collects it, so it is selected as the touch
+	// would select it.
+	void TheWindowAtTheTownsEntryShowsWhatTheCollectPays(int bId, Func<UserStatusModel.Param, int> held)
 	{
 		TownManager town = OpenTown(() =>
 		{
 			OutGameTests.OpenArea();
-			server.Restart(state => state["users"]["1"]["city"]["buildings"].AsArray().Add(new System.Text.Json.Nodes.JsonObject { ["ubId"] = 5, ["bId"] = (int)Building.Type.GoldMine, ["bLevel"] = 1, ["posX"] = 2, ["posZ"] = 2, ["status"] = 1, ["rotation"] = 0, ["updatedTime"] = DateTime.Now.ToString("s"), ["productionTime"] = DateTime.Now.AddMinutes(-10).ToString("o") }));
+			server.Restart(state => state["users"]["1"]["city"]["buildings"].AsArray().Add(new System.Text.Json.Nodes.JsonObject { ["ubId"] = 5, ["bId"] = bId, ["bLevel"] = 1, ["posX"] = 2, ["posZ"] = 2, ["status"] = 1, ["rotation"] = 0, ["updatedTime"] = DateTime.Now.ToString("s"), ["productionTime"] = DateTime.Now.AddMinutes(-10).ToString("o") }));
 		});
-		Building mine = town.Buildings.Find(o => o.Info.ubId == 5);
-		int max = mine.GetBuildingInfo().addMoneyMax;
-		town.SelectBuilding(mine);
+		Building building = town.Buildings.Find(o => o.Info.ubId == 5);
+		building.GetProductionValue(out int now, out int max);
+		town.SelectBuilding(building);
 		Tap(town, "BuildingMenu/Base/Button Info");
 		string production = town.BuildingInfoMenu.transform.Find("Dialog/Production Status/Slider/Label Value").GetComponent<UILabel>().text;
 		Tap(town, "BuildingInfo/Dialog/Button Close");
 
-		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
-		TapField(mine);
-		Assert.True(RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.status.gold > gold));
-		Assert.Equal(Singleton<GlobalDataManager>.I.m_Player.status.gold - gold + "/" + max, production);
+		int before = held(Singleton<GlobalDataManager>.I.m_Player.status);
+		TapField(building);
+		Assert.True(RunUntil(() => held(Singleton<GlobalDataManager>.I.m_Player.status) > before));
+		Assert.Equal(held(Singleton<GlobalDataManager>.I.m_Player.status) - before + "/" + max, production);
 		Assert.Equal("", errors.ToString());
 	}
+
+	[Fact]
+	public void AGoldMinesWindowAtTheTownsEntryShowsWhatTheCollectPays() => TheWindowAtTheTownsEntryShowsWhatTheCollectPays((int)Building.Type.GoldMine, status => status.gold);
+
+	// An aether well (bId 3) pays aether, by its level's addSoul.
+	[Fact]
+	public void AnAetherWellsWindowAtTheTownsEntryShowsTheAetherTheCollectPays() => TheWindowAtTheTownsEntryShowsWhatTheCollectPays(3, status => status.soul);
 
 	[Fact]
 	public void TheMissionBoardOpensTheTownMissionsWhereAMissionsRewardIsTaken()
