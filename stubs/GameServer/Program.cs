@@ -579,6 +579,7 @@ partial class GameServer
 		JsonObject result = Stock(user);
 		result["hasTownMissionClear"] = HasTownMissionClear(user) ? 1 : 0;
 		result["townMissionClearExpire"] = TownMissionClearExpire(user);
+		result["isExploreOpen"] = true;
 		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone(), ["expInfos"] = ExpInfos((int)status["level"]) };
 		result["openBuildList"] = OpenBuildList((int)before["level"], (int)status["level"]);
 		result["boostFlag"] = new JsonObject { ["exp"] = expBoost };

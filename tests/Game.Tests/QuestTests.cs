@@ -150,6 +150,9 @@ public class QuestTests : ScreenTest
 		Assert.Equal("15", result.transform.Find("Label Gold Add").GetComponent<UILabel>().text);
 		Assert.Equal("10", result.transform.Find("Label Soul Add").GetComponent<UILabel>().text);
 		LeaveTheResult(result);
+		// The clear leaves the explore open: the map's explore button stays.
+		Assert.True(Singleton<GlobalDataManager>.I.isExploreOpen);
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>().m_MapInfo.m_ButtonExplore.gameObject.activeSelf));
 		// Back on the area screen the cleared quest can be skipped.
 		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests.Any(quest => quest.questId == 1 && quest.canQuestSkip == 1)));
 		Assert.Equal(string.Empty, errors.ToString());
