@@ -315,6 +315,12 @@ public class UI_AccessoryEditList : UI_AccessoryListBase
 		}, false);
 	}
 	
+	//アクセサリリスト更新された時
+	protected override void OnSetupAccessoryList()
+	{
+		SetButtonItemCallback(OnButtonListItem);
+	}
+
 	void OnButtonListItem(UI_AccessoryListItem item)
 	{
 		// The cursor, detail view and m_TempAccessory follow the tapped item even when its

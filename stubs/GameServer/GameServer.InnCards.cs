@@ -9,14 +9,15 @@ partial class GameServer
 	const int ErrDeckNotTradeCard = 149;
 	const int ErrDeckNoSetWeapon = 154;
 
-	// The accessory master: the parameters an accessory adds to the card that wears it (accessory 1 and no other).
-	static readonly (int aId, int hp, int sp, int atk, int def, int hit)[] AccessoryMaster = { (1, 50, 0, 10, 5, 0) };
+	// The accessory master: the parameters an accessory adds to the card that wears it and its selling price
+	// (accessory 1 and no other).
+	static readonly (int aId, int hp, int sp, int atk, int def, int hit, int sMoney)[] AccessoryMaster = { (1, 50, 0, 10, 5, 0, 100) };
 
 	// An accessory of id aId with its master values and the player's accessory id uaId.
 	static JsonObject InnAccessory(int aId, string uaId, string name)
 	{
 		var master = AccessoryMaster.FirstOrDefault(a => a.aId == aId);
-		return new JsonObject { ["uaId"] = uaId, ["aId"] = aId, ["name"] = name, ["rar"] = 1, ["hp"] = master.hp, ["sp"] = master.sp, ["atk"] = master.atk, ["def"] = master.def, ["hit"] = master.hit };
+		return new JsonObject { ["uaId"] = uaId, ["aId"] = aId, ["name"] = name, ["rar"] = 1, ["hp"] = master.hp, ["sp"] = master.sp, ["atk"] = master.atk, ["def"] = master.def, ["hit"] = master.hit, ["sMoney"] = master.sMoney };
 	}
 
 	// The deck units of the player that stand for the sent ueid.
@@ -166,5 +167,33 @@ partial class GameServer
 			unit["uaId"] = uaId;
 		}
 		return Ok(Stock(user));
+	}
+
+	// The accessories named by uaid0..uaid9 ("-1" for none) are sold for their price; one that a unit wears is not.
+	Reply DeckSellAccessory(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		string[] uaIds = Enumerable.Range(0, 10).Select(i => (string)send["uaid" + i] ?? "-1").Where(id => id != "-1").ToArray();
+		JsonArray stock = user["accessories"].AsArray();
+		JsonNode[] accessories = stock.Where(a => uaIds.Contains((string)a["uaId"])).ToArray();
+		if (accessories.Length == 0 || accessories.Length != uaIds.Length)
+		{
+			return Fail(ErrDeckEmptyWeaponId);
+		}
+		if (user["decks"].AsArray().Any(d => d["units"].AsArray().Any(u => uaIds.Contains((string)u["uaId"]))))
+		{
+			return Fail(ErrDeckNotSellWeapon);
+		}
+		int sellMoney = accessories.Sum(a => (int?)a["sMoney"] ?? 0);
+		JsonObject status = user["userStatus"].AsObject();
+		status["gold"] = (int)status["gold"] + sellMoney;
+		foreach (JsonNode accessory in accessories)
+		{
+			stock.Remove(accessory);
+		}
+		return Ok(new JsonObject { ["sellMoney"] = sellMoney, ["money"] = (int)status["gold"], ["accessories"] = stock.DeepClone() });
 	}
 }

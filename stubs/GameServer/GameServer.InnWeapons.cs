@@ -148,6 +148,21 @@ partial class GameServer
 		return Ok(new JsonObject { ["sellMoney"] = sellMoney, ["money"] = (int)status["gold"], ["weapons"] = user["weapons"].DeepClone() });
 	}
 
+	// The game sends all its favourites at once: each weapon or accessory (kind) of the stock is a favourite where its
+	// id (idField) is among the sent ids, and is not elsewhere.
+	static Reply UpdateFavorite(JsonObject user, JsonNode ids, string kind, string idField)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		foreach (JsonNode item in user[kind].AsArray())
+		{
+			item["favorite"] = ids?.AsArray().Any(id => id.ToString() == (string)item[idField]) == true;
+		}
+		return Ok(new JsonObject { [kind] = user[kind].DeepClone() });
+	}
+
 	// A weapon at its level cap becomes the next step at level 1, taking its spare copies and gold.
 	Reply DeckEvolveWeapon(JsonObject user, JsonObject send)
 	{

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -13,9 +14,11 @@ public class InnTests : ScreenTest
 	}
 
 	// The area screen, then the inn's top by the menu's deck button.
-	internal static UI_Inn OpenInn()
+	internal static UI_Inn OpenInn() => OpenInn(OutGameTests.OpenArea);
+
+	internal static UI_Inn OpenInn(Func<UI_Area> openArea)
 	{
-		OutGameTests.OpenArea();
+		openArea();
 		OutGameManager manager = Singleton<OutGameManager>.I;
 		Assert.True(UICamera.Click(manager.Menu.transform.Find("Button (btn_bottom_deck)").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => manager.GetCurrentScene() == OutGameManager.Scene.Inn && manager.Inn != null && InnState(manager.Inn) == UI_Inn.State.InnTop));

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -9,9 +10,11 @@ using Xunit;
 public class InnWeaponTests : ScreenTest
 {
 	// The inn, then the weapon shop's top by the inn top's weapon button.
-	static UI_Inn OpenWeaponTop()
+	static UI_Inn OpenWeaponTop() => OpenWeaponTop(OutGameTests.OpenArea);
+
+	static UI_Inn OpenWeaponTop(System.Func<UI_Area> openArea)
 	{
-		UI_Inn inn = InnTests.OpenInn();
+		UI_Inn inn = InnTests.OpenInn(openArea);
 		Assert.True(UICamera.Click(inn.MenuInnTop.ButtonWeapon.gameObject));
 		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.WeaponTop));
 		return inn;
@@ -139,6 +142,89 @@ public class InnWeaponTests : ScreenTest
 		Assert.True(UICamera.Click(list.transform.Find("Button Cancel").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => list.mMode == UI_WeaponEditList.MODE.TRADE_PRIZE && list.GetComponentsInChildren<UI_WeaponEditListItem>().Length == 8));
 		Assert.DoesNotContain(server.Requests, line => line.StartsWith("ajax/deck/exeweapontrade"));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// The weapon shop's top of a player that holds the ring (uaId "1", sold for 100 gold), and a weapon drawn at the
+	// weapon gacha, which no unit carries.
+	static WeaponModel.Param OpenWeaponTopWithARing(out UI_Inn inn)
+	{
+		inn = OpenWeaponTop(() => OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		{
+			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
+			user["accessories"].AsArray().Add(new JsonObject { ["uaId"] = "1", ["aId"] = 1, ["name"] = "Ring", ["rar"] = 1, ["sMoney"] = 100 });
+		}))));
+		WeaponModel.Param drawn = Send<GachaWeaponExeSendParam, GachaWeaponExeModel>(GachaWeaponExeModel.URL, new GachaWeaponExeSendParam { gId = 100 }).result.weapons.Single();
+		Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Add(drawn);
+		return drawn;
+	}
+
+	// The sell list's accessory button: the accessory sell list, with the ring tapped once its picture is in.
+	static UI_AccessoryEditList OpenAccessoriesAndTapTheRing(UI_WeaponEditList list)
+	{
+		Assert.True(UICamera.Click(list.transform.Find("Anchor WeaponName/Button Accessory").gameObject));
+		UI_AccessoryEditList accessories = null;
+		UI_AccessoryListItem ring = null;
+		Assert.True(OutGameTests.RunUntil(() => (accessories = Object.FindObjectOfType<UI_AccessoryEditList>()) != null && (ring = accessories.GetComponentInChildren<UI_AccessoryListItem>()) != null && ring.m_TextureImage.mainTexture != null));
+		Assert.True(UICamera.Click(ring.gameObject));
+		return accessories;
+	}
+
+	// A weapon and the ring marked favourite in the sell lists, which send the marks as they are left: after the game
+	// starts again both are still favourites. A favourite weapon is not taken for sale.
+	[Fact]
+	public void AWeaponAndAnAccessoryMarkedFavouriteStaySoAfterTheGameStartsAgain()
+	{
+		WeaponModel.Param drawn = OpenWeaponTopWithARing(out UI_Inn inn);
+		UI_WeaponEditList list = OpenListAndTap(inn, "Button (Sell) WeaponTop", UI_Inn.State.WeaponSell, drawn.uwId);
+		Assert.True(UICamera.Click(list.transform.Find("Button Favorite").gameObject));
+		AnswerDialog("Button OK");
+		Assert.True(OutGameTests.RunUntil(() => !Singleton<UIManager>.I.CommonUI.IsOpenDialog()));
+		Assert.Empty(list.m_SelectWeapons);
+		Assert.True(list.transform.Find("Button UnFavorite").gameObject.activeSelf);
+		Assert.True(UICamera.Click(list.GetComponentsInChildren<UI_WeaponEditListItem>().Single(i => i.m_Weapon.uwId == drawn.uwId).transform.Find("Button").gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.Equal("WEAPON_SELL_WARN_FAVARITE", common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text);
+		AnswerDialog("Button OK");
+		Assert.Empty(list.m_SelectWeapons);
+
+		UI_AccessoryEditList accessories = OpenAccessoriesAndTapTheRing(list);
+		Assert.True(UICamera.Click(accessories.transform.Find("Anchor AccessoryName/Button Favorite").gameObject));
+		Assert.True(UICamera.Click(accessories.transform.Find("Button Cancel").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/deck/updateaccessoryfavorite user=1 {\"userAccessoryIds\":[1]}"))));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updateweaponfavorite user=1 {\"userWeaponIds\":[" + drawn.uwId + "]}"));
+
+		// Back to the area, the game starts again with the player that the device holds, at the area it left.
+		OutGameManager manager = Singleton<OutGameManager>.I;
+		Assert.True(UICamera.Click(manager.Menu.transform.Find("Button (btn_bottom_quest)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_Area>() != null && !manager.IsChangingScene()));
+		EngineLoop.Reset();
+		OutGameTests.Boot();
+		Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_Area>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+		Assert.Equal(2, server.Requests.Count(line => line.StartsWith("ajax/user/checkregist")));
+		PlayerModel.Param player = Singleton<GlobalDataManager>.I.m_Player;
+		Assert.True(player.stockWeapons.Single(w => w.uwId == drawn.uwId).favorite);
+		Assert.False(player.stockWeapons.Single(w => w.uwId == "1").favorite);
+		Assert.True(player.stockAccessories.Single().favorite);
+		Assert.Equal("", errors.ToString());
+	}
+
+	// The ring picked in the accessory sell list is sold for its price and leaves the stock.
+	[Fact]
+	public void AnAccessorySoldPaysItsPriceAndLeavesTheStock()
+	{
+		WeaponModel.Param drawn = OpenWeaponTopWithARing(out UI_Inn inn);
+		UI_AccessoryEditList accessories = OpenAccessoriesAndTapTheRing(OpenListAndTap(inn, "Button (Sell) WeaponTop", UI_Inn.State.WeaponSell, drawn.uwId));
+		PlayerModel.Param player = Singleton<GlobalDataManager>.I.m_Player;
+		int gold = player.status.gold;
+		Assert.True(UICamera.Click(accessories.transform.Find("Anchor Bottom/Sprite Footer BG 1/Button Decide").gameObject));
+		AnswerDialog("Button Yes");
+		AnswerDialog("Button OK");
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.WeaponTop));
+		Assert.Equal(gold + 100, player.status.gold);
+		Assert.Empty(player.stockAccessories);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/sellaccessory user=1 {\"uaid0\":\"1\",\"uaid1\":\"-1\""));
 		Assert.Equal("", errors.ToString());
 	}
 }
