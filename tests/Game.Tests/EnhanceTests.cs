@@ -1,10 +1,11 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Host;
 using Xunit;
 
 // The unit detail and the unit enhance tree as the player reaches them from the inn's top: the unit bar's icon
-// opens the detail of the unit in front, its soul board button the enhance tree (where souls open its nodes:
-// PartyTests).
+// opens the detail of the unit in front, whose full picture zooms by a tap, its soul board button the enhance tree
+// (where souls open its nodes: PartyTests), whose board a touch scrolls.
 public class EnhanceTests : ScreenTest
 {
 	internal static UI_UnitEnhanceTree OpenTree(UI_Inn inn)
@@ -21,7 +22,7 @@ public class EnhanceTests : ScreenTest
 		OutGameManager manager = Singleton<OutGameManager>.I;
 		Assert.True(UICamera.Click(inn.GetComponentInChildren<UI_UnitBar>().GetComponentInChildren<UI_UnitListItem>().gameObject));
 		UI_UnitDetail detail = manager.Menu.UnitDetail;
-		UILabel name = detail.transform.Find("Page Panel/Grid/Page Param/Label Name").GetComponent<UILabel>();
+		UILabel name = detail.transform.Find("Anchor Page/Page Panel/Grid/Page Param/Label Name").GetComponent<UILabel>();
 		Assert.True(OutGameTests.RunUntil(() => name.text == "Hero"));
 		Assert.Equal("1", detail.transform.Find("Label Level").GetComponent<UILabel>().text);
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/usercarddetail") && line.Contains("\"ucId\":\"1\""));
@@ -29,6 +30,38 @@ public class EnhanceTests : ScreenTest
 		Assert.True(UICamera.Click(detail.transform.Find("Button (btn_no)").gameObject));
 		Assert.False(detail.gameObject.activeInHierarchy);
 		Assert.True(manager.Menu.IsActiveBottomMenu());
+		Assert.Equal("", errors.ToString());
+	}
+
+	// A tap on the unit's full picture zooms it and hides the pages; the next brings them back.
+	[Fact]
+	public void TheUnitsFullPictureZoomsByATap()
+	{
+		UI_Inn inn = InnTests.OpenInn();
+		Assert.True(UICamera.Click(inn.GetComponentInChildren<UI_UnitBar>().GetComponentInChildren<UI_UnitListItem>().gameObject));
+		Transform detail = Singleton<OutGameManager>.I.Menu.UnitDetail.transform;
+		Transform picture = detail.Find("Anchor Image Full/Texture Full Chara");
+		Assert.True(OutGameTests.RunUntil(() => picture.gameObject.activeInHierarchy));
+		foreach (bool zoomed in new[] { true, false })
+		{
+			Assert.True(UICamera.Click(picture.gameObject));
+			Assert.Equal(!zoomed, detail.Find("Anchor Page").gameObject.activeSelf);
+			EngineLoop.Run(20);
+			Assert.Equal(zoomed ? Vector3.one : Vector3.one * 0.8f, picture.localScale);
+		}
+		Assert.Equal("", errors.ToString());
+	}
+
+	// A touch on the board, as it starts a scroll, closes the open node's detail.
+	[Fact]
+	public void ATouchOnTheSoulBoardClosesTheNodesDetail()
+	{
+		UI_UnitEnhanceTree tree = OpenTree(InnTests.OpenInn());
+		Assert.True(UICamera.Click(tree.m_UnitEnhanceTreeItems[1].gameObject));
+		Assert.NotNull(tree.m_Menu.m_UI_UnitEnhanceDetail);
+		EngineLoop.Run(20);
+		Assert.True(UICamera.Click(tree.transform.Find("Scroll View").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => tree.m_Menu.m_UI_UnitEnhanceDetail == null));
 		Assert.Equal("", errors.ToString());
 	}
 
