@@ -108,6 +108,8 @@ partial class GameServer
 			["ajax/regist/authgoogle"] = (user, send) => Fail(Errors.RegisterGoogleValidationFalse),
 			["ajax/regist/createwcataccount"] = CreateWcatAccount,
 			["ajax/regist/changepasswordwcat"] = ChangePassword,
+			// Sign-in services: no Google account is linked here, so the current password sent never is its password.
+			["ajax/regist/changepasswordgoogle"] = (user, send) => Fail(user == null ? Errors.AuthFailed : Errors.WcatChangePasswordDifferentPassword),
 			["ajax/regist/changesecretquestion"] = ChangeSecretQuestion,
 			["ajax/regist/reminderwcat"] = ReminderWcat,
 			["ajax/user/tutorialsteplog"] = TutorialStepLog,

@@ -119,6 +119,32 @@ public class EmailAccountTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// Google sign-in is not rebuilt: no Google account is linked, so its password change is refused as a wrong current
+	// password, in a dialog that leaves the change window open.
+	[Fact]
+	public void TheGooglePasswordChangeIsRefused()
+	{
+		UI_Menu menu = AccountTests.OpenNamedArea();
+		Click(menu, "Button Menu");
+		Click(menu, "Common Menu/Button (Option) CommonMenu");
+		Click(UnityEngine.Object.FindObjectOfType<UI_Option>(), "Button Account");
+		UI_AccountRegister register = UnityEngine.Object.FindObjectOfType<UI_AccountRegister>();
+		EngineLoop.Run(1);
+		Click(register, "Menu/Button Menu Google Password");
+		Type(register, "Change Password/Input Old Password", "secret1");
+		Type(register, "Change Password/Input New Password", "abc123");
+		Type(register, "Change Password/Input Confirm Password", "abc123");
+		Click(register, "Change Password/ButtonChenge");
+		Assert.True(OutGameTests.RunUntil(() => Common.IsOpenDialog()));
+		// The game's OK dialog of a refused input, not its retry dialog of a failed request.
+		Assert.False(Common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject.activeSelf);
+		Assert.True(UICamera.Click(Common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => !Common.IsOpenDialog()));
+		Assert.True(register.transform.Find("Change Password").gameObject.activeSelf);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/regist/changepasswordgoogle"));
+		Assert.Equal("", errors.ToString());
+	}
+
 	// On a server that holds the account, the reminder sets a new password for the right answer to the account's
 	// question, and the account logs in with it.
 	public class Reminder : ScreenTest
