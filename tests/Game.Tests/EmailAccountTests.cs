@@ -37,16 +37,22 @@ public class EmailAccountTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => !Common.IsOpenDialog()));
 	}
 
-	// From the named area's menu, the options' account button: hero@example.com is registered with the password
-	// secret1 and the third secret question, after a first try without a password is refused.
-	static UI_AccountRegister RegisterAccount()
+	// From the named area's menu, the options' account button: the account menu.
+	static UI_AccountRegister OpenAccountMenu()
 	{
 		UI_Menu menu = AccountTests.OpenNamedArea();
 		Click(menu, "Button Menu");
 		Click(menu, "Common Menu/Button (Option) CommonMenu");
 		Click(UnityEngine.Object.FindObjectOfType<UI_Option>(), "Button Account");
-		UI_AccountRegister register = UnityEngine.Object.FindObjectOfType<UI_AccountRegister>();
 		EngineLoop.Run(1);
+		return UnityEngine.Object.FindObjectOfType<UI_AccountRegister>();
+	}
+
+	// The account menu: hero@example.com is registered with the password secret1 and the third secret question, after
+	// a first try without a password is refused.
+	static UI_AccountRegister RegisterAccount()
+	{
+		UI_AccountRegister register = OpenAccountMenu();
 		Click(register, "Menu/Button Menu Wcat");
 		Type(register, "Wcat/Input Email", "hero@example.com");
 		Click(register, "Wcat/Button Wcat OK");
@@ -124,12 +130,7 @@ public class EmailAccountTests : ScreenTest
 	[Fact]
 	public void TheGooglePasswordChangeIsRefused()
 	{
-		UI_Menu menu = AccountTests.OpenNamedArea();
-		Click(menu, "Button Menu");
-		Click(menu, "Common Menu/Button (Option) CommonMenu");
-		Click(UnityEngine.Object.FindObjectOfType<UI_Option>(), "Button Account");
-		UI_AccountRegister register = UnityEngine.Object.FindObjectOfType<UI_AccountRegister>();
-		EngineLoop.Run(1);
+		UI_AccountRegister register = OpenAccountMenu();
 		Click(register, "Menu/Button Menu Google Password");
 		Type(register, "Change Password/Input Old Password", "secret1");
 		Type(register, "Change Password/Input New Password", "abc123");
