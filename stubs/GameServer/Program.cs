@@ -108,6 +108,8 @@ partial class GameServer
 			["ajax/regist/authgoogle"] = (user, send) => Fail(Errors.RegisterGoogleValidationFalse),
 			["ajax/regist/createwcataccount"] = CreateWcatAccount,
 			["ajax/regist/changepasswordwcat"] = ChangePassword,
+			// Sign-in services: no Google account is linked here, so the current password sent never is its password.
+			["ajax/regist/changepasswordgoogle"] = (user, send) => Fail(user == null ? Errors.AuthFailed : Errors.WcatChangePasswordDifferentPassword),
 			["ajax/regist/changesecretquestion"] = ChangeSecretQuestion,
 			["ajax/regist/reminderwcat"] = ReminderWcat,
 			["ajax/user/tutorialsteplog"] = TutorialStepLog,
@@ -119,6 +121,8 @@ partial class GameServer
 			["ajax/deck/updatedeck"] = UpdateDeck,
 			["ajax/deck/updateequipment"] = UpdateEquipment,
 			["ajax/deck/updateattachment"] = UpdateAttachment,
+			["ajax/deck/updateaccessoryfavorite"] = (user, send) => UpdateFavorite(user, send["userAccessoryIds"], "accessories", "uaId"),
+			["ajax/deck/sellaccessory"] = DeckSellAccessory,
 			["ajax/deck/cardtradelist"] = CardTradeList,
 			["ajax/deck/execardtrade"] = ExeCardTrade,
 			["ajax/racekiller/master"] = (user, send) => Ok(new JsonObject { ["groups"] = new JsonArray() }),
@@ -201,6 +205,7 @@ partial class GameServer
 			["ajax/deck/getcompoweapondatalist"] = DeckGetCompoWeaponDataList,
 			["ajax/deck/compoweapon"] = DeckCompoWeapon,
 			["ajax/deck/sellweapon"] = DeckSellWeapon,
+			["ajax/deck/updateweaponfavorite"] = (user, send) => UpdateFavorite(user, send["userWeaponIds"], "weapons", "uwId"),
 			["ajax/deck/evolveweapon"] = DeckEvolveWeapon,
 			["ajax/deck/weapontradelist"] = WeaponTradeList,
 			["ajax/deck/exeweapontrade"] = DeckTradeWeapon,
@@ -597,6 +602,7 @@ partial class GameServer
 		JsonObject result = Stock(user);
 		result["hasTownMissionClear"] = HasTownMissionClear(user) ? 1 : 0;
 		result["townMissionClearExpire"] = TownMissionClearExpire(user);
+		result["isExploreOpen"] = true;
 		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone(), ["expInfos"] = ExpInfos((int)status["level"]) };
 		result["openBuildList"] = OpenBuildList((int)before["level"], (int)status["level"]);
 		result["boostFlag"] = new JsonObject { ["exp"] = expBoost };
@@ -722,6 +728,8 @@ partial class GameServer
 			["walkCardArr"] = CityWalkCards(user),
 			["isExploreOpen"] = true,
 			["townMissionClearExpire"] = TownMissionClearExpire(user),
+			["hasTownMissionNew"] = HasTownMissionNew(user) ? 1 : 0,
+			["townMissionNewExpire"] = TownMissionNewExpire(user),
 		});
 	}
 

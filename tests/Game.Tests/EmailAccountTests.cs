@@ -37,16 +37,22 @@ public class EmailAccountTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => !Common.IsOpenDialog()));
 	}
 
-	// From the named area's menu, the options' account button: hero@example.com is registered with the password
-	// secret1 and the third secret question, after a first try without a password is refused.
-	static UI_AccountRegister RegisterAccount()
+	// From the named area's menu, the options' account button: the account menu.
+	static UI_AccountRegister OpenAccountMenu()
 	{
 		UI_Menu menu = AccountTests.OpenNamedArea();
 		Click(menu, "Button Menu");
 		Click(menu, "Common Menu/Button (Option) CommonMenu");
 		Click(UnityEngine.Object.FindObjectOfType<UI_Option>(), "Button Account");
-		UI_AccountRegister register = UnityEngine.Object.FindObjectOfType<UI_AccountRegister>();
 		EngineLoop.Run(1);
+		return UnityEngine.Object.FindObjectOfType<UI_AccountRegister>();
+	}
+
+	// The account menu: hero@example.com is registered with the password secret1 and the third secret question, after
+	// a first try without a password is refused.
+	static UI_AccountRegister RegisterAccount()
+	{
+		UI_AccountRegister register = OpenAccountMenu();
 		Click(register, "Menu/Button Menu Wcat");
 		Type(register, "Wcat/Input Email", "hero@example.com");
 		Click(register, "Wcat/Button Wcat OK");
@@ -116,6 +122,27 @@ public class EmailAccountTests : ScreenTest
 		AnswerDialog(Message.Common_msg.REGISTER_COMPLETE_QUESTION);
 		Assert.False(register.transform.Find("Change Question").gameObject.activeSelf);
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/regist/changesecretquestion") && line.Contains("\"secretQuestionType\":5"));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// Google sign-in is not rebuilt: no Google account is linked, so its password change is refused as a wrong current
+	// password, in a dialog that leaves the change window open.
+	[Fact]
+	public void TheGooglePasswordChangeIsRefused()
+	{
+		UI_AccountRegister register = OpenAccountMenu();
+		Click(register, "Menu/Button Menu Google Password");
+		Type(register, "Change Password/Input Old Password", "secret1");
+		Type(register, "Change Password/Input New Password", "abc123");
+		Type(register, "Change Password/Input Confirm Password", "abc123");
+		Click(register, "Change Password/ButtonChenge");
+		Assert.True(OutGameTests.RunUntil(() => Common.IsOpenDialog()));
+		// The game's OK dialog of a refused input, not its retry dialog of a failed request.
+		Assert.False(Common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject.activeSelf);
+		Assert.True(UICamera.Click(Common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => !Common.IsOpenDialog()));
+		Assert.True(register.transform.Find("Change Password").gameObject.activeSelf);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/regist/changepasswordgoogle"));
 		Assert.Equal("", errors.ToString());
 	}
 

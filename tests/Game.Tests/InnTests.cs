@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -16,7 +17,7 @@ public class InnTests : ScreenTest
 	internal static UI_Inn OpenInn() => OpenInn(() => OutGameTests.OpenArea());
 
 	// The inn's top by the deck button of the area screen that openArea reaches.
-	internal static UI_Inn OpenInn(System.Action openArea)
+	internal static UI_Inn OpenInn(Func<UI_Area> openArea)
 	{
 		openArea();
 		OutGameManager manager = Singleton<OutGameManager>.I;
