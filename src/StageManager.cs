@@ -392,6 +392,12 @@ public class StageManager : Singleton<StageManager>
 
 	private IEnumerator CreateAsyncStage(InGameManager.Stage stage, System.Action onComplete)
 	{
+		// 塔攻略: each stage is the tower's next floor; the stage that counted it is kept, so one set up again counts once.
+		if (Singleton<InGameManager>.I.IsTowerAttack && Singleton<InGameManager>.I.TowerAttackStageId != stage.data.stageId)
+		{
+			Singleton<InGameManager>.I.TowerAttackStageId = stage.data.stageId;
+			Singleton<InGameManager>.I.TowerAttackFloorLevel++;
+		}
 		Cleanup(false);
 		eventsById.Clear();
 		triggeredEventIds.Clear();
@@ -654,7 +660,9 @@ public class StageManager : Singleton<StageManager>
 		// clients); the player leaves any other stage through its warp box.
 		if (!isForce && Singleton<InGameManager>.I.IsLastStage() && stage.enemies.TrueForAll(o => !o.IsAlive) && (!Singleton<CoopManager>.I.IsCoop || Singleton<CoopManager>.I.IsRoomOwner()))
 		{
-			stateContext.SetState(new StageManagerStateStageClear(this), true);
+			// The floor reached is cleared; the state hands it and the time left to the co-op clients.
+			Singleton<InGameManager>.I.TowerAttackFloorLevelCleared = Singleton<InGameManager>.I.TowerAttackFloorLevel;
+			stateContext.SetState(new StageManagerStateStageClear(this) { questGameRestTime = Singleton<InGameManager>.I.QuestGameRestTime, questGameClearFloor = Singleton<InGameManager>.I.TowerAttackFloorLevel }, true);
 		}
 	}
 

@@ -48,6 +48,12 @@ partial class GameServer
 			skills.Add(new JsonObject { ["skillId"] = type * 10000 + 100, ["atkId1"] = 1 });
 		}
 		generated["actionSkills"] = skills;
+		// The quest's own fields (a time attack's or tower's rules, a retry, an adventure skill, a handicap, a lot
+		// objective) come as the data holds them.
+		foreach (var field in quest.Where(field => !generated.ContainsKey(field.Key)))
+		{
+			generated[field.Key] = field.Value.DeepClone();
+		}
 		return generated;
 	}
 
@@ -99,6 +105,58 @@ partial class GameServer
 			}
 		}
 		return paid;
+	}
+
+	// A time attack cleared in time (questGameType 1) pays 10 gold a whole second left, a tower (3) 100 gold a floor
+	// cleared; either is graded G (0) to A (6) by the share of its time limit left or of its floors cleared. A time
+	// attack's best time left is kept for each quest (timeAttackRecords): one beaten is a new record. Answers the
+	// rewards that the result's retRewards carry.
+	static JsonObject QuestGameRewards(JsonObject user, JsonObject send)
+	{
+		JsonObject rewards = new JsonObject();
+		if (!(Playing(user, (string)send["qt"]) is JsonObject playing))
+		{
+			return rewards;
+		}
+		JsonObject quest = QuestDataOf((int)playing["questId"]);
+		JsonObject status = user["userStatus"].AsObject();
+		int restTime = (int?)send["restTime"] ?? 0;
+		if ((int?)send["questGameType"] == 1 && (int?)quest["timeAttackFlag"] == 1)
+		{
+			JsonObject records = user["timeAttackRecords"] as JsonObject ?? new JsonObject();
+			string questId = playing["questId"].ToString();
+			bool newRecord = restTime > ((int?)records[questId] ?? -1);
+			if (newRecord)
+			{
+				records[questId] = restTime;
+			}
+			user["timeAttackRecords"] = records.DeepClone();
+			int money = restTime / 1000 * 10;
+			status["gold"] = (int)status["gold"] + money;
+			rewards["timeAttackRewards"] = new JsonObject
+			{
+				["restTime"] = restTime,
+				["timeAttackGrade"] = Math.Min(6, restTime * 6 / Math.Max(1, (int)quest["timeAttackVal"] * 1000)),
+				["isNewRecord"] = newRecord ? 1 : 0,
+				["rewards"] = new JsonObject { ["getMoney"] = money },
+			};
+		}
+		else if ((int?)send["questGameType"] == 3 && (int?)quest["questGameType"] == 3)
+		{
+			int totalFloor = (int)quest["totalFloor"];
+			int clearFloor = Math.Min((int?)send["clearFloor"] ?? 0, totalFloor);
+			status["gold"] = (int)status["gold"] + clearFloor * 100;
+			rewards["towerAttackRewards"] = new JsonObject
+			{
+				["clearFloor"] = clearFloor,
+				["totalFloor"] = totalFloor,
+				["allClear"] = clearFloor == totalFloor ? 1 : 0,
+				["restTime"] = restTime,
+				["grade"] = clearFloor * 6 / Math.Max(1, totalFloor),
+				["rewards"] = new JsonObject { ["getMoney"] = clearFloor * 100 },
+			};
+		}
+		return rewards;
 	}
 
 	// A continue costs crystals; a player without them is refused.

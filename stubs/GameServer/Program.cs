@@ -486,9 +486,9 @@ partial class GameServer
 		return Ok(new JsonObject { ["success"] = 1 });
 	}
 
-	// The world of this stand-in: areas 1 and 2, each with one location and its quests; quest 2's helpers are
-	// the players, the others' is an NPC.
-	static readonly Dictionary<int, int[]> AreaQuests = new() { [1] = new[] { 1, 2 }, [2] = new[] { 7 } };
+	// The world of this stand-in: areas 1 to 3, each with one location and its quests; quest 2's helpers are
+	// the players, the others' is an NPC. Area 3 holds a quest of each rule that a quest's data can give (Quests.json).
+	static readonly Dictionary<int, int[]> AreaQuests = new() { [1] = new[] { 1, 2 }, [2] = new[] { 7 }, [3] = new[] { 9, 10, 11, 12, 13, 14 } };
 
 	static JsonObject Quest(int questId, int locationId = 1) => new()
 	{
@@ -573,6 +573,7 @@ partial class GameServer
 		status["gold"] = (int)status["gold"] + ((int?)send["gold"] ?? 0);
 		status["soul"] = (int)status["soul"] + ((int?)send["soul"] ?? 0);
 		JsonArray drops = PayDrops(user, send);
+		JsonObject retRewards = QuestGameRewards(user, send);
 		int expBoost = BoostQuestExp(user, (string)send["qt"]);
 		int restBonus = UseRestBonus(user, (string)send["qt"]);
 		ClearQuest(user, (string)send["qt"]);
@@ -583,7 +584,8 @@ partial class GameServer
 		result["openBuildList"] = OpenBuildList((int)before["level"], (int)status["level"]);
 		result["boostFlag"] = new JsonObject { ["exp"] = expBoost };
 		result["restBonusAdditionalPercentage"] = restBonus;
-		result["retRewards"] = new JsonObject { ["drops"] = new JsonObject { ["getItems"] = drops } };
+		retRewards["drops"] = new JsonObject { ["getItems"] = drops };
+		result["retRewards"] = retRewards;
 		return Ok(result);
 	}
 

@@ -80,8 +80,9 @@ public class AreaButtonTests : ScreenTest
 		Tap(area, "Map/Buttons/Button (btn_back) EventExit");
 		Assert.True(OutGameTests.RunUntil(() => area == null && UnityEngine.Object.FindObjectOfType<UI_Area>() != null && !manager.IsChangingScene()));
 		area = UnityEngine.Object.FindObjectOfType<UI_Area>();
+		// Area 3, the world's last area that is no event.
 		Assert.True(At(area, "Map"));
-		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_CurrentArea.areaId);
+		Assert.Equal(3, Singleton<GlobalDataManager>.I.m_CurrentArea.areaId);
 		Assert.True(area.m_MapInfo.m_ButtonWorld.gameObject.activeSelf);
 
 		// The map hides the town-mission button; the options' shortcut toggle shows it, where the quest list offers it.

@@ -41,7 +41,7 @@ public class PortalTests : ScreenTest
 			&& UnityEngine.Object.FindObjectOfType<UI_Portal>() != null && UnityEngine.Object.FindObjectOfType<UI_Portal>().transform.Find("Top").gameObject.activeSelf));
 		portal = UnityEngine.Object.FindObjectOfType<UI_Portal>();
 		// The top menu lists the co-op missions that the server answered.
-		Assert.Equal(new[] { "Location 1", "Location 2" }, portal.transform.Find("Top/Mission List New/List").GetComponentsInChildren<UILabel>().Select(label => label.text));
+		Assert.Equal(new[] { "Location 1", "Location 2", "Location 3" }, portal.transform.Find("Top/Mission List New/List").GetComponentsInChildren<UILabel>().Select(label => label.text));
 
 		Assert.True(UICamera.Click(portal.transform.Find("Top/Button Room List").gameObject));
 		Transform rooms = portal.transform.Find("Mutual Follower Room/List/Items");

@@ -30,18 +30,19 @@ public class QuestTests : ScreenTest
 		StartQuest(OutGameTests.OpenArea());
 	}
 
-	internal static void StartQuest(UI_Area area)
+	internal static void StartQuest(UI_Area area, int index = 0)
 	{
 		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_AreaLocation>().transform.Find("Sprite").gameObject));
-		StartListedQuest(area);
+		StartListedQuest(area, index);
 	}
 
-	// The first quest of the location's list, with the first helper (after the quest's co-op row) and the deck.
-	internal static void StartListedQuest(UI_Area area)
+	// The location's listed quest (the first unless another place is given), with the first helper (after the
+	// quest's co-op row) and the deck.
+	internal static void StartListedQuest(UI_Area area, int index = 0)
 	{
 		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
-		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > 0 && !overAll.activeSelf));
-		UI_QuestListItem quest = area.m_LocationInfo.m_QuestListItems[0];
+		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > index && !overAll.activeSelf));
+		UI_QuestListItem quest = area.m_LocationInfo.m_QuestListItems[index];
 
 		Assert.True(UICamera.Click(quest.transform.Find("Button BG").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count > 0 && !overAll.activeSelf));

@@ -16,9 +16,9 @@ public class WorldTests : ScreenTest
 			&& UnityEngine.Object.FindObjectOfType<UI_World>() != null && UnityEngine.Object.FindObjectOfType<UI_World>().transform.Find("Area List").childCount > 0));
 		Assert.True(area == null);
 
-		// The server's one world holds areas 1 and 2, the first page.
+		// The server's one world holds areas 1 to 3, the first page.
 		Transform list = UnityEngine.Object.FindObjectOfType<UI_World>().transform.Find("Area List");
-		Assert.Equal(2, list.childCount);
+		Assert.Equal(3, list.childCount);
 		Assert.Equal("Area 2", list.GetChild(1).GetComponentInChildren<UILabel>().text);
 
 		Singleton<GlobalDataManager>.I.m_CurrentArea = null;
@@ -41,10 +41,16 @@ public class WorldTests : ScreenTest
 	// Area 2, reached from the area screen through the world map.
 	internal static UI_Area OpenAreaTwo(UI_Area area)
 	{
+		return OpenWorldArea(area, 1);
+	}
+
+	// The world map's area at that place of its list, reached from the area screen.
+	internal static UI_Area OpenWorldArea(UI_Area area, int index)
+	{
 		OutGameManager manager = Singleton<OutGameManager>.I;
 		Assert.True(UICamera.Click(area.transform.Find("Map/Buttons/Button (btn_back) Map").gameObject));
-		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_World>() != null && UnityEngine.Object.FindObjectOfType<UI_World>().transform.Find("Area List").childCount > 1));
-		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_World>().transform.Find("Area List").GetChild(1).gameObject));
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_World>() != null && UnityEngine.Object.FindObjectOfType<UI_World>().transform.Find("Area List").childCount > index));
+		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_World>().transform.Find("Area List").GetChild(index).gameObject));
 		Assert.True(OutGameTests.RunUntil(() => manager.GetCurrentScene() == OutGameManager.Scene.Area && !manager.IsChangingScene() && UnityEngine.Object.FindObjectOfType<UI_AreaLocation>() != null));
 		return UnityEngine.Object.FindObjectOfType<UI_Area>();
 	}
