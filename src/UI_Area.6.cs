@@ -234,7 +234,12 @@ public partial class UI_Area : UIController
 				}
                 // Each talk starts the next one from its close callback, so talks play one after
                 // another and onComplete travels along to the end of the chain.
-                UIManager.I.CommonUI.OpenTalk(talkEventName, gameObject, () => ShowAreaTalkEvent(no + 1, onComplete));
+                // The talk played is recorded, so the next entry into the area neither plays it nor its clear again.
+                UIManager.I.CommonUI.OpenTalk(talkEventName, gameObject, () =>
+                {
+                    GlobalDataManager.I.m_CommonSaveData.read.SetLocationTalk(talkEventName);
+                    ShowAreaTalkEvent(no + 1, onComplete);
+                });
 			}
 			//---------- 演出を見ていたら次へ送る ----------
 			else

@@ -79,7 +79,7 @@ partial class GameServer
 			["getItems"] = new JsonArray(QuestItemIds((int?)send["qid"] ?? 0).Select(itemId => (JsonNode)itemId).ToArray()),
 			["getCards"] = new JsonArray(),
 			["getWeapons"] = new JsonArray(),
-			["getAccessories"] = new JsonArray(),
+			["getAccessories"] = new JsonArray(AccessoryDrops((int?)send["qid"] ?? 0).Select(drop => (JsonNode)drop["aId"].ToString()).ToArray()),
 			["getOrnaments"] = new JsonArray(),
 		},
 	});
@@ -143,12 +143,14 @@ partial class GameServer
 	// The quest that the player's last generate started, if this token is its own; else null.
 	static JsonObject Playing(JsonObject user, string token) => user["playing"] is JsonObject playing && (string)playing["qt"] == token ? playing : null;
 
-	// The quest that the player's last generate started, if this token is its own, is cleared and pays its experience.
+	// The quest that the player's last generate started, if this token is its own, is cleared and pays its experience
+	// and battle points.
 	static void ClearQuest(JsonObject user, string token)
 	{
 		if (Playing(user, token) is JsonObject playing)
 		{
 			PayExp(user, (int)playing["exp"]);
+			PayBp(user["userStatus"].AsObject(), (int?)playing["bp"] ?? 0);
 			JsonArray cleared = user["clearedQuests"] as JsonArray ?? new JsonArray();
 			if (!cleared.Any(id => (int)id == (int)playing["questId"]))
 			{

@@ -220,8 +220,8 @@ partial class GameServer
 			room["generated"] = Battle(new JsonObject { ["qt"] = Guid.NewGuid().ToString("N"), ["userContinueTokens"] = tokens }, (int)room["questId"], (int)room["hard"]);
 		}
 		JsonObject generated = room["generated"].DeepClone().AsObject();
-		// As quest/generate does: the member's clear of this token pays the room's quest.
-		user["playing"] = new JsonObject { ["qt"] = generated["qt"].DeepClone(), ["questId"] = room["questId"].DeepClone(), ["exp"] = QuestExp((int)room["questId"], (int)room["hard"]) };
+		// As quest/generate does: the member's clear of this token pays the room's quest, and its battle points.
+		user["playing"] = new JsonObject { ["qt"] = generated["qt"].DeepClone(), ["questId"] = room["questId"].DeepClone(), ["exp"] = QuestExp((int)room["questId"], (int)room["hard"]), ["bp"] = CoopBp(room) };
 		generated["ct"] = generated["userContinueTokens"].AsArray().First(t => (int)t["userId"] == UserId(user))["continueToken"].DeepClone();
 		return Ok(generated);
 	}

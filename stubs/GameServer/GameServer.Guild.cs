@@ -3,8 +3,8 @@
 // role are kept in the player's userStatus.guildId and "guildRole". A guild a player creates is
 // found by every other player's search; its master and sub-masters find the join requests on
 // their scout board. A guild costs 50 crystals, or what the state's "guildJewelNumForCreate"
-// names. This stand-in holds no ranking event, so the guilds rank by their points with none
-// gained, and its ranking pays no rewards.
+// names. The guilds rank by their points, which their members' clears gain while the state holds a
+// guild ranking (GameServer.Rewards.cs).
 using System.Text.Json.Nodes;
 
 partial class GameServer

@@ -1,5 +1,6 @@
 // Stand-in for the game's API server, the inn's card side: the accessory master, the weapon and accessory a
-// unit carries, and the card trade, which takes the material cards and items and gives the chosen card.
+// unit carries, the accessories' sale, and the card trade, which takes the material cards and items and gives the
+// chosen card.
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -12,11 +13,14 @@ partial class GameServer
 	// The accessory master: the parameters an accessory adds to the card that wears it (accessory 1 and no other).
 	static readonly (int aId, int hp, int sp, int atk, int def, int hit)[] AccessoryMaster = { (1, 50, 0, 10, 5, 0) };
 
+	// An accessory sells for this much gold.
+	const int AccessorySellMoney = 100;
+
 	// An accessory of id aId with its master values and the player's accessory id uaId.
 	static JsonObject InnAccessory(int aId, string uaId, string name)
 	{
 		var master = AccessoryMaster.FirstOrDefault(a => a.aId == aId);
-		return new JsonObject { ["uaId"] = uaId, ["aId"] = aId, ["name"] = name, ["rar"] = 1, ["hp"] = master.hp, ["sp"] = master.sp, ["atk"] = master.atk, ["def"] = master.def, ["hit"] = master.hit };
+		return new JsonObject { ["uaId"] = uaId, ["aId"] = aId, ["name"] = name, ["rar"] = 1, ["sMoney"] = AccessorySellMoney, ["hp"] = master.hp, ["sp"] = master.sp, ["atk"] = master.atk, ["def"] = master.def, ["hit"] = master.hit };
 	}
 
 	// The deck units of the player that stand for the sent ueid.
@@ -166,5 +170,33 @@ partial class GameServer
 			unit["uaId"] = uaId;
 		}
 		return Ok(Stock(user));
+	}
+
+	// uaid0..uaid9: the accessories of the stock to sell ("-1" for none), for their sMoney; one that a unit wears is
+	// not sold.
+	Reply DeckSellAccessory(JsonObject user, JsonObject send)
+	{
+		if (user == null)
+		{
+			return Fail(Errors.AuthFailed);
+		}
+		string[] uaIds = Enumerable.Range(0, 10).Select(i => (string)send["uaid" + i]).Where(uaId => uaId != null && uaId != "-1").ToArray();
+		JsonObject[] accessories = user["accessories"].AsArray().Select(a => a.AsObject()).Where(a => uaIds.Contains((string)a["uaId"])).ToArray();
+		if (accessories.Length == 0)
+		{
+			return Fail(ErrDeckEmptyWeaponId);
+		}
+		if (user["decks"].AsArray().SelectMany(d => d["units"].AsArray()).Any(u => uaIds.Contains((string)u["uaId"])))
+		{
+			return Fail(ErrDeckNotSellWeapon);
+		}
+		int sellMoney = accessories.Sum(a => (int?)a["sMoney"] ?? 0);
+		JsonObject status = user["userStatus"].AsObject();
+		status["gold"] = (int)status["gold"] + sellMoney;
+		foreach (JsonObject accessory in accessories)
+		{
+			user["accessories"].AsArray().Remove(accessory);
+		}
+		return Ok(new JsonObject { ["sellMoney"] = sellMoney, ["money"] = (int)status["gold"], ["accessories"] = user["accessories"].DeepClone() });
 	}
 }

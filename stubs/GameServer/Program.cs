@@ -119,6 +119,7 @@ partial class GameServer
 			["ajax/deck/updatedeck"] = UpdateDeck,
 			["ajax/deck/updateequipment"] = UpdateEquipment,
 			["ajax/deck/updateattachment"] = UpdateAttachment,
+			["ajax/deck/sellaccessory"] = DeckSellAccessory,
 			["ajax/deck/cardtradelist"] = CardTradeList,
 			["ajax/deck/execardtrade"] = ExeCardTrade,
 			["ajax/racekiller/master"] = (user, send) => Ok(new JsonObject { ["groups"] = new JsonArray() }),
@@ -568,31 +569,40 @@ partial class GameServer
 	}
 
 	// A cleared quest pays the gold and souls the game reports picking up, and its experience raised by the
-	// experience boost and a rest-bonus item; the stock comes back as it now stands, and the result's drops name
-	// the items paid.
+	// experience boost, a campaign and a rest-bonus item, with the rewards of GameServer.Rewards.cs; the stock comes
+	// back as it now stands, and the result's drops name the items and accessories paid.
 	Reply QuestComplete(JsonObject user, JsonObject send)
 	{
 		if (user == null)
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		JsonNode before = user["userStatus"].DeepClone();
-		ClearTutorialQuest(user);
 		JsonObject status = user["userStatus"].AsObject();
+		PayBp(status, 0);
+		JsonNode before = status.DeepClone();
+		ClearTutorialQuest(user);
 		status["gold"] = (int)status["gold"] + ((int?)send["gold"] ?? 0);
 		status["soul"] = (int)status["soul"] + ((int?)send["soul"] ?? 0);
 		JsonArray drops = PayDrops(user, send);
+		JsonArray accessories = DropAccessories(user, (string)send["qt"]);
+		JsonObject guildRanking = PayGuildRanking(user, (string)send["qt"]);
 		int expBoost = BoostQuestExp(user, (string)send["qt"]);
+		int campaign = CampaignQuestExp(user, (string)send["qt"]);
 		int restBonus = UseRestBonus(user, (string)send["qt"]);
+		JoinAreaClearCard(user, (string)send["qt"]);
 		ClearQuest(user, (string)send["qt"]);
 		JsonObject result = Stock(user);
 		result["hasTownMissionClear"] = HasTownMissionClear(user) ? 1 : 0;
 		result["townMissionClearExpire"] = TownMissionClearExpire(user);
-		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone(), ["expInfos"] = ExpInfos((int)status["level"]) };
+		result["userStatus"] = new JsonObject { ["before"] = before, ["after"] = status.DeepClone(), ["expInfos"] = ExpInfos((int)status["level"]), ["bpInfos"] = BpInfos((int)status["bpLevel"]) };
 		result["openBuildList"] = OpenBuildList((int)before["level"], (int)status["level"]);
-		result["boostFlag"] = new JsonObject { ["exp"] = expBoost };
+		result["boostFlag"] = BoostFlag(expBoost, campaign);
 		result["restBonusAdditionalPercentage"] = restBonus;
-		result["retRewards"] = new JsonObject { ["drops"] = new JsonObject { ["getItems"] = drops } };
+		result["retRewards"] = new JsonObject { ["drops"] = new JsonObject { ["getItems"] = drops, ["getAccessories"] = accessories } };
+		if (guildRanking != null)
+		{
+			result["retRewards"]["guildRankingRewards"] = guildRanking;
+		}
 		return Ok(result);
 	}
 
@@ -607,17 +617,17 @@ partial class GameServer
 
 	Reply QuestList(JsonObject user, JsonObject send) => AreaQuests.ContainsKey((int?)send["aid"] ?? 1) ? Ok(QuestListOf(user, (int?)send["aid"] ?? 1)) : Fail(Errors.QuestNotOpen);
 
-	JsonObject QuestListOf(JsonObject user, int areaId = 1) => new()
+	JsonObject QuestListOf(JsonObject user, int areaId = 1) => AreaEnd(areaId, new()
 	{
 		["areaStatus"] = AreaStatus(user, areaId),
 		["locations"] = Locations(user, areaId),
 		["quests"] = new JsonArray(TutorialOrder(user, AreaQuests[areaId]).Select(questId => (JsonNode)QuestOf(user, questId, areaId)).Concat(TutorialWalkQuests(user, areaId)).ToArray()),
-		["areaClear"] = AreaClear(user, areaId),
+		["areaClear"] = AreaClearOf(user, areaId),
 		["friends"] = user == null ? new JsonArray() : Helpers(user),
 		["multiFlag"] = 1,
 		// The town missions are shown where the player's town has its town mission board (bId 2).
 		["showTownMission"] = user != null && City(user)["buildings"].AsArray().Any(b => (int)b["bId"] == 2) ? 1 : 0,
-	};
+	});
 
 	Reply ReminderWcat(JsonObject user, JsonObject send)
 	{

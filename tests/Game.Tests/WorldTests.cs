@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -60,6 +62,33 @@ public class WorldTests : ScreenTest
 		UI_ReviewDialog review = UnityEngine.Object.FindObjectOfType<UI_ReviewDialog>();
 		Assert.True(UICamera.Click(review.transform.Find("Anchor/Button Back").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => review == null));
+		Assert.Equal("", errors.ToString());
+	}
+
+	// An area that the state gives a clear card ends with its last quest: quest 7's clear plays area 2's clear talk and
+	// then its clear, which shows the card that joined the player; OK goes to the world map, and area 2 is entered again
+	// without it.
+	[Fact]
+	public void ClearingAnAreasLastQuestPlaysItsClearWithItsCardAndOkGoesToTheWorld()
+	{
+		UI_Area area = OpenAreaTwo(OutGameTests.OpenArea(user => user.Root["areaClearCards"] = JsonNode.Parse("{\"2\":{\"cId\":10300200,\"name\":\"Ranger\",\"rar\":3}}")));
+		QuestTests.StartQuest(area);
+		QuestTests.LeaveTheResult(QuestTests.KillTheMonsterToTheResult());
+		Assert.True(QuestTests.RunLongUntil(() => Object.FindObjectOfType<UI_AreaClear>() != null));
+		Transform message = Object.FindObjectOfType<UI_AreaClear>().transform.Find("Message");
+		Assert.True(OutGameTests.RunUntil(() => message.gameObject.activeInHierarchy && message.localScale == Vector3.one));
+		EngineLoop.Run(5);
+		Assert.Equal("Ranger", Singleton<GlobalDataManager>.I.m_CurrentArea.questList.areaClear.card.name);
+		Assert.Contains(Singleton<GlobalDataManager>.I.m_Player.stockCards, card => card.cardId == 10300200);
+		Assert.True(UICamera.Click(message.Find("Button OK").gameObject));
+		OutGameManager manager = Singleton<OutGameManager>.I;
+		Assert.True(OutGameTests.RunUntil(() => manager.GetCurrentScene() == OutGameManager.Scene.World && !manager.IsChangingScene()
+			&& Object.FindObjectOfType<UI_World>() != null && Object.FindObjectOfType<UI_World>().transform.Find("Area List").childCount > 1));
+		Assert.Null(Object.FindObjectOfType<UI_AreaClear>());
+
+		Assert.True(UICamera.Click(Object.FindObjectOfType<UI_World>().transform.Find("Area List").GetChild(1).gameObject));
+		Assert.True(QuestTests.RunLongUntil(() => Object.FindObjectOfType<UI_ReviewDialog>() != null));
+		Assert.Null(Object.FindObjectOfType<UI_AreaClear>());
 		Assert.Equal("", errors.ToString());
 	}
 }
