@@ -5,9 +5,9 @@ using System.Text.Json.Nodes;
 
 partial class GameServer
 {
-	// Battle points: class n ends at 100 × n of them. A co-op room's clear (not the area's two-player game) pays its
+	// Battle points: class n ends at 1000 × n of them. A co-op room's clear (not the area's two-player game) pays its
 	// quest's teamBp.
-	static int BpNext(int bpLevel) => 100 * bpLevel;
+	static int BpNext(int bpLevel) => 1000 * bpLevel;
 
 	static string BpName(int bpLevel) => "Class " + bpLevel;
 

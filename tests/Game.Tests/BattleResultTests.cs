@@ -76,4 +76,74 @@ public class BattleResultTests : ScreenTest
 		Assert.Equal(1, (int)sent["totalUseActionSkillNum"]);
 		Assert.Equal(string.Empty, errors.ToString());
 	}
+
+	// Quest 1 to its result, for a player that edit sets up (the state through user.Root).
+	static UI_Result ClearTheFirstQuest(System.Action<JsonNode> edit)
+	{
+		QuestTests.StartQuest(OutGameTests.OpenArea(edit));
+		return QuestTests.KillTheMonsterToTheResult();
+	}
+
+	// The state's accessory drops give quest 1's clear two rings: the first dialog's Own keeps its ring, the second's
+	// Sell, confirmed, sells it for 100 gold; the result then goes on.
+	[Fact]
+	public void ADroppedAccessoryIsKeptByOwnOrSoldBySell()
+	{
+		UI_Result result = ClearTheFirstQuest(user => user.Root["accessoryDrops"] = JsonNode.Parse("{\"1\":[{\"aId\":1,\"name\":\"Ring\"},{\"aId\":1,\"name\":\"Ring\"}]}"));
+		UI_ResultAccessoryDialog dialog = null;
+		Assert.True(QuestTests.RunLongUntil(() => (dialog = result.GetComponentInChildren<UI_ResultAccessoryDialog>()) != null));
+		Assert.Equal("Ring", dialog.transform.Find("Anchor/Anchor Dialog/Accessory Name/Boarder/Label Name").GetComponent<UILabel>().text);
+		Assert.True(UICamera.Click(dialog.transform.Find("Anchor/Anchor Dialog/Button Own").gameObject));
+		UI_ResultAccessoryDialog first = dialog;
+		Assert.True(OutGameTests.RunUntil(() => (dialog = result.GetComponentInChildren<UI_ResultAccessoryDialog>()) != null && dialog != first));
+		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
+		Assert.True(UICamera.Click(dialog.transform.Find("Anchor/Anchor Dialog/Button Sell").gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog() && common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject.activeInHierarchy));
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+		Assert.True(QuestTests.RunLongUntil(() => result.GetComponentInChildren<UI_ResultAccessoryDialog>() == null && result.transform.Find("Button Player Next").gameObject.activeInHierarchy));
+		Assert.Equal(gold + 100, Singleton<GlobalDataManager>.I.m_Player.status.gold);
+		Assert.Equal("1", Assert.Single(Singleton<GlobalDataManager>.I.m_Player.stockAccessories).uaId);
+		QuestTests.LeaveTheResult(result);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// While the state holds a guild ranking, the clear of a guild's member pays its 30 points: the ranking's window
+	// shows them after the result's stars, with the total reward of 30 points reached and the next one's progress, and
+	// its OK goes on with the result.
+	[Fact]
+	public void AGuildMembersClearShowsItsGuildRankingPointsAndOkGoesOn()
+	{
+		UI_Result result = ClearTheFirstQuest(user =>
+		{
+			user.Root["guildRanking"] = JsonNode.Parse("{\"point\":30,\"totalRewards\":[{\"point\":30,\"getMoney\":500},{\"point\":120,\"getMoney\":1000}]}");
+			user.Root["guilds"] = JsonNode.Parse("{\"1\":{\"id\":1,\"name\":\"Rangers\",\"level\":1,\"exp\":0,\"description\":\"\",\"acceptType\":0,\"needRank\":1,\"minRank\":1,\"country\":1,\"flagColor\":1,\"flagDesign\":1,\"flagAccessory\":1,\"requests\":[]}}");
+			user["userStatus"]["guildId"] = 1;
+			user["userStatus"]["isJoinGuild"] = true;
+		});
+		UI_ResultGuildRanking ranking = null;
+		Assert.True(QuestTests.RunLongUntil(() => (ranking = result.GetComponentInChildren<UI_ResultGuildRanking>()) != null));
+		Assert.True(OutGameTests.RunUntil(() => ranking.GetComponentInChildren<UI_ResultGuildRankingListItem>() != null));
+		Assert.Equal("30", ranking.transform.Find("Content/Label Get Point").GetComponent<UILabel>().text);
+		Assert.Equal("30/120", ranking.transform.Find("Content/Next Total Reward/Label Point").GetComponent<UILabel>().text);
+		Assert.Single(ranking.GetComponentsInChildren<UI_ResultGuildRankingListItem>());
+		Assert.True(UICamera.Click(ranking.transform.Find("Content/Button OK").gameObject));
+		Assert.True(QuestTests.RunLongUntil(() => ranking == null && result.transform.Find("Button Player Next").gameObject.activeInHierarchy));
+		QuestTests.LeaveTheResult(result);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// While the state's campaign runs, the clear pays twice quest 1's 15 experience, and its result shows the campaign's
+	// boost logo.
+	[Fact]
+	public void ACampaignsBoostedResultShowsItsLogo()
+	{
+		UI_Result result = ClearTheFirstQuest(user => user.Root["campaign"] = JsonNode.Parse("{\"boostRatio\":2,\"endDate\":\"2099-12-31 00:00:00\"}"));
+		Assert.Equal("30", result.transform.Find("Label Exp").GetComponent<UILabel>().text);
+		Assert.Equal("logo_kyoryokuboost(Clone)", result.transform.Find("Place Logo Boost 1").GetChild(0).name);
+		Assert.NotNull(result.transform.Find("Place Logo Boost 1").GetChild(0).GetComponent<LogoItemBoost>());
+		Assert.Equal(string.Empty, errors.ToString());
+	}
 }

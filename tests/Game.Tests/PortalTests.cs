@@ -126,9 +126,9 @@ public class PortalTests : ScreenTest
 	// other's manager, beside the game's, starts the match. This player generates the room's quest, goes in game, sets its
 	// stage up on its own and tells the owner, and the owner's stage-in takes it into the stage. Answers the owner's
 	// manager.
-	CoopManager StartCoopBattle(int questId = 1)
+	CoopManager StartCoopBattle(int questId = 1, Action<JsonNode> edit = null)
 	{
-		CoopManager owner = JoinBesideTheOwnersManager(out UI_Portal portal, questId);
+		CoopManager owner = JoinBesideTheOwnersManager(out UI_Portal portal, questId, edit);
 		// The guest's decide tells the owner it is ready.
 		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Decide").gameObject));
 		return EnterTheMatch(owner);
@@ -260,6 +260,28 @@ public class PortalTests : ScreenTest
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/coop/cancel"));
 		Post("ajax/coop/cancel", "{\"id\":\"" + id + "\",\"gt\":0}");
 		Assert.Null(Post("ajax/coop/server", "{\"id\":\"" + id + "\"}")["userLobby"]);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// A co-op clear pays the quest's 100 battle points: this player, 10 short of the first class's end (1000), sees the class
+	// up over the result, whose OK goes on to the second class in the battle point window.
+	[Fact]
+	public void ACoopClearPastTheClasssEndPlaysTheClassUpOverTheResult()
+	{
+		CoopManager owner = StartCoopBattle(8, user => user["userStatus"]["bp"] = 990);
+		Monster monster = Assert.Single(UnityEngine.Object.FindObjectsOfType<Monster>());
+		monster.Hp = 1;
+		QuestTests.StrikeTheLiveMonsters(0);
+		owner.SendInGameStatePacketBroadcast(new Coop_Model_StageManagerStageClear { dest_object_id = (int)Coop_Model_Base.DEST_OBJECT_ID.STAGE_MANAGER_ID });
+		Assert.True(RunLongUntil(() => UnityEngine.Object.FindObjectOfType<UI_ClassUp>() != null));
+		UI_ClassUp classUp = UnityEngine.Object.FindObjectOfType<UI_ClassUp>();
+		Transform window = UnityEngine.Object.FindObjectOfType<UI_Result>().transform.Find("Window Battle Point");
+		Assert.Equal("Class 1", window.Find("Label Bp Class").GetComponent<UILabel>().text);
+		EngineLoop.Run(2);
+		Assert.True(UICamera.Click(classUp.transform.Find("Button OK").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => classUp == null && window.Find("Label Bp").GetComponent<UILabel>().text == "100"));
+		Assert.Equal("Class 2", window.Find("Label Bp Class").GetComponent<UILabel>().text);
+		Assert.Equal("1,090", window.Find("Label Total Bp").GetComponent<UILabel>().text);
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
