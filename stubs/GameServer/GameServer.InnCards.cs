@@ -1,5 +1,6 @@
 // Stand-in for the game's API server, the inn's card side: the accessory master, the weapon and accessory a
-// unit carries, and the card trade, which takes the material cards and items and gives the chosen card.
+// unit carries, the accessories' sale, and the card trade, which takes the material cards and items and gives the
+// chosen card.
 using System.Linq;
 using System.Text.Json.Nodes;
 
