@@ -128,6 +128,17 @@ partial class GameServer
 		return new[] { quest };
 	}
 
+	// At Quest1st the first quest's first stage opens with its talk, the game's first (which it logs as steps 55 and 65).
+	const string FirstQuestTalk = "talk_quest_0001_stage_1_start";
+
+	static void WithTutorialTalk(JsonObject user, int questId, JsonObject generated)
+	{
+		if (questId == 1 && user != null && Step(user) == TutorialStep.Quest1st)
+		{
+			generated["stageDatas"][0]["sTalk"] = FirstQuestTalk;
+		}
+	}
+
 	// A cleared area 1 brings its clear talk, which the game plays in the town while the tutorial is at World.
 	static JsonObject AreaClear(JsonObject user, int areaId) => areaId == 1 && AreaStatus(user, areaId) == 3 ? new JsonObject { ["areaTalkEventName"] = "talk_area_01_clear" } : null;
 

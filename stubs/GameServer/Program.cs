@@ -566,6 +566,7 @@ partial class GameServer
 		int hard = (int?)send["hard"] ?? 0;
 		string token = string.IsNullOrEmpty((string)send["qt"]) ? NewToken() : (string)send["qt"];
 		JsonObject generated = Battle(new JsonObject { ["qt"] = token, ["ct"] = NewToken(), ["continueCostList"] = new JsonObject { ["one"] = ContinueCost, ["all"] = ContinueCost } }, questId, hard);
+		WithTutorialTalk(user, questId, generated);
 		if (user != null)
 		{
 			user["generatedQuestId"] = questId;

@@ -61,7 +61,21 @@ public class TutorialTests : ScreenTest
 		EngineLoop.Run(30);
 		Assert.True(UICamera.Click(result.transform.Find("Reward Dialog/Content/Button OK").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => Singleton<OutGameManager>.IsValid() && Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Intro));
+		// The first quest opens with the game's first talk (logged as steps 55 and 65): its first line shows, a tap on
+		// the window brings the next, and Skip ends it.
+		UI_Talk talk = null;
+		Assert.True(QuestTests.RunLongUntil(() => Singleton<UIManager>.IsValid() && Singleton<UIManager>.I.CommonUI != null && (talk = Singleton<UIManager>.I.CommonUI.Talk) != null && talk.gameObject.activeInHierarchy && TalkLines(talk).LastOrDefault() == "Talk 1"));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/user/tutorialsteplog") && line.Contains("\"step\":55"));
+		for (int taps = 0; taps < 5 && TalkLines(talk).LastOrDefault() != "Talk 2"; taps++)
+		{
+			Assert.True(UICamera.Click(talk.transform.Find("Sprite Window BG").gameObject));
+			EngineLoop.Run(30);
+		}
+		Assert.Equal(new[] { "Talk 1", "Talk 2" }, TalkLines(talk));
+		Assert.True(UICamera.Click(talk.transform.Find("Button Skip Talk").gameObject));
 		Assert.True(QuestTests.RunLongUntil(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying));
+		Assert.False(talk.gameObject.activeSelf);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/user/tutorialsteplog") && line.Contains("\"step\":65"));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"qid\":1,"));
 		Assert.Single(server.Requests, line => line.StartsWith("ajax/user/tutorialsteplog") && line.Contains("\"step\":45"));
 
@@ -74,6 +88,10 @@ public class TutorialTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Dream>() != null));
 		Assert.Single(server.Requests, line => line.StartsWith("ajax/user/regist"));
 	}
+
+	// The lines of a talk's rows, as far as they are shown.
+	static string[] TalkLines(UI_Talk talk) => talk.transform.Find("Talk List").GetComponentsInChildren<UI_TalkListItem>()
+		.Select(item => item.LabelMessage.text.Replace("[FFFFFF]", "")).ToArray();
 
 	// Complete as the server leaves it: the soul board's end and the guild opened.
 	const int AfterTheTutorial = (int)Tutorial.Step.Complete | 1 << 10 | 1 << 14;
