@@ -1,6 +1,7 @@
 // Part of the API server stand-in: the gacha. Two lists in the shape of the game's GachaMaster and
-// GachaWeaponInfoModel.Param.Info: a character and a weapon gacha paid in crystals, and the tutorial
-// gacha of each kind (id 100), which costs nothing and is drawn once per player. A draw takes its
+// GachaWeaponInfoModel.Param.Info: a character and a weapon gacha paid in crystals (the character gacha
+// also as an eleven-card multi draw), and the tutorial gacha of each kind (id 100), which costs
+// nothing and is drawn once per player. A draw takes its
 // crystals, puts the drawn card or weapon into the player's stock (a card joins every deck, out of
 // the hand; the tutorial's character draw into the current deck's hand) and answers it with the
 // crystals left and the status. No crystals are sold here, so a new player can draw only the tutorial gachas.
@@ -16,6 +17,9 @@ partial class GameServer
 	const int CharaJewelSingleId = 2;
 	const int WeaponJewelSingleId = 1;
 	const int JewelSinglePrice = 5;
+	// The character gacha's multi draw: eleven cards for ten draws' crystals.
+	const int CharaJewelMultiId = 3;
+	const int JewelMultiNum = 11;
 
 	// The cards a character gacha gives; a card id carries its weapon type in the hundred-thousands digit,
 	// and a card wears its weapon type's model (ply_10t00000).
@@ -33,6 +37,10 @@ partial class GameServer
 		if (user["gachaTutorialDrawn"]?[kind] == null)
 		{
 			list.Add(new JsonObject { ["id"] = TutorialGachaId, ["name"] = "Tutorial Gacha", ["crystalNum"] = 0, ["num"] = 1 });
+		}
+		if (kind == "chara")
+		{
+			list.Add(new JsonObject { ["id"] = CharaJewelMultiId, ["name"] = "Jewel Gacha x" + JewelMultiNum, ["crystalNum"] = JewelSinglePrice * 10, ["num"] = JewelMultiNum });
 		}
 		list.Add(new JsonObject { ["id"] = jewelSingleId, ["name"] = "Jewel Gacha", ["crystalNum"] = JewelSinglePrice, ["num"] = 1 });
 		return list;
@@ -84,34 +92,52 @@ partial class GameServer
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		Reply refused = PayGacha(user, "chara", CharaJewelSingleId, (int?)send["id"] ?? 0);
+		int gachaId = (int?)send["id"] ?? 0;
+		int num = (int?)GachaList(user, "chara", CharaJewelSingleId).FirstOrDefault(g => (int)g["id"] == gachaId)?["num"] ?? 1;
+		Reply refused = PayGacha(user, "chara", CharaJewelSingleId, gachaId);
 		if (refused != null)
 		{
 			return refused;
 		}
 		bool tutorialDraw = Step(user) == TutorialStep.GachaChara;
 		MoveTutorial(user, TutorialStep.GachaChara, TutorialStep.DeckEdit);
-		var drawn = CharaGachaCards[s_GachaRandom.Next(CharaGachaCards.Length)];
-		JsonObject card = RarityCard(NextStockId(user, "cards", "ucId"), drawn);
-		JsonObject unit = JoinCard(user, card);
-		// The tutorial's draw joins the current deck's hand: the game's tutorial keeps the player's taps off the deck
-		// edit's lists, and shows the hand it finds there.
-		if (tutorialDraw)
+		return Ok(DrawCards(user, Enumerable.Range(0, num).Select(i => CharaGachaCards[s_GachaRandom.Next(CharaGachaCards.Length)]), tutorialDraw));
+	}
+
+	// The drawn cards join the stock and the decks and are answered in their draw order (order), with the crystals left
+	// and the status.
+	static JsonObject DrawCards(JsonObject user, IEnumerable<(int cardId, string name, int rarity)> drawn, bool tutorialDraw = false)
+	{
+		var units = new JsonArray();
+		var cards = new JsonArray();
+		var order = new JsonArray();
+		foreach (var kind in drawn)
 		{
-			JsonArray units = user["decks"][(int)user["userStatus"]["deckNo"]]["units"].AsArray();
-			unit["order"] = units.Count(u => (int)u["order"] >= 0);
-			units[units.Count - 1]["order"] = (int)unit["order"];
+			JsonObject card = RarityCard(NextStockId(user, "cards", "ucId"), kind);
+			JsonObject unit = JoinCard(user, card);
+			// The tutorial's draw joins the current deck's hand: the game's tutorial keeps the player's taps off the deck
+			// edit's lists, and shows the hand it finds there.
+			if (tutorialDraw)
+			{
+				JsonArray deckUnits = user["decks"][(int)user["userStatus"]["deckNo"]]["units"].AsArray();
+				unit["order"] = deckUnits.Count(u => (int)u["order"] >= 0);
+				deckUnits[deckUnits.Count - 1]["order"] = (int)unit["order"];
+			}
+			units.Add(unit.DeepClone());
+			cards.Add(card.DeepClone());
+			order.Add(new JsonObject { ["cId"] = (int)card["cId"], ["iId"] = 0, ["card"] = card.DeepClone() });
 		}
-		return Ok(new JsonObject
+		return new JsonObject
 		{
 			["crystal"] = (int)user["userStatus"]["crystal"],
 			["presentNum"] = 0,
 			["repullNum"] = 0,
-			["units"] = new JsonArray(unit.DeepClone()),
-			["userCards"] = new JsonArray(card.DeepClone()),
+			["units"] = units,
+			["userCards"] = cards,
+			["order"] = order,
 			["decks"] = user["decks"].DeepClone(),
 			["userStatus"] = user["userStatus"].DeepClone(),
-		});
+		};
 	}
 
 	// A card that is not the player's own hero: its weapon type's model, with the cost and tribes the

@@ -8,9 +8,9 @@ using Xunit;
 public class GachaTests : ScreenTest
 {
 	// Opens the gacha screen from the area screen's menu and waits for both lists.
-	internal static UI_Gacha OpenGacha()
+	internal static UI_Gacha OpenGacha(System.Action<System.Text.Json.Nodes.JsonNode> edit = null)
 	{
-		OutGameTests.OpenArea();
+		OutGameTests.OpenArea(edit);
 		UI_Menu menu = Singleton<OutGameManager>.I.Menu;
 		Assert.True(UICamera.Click(menu.transform.Find("Button (btn_bottom_gacha)").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => !Singleton<OutGameManager>.I.IsChangingScene() && UnityEngine.Object.FindObjectOfType<UI_Gacha>()?.GetComponentsInChildren<UI_GachaWeaponCrystal>(true).Length > 0));
@@ -68,6 +68,27 @@ public class GachaTests : ScreenTest
 		Assert.Null(gacha.GetComponentInChildren<UI_GachaWeaponResult>());
 		Assert.Equal(before, Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Count);
 		Assert.DoesNotContain(server.Requests, line => line.StartsWith("ajax/gacha/weaponexe"));
+	}
+
+	// The multi draw takes its price and lists each of its eleven cards; a card's tap shows it, whose back leads to the
+	// list again.
+	[Fact]
+	public void AMultiDrawPaysItsPriceAndListsEachCardDrawn()
+	{
+		UI_Gacha gacha = OpenGacha(user => user["userStatus"]["crystal"] = 60);
+		UI_GachaCharaCrystal multi = gacha.GetComponentsInChildren<UI_GachaCharaCrystal>().Single(c => c.m_GachaMaster.num == 11);
+		Assert.True(UICamera.Click(multi.transform.Find("Button Exec").gameObject));
+		UI_GachaCharaResultMulti result = null;
+		Assert.True(OutGameTests.RunUntil(() => (result = gacha.GetComponentInChildren<UI_GachaCharaResultMulti>()) != null));
+		Assert.Equal(10, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
+		Assert.Equal(12, Singleton<GlobalDataManager>.I.m_Player.stockCards.Count);
+		UI_UnitListItem[] cards = result.transform.Find("Chara List").GetComponentsInChildren<UI_UnitListItem>();
+		Assert.Equal(11, cards.Length);
+		Assert.True(UICamera.Click(cards[10].gameObject));
+		Assert.True(OutGameTests.RunUntil(() => result.transform.Find("UI_GachaCharaResult(Clone)/Chara/Label Name").GetComponent<UILabel>().text == cards[10].m_Unit.Card.name));
+		Assert.True(UICamera.Click(result.transform.Find("UI_GachaCharaResult(Clone)/Button Back").gameObject));
+		Assert.True(result.transform.Find("Chara List").gameObject.activeSelf);
+		Assert.Equal(string.Empty, errors.ToString());
 	}
 
 	// On a server whose state holds the banner ads of the jewel gachas: two cards and two weapons.
