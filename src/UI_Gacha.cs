@@ -64,8 +64,34 @@ public class UI_Gacha : UIController
 				{
 					onComplete(true);
 				}
+				PullMapGacha();
 			});
 		});
+	}
+
+	/// <summary>
+	/// The map gacha that the area's location offered (autoPullMapGacha or autoPullMapWeaponGacha, with its id in
+	/// autoPullMapGachaNum) is drawn at once, through its own request; the server takes its price. Its result reads
+	/// the flags, which its close clears.
+	/// </summary>
+	private void PullMapGacha()
+	{
+		var environment = Singleton<GlobalDataManager>.I.m_Environment;
+		if (environment.autoPullMapGacha)
+		{
+			ExecuteCharaGacha(new GachaMaster { id = environment.autoPullMapGachaNum, num = 1 }, GachaExeModel.MAP_URL);
+		}
+		else if (environment.autoPullMapWeaponGacha)
+		{
+			ExecuteWeaponGacha(new GachaWeaponInfoModel.Param.Info { id = environment.autoPullMapGachaNum, num = 1 }, GachaWeaponExeModel.MAP_URL);
+		}
+	}
+
+	private static void EndMapGacha()
+	{
+		var environment = Singleton<GlobalDataManager>.I.m_Environment;
+		environment.autoPullMapGacha = false;
+		environment.autoPullMapWeaponGacha = false;
 	}
 
 	public override void Close()
@@ -140,6 +166,11 @@ public class UI_Gacha : UIController
 	//==============================
 	private void ExecuteCharaGacha(GachaMaster gm)
 	{
+		ExecuteCharaGacha(gm, GachaExeModel.URL);
+	}
+
+	private void ExecuteCharaGacha(GachaMaster gm, string url)
+	{
 		if (!CheckCrystal(gm.crystalNum))
 		{
 			return;
@@ -149,11 +180,12 @@ public class UI_Gacha : UIController
 		param.id = gm.id;
 		param.nowCrystal = Singleton<GlobalDataManager>.I.m_Player.status.crystal;
 		Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
-		Singleton<NetworkManager>.I.Request<GachaExeSendParam, GachaExeModel>(GachaExeModel.URL, param, (GachaExeModel ret) =>
+		Singleton<NetworkManager>.I.Request<GachaExeSendParam, GachaExeModel>(url, param, (GachaExeModel ret) =>
 		{
 			Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 			if (ret.Error != App.Network.Error.None)
 			{
+				EndMapGacha();
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
 				return;
 			}
@@ -173,9 +205,10 @@ public class UI_Gacha : UIController
 			{
 				GameObject closed = m_Result;
 				CloseResult();
+				EndMapGacha();
 				if (isOnceMore)
 				{
-					ExecuteCharaGacha(gm);
+					ExecuteCharaGacha(gm, url);
 				}
 				else if (Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial())
 				{
@@ -199,6 +232,11 @@ public class UI_Gacha : UIController
 
 	private void ExecuteWeaponGacha(GachaWeaponInfoModel.Param.Info info)
 	{
+		ExecuteWeaponGacha(info, GachaWeaponExeModel.URL);
+	}
+
+	private void ExecuteWeaponGacha(GachaWeaponInfoModel.Param.Info info, string url)
+	{
 		if (!CheckCrystal(info.crystalNum))
 		{
 			return;
@@ -208,11 +246,12 @@ public class UI_Gacha : UIController
 		param.gId = info.id;
 		param.nowCrystal = Singleton<GlobalDataManager>.I.m_Player.status.crystal;
 		Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
-		Singleton<NetworkManager>.I.Request<GachaWeaponExeSendParam, GachaWeaponExeModel>(GachaWeaponExeModel.URL, param, (GachaWeaponExeModel ret) =>
+		Singleton<NetworkManager>.I.Request<GachaWeaponExeSendParam, GachaWeaponExeModel>(url, param, (GachaWeaponExeModel ret) =>
 		{
 			Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 			if (ret.Error != App.Network.Error.None)
 			{
+				EndMapGacha();
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
 				return;
 			}
@@ -230,9 +269,10 @@ public class UI_Gacha : UIController
 			{
 				GameObject closed = m_Result;
 				CloseResult();
+				EndMapGacha();
 				if (isOnceMore)
 				{
-					ExecuteWeaponGacha(info);
+					ExecuteWeaponGacha(info, url);
 				}
 				else if (Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial())
 				{

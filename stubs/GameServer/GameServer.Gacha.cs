@@ -64,21 +64,23 @@ partial class GameServer
 	static Reply PayGacha(JsonObject user, string kind, int jewelSingleId, int gachaId)
 	{
 		JsonNode gacha = GachaList(user, kind, jewelSingleId).FirstOrDefault(g => (int)g["id"] == gachaId);
-		if (gacha == null)
-		{
-			return Fail(CrystalUsedError);
-		}
-		JsonObject status = user["userStatus"].AsObject();
-		if ((int)status["crystal"] < (int)gacha["crystalNum"])
-		{
-			return Fail(CrystalNotEnough);
-		}
-		status["crystal"] = (int)status["crystal"] - (int)gacha["crystalNum"];
-		if (gachaId == TutorialGachaId)
+		Reply refused = gacha == null ? Fail(CrystalUsedError) : PayCrystals(user, (int)gacha["crystalNum"]);
+		if (refused == null && gachaId == TutorialGachaId)
 		{
 			user["gachaTutorialDrawn"] ??= new JsonObject();
 			user["gachaTutorialDrawn"][kind] = true;
 		}
+		return refused;
+	}
+
+	static Reply PayCrystals(JsonObject user, int price)
+	{
+		JsonObject status = user["userStatus"].AsObject();
+		if ((int)status["crystal"] < price)
+		{
+			return Fail(CrystalNotEnough);
+		}
+		status["crystal"] = (int)status["crystal"] - price;
 		return null;
 	}
 
@@ -190,17 +192,50 @@ partial class GameServer
 		JsonNode leader = user["decks"][(int)user["userStatus"]["deckNo"]]["units"].AsArray().First(u => (int)u["order"] == 0);
 		int leaderType = (int)user["cards"].AsArray().First(c => (string)c["ucId"] == (string)leader["ucId"])["cId"] / 100000 % 10;
 		int type = (int?)send["gId"] == TutorialGachaId ? leaderType : s_GachaRandom.Next(WeaponTypeNames.Length) + 1;
+		return Ok(DrawWeapon(user, type));
+	}
+
+	// The drawn weapon joins the stock and is answered with the crystals left and the status.
+	static JsonObject DrawWeapon(JsonObject user, int type)
+	{
 		JsonObject weapon = Weapon(type, NextStockId(user, "weapons", "uwId"));
 		user["weapons"].AsArray().Add(weapon);
-		return Ok(new JsonObject
+		return new JsonObject
 		{
 			["crystal"] = (int)user["userStatus"]["crystal"],
 			["presentNum"] = 0,
 			["presentCnt"] = 0,
 			["weapons"] = new JsonArray(weapon.DeepClone()),
 			["userStatus"] = user["userStatus"].DeepClone(),
-		});
+		};
 	}
+
+	// The map gachas that the state's top level holds for each area (mapGachas: {"<areaId>": [...]}, each in the shape of
+	// the game's LocationGachaModel.Param); a fresh server has none. One at a location of its area is offered there; one
+	// at another location stands on the map as a gacha not yet found.
+	JsonArray MapGachas(int areaId) => m_State["mapGachas"]?[areaId.ToString()]?.DeepClone().AsArray() ?? new JsonArray();
+
+	// A map gacha (gachaType 0 a character's, 1 a weapon's) draws once for the jewel gacha's price; its card's rarity is
+	// the gacha's (rarityId 0-2: 3 to 5 stars).
+	Reply MapGachaDraw(JsonObject user, int id, int gachaType)
+	{
+		JsonNode gacha = m_State["mapGachas"]?.AsObject().SelectMany(area => area.Value.AsArray()).FirstOrDefault(g => (int)g["id"] == id && (int)g["gachaType"] == gachaType);
+		Reply refused = user == null ? Fail(Errors.AuthFailed) : gacha == null ? Fail(CrystalUsedError) : PayCrystals(user, JewelSinglePrice);
+		if (refused != null)
+		{
+			return refused;
+		}
+		if (gachaType == 1)
+		{
+			return Ok(DrawWeapon(user, s_GachaRandom.Next(WeaponTypeNames.Length) + 1));
+		}
+		var kind = CharaGachaCards[s_GachaRandom.Next(CharaGachaCards.Length)];
+		return Ok(DrawCards(user, new[] { (kind.cardId, kind.name, 3 + (int)gacha["rarityId"]) }));
+	}
+
+	Reply GachaMapExe(JsonObject user, JsonObject send) => MapGachaDraw(user, (int?)send["id"] ?? 0, 0);
+
+	Reply GachaMapWeaponExe(JsonObject user, JsonObject send) => MapGachaDraw(user, (int?)send["gId"] ?? 0, 1);
 
 	// The detail of one of the player's cards: its id, description, voice and the leader and action skills it holds.
 	Reply DeckUserCardDetail(JsonObject user, JsonObject send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["cardDetail"] = CardDetail(user, send) });

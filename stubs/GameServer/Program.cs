@@ -198,6 +198,8 @@ partial class GameServer
 			["ajax/gacha/weaponinfo"] = GachaWeaponInfo,
 			["ajax/gacha/exe"] = GachaExe,
 			["ajax/gacha/weaponexe"] = GachaWeaponExe,
+			["ajax/gacha/mapexe"] = GachaMapExe,
+			["ajax/gacha/mapweaponexe"] = GachaMapWeaponExe,
 			["ajax/deck/getcompoweapondatalist"] = DeckGetCompoWeaponDataList,
 			["ajax/deck/compoweapon"] = DeckCompoWeapon,
 			["ajax/deck/sellweapon"] = DeckSellWeapon,
@@ -625,6 +627,7 @@ partial class GameServer
 		["multiFlag"] = 1,
 		// The town missions are shown where the player's town has its town mission board (bId 2).
 		["showTownMission"] = user != null && City(user)["buildings"].AsArray().Any(b => (int)b["bId"] == 2) ? 1 : 0,
+		["mapGachas"] = MapGachas(areaId),
 	};
 
 	Reply ReminderWcat(JsonObject user, JsonObject send)

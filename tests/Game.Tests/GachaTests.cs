@@ -91,6 +91,36 @@ public class GachaTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// On a server whose state holds two map gachas of area 1: a character's (four stars) at location 1 and one at a
+	// location the area does not show.
+	public class WithMapGachas : ScreenTest
+	{
+		public WithMapGachas() : base("{\"nextUserId\": 1, \"users\": {}, \"mapGachas\": {\"1\": [{\"id\": 1, \"locationId\": 1, \"gachaType\": 0, \"rarityId\": 1},"
+			+ " {\"id\": 2, \"locationId\": 99, \"gachaType\": 1, \"locationName\": \"Hidden Place\"}]}}")
+		{
+		}
+
+		// The gacha not found tells so on its marker's tap; the location's offers its gacha, which draws at once and pays.
+		[Fact]
+		public void AMapGachaOnTheAreaMapDrawsAndPays()
+		{
+			UI_Area area = OutGameTests.OpenArea(user => user["userStatus"]["crystal"] = 5);
+			UI_Common common = Singleton<UIManager>.I.CommonUI;
+			Assert.True(UICamera.Click(area.GetComponentsInChildren<UI_AreaGachaLocation>().Single(g => g.m_Location.id == 2).transform.Find("GachaLocator").gameObject));
+			Assert.True(common.IsOpenDialog());
+			Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => !common.IsOpenDialog()));
+			Assert.True(UICamera.Click(area.GetComponentsInChildren<UI_AreaLocation>().First().transform.Find("Sprite").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+			Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_GachaCharaResult>() != null));
+			Assert.Contains(server.Requests, line => line.StartsWith("ajax/gacha/mapexe") && line.Contains("\"id\":1,"));
+			Assert.Equal(0, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
+			Assert.Equal(4, Singleton<GlobalDataManager>.I.m_Player.stockCards.Last().rarity);
+			Assert.Equal(string.Empty, errors.ToString());
+		}
+	}
+
 	// On a server whose state holds the banner ads of the jewel gachas: two cards and two weapons.
 	public class WithAds : ScreenTest
 	{
