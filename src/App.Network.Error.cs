@@ -15,10 +15,10 @@ namespace App.Network
 		OK = 0,
 		ERR_OK = 0,
 		Success = 0,
+		Nothing = 0,
 
 		Unknown = -1,
 		TimeOut = -2,
-		Nothing = -3,
 		InvalidURL = -4,
 		NullRequest = -5,
 		SignatureIsNull = -6,

@@ -629,6 +629,7 @@ public class Character : StageObject
 		{
 			hpBossBar.parent = this;
 			hpBossBar.UsingGaugeNum = gaugeNum;
+			hpBossBar.init();
 			if (Singleton<InGameManager>.IsValid())
 			{
 				Singleton<InGameManager>.I.InGameUI.OnBossHpBarInstantiated(hpBossBar, index);
@@ -2519,9 +2520,12 @@ public class Character : StageObject
 		return 1f;
 	}
 
+	/// <summary>
+	/// The name shows in the boss's appear log; the monsters that are a part of another say no.
+	/// </summary>
 	public virtual bool IsShowNameBossAppear()
 	{
-		return false;
+		return true;
 	}
 
 	public virtual bool IsAttractEnabled

@@ -38,6 +38,7 @@ partial class GameServer
 	const int ExploreStatusStandby = 0;
 	const int ExploreStatusProgress = 1;
 	const int ExploreStatusComplete = 2;
+	const int ExploreStatusMapKeep = 3;
 	const int ExploreStatusEnd = 4;
 	// ERR_EXPLORE_CRYSTAL_INVALID
 	const int ExploreCrystalInvalid = 145;
@@ -181,27 +182,63 @@ partial class GameServer
 		return Ok(new JsonObject { ["userStatus"] = status.DeepClone(), ["userExplores"] = Explore(user)["userExplores"].DeepClone() });
 	}
 
-	// dn: the deck whose explore is done; it brings its gold and a coin home and stands empty again.
+	// An explore whose id the state's top-level exploreQuests maps to a quest ({"<exploreId>": questId}; a fresh server
+	// has none) finds that quest.
+	int ExploreQuestId(JsonObject deck) => (int?)m_State["exploreQuests"]?[((int)deck["exploreId"]).ToString()] ?? 0;
+
+	// dn: the deck whose explore is done; it brings its gold and a coin home and stands empty again. An explore that finds
+	// a quest keeps its map instead: the deck waits (MapKeep) with the quest, which the map offers, and brings nothing
+	// yet; the map given up (cancel 1) brings the explore home, the quest cleared ends it.
 	Reply ExploreComplete(JsonObject user, JsonObject send)
 	{
 		JsonObject deck = user == null ? null : ExploreDeck(user, send);
-		if (deck == null || (int)deck["status"] != ExploreStatusComplete)
+		if (deck == null || (int)deck["status"] != ExploreStatusComplete && ((int)deck["status"] != ExploreStatusMapKeep || (int?)send["cancel"] != 1))
 		{
 			return Fail(user == null ? Errors.AuthFailed : ErrDeckNotUpdate);
 		}
+		int questId = ExploreQuestId(deck);
+		if ((int)deck["status"] == ExploreStatusComplete && questId > 0)
+		{
+			deck["status"] = ExploreStatusMapKeep;
+			deck["questId"] = questId;
+			deck["questInfo"] = QuestOf(user, questId, 1);
+			deck["locInfo"] = Locations(user, 1)[0].DeepClone();
+			return Ok(ExploreCompleteReply(user, new JsonObject { ["isQuest"] = 1, ["questId"] = questId, ["rank"] = 1 }));
+		}
+		return Ok(ExploreCompleteReply(user, BringExploreHome(user, deck)));
+	}
+
+	// The deck brings its explore's gold and coin home and stands empty again; answers what it brought.
+	static JsonObject BringExploreHome(JsonObject user, JsonObject deck)
+	{
 		JsonObject status = user["userStatus"].AsObject();
 		status["gold"] = (int)status["gold"] + ExploreRewardGold;
 		JsonObject item = ShopItem(ExploreRewardShopItem);
 		AddItem(user, item, 1);
 		ReplaceExploreDeck(user, deck);
+		return new JsonObject { ["getMoney"] = ExploreRewardGold, ["getItems"] = new JsonArray((int)item["iId"]), ["rank"] = 1 };
+	}
+
+	static JsonObject ExploreCompleteReply(JsonObject user, JsonObject retReward)
+	{
 		JsonObject result = ExploreReply(user);
-		result["retReward"] = new JsonObject { ["getMoney"] = ExploreRewardGold, ["getItems"] = new JsonArray((int)item["iId"]), ["rank"] = 1 };
+		result["retReward"] = retReward;
 		result["weapons"] = user["weapons"].DeepClone();
 		result["items"] = user["items"].DeepClone();
 		result["userCards"] = new JsonArray();
-		result["userStatus"] = status.DeepClone();
-		return Ok(result);
+		result["userStatus"] = user["userStatus"].DeepClone();
+		return result;
 	}
+
+	// The quest that a kept map offers may be played; its clear brings the explore home, which the quest's result shows
+	// (exploreRewards; null for another quest).
+	static bool IsExploreMapQuest(JsonObject user, int questId) => ExploreMapDeck(user, questId) != null;
+
+	static JsonObject ExploreMapDeck(JsonObject user, int questId) =>
+		Explore(user)["userExplores"].AsArray().Select(d => d.AsObject()).FirstOrDefault(d => (int)d["status"] == ExploreStatusMapKeep && (int?)d["questId"] == questId);
+
+	static JsonObject ExploreMapClear(JsonObject user) =>
+		ExploreMapDeck(user, (int?)user["generatedQuestId"] ?? 0) is JsonObject deck ? BringExploreHome(user, deck) : null;
 
 	// dn: the deck called back before its explore is done; it stands empty again.
 	Reply ExploreCancel(JsonObject user, JsonObject send)

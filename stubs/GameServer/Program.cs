@@ -561,7 +561,7 @@ partial class GameServer
 	Reply QuestGenerate(JsonObject user, JsonObject send)
 	{
 		int questId = (int?)send["qid"] ?? 1;
-		if (questId != DreamQuestId && !AreaQuests.Values.Any(quests => quests.Contains(questId)) && !EventQuestIds.Contains(questId) && questId != TutorialWalkQuestId)
+		if (questId != DreamQuestId && !AreaQuests.Values.Any(quests => quests.Contains(questId)) && !EventQuestIds.Contains(questId) && questId != TutorialWalkQuestId && (user == null || !IsExploreMapQuest(user, questId)))
 		{
 			return Fail(Errors.QuestNotOpen);
 		}
@@ -588,6 +588,7 @@ partial class GameServer
 		}
 		JsonNode before = user["userStatus"].DeepClone();
 		ClearTutorialQuest(user);
+		JsonObject exploreRewards = ExploreMapClear(user);
 		JsonObject status = user["userStatus"].AsObject();
 		status["gold"] = (int)status["gold"] + ((int?)send["gold"] ?? 0);
 		status["soul"] = (int)status["soul"] + ((int?)send["soul"] ?? 0);
@@ -603,6 +604,7 @@ partial class GameServer
 		result["boostFlag"] = new JsonObject { ["exp"] = expBoost };
 		result["restBonusAdditionalPercentage"] = restBonus;
 		result["retRewards"] = new JsonObject { ["drops"] = new JsonObject { ["getItems"] = drops } };
+		result["retRewards"]["exploreRewards"] = exploreRewards;
 		return Ok(result);
 	}
 

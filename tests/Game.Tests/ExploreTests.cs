@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -137,6 +138,80 @@ public class ExploreTests : ScreenTest
 			Tap(menu, "SkipMenu/Dialog/Button Close");
 			Assert.False(menu.Find("SkipMenu").gameObject.activeSelf);
 			Assert.DoesNotContain(server.Requests, line => line.StartsWith("ajax/explore/shorten"));
+			Assert.Equal(string.Empty, errors.ToString());
+		}
+	}
+
+	// On a server whose explore 1 finds quest 20, the quest of a boss; the player's deck 100 is back from explore 1.
+	public class WithAQuestFound : ScreenTest
+	{
+		public WithAQuestFound() : base("{\"nextUserId\": 1, \"users\": {}, \"exploreQuests\": {\"1\": 20}}")
+		{
+		}
+
+		// The area's explore button and the explore's row: its completion finds the quest, whose map shows its logo, the
+		// party and the question whether to challenge it.
+		static UI_ExploreMap OpenTheMap()
+		{
+			UI_Area area = OutGameTests.OpenArea(user =>
+			{
+				JsonNode unit = user["decks"][0]["units"][0].DeepClone();
+				user["explore"] = new JsonObject { ["userExplores"] = new JsonArray(new JsonObject { ["exploreId"] = 1, ["deckNo"] = 100, ["status"] = 2,
+					["startDate"] = "2020-01-01T00:00:00", ["endDate"] = "2020-01-01T01:00:00", ["deck"] = new JsonObject { ["units"] = new JsonArray(unit) } }) };
+			});
+			Assert.True(UICamera.Click(area.m_MapInfo.m_ButtonExplore.gameObject));
+			Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_Explore>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+			Transform menu = Object.FindObjectOfType<UI_Explore>().transform.Find("Menu");
+			Tap(menu, "Top/TopBtn");
+			Tap(menu, "List/Panel/UI_ExploreListItem(Clone)");
+			UI_ExploreMap map = null;
+			Assert.True(OutGameTests.RunUntil(() => (map = Object.FindObjectOfType<UI_ExploreMap>()) != null && map.transform.Find("Dialog/Anchor/Button Yes").gameObject.activeInHierarchy));
+			Assert.NotNull(map.transform.Find("Map/logo_explore_Monster(Clone)"));
+			Assert.True(map.GetComponentInChildren<UI_ExploreDeckListItem>().gameObject.activeInHierarchy);
+			Assert.Equal("EXPLORE_QUEST_CONFIRM", map.transform.Find("Dialog/Anchor/Label Body").GetComponent<UILabel>().text);
+			return map;
+		}
+
+		// The map left by its back button stays kept: the row opens it again. Given up, the explore comes home.
+		[Fact]
+		public void AnExploreThatFindsAQuestKeepsItsMapWhichIsShownAndGivenUp()
+		{
+			UI_ExploreMap map = OpenTheMap();
+			Assert.Equal(0, Singleton<GlobalDataManager>.I.m_Player.status.gold);
+			Assert.True(UICamera.Click(map.transform.Find("ButtonBack").gameObject));
+			UI_ExploreMap left = map;
+			Assert.True(OutGameTests.RunUntil(() => left == null));
+			Tap(Object.FindObjectOfType<UI_Explore>().transform, "Menu/List/Panel/UI_ExploreListItem(Clone)");
+			Assert.True(OutGameTests.RunUntil(() => (map = Object.FindObjectOfType<UI_ExploreMap>()) != null && map.transform.Find("Dialog/Anchor/Button No").gameObject.activeInHierarchy));
+			Assert.True(UICamera.Click(map.transform.Find("Dialog/Anchor/Button No").gameObject));
+			Answer("Button Yes");
+			Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_ExploreResult>() != null));
+			Assert.Equal(100, Singleton<GlobalDataManager>.I.m_Player.status.gold);
+			Assert.Single(server.Requests, line => line.StartsWith("ajax/explore/complete") && line.Contains("\"cancel\":0"));
+			Assert.Contains(server.Requests, line => line.StartsWith("ajax/explore/complete") && line.Contains("\"cancel\":1"));
+			Assert.Equal(string.Empty, errors.ToString());
+		}
+
+		// The quest challenged from the map is the boss's: it appears with its log and its life gauge of three layers, which
+		// the player's hits wear down; its defeat clears the stage, and the explore comes home with the quest's result.
+		[Fact]
+		public void TheFoundQuestsBossShowsItsLifeAndAppearLogAndItsDefeatClearsTheStage()
+		{
+			UI_ExploreMap map = OpenTheMap();
+			Assert.True(UICamera.Click(map.transform.Find("Dialog/Anchor/Button Yes").gameObject));
+			UI_BossAppearLog log = null;
+			Assert.True(QuestTests.RunLongUntil(() => (log = Object.FindObjectOfType<UI_BossAppearLog>()) != null));
+			Assert.Equal("INGAME_EVENT_ENEMYAPPEAR", log.transform.Find("Label").GetComponent<UILabel>().text);
+			Assert.True(QuestTests.RunLongUntil(() => StageManager.I.StateContext.CurrentState is StageManagerStatePlaying));
+			UI_BossLife life = Object.FindObjectOfType<UI_BossLife>();
+			Assert.Equal("Monster", life.transform.Find("Label Monster Name").GetComponent<UILabel>().text);
+			exSpriteBorder[] gauges = life.transform.Find("Gauge").GetComponentsInChildren<exSpriteBorder>().Where(g => g.name.StartsWith("Sprite Gauge") && !g.name.Contains("Back")).ToArray();
+			Assert.Equal(3, gauges.Length);
+			QuestTests.StrikeTheLiveMonsters(0);
+			Assert.All(gauges, g => Assert.Equal(0, g.width));
+			Assert.True(QuestTests.RunLongUntil(() => Object.FindObjectOfType<UI_ExploreResult>() != null));
+			Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/complete"));
+			Assert.Equal(150, Singleton<GlobalDataManager>.I.m_Player.status.gold);
 			Assert.Equal(string.Empty, errors.ToString());
 		}
 	}
