@@ -202,6 +202,8 @@ partial class GameServer
 			["ajax/gacha/weaponinfo"] = GachaWeaponInfo,
 			["ajax/gacha/exe"] = GachaExe,
 			["ajax/gacha/weaponexe"] = GachaWeaponExe,
+			["ajax/gacha/mapexe"] = GachaMapExe,
+			["ajax/gacha/mapweaponexe"] = GachaMapWeaponExe,
 			["ajax/deck/getcompoweapondatalist"] = DeckGetCompoWeaponDataList,
 			["ajax/deck/compoweapon"] = DeckCompoWeapon,
 			["ajax/deck/sellweapon"] = DeckSellWeapon,
@@ -566,13 +568,14 @@ partial class GameServer
 	Reply QuestGenerate(JsonObject user, JsonObject send)
 	{
 		int questId = (int?)send["qid"] ?? 1;
-		if (questId != DreamQuestId && !AreaQuests.Values.Any(quests => quests.Contains(questId)) && !EventQuestIds.Contains(questId) && questId != TutorialWalkQuestId)
+		if (questId != DreamQuestId && !AreaQuests.Values.Any(quests => quests.Contains(questId)) && !EventQuestIds.Contains(questId) && questId != TutorialWalkQuestId && (user == null || !IsExploreMapQuest(user, questId)))
 		{
 			return Fail(Errors.QuestNotOpen);
 		}
 		int hard = (int?)send["hard"] ?? 0;
 		string token = string.IsNullOrEmpty((string)send["qt"]) ? NewToken() : (string)send["qt"];
 		JsonObject generated = Battle(new JsonObject { ["qt"] = token, ["ct"] = NewToken(), ["continueCostList"] = new JsonObject { ["one"] = ContinueCost, ["all"] = ContinueCost } }, questId, hard);
+		WithTutorialTalk(user, questId, generated);
 		if (user != null)
 		{
 			user["generatedQuestId"] = questId;
@@ -594,6 +597,7 @@ partial class GameServer
 		PayBp(status, 0);
 		JsonNode before = status.DeepClone();
 		ClearTutorialQuest(user);
+		JsonObject exploreRewards = ExploreMapClear(user);
 		status["gold"] = (int)status["gold"] + ((int?)send["gold"] ?? 0);
 		status["soul"] = (int)status["soul"] + ((int?)send["soul"] ?? 0);
 		JsonArray drops = PayDrops(user, send);
@@ -618,6 +622,7 @@ partial class GameServer
 		{
 			retRewards["guildRankingRewards"] = guildRanking;
 		}
+		retRewards["exploreRewards"] = exploreRewards;
 		result["retRewards"] = retRewards;
 		return Ok(result);
 	}
@@ -643,6 +648,7 @@ partial class GameServer
 		["multiFlag"] = 1,
 		// The town missions are shown where the player's town has its town mission board (bId 2).
 		["showTownMission"] = user != null && City(user)["buildings"].AsArray().Any(b => (int)b["bId"] == 2) ? 1 : 0,
+		["mapGachas"] = MapGachas(areaId),
 	});
 
 	Reply ReminderWcat(JsonObject user, JsonObject send)
