@@ -20,8 +20,8 @@ public abstract class ScreenTest : IDisposable
 	// Coming back from a quest sets the out-game scene's first screen to the area; the next test starts at the title.
 	public virtual void Dispose()
 	{
-		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
 		EngineLoop.Reset();
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
 		Console.SetError(m_ConsoleError);
 		server.Dispose();
 	}
