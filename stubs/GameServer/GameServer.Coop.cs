@@ -250,17 +250,16 @@ partial class GameServer
 		{
 			return Fail(CoopErrors.NotFoundLobby);
 		}
-		JsonObject status = user["userStatus"].AsObject();
 		int continues = (int?)playing["continues"] ?? 0;
 		if (continues >= CoopMaxContinueCount)
 		{
 			return Fail(CoopErrors.OverMaxContinueCount);
 		}
-		if ((int)status["crystal"] < ContinueCost)
+		Reply refused = PayCrystals(user, ContinueCost);
+		if (refused != null)
 		{
-			return Fail(CrystalNotEnough);
+			return refused;
 		}
-		status["crystal"] = (int)status["crystal"] - ContinueCost;
 		playing["continues"] = continues + 1;
 		int target = (int?)send["targetUserId"] is int targetUserId && targetUserId > 0 ? targetUserId : UserId(user);
 		JsonArray tokens = CoopRooms.Select(pair => pair.Value["generated"]).FirstOrDefault(generated => (string)generated?["qt"] == (string)send["qt"])?["userContinueTokens"].AsArray() ?? new JsonArray();
@@ -269,7 +268,7 @@ partial class GameServer
 			token["continueToken"] = NewToken();
 		}
 		string ct = (string)tokens.FirstOrDefault(t => (int)t["userId"] == UserId(user))?["continueToken"] ?? NewToken();
-		return Ok(new JsonObject { ["crystal"] = (int)status["crystal"], ["ct"] = ct, ["userContinueTokens"] = tokens.DeepClone() });
+		return Ok(new JsonObject { ["crystal"] = (int)user["userStatus"]["crystal"], ["ct"] = ct, ["userContinueTokens"] = tokens.DeepClone() });
 	}
 
 	// A room with an open slot that its host published to the player, who is not in it.

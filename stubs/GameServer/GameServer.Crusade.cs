@@ -93,15 +93,13 @@ partial class GameServer
 		{
 			return Fail(user == null ? Errors.AuthFailed : Errors.QuestNotOpen);
 		}
-		JsonObject status = user["userStatus"].AsObject();
-		int cost = (int?)crusade["continueCost"] ?? ContinueCost;
-		if ((int)status["crystal"] < cost)
+		Reply refused = PayCrystals(user, (int?)crusade["continueCost"] ?? ContinueCost);
+		if (refused != null)
 		{
-			return Fail(CrystalNotEnough);
+			return refused;
 		}
-		status["crystal"] = (int)status["crystal"] - cost;
 		playing["continues"] = ((int?)playing["continues"] ?? 0) + 1;
-		return Ok(new JsonObject { ["crystal"] = (int)status["crystal"], ["ct"] = NewToken(), ["userContinueTokens"] = new JsonArray() });
+		return Ok(new JsonObject { ["crystal"] = (int)user["userStatus"]["crystal"], ["ct"] = NewToken(), ["userContinueTokens"] = new JsonArray() });
 	}
 
 	// The player starts the held event again on its first floor with no points; the best floor and points stay.

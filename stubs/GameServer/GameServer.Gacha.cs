@@ -73,16 +73,8 @@ partial class GameServer
 		return refused;
 	}
 
-	static Reply PayCrystals(JsonObject user, int price)
-	{
-		JsonObject status = user["userStatus"].AsObject();
-		if ((int)status["crystal"] < price)
-		{
-			return Fail(CrystalNotEnough);
-		}
-		status["crystal"] = (int)status["crystal"] - price;
-		return null;
-	}
+	// Takes the price from the player's crystals; answers the refusal, or null when paid.
+	static Reply PayCrystals(JsonObject user, int price) => Pay(user, "crystal", price) ? null : Fail(CrystalNotEnough);
 
 	// The next free user id in a stock list (ucId, uwId).
 	static string NextStockId(JsonObject user, string stock, string idName) =>
