@@ -57,25 +57,23 @@ partial class GameServer
 
 	bool HasTownMissionClear(JsonObject user) => TownMissions.Any(m => IsCleared(user, m));
 
-	// While a cleared mission waits unreceived, the player's status carries the end of the missions' clear icon, a day
-	// on from the answer; else an empty date, which the game reads as past.
-	JsonNode TownMissionClearExpire(JsonObject user)
+	// While shown holds, the player's status carries under key the end of one of the missions' icons, a day on from the
+	// answer; else an empty date, which the game reads as past.
+	static JsonNode TownMissionExpire(JsonObject user, string key, bool shown)
 	{
-		string date = HasTownMissionClear(user) ? DateTime.Now.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") : string.Empty;
-		user["userStatus"]["townMissionClearExpire"] = new JsonObject { ["date"] = date };
-		return user["userStatus"]["townMissionClearExpire"].DeepClone();
+		string date = shown ? DateTime.Now.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") : string.Empty;
+		user["userStatus"][key] = new JsonObject { ["date"] = date };
+		return user["userStatus"][key].DeepClone();
 	}
 
-	// The ids of the missions that the player's list has shown, under "townMissionsShown"; while one is not yet
-	// shown, the player's status carries the end of the missions' New icon, a day on from the answer, else an empty date.
+	// The clear icon, while a cleared mission waits unreceived.
+	JsonNode TownMissionClearExpire(JsonObject user) => TownMissionExpire(user, "townMissionClearExpire", HasTownMissionClear(user));
+
+	// The ids of the missions that the player's list has shown, under "townMissionsShown"; the New icon, while one is
+	// not yet shown.
 	bool HasTownMissionNew(JsonObject user) => TownMissions.Any(m => user["townMissionsShown"]?.AsArray().Any(id => (string)id == m.Id) != true);
 
-	JsonNode TownMissionNewExpire(JsonObject user)
-	{
-		string date = HasTownMissionNew(user) ? DateTime.Now.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") : string.Empty;
-		user["userStatus"]["townMissionNewExpire"] = new JsonObject { ["date"] = date };
-		return user["userStatus"]["townMissionNewExpire"].DeepClone();
-	}
+	JsonNode TownMissionNewExpire(JsonObject user) => TownMissionExpire(user, "townMissionNewExpire", HasTownMissionNew(user));
 
 	static JsonObject TownMissionOf(JsonObject user, TownMission mission)
 	{
