@@ -123,14 +123,13 @@ partial class GameServer
 		int restTime = (int?)send["restTime"] ?? 0;
 		if ((int?)send["questGameType"] == 1 && (int?)quest["timeAttackFlag"] == 1)
 		{
-			JsonObject records = user["timeAttackRecords"] as JsonObject ?? new JsonObject();
+			JsonObject records = (user["timeAttackRecords"] ??= new JsonObject()).AsObject();
 			string questId = playing["questId"].ToString();
 			bool newRecord = restTime > ((int?)records[questId] ?? -1);
 			if (newRecord)
 			{
 				records[questId] = restTime;
 			}
-			user["timeAttackRecords"] = records.DeepClone();
 			int money = restTime / 1000 * 10;
 			status["gold"] = (int)status["gold"] + money;
 			rewards["timeAttackRewards"] = new JsonObject
