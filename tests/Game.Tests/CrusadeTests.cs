@@ -76,8 +76,6 @@ public class CrusadeTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
-	static void EditPlayers(System.Action<JsonNode> edit) => GameServerProcess.Current.Restart(state => edit(state["users"]["1"]));
-
 	// A hero of 2 HP dies at the monster's first blow.
 	static UI_Area OpenAreaWithAWeakHero(int crystals) => OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
 	{
@@ -123,7 +121,7 @@ public class CrusadeTests : ScreenTest
 		Answer("Button Yes", "CONTINUE_DESIDE_CONFIRMATION");
 		Answer("Button Yes", "CMN_CRYSTAL_SHORTAGE_AND_BUY");
 		Answer("Button No", "CONTINUE_QUESTION_CRUSADE");
-		EditPlayers(user => user["userStatus"]["crystal"] = 5);
+		FieldTests.EditPlayers(user => user["userStatus"]["crystal"] = 5);
 		Answer("Button Yes", "CONTINUE_DESIDE_CONFIRMATION");
 		Assert.True(UICamera.Click(Singleton<UIManager>.I.CommonUI.GetComponentsInChildren<UIButton>().First(b => b.name == "Button Yes" && b.gameObject.activeInHierarchy).gameObject));
 		Assert.True(QuestTests.RunLongUntil(() => Stage.StateContext.CurrentState is StageManagerStatePlaying));

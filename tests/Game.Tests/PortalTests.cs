@@ -263,18 +263,6 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
-	// Each player of the server holds that many crystals (the game reads them again at its next answer).
-	void GiveCrystals(int crystals)
-	{
-		server.Restart(state =>
-		{
-			foreach (var user in state["users"].AsObject())
-			{
-				user.Value["userStatus"]["crystal"] = crystals;
-			}
-		});
-	}
-
 	// This player's character, left with a blow's hp, walks up to the room's monster and strikes it, and the monster's
 	// blow takes it down.
 	static Player DownByTheMonster()
@@ -299,7 +287,8 @@ public class PortalTests : ScreenTest
 	public void APartyDownInTheAreasRoomContinuesForCrystalsAndPlaysOn()
 	{
 		CoopManager owner = StartTwoPlayerBattle();
-		GiveCrystals(5);
+		// Each player holds that many crystals (the game reads them again at its next answer).
+		FieldTests.EditPlayers(user => user["userStatus"]["crystal"] = 5);
 		Player mine = DownByTheMonster();
 		Assert.True(RunLongUntil(() => Shows("CONTINUE_QUESTION\nCONTINUE_REMAIN_COUNT")));
 		Assert.Equal(5, Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.continueCostList.one);
@@ -379,7 +368,8 @@ public class PortalTests : ScreenTest
 	public void WithNoContinueLeftTheRetireDialogLeavesThePortalsRoom()
 	{
 		StartCoopBattle();
-		GiveCrystals(10);
+		// Each player holds that many crystals (the game reads them again at its next answer).
+		FieldTests.EditPlayers(user => user["userStatus"]["crystal"] = 10);
 		for (int continues = 0; continues < 2; continues++)
 		{
 			Player mine = DownByTheMonster();
