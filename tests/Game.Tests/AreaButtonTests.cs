@@ -145,12 +145,11 @@ public class AreaButtonTests : ScreenTest
 	[Fact]
 	public void ANewTownMissionShowsTheNewIconUntilTheListIsOpened()
 	{
-		UI_Area area = OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		UI_Area area = OutGameTests.OpenArea(user =>
 		{
-			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
 			user["townMissions"] = new JsonObject { ["1"] = System.DateTime.Now.ToString("yyyy-MM-dd") };
 			user["townMissionsShown"] = new JsonArray("1", "2", "3");
-		})));
+		});
 		ShowTheTownMissionButton();
 		EngineLoop.RunFrame();
 		Assert.False(area.transform.Find("Map/Buttons/Button Town Mission/New").gameObject.activeSelf);

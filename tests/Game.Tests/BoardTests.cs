@@ -217,13 +217,12 @@ public class BoardTests : ScreenTest
 	{
 		using HttpClient rook = Player("Rook", ("ajax/guild/create", "{\"name\":\"Rangers\",\"needRank\":1,\"acceptType\":0}"),
 			("ajax/board/guildpost", "{\"message\":\"Raid at nine\"}"));
-		OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		OutGameTests.OpenArea(user =>
 		{
-			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
 			user["userStatus"]["guildId"] = 1;
 			user["userStatus"]["isJoinGuild"] = true;
 			user["guildRole"] = 0;
-		})));
+		});
 		UI_BoardNotifyListItem row = null;
 		Assert.True(OutGameTests.RunUntil(() => (row = Find<UI_BoardNotifyListItem>()) != null));
 		Assert.Equal("Raid at nine", row.transform.Find("Message/Label Comment").GetComponent<UILabel>().text);

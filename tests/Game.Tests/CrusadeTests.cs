@@ -77,12 +77,11 @@ public class CrusadeTests : ScreenTest
 	}
 
 	// A hero of 2 HP dies at the monster's first blow.
-	static UI_Area OpenAreaWithAWeakHero(int crystals) => OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+	static UI_Area OpenAreaWithAWeakHero(int crystals) => OutGameTests.OpenArea(user =>
 	{
-		user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
 		user["userStatus"]["crystal"] = crystals;
 		user["cards"][0]["hp"] = 2;
-	})));
+	});
 
 	// The hero strikes the monster from where it stands and takes its blow.
 	static void StrikeTheMonster()
@@ -169,11 +168,10 @@ public class CrusadeTests : ScreenTest
 	[Fact]
 	public void ThePagesResetPutsTheFloorAndThePointsBack()
 	{
-		UI_Area area = OpenThePage(OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		UI_Area area = OpenThePage(OutGameTests.OpenArea(user =>
 		{
-			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
 			user["crusade"] = new JsonObject { ["eventId"] = 3, ["floor"] = 3, ["maxFloor"] = 3, ["point"] = 50, ["maxPoint"] = 50, ["totalPoint"] = 50 };
-		}))));
+		}));
 		Assert.Equal("3", Label(area, "Floor"));
 		Assert.True(UICamera.Click(area.transform.Find("Crusade/Button Reset").gameObject));
 		Answer("Button Yes", "CRUSADE_RESET_END");

@@ -149,11 +149,10 @@ public class InnWeaponTests : ScreenTest
 	// weapon gacha, which no unit carries.
 	static WeaponModel.Param OpenWeaponTopWithARing(out UI_Inn inn)
 	{
-		inn = OpenWeaponTop(() => OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		inn = OpenWeaponTop(() => OutGameTests.OpenArea(user =>
 		{
-			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
 			user["accessories"].AsArray().Add(new JsonObject { ["uaId"] = "1", ["aId"] = 1, ["name"] = "Ring", ["rar"] = 1, ["sMoney"] = 100 });
-		}))));
+		}));
 		WeaponModel.Param drawn = Send<GachaWeaponExeSendParam, GachaWeaponExeModel>(GachaWeaponExeModel.URL, new GachaWeaponExeSendParam { gId = 100 }).result.weapons.Single();
 		Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Add(drawn);
 		return drawn;

@@ -23,9 +23,8 @@ public class PartyBattleTests : ScreenTest
 	// and crystals, into quest 1's battle.
 	static void StartTheQuestOfAParty(int heroHp, int othersHp, int crystal = 0)
 	{
-		QuestTests.StartQuest(OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		QuestTests.StartQuest(OutGameTests.OpenArea(user =>
 		{
-			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
 			user["userStatus"]["crystal"] = crystal;
 			JsonArray cards = user["cards"].AsArray();
 			foreach (int cardId in new[] { 10100200, 10300100 })
@@ -42,7 +41,7 @@ public class PartyBattleTests : ScreenTest
 			{
 				card["hp"] = cards.IndexOf(card) == 0 ? heroHp : othersHp;
 			}
-		}))));
+		}));
 	}
 
 	// A member's icon among the party's icons, once the current character can change or revive (no appear, no action)

@@ -189,14 +189,13 @@ public class QuestTests : ScreenTest
 	[Fact]
 	public void ARankUpThatOpensBuildingsListsThemUntilOK()
 	{
-		StartQuest(OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		StartQuest(OutGameTests.OpenArea(user =>
 		{
-			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
 			user["userStatus"]["level"] = 4;
 			user["userStatus"]["exp"] = 390;
 			user["userStatus"]["expPrev"] = 300;
 			user["userStatus"]["expNext"] = 400;
-		}))));
+		}));
 		UI_Result result = KillTheMonsterToTheResult();
 		UI_ResultOpenBuildingDialog dialog = null;
 		Assert.True(RunLongUntil(() => (dialog = result.GetComponentInChildren<UI_ResultOpenBuildingDialog>()) != null));

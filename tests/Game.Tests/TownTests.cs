@@ -293,11 +293,10 @@ public class TownTests : ScreenTest
 	[Fact]
 	public void ACitizensBalloonPlaysItsOpenTalk()
 	{
-		TownManager town = OpenTown(() => OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		TownManager town = OpenTown(() => OutGameTests.OpenArea(user =>
 		{
-			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
 			user["cards"][0]["talkEventName0Status"] = 1;
-		}))));
+		}));
 		TownCharacter citizen = UnityEngine.Object.FindObjectOfType<TownCharacter>();
 		GameObject balloon = town.transform.Find("EventLogo(Clone)").gameObject;
 		Assert.True(RunUntil(() => balloon.activeSelf));
@@ -679,9 +678,8 @@ public class TownTests : ScreenTest
 	[Fact]
 	public void ACitizenAwakenedOnceAwakensASecondTimeForTheItemsItsStateNames()
 	{
-		OpenTown(() => OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		OpenTown(() => OutGameTests.OpenArea(user =>
 		{
-			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
 			JsonNode card = user["cards"][0];
 			card["evolveStep"] = 1;
 			card["costs2"] = new JsonArray(new JsonObject { ["iId"] = 301, ["name"] = "Soul Stone", ["num"] = 2 });
@@ -690,7 +688,7 @@ public class TownTests : ScreenTest
 				card["talkEventName" + i + "Status"] = i < 6 ? 2 : 1;
 			}
 			user["items"].AsArray().Add(new JsonObject { ["iId"] = 301, ["name"] = "Soul Stone", ["num"] = 3 });
-		}))));
+		}));
 		TownManager town = Singleton<TownManager>.I;
 		TapCitizen(UnityEngine.Object.FindObjectOfType<TownCharacter>());
 		Assert.True(RunUntil(() => town.GiftMenu.gameObject.activeInHierarchy));
