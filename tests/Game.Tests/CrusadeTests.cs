@@ -76,15 +76,12 @@ public class CrusadeTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
-	static void EditPlayers(System.Action<JsonNode> edit) => GameServerProcess.Current.Restart(state => edit(state["users"]["1"]));
-
 	// A hero of 2 HP dies at the monster's first blow.
-	static UI_Area OpenAreaWithAWeakHero(int crystals) => OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+	static UI_Area OpenAreaWithAWeakHero(int crystals) => OutGameTests.OpenArea(user =>
 	{
-		user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
 		user["userStatus"]["crystal"] = crystals;
 		user["cards"][0]["hp"] = 2;
-	})));
+	});
 
 	// The hero strikes the monster from where it stands and takes its blow.
 	static void StrikeTheMonster()
@@ -123,7 +120,7 @@ public class CrusadeTests : ScreenTest
 		Answer("Button Yes", "CONTINUE_DESIDE_CONFIRMATION");
 		Answer("Button Yes", "CMN_CRYSTAL_SHORTAGE_AND_BUY");
 		Answer("Button No", "CONTINUE_QUESTION_CRUSADE");
-		EditPlayers(user => user["userStatus"]["crystal"] = 5);
+		FieldTests.EditPlayers(user => user["userStatus"]["crystal"] = 5);
 		Answer("Button Yes", "CONTINUE_DESIDE_CONFIRMATION");
 		Assert.True(UICamera.Click(Singleton<UIManager>.I.CommonUI.GetComponentsInChildren<UIButton>().First(b => b.name == "Button Yes" && b.gameObject.activeInHierarchy).gameObject));
 		Assert.True(QuestTests.RunLongUntil(() => Stage.StateContext.CurrentState is StageManagerStatePlaying));
@@ -171,11 +168,10 @@ public class CrusadeTests : ScreenTest
 	[Fact]
 	public void ThePagesResetPutsTheFloorAndThePointsBack()
 	{
-		UI_Area area = OpenThePage(OutGameTests.EnterArea(OutGameTests.OpenTitleOf(OutGameTests.WithTheDrawnSword(user =>
+		UI_Area area = OpenThePage(OutGameTests.OpenArea(user =>
 		{
-			user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial;
 			user["crusade"] = new JsonObject { ["eventId"] = 3, ["floor"] = 3, ["maxFloor"] = 3, ["point"] = 50, ["maxPoint"] = 50, ["totalPoint"] = 50 };
-		}))));
+		}));
 		Assert.Equal("3", Label(area, "Floor"));
 		Assert.True(UICamera.Click(area.transform.Find("Crusade/Button Reset").gameObject));
 		Answer("Button Yes", "CRUSADE_RESET_END");
