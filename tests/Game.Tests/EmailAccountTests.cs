@@ -102,16 +102,23 @@ public class EmailAccountTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// The account menu's password button, then the change window: the current password, a new one of six letters,
+	// the shortest the game takes, and its confirmation.
+	static void ChangePassword(UI_AccountRegister register, string menuButton)
+	{
+		Click(register, menuButton);
+		Type(register, "Change Password/Input Old Password", "secret1");
+		Type(register, "Change Password/Input New Password", "abc123");
+		Type(register, "Change Password/Input Confirm Password", "abc123");
+		Click(register, "Change Password/ButtonChenge");
+	}
+
 	// A new password of six letters, the shortest the game takes, and the fifth question with its answer.
 	[Fact]
 	public void TheAccountsPasswordAndSecretQuestionChange()
 	{
 		UI_AccountRegister register = RegisterAccount();
-		Click(register, "Menu/Button Menu Wcat Password");
-		Type(register, "Change Password/Input Old Password", "secret1");
-		Type(register, "Change Password/Input New Password", "abc123");
-		Type(register, "Change Password/Input Confirm Password", "abc123");
-		Click(register, "Change Password/ButtonChenge");
+		ChangePassword(register, "Menu/Button Menu Wcat Password");
 		AnswerDialog(Message.Common_msg.REGISTER_COMPLETE_PASSWORD);
 		Assert.False(register.transform.Find("Change Password").gameObject.activeSelf);
 
@@ -131,11 +138,7 @@ public class EmailAccountTests : ScreenTest
 	public void TheGooglePasswordChangeIsRefused()
 	{
 		UI_AccountRegister register = OpenAccountMenu();
-		Click(register, "Menu/Button Menu Google Password");
-		Type(register, "Change Password/Input Old Password", "secret1");
-		Type(register, "Change Password/Input New Password", "abc123");
-		Type(register, "Change Password/Input Confirm Password", "abc123");
-		Click(register, "Change Password/ButtonChenge");
+		ChangePassword(register, "Menu/Button Menu Google Password");
 		Assert.True(OutGameTests.RunUntil(() => Common.IsOpenDialog()));
 		// The game's OK dialog of a refused input, not its retry dialog of a failed request.
 		Assert.False(Common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject.activeSelf);
