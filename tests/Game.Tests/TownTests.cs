@@ -379,8 +379,11 @@ public class TownTests : ScreenTest
 		Assert.False(Shown("Max Status/Deck") || Shown("Weapon Status") || Shown("Production Status"));
 		Tap(town, "BuildingInfo/Dialog/Button Close");
 
-		// The gold mine under construction: its production section, without the other two.
-		TapField(Place(town, "Resource", (int)Building.Type.GoldMine));
+		// The gold mine, built (a touch on it would collect, so it is selected as the touch would select it): its
+		// production section, without the other two.
+		Building mine = Place(town, "Resource", (int)Building.Type.GoldMine);
+		Finish(town, mine);
+		town.SelectBuilding(mine);
 		Tap(town, "BuildingMenu/Base/Button Info");
 		Assert.True(Shown("Production Status"));
 		Assert.False(Shown("Max Status") || Shown("Weapon Status"));
