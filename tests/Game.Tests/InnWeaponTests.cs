@@ -226,4 +226,38 @@ public class InnWeaponTests : ScreenTest
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/sellaccessory user=1 {\"uaid0\":\"1\",\"uaid1\":\"-1\""));
 		Assert.Equal("", errors.ToString());
 	}
+
+	// The hero's sword at its level cap, with a spare sword and 500 gold, evolves by taps into the Sword+ that the hero
+	// then carries into the quest: the monster's blows hurt the hero with no error and the quest clears.
+	[Fact]
+	public void TheHeroCarryingTheEvolvedSwordIsHurtAndClearsTheQuest()
+	{
+		System.Action<JsonNode> withTheSword = OutGameTests.WithTheDrawnSword(user => user["userStatus"]["tutorial"]["step"] = (int)Tutorial.Step.NotTutorial);
+		UI_Inn inn = OpenWeaponTop(() => OutGameTests.EnterArea(OutGameTests.OpenTitleOf(user =>
+		{
+			withTheSword(user);
+			JsonNode spare = user["weapons"][0].DeepClone();
+			spare["uwId"] = "2";
+			user["weapons"].AsArray().Add(spare);
+			user["weapons"][0]["level"] = 10;
+			user["userStatus"]["gold"] = 500;
+		})));
+		UI_WeaponEditList list = OpenListAndTap(inn, "Button (Evolution) WeaponTop", UI_Inn.State.WeaponEvolution, "1");
+		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+		UI_WeaponDetail detail = null;
+		Assert.True(OutGameTests.RunUntil(() => (detail = list.GetComponentInChildren<UI_WeaponDetail>()) != null));
+		Assert.True(UICamera.Click(detail.transform.Find("Button OK").gameObject));
+		AnswerDialog("Button Yes");
+		PartyTests.CloseResult(inn, "Sword+", UI_Inn.State.WeaponEvolution);
+
+		OutGameManager manager = Singleton<OutGameManager>.I;
+		Assert.True(UICamera.Click(manager.Menu.transform.Find("Button (btn_bottom_quest)").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_AreaLocation>() != null && !manager.IsChangingScene()));
+		QuestTests.StartQuest(Object.FindObjectOfType<UI_Area>());
+		Player hero = (Player)Singleton<CharacterManager>.I.myChara;
+		Assert.Equal(10002, hero.EquipWeapon.weaponId);
+		FieldTests.Walk(Object.FindObjectsOfType<Monster>().First().transform.position, () => hero.Hp < hero.MaxHp);
+		QuestTests.KillTheMonsterToTheResult();
+		Assert.Equal("", errors.ToString());
+	}
 }

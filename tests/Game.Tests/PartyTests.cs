@@ -105,7 +105,7 @@ public class PartyTests : ScreenTest
 	}
 
 	// The weapon shop's result shows the weapon made, and its OK goes back to the shop's list.
-	static void CloseResult(UI_Inn inn, string weapon, UI_Inn.State list)
+	internal static void CloseResult(UI_Inn inn, string weapon, UI_Inn.State list)
 	{
 		UI_WeaponEvolutionResult result = null;
 		Assert.True(OutGameTests.RunUntil(() => (result = Find<UI_WeaponEvolutionResult>()) != null && result.transform.Find("Label Name").GetComponent<UILabel>().text == weapon));
