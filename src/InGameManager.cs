@@ -2361,6 +2361,7 @@ public class InGameManager : Singleton<InGameManager>
             players[HelperSlotNo] = helper as Player;
             helper.name += "Helper";
             players[HelperSlotNo].PlayerSlotNo = HelperSlotNo;
+            players[HelperSlotNo].IsHelper = true;
             CharacterManager.I.helper = helper;
             string helperName = Singleton<GlobalDataManager>.I.m_HelperInfo == null ? string.Empty : Singleton<GlobalDataManager>.I.m_HelperInfo.userInfo.GetMaskedName();
             players[HelperSlotNo].SetupName(helperName);

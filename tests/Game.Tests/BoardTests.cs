@@ -18,7 +18,7 @@ public class BoardTests : ScreenTest
 	static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
 	// Another player, registered and named on the server, who does what the calls say.
-	static HttpClient Player(string name, params (string path, string body)[] calls)
+	internal static HttpClient Player(string name, params (string path, string body)[] calls)
 	{
 		var client = new HttpClient();
 		foreach (var (path, body) in new[] { ("ajax/user/regist", "{}"), ("ajax/user/setname", "{\"name\":\"" + name + "\"}") }.Concat(calls))

@@ -98,6 +98,50 @@ public class FieldTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// Another player whose first card is cardId, with hp hit points, is offered among quest 2's helpers: the player
+	// picks it and goes into the quest's battle.
+	static Character StartQuest2WithAnotherPlayersHelper(int cardId, int hp)
+	{
+		BoardTests.Player("Rival").Dispose();
+		EditPlayers(user =>
+		{
+			user["cards"][0]["cId"] = cardId;
+			user["cards"][0]["modelId"] = cardId / 100000 * 100000;
+			user["cards"][0]["hp"] = hp;
+		});
+		QuestTests.StartQuest(OutGameTests.OpenArea(), 1);
+		return Singleton<CharacterManager>.I.helper;
+	}
+
+	// Another player's Archer as the helper goes for the monster that its leader struck and walked away from, and
+	// kills it.
+	[Fact]
+	public void AnotherPlayersArcherAsTheHelperWalksToTheMonsterAndStrikesIt()
+	{
+		Character helper = StartQuest2WithAnotherPlayersHelper(10300100, 100);
+		Assert.Equal(Refer.WeaponType.Bow, helper.EquipWeapon.type);
+		Monster monster = UnityEngine.Object.FindObjectsOfType<Monster>().Single();
+		Character player = Singleton<CharacterManager>.I.myChara;
+		Vector3 start = helper.transform.position;
+		Walk(monster.transform.position, () => Distance(player, monster) < 1.5f);
+		Tap();
+		Walk(new Vector3(-8, 0, 0), () => player.transform.position.x < -7f);
+		Assert.True(QuestTests.RunLongUntil(() => monster.IsDead()));
+		Assert.True(Distance(helper, monster) < 3f && Vector3.Distance(helper.transform.position, start) > 3f);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// A helper with one hit point felled by the monster leaves its slot alone; the player plays on to the clear.
+	[Fact]
+	public void AHelperFelledByTheMonsterLeavesPlayGoingToTheClear()
+	{
+		Character helper = StartQuest2WithAnotherPlayersHelper(10100100, 1);
+		Monster monster = UnityEngine.Object.FindObjectsOfType<Monster>().Single();
+		Walk(monster.transform.position, () => helper.IsDead());
+		QuestTests.LeaveTheResult(QuestTests.KillTheMonsterToTheResult());
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
 	// Each player in the API server stand-in's state file, edited as a test's fixture.
 	internal static void EditPlayers(System.Action<System.Text.Json.Nodes.JsonNode> edit)
 	{
