@@ -1,7 +1,7 @@
 /*
- * Shows the game's web pages (news, help, terms) in the in-app web view. This build has no web
- * view: a page is closed as soon as it is opened, and onClose runs with the page's closing message,
- * which is empty.
+ * Stand-in for the in-app web view, which shows the game's web pages (news, help, terms). This build
+ * has no web view: a page is closed as soon as it is opened, and onClose runs with the page's closing
+ * message, which is empty.
  */
 using System;
 

@@ -76,9 +76,11 @@ partial class GameServer
 	// Takes the price from the player's crystals; answers the refusal, or null when paid.
 	static Reply PayCrystals(JsonObject user, int price) => Pay(user, "crystal", price) ? null : Fail(CrystalNotEnough);
 
-	// The next free user id in a stock list (ucId, uwId).
+	// The next free user id in a stock list (ucId, uwId). A ucId names one card among all players (the detail of another
+	// player's card is asked by it alone), so it is the next free one among all players' cards (the user's parent: the
+	// state's users).
 	static string NextStockId(JsonObject user, string stock, string idName) =>
-		(user[stock].AsArray().Select(o => long.Parse((string)o[idName])).DefaultIfEmpty(0).Max() + 1).ToString();
+		((stock == "cards" ? user.Parent.AsObject().SelectMany(u => u.Value[stock].AsArray()) : user[stock].AsArray()).Select(o => long.Parse((string)o[idName])).DefaultIfEmpty(0).Max() + 1).ToString();
 
 	Reply GachaExe(JsonObject user, JsonObject send)
 	{
@@ -229,12 +231,13 @@ partial class GameServer
 
 	Reply GachaMapWeaponExe(JsonObject user, JsonObject send) => MapGachaDraw(user, (int?)send["gId"] ?? 0, 1);
 
-	// The detail of one of the player's cards: its id, description, voice and the leader and action skills it holds.
+	// The detail of a card, the player's or another player's (a friend's, a helper's, a post's writer's): its id,
+	// description, voice and the leader and action skills it holds. The player's own cards are looked at first.
 	Reply DeckUserCardDetail(JsonObject user, JsonObject send) => user == null ? Fail(Errors.AuthFailed) : Ok(new JsonObject { ["cardDetail"] = CardDetail(user, send) });
 
-	static JsonObject CardDetail(JsonObject user, JsonObject send)
+	JsonObject CardDetail(JsonObject user, JsonObject send)
 	{
-		JsonNode card = user["cards"].AsArray().FirstOrDefault(c => (string)c["ucId"] == (string)send["ucId"]);
+		JsonNode card = Users.Select(u => u.Value).Prepend(user).SelectMany(u => u["cards"].AsArray()).FirstOrDefault(c => (string)c["ucId"] == (string)send["ucId"]);
 		var detail = new JsonObject { ["cId"] = (int?)card?["cId"] ?? 0, ["text"] = (string)card?["desc"] ?? string.Empty };
 		foreach (var field in card?.AsObject().Where(f => f.Key == "cvName" || f.Key.StartsWith("ls") || f.Key.StartsWith("as")).ToList() ?? new())
 		{

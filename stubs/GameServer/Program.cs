@@ -396,20 +396,22 @@ partial class GameServer
 		}
 		int id = (int)m_State["nextUserId"];
 		m_State["nextUserId"] = id + 1;
-		user = new JsonObject
+		Users[id.ToString()] = user = new JsonObject
 		{
 			["session"] = NewToken(),
 			["uh"] = NewToken(),
 			["region"] = (int?)send["region"] ?? 0,
 			["userInfo"] = new JsonObject { ["id"] = id, ["name"] = string.Empty, ["languageFlag"] = (int?)send["languageId"] ?? 0, ["justTouchLimit"] = WeaponTypeValues(0) },
 			["userStatus"] = new JsonObject { ["level"] = 1, ["exp"] = 0, ["expPrev"] = 0, ["expNext"] = ExpNext(1), ["gold"] = 0, ["crystal"] = 0, ["soul"] = 0, ["deckNo"] = 0, ["maxCost"] = 20, ["maxWeapon"] = 100, ["maxFollow"] = 20, ["bulkdownload"] = true, ["isAccessoryOpen"] = true, ["tutorial"] = new JsonObject { ["step"] = TutorialStep.CreateUser } },
-			["cards"] = new JsonArray(StarterCard("1")),
+			["cards"] = new JsonArray(),
 			["weapons"] = new JsonArray(),
 			["accessories"] = new JsonArray(),
 			["items"] = new JsonArray(),
-			["decks"] = new JsonArray(new JsonObject { ["units"] = new JsonArray(DeckUnit("1", "1", "0", 0)) }),
 		};
-		Users[id.ToString()] = user;
+		// The starter card's ucId is the next free one among all players' cards; its unit is the deck's first (ueId "1").
+		string ucId = NextStockId(user, "cards", "ucId");
+		user["cards"].AsArray().Add(StarterCard(ucId));
+		user["decks"] = new JsonArray(new JsonObject { ["units"] = new JsonArray(DeckUnit("1", ucId, "0", 0)) });
 		return new Reply(Errors.None, Login(user)) { SetSession = (string)user["session"] };
 	}
 

@@ -197,16 +197,24 @@ public class BoardTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
-	// A tap on the icon of a member's post opens the unit detail of the poster's unit.
+	// A tap on the icon of another player's post, registered before this player (each player's first card was ucId 1),
+	// opens the detail of the poster's card as another player's: its leader skill on its parameter page, without the
+	// parts that the player's own card shows (its Enhance button among them).
 	[Fact]
-	public void AGuildPostsIconOpensItsPostersUnitDetail()
+	public void APostsIconOpensThePostersCardAsAnotherPlayers()
 	{
-		UI_Board board = OpenTheGuildTabWithAMembersPost();
+		using HttpClient rook = Player("Rook", ("ajax/board/post", "{\"roomType\":1,\"roomId\":1,\"message\":\"Hi\"}"));
+		server.Restart(state => state["users"]["1"]["cards"][0]["lsName"] = "Iron Wall");
+		OutGameTests.OpenArea();
+		UI_Board board = OpenBoard();
 		UI_BoardUnitListItem icon = null;
-		Assert.True(OutGameTests.RunUntil(() => (icon = board.transform.Find("Guild").GetComponentInChildren<UI_BoardUnitListItem>()) != null));
+		Assert.True(OutGameTests.RunUntil(() => (icon = board.GetComponentInChildren<UI_BoardUnitListItem>()) != null));
 		Assert.True(UICamera.Click(icon.gameObject));
-		Assert.True(OutGameTests.RunUntil(() => Find<UI_UnitDetail>() != null
-			&& server.Requests.Any(line => line.StartsWith("ajax/deck/usercarddetail") && line.Contains("\"ucId\":\"" + icon.m_Unit.ucId + "\""))));
+		Transform page = null;
+		Assert.True(OutGameTests.RunUntil(() => (page = Find<UI_UnitDetail>()?.transform.Find("Anchor Page/Page Panel/Grid/Page Param")) != null
+			&& page.gameObject.activeInHierarchy));
+		Assert.Equal("Iron Wall", page.Find("helperLeaderSkillName").GetComponent<UILabel>().text);
+		Assert.False(Find<UI_UnitDetail>().transform.Find("pageSubPartsRoot").gameObject.activeSelf);
 		Assert.Equal("", errors.ToString());
 	}
 

@@ -692,12 +692,12 @@ public class PortalTests : ScreenTest
 	{
 		CoopManager owner = JoinBesideTheOwnersManager(out UI_Portal portal, 1, user =>
 		{
-			// Its second card, in the hand as the tutorial's deck edit leaves it.
+			// Its second card, in the hand as the tutorial's deck edit leaves it (ucId 3: the other's hero is 1, this one's 2).
 			JsonNode lancer = user["cards"][0].DeepClone();
-			lancer["ucId"] = "2";
+			lancer["ucId"] = "3";
 			lancer["name"] = "Lancer";
 			user["cards"].AsArray().Add(lancer);
-			user["decks"][0]["units"].AsArray().Add(new JsonObject { ["ueId"] = "2", ["ucId"] = "2", ["uwId"] = "0", ["uaId"] = "0", ["order"] = 1 });
+			user["decks"][0]["units"].AsArray().Add(new JsonObject { ["ueId"] = "2", ["ucId"] = "3", ["uwId"] = "0", ["uaId"] = "0", ["order"] = 1 });
 		});
 		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Chara").gameObject));
 		UI_UnitCoopList list = null;
