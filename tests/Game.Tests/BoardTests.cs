@@ -197,6 +197,19 @@ public class BoardTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// A tap on the icon of a member's post opens the unit detail of the poster's unit.
+	[Fact]
+	public void AGuildPostsIconOpensItsPostersUnitDetail()
+	{
+		UI_Board board = OpenTheGuildTabWithAMembersPost();
+		UI_BoardUnitListItem icon = null;
+		Assert.True(OutGameTests.RunUntil(() => (icon = board.transform.Find("Guild").GetComponentInChildren<UI_BoardUnitListItem>()) != null));
+		Assert.True(UICamera.Click(icon.gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_UnitDetail>() != null
+			&& server.Requests.Any(line => line.StartsWith("ajax/deck/usercarddetail") && line.Contains("\"ucId\":\"" + icon.m_Unit.ucId + "\""))));
+		Assert.Equal("", errors.ToString());
+	}
+
 	// A tap on the icon of another player's post, registered before this player (each player's first card was ucId 1),
 	// opens the detail of the poster's card as another player's: its leader skill on its parameter page, without the
 	// parts that the player's own card shows (its Enhance button among them).
