@@ -113,6 +113,26 @@ public class ExploreTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// In the deck edit, the Knight dragged from the list onto an empty slot joins the deck, which Decide sends; the
+	// party's leader dragged onto the next is refused as a member of the main party.
+	[Fact]
+	public void AUnitDraggedOntoAnEmptySlotJoinsTheDeckAndAMainPartyMemberIsRefused()
+	{
+		Transform menu = OpenExplore(2);
+		ChooseExplore(menu, "Explore 1");
+		Tap(menu, "Deck/ButtonCardEdit");
+		UI_ExploreDeckEditList edit = menu.Find("DeckEdit").GetComponent<UI_ExploreDeckEditList>();
+		Assert.True(OutGameTests.RunUntil(() => edit.StockUnitListItems.Count(i => i.gameObject.activeInHierarchy) == 2));
+		PartyTests.Drag(edit.StockUnitListItems.Single(i => i.m_Unit?.Card.name == "Knight"), edit.transform.Find("Slots/Slot 0/Empty0").GetComponent<BoxCollider>());
+		Assert.Equal("Knight", edit.SelectUnitListItems[0].m_Unit.Card.name);
+		PartyTests.Drag(edit.StockUnitListItems.Single(i => i.m_Unit?.Card.name == "Hero"), edit.transform.Find("Slots/Slot 1/Empty1").GetComponent<BoxCollider>());
+		Assert.Equal("EXPLORE_IN_MAIN_DECK", Common.transform.Find("m_LineDialogText").GetComponent<UILabel>().text);
+		Assert.False(edit.SelectUnitListItems[1].gameObject.activeSelf);
+		Tap(menu, "DeckEdit/Button Decide");
+		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/explore/updatedeck") && line.Contains("\"ueid0\":\"2\""))));
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
 	// On a plain server, a player whose explore deck 100 waits with the party's leader in it, as when a unit set on an
 	// explore deck later joins the party: the deck card shows the unit, the warning tells of it and the challenge is off.
 	public class WithAMainPartyMember : ScreenTest

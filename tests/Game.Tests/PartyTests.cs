@@ -254,7 +254,7 @@ public class PartyTests : ScreenTest
 
 	// Drags a stock item of a list onto a slot as a finger does: the touch goes down on the item, moves to the
 	// middle of the slot's collider and lifts there.
-	static void Drag(UI_UnitListItem item, BoxCollider slot)
+	internal static void Drag(UI_UnitListItem item, BoxCollider slot)
 	{
 		Camera camera = Singleton<UIManager>.I.UICamera.camera;
 		Vector3 to = camera.WorldToScreenPoint(slot.transform.TransformPoint(slot.center));
