@@ -1275,6 +1275,8 @@ public class UI_Result : MonoBehaviour
 
 		m_NowLevel = m_Result.userStatus.before.level;
 		m_NowExp = m_Result.userStatus.before.exp;
+		m_PlaceLogoBoost1.gameObject.SetActive(true);
+		m_PlaceLogoBoost2.gameObject.SetActive(true);
 		StartExpEffect(m_NowExp, Mathf.Min(m_Result.userStatus.after.exp, GetExpMax(m_NowLevel)));
 		SkipAuto();
 

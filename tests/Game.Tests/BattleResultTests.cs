@@ -135,15 +135,22 @@ public class BattleResultTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
-	// While the state's campaign runs, the clear pays twice quest 1's 15 experience, and its result shows the campaign's
-	// boost logo.
+	// While the state's campaign runs and the rest bonus holds an item, the clear pays quest 1's 15 experience twice and
+	// half again; while the player window tells it, the result shows the campaign's boost logo and the rest bonus's beside it.
 	[Fact]
-	public void ACampaignsBoostedResultShowsItsLogo()
+	public void ABoostedResultShowsTheCampaignAndRestBonusLogosWithItsExperience()
 	{
-		UI_Result result = ClearTheFirstQuest(user => user.Root["campaign"] = JsonNode.Parse("{\"boostRatio\":2,\"endDate\":\"2099-12-31 00:00:00\"}"));
-		Assert.Equal("30", result.transform.Find("Label Exp").GetComponent<UILabel>().text);
-		Assert.Equal("logo_kyoryokuboost(Clone)", result.transform.Find("Place Logo Boost 1").GetChild(0).name);
-		Assert.NotNull(result.transform.Find("Place Logo Boost 1").GetChild(0).GetComponent<LogoItemBoost>());
+		UI_Result result = ClearTheFirstQuest(user =>
+		{
+			user.Root["campaign"] = JsonNode.Parse("{\"boostRatio\":2,\"endDate\":\"2099-12-31 00:00:00\"}");
+			user["userStatus"]["restBonusPoints"] = 600;
+		});
+		Transform boost = result.transform.Find("Place Logo Boost 1"), rest = result.transform.Find("Place Logo Boost 2");
+		Assert.True(QuestTests.RunLongUntil(() => boost.gameObject.activeInHierarchy && rest.gameObject.activeInHierarchy));
+		Assert.Equal("45", result.transform.Find("Label Exp").GetComponent<UILabel>().text);
+		Assert.Equal("logo_kyoryokuboost(Clone)", boost.GetChild(0).name);
+		Assert.NotNull(boost.GetChild(0).GetComponent<LogoItemBoost>());
+		Assert.Equal("logo_restbonus_050(Clone)", rest.GetChild(0).name);
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 }
