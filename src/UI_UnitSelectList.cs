@@ -1080,6 +1080,7 @@ public class UI_UnitSelectList : MonoBehaviour
 		Action resume = null;
 		resume = delegate() {
 			this.m_UnitMenu.gameObject.SetActive(false);
+			this.ShowObjects();
         };
 
         Action<UI_UnitMenu> close = (menu)=>{
@@ -1090,8 +1091,8 @@ public class UI_UnitSelectList : MonoBehaviour
         Action<UI_UnitMenu> weaponChange = (menu) => {
             if (this.m_OpenWeaponEdit != null) {
                 menu.gameObject.SetActive(false);
-                // The models are hidden before the equipment screen opens. resume only closes this
-                // menu.
+                // The models are hidden before the equipment screen opens; resume closes this menu
+                // and shows them again.
                 this.HideObjects();
                 this.m_OpenWeaponEdit(item.m_Unit , resume);
             }

@@ -3,7 +3,7 @@
 // log-in counts toward the player's log-in stamp card (the stamps the state holds under "loginStampCard", none
 // on a fresh server), and the opinions players send are kept under "opinions" as they typed them. The crusade
 // event held is the one the state holds under "crusade" (none on a fresh server) while it is open and before its
-// endDate, each player's progress in it kept on the player; every card of the player takes part in it.
+// endDate, each player's progress and party in it kept on the player; every card of the player takes part in it.
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -105,14 +105,16 @@ partial class GameServer
 		return Ok(new JsonObject { ["rankingRewardList"] = crusade?["rankingRewardList"]?.DeepClone() ?? new JsonArray(), ["totalRewardList"] = crusade?["totalRewardList"]?.DeepClone() ?? new JsonArray() });
 	}
 
-	// Every card of the player's stock enters the held crusade with its full HP and SP; the crusade deck starts empty.
+	// Every card of the player's stock enters the held crusade, with the HP and SP that the last clear left it (its
+	// full HP and SP before); the deck and weapons are the party that the last crusade/generate sent.
 	Reply CrusadeCardList(JsonObject user, JsonObject send)
 	{
 		if (user == null)
 		{
 			return Fail(Errors.AuthFailed);
 		}
-		var cards = new JsonArray(user["cards"].AsArray().Select(c => (JsonNode)new JsonObject { ["userCardId"] = c["ucId"].DeepClone(), ["cardId"] = c["cId"].DeepClone(), ["hp"] = c["hp"].DeepClone(), ["sp"] = c["sp"].DeepClone() }).ToArray());
-		return Ok(new JsonObject { ["crusadeCards"] = cards, ["deck"] = new JsonArray(), ["crusadeWeapons"] = new JsonArray(), ["isOpenInGame"] = CrusadeEventId == 0 ? 0 : 1 });
+		JsonNode party = user["crusadeParty"];
+		var cards = new JsonArray(user["cards"].AsArray().Select(c => (JsonNode)new JsonObject { ["userCardId"] = c["ucId"].DeepClone(), ["cardId"] = c["cId"].DeepClone(), ["hp"] = (party?["cards"]?[(string)c["ucId"]]?["hp"] ?? c["hp"]).DeepClone(), ["sp"] = (party?["cards"]?[(string)c["ucId"]]?["sp"] ?? c["sp"]).DeepClone() }).ToArray());
+		return Ok(new JsonObject { ["crusadeCards"] = cards, ["deck"] = party?["deck"]?.DeepClone() ?? new JsonArray(), ["crusadeWeapons"] = party?["weapons"]?.DeepClone() ?? new JsonArray(), ["isOpenInGame"] = CrusadeEventId == 0 ? 0 : 1 });
 	}
 }

@@ -2,7 +2,9 @@
 // the n-th ({"questId", "point"}: the quest it plays and the crusade points that each of its enemies is worth);
 // a floor's clear pays the points gained, the presents of the "rewards"/"rewardFloorPresents" entry whose
 // targetNum is that floor and those of the "pointRewards" entries that the points reach, and moves the player
-// to the next floor. A death may be continued "continueCount" times, at "continueCost" crystals each.
+// to the next floor. A death may be continued "continueCount" times, at "continueCost" crystals each. The player's
+// party ("crusadeParty": the last generate's cards and weapons, the HP and SP of each card's last clear) is what the
+// card list answers.
 using System.Text.Json.Nodes;
 
 partial class GameServer
@@ -18,10 +20,29 @@ partial class GameServer
 		}
 		int floor = (int?)send["floor"] ?? 0;
 		JsonObject floorData = CrusadeEventId == 0 || (int?)send["eventId"] != CrusadeEventId || (int?)user["crusade"]?["floor"] != floor ? null : CrusadeFloor(floor);
-		string[] cardIds = (send["userCardIds"]?.AsArray() ?? new JsonArray()).Select(id => (string)id).Where(id => id != "0").ToArray();
+		string[] slots = (send["userCardIds"]?.AsArray() ?? new JsonArray()).Select(id => (string)id).ToArray();
+		string[] cardIds = slots.Where(id => id != "0").ToArray();
 		if (floorData == null || cardIds.Length == 0 || !cardIds.All(id => user["cards"].AsArray().Any(card => (string)card["ucId"] == id)))
 		{
 			return Fail(Errors.QuestNotOpen);
+		}
+		// The party is kept for the card list: its cards by slot, and the weapons of the stock that they carry.
+		string[] weaponIds = (send["userWeaponIds"]?.AsArray() ?? new JsonArray()).Select(id => (string)id).ToArray();
+		JsonObject party = (user["crusadeParty"] ??= new JsonObject()).AsObject();
+		party["deck"] = new JsonArray();
+		party["weapons"] = new JsonArray();
+		for (int slot = 0; slot < slots.Length; slot++)
+		{
+			JsonNode card = user["cards"].AsArray().FirstOrDefault(c => (string)c["ucId"] == slots[slot]);
+			JsonNode weapon = user["weapons"].AsArray().FirstOrDefault(w => slot < weaponIds.Length && (string)w["uwId"] == weaponIds[slot]);
+			if (card != null)
+			{
+				party["deck"].AsArray().Add(new JsonObject { ["userCardId"] = slots[slot], ["cardId"] = card["cId"].DeepClone(), ["orderNo"] = slot });
+			}
+			if (card != null && weapon != null)
+			{
+				party["weapons"].AsArray().Add(new JsonObject { ["userCardId"] = slots[slot], ["userWeaponId"] = weaponIds[slot], ["weaponId"] = weapon["wId"].DeepClone() });
+			}
 		}
 		int questId = (int)floorData["questId"];
 		int point = (int?)floorData["point"] ?? 0;
@@ -56,6 +77,14 @@ partial class GameServer
 		int floor = (int)playing["crusadeFloor"];
 		int gained = Math.Clamp((int?)send["crusadePoint"] ?? 0, 0, (int)playing["crusadePoint"]);
 		Reply reply = QuestComplete(user, send);
+		// Each card of the clear keeps the HP and SP that it left the battle with: the first that the clear sends for it
+		// (its party member's; the helpers' follow).
+		JsonArray ids = send["crusadeUserCardIds"]?.AsArray() ?? new JsonArray();
+		JsonObject left = (user["crusadeParty"]["cards"] ??= new JsonObject()).AsObject();
+		for (int i = ids.Count - 1; i >= 0; i--)
+		{
+			left[(string)ids[i]] = new JsonObject { ["hp"] = send["crusadeCardHps"][i].DeepClone(), ["sp"] = send["crusadeCardSps"][i].DeepClone() };
+		}
 		JsonObject status = user["crusade"].AsObject();
 		int beforePoint = (int)status["point"];
 		int afterPoint = beforePoint + gained;

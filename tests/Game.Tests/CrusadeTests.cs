@@ -6,7 +6,8 @@ using Xunit;
 
 // The crusade's battle, on a server whose state holds a crusade event of two floors (quest 1, each enemy worth 10
 // points, then 20), the first floor's reward of 10 crystals, a point reward at 20 points, two continues at 5
-// crystals: the party list's start, the gauge, the clear, the continue, the failure, the retire and the reset.
+// crystals: the party list's start and weapon change, the gauge, the clear, the continue, the failure, the retire, the
+// party that the list keeps after them and the reset.
 public class CrusadeTests : ScreenTest
 {
 	public CrusadeTests() : base("{\"nextUserId\": 1, \"users\": {}, \"crusade\": {\"eventId\": 3, \"eventInfo\": {\"infoTitle\": \"Crusade\", \"endDate\": \"2099-01-01 00:00:00\", \"resetDate\": \"2000-01-01 00:00:00\", \"isOpen\": 1},"
@@ -28,19 +29,83 @@ public class CrusadeTests : ScreenTest
 		return area;
 	}
 
-	// From the crusade page the party list's hero joins the party and Crusade Start enters the floor's battle.
-	static void StartTheFloor(UI_Area area)
+	// The crusade page's Party button: the party list.
+	static UI_UnitCrusadeList OpenTheParty(UI_Area area)
 	{
 		Assert.True(UICamera.Click(OpenThePage(area).transform.Find("Crusade/Button Party").gameObject));
 		UI_UnitCrusadeList party = null;
 		Assert.True(OutGameTests.RunUntil(() => (party = Object.FindObjectOfType<UI_UnitCrusadeList>()) != null && party.StockUnitListItems.Any(i => i.gameObject.activeInHierarchy)));
-		Assert.True(UICamera.Click(party.StockUnitListItems.First(i => i.gameObject.activeInHierarchy).gameObject));
-		Transform join = null;
-		Assert.True(OutGameTests.RunUntil(() => (join = party.transform.Find("UI_UnitMenu(Clone)/Button Join")) != null && join.gameObject.activeInHierarchy));
-		Assert.True(UICamera.Click(join.gameObject));
+		return party;
+	}
+
+	// The party list's unit of that name, then its unit menu's button.
+	static void TapTheUnitMenu(UI_UnitCrusadeList party, string name, string button)
+	{
+		Assert.True(UICamera.Click(party.StockUnitListItems.First(i => i.gameObject.activeInHierarchy && i.m_Unit.Card.name == name).gameObject));
+		Transform found = null;
+		Assert.True(OutGameTests.RunUntil(() => (found = party.transform.Find("UI_UnitMenu(Clone)/" + button)) != null && found.gameObject.activeInHierarchy));
+		Assert.True(UICamera.Click(found.gameObject));
+	}
+
+	// The hero's Weapon Change: in its weapon list the drawn sword (uwId "1") is tapped.
+	static UI_WeaponEditList PickTheSword(UI_UnitCrusadeList party)
+	{
+		TapTheUnitMenu(party, "Hero", "Button Weapon Change");
+		UI_WeaponEditList list = null;
+		Assert.True(OutGameTests.RunUntil(() => (list = Object.FindObjectOfType<UI_WeaponEditList>()) != null));
+		UI_WeaponEditListItem sword = list.GetComponentsInChildren<UI_WeaponEditListItem>().Single(i => i.m_Weapon.uwId == "1");
+		Assert.True(OutGameTests.RunUntil(() => sword.m_TextureImage.gameObject.activeSelf));
+		Assert.True(UICamera.Click(sword.transform.Find("Button").gameObject));
+		return list;
+	}
+
+	// The sword picked and decided: the party list shows again.
+	static void DecideTheSword(UI_UnitCrusadeList party)
+	{
+		Assert.True(UICamera.Click(PickTheSword(party).transform.Find("Button Decide").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => party.gameObject.activeInHierarchy));
+	}
+
+	// Crusade Start enters the floor's battle.
+	static void Start(UI_UnitCrusadeList party)
+	{
 		Assert.True(UICamera.Click(party.transform.Find("Button Crusade Start").gameObject));
 		Assert.True(QuestTests.RunLongUntil(() => Singleton<StageManager>.IsValid() && Stage.StateContext.CurrentState is StageManagerStatePlaying));
 		Assert.True(QuestTests.RunLongUntil(() => Singleton<UIManager>.I.CommonUI.FadeTexture.color.a <= 0f));
+	}
+
+	// From the crusade page the party list's hero joins the party and Crusade Start enters the floor's battle.
+	static void StartTheFloor(UI_Area area)
+	{
+		UI_UnitCrusadeList party = OpenTheParty(area);
+		TapTheUnitMenu(party, "Hero", "Button Join");
+		Start(party);
+	}
+
+	// A player with a second card, the Lancer: it joins the party first, then the hero with the drawn sword, and
+	// Crusade Start enters the battle, the Lancer at the front.
+	static void StartTheFloorWithTheLancerAndTheArmedHero()
+	{
+		UI_UnitCrusadeList party = OpenTheParty(OutGameTests.OpenArea(user =>
+		{
+			JsonNode lancer = user["cards"][0].DeepClone();
+			lancer["ucId"] = "2";
+			lancer["name"] = "Lancer";
+			user["cards"].AsArray().Add(lancer);
+			user["decks"][0]["units"].AsArray().Add(new JsonObject { ["ueId"] = "2", ["ucId"] = "2", ["uwId"] = "0", ["uaId"] = "0", ["order"] = 1 });
+		}));
+		TapTheUnitMenu(party, "Lancer", "Button Join");
+		TapTheUnitMenu(party, "Hero", "Button Join");
+		DecideTheSword(party);
+		Start(party);
+	}
+
+	// Back on the area, the party list opens with the Lancer and the hero in their slots, the hero with its sword.
+	static UI_UnitCrusadeList OpenTheKeptParty()
+	{
+		UI_UnitCrusadeList party = OpenTheParty(Object.FindObjectOfType<UI_Area>());
+		Assert.Equal(new[] { "2 0", "1 1" }, party.SelectUnits.Where(unit => unit != null).Select(unit => unit.ucId + " " + unit.Weapon.uwId));
+		return party;
 	}
 
 	static string Gauge() => Object.FindObjectOfType<UI_InGameCrusade>().transform.Find("Label Score").GetComponent<UILabel>().text;
@@ -55,6 +120,65 @@ public class CrusadeTests : ScreenTest
 		Assert.Equal("0", Gauge());
 		QuestTests.StrikeTheLiveMonsters(0);
 		Assert.True(OutGameTests.RunUntil(() => Gauge() == "10"));
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// The hero's weapon list, opened from the party list: the sword picked and decided, the party list shows again with
+	// the hero carrying it, and Crusade Start sends it and the battle's hero carries it.
+	[Fact]
+	public void TheWeaponDecidedInTheWeaponListGoesBackToThePartyListAndIntoTheBattle()
+	{
+		UI_UnitCrusadeList party = OpenTheParty(OutGameTests.OpenArea());
+		TapTheUnitMenu(party, "Hero", "Button Join");
+		DecideTheSword(party);
+		Assert.Equal("1", party.SelectUnits[0].Weapon.uwId);
+		Start(party);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/crusade/generate") && line.Contains("\"userCardIds\":[\"1\",\"0\",\"0\",\"0\"],\"userWeaponIds\":[\"1\",\"0\",\"0\",\"0\"]"));
+		Assert.Equal("1", ((Player)Singleton<CharacterManager>.I.myChara).unit.Weapon.uwId);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// The weapon list's Cancel after a tap on the sword, its change not kept (No), brings the party list back with the
+	// hero's default weapon.
+	[Fact]
+	public void TheWeaponListsCancelBringsThePartyListBackUnchanged()
+	{
+		UI_UnitCrusadeList party = OpenTheParty(OutGameTests.OpenArea());
+		TapTheUnitMenu(party, "Hero", "Button Join");
+		Assert.True(UICamera.Click(PickTheSword(party).transform.Find("Button Cancel").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => Body() == "INN_WEAPON_CHANGE_CONFIRM"));
+		Assert.True(UICamera.Click(Singleton<UIManager>.I.CommonUI.CurrentDialog.transform.Find("Anchor/Button No").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => party.gameObject.activeInHierarchy));
+		Assert.Equal("0", party.SelectUnits[0].Weapon.uwId);
+		Assert.True(party.transform.Find("Button Crusade Start").gameObject.activeInHierarchy);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// After a clear the party list opens with the party that went in, the Lancer's HP gauge at the HP that the
+	// monster's blow left it.
+	[Fact]
+	public void AfterAClearThePartyListOpensWithTheSamePartyAndTheHpThatTheClearLeft()
+	{
+		StartTheFloorWithTheLancerAndTheArmedHero();
+		Character lancer = Singleton<CharacterManager>.I.myChara;
+		StrikeTheMonster();
+		Assert.True(OutGameTests.RunUntil(() => lancer.Hp < lancer.MaxHp));
+		UI_Result result = QuestTests.KillTheMonsterToTheResult();
+		int hp = Singleton<InGameManager>.I.crusadeCardHps[0];
+		Assert.InRange(hp, 1, lancer.MaxHp - 1);
+		QuestTests.LeaveTheResult(result);
+		UI_UnitCrusadeList party = OpenTheKeptParty();
+		Assert.Equal(hp / (float)party.SelectUnits[0].SkilledHP, party.SelectUnitListItems[0].transform.Find("m_HPGauge").localScale.x);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// After a retire the party list opens with the party that went in.
+	[Fact]
+	public void AfterARetireThePartyListOpensWithTheSameParty()
+	{
+		StartTheFloorWithTheLancerAndTheArmedHero();
+		Retire();
+		OpenTheKeptParty();
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
@@ -150,15 +274,21 @@ public class CrusadeTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// The pause menu's Retire, answered Yes: back on the area.
+	static void Retire()
+	{
+		Assert.True(UICamera.Click(Singleton<InGameManager>.I.InGameUI.transform.Find("Button Pause").gameObject));
+		Assert.True(UICamera.Click(Object.FindObjectOfType<UI_InGamePauseMenu>().transform.Find("Button Retire").gameObject));
+		Assert.True(UICamera.Click(Singleton<UIManager>.I.CommonUI.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Assert.True(QuestTests.RunLongUntil(() => Singleton<OutGameManager>.IsValid() && Object.FindObjectOfType<UI_Area>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+	}
+
 	// The pause menu's retire ends the floor unpaid and leads back to the area.
 	[Fact]
 	public void ARetireFromThePauseMenuEndsTheFloor()
 	{
 		StartTheFloor(OutGameTests.OpenArea());
-		Assert.True(UICamera.Click(Singleton<InGameManager>.I.InGameUI.transform.Find("Button Pause").gameObject));
-		Assert.True(UICamera.Click(Object.FindObjectOfType<UI_InGamePauseMenu>().transform.Find("Button Retire").gameObject));
-		Assert.True(UICamera.Click(Singleton<UIManager>.I.CommonUI.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
-		Assert.True(QuestTests.RunLongUntil(() => Singleton<OutGameManager>.IsValid() && Object.FindObjectOfType<UI_Area>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+		Retire();
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/crusade/retire") && line.Contains("\"hp\":-2"));
 		Assert.False(Singleton<InGameManager>.IsValid());
 		Assert.Equal(string.Empty, errors.ToString());
