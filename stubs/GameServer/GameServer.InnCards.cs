@@ -25,7 +25,7 @@ partial class GameServer
 	static JsonObject[] DeckUnits(JsonObject user, string ueId) =>
 		user["decks"].AsArray().SelectMany(d => d["units"].AsArray()).Select(u => u.AsObject()).Where(u => (string)u["ueId"] == ueId).ToArray();
 
-	// ueid: the unit; uwid: a weapon of the stock, taken from any other unit that carried it, which is left
+	// ueid: the unit; uwid: its type's default weapon ("0") or a weapon of the stock, taken from any other unit that carried it, which is left
 	// with its type's default weapon (uwId "0"). The answer carries the status, whose tutorial step the equip moves on.
 	Reply UpdateEquipment(JsonObject user, JsonObject send)
 	{
@@ -40,7 +40,7 @@ partial class GameServer
 		{
 			return Fail(ErrDeckNoSetCard);
 		}
-		if (!user["weapons"].AsArray().Any(w => (string)w["uwId"] == uwId))
+		if (uwId != "0" && !user["weapons"].AsArray().Any(w => (string)w["uwId"] == uwId))
 		{
 			return Fail(ErrDeckNoSetWeapon);
 		}

@@ -44,6 +44,15 @@ public class InnCardTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.InnTop));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updateequipment") && line.Contains("\"uwid\":\"2\""));
 		Assert.Equal("2", Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.Weapon.uwId);
+
+		// The type's default weapon, picked and decided, takes the stock weapon off again.
+		Assert.True(UICamera.Click(inn.GetComponentInChildren<UI_UnitBar>().m_ButtonChangeWeapon.gameObject));
+		Assert.True(OutGameTests.RunUntil(() => list.GetComponentsInChildren<UI_WeaponEditListItem>().Count(i => i.m_TextureImage.gameObject.activeSelf) == 3));
+		UI_WeaponEditListItem standard = list.GetComponentsInChildren<UI_WeaponEditListItem>().Single(i => i.m_Weapon.uwId == "0");
+		Assert.True(UICamera.Click(standard.transform.Find("Button").gameObject));
+		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => InnTests.InnState(inn) == UI_Inn.State.InnTop
+			&& Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.Weapon.uwId == "0"));
 		Assert.Equal("", errors.ToString());
 	}
 
