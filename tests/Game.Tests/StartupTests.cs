@@ -30,8 +30,9 @@ public class StartupTests : ScreenTest
 	public void ANewPlayersFirstStartDownloadsEveryFileAndGoesOnToTheDream()
 	{
 		UI_BulkDownloadInfo info = StartDownload();
-		Assert.True(OutGameTests.RunUntil(() => Singleton<NetworkManager>.I.BulkDownloadCompleteCount > 0));
-		Assert.EndsWith("/" + FileCount, info.transform.Find("Label Progress Total").GetComponent<UILabel>().text);
+		// The screen's label follows the count on its own next frame.
+		UILabel total = info.transform.Find("Label Progress Total").GetComponent<UILabel>();
+		Assert.True(OutGameTests.RunUntil(() => Singleton<NetworkManager>.I.BulkDownloadCompleteCount > 0 && total.text.EndsWith("/" + FileCount)));
 
 		AssertDownloadCompleteDialog();
 		Assert.Equal(FileCount, Singleton<NetworkManager>.I.BulkDownloadCompleteCount);
