@@ -114,7 +114,11 @@ partial class GameServer
 			return Fail(Errors.AuthFailed);
 		}
 		JsonNode party = user["crusadeParty"];
-		var cards = new JsonArray(user["cards"].AsArray().Select(c => (JsonNode)new JsonObject { ["userCardId"] = c["ucId"].DeepClone(), ["cardId"] = c["cId"].DeepClone(), ["hp"] = (party?["cards"]?[(string)c["ucId"]]?["hp"] ?? c["hp"]).DeepClone(), ["sp"] = (party?["cards"]?[(string)c["ucId"]]?["sp"] ?? c["sp"]).DeepClone() }).ToArray());
+		var cards = new JsonArray(user["cards"].AsArray().Select(c =>
+		{
+			JsonNode left = party?["cards"]?[(string)c["ucId"]] ?? c;
+			return (JsonNode)new JsonObject { ["userCardId"] = c["ucId"].DeepClone(), ["cardId"] = c["cId"].DeepClone(), ["hp"] = left["hp"].DeepClone(), ["sp"] = left["sp"].DeepClone() };
+		}).ToArray());
 		return Ok(new JsonObject { ["crusadeCards"] = cards, ["deck"] = party?["deck"]?.DeepClone() ?? new JsonArray(), ["crusadeWeapons"] = party?["weapons"]?.DeepClone() ?? new JsonArray(), ["isOpenInGame"] = CrusadeEventId == 0 ? 0 : 1 });
 	}
 }

@@ -34,14 +34,15 @@ partial class GameServer
 		for (int slot = 0; slot < slots.Length; slot++)
 		{
 			JsonNode card = user["cards"].AsArray().FirstOrDefault(c => (string)c["ucId"] == slots[slot]);
-			JsonNode weapon = user["weapons"].AsArray().FirstOrDefault(w => slot < weaponIds.Length && (string)w["uwId"] == weaponIds[slot]);
+			string weaponId = slot < weaponIds.Length ? weaponIds[slot] : "0";
+			JsonNode weapon = user["weapons"].AsArray().FirstOrDefault(w => (string)w["uwId"] == weaponId);
 			if (card != null)
 			{
 				party["deck"].AsArray().Add(new JsonObject { ["userCardId"] = slots[slot], ["cardId"] = card["cId"].DeepClone(), ["orderNo"] = slot });
 			}
 			if (card != null && weapon != null)
 			{
-				party["weapons"].AsArray().Add(new JsonObject { ["userCardId"] = slots[slot], ["userWeaponId"] = weaponIds[slot], ["weaponId"] = weapon["wId"].DeepClone() });
+				party["weapons"].AsArray().Add(new JsonObject { ["userCardId"] = slots[slot], ["userWeaponId"] = weaponId, ["weaponId"] = weapon["wId"].DeepClone() });
 			}
 		}
 		int questId = (int)floorData["questId"];

@@ -25,8 +25,9 @@ partial class GameServer
 	static JsonObject[] DeckUnits(JsonObject user, string ueId) =>
 		user["decks"].AsArray().SelectMany(d => d["units"].AsArray()).Select(u => u.AsObject()).Where(u => (string)u["ueId"] == ueId).ToArray();
 
-	// ueid: the unit; uwid: its type's default weapon ("0") or a weapon of the stock, taken from any other unit that carried it, which is left
-	// with its type's default weapon (uwId "0"). The answer carries the status, whose tutorial step the equip moves on.
+	// ueid: the unit; uwid: its type's default weapon ("0") or a weapon of the stock, taken from any other unit that
+	// carried it, which is left with its type's default weapon. The answer carries the status, whose tutorial step the
+	// equip moves on.
 	Reply UpdateEquipment(JsonObject user, JsonObject send)
 	{
 		if (user == null)
