@@ -337,9 +337,11 @@ partial class GameServer
 
 	static string AppLink(string name, string code) => "app://" + name + "/" + code;
 
-	// The reply of register, check and log-in: the player's info, status and stock.
+	// The reply of register, check and log-in: the player's info, status (its rest bonus brought to now, as a log-in
+	// has no session that counted it) and stock.
 	static JsonObject Login(JsonObject user)
 	{
+		RestBonus(user);
 		JsonObject result = Stock(user);
 		result["userId"] = user["userInfo"]["id"].DeepClone();
 		result["uh"] = user["uh"].DeepClone();

@@ -102,6 +102,26 @@ public class EmailAccountTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// The player's last request was ten minutes ago: the e-mail log-in on a second device counts that time, and the
+	// area's top menu shows the rest-bonus item it made.
+	[Fact]
+	public void AnEmailLogInAfterTenMinutesAwayShowsOneRestBonusItem()
+	{
+		OutGameTests.OpenTitleAfterTutorial(user =>
+		{
+			user["email"] = "hero@example.com";
+			user["password"] = "secret1";
+		});
+		EngineLoop.Reset();
+		FieldTests.EditPlayers(user => user["restBonusCounted"] = DateTime.UtcNow.AddSeconds(-600).ToString("yyyy-MM-dd HH:mm:ss"));
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA_DIR"), "second"));
+		LogIn(OpenLogin(), "secret1");
+		Transform top = Singleton<OutGameManager>.I.Menu.transform.Find("m_TopMenu");
+		Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Area>() != null && top.gameObject.activeInHierarchy));
+		Assert.Equal("1", top.Find("m_LabelRestItems").GetComponent<UILabel>().text);
+		Assert.Equal("", errors.ToString());
+	}
+
 	// The account menu's password button, then the change window: the current password, a new one of six letters,
 	// the shortest the game takes, and its confirmation.
 	static void ChangePassword(UI_AccountRegister register, string menuButton)
