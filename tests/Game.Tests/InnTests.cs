@@ -26,7 +26,7 @@ public class InnTests : ScreenTest
 		return manager.Inn;
 	}
 
-	static UI_UnitEditList OpenDeckEdit(UI_Inn inn)
+	internal static UI_UnitEditList OpenDeckEdit(UI_Inn inn)
 	{
 		Assert.True(UICamera.Click(inn.MenuInnTop.ButtonDeckEdit.gameObject));
 		UI_UnitEditList list = inn.GetComponentsInChildren<UI_UnitEditList>(true)[0];

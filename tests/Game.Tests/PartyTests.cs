@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -327,5 +329,136 @@ public class PartyTests : ScreenTest
 		Assert.Equal(new[] { "Sword", "Axe+++", "Bow+++", "Sword+" }, player.stockWeapons.Select(w => w.name));
 		Assert.Equal(375, player.status.gold);
 		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// A player past the tutorial whose deck 0 holds a full hand (Hero, Knight, Archer, Lancer) and Mage out of it, and
+	// whose deck 1 holds Mage alone: the inn's party edit opened, its slots dropped in.
+	public class WithAFullHand : ScreenTest
+	{
+		static UI_UnitEditList OpenPartyEdit()
+		{
+			UI_UnitEditList list = InnTests.OpenDeckEdit(InnTests.OpenInn(() => OutGameTests.OpenArea(user =>
+			{
+				string[] names = { "Hero", "Knight", "Archer", "Lancer", "Mage" };
+				JsonArray cards = user["cards"].AsArray();
+				var decks = new JsonArray(new JsonObject { ["units"] = new JsonArray() }, new JsonObject { ["units"] = new JsonArray() });
+				for (int i = 0; i < names.Length; i++)
+				{
+					if (i > 0)
+					{
+						JsonNode card = cards[0].DeepClone();
+						card["ucId"] = (i + 1).ToString();
+						card["name"] = names[i];
+						card["heroFlag"] = 0;
+						cards.Add(card);
+					}
+					decks[0]["units"].AsArray().Add(new JsonObject { ["ueId"] = (i + 1).ToString(), ["ucId"] = (i + 1).ToString(), ["uwId"] = "0", ["uaId"] = "0", ["order"] = i < 4 ? i : -1 });
+					decks[1]["units"].AsArray().Add(new JsonObject { ["ueId"] = (i + 1).ToString(), ["ucId"] = (i + 1).ToString(), ["uwId"] = "0", ["uaId"] = "0", ["order"] = i < 4 ? -1 : 0 });
+				}
+				user["decks"] = decks;
+			})));
+			Assert.True(OutGameTests.RunUntil(() => list.transform.Find("Slots/Slot 3").localPosition.y == 0f));
+			return list;
+		}
+
+		// Runs until the deck switch has shown the deck and its slots have slid back in.
+		static void WaitForDeck(UI_UnitEditList list, int deckNo)
+		{
+			Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.status.deckNo == deckNo && list.transform.Find("Slots").localPosition.x == 0f));
+		}
+
+		// With no empty slot, a swipe across the slots' units goes to deck 1 and its left arrow back to deck 0; once a
+		// unit has left the hand by its slot's menu, the right arrow asks first, and Decide saves deck 1.
+		[Fact]
+		public void AFullHandSwitchesDecksBySwipeAcrossTheSlotsAndByTheArrows()
+		{
+			UI_UnitEditList list = OpenPartyEdit();
+			Drag(list.SelectUnitListItems[3], list.SelectUnitListItems[0].GetComponent<BoxCollider>());
+			WaitForDeck(list, 1);
+			Assert.Equal("Mage", list.SelectUnits[0].Card.name);
+			Assert.True(UICamera.Click(list.transform.Find("Button Unit Arrow L").gameObject));
+			WaitForDeck(list, 0);
+			Assert.True(UICamera.Click(list.SelectUnitListItems[3].gameObject));
+			Transform leave = null;
+			Assert.True(OutGameTests.RunUntil(() => (leave = list.transform.Find("UI_UnitMenu(Clone)/Button Leave")) != null && leave.gameObject.activeInHierarchy));
+			Assert.True(UICamera.Click(leave.gameObject));
+			Assert.True(OutGameTests.RunUntil(() => !list.SelectUnitListItems[3].gameObject.activeSelf));
+			Assert.True(UICamera.Click(list.transform.Find("Button Unit Arrow R").gameObject));
+			UI_Common common = Singleton<UIManager>.I.CommonUI;
+			Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+			Assert.Equal("INN_DECK_SWITCH_CHANGE_CONFIRM", common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text);
+			Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+			WaitForDeck(list, 1);
+			Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"dn\":1,\"ueid0\":\"5\""))));
+			Assert.Equal(string.Empty, errors.ToString());
+		}
+
+		// Mage dragged from the list onto Knight's slot takes it, and Decide saves it there.
+		[Fact]
+		public void AUnitDroppedOnAFilledSlotTakesIt()
+		{
+			UI_UnitEditList list = OpenPartyEdit();
+			Drag(list.StockUnitListItems.Single(i => i.gameObject.activeInHierarchy && i.m_Unit.Card.name == "Mage"), list.SelectUnitListItems[1].GetComponent<BoxCollider>());
+			Assert.Equal(new[] { "Hero", "Mage", "Archer", "Lancer" }, list.SelectUnits.Select(u => u.Card.name));
+			Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"ueid1\":\"5\""))));
+			Assert.Equal(string.Empty, errors.ToString());
+		}
+	}
+
+	// Another player's room of quest 1, open to everyone, with the relay that the room's sockets meet on.
+	public class InAnotherPlayersRoom : ScreenTest
+	{
+		readonly CoopRelay relay = CoopTests.StartRelay();
+
+		public override void Dispose()
+		{
+			base.Dispose();
+			relay.Stop();
+			System.Environment.SetEnvironmentVariable("GAME_COOP_URL", null);
+		}
+
+		// The room's Chara list opens with the leader in its one slot: the hand's Lancer dropped on it takes it, and
+		// Decide takes Lancer into the room's slot.
+		[Fact]
+		public void AUnitDroppedOnTheLeadersSlotTakesItIntoTheRoom()
+		{
+			using (var other = new HttpClient())
+			{
+				GameServerProcess.Post(other, "ajax/user/regist", "{\"d\":\"other\",\"region\":0}");
+				string id = (string)GameServerProcess.Post(other, "ajax/coop/create", "{\"questId\":1,\"gt\":0}")["result"]["userLobby"]["id"];
+				GameServerProcess.Post(other, "ajax/coop/publish", "{\"id\":\"" + id + "\",\"isFollow\":0,\"gt\":0}");
+			}
+			// Lancer, this player's second card (ucId 3: the other's hero is 1, this one's 2), in the hand behind the leader.
+			OutGameTests.OpenArea(user =>
+			{
+				JsonNode lancer = user["cards"][0].DeepClone();
+				lancer["ucId"] = "3";
+				lancer["name"] = "Lancer";
+				user["cards"].AsArray().Add(lancer);
+				user["decks"][0]["units"].AsArray().Add(new JsonObject { ["ueId"] = "2", ["ucId"] = "3", ["uwId"] = "0", ["uaId"] = "0", ["order"] = 1 });
+			});
+			OutGameManager manager = Singleton<OutGameManager>.I;
+			Assert.True(UICamera.Click(manager.Menu.transform.Find("Button (btn_bottom_portal)").gameObject));
+			UI_Portal portal = null;
+			Assert.True(OutGameTests.RunUntil(() => !manager.IsChangingScene() && (portal = Find<UI_Portal>()) != null && portal.transform.Find("Top").gameObject.activeSelf));
+			Assert.True(UICamera.Click(portal.transform.Find("Top/Button Room List").gameObject));
+			Transform rooms = portal.transform.Find("Mutual Follower Room/List/Items");
+			Assert.True(OutGameTests.RunUntil(() => rooms.childCount > 0));
+			Assert.True(UICamera.Click(rooms.Find("0").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
+			Assert.True(UICamera.Click(portal.transform.Find("Room/Button Chara").gameObject));
+			UI_UnitCoopList list = null;
+			Assert.True(OutGameTests.RunUntil(() => (list = Find<UI_UnitCoopList>()) != null && list.StockUnitListItems.Any(i => i.gameObject.activeInHierarchy)
+				&& list.transform.Find("Slots/Slot 0").localPosition.y == 0f));
+			Assert.Equal("Hero", list.SelectUnits[0].Card.name);
+			Drag(list.StockUnitListItems.Single(i => i.m_Unit?.Card.name == "Lancer"), list.SelectUnitListItems[0].GetComponent<BoxCollider>());
+			Assert.Equal("Lancer", list.SelectUnits[0].Card.name);
+			Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+			Assert.True(OutGameTests.RunUntil(() => list == null && Singleton<CoopManager>.I.RoomInfo.userLobby.slotInfos[1].userInfo.card.name == "Lancer"));
+			Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"ueid0\":\"2\""));
+			Assert.Equal(string.Empty, errors.ToString());
+		}
 	}
 }
