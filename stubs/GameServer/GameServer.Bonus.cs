@@ -106,7 +106,7 @@ partial class GameServer
 	}
 
 	// Every card of the player's stock enters the held crusade, with the HP and SP that the last clear left it (its
-	// full HP and SP before); the deck and weapons are the party that the last crusade/generate sent.
+	// full HP and SP before), dead at 0 HP; the deck and weapons are the party that the last crusade/generate sent.
 	Reply CrusadeCardList(JsonObject user, JsonObject send)
 	{
 		if (user == null)
@@ -117,7 +117,7 @@ partial class GameServer
 		var cards = new JsonArray(user["cards"].AsArray().Select(c =>
 		{
 			JsonNode left = party?["cards"]?[(string)c["ucId"]] ?? c;
-			return (JsonNode)new JsonObject { ["userCardId"] = c["ucId"].DeepClone(), ["cardId"] = c["cId"].DeepClone(), ["hp"] = left["hp"].DeepClone(), ["sp"] = left["sp"].DeepClone() };
+			return (JsonNode)new JsonObject { ["userCardId"] = c["ucId"].DeepClone(), ["cardId"] = c["cId"].DeepClone(), ["hp"] = left["hp"].DeepClone(), ["sp"] = left["sp"].DeepClone(), ["isDead"] = (int)left["hp"] == 0 };
 		}).ToArray());
 		return Ok(new JsonObject { ["crusadeCards"] = cards, ["deck"] = party?["deck"]?.DeepClone() ?? new JsonArray(), ["crusadeWeapons"] = party?["weapons"]?.DeepClone() ?? new JsonArray(), ["isOpenInGame"] = CrusadeEventId == 0 ? 0 : 1 });
 	}

@@ -318,10 +318,10 @@ partial class GameServer
 		}
 	}
 
-	// A member as RoomModel.UserInfo holds it, with the leader unit of the deck in use.
+	// A member as RoomModel.UserInfo holds it, with the leader unit (order 0) of the deck in use.
 	static JsonObject SlotUser(JsonObject member)
 	{
-		JsonObject leader = member["decks"][(int)member["userStatus"]["deckNo"]]["units"].AsArray().Select(u => u.AsObject()).OrderBy(u => (int)u["order"]).First();
+		JsonObject leader = member["decks"][(int)member["userStatus"]["deckNo"]]["units"].AsArray().Select(u => u.AsObject()).First(u => (int)u["order"] == 0);
 		return new JsonObject
 		{
 			["userId"] = UserId(member),

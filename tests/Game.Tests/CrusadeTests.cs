@@ -82,15 +82,16 @@ public class CrusadeTests : ScreenTest
 		Start(party);
 	}
 
-	// A player with a second card, the Lancer: it joins the party first, then the hero with the drawn sword, and
-	// Crusade Start enters the battle, the Lancer at the front.
-	static void StartTheFloorWithTheLancerAndTheArmedHero()
+	// A player with a second card, the Lancer (of that HP, if given): it joins the party first, then the hero with the
+	// drawn sword, and Crusade Start enters the battle, the Lancer at the front.
+	static void StartTheFloorWithTheLancerAndTheArmedHero(int? lancerHp = null)
 	{
 		UI_UnitCrusadeList party = OpenTheParty(OutGameTests.OpenArea(user =>
 		{
 			JsonNode lancer = user["cards"][0].DeepClone();
 			lancer["ucId"] = "2";
 			lancer["name"] = "Lancer";
+			lancer["hp"] = lancerHp ?? (int)lancer["hp"];
 			user["cards"].AsArray().Add(lancer);
 			user["decks"][0]["units"].AsArray().Add(new JsonObject { ["ueId"] = "2", ["ucId"] = "2", ["uwId"] = "0", ["uaId"] = "0", ["order"] = 1 });
 		}));
@@ -169,6 +170,27 @@ public class CrusadeTests : ScreenTest
 		QuestTests.LeaveTheResult(result);
 		UI_UnitCrusadeList party = OpenTheKeptParty();
 		Assert.Equal(hp / (float)party.SelectUnits[0].SkilledHP, party.SelectUnitListItems[0].transform.Find("m_HPGauge").localScale.x);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// The Lancer felled by the monster, the hero clears the floor: the clear sends the Lancer's HP as 0, and the party
+	// list shows it Dead, its tap opening no menu to join.
+	[Fact]
+	public void AMemberThatTheClearLeftAtNoHpStandsDeadInThePartyList()
+	{
+		StartTheFloorWithTheLancerAndTheArmedHero(2);
+		Character lancer = Singleton<CharacterManager>.I.myChara;
+		StrikeTheMonster();
+		Assert.True(QuestTests.RunLongUntil(() => lancer.IsDead() && Singleton<CharacterManager>.I.myChara != lancer));
+		UI_Result result = QuestTests.KillTheMonsterToTheResult();
+		Assert.Equal(0, Singleton<InGameManager>.I.crusadeCardHps[0]);
+		QuestTests.LeaveTheResult(result);
+		UI_UnitCrusadeList party = OpenTheKeptParty();
+		UI_UnitListItem dead = party.StockUnitListItems.First(i => i.gameObject.activeInHierarchy && i.m_Unit.Card.name == "Lancer");
+		Assert.Equal("Dead", dead.m_Label.text);
+		Assert.False(UICamera.Click(dead.gameObject));
+		EngineLoop.Run(5);
+		Assert.False(party.transform.Find("UI_UnitMenu(Clone)").gameObject.activeInHierarchy);
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 

@@ -685,20 +685,22 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
-	// In the other player's room this player's Chara button opens the card list of its deck: the card chosen there
-	// leads the deck, stands in the room's slot and goes into the battle.
+	// In the other player's room this player stands as its hand's leader, not as the card it drew at the gacha; its
+	// Chara button opens the card list of its deck: the card chosen there leads the deck, stands in the room's slot for
+	// both players and goes into the battle.
 	[Fact]
 	public void TheRoomsCharaButtonTakesTheChosenCardIntoTheRoomAndTheBattle()
 	{
 		CoopManager owner = JoinBesideTheOwnersManager(out UI_Portal portal, 1, user =>
 		{
-			// Its second card, in the hand as the tutorial's deck edit leaves it (ucId 3: the other's hero is 1, this one's 2).
+			// Its second card, drawn at the gacha: out of the hand (ucId 3: the other's hero is 1, this one's 2).
 			JsonNode lancer = user["cards"][0].DeepClone();
 			lancer["ucId"] = "3";
 			lancer["name"] = "Lancer";
 			user["cards"].AsArray().Add(lancer);
-			user["decks"][0]["units"].AsArray().Add(new JsonObject { ["ueId"] = "2", ["ucId"] = "3", ["uwId"] = "0", ["uaId"] = "0", ["order"] = 1 });
+			user["decks"][0]["units"].AsArray().Add(new JsonObject { ["ueId"] = "3", ["ucId"] = "3", ["uwId"] = "0", ["uaId"] = "0", ["order"] = -1 });
 		});
+		Assert.Equal("Hero", portal.transform.Find("Room/Slots/Slot 1/Player/Leader").GetComponentInChildren<UI_UnitListItem>().m_Unit.Card.name);
 		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Chara").gameObject));
 		UI_UnitCoopList list = null;
 		Assert.True(OutGameTests.RunUntil(() => (list = UnityEngine.Object.FindObjectOfType<UI_UnitCoopList>()) != null && list.StockUnitListItems.Any(i => i.gameObject.activeInHierarchy)));
@@ -708,8 +710,9 @@ public class PortalTests : ScreenTest
 		Assert.True(UICamera.Click(join.gameObject));
 		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => list == null && Singleton<CoopManager>.I.RoomInfo.userLobby.slotInfos[1].userInfo.card.name == "Lancer"));
-		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"ueid0\":\"2\",\"ueid1\":\"1\""));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"ueid0\":\"3\""));
 		Assert.Equal("Lancer", portal.transform.Find("Room/Slots/Slot 1/Player/Leader").GetComponentInChildren<UI_UnitListItem>().m_Unit.Card.name);
+		Assert.Equal("Lancer", (string)Post("ajax/coop/server", "{\"id\":\"" + Singleton<CoopManager>.I.RoomInfo.userLobby.id + "\"}")["userLobby"]["slotInfos"][1]["userInfo"]["card"]["name"]);
 
 		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Decide").gameObject));
 		EnterTheMatch(owner);
