@@ -133,6 +133,18 @@ public class ExploreTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// The explore decks 100-102 of a player's state, 100 waiting with the unit given, the others empty.
+	static JsonObject ExploreDecks(JsonNode unit)
+	{
+		var decks = new JsonArray();
+		for (int deckNo = 100; deckNo <= 102; deckNo++)
+		{
+			decks.Add(new JsonObject { ["exploreId"] = 0, ["deckNo"] = deckNo, ["status"] = deckNo == 100 ? 0 : 4, ["startDate"] = "2020-01-01T00:00:00",
+				["endDate"] = "2020-01-01T00:00:00", ["deck"] = new JsonObject { ["units"] = deckNo == 100 ? new JsonArray(unit) : new JsonArray() } });
+		}
+		return new JsonObject { ["userExplores"] = decks };
+	}
+
 	// On a plain server, a player whose explore deck 100 waits with the party's leader in it, as when a unit set on an
 	// explore deck later joins the party: the deck card shows the unit, the warning tells of it and the challenge is off.
 	public class WithAMainPartyMember : ScreenTest
@@ -144,18 +156,7 @@ public class ExploreTests : ScreenTest
 			UI_Area area = OutGameTests.EnterArea(OutGameTests.OpenTitleOf(user =>
 			{
 				sword(user);
-				var decks = new JsonArray();
-				for (int deckNo = 100; deckNo <= 102; deckNo++)
-				{
-					var units = new JsonArray();
-					if (deckNo == 100)
-					{
-						units.Add(user["decks"][0]["units"][0].DeepClone());
-					}
-					decks.Add(new JsonObject { ["exploreId"] = 0, ["deckNo"] = deckNo, ["status"] = deckNo == 100 ? 0 : 4, ["startDate"] = "2020-01-01T00:00:00",
-						["endDate"] = "2020-01-01T00:00:00", ["deck"] = new JsonObject { ["units"] = units } });
-				}
-				user["explore"] = new JsonObject { ["userExplores"] = decks };
+				user["explore"] = ExploreDecks(user["decks"][0]["units"][0].DeepClone());
 			}));
 			Assert.True(UICamera.Click(area.m_MapInfo.m_ButtonExplore.gameObject));
 			Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_Explore>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
@@ -166,6 +167,37 @@ public class ExploreTests : ScreenTest
 			Assert.Equal("1", card.transform.Find("Units/Unit 1").GetComponentInChildren<UI_UnitListItem>().m_Unit.ucId);
 			Assert.Equal("EXPLORE_ALERT_NORMAL_DECK", Common.transform.Find("m_LineDialogText").GetComponent<UILabel>().text);
 			Assert.False(menu.Find("Deck/Button (btn_challenge) Deck").GetComponent<UIButton>().isEnabled);
+			Assert.Equal(string.Empty, errors.ToString());
+		}
+	}
+
+	// On a plain server, a player whose explore deck 100 waits with a Knight, beside an Archer out of the party.
+	public class WithAKnightOnDeck100 : ScreenTest
+	{
+		// Explore 1 takes deck 100; Explore 2 then opens on it, out; a drag of its card centres deck 101, which the
+		// Archer fills and sends on Explore 2.
+		[Fact]
+		public void ADragOfTheDeckCardPicksTheNextDeckForAnotherExplore()
+		{
+			UI_Area area = OutGameTests.OpenArea(user =>
+			{
+				user["explore"] = ExploreDecks(QuestTests.AddCard(user, "2", 10100200, "Knight", 0));
+				user["decks"][0]["units"].AsArray().Add(QuestTests.AddCard(user, "3", 10300100, "Archer", -1));
+			});
+			Assert.True(UICamera.Click(area.m_MapInfo.m_ButtonExplore.gameObject));
+			Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_Explore>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+			Transform menu = Object.FindObjectOfType<UI_Explore>().transform.Find("Menu");
+			Tap(menu, "Top/TopBtn");
+			ChooseExplore(menu, "Explore 1");
+			Tap(menu, "Deck/Button (btn_challenge) Deck");
+			Answer("Button OK");
+
+			ChooseExplore(menu, "Explore 2");
+			Assert.False(menu.Find("Deck/ButtonCardEdit").gameObject.activeSelf);
+			QuestTests.DragAcross(menu.Find("Deck/Scroll/Grid").GetComponentsInChildren<UI_ExploreDeckListItem>().Single(c => c.deckNo == 100).gameObject, new Vector2(-400f, 0f));
+			SetOut(menu);
+			Assert.Contains(server.Requests, line => line.StartsWith("ajax/explore/start") && line.Contains("\"dn\":100,\"exId\":1,"));
+			Assert.Contains(server.Requests, line => line.StartsWith("ajax/explore/start") && line.Contains("\"dn\":101,\"exId\":2,\"ueid0\":\"3\""));
 			Assert.Equal(string.Empty, errors.ToString());
 		}
 	}

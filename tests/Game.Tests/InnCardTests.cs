@@ -56,6 +56,28 @@ public class InnCardTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// The unit detail of the unit in front, dragged on its parameter page, shows its skill page (the full picture
+	// slides out, the evolved one in); dragged back, the parameter page and the full picture again.
+	[Fact]
+	public void ADragOnTheUnitDetailTurnsToItsSkillPageAndBack()
+	{
+		OutGameTests.OpenArea();
+		UI_Inn inn = OpenInn();
+		Assert.True(UICamera.Click(inn.GetComponentInChildren<UI_UnitBar>().GetComponentInChildren<UI_UnitListItem>().gameObject));
+		UI_UnitDetail detail = Singleton<OutGameManager>.I.Menu.UnitDetail;
+		Transform pages = detail.transform.Find("Anchor Page/Page Panel/Grid");
+		Transform full = detail.transform.Find("Anchor Image Full");
+		Assert.True(OutGameTests.RunUntil(() => pages.Find("Page Skill").gameObject.activeSelf));
+
+		QuestTests.DragAcross(pages.Find("Page Param").gameObject, new Vector2(-400f, 0f));
+		Assert.Equal("Page Skill", pages.GetComponent<UICenterOnChild>().centeredObject.name);
+		Assert.True(OutGameTests.RunUntil(() => full.localPosition.x == -1000f && detail.transform.Find("Anchor Image Special").localPosition.x == 0f));
+		QuestTests.DragAcross(pages.Find("Page Skill").gameObject, new Vector2(400f, 0f));
+		Assert.Equal("Page Param", pages.GetComponent<UICenterOnChild>().centeredObject.name);
+		Assert.True(OutGameTests.RunUntil(() => full.localPosition.x == 0f));
+		Assert.Equal("", errors.ToString());
+	}
+
 	// The card trade lists the server's prizes; the one picked stands in the slot, and deciding asks for
 	// the materials, of which a new player has none; cancelling goes back to the prizes, then to the top.
 	[Fact]

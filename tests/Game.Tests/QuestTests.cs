@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -37,8 +38,8 @@ public class QuestTests : ScreenTest
 	}
 
 	// The location's listed quest (the first unless another place is given), with the first helper (after the
-	// quest's co-op row) and the deck.
-	internal static void StartListedQuest(UI_Area area, int index = 0)
+	// quest's co-op row) and the deck, on which onDeck (if given) plays first.
+	internal static void StartListedQuest(UI_Area area, int index = 0, Action onDeck = null)
 	{
 		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
 		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > index && !overAll.activeSelf));
@@ -54,12 +55,56 @@ public class QuestTests : ScreenTest
 		Assert.True(info.Find("Detail Window").gameObject.activeSelf && !info.Find("Window").gameObject.activeSelf);
 		Assert.True(UICamera.Click(info.Find("Detail Window/DeckSelect QuestInfo Detail").gameObject));
 		Assert.True(info.Find("Window").gameObject.activeSelf);
+		onDeck?.Invoke();
 		Assert.True(UICamera.Click(area.transform.Find("Deck/Button (btn_challenge) Deck").gameObject));
 
 		// The quest is generated with the chosen helper and the stage is set up with the party on it; the screen fades in.
 		Assert.True(RunLongUntil(IsPlaying));
 		Assert.True(RunLongUntil(() => Singleton<UIManager>.I.CommonUI.FadeTexture.color.a <= 0f));
 		EngineLoop.RunFrame();
+	}
+
+	// Adds to the player's state a card of that id and name, made from the hero's; answers its deck unit (with its
+	// type's default weapon) at that place of a hand (-1: out of it).
+	internal static JsonObject AddCard(JsonNode user, string ucId, int cardId, string name, int order)
+	{
+		JsonNode card = user["cards"][0].DeepClone();
+		card["ucId"] = ucId;
+		card["cId"] = cardId;
+		card["modelId"] = cardId / 100000 * 100000;
+		card["name"] = name;
+		card["heroFlag"] = 0;
+		user["cards"].AsArray().Add(card);
+		return new JsonObject { ["ueId"] = ucId, ["ucId"] = ucId, ["uwId"] = "0", ["uaId"] = "0", ["order"] = order };
+	}
+
+	// A finger pressed on an item of a scroll view, moved by delta screen pixels in four steps and lifted, as NGUI
+	// sends it to the item's collider.
+	internal static void DragAcross(GameObject item, Vector2 delta)
+	{
+		Assert.True(item.activeInHierarchy && item.GetComponent<Collider>().enabled);
+		UICamera.Notify(item, "OnPress", true);
+		EngineLoop.RunFrame();
+		for (int i = 0; i < 4; i++)
+		{
+			UICamera.Notify(item, "OnDrag", delta / 4f);
+			EngineLoop.RunFrame();
+		}
+		UICamera.Notify(item, "OnPress", false);
+		EngineLoop.Run(2);
+	}
+
+	// A player whose second deck is led by an Archer: the deck page, dragged from the first deck to the second,
+	// generates the quest with that deck, and the Archer leads in battle.
+	[Fact]
+	public void TheDeckPageDraggedToTheSecondDeckFightsWithThatDeck()
+	{
+		UI_Area area = OutGameTests.OpenArea(user => user["decks"].AsArray().Add(new JsonObject { ["units"] = new JsonArray(AddCard(user, "2", 10300100, "Archer", 0)) }));
+		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_AreaLocation>().transform.Find("Sprite").gameObject));
+		StartListedQuest(area, 0, () => DragAcross(area.m_DeckInfo.m_DeckListItems[0].gameObject, new Vector2(-400f, 0f)));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"did\":1,"));
+		Assert.Equal("Archer", ((Player)Singleton<CharacterManager>.I.myChara).unit.Card.name);
+		Assert.Equal(string.Empty, errors.ToString());
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
-// Part of the NGUI stand-in: centres a child of a scroll view in the clipped region and reports which.
+// Part of the NGUI stand-in: centres a child of a scroll view in the clipped region, when shown and when a drag
+// of the scroll view is released, and reports which.
 using UnityEngine;
 
 public class UICenterOnChild : MonoBehaviour
@@ -15,11 +16,22 @@ public class UICenterOnChild : MonoBehaviour
 		get { return m_CenteredObject; }
 	}
 
-	// Shown, it centres on the active child nearest the centre of the clipped region.
 	void OnEnable()
+	{
+		Recenter();
+	}
+
+	void OnDragFinished()
+	{
+		if (enabled) Recenter();
+	}
+
+	// Centres on the active child nearest the centre of the clipped region.
+	void Recenter()
 	{
 		UIScrollView scrollView = NGUITools.FindInParents<UIScrollView>(gameObject);
 		if (scrollView == null || scrollView.panel == null) return;
+		scrollView.onDragFinished = OnDragFinished;
 		Vector4 clip = scrollView.panel.finalClipRegion;
 		Vector3 centre = scrollView.panel.transform.TransformPoint(new Vector3(clip.x, clip.y, 0f));
 		Transform nearest = null;

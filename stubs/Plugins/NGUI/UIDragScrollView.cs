@@ -14,7 +14,7 @@ public class UIDragScrollView : MonoBehaviour
 	void OnDrag(Vector2 delta)
 	{
 		UIScrollView target = Target();
-		if (enabled && target != null) target.MoveRelative(new Vector3(delta.x, delta.y, 0f));
+		if (enabled && target != null) target.Drag(delta);
 	}
 
 	UIScrollView Target()

@@ -1,5 +1,5 @@
-// Part of the NGUI stand-in: lays its active children out in cells, row by row (or column by column),
-// in the order they stand in the hierarchy.
+// Part of the NGUI stand-in: lays its children (the active ones unless hideInactive is off) out in cells, row by
+// row (or column by column), in the order they stand in the hierarchy.
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
@@ -15,6 +15,8 @@ public class UIGrid : MonoBehaviour
 	public int maxPerLine;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
+	// Off, inactive children keep their cells.
+	public bool hideInactive = true;
 
 	void Start()
 	{
@@ -28,7 +30,7 @@ public class UIGrid : MonoBehaviour
 		for (int i = 0; i < transform.childCount; i++)
 		{
 			Transform child = transform.GetChild(i);
-			if (!child.gameObject.activeSelf) continue;
+			if (hideInactive && !child.gameObject.activeSelf) continue;
 			float depth = child.localPosition.z;
 			child.localPosition = arrangement == Arrangement.Horizontal ? new Vector3(cellWidth * x, -cellHeight * y, depth) : new Vector3(cellWidth * y, -cellHeight * x, depth);
 			if (++x >= maxPerLine && maxPerLine > 0)

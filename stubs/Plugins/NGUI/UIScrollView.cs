@@ -4,8 +4,14 @@ using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
 {
+	public delegate void OnDragNotification();
+
+	// Runs when a drag of the content is released.
+	public OnDragNotification onDragFinished;
+
 	UIPanel m_Panel;
 	bool m_Pressed;
+	bool m_Dragged;
 
 	internal UIPanel panel
 	{
@@ -22,11 +28,24 @@ public class UIScrollView : MonoBehaviour
 		if (panel != null) panel.clipOffset -= new Vector2(relative.x, relative.y);
 	}
 
-	// A released drag brings content that was pulled past an edge back inside.
+	// A finger's drag moves the content with it while the scroll view is enabled.
+	internal void Drag(Vector2 delta)
+	{
+		if (!enabled) return;
+		m_Dragged = true;
+		MoveRelative(new Vector3(delta.x, delta.y, 0f));
+	}
+
+	// A release brings content that was pulled past an edge back inside; after a drag it tells onDragFinished.
 	public void Press(bool pressed)
 	{
-		if (m_Pressed && !pressed) RestrictWithinBounds(false);
+		if (m_Pressed && !pressed)
+		{
+			RestrictWithinBounds(false);
+			if (m_Dragged && onDragFinished != null) onDragFinished();
+		}
 		m_Pressed = pressed;
+		m_Dragged = false;
 	}
 
 	// Puts the content's top left corner at the top left of the clipped region.
