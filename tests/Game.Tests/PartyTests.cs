@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Net.Http;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Host;
@@ -340,20 +339,15 @@ public class PartyTests : ScreenTest
 			UI_UnitEditList list = InnTests.OpenDeckEdit(InnTests.OpenInn(() => OutGameTests.OpenArea(user =>
 			{
 				string[] names = { "Hero", "Knight", "Archer", "Lancer", "Mage" };
-				JsonArray cards = user["cards"].AsArray();
 				var decks = new JsonArray(new JsonObject { ["units"] = new JsonArray() }, new JsonObject { ["units"] = new JsonArray() });
 				for (int i = 0; i < names.Length; i++)
 				{
-					if (i > 0)
-					{
-						JsonNode card = cards[0].DeepClone();
-						card["ucId"] = (i + 1).ToString();
-						card["name"] = names[i];
-						card["heroFlag"] = 0;
-						cards.Add(card);
-					}
-					decks[0]["units"].AsArray().Add(new JsonObject { ["ueId"] = (i + 1).ToString(), ["ucId"] = (i + 1).ToString(), ["uwId"] = "0", ["uaId"] = "0", ["order"] = i < 4 ? i : -1 });
-					decks[1]["units"].AsArray().Add(new JsonObject { ["ueId"] = (i + 1).ToString(), ["ucId"] = (i + 1).ToString(), ["uwId"] = "0", ["uaId"] = "0", ["order"] = i < 4 ? -1 : 0 });
+					JsonObject unit = i == 0 ? new JsonObject { ["ueId"] = "1", ["ucId"] = "1", ["uwId"] = "0", ["uaId"] = "0", ["order"] = 0 }
+						: QuestTests.AddCard(user, (i + 1).ToString(), (int)user["cards"][0]["cId"], names[i], i < 4 ? i : -1);
+					JsonNode inDeck1 = unit.DeepClone();
+					inDeck1["order"] = i < 4 ? -1 : 0;
+					decks[0]["units"].AsArray().Add(unit);
+					decks[1]["units"].AsArray().Add(inDeck1);
 				}
 				user["decks"] = decks;
 			})));
@@ -403,61 +397,6 @@ public class PartyTests : ScreenTest
 			Assert.Equal(new[] { "Hero", "Mage", "Archer", "Lancer" }, list.SelectUnits.Select(u => u.Card.name));
 			Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
 			Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"ueid1\":\"5\""))));
-			Assert.Equal(string.Empty, errors.ToString());
-		}
-	}
-
-	// Another player's room of quest 1, open to everyone, with the relay that the room's sockets meet on.
-	public class InAnotherPlayersRoom : ScreenTest
-	{
-		readonly CoopRelay relay = CoopTests.StartRelay();
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			relay.Stop();
-			System.Environment.SetEnvironmentVariable("GAME_COOP_URL", null);
-		}
-
-		// The room's Chara list opens with the leader in its one slot: the hand's Lancer dropped on it takes it, and
-		// Decide takes Lancer into the room's slot.
-		[Fact]
-		public void AUnitDroppedOnTheLeadersSlotTakesItIntoTheRoom()
-		{
-			using (var other = new HttpClient())
-			{
-				GameServerProcess.Post(other, "ajax/user/regist", "{\"d\":\"other\",\"region\":0}");
-				string id = (string)GameServerProcess.Post(other, "ajax/coop/create", "{\"questId\":1,\"gt\":0}")["result"]["userLobby"]["id"];
-				GameServerProcess.Post(other, "ajax/coop/publish", "{\"id\":\"" + id + "\",\"isFollow\":0,\"gt\":0}");
-			}
-			// Lancer, this player's second card (ucId 3: the other's hero is 1, this one's 2), in the hand behind the leader.
-			OutGameTests.OpenArea(user =>
-			{
-				JsonNode lancer = user["cards"][0].DeepClone();
-				lancer["ucId"] = "3";
-				lancer["name"] = "Lancer";
-				user["cards"].AsArray().Add(lancer);
-				user["decks"][0]["units"].AsArray().Add(new JsonObject { ["ueId"] = "2", ["ucId"] = "3", ["uwId"] = "0", ["uaId"] = "0", ["order"] = 1 });
-			});
-			OutGameManager manager = Singleton<OutGameManager>.I;
-			Assert.True(UICamera.Click(manager.Menu.transform.Find("Button (btn_bottom_portal)").gameObject));
-			UI_Portal portal = null;
-			Assert.True(OutGameTests.RunUntil(() => !manager.IsChangingScene() && (portal = Find<UI_Portal>()) != null && portal.transform.Find("Top").gameObject.activeSelf));
-			Assert.True(UICamera.Click(portal.transform.Find("Top/Button Room List").gameObject));
-			Transform rooms = portal.transform.Find("Mutual Follower Room/List/Items");
-			Assert.True(OutGameTests.RunUntil(() => rooms.childCount > 0));
-			Assert.True(UICamera.Click(rooms.Find("0").gameObject));
-			Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Room));
-			Assert.True(UICamera.Click(portal.transform.Find("Room/Button Chara").gameObject));
-			UI_UnitCoopList list = null;
-			Assert.True(OutGameTests.RunUntil(() => (list = Find<UI_UnitCoopList>()) != null && list.StockUnitListItems.Any(i => i.gameObject.activeInHierarchy)
-				&& list.transform.Find("Slots/Slot 0").localPosition.y == 0f));
-			Assert.Equal("Hero", list.SelectUnits[0].Card.name);
-			Drag(list.StockUnitListItems.Single(i => i.m_Unit?.Card.name == "Lancer"), list.SelectUnitListItems[0].GetComponent<BoxCollider>());
-			Assert.Equal("Lancer", list.SelectUnits[0].Card.name);
-			Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
-			Assert.True(OutGameTests.RunUntil(() => list == null && Singleton<CoopManager>.I.RoomInfo.userLobby.slotInfos[1].userInfo.card.name == "Lancer"));
-			Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"ueid0\":\"2\""));
 			Assert.Equal(string.Empty, errors.ToString());
 		}
 	}

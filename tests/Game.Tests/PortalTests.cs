@@ -720,6 +720,26 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
+	// The room's Chara list opens with the leader in its one slot: the hand's Lancer dropped on it takes it, and
+	// Decide takes the Lancer into the room's slot.
+	[Fact]
+	public void AUnitDroppedOnTheLeadersSlotTakesItIntoTheRoom()
+	{
+		// The Lancer, in the hand behind the leader (ucId 3: the other's hero is 1, this one's 2).
+		JoinBesideTheOwnersManager(out UI_Portal portal, 1, user => user["decks"][0]["units"].AsArray().Add(QuestTests.AddCard(user, "3", (int)user["cards"][0]["cId"], "Lancer", 1)));
+		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Chara").gameObject));
+		UI_UnitCoopList list = null;
+		Assert.True(OutGameTests.RunUntil(() => (list = UnityEngine.Object.FindObjectOfType<UI_UnitCoopList>()) != null && list.StockUnitListItems.Any(i => i.gameObject.activeInHierarchy)
+			&& list.transform.Find("Slots/Slot 0").localPosition.y == 0f));
+		Assert.Equal("Hero", list.SelectUnits[0].Card.name);
+		PartyTests.Drag(list.StockUnitListItems.Single(i => i.m_Unit?.Card.name == "Lancer"), list.SelectUnitListItems[0].GetComponent<BoxCollider>());
+		Assert.Equal("Lancer", list.SelectUnits[0].Card.name);
+		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => list == null && Singleton<CoopManager>.I.RoomInfo.userLobby.slotInfos[1].userInfo.card.name == "Lancer"));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"ueid0\":\"3\""));
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
 	// This player creates a room of the quest and opens it to its followers only: the other player finds it only
 	// once the two follow each other, and the room's open slots wait for a follower.
 	[Fact]
