@@ -6,6 +6,17 @@ public class UIScrollView : MonoBehaviour
 {
 	public delegate void OnDragNotification();
 
+	public enum Movement
+	{
+		Horizontal,
+		Vertical,
+		Unrestricted,
+		Custom,
+	}
+
+	// The axes that a drag, a pull-back and a centring move the content along.
+	public Movement movement = Movement.Horizontal;
+
 	// Runs when a drag of the content is released.
 	public OnDragNotification onDragFinished;
 
