@@ -1,5 +1,5 @@
-// Part of the NGUI stand-in: centres a child of a scroll view in the clipped region, when shown and when a drag
-// of the scroll view is released, and reports which.
+// Part of the NGUI stand-in: centres a child of a scroll view in the clipped region, along the axes the scroll view
+// moves, when shown and when a drag of the scroll view is released, and reports which.
 using UnityEngine;
 
 public class UICenterOnChild : MonoBehaviour
@@ -51,6 +51,6 @@ public class UICenterOnChild : MonoBehaviour
 		Transform panelTransform = scrollView.panel.transform;
 		Vector4 clip = scrollView.panel.finalClipRegion;
 		Vector3 position = panelTransform.InverseTransformPoint(target.position);
-		scrollView.MoveRelative(new Vector3(clip.x - position.x, clip.y - position.y, 0f));
+		scrollView.MoveRelative(new Vector3(scrollView.canMoveHorizontally ? clip.x - position.x : 0f, scrollView.canMoveVertically ? clip.y - position.y : 0f, 0f));
 	}
 }

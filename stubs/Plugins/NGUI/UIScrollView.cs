@@ -14,7 +14,7 @@ public class UIScrollView : MonoBehaviour
 		Custom,
 	}
 
-	// The axes that a drag, a pull-back and a centring move the content along.
+	// The axes that a drag, a pull-back, a reset and a centring move the content along.
 	public Movement movement = Movement.Horizontal;
 
 	// Runs when a drag of the content is released.
@@ -23,6 +23,17 @@ public class UIScrollView : MonoBehaviour
 	UIPanel m_Panel;
 	bool m_Pressed;
 	bool m_Dragged;
+
+	// Custom moves as NGUI's default custom movement does: across.
+	internal bool canMoveHorizontally
+	{
+		get { return movement != Movement.Vertical; }
+	}
+
+	internal bool canMoveVertically
+	{
+		get { return movement == Movement.Vertical || movement == Movement.Unrestricted; }
+	}
 
 	internal UIPanel panel
 	{
@@ -44,7 +55,7 @@ public class UIScrollView : MonoBehaviour
 	{
 		if (!enabled) return;
 		m_Dragged = true;
-		MoveRelative(new Vector3(delta.x, delta.y, 0f));
+		MoveRelative(new Vector3(canMoveHorizontally ? delta.x : 0f, canMoveVertically ? delta.y : 0f, 0f));
 	}
 
 	// A release brings content that was pulled past an edge back inside; after a drag it tells onDragFinished.
@@ -52,31 +63,38 @@ public class UIScrollView : MonoBehaviour
 	{
 		if (m_Pressed && !pressed)
 		{
-			RestrictWithinBounds(false);
+			RestrictWithinBounds(false, canMoveHorizontally, canMoveVertically);
 			if (m_Dragged && onDragFinished != null) onDragFinished();
 		}
 		m_Pressed = pressed;
 		m_Dragged = false;
 	}
 
-	// Puts the content's top left corner at the top left of the clipped region.
+	// Puts the content's top left corner at the top left of the clipped region, along the axes it moves.
 	public void ResetPosition()
 	{
 		if (panel == null) return;
 		Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(transform);
 		Vector4 clip = panel.finalClipRegion;
 		Vector3 offset = new Vector3(clip.x - clip.z * 0.5f - bounds.min.x, clip.y + clip.w * 0.5f - bounds.max.y, 0f);
-		if (bounds.size.x <= clip.z) offset.x = 0f;
+		if (bounds.size.x <= clip.z || !canMoveHorizontally) offset.x = 0f;
+		if (!canMoveVertically) offset.y = 0f;
 		MoveRelative(offset);
 	}
 
 	// Moves the content back inside the clipped region where it shows an empty edge; true when it moved.
 	public bool RestrictWithinBounds(bool instant)
 	{
+		return RestrictWithinBounds(instant, true, true);
+	}
+
+	// The same along the axes given only.
+	public bool RestrictWithinBounds(bool instant, bool horizontal, bool vertical)
+	{
 		if (panel == null) return false;
 		Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(transform);
 		Vector4 clip = panel.finalClipRegion;
-		Vector3 offset = new Vector3(AxisOffset(bounds.min.x, bounds.max.x, clip.x - clip.z * 0.5f, clip.x + clip.z * 0.5f, true), AxisOffset(bounds.min.y, bounds.max.y, clip.y - clip.w * 0.5f, clip.y + clip.w * 0.5f, false), 0f);
+		Vector3 offset = new Vector3(horizontal ? AxisOffset(bounds.min.x, bounds.max.x, clip.x - clip.z * 0.5f, clip.x + clip.z * 0.5f, true) : 0f, vertical ? AxisOffset(bounds.min.y, bounds.max.y, clip.y - clip.w * 0.5f, clip.y + clip.w * 0.5f, false) : 0f, 0f);
 		if (offset.sqrMagnitude < 0.0001f) return false;
 		MoveRelative(offset);
 		return true;
