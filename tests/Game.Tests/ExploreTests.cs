@@ -174,8 +174,8 @@ public class ExploreTests : ScreenTest
 	// On a plain server, a player whose explore deck 100 waits with a Knight, beside an Archer out of the party.
 	public class WithAKnightOnDeck100 : ScreenTest
 	{
-		// Explore 1 takes deck 100; Explore 2 then opens on it, out; a drag of its card centres deck 101, which the
-		// Archer fills and sends on Explore 2.
+		// Explore 1 takes deck 100; Explore 2 then opens on it, out; its card, tapped and dragged a little, stays; a
+		// drag of it centres deck 101, which the Archer fills and sends on Explore 2.
 		[Fact]
 		public void ADragOfTheDeckCardPicksTheNextDeckForAnotherExplore()
 		{
@@ -194,7 +194,11 @@ public class ExploreTests : ScreenTest
 
 			ChooseExplore(menu, "Explore 2");
 			Assert.False(menu.Find("Deck/ButtonCardEdit").gameObject.activeSelf);
-			QuestTests.DragAcross(menu.Find("Deck/Scroll/Grid").GetComponentsInChildren<UI_ExploreDeckListItem>().Single(c => c.deckNo == 100).gameObject, new Vector2(-400f, 0f));
+			GameObject card = menu.Find("Deck/Scroll/Grid").GetComponentsInChildren<UI_ExploreDeckListItem>().Single(c => c.deckNo == 100).gameObject;
+			Assert.True(UICamera.Click(card));
+			QuestTests.DragAcross(card, new Vector2(-100f, 0f));
+			Assert.Equal(Vector3.zero, menu.Find("Deck/Scroll").localPosition);
+			QuestTests.DragAcross(card, new Vector2(-400f, 0f));
 			SetOut(menu);
 			Assert.Contains(server.Requests, line => line.StartsWith("ajax/explore/start") && line.Contains("\"dn\":100,\"exId\":1,"));
 			Assert.Contains(server.Requests, line => line.StartsWith("ajax/explore/start") && line.Contains("\"dn\":101,\"exId\":2,\"ueid0\":\"3\""));

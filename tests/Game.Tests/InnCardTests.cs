@@ -57,7 +57,8 @@ public class InnCardTests : ScreenTest
 	}
 
 	// The unit detail of the unit in front, dragged on its parameter page, shows its skill page (the full picture
-	// slides out, the evolved one in); dragged back, the parameter page and the full picture again.
+	// slides out, the evolved one in); dragged back, the parameter page and the full picture again. A tap and the
+	// turns move the pages across only.
 	[Fact]
 	public void ADragOnTheUnitDetailTurnsToItsSkillPageAndBack()
 	{
@@ -69,11 +70,15 @@ public class InnCardTests : ScreenTest
 		Transform full = detail.transform.Find("Anchor Image Full");
 		Assert.True(OutGameTests.RunUntil(() => pages.Find("Page Skill").gameObject.activeSelf));
 
+		Assert.True(UICamera.Click(pages.Find("Page Param").gameObject));
+		Assert.Equal(Vector3.zero, pages.parent.localPosition);
 		QuestTests.DragAcross(pages.Find("Page Param").gameObject, new Vector2(-400f, 0f));
 		Assert.Equal("Page Skill", pages.GetComponent<UICenterOnChild>().centeredObject.name);
+		Assert.Equal(0f, pages.parent.localPosition.y);
 		Assert.True(OutGameTests.RunUntil(() => full.localPosition.x == -1000f && detail.transform.Find("Anchor Image Special").localPosition.x == 0f));
 		QuestTests.DragAcross(pages.Find("Page Skill").gameObject, new Vector2(400f, 0f));
 		Assert.Equal("Page Param", pages.GetComponent<UICenterOnChild>().centeredObject.name);
+		Assert.Equal(Vector3.zero, pages.parent.localPosition);
 		Assert.True(OutGameTests.RunUntil(() => full.localPosition.x == 0f));
 		Assert.Equal("", errors.ToString());
 	}

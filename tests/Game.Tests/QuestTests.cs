@@ -94,14 +94,23 @@ public class QuestTests : ScreenTest
 		EngineLoop.Run(2);
 	}
 
-	// A player whose second deck is led by an Archer: the deck page, dragged from the first deck to the second,
-	// generates the quest with that deck, and the Archer leads in battle.
+	// A player whose second deck is led by an Archer: the deck page, tapped, stays where it is, and a short drag snaps
+	// back to the first deck; dragged from the first deck to the second, it generates the quest with that deck, and
+	// the Archer leads in battle.
 	[Fact]
 	public void TheDeckPageDraggedToTheSecondDeckFightsWithThatDeck()
 	{
 		UI_Area area = OutGameTests.OpenArea(user => user["decks"].AsArray().Add(new JsonObject { ["units"] = new JsonArray(AddCard(user, "2", 10300100, "Archer", 0)) }));
 		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_AreaLocation>().transform.Find("Sprite").gameObject));
-		StartListedQuest(area, 0, () => DragAcross(area.m_DeckInfo.m_DeckListItems[0].gameObject, new Vector2(-400f, 0f)));
+		StartListedQuest(area, 0, () =>
+		{
+			GameObject first = area.m_DeckInfo.m_DeckListItems[0].gameObject;
+			Assert.True(UICamera.Click(first));
+			Assert.Equal(Vector3.zero, area.m_DeckInfo.m_DeckList.transform.localPosition);
+			DragAcross(first, new Vector2(-100f, 0f));
+			Assert.Equal(Vector3.zero, area.m_DeckInfo.m_DeckList.transform.localPosition);
+			DragAcross(first, new Vector2(-400f, 0f));
+		});
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"did\":1,"));
 		Assert.Equal("Archer", ((Player)Singleton<CharacterManager>.I.myChara).unit.Card.name);
 		Assert.Equal(string.Empty, errors.ToString());
