@@ -103,6 +103,26 @@ public class ShopTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// The item shop's rows run downwards: a row dragged down moves the list down, and the list, pulled past its top,
+	// comes back on release.
+	[Fact]
+	public void TheItemShopsListMovesDownUnderADragAndPullsBackToItsTop()
+	{
+		OutGameTests.OpenArea();
+		UI_ItemShop shop = OpenItemShop(Singleton<OutGameManager>.I.Menu);
+		EngineLoop.Run(2);
+		Vector3 top = shop.transform.localPosition;
+		GameObject row = shop.transform.Find("Grid").GetChild(0).gameObject;
+		UICamera.Notify(row, "OnPress", true);
+		UICamera.Notify(row, "OnDrag", new Vector2(0f, -100f));
+		EngineLoop.RunFrame();
+		Assert.Equal(top.y - 100f, shop.transform.localPosition.y);
+		UICamera.Notify(row, "OnPress", false);
+		EngineLoop.RunFrame();
+		Assert.Equal(top, shop.transform.localPosition);
+		Assert.Equal("", errors.ToString());
+	}
+
 	// On a server whose day's bonus is 20 crystals: received from the present box, they buy runes, counted by taps.
 	public class WithCrystals : ScreenTest
 	{
