@@ -394,10 +394,11 @@ public class CoopManager : Singleton<CoopManager>
 				slots[old.clientInfo.slotIndex].status = RoomModel.SlotInfo.Status.APPLIED;
 			}
 		}
-		// A lobby character stays while its member stays in the lobby's slot.
+		// A lobby character stays while its member stays in the lobby's slot with the card it was popped with.
 		for (int i = 0; i < SLOT_MAX; i++)
 		{
-			if (slots[i].lobbyPlayer != null && !(m_Phase == Phase.Lobby && slots[i].clientInfo != null && SlotList[i].clientInfo != null && slots[i].clientInfo.accessId == SlotList[i].clientInfo.accessId))
+			if (slots[i].lobbyPlayer != null && !(m_Phase == Phase.Lobby && slots[i].clientInfo != null && SlotList[i].clientInfo != null && slots[i].clientInfo.accessId == SlotList[i].clientInfo.accessId
+				&& slots[i].clientInfo.UnitParam?.Card.ucId == slots[i].lobbyPlayer.unit.Card.ucId))
 			{
 				Destroy(slots[i].lobbyPlayer.gameObject);
 				slots[i].lobbyPlayer = null;

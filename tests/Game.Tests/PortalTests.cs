@@ -687,7 +687,7 @@ public class PortalTests : ScreenTest
 
 	// In the other player's room this player stands as its hand's leader, not as the card it drew at the gacha; its
 	// Chara button opens the card list of its deck: the card chosen there leads the deck, stands in the room's slot for
-	// both players and goes into the battle.
+	// both players (as its lobby character too, which plays its emotion at the other's) and goes into the battle.
 	[Fact]
 	public void TheRoomsCharaButtonTakesTheChosenCardIntoTheRoomAndTheBattle()
 	{
@@ -713,6 +713,13 @@ public class PortalTests : ScreenTest
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updatedeck") && line.Contains("\"ueid0\":\"3\""));
 		Assert.Equal("Lancer", portal.transform.Find("Room/Slots/Slot 1/Player/Leader").GetComponentInChildren<UI_UnitListItem>().m_Unit.Card.name);
 		Assert.Equal("Lancer", (string)Post("ajax/coop/server", "{\"id\":\"" + Singleton<CoopManager>.I.RoomInfo.userLobby.id + "\"}")["userLobby"]["slotInfos"][1]["userInfo"]["card"]["name"]);
+		Assert.True(OutGameTests.RunUntil(() => Singleton<CoopManager>.I.SlotList[1].lobbyPlayer?.unit.Card.name == "Lancer"));
+		// The other's manager asks the server for the room, as its room screen does every few seconds.
+		owner.UpdateRoomInfo(null);
+		Assert.True(OutGameTests.RunUntil(() => owner.SlotList[1].lobbyPlayer?.unit.Card.name == "Lancer"));
+		Assert.True(UICamera.Click(portal.transform.Find("Room/Emotion/Menu Button").gameObject));
+		Assert.True(UICamera.Click(portal.transform.Find("Room/Emotion/BG/Banzai").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => owner.SlotList[1].lobbyPlayer.StateContext.CurrentState is CharacterStateAction));
 
 		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Decide").gameObject));
 		EnterTheMatch(owner);
