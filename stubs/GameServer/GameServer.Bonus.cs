@@ -106,7 +106,8 @@ partial class GameServer
 	}
 
 	// Every card of the player's stock enters the held crusade, with the HP and SP that the last clear left it (its
-	// full HP and SP before), dead at 0 HP; the deck and weapons are the party that the last crusade/generate sent.
+	// full HP and SP before), dead at 0 HP; the deck is the living members of the party that the last crusade/generate
+	// sent, in its order from the first slot on, and the weapons are those that it sent.
 	Reply CrusadeCardList(JsonObject user, JsonObject send)
 	{
 		if (user == null)
@@ -119,6 +120,8 @@ partial class GameServer
 			JsonNode left = party?["cards"]?[(string)c["ucId"]] ?? c;
 			return (JsonNode)new JsonObject { ["userCardId"] = c["ucId"].DeepClone(), ["cardId"] = c["cId"].DeepClone(), ["hp"] = left["hp"].DeepClone(), ["sp"] = left["sp"].DeepClone(), ["isDead"] = (int)left["hp"] == 0 };
 		}).ToArray());
-		return Ok(new JsonObject { ["crusadeCards"] = cards, ["deck"] = party?["deck"]?.DeepClone() ?? new JsonArray(), ["crusadeWeapons"] = party?["weapons"]?.DeepClone() ?? new JsonArray(), ["isOpenInGame"] = CrusadeEventId == 0 ? 0 : 1 });
+		var deck = new JsonArray((party?["deck"]?.AsArray() ?? new JsonArray()).Where(member => (int?)party["cards"]?[(string)member["userCardId"]]?["hp"] != 0)
+			.Select((member, slot) => (JsonNode)new JsonObject { ["userCardId"] = member["userCardId"].DeepClone(), ["cardId"] = member["cardId"].DeepClone(), ["orderNo"] = slot }).ToArray());
+		return Ok(new JsonObject { ["crusadeCards"] = cards, ["deck"] = deck, ["crusadeWeapons"] = party?["weapons"]?.DeepClone() ?? new JsonArray(), ["isOpenInGame"] = CrusadeEventId == 0 ? 0 : 1 });
 	}
 }

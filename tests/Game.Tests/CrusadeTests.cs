@@ -174,9 +174,9 @@ public class CrusadeTests : ScreenTest
 	}
 
 	// The Lancer felled by the monster, the hero clears the floor: the clear sends the Lancer's HP as 0, and the party
-	// list shows it Dead, its tap opening no menu to join.
+	// list shows it Dead, its tap opening no menu to join, and keeps the hero alone, which leads the next floor.
 	[Fact]
-	public void AMemberThatTheClearLeftAtNoHpStandsDeadInThePartyList()
+	public void AMemberThatTheClearLeftAtNoHpStandsDeadOutOfThePartyThatPlaysTheNextFloor()
 	{
 		StartTheFloorWithTheLancerAndTheArmedHero(2);
 		Character lancer = Singleton<CharacterManager>.I.myChara;
@@ -185,12 +185,16 @@ public class CrusadeTests : ScreenTest
 		UI_Result result = QuestTests.KillTheMonsterToTheResult();
 		Assert.Equal(0, Singleton<InGameManager>.I.crusadeCardHps[0]);
 		QuestTests.LeaveTheResult(result);
-		UI_UnitCrusadeList party = OpenTheKeptParty();
+		UI_UnitCrusadeList party = OpenTheParty(Object.FindObjectOfType<UI_Area>());
+		Assert.Equal(new[] { "1 1" }, party.SelectUnits.Where(unit => unit != null).Select(unit => unit.ucId + " " + unit.Weapon.uwId));
 		UI_UnitListItem dead = party.StockUnitListItems.First(i => i.gameObject.activeInHierarchy && i.m_Unit.Card.name == "Lancer");
 		Assert.Equal("Dead", dead.m_Label.text);
 		Assert.False(UICamera.Click(dead.gameObject));
 		EngineLoop.Run(5);
 		Assert.False(party.transform.Find("UI_UnitMenu(Clone)").gameObject.activeInHierarchy);
+		Start(party);
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/crusade/generate") && line.Contains("\"floor\":2,\"userCardIds\":[\"1\",\"0\",\"0\",\"0\"]"));
+		Assert.Equal("1", ((Player)Singleton<CharacterManager>.I.myChara).unit.ucId);
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
