@@ -121,7 +121,12 @@ partial class GameServer
 			return (JsonNode)new JsonObject { ["userCardId"] = c["ucId"].DeepClone(), ["cardId"] = c["cId"].DeepClone(), ["hp"] = left["hp"].DeepClone(), ["sp"] = left["sp"].DeepClone(), ["isDead"] = (int)left["hp"] == 0 };
 		}).ToArray());
 		var deck = new JsonArray((party?["deck"]?.AsArray() ?? new JsonArray()).Where(member => (int?)party["cards"]?[(string)member["userCardId"]]?["hp"] != 0)
-			.Select((member, slot) => (JsonNode)new JsonObject { ["userCardId"] = member["userCardId"].DeepClone(), ["cardId"] = member["cardId"].DeepClone(), ["orderNo"] = slot }).ToArray());
+			.Select((member, slot) =>
+			{
+				JsonNode kept = member.DeepClone();
+				kept["orderNo"] = slot;
+				return kept;
+			}).ToArray());
 		return Ok(new JsonObject { ["crusadeCards"] = cards, ["deck"] = deck, ["crusadeWeapons"] = party?["weapons"]?.DeepClone() ?? new JsonArray(), ["isOpenInGame"] = CrusadeEventId == 0 ? 0 : 1 });
 	}
 }

@@ -51,6 +51,6 @@ public class UICenterOnChild : MonoBehaviour
 		Transform panelTransform = scrollView.panel.transform;
 		Vector4 clip = scrollView.panel.finalClipRegion;
 		Vector3 position = panelTransform.InverseTransformPoint(target.position);
-		scrollView.MoveRelative(new Vector3(scrollView.canMoveHorizontally ? clip.x - position.x : 0f, scrollView.canMoveVertically ? clip.y - position.y : 0f, 0f));
+		scrollView.MoveAlongMovement(new Vector3(clip.x - position.x, clip.y - position.y, 0f));
 	}
 }

@@ -55,7 +55,13 @@ public class UIScrollView : MonoBehaviour
 	{
 		if (!enabled) return;
 		m_Dragged = true;
-		MoveRelative(new Vector3(canMoveHorizontally ? delta.x : 0f, canMoveVertically ? delta.y : 0f, 0f));
+		MoveAlongMovement(delta);
+	}
+
+	// Moves the content by the parts of relative that lie along its movement.
+	internal void MoveAlongMovement(Vector3 relative)
+	{
+		MoveRelative(new Vector3(canMoveHorizontally ? relative.x : 0f, canMoveVertically ? relative.y : 0f, 0f));
 	}
 
 	// A release brings content that was pulled past an edge back inside; after a drag it tells onDragFinished.
@@ -77,9 +83,8 @@ public class UIScrollView : MonoBehaviour
 		Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(transform);
 		Vector4 clip = panel.finalClipRegion;
 		Vector3 offset = new Vector3(clip.x - clip.z * 0.5f - bounds.min.x, clip.y + clip.w * 0.5f - bounds.max.y, 0f);
-		if (bounds.size.x <= clip.z || !canMoveHorizontally) offset.x = 0f;
-		if (!canMoveVertically) offset.y = 0f;
-		MoveRelative(offset);
+		if (bounds.size.x <= clip.z) offset.x = 0f;
+		MoveAlongMovement(offset);
 	}
 
 	// Moves the content back inside the clipped region where it shows an empty edge; true when it moved.
