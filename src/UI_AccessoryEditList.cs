@@ -319,6 +319,7 @@ public class UI_AccessoryEditList : UI_AccessoryListBase
 	protected override void OnSetupAccessoryList()
 	{
 		SetButtonItemCallback(OnButtonListItem);
+		UpdateArrowCursor();
 	}
 
 	void OnButtonListItem(UI_AccessoryListItem item)

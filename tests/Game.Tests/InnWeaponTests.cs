@@ -145,13 +145,16 @@ public class InnWeaponTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
-	// The weapon shop's top of a player that holds the ring (uaId "1", sold for 100 gold), and a weapon drawn at the
-	// weapon gacha, which no unit carries.
-	static WeaponModel.Param OpenWeaponTopWithARing(out UI_Inn inn)
+	// The weapon shop's top of a player that holds the ring (uaId "1", sold for 100 gold) and as many more rings as
+	// asked (uaIds "2" on), and a weapon drawn at the weapon gacha, which no unit carries.
+	static WeaponModel.Param OpenWeaponTopWithARing(out UI_Inn inn, int rings = 1)
 	{
 		inn = OpenWeaponTop(() => OutGameTests.OpenArea(user =>
 		{
-			user["accessories"].AsArray().Add(new JsonObject { ["uaId"] = "1", ["aId"] = 1, ["name"] = "Ring", ["rar"] = 1, ["sMoney"] = 100 });
+			for (int i = 1; i <= rings; i++)
+			{
+				user["accessories"].AsArray().Add(new JsonObject { ["uaId"] = i.ToString(), ["aId"] = 1, ["name"] = "Ring", ["rar"] = 1, ["sMoney"] = 100 });
+			}
 		}));
 		WeaponModel.Param drawn = Send<GachaWeaponExeSendParam, GachaWeaponExeModel>(GachaWeaponExeModel.URL, new GachaWeaponExeSendParam { gId = 100 }).result.weapons.Single();
 		Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Add(drawn);
@@ -169,12 +172,29 @@ public class InnWeaponTests : ScreenTest
 		return accessories;
 	}
 
-	// A weapon and the ring marked favourite in the sell lists, which send the marks as they are left: after the game
-	// starts again both are still favourites. A favourite weapon is not taken for sale.
+	// A swipe across the accessory list, from the press to the release dx screen pixels, as the list reads the finger:
+	// once the page turned to page and eased in, that page's rings, their pictures in.
+	static UI_AccessoryListItem[] Swipe(UI_AccessoryEditList accessories, float dx, string page)
+	{
+		InputFeed.PressMouse(new Vector3(480, 320, 0));
+		EngineLoop.RunFrame();
+		InputFeed.ReleaseMouse(new Vector3(480 + dx, 320, 0));
+		Transform list = accessories.transform.Find("Anchor List");
+		UI_AccessoryListItem[] rings = null;
+		Assert.True(OutGameTests.RunUntil(() => accessories.transform.Find("Anchor Bottom/Sprite Footer BG 1/Sprite Frame PageNum/Label PageNum").GetComponent<UILabel>().text == page
+			&& list.GetComponent<iTween>() == null && list.localPosition == Vector3.zero
+			&& (rings = accessories.GetComponentsInChildren<UI_AccessoryListItem>()).All(r => r.m_TextureImage.mainTexture != null)));
+		EngineLoop.Run(2);
+		return rings;
+	}
+
+	// A weapon and a ring marked favourite in the sell lists, which send the marks as they are left: after the game
+	// starts again both are still favourites. A favourite weapon is not taken for sale. The fifteen rings fill a page
+	// of twelve and three of the next, which a swipe turns to and back, its cursors pointing to the other page.
 	[Fact]
 	public void AWeaponAndAnAccessoryMarkedFavouriteStaySoAfterTheGameStartsAgain()
 	{
-		WeaponModel.Param drawn = OpenWeaponTopWithARing(out UI_Inn inn);
+		WeaponModel.Param drawn = OpenWeaponTopWithARing(out UI_Inn inn, 15);
 		UI_WeaponEditList list = OpenListAndTap(inn, "Button (Sell) WeaponTop", UI_Inn.State.WeaponSell, drawn.uwId);
 		Assert.True(UICamera.Click(list.transform.Find("Button Favorite").gameObject));
 		AnswerDialog("Button OK");
@@ -189,9 +209,18 @@ public class InnWeaponTests : ScreenTest
 		Assert.Empty(list.m_SelectWeapons);
 
 		UI_AccessoryEditList accessories = OpenAccessoriesAndTapTheRing(list);
+		Transform cursors = accessories.transform.Find("Anchor List/Sprite List BG/Panel");
+		UI_AccessoryListItem ring = Swipe(accessories, -160, "2/2").Last();
+		Assert.Equal("15", ring.m_Accessory.uaId);
+		Assert.False(cursors.Find("cursor_right").gameObject.activeSelf);
+		Assert.True(cursors.Find("cursor_left").gameObject.activeSelf);
+		Assert.True(UICamera.Click(ring.gameObject));
 		Assert.True(UICamera.Click(accessories.transform.Find("Anchor AccessoryName/Button Favorite").gameObject));
+		Assert.Equal("1", Swipe(accessories, 160, "1/2").First().m_Accessory.uaId);
+		Assert.True(cursors.Find("cursor_right").gameObject.activeSelf);
+		Assert.False(cursors.Find("cursor_left").gameObject.activeSelf);
 		Assert.True(UICamera.Click(accessories.transform.Find("Button Cancel").gameObject));
-		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/deck/updateaccessoryfavorite user=1 {\"userAccessoryIds\":[1]}"))));
+		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/deck/updateaccessoryfavorite user=1 {\"userAccessoryIds\":[15]}"))));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updateweaponfavorite user=1 {\"userWeaponIds\":[" + drawn.uwId + "]}"));
 
 		// Back to the area, the game starts again with the player that the device holds, at the area it left.
@@ -205,7 +234,7 @@ public class InnWeaponTests : ScreenTest
 		PlayerModel.Param player = Singleton<GlobalDataManager>.I.m_Player;
 		Assert.True(player.stockWeapons.Single(w => w.uwId == drawn.uwId).favorite);
 		Assert.False(player.stockWeapons.Single(w => w.uwId == "1").favorite);
-		Assert.True(player.stockAccessories.Single().favorite);
+		Assert.Equal(new[] { "15" }, player.stockAccessories.Where(a => a.favorite).Select(a => a.uaId));
 		Assert.Equal("", errors.ToString());
 	}
 
