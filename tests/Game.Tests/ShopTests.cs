@@ -74,7 +74,7 @@ public class ShopTests : ScreenTest
 		Assert.True(UICamera.Click(list.transform.Find("Button Consumption").gameObject));
 		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_ConsumptionItemTab>().transform.Find("Button Items").gameObject));
 		UI_ItemShop shop = UnityEngine.Object.FindObjectOfType<UI_ItemShop>();
-		Assert.True(OutGameTests.RunUntil(() => shop.transform.Find("Grid").childCount == 3));
+		Assert.True(OutGameTests.RunUntil(() => shop.GetComponentInChildren<UIGrid>().transform.childCount == 3));
 		return shop;
 	}
 
@@ -83,7 +83,7 @@ public class ShopTests : ScreenTest
 	{
 		OutGameTests.OpenArea();
 		UI_ItemShop shop = OpenItemShop(Singleton<OutGameManager>.I.Menu);
-		Transform grid = shop.transform.Find("Grid");
+		Transform grid = shop.GetComponentInChildren<UIGrid>().transform;
 
 		// The server's first item: a gold coin for 3 crystals.
 		Assert.Equal("Gold Coin", grid.GetChild(0).Find("Label Name").GetComponent<UILabel>().text);
@@ -104,22 +104,28 @@ public class ShopTests : ScreenTest
 	}
 
 	// The item shop's rows run downwards: a row dragged down moves the list down, and the list, pulled past its top,
-	// comes back on release.
+	// comes back on release. Back stays where the consumption tab put the shop, through the list's reset and the drag.
 	[Fact]
 	public void TheItemShopsListMovesDownUnderADragAndPullsBackToItsTop()
 	{
 		OutGameTests.OpenArea();
 		UI_ItemShop shop = OpenItemShop(Singleton<OutGameManager>.I.Menu);
 		EngineLoop.Run(2);
-		Vector3 top = shop.transform.localPosition;
-		GameObject row = shop.transform.Find("Grid").GetChild(0).gameObject;
+		Transform back = shop.transform.Find("Button Back");
+		Vector3 placed = shop.transform.parent.TransformPoint(back.localPosition);
+		Assert.Equal(placed, back.position);
+		Transform list = shop.GetComponentInChildren<UIScrollView>().transform;
+		Vector3 top = list.localPosition;
+		GameObject row = shop.GetComponentInChildren<UIGrid>().transform.GetChild(0).gameObject;
 		UICamera.Notify(row, "OnPress", true);
 		UICamera.Notify(row, "OnDrag", new Vector2(0f, -100f));
 		EngineLoop.RunFrame();
-		Assert.Equal(top.y - 100f, shop.transform.localPosition.y);
+		Assert.Equal(top.y - 100f, list.localPosition.y);
+		Assert.Equal(placed, back.position);
 		UICamera.Notify(row, "OnPress", false);
 		EngineLoop.RunFrame();
-		Assert.Equal(top, shop.transform.localPosition);
+		Assert.Equal(top, list.localPosition);
+		Assert.Equal(placed, back.position);
 		Assert.Equal("", errors.ToString());
 	}
 
@@ -137,7 +143,7 @@ public class ShopTests : ScreenTest
 
 			// Eleven fire runes at 2 crystals each are more than 20 crystals: refused; nine are bought.
 			UI_ItemShop shop = OpenItemShop(menu);
-			Transform row = shop.transform.Find("Grid").GetChild(2);
+			Transform row = shop.GetComponentInChildren<UIGrid>().transform.GetChild(2);
 			Assert.True(UICamera.Click(row.Find("Num Selector/Plus 10").gameObject));
 			Assert.True(UICamera.Click(row.Find("Button Buy").gameObject));
 			UI_Common common = Singleton<UIManager>.I.CommonUI;
