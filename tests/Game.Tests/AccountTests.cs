@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -6,10 +8,10 @@ using Xunit;
 // the login stamp, the item sale and the options' parental lock.
 public class AccountTests : ScreenTest
 {
-	// The area screen with the name prompt answered "Hero": the menu stands over it.
-	internal static UI_Menu OpenNamedArea()
+	// The area screen with the name prompt answered "Hero": the menu stands over it. edit, if given, sets the player up.
+	internal static UI_Menu OpenNamedArea(System.Action<JsonNode> edit = null)
 	{
-		OutGameTests.OpenArea();
+		OutGameTests.OpenArea(edit);
 		UI_InputUserName input = Object.FindObjectOfType<UI_InputUserName>();
 		input.transform.Find("Input Name").GetComponent<UIInput>().value = "Hero";
 		Assert.True(UICamera.Click(input.transform.Find("Button OK").gameObject));
@@ -71,6 +73,29 @@ public class AccountTests : ScreenTest
 		Click(present, "Button Close");
 		EngineLoop.Run(2);
 		Assert.True(present == null);
+		Assert.Equal("", errors.ToString());
+	}
+
+	// Eleven presents of gold: the first page's ten rows stand in a list whose clipped region shows four. A row dragged
+	// down pulls back to the first row; dragged up, the list stops at its last row, whose Get receives its present.
+	[Fact]
+	public void ThePresentListIsDraggedToItsLastRowWhoseGetReceivesItsPresent()
+	{
+		UI_Menu menu = OpenNamedArea(user => user["presents"] = new JsonArray(Enumerable.Range(1, 11)
+			.Select(i => (JsonNode)new JsonObject { ["id"] = i.ToString(), ["type"] = 2, ["val"] = (100 * i).ToString(), ["name"] = "Gold " + i }).ToArray()));
+		Click(menu, "Button Present");
+		Transform list = Object.FindObjectOfType<UI_Present>().transform.Find("Panel Present List");
+		Assert.True(OutGameTests.RunUntil(() => list.childCount == 10));
+		QuestTests.DragAcross(list.GetChild(0).gameObject, new Vector2(0f, -300f));
+		Assert.Equal(0f, list.localPosition.y);
+		QuestTests.DragAcross(list.GetChild(0).gameObject, new Vector2(0f, 2000f));
+		Assert.Equal(6 * 160f, list.localPosition.y);
+
+		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
+		Assert.True(UICamera.Click(list.GetChild(9).Find("Button Get").gameObject));
+		ClickDialogOK();
+		Assert.True(OutGameTests.RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.status.gold == gold + 1000));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/present/receive user=1 {\"ids\":[\"10\"]}"));
 		Assert.Equal("", errors.ToString());
 	}
 

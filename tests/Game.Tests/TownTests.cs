@@ -805,4 +805,32 @@ public class TownTests : ScreenTest
 			Assert.Equal("", errors.ToString());
 		}
 	}
+
+	// On a server whose state holds six sum missions of the day: with the day's login, seven rows in the day's list, whose
+	// clipped region shows five.
+	public class WithSevenMissionsOfTheDay : ScreenTest
+	{
+		public WithSevenMissionsOfTheDay() : base("{\"nextUserId\": 1, \"users\": {}, \"sumTownMissions\": [" + string.Join(", ", Enumerable.Range(1, 6)
+			.Select(i => "{\"id\": \"" + (10 + i) + "\", \"type\": 1, \"name\": \"Receive " + i + "\", \"goal\": " + i + ", \"chest\": 1, \"present\": \"1:2,100,0,0\"}")) + "]}")
+		{
+		}
+
+		// Dragged up, the list stops where its last two rows stand in the region; dragged down, it pulls back to its first.
+		[Fact]
+		public void TheDaysMissionListIsDraggedToItsLastRowsAndPullsBack()
+		{
+			OutGameTests.OpenArea();
+			Assert.True(UICamera.Click(Singleton<OutGameManager>.I.Menu.transform.Find("Button Achievement").gameObject));
+			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_TownMission>() != null));
+			Transform missions = UnityEngine.Object.FindObjectOfType<UI_TownMission>().transform;
+			Assert.True(UICamera.Click(missions.Find("Button Daily").gameObject));
+			Transform list = missions.Find("Daily/List");
+			Assert.True(RunUntil(() => list.childCount == 7));
+			QuestTests.DragAcross(list.gameObject, new Vector2(0f, 1000f));
+			Assert.Equal(2 * 165f, list.localPosition.y);
+			QuestTests.DragAcross(list.gameObject, new Vector2(0f, -1000f));
+			Assert.Equal(0f, list.localPosition.y);
+			Assert.Equal("", errors.ToString());
+		}
+	}
 }
