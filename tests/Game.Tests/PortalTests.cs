@@ -686,20 +686,14 @@ public class PortalTests : ScreenTest
 	}
 
 	// In the other player's room this player stands as its hand's leader, not as the card it drew at the gacha; its
-	// Chara button opens the card list of its deck: the card chosen there leads the deck, stands in the room's slot for
-	// both players (as its lobby character too, which plays its emotion at the other's) and goes into the battle.
+	// Chara button opens the card list of its deck: the card chosen there, a spear's, leads the deck, stands in the room's
+	// slot for both players (as its lobby character too, which plays its emotion at both sides) and goes into the battle,
+	// where its emotion plays too.
 	[Fact]
 	public void TheRoomsCharaButtonTakesTheChosenCardIntoTheRoomAndTheBattle()
 	{
-		CoopManager owner = JoinBesideTheOwnersManager(out UI_Portal portal, 1, user =>
-		{
-			// Its second card, drawn at the gacha: out of the hand (ucId 3: the other's hero is 1, this one's 2).
-			JsonNode lancer = user["cards"][0].DeepClone();
-			lancer["ucId"] = "3";
-			lancer["name"] = "Lancer";
-			user["cards"].AsArray().Add(lancer);
-			user["decks"][0]["units"].AsArray().Add(new JsonObject { ["ueId"] = "3", ["ucId"] = "3", ["uwId"] = "0", ["uaId"] = "0", ["order"] = -1 });
-		});
+		// Its second card, a spear user: out of the hand (ucId 3: the other's hero is 1, this one's 2).
+		CoopManager owner = JoinBesideTheOwnersManager(out UI_Portal portal, 1, user => user["decks"][0]["units"].AsArray().Add(QuestTests.AddCard(user, "3", 10600100, "Lancer", -1)));
 		Assert.Equal("Hero", portal.transform.Find("Room/Slots/Slot 1/Player/Leader").GetComponentInChildren<UI_UnitListItem>().m_Unit.Card.name);
 		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Chara").gameObject));
 		UI_UnitCoopList list = null;
@@ -720,10 +714,17 @@ public class PortalTests : ScreenTest
 		Assert.True(UICamera.Click(portal.transform.Find("Room/Emotion/Menu Button").gameObject));
 		Assert.True(UICamera.Click(portal.transform.Find("Room/Emotion/BG/Banzai").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => owner.SlotList[1].lobbyPlayer.StateContext.CurrentState is CharacterStateAction));
+		Assert.IsType<CharacterStateAction>(Singleton<CoopManager>.I.SlotList[1].lobbyPlayer.StateContext.CurrentState);
 
 		Assert.True(UICamera.Click(portal.transform.Find("Room/Button Decide").gameObject));
 		EnterTheMatch(owner);
-		Assert.Equal("Lancer", ((Player)Singleton<CharacterManager>.I.myChara).unit.Card.name);
+		Player mine = (Player)Singleton<CharacterManager>.I.myChara;
+		Assert.Equal("Lancer", mine.unit.Card.name);
+		Transform emotion = Singleton<InGameManager>.I.InGameUI.emotionMenu.transform;
+		Assert.True(OutGameTests.RunUntil(() => mine.StateContext.CurrentState is CharacterStateIdle));
+		Assert.True(UICamera.Click(emotion.Find("Menu Button").gameObject));
+		Assert.True(UICamera.Click(emotion.Find("BG/Banzai").gameObject));
+		Assert.IsType<CharacterStateAction>(mine.StateContext.CurrentState);
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
