@@ -513,11 +513,12 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 	}
 
 	/// <summary>
-	/// The quest has ended: saves and forgets the kept quest.
+	/// The quest has ended: saves and forgets the kept quest and its helper, which the next battle takes anew.
 	/// </summary>
 	public void SaveAndClearInGameKey()
 	{
 		inGame = null;
+		m_Helper = null;
 		SaveData.DeleteData(SaveData.Key.InGame);
 		SaveData.SetData(SaveData.Key.CommonSaveData, m_CommonSaveData);
 		SaveData.SetData(SaveData.Key.Config, m_Config);

@@ -56,7 +56,22 @@ partial class GameServer
 			info["guildMemberFlag"] = GuildIdOf(helper) != 0 && GuildIdOf(helper) == GuildIdOf(user);
 			helpers.Add(info);
 		}
+		if (m_State["noHelperQuests"] != null)
+		{
+			helpers.Add(new JsonObject { ["nobodyState"] = 1 });
+		}
 		return helpers;
+	}
+
+	// A quest that the state's top-level noHelperQuests lists may be played without a helper (helperFlag): the
+	// helpers then end with the no-helper row (nobodyState 1), which the game lists for such a quest only.
+	JsonObject WithHelperFlag(JsonObject quest)
+	{
+		if (m_State["noHelperQuests"]?.AsArray().Any(id => (int)id == (int)quest["questId"]) == true)
+		{
+			quest["helperFlag"] = 1;
+		}
+		return quest;
 	}
 
 	Reply FriendTop(JsonObject user, JsonObject send)

@@ -646,7 +646,7 @@ partial class GameServer
 	{
 		["areaStatus"] = AreaStatus(user, areaId),
 		["locations"] = Locations(user, areaId),
-		["quests"] = new JsonArray(TutorialOrder(user, AreaQuests[areaId]).Select(questId => (JsonNode)QuestOf(user, questId, areaId)).Concat(TutorialWalkQuests(user, areaId)).ToArray()),
+		["quests"] = new JsonArray(TutorialOrder(user, AreaQuests[areaId]).Select(questId => (JsonNode)WithHelperFlag(QuestOf(user, questId, areaId))).Concat(TutorialWalkQuests(user, areaId)).ToArray()),
 		["areaClear"] = AreaClearOf(user, areaId),
 		["friends"] = user == null ? new JsonArray() : Helpers(user),
 		["multiFlag"] = 1,

@@ -174,7 +174,8 @@ public class CrusadeTests : ScreenTest
 	}
 
 	// The Lancer felled by the monster, the hero clears the floor: the clear sends the Lancer's HP as 0, and the party
-	// list shows it Dead, its tap opening no menu to join, and keeps the hero alone, which leads the next floor.
+	// list shows it Dead, its tap opening no menu to join, and keeps the hero alone, which leads the next floor and is
+	// its helper (the hand's leader, no helper being taken), not the dead Lancer.
 	[Fact]
 	public void AMemberThatTheClearLeftAtNoHpStandsDeadOutOfThePartyThatPlaysTheNextFloor()
 	{
@@ -195,6 +196,9 @@ public class CrusadeTests : ScreenTest
 		Start(party);
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/crusade/generate") && line.Contains("\"floor\":2,\"userCardIds\":[\"1\",\"0\",\"0\",\"0\"]"));
 		Assert.Equal("1", ((Player)Singleton<CharacterManager>.I.myChara).unit.ucId);
+		Player helper = (Player)Singleton<CharacterManager>.I.helper;
+		Assert.Equal("1", helper.unit.ucId);
+		Assert.False(helper.IsDead());
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
@@ -301,7 +305,7 @@ public class CrusadeTests : ScreenTest
 	}
 
 	// The pause menu's Retire, answered Yes: back on the area.
-	static void Retire()
+	internal static void Retire()
 	{
 		Assert.True(UICamera.Click(Singleton<InGameManager>.I.InGameUI.transform.Find("Button Pause").gameObject));
 		Assert.True(UICamera.Click(Object.FindObjectOfType<UI_InGamePauseMenu>().transform.Find("Button Retire").gameObject));

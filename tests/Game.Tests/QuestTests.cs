@@ -31,15 +31,15 @@ public class QuestTests : ScreenTest
 		StartQuest(OutGameTests.OpenArea());
 	}
 
-	internal static void StartQuest(UI_Area area, int index = 0)
+	internal static void StartQuest(UI_Area area, int index = 0, int helper = -1)
 	{
 		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_AreaLocation>().transform.Find("Sprite").gameObject));
-		StartListedQuest(area, index);
+		StartListedQuest(area, index, null, helper);
 	}
 
-	// The location's listed quest (the first unless another place is given), with the first helper (after the
-	// quest's co-op row) and the deck, on which onDeck (if given) plays first.
-	internal static void StartListedQuest(UI_Area area, int index = 0, Action onDeck = null)
+	// The location's listed quest (the first unless another place is given), with the helper row at that place (else
+	// the first helper, after the quest's co-op row) and the deck, on which onDeck (if given) plays first.
+	internal static void StartListedQuest(UI_Area area, int index = 0, Action onDeck = null, int helper = -1)
 	{
 		GameObject overAll = area.transform.Find("m_OverAll").gameObject;
 		Assert.True(OutGameTests.RunUntil(() => area.m_LocationInfo.m_QuestListItems.Count > index && !overAll.activeSelf));
@@ -47,7 +47,8 @@ public class QuestTests : ScreenTest
 
 		Assert.True(UICamera.Click(quest.transform.Find("Button BG").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_FriendInfo.m_FriendListItems.Count > 0 && !overAll.activeSelf));
-		Assert.True(UICamera.Click(area.m_FriendInfo.m_FriendListItems.First(item => item.m_FriendInfo != null).transform.Find("Button BG").gameObject));
+		UI_FriendListItem row = helper < 0 ? area.m_FriendInfo.m_FriendListItems.First(item => item.m_FriendInfo != null) : area.m_FriendInfo.m_FriendListItems[helper];
+		Assert.True(UICamera.Click(row.transform.Find("Button BG").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => area.m_DeckInfo.m_DeckListItems.Count > 0 && !overAll.activeSelf));
 		// The quest's info window turns to its detail and back.
 		Transform info = area.transform.Find("Deck/Quest Info");
@@ -116,9 +117,19 @@ public class QuestTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// Quest 1 with its NPC, then in the same run quest 2 with the other players' Archer, their Axeman and the no-helper
+	// row: each battle's helper is the one that its quest was started with (the hand's leader, unnamed, with none).
 	[Fact]
 	public void AQuestFromTheAreaGoesIntoBattleAndRetiresBackToTheArea()
 	{
+		BoardTests.Player("Archer").Dispose();
+		BoardTests.Player("Axeman").Dispose();
+		GameServerProcess.Current.Restart(state =>
+		{
+			state["users"]["1"]["cards"][0]["cId"] = 10300100;
+			state["users"]["2"]["cards"][0]["cId"] = 10200100;
+			state["noHelperQuests"] = new JsonArray(2);
+		});
 		StartQuest();
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/generate") && line.Contains("\"qid\":1,") && line.Contains("\"fcid\":100001"));
 		Player player = Singleton<CharacterManager>.I.myChara as Player;
@@ -131,13 +142,23 @@ public class QuestTests : ScreenTest
 		Assert.Equal(100, monster.Hp);
 		Assert.Equal(string.Empty, errors.ToString());
 
-		Assert.True(UICamera.Click(Singleton<InGameManager>.I.InGameUI.transform.Find("Button Pause").gameObject));
-		Assert.True(UICamera.Click(UnityEngine.Object.FindObjectOfType<UI_InGamePauseMenu>().transform.Find("Button Retire").gameObject));
-		UI_Common common = Singleton<UIManager>.I.CommonUI;
-		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
-		Assert.True(RunLongUntil(() => Singleton<OutGameManager>.IsValid() && UnityEngine.Object.FindObjectOfType<UI_Area>() != null && !Singleton<OutGameManager>.I.IsChangingScene()));
+		CrusadeTests.Retire();
 		Assert.False(Singleton<InGameManager>.IsValid());
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/quest/retire"));
+
+		// Quest 2's rows: the co-op row, the no-helper row, the Archer's, the Axeman's.
+		foreach (var (row, cardId, weapon, name) in new[] { (2, 10300100, Refer.WeaponType.Bow, "Archer"), (3, 10200100, Refer.WeaponType.Axe, "Axeman"), (1, 10100000, Refer.WeaponType.Sword, "") })
+		{
+			Assert.True(OutGameTests.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_AreaLocation>() != null));
+			StartQuest(UnityEngine.Object.FindObjectOfType<UI_Area>(), 1, row);
+			Assert.Contains("\"fcid\":" + (name == "" ? 0 : cardId) + ",", server.Requests.Last(line => line.StartsWith("ajax/quest/generate")));
+			Player helper = (Player)Singleton<CharacterManager>.I.helper;
+			Assert.Equal(cardId, helper.unit.Card.cId);
+			Assert.Equal(weapon, helper.EquipWeapon.type);
+			Assert.Equal(name, helper.nameOverhead.nameLabel.text);
+			CrusadeTests.Retire();
+		}
+		Assert.Equal(string.Empty, errors.ToString());
 	}
 
 	// Taps on the field kill each stage's monster, the player standing before it; the quest clears through its
