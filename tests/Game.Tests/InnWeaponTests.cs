@@ -206,6 +206,7 @@ public class InnWeaponTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
 		Assert.Equal("WEAPON_SELL_WARN_FAVARITE", common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text);
 		AnswerDialog("Button OK");
+		Assert.True(OutGameTests.RunUntil(() => !common.IsOpenDialog()));
 		Assert.Empty(list.m_SelectWeapons);
 
 		UI_AccessoryEditList accessories = OpenAccessoriesAndTapTheRing(list);
