@@ -172,25 +172,35 @@ public class InnWeaponTests : ScreenTest
 		return accessories;
 	}
 
-	// A swipe across the accessory list, from the press to the release dx screen pixels, as the list reads the finger:
-	// once the page turned to page and eased in, that page's rings, their pictures in.
+	// A swipe across the accessory list, from the press to the release dx screen pixels, as the list reads the finger.
 	static UI_AccessoryListItem[] Swipe(UI_AccessoryEditList accessories, float dx, string page)
 	{
 		InputFeed.PressMouse(new Vector3(480, 320, 0));
 		EngineLoop.RunFrame();
 		InputFeed.ReleaseMouse(new Vector3(480 + dx, 320, 0));
+		return PageOf(accessories, page);
+	}
+
+	// Once the page turned to page ("2/2") and eased in, that page's rings, their pictures in; its arrows stand only
+	// towards a page.
+	static UI_AccessoryListItem[] PageOf(UI_AccessoryEditList accessories, string page)
+	{
 		Transform list = accessories.transform.Find("Anchor List");
 		UI_AccessoryListItem[] rings = null;
 		Assert.True(OutGameTests.RunUntil(() => accessories.transform.Find("Anchor Bottom/Sprite Footer BG 1/Sprite Frame PageNum/Label PageNum").GetComponent<UILabel>().text == page
 			&& list.GetComponent<iTween>() == null && list.localPosition == Vector3.zero
 			&& (rings = accessories.GetComponentsInChildren<UI_AccessoryListItem>()).All(r => r.m_TextureImage.mainTexture != null)));
 		EngineLoop.Run(2);
+		string[] pages = page.Split('/');
+		Assert.Equal(pages[0] != pages[1], list.Find("Sprite List BG/Panel/cursor_right").gameObject.activeSelf);
+		Assert.Equal(pages[0] != "1", list.Find("Sprite List BG/Panel/cursor_left").gameObject.activeSelf);
 		return rings;
 	}
 
 	// A weapon and a ring marked favourite in the sell lists, which send the marks as they are left: after the game
 	// starts again both are still favourites. A favourite weapon is not taken for sale. The fifteen rings fill a page
-	// of twelve and three of the next, which a swipe turns to and back, its cursors pointing to the other page.
+	// of twelve and three of the next, which a swipe or a tap on an arrow turns to and back, its cursors pointing to the
+	// other page.
 	[Fact]
 	public void AWeaponAndAnAccessoryMarkedFavouriteStaySoAfterTheGameStartsAgain()
 	{
@@ -211,15 +221,15 @@ public class InnWeaponTests : ScreenTest
 
 		UI_AccessoryEditList accessories = OpenAccessoriesAndTapTheRing(list);
 		Transform cursors = accessories.transform.Find("Anchor List/Sprite List BG/Panel");
-		UI_AccessoryListItem ring = Swipe(accessories, -160, "2/2").Last();
+		Swipe(accessories, -160, "2/2");
+		Assert.True(UICamera.Click(cursors.Find("cursor_left").gameObject));
+		Assert.Equal("1", PageOf(accessories, "1/2").First().m_Accessory.uaId);
+		Assert.True(UICamera.Click(cursors.Find("cursor_right").gameObject));
+		UI_AccessoryListItem ring = PageOf(accessories, "2/2").Last();
 		Assert.Equal("15", ring.m_Accessory.uaId);
-		Assert.False(cursors.Find("cursor_right").gameObject.activeSelf);
-		Assert.True(cursors.Find("cursor_left").gameObject.activeSelf);
 		Assert.True(UICamera.Click(ring.gameObject));
 		Assert.True(UICamera.Click(accessories.transform.Find("Anchor AccessoryName/Button Favorite").gameObject));
 		Assert.Equal("1", Swipe(accessories, 160, "1/2").First().m_Accessory.uaId);
-		Assert.True(cursors.Find("cursor_right").gameObject.activeSelf);
-		Assert.False(cursors.Find("cursor_left").gameObject.activeSelf);
 		Assert.True(UICamera.Click(accessories.transform.Find("Button Cancel").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/deck/updateaccessoryfavorite user=1 {\"userAccessoryIds\":[15]}"))));
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/updateweaponfavorite user=1 {\"userWeaponIds\":[" + drawn.uwId + "]}"));
