@@ -390,21 +390,26 @@ public class TownTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
-	// Another player, Mia (user 2), whom the player follows; the outing button then lists her town.
+	// Four other players, Mia, Noa, Ren and Sol (users 2-5), whom the player follows; the outing button then lists
+	// their towns.
 	static TravelListMenu OpenTravelList(TownManager town)
 	{
-		using (var client = new System.Net.Http.HttpClient())
+		string[] names = { "Mia", "Noa", "Ren", "Sol" };
+		for (int i = 0; i < names.Length; i++)
 		{
-			Assert.Equal(0, (int)GameServerProcess.Post(client, "ajax/user/regist", "{\"region\":0}")["error"]);
-			Assert.Equal(0, (int)GameServerProcess.Post(client, "ajax/user/setname", "{\"name\":\"Mia\"}")["error"]);
+			using (var client = new System.Net.Http.HttpClient())
+			{
+				Assert.Equal(0, (int)GameServerProcess.Post(client, "ajax/user/regist", "{\"region\":0}")["error"]);
+				Assert.Equal(0, (int)GameServerProcess.Post(client, "ajax/user/setname", "{\"name\":\"" + names[i] + "\"}")["error"]);
+			}
+			bool followed = false;
+			Singleton<NetworkManager>.I.Request<FriendFollowSendParam, FriendFollowModel>("ajax/friend/follow", new FriendFollowSendParam { friendUserId = i + 2 }, ret => followed = true);
+			Assert.True(RunUntil(() => followed));
 		}
-		bool followed = false;
-		Singleton<NetworkManager>.I.Request<FriendFollowSendParam, FriendFollowModel>("ajax/friend/follow", new FriendFollowSendParam { friendUserId = 2 }, ret => followed = true);
-		Assert.True(RunUntil(() => followed));
 
 		Tap(town, "MainMenu/Button Odekake");
 		TravelListMenu list = UnityEngine.Object.FindObjectOfType<TravelListMenu>();
-		Assert.True(RunUntil(() => !Singleton<UIManager>.I.CommonUI.FrontalCollider && list.transform.Find("Grid/0") != null));
+		Assert.True(RunUntil(() => !Singleton<UIManager>.I.CommonUI.FrontalCollider && list.transform.Find("List/Grid/3") != null));
 		return list;
 	}
 
@@ -413,7 +418,7 @@ public class TownTests : ScreenTest
 	{
 		TownManager town = OpenTown();
 		TravelListMenu list = OpenTravelList(town);
-		Assert.Equal("Mia", list.transform.Find("Grid/0/Label Name").GetComponent<UILabel>().text);
+		Assert.Equal("Mia", list.transform.Find("List/Grid/0/Label Name").GetComponent<UILabel>().text);
 		Assert.Equal("1/1", list.transform.Find("Label Page").GetComponent<UILabel>().text);
 
 		Assert.True(UICamera.Click(list.transform.Find("Button Back").gameObject));
@@ -433,10 +438,27 @@ public class TownTests : ScreenTest
 		Singleton<NetworkManager>.I.Request<DefaultWeaponModel>(DefaultWeaponModel.URL, ret => { Singleton<GlobalDataManager>.I.m_Environment.defaultWeapons = ret.result; armed = true; });
 		Assert.True(RunUntil(() => armed));
 		TravelListMenu list = OpenTravelList(town);
-		Assert.True(UICamera.Click(list.transform.Find("Grid/0").gameObject));
+		// Sol's row, the fourth, stands below the screen; Mia's, dragged up, brings it on, and the release pulls the
+		// list back to its last row. Back stands still.
+		Camera camera = Singleton<UIManager>.I.UICamera.camera;
+		Transform back = list.transform.Find("Button Back"), sol = list.transform.Find("List/Grid/3");
+		Vector3 placed = back.position;
+		float below = camera.WorldToScreenPoint(sol.position).y;
+		Assert.True(below < 0f);
+		GameObject mia = list.transform.Find("List/Grid/0").gameObject;
+		UICamera.Notify(mia, "OnPress", true);
+		UICamera.Notify(mia, "OnDrag", new Vector2(0f, 500f));
+		EngineLoop.RunFrame();
+		float dragged = camera.WorldToScreenPoint(sol.position).y;
+		Assert.Equal(below + 500f, dragged);
+		UICamera.Notify(mia, "OnPress", false);
+		EngineLoop.RunFrame();
+		Assert.InRange(camera.WorldToScreenPoint(sol.position).y, 0f, dragged - 1f);
+		Assert.Equal(placed, back.position);
+		Assert.True(UICamera.Click(sol.gameObject));
 		Assert.True(RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.NowPlayingMode == TownManager.PlayingMode.Odekake && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
 		Assert.Equal(4, Singleton<TownManager>.I.Data.userCityBuildingArr.Count);
-		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/friendinfo user=1 {\"friendUserId\":2}"));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/friendinfo user=1 {\"friendUserId\":5}"));
 
 		Tap(Singleton<TownManager>.I, "OdekakeMenu/Button Return");
 		Assert.True(RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.NowPlayingMode == TownManager.PlayingMode.MyHome && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
