@@ -424,16 +424,16 @@ namespace Refer
 	}
 
 	/// <summary>
-	/// Emotion stamps; UI_EmotionButton indexes its sprites by these 0 to 5.
+	/// Emotion stamps; UI_EmotionButton indexes its name messages by these 0 to 5, in this order.
 	/// </summary>
 	public enum EmotionType
 	{
 		Handwaving = 0,
-		Banzai,
 		Bowing,
+		Banzai,
 		HighFive,
-		Distress,
 		Dogeza,
+		Distress,
 	}
 
 	/// <summary>

@@ -688,7 +688,7 @@ public class PortalTests : ScreenTest
 	// In the other player's room this player stands as its hand's leader, not as the card it drew at the gacha; its
 	// Chara button opens the card list of its deck: the card chosen there, a spear's, leads the deck, stands in the room's
 	// slot for both players (as its lobby character too, which plays its emotion at both sides) and goes into the battle,
-	// where its emotion plays too.
+	// where its emotion plays too: each emotion button's label names the emotion that it plays and logs.
 	[Fact]
 	public void TheRoomsCharaButtonTakesTheChosenCardIntoTheRoomAndTheBattle()
 	{
@@ -712,7 +712,8 @@ public class PortalTests : ScreenTest
 		owner.UpdateRoomInfo(null);
 		Assert.True(OutGameTests.RunUntil(() => owner.SlotList[1].lobbyPlayer?.unit.Card.name == "Lancer"));
 		Assert.True(UICamera.Click(portal.transform.Find("Room/Emotion/Menu Button").gameObject));
-		Assert.True(UICamera.Click(portal.transform.Find("Room/Emotion/BG/Banzai").gameObject));
+		Assert.True(UICamera.Click(portal.transform.Find("Room/Emotion/BG/Bowing").gameObject));
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.EMOTION_BOWING), portal.transform.Find("Room/Emotion/BG/Bowing/Label").GetComponent<UILabel>().text);
 		Assert.True(OutGameTests.RunUntil(() => owner.SlotList[1].lobbyPlayer.StateContext.CurrentState is CharacterStateAction));
 		Assert.IsType<CharacterStateAction>(Singleton<CoopManager>.I.SlotList[1].lobbyPlayer.StateContext.CurrentState);
 
@@ -721,10 +722,16 @@ public class PortalTests : ScreenTest
 		Player mine = (Player)Singleton<CharacterManager>.I.myChara;
 		Assert.Equal("Lancer", mine.unit.Card.name);
 		Transform emotion = Singleton<InGameManager>.I.InGameUI.emotionMenu.transform;
-		Assert.True(OutGameTests.RunUntil(() => mine.StateContext.CurrentState is CharacterStateIdle));
-		Assert.True(UICamera.Click(emotion.Find("Menu Button").gameObject));
-		Assert.True(UICamera.Click(emotion.Find("BG/Banzai").gameObject));
-		Assert.IsType<CharacterStateAction>(mine.StateContext.CurrentState);
+		// Each of the six buttons' label names the emotion whose log line it adds (a message's text is its id's name).
+		foreach (Transform button in emotion.Find("BG"))
+		{
+			Assert.True(OutGameTests.RunUntil(() => mine.StateContext.CurrentState is CharacterStateIdle));
+			Assert.True(UICamera.Click(emotion.Find("Menu Button").gameObject));
+			Assert.True(UICamera.Click(button.gameObject));
+			Assert.IsType<CharacterStateAction>(mine.StateContext.CurrentState);
+			string log = button.Find("Label").GetComponent<UILabel>().text.Replace("EMOTION_", "EMOTION_LOG_");
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<UI_EventLog>(), line => line.label.text.EndsWith(log));
+		}
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
