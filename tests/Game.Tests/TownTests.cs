@@ -807,7 +807,7 @@ public class TownTests : ScreenTest
 	}
 
 	// On a server whose state holds six sum missions of the day: with the day's login, seven rows in the day's list, whose
-	// clipped region shows five.
+	// clipped region shows three, in the screen's middle.
 	public class WithSevenMissionsOfTheDay : ScreenTest
 	{
 		public WithSevenMissionsOfTheDay() : base("{\"nextUserId\": 1, \"users\": {}, \"sumTownMissions\": [" + string.Join(", ", Enumerable.Range(1, 6)
@@ -815,7 +815,8 @@ public class TownTests : ScreenTest
 		{
 		}
 
-		// Dragged up, the list stops where its last two rows stand in the region; dragged down, it pulls back to its first.
+		// The first row stands on the screen; dragged up, the list stops where its last three rows stand in the region, the
+		// last one where a finger meets the list; dragged down, it pulls back to its first.
 		[Fact]
 		public void TheDaysMissionListIsDraggedToItsLastRowsAndPullsBack()
 		{
@@ -826,8 +827,13 @@ public class TownTests : ScreenTest
 			Assert.True(UICamera.Click(missions.Find("Button Daily").gameObject));
 			Transform list = missions.Find("Daily/List");
 			Assert.True(RunUntil(() => list.childCount == 7));
+			Assert.Equal(165f, list.GetChild(0).position.y);
 			QuestTests.DragAcross(list.gameObject, new Vector2(0f, 1000f));
-			Assert.Equal(2 * 165f, list.localPosition.y);
+			Assert.Equal(4 * 165f, list.localPosition.y);
+			Assert.Equal(-165f, list.GetChild(6).position.y);
+			Camera camera = Singleton<UIManager>.I.SystemGUICamera.camera;
+			Assert.True(Physics.Raycast(camera.ScreenPointToRay(camera.WorldToScreenPoint(list.GetChild(6).position + Vector3.right * 200f)), out RaycastHit hit, 1000f, camera.cullingMask));
+			Assert.Same(list, hit.collider.transform);
 			QuestTests.DragAcross(list.gameObject, new Vector2(0f, -1000f));
 			Assert.Equal(0f, list.localPosition.y);
 			Assert.Equal("", errors.ToString());
