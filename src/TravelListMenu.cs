@@ -71,7 +71,7 @@ public class TravelListMenu : MonoBehaviour
 	{
 		foreach (var item in m_Items)
 		{
-			Destroy(item);
+			DestroyImmediate(item);
 		}
 		m_Items.Clear();
 		m_Friends = friends;

@@ -390,12 +390,12 @@ public class TownTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
-	// Four other players, Mia, Noa, Ren and Sol (users 2-5), whom the player follows; the outing button then lists
-	// their towns.
-	static TravelListMenu OpenTravelList(TownManager town)
+	// Other players, Mia, Noa, Ren and Sol (users 2-5) and count - 4 more, whom the player follows; the outing button
+	// then lists their towns, ten a page.
+	static TravelListMenu OpenTravelList(TownManager town, int count = 4)
 	{
-		string[] names = { "Mia", "Noa", "Ren", "Sol" };
-		for (int i = 0; i < names.Length; i++)
+		string[] names = { "Mia", "Noa", "Ren", "Sol", "Ada", "Bob", "Cal", "Dee", "Eli", "Fay", "Gus", "Hal", "Ivy", "Jon" };
+		for (int i = 0; i < count; i++)
 		{
 			using (var client = new System.Net.Http.HttpClient())
 			{
@@ -437,28 +437,33 @@ public class TownTests : ScreenTest
 		bool armed = false;
 		Singleton<NetworkManager>.I.Request<DefaultWeaponModel>(DefaultWeaponModel.URL, ret => { Singleton<GlobalDataManager>.I.m_Environment.defaultWeapons = ret.result; armed = true; });
 		Assert.True(RunUntil(() => armed));
-		TravelListMenu list = OpenTravelList(town);
-		// Sol's row, the fourth, stands below the screen; Mia's, dragged up, brings it on, and the release pulls the
+		TravelListMenu list = OpenTravelList(town, 14);
+		// Next lays the second page's first row, Gus's, where Mia's stood.
+		Vector3 first = list.transform.Find("List/Grid/0").position;
+		Assert.True(UICamera.Click(list.transform.Find("Button Next").gameObject));
+		Assert.True(RunUntil(() => !Singleton<UIManager>.I.CommonUI.FrontalCollider && list.transform.Find("Label Page").GetComponent<UILabel>().text == "2/2"));
+		Assert.Equal(first, list.transform.Find("List/Grid/0").position);
+		// Jon's row, the fourth, stands below the screen; Gus's, dragged up, brings it on, and the release pulls the
 		// list back to its last row. Back stands still.
 		Camera camera = Singleton<UIManager>.I.UICamera.camera;
-		Transform back = list.transform.Find("Button Back"), sol = list.transform.Find("List/Grid/3");
+		Transform back = list.transform.Find("Button Back"), jon = list.transform.Find("List/Grid/3");
 		Vector3 placed = back.position;
-		float below = camera.WorldToScreenPoint(sol.position).y;
+		float below = camera.WorldToScreenPoint(jon.position).y;
 		Assert.True(below < 0f);
-		GameObject mia = list.transform.Find("List/Grid/0").gameObject;
-		UICamera.Notify(mia, "OnPress", true);
-		UICamera.Notify(mia, "OnDrag", new Vector2(0f, 500f));
+		GameObject gus = list.transform.Find("List/Grid/0").gameObject;
+		UICamera.Notify(gus, "OnPress", true);
+		UICamera.Notify(gus, "OnDrag", new Vector2(0f, 500f));
 		EngineLoop.RunFrame();
-		float dragged = camera.WorldToScreenPoint(sol.position).y;
+		float dragged = camera.WorldToScreenPoint(jon.position).y;
 		Assert.Equal(below + 500f, dragged);
-		UICamera.Notify(mia, "OnPress", false);
+		UICamera.Notify(gus, "OnPress", false);
 		EngineLoop.RunFrame();
-		Assert.InRange(camera.WorldToScreenPoint(sol.position).y, 0f, dragged - 1f);
+		Assert.InRange(camera.WorldToScreenPoint(jon.position).y, 0f, dragged - 1f);
 		Assert.Equal(placed, back.position);
-		Assert.True(UICamera.Click(sol.gameObject));
+		Assert.True(UICamera.Click(jon.gameObject));
 		Assert.True(RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.NowPlayingMode == TownManager.PlayingMode.Odekake && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
 		Assert.Equal(4, Singleton<TownManager>.I.Data.userCityBuildingArr.Count);
-		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/friendinfo user=1 {\"friendUserId\":5}"));
+		Assert.Contains(server.Requests, line => line.StartsWith("ajax/city/friendinfo user=1 {\"friendUserId\":15}"));
 
 		Tap(Singleton<TownManager>.I, "OdekakeMenu/Button Return");
 		Assert.True(RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.NowPlayingMode == TownManager.PlayingMode.MyHome && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
