@@ -126,7 +126,7 @@ public class UI_Friend : UIController
 	{
 		foreach (UI_FriendListItem item in m_ListItems)
 		{
-			Destroy(item.gameObject);
+			DestroyImmediate(item.gameObject);
 		}
 		m_ListItems.Clear();
 
