@@ -27,7 +27,7 @@ public class UI_EditGuildMember : MonoBehaviour
 	{
 		foreach (var item in m_Items)
 		{
-			Destroy(item);
+			DestroyImmediate(item);
 		}
 		m_Items.Clear();
 		m_UserGuildList = userGuildList;

@@ -26,7 +26,7 @@ public class UI_GuildListBase : MonoBehaviour
 	{
 		foreach (var item in m_Items)
 		{
-			Destroy(item.gameObject);
+			DestroyImmediate(item.gameObject);
 		}
 		m_Items.Clear();
 		foreach (var guildInfo in guildList)

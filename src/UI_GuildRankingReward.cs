@@ -103,7 +103,7 @@ public class UI_GuildRankingReward : MonoBehaviour
 	{
 		foreach (var item in m_Items)
 		{
-			Destroy(item);
+			DestroyImmediate(item);
 		}
 		m_Items.Clear();
 	}

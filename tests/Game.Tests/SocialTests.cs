@@ -357,6 +357,8 @@ public class SocialTests : ScreenTest
 
 		Click(Search("3", "10", "5", "20"), "Button Search");
 		Assert.True(OutGameTests.RunUntil(() => Listed().SequenceEqual(new[] { "Rangers" })));
+		// The second search's row stands in the grid's first place, not after the first search's rows (issue 73).
+		Assert.Equal(Vector3.zero, search.GetComponentInChildren<UI_GuildListItem>().transform.localPosition);
 		UI_GuildAdvancedSearch reset = Search();
 		Click(reset, "Button Reset");
 		Assert.Equal(new[] { "1", "100", "1", "100" }, reset.GetComponentsInChildren<UIInput>().Select(input => input.value));
