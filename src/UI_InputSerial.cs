@@ -59,7 +59,7 @@ public class UI_InputSerial : MonoBehaviour
 	{
 		foreach (var item in m_Items)
 		{
-			UnityEngine.Object.Destroy(item.gameObject);
+			UnityEngine.Object.DestroyImmediate(item.gameObject);
 		}
 		m_Items.Clear();
 	}
