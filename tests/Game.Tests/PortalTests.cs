@@ -565,6 +565,22 @@ public class PortalTests : ScreenTest
 		Assert.True(OutGameTests.RunUntil(() => number.text == (string)room["userLobby"]["partyNumber"]));
 		Assert.Equal((string)room["userLobby"]["id"], Singleton<CoopManager>.I.RoomInfo.userLobby.id);
 		Assert.Equal("Host", area.transform.Find("Coop/Party Slots/Slot 0/Player/Label Name").GetComponent<UILabel>().text);
+		// The room's emotion menu, as the portal room's, lists the six emotions in their order; closed without a choice
+		// it plays nothing, and Bowing plays on this player's lobby character and on its copy at the owner's side.
+		CoopManager owner = TheOwnersManager((string)room["userLobby"]["id"]);
+		Player mine = null, copy = null;
+		Assert.True(OutGameTests.RunUntil(() => (mine = Singleton<CoopManager>.I.SlotList[1].lobbyPlayer) != null && (copy = owner.SlotList[1].lobbyPlayer) != null));
+		Transform emotion = area.transform.Find("Coop/Emotion");
+		Assert.Equal(new[] { Message.Common_msg.EMOTION_HANDWAVE, Message.Common_msg.EMOTION_BOWING, Message.Common_msg.EMOTION_BANZAI, Message.Common_msg.EMOTION_HIGHFIVE,
+			Message.Common_msg.EMOTION_DOGEZA, Message.Common_msg.EMOTION_DISTRESS }.Select(Singleton<MessageManager>.I.GetMessage), emotion.Find("BG").GetComponentsInChildren<UILabel>().Select(label => label.text));
+		foreach (string tapped in new[] { "Menu Button", "Menu Button", "Menu Button", "BG/Bowing" })
+		{
+			Assert.True(OutGameTests.RunUntil(() => emotion.GetComponent<iTween>() == null));
+			Assert.True(mine.StateContext.CurrentState is CharacterStateIdle && copy.StateContext.CurrentState is CharacterStateIdle);
+			Assert.True(UICamera.Click(emotion.Find(tapped).gameObject));
+		}
+		Assert.IsType<CharacterStateAction>(mine.StateContext.CurrentState);
+		Assert.True(OutGameTests.RunUntil(() => copy.StateContext.CurrentState is CharacterStateAction));
 		// The guest's yes readies it.
 		Assert.True(UICamera.Click(area.transform.Find("Coop/Button (btn_coop_yes)").gameObject));
 		Assert.Equal(CoopManager.ClientStatus.READY, Singleton<CoopManager>.I.GetLocalClientInfo().status);
