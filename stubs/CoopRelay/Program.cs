@@ -34,6 +34,13 @@ public class CoopRelay
 
 	public void Stop()
 	{
+		foreach (var room in rooms.Values)
+		{
+			foreach (Client client in room.Keys)
+			{
+				client.Socket.Dispose();
+			}
+		}
 		listener.Close();
 	}
 
