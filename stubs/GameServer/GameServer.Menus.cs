@@ -8,10 +8,10 @@ using System.Text.Json.Nodes;
 
 partial class GameServer
 {
-	// id, crystals asked, rest-bonus items refilled.
-	static readonly int[][] RestBonusRefills = { new[] { 1, 1, 1 }, new[] { 2, 5, 5 } };
+	// id, crystals asked, rest-bonus items refilled; the state's restBonusRefills, where it holds them, in their place.
+	int[][] RestBonusRefills => m_State["restBonusRefills"]?.AsArray().Select(r => r.AsArray().Select(v => (int)v).ToArray()).ToArray() ?? new[] { new[] { 1, 1, 1 }, new[] { 2, 5, 5 } };
 
-	static Reply RestBonusRefillInfo(JsonObject user, JsonObject send)
+	Reply RestBonusRefillInfo(JsonObject user, JsonObject send)
 	{
 		if (user == null)
 		{
@@ -68,7 +68,7 @@ partial class GameServer
 	}
 
 	// The refill id, paid from the player's crystals.
-	static Reply RestBonusRefillPurchase(JsonObject user, JsonObject send)
+	Reply RestBonusRefillPurchase(JsonObject user, JsonObject send)
 	{
 		if (user == null)
 		{

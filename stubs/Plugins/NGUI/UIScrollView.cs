@@ -76,11 +76,13 @@ public class UIScrollView : MonoBehaviour
 		m_Dragged = false;
 	}
 
-	// Puts the content's top left corner at the top left of the clipped region, along the axes it moves.
+	// Puts the content's top left corner at the top left of the clipped region, along the axes it moves. Content
+	// without an active widget (a scroll view not shown yet) has no bounds, as in NGUI, and stays where it is.
 	public void ResetPosition()
 	{
 		if (panel == null) return;
 		Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(transform);
+		if (bounds.size == Vector3.zero) return;
 		Vector4 clip = panel.finalClipRegion;
 		Vector3 offset = new Vector3(clip.x - clip.z * 0.5f - bounds.min.x, clip.y + clip.w * 0.5f - bounds.max.y, 0f);
 		if (bounds.size.x <= clip.z) offset.x = 0f;
@@ -98,6 +100,7 @@ public class UIScrollView : MonoBehaviour
 	{
 		if (panel == null) return false;
 		Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(transform);
+		if (bounds.size == Vector3.zero) return false;
 		Vector4 clip = panel.finalClipRegion;
 		Vector3 offset = new Vector3(horizontal ? AxisOffset(bounds.min.x, bounds.max.x, clip.x - clip.z * 0.5f, clip.x + clip.z * 0.5f, true) : 0f, vertical ? AxisOffset(bounds.min.y, bounds.max.y, clip.y - clip.w * 0.5f, clip.y + clip.w * 0.5f, false) : 0f, 0f);
 		if (offset.sqrMagnitude < 0.0001f) return false;
