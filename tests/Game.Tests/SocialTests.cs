@@ -325,13 +325,15 @@ public class SocialTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
-	// The guild search's advanced search lists the guilds whose level and asked rank lie in its ranges; Reset sets
-	// the ranges back to all of them, and ranges that no guild meets leave the list empty.
+	// The guild search's advanced search lists the guilds whose level and asked rank lie in its ranges; ranges that no
+	// guild meets leave the list empty, and Reset sets the ranges back to all of them. The fourth row stands below the
+	// list's clipped region: a finger's drag on the first brings it in, the release pulls the list back with it inside,
+	// the buttons above the list stand still, and the fourth row tapped shows its guild.
 	[Fact]
 	public void TheAdvancedGuildSearchFindsGuildsByLevelAndRank()
 	{
 		int rangers = 0;
-		foreach ((string name, int rank) in new[] { ("Knights", 1), ("Rangers", 5) })
+		foreach ((string name, int rank) in new[] { ("Knights", 1), ("Dragons", 1), ("Night Owls", 1), ("Rangers", 5) })
 		{
 			using var client = new HttpClient();
 			GameServerProcess.Post(client, "ajax/user/regist", "{}");
@@ -357,15 +359,28 @@ public class SocialTests : ScreenTest
 
 		Click(Search("3", "10", "5", "20"), "Button Search");
 		Assert.True(OutGameTests.RunUntil(() => Listed().SequenceEqual(new[] { "Rangers" })));
-		UI_GuildAdvancedSearch reset = Search();
-		Click(reset, "Button Reset");
-		Assert.Equal(new[] { "1", "100", "1", "100" }, reset.GetComponentsInChildren<UIInput>().Select(input => input.value));
-		Click(reset, "Button Search");
-		Assert.True(OutGameTests.RunUntil(() => Listed().SequenceEqual(new[] { "Knights", "Rangers" })));
 		Click(Search("50", "60"), "Button Search");
 		Assert.True(OutGameTests.RunUntil(() => Listed().Length == 0 && !Common.FrontalCollider));
 		Assert.Contains("\"minLevel\":50,\"maxLevel\":60", server.Requests.Last(line => line.StartsWith("ajax/guild/search")));
 		Assert.False(Common.IsOpenDialog());
+		UI_GuildAdvancedSearch reset = Search();
+		Click(reset, "Button Reset");
+		Assert.Equal(new[] { "1", "100", "1", "100" }, reset.GetComponentsInChildren<UIInput>().Select(input => input.value));
+		Click(reset, "Button Search");
+		Assert.True(OutGameTests.RunUntil(() => Listed().SequenceEqual(new[] { "Knights", "Dragons", "Night Owls", "Rangers" })));
+
+		Camera camera = Singleton<UIManager>.I.SystemGUICamera.camera;
+		Transform last = search.GetComponentsInChildren<UI_GuildListItem>()[3].transform, advanced = search.transform.Find("Button Advanced Search");
+		Vector3 placed = advanced.position;
+		float below = camera.WorldToScreenPoint(last.position).y;
+		Assert.True(below < 0f);
+		(float dragged, float released) = TownTests.DragUp(search.GetComponentInChildren<UI_GuildListItem>().transform.Find("Button BG").gameObject, last, 600f, camera);
+		Assert.Equal(below + 600f, dragged);
+		Assert.InRange(released, 0f, dragged - 1f);
+		Assert.Equal(placed, advanced.position);
+		Click(last, "Button BG");
+		Assert.True(OutGameTests.RunUntil(() => Find<UI_GuildShowInfo>() != null));
+		Assert.Equal("Rangers", Text(Find<UI_GuildShowInfo>(), "Label Name"));
 		Assert.Equal("", errors.ToString());
 	}
 

@@ -428,6 +428,19 @@ public class TownTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// A finger pressed on a list's row, moved up by dy and lifted, as NGUI sends it: the screen height of watched while
+	// the finger is held and after the release.
+	internal static (float dragged, float released) DragUp(GameObject row, Transform watched, float dy, Camera camera)
+	{
+		UICamera.Notify(row, "OnPress", true);
+		UICamera.Notify(row, "OnDrag", new Vector2(0f, dy));
+		EngineLoop.RunFrame();
+		float dragged = camera.WorldToScreenPoint(watched.position).y;
+		UICamera.Notify(row, "OnPress", false);
+		EngineLoop.RunFrame();
+		return (dragged, camera.WorldToScreenPoint(watched.position).y);
+	}
+
 	[Fact]
 	public void AFollowedPlayersTownIsVisitedAndLeftForTheTownWithItsConstruction()
 	{
@@ -450,15 +463,9 @@ public class TownTests : ScreenTest
 		Vector3 placed = back.position;
 		float below = camera.WorldToScreenPoint(jon.position).y;
 		Assert.True(below < 0f);
-		GameObject gus = list.transform.Find("List/Grid/0").gameObject;
-		UICamera.Notify(gus, "OnPress", true);
-		UICamera.Notify(gus, "OnDrag", new Vector2(0f, 500f));
-		EngineLoop.RunFrame();
-		float dragged = camera.WorldToScreenPoint(jon.position).y;
+		(float dragged, float released) = DragUp(list.transform.Find("List/Grid/0").gameObject, jon, 500f, camera);
 		Assert.Equal(below + 500f, dragged);
-		UICamera.Notify(gus, "OnPress", false);
-		EngineLoop.RunFrame();
-		Assert.InRange(camera.WorldToScreenPoint(jon.position).y, 0f, dragged - 1f);
+		Assert.InRange(released, 0f, dragged - 1f);
 		Assert.Equal(placed, back.position);
 		Assert.True(UICamera.Click(jon.gameObject));
 		Assert.True(RunUntil(() => Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.NowPlayingMode == TownManager.PlayingMode.Odekake && Singleton<TownManager>.I.State.CurrentState is TownStateIdle));
