@@ -116,7 +116,7 @@ public class AccountTests : ScreenTest
 	public void TheSerialButtonListsTheServersSerialsAndCloses()
 	{
 		UI_InputSerial serial = OpenSerials();
-		Assert.Equal(0, serial.transform.Find("Grid").childCount);
+		Assert.Equal(0, serial.transform.Find("List/Grid").childCount);
 		Click(serial, "Button Close");
 		Assert.False(serial.gameObject.activeSelf);
 		Assert.Equal("", errors.ToString());
@@ -133,7 +133,7 @@ public class AccountTests : ScreenTest
 
 		static string Send(UI_InputSerial serial, int index, string code)
 		{
-			Transform item = serial.transform.Find("Grid").GetChild(index);
+			Transform item = serial.transform.Find("List/Grid").GetChild(index);
 			item.Find("Input Serial").GetComponent<UIInput>().value = code;
 			Click(item.GetComponent<UI_SerialCodeListItem>(), "Button (Send) Serial");
 			Assert.True(Singleton<UIManager>.I.CommonUI.IsOpenDialog());
@@ -144,7 +144,7 @@ public class AccountTests : ScreenTest
 		public void AnExpiredSerialIsRefusedAndAnOpenOneTaken()
 		{
 			UI_InputSerial serial = OpenSerials();
-			Assert.True(OutGameTests.RunUntil(() => serial.transform.Find("Grid").childCount == 2));
+			Assert.True(OutGameTests.RunUntil(() => serial.transform.Find("List/Grid").childCount == 2));
 			Assert.StartsWith(UI_Common.GetNetworkErrorMessage(App.Network.Error.ERR_ITEM_NOT_USE), Send(serial, 0, "OLD1"));
 			Assert.Equal("Thanks", Send(serial, 1, "NEW2"));
 		}
