@@ -35,8 +35,8 @@ public class UI_InputSerial : MonoBehaviour
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
 				return;
 			}
-			this.gameObject.SetActive(true);
 			SetupList(ret.result.serials);
+			this.gameObject.SetActive(true);
 		});
 	}
 
