@@ -926,8 +926,9 @@ public class CharacterStateAction : CharacterState
 			owner.animation.cullingType = AnimationCullingType.BasedOnRenderers;
 		}
 
+		// The end of a player's action gives its control back, as its motion's animation event would.
 		if (null != player) {
-			player.ResetCanUserControll();
+			player.SetCanUserControll();
 		}
 
 		// モーション移動を止める

@@ -24,13 +24,6 @@ public class PlayerStateAction : CharacterStateAction
 		base.Setup(skillId);
 	}	
 
-	// The end of the action's motion gives the player's control back, as its animation's event would.
-	public override void OnExit(IState next_state)
-	{
-		base.OnExit(next_state);
-		player.SetCanUserControll();
-	}
-
 	public override void OnEnter(IState prev_state)
 	{
 		base.OnEnter(prev_state);

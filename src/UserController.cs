@@ -165,16 +165,6 @@ public class UserController : UserControllerBase
 		}
 	}
 
-	/// <summary>
-	/// A member changed in or revived gets its controller at the end of its appear action, which locks the user's
-	/// input as every action's end does: the controller takes the input from its first frame.
-	/// </summary>
-	protected override void Start()
-	{
-		base.Start();
-		CanControll = true;
-	}
-
 	void Update()
 	{
 		if (isTouchUpRequested)

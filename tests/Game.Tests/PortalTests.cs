@@ -748,6 +748,12 @@ public class PortalTests : ScreenTest
 			string log = button.Find("Label").GetComponent<UILabel>().text.Replace("EMOTION_", "EMOTION_LOG_");
 			Assert.Contains(UnityEngine.Object.FindObjectsOfType<UI_EventLog>(), line => line.label.text.EndsWith(log));
 		}
+		// After the emotions played out, a drag cuts the last one short and walks the hero, and so does the next drag.
+		for (int drag = 0; drag < 2; ++drag)
+		{
+			Vector3 start = mine.transform.position;
+			FieldTests.Walk(start + Vector3.forward * 10f, () => Vector3.Distance(start, mine.transform.position) > 1f);
+		}
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
