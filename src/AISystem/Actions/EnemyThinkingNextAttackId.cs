@@ -354,7 +354,7 @@ namespace AISystem.Actions
 				score = 0;
 				foreach(var friend in activeFriends)
 				{
-					if(friend == null)
+					if(friend == null || friend.IsDead())
 					{
 						continue;
 					}
