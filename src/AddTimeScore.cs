@@ -90,7 +90,7 @@ public class AddTimeScore : CachedObject
 			x -= 35.0f;
 
 			// 百の位を置く
-			if (v100 > 0)
+			if ((v100 > 0) || (v1000 > 0))
 			{
 				sprV100.gameObject.SetActive(true);
 				sprV100.SetSprite(sprV100.atlas,
