@@ -324,7 +324,7 @@ public class BuildingInfoMenu : MonoBehaviour
 	/// </summary>
 	void SetupMaxStatus(List<MaxStatusType> types, BuildingModel.BuildingInfo info)
 	{
-		statusType = StatusType.Production;
+		statusType = StatusType.Max;
 		maxStatusObject.BaseObject.SetActive(true);
 		maxStatusObject.DeckObject.SetActive(false);
 		maxStatusObject.FollowObject.SetActive(false);
