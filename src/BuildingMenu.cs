@@ -217,8 +217,7 @@ public class BuildingMenu : MonoBehaviour
         for(var i = 0; i< baseObject.transform.childCount; i++)
         {
             // Width adds each active child's collider width, plus 10 for every active child after
-            // index 0. Example: active children at indices 0, 1 and 2, each 80 wide, give 80 + 90
-            // + 90 = 260.
+            // the first. Example: three active children, each 80 wide, give 80 + 90 + 90 = 260.
             var button = baseObject.transform.GetChild(i);
             if (!NGUITools.GetActive(button.gameObject))
             {
@@ -229,7 +228,7 @@ public class BuildingMenu : MonoBehaviour
 
             var col = button.GetComponent<BoxCollider>();
             baseWidth += col.size.x;
-            if (i > 0)
+            if (buttonList.Count > 1)
             {
                 baseWidth += 10f;
             }
@@ -247,10 +246,10 @@ public class BuildingMenu : MonoBehaviour
         var offset = 0.0f;
         foreach(var t in buttonList)
         {
-            // Each button sits at the running sum of the widths before it. Three 80-wide buttons
-            // land at x = 0, 80 and 160.
+            // Each button sits at the running sum of the widths before it plus a 10 gap per
+            // earlier button. Three 80-wide buttons land at x = 0, 90 and 180.
             t.localPosition = new Vector3( offset, 0);
-            offset += t.GetComponent<BoxCollider>().size.x;
+            offset += t.GetComponent<BoxCollider>().size.x + 10f;
         }
 
         // 解体ボタンの表示
@@ -443,7 +442,7 @@ public class BuildingMenu : MonoBehaviour
                     return;
                 }
 
-                var stateConstruction = (BuildingStateConstruction)targetBuilding.StateContext.CurrentState;
+                var stateConstruction = targetBuilding.StateContext.CurrentState as BuildingStateConstruction;
                 if( null == stateConstruction)
                 {
                     return;

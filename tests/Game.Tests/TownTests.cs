@@ -194,6 +194,10 @@ public class TownTests : ScreenTest
 		Finish(town, house);
 		int ubId = house.Info.ubId;
 		TapField(house);
+		// The menu's row stands centred: it starts half its width left of the menu, its buttons 10 apart.
+		Transform row = town.BuildingMenu.transform.Find("Base");
+		Transform last = row.Cast<Transform>().Where(b => b.gameObject.activeSelf).OrderBy(b => b.localPosition.x).Last();
+		Assert.Equal(-(last.localPosition.x + last.GetComponent<BoxCollider>().size.x) / 2f, row.localPosition.x, 3);
 		Tap(town, "BuildingMenu/Base/Button Info");
 		Tap(town, "BuildingInfo/Dialog/Button Close");
 		Assert.False(town.BuildingInfoMenu.gameObject.activeInHierarchy);
