@@ -421,6 +421,7 @@ public class CarryableObjectBase : BreakableObjectBase {
 			// オリジナルとして提供
 			m_touchPlayerId = m.touchPlayerId;
 			StateContext.SetState(state, false);
+			currentStateId = StateID.Carryed;
 			break;
 		}
 		default :
