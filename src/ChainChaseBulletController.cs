@@ -48,8 +48,9 @@ public class ChainChaseBulletController : BulletController
         base.Update();
 
         // 発射者の死亡チェック.
-        if (shooter.IsDead() || !shooter.isActiveAndEnabled) {
+        if (shooter == null || shooter.IsDead() || !shooter.isActiveAndEnabled) {
             RemoveBullet(0f);
+            return;
         }
 
         // 既にターゲットがいたら死亡チェック.
