@@ -71,12 +71,13 @@ public partial class CharacterManager : Singleton<CharacterManager>
 		
 		// Playerレイヤーを設定
 		int layer = LayerMask.NameToLayer("Player");
+		CharacterController cc = obj.GetComponent<CharacterController>();
 		for(int i = 0; i < combiner.CombinedRenderers.Length; ++i)
 		{
 			combiner.CombinedRenderers[i].gameObject.layer = layer;
-			// Each combined renderer gets the same small fixed bounds, centred 0.5 up, replacing
-			// whatever bounds the combine produced.
-			combiner.CombinedRenderers[i].localBounds = new Bounds(new Vector3(0.0f, 0.5f, 0.0f), new Vector3(0.1f, 0.1f, 0.1f));
+			// Each combined renderer gets the same bounds, sized from the character controller so
+			// they cover the whole model, replacing whatever bounds the combine produced.
+			combiner.CombinedRenderers[i].localBounds = new Bounds(cc.center, Vector3.one * cc.height);
 		}
 		
 		return player;
