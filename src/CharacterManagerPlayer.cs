@@ -509,6 +509,8 @@ public partial class CharacterManager : Singleton<CharacterManager> {
 			{
 				if (player.unit.Weapon.wsType1 == 1) SetActionSkillAnimationClip(player, player.unit.Weapon.wsId1);
 				if (player.unit.Weapon.wsType2 == 1) SetActionSkillAnimationClip(player, player.unit.Weapon.wsId2);
+				if (player.unit.Weapon.wsType3 == 1) SetActionSkillAnimationClip(player, player.unit.Weapon.wsId3);
+				if (player.unit.Weapon.wsType4 == 1) SetActionSkillAnimationClip(player, player.unit.Weapon.wsId4);
 			}
 		}
 		
