@@ -329,9 +329,9 @@ public partial class CharacterManager : Singleton<CharacterManager> {
 	{
 		// Reuses a pooled object when one is queued under this key. It is moved, re-enabled and
 		// returned without a fresh instantiate.
-		if (cachedHumanEnemies.ContainsKey(modelId) && cachedHumanEnemies[modelId].Count > 0)
+		if (cachedHumanEnemies.ContainsKey(enemy.instanceId) && cachedHumanEnemies[enemy.instanceId].Count > 0)
 		{
-			var obj = cachedHumanEnemies[modelId].Dequeue();
+			var obj = cachedHumanEnemies[enemy.instanceId].Dequeue();
 			obj.transform.position = pos;
 			obj.transform.rotation = rot;
 			obj.SetActive(true);
@@ -549,7 +549,7 @@ public partial class CharacterManager : Singleton<CharacterManager> {
 			return obj;
 		}
 		
-		string path = AssetModel.Monster.GetAssetPath(monsterId);
+		string path = AssetModel.Monster.GetAssetPath(MonsterTable.Datas[monsterId].modelId);
 		UnityEngine.GameObject prefab = Singleton<ResourceManager>.I.Load(path) as UnityEngine.GameObject;
 		var newObj = UnityEngine.GameObject.Instantiate(prefab, pos, rot) as UnityEngine.GameObject;
 		newObj.name = Util.GetWithoutClone(newObj.name);
@@ -672,6 +672,11 @@ public partial class CharacterManager : Singleton<CharacterManager> {
 		
 		// モンスターをセットアップ
 		Monster monster = SetupMonster(enemy, newObject, true);
+		if (monster == null)
+		{
+			UnityEngine.Object.Destroy(newObject);
+			return null;
+		}
 		
 		monster.TargetRotate = popRotation;
 		
