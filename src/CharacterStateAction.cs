@@ -835,6 +835,9 @@ public class CharacterStateAction : CharacterState
 
 				now = nextTime;
 			}
+			if (Timer < nextTime) {
+				break;
+			}
 		}
 
 		Timer = nextTime;
