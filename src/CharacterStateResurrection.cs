@@ -130,7 +130,7 @@ public class CharacterStateResurrection : CharacterState
                 effectController = Singleton<EffectManager>.I.Create(EffectManager.Effect.Resurrection_Invoke, owner.myTransform);
                 // An effect with endless lifetime would never be destroyed, and this state would
                 // wait forever. Capping it at 2 seconds lets ResurrectionEffectWait end.
-                if (effectController.Time == float.PositiveInfinity) {
+                if (effectController != null && effectController.Time == float.PositiveInfinity) {
                     effectController.SetLifeTime(2f);
                 }
                 step = Step.ResurrectionEffectWait;
