@@ -34,6 +34,7 @@ public class CharacterStateStandbyCannonWarp : CharacterState {
 
     public override void OnEnter(IState prev_state) {
         if (this.CannonWarp == null) {
+            this.characterScale = owner.myTransform.localScale;
             owner.Idle();
             return;
         }
@@ -138,7 +139,9 @@ public class CharacterStateStandbyCannonWarp : CharacterState {
                 owner.OnCompleteCannonWarp();
             }
 
-            this.CorrectPosition();
+            if (this.CannonWarp != null) {
+                this.CorrectPosition();
+            }
         }
 
         // On death, the cannon gives the character back out.
