@@ -185,7 +185,10 @@ public abstract class CharacterStatus : MonoBehaviour
     {
         if (effect != null)
         {
-            Singleton<EffectManager>.I.Destroy(effect, true);
+            if (effect.isManaged && Singleton<EffectManager>.IsValid())
+            {
+                Singleton<EffectManager>.I.Destroy(effect, true);
+            }
             effect = null;
         }
     }
