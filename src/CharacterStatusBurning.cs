@@ -41,6 +41,7 @@ public class CharacterStatusBurning : CharacterStatusSpaceTimeEffectBase
             if (hit.num1 > 0) { timeValue = hit.num1; }
         }
         // Damage may be 0 here; the private Setup raises it to at least 1.
+        this.hit = hit;
         Setup(owner, damageValue, (float)timeValue);
     }
 
@@ -57,6 +58,7 @@ public class CharacterStatusBurning : CharacterStatusSpaceTimeEffectBase
         damageValue = Mathf.Max(1, damageValue);
         float time = effectTimeDefault;
         if (weaponParamStatVal2 > 0) { time = weaponParamStatVal2; }
+        this.hit = hit;
         Setup(owner, damageValue, time);
     }
 
@@ -135,6 +137,10 @@ public class CharacterStatusBurning : CharacterStatusSpaceTimeEffectBase
         {
             // After a character change the controller can be a different object, so the handler is
             // attached to the current one.
+            if (controller != null)
+            {
+                controller.OnRollingDelegate -= OnRolling;
+            }
             controller = owner.controller as UserController; //主キャラクター
             if (controller != null)
             {
