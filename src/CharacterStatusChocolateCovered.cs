@@ -63,6 +63,10 @@ public class CharacterStatusChocolateCovered : CharacterStatusSpaceTimeEffectBas
 	public void Setup( Character owner , AttackTable.HitData hit , int weaponParamStatVal1 , int weaponParamStatVal2 )
 	{
 		effectTime		= GetDefaultTime();
+		if (0 < weaponParamStatVal1)
+		{
+			attractRange = weaponParamStatVal1;
+		}
 		if (0 < weaponParamStatVal2)
 		{
 			effectTime = weaponParamStatVal2;
