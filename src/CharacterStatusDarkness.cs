@@ -131,6 +131,11 @@ public class CharacterStatusDarkness : CharacterStatus
 	/// </summary>
 	private	void	CleanupScreenEffect()
 	{
+		if( screenEffect != null && screenEffect.gameObject.activeInHierarchy == false )
+		{
+			GameObject.Destroy( screenEffect.gameObject );
+			screenEffect	= null;
+		}
 		if( screenEffect != null )
 		{
 			// Fades back from 1.5 to 30, and OnCompleteRemove on the overlay ends it when the
