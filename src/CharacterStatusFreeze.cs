@@ -154,6 +154,10 @@ public class CharacterStatusFreeze : CharacterStatus
 		
 		if( owner != null )
 		{
+			if ( controller != null )
+			{
+				controller.OnShortTapDelegate -= OnShortTap;
+			}
 			// 自分の行動コントローラー取得.
 			controller = owner.controller as UserController;
 			if ( controller != null )
