@@ -155,11 +155,13 @@ public class CharacterStatusShadowCloneChase : CharacterStatusShadowCloneRound
             // While another shot is tracked, a chase request falls back to a burst.
             if (shadowCloneChase != null && !this.shootData.IsShooting)
             {
-                bool IsShooting = (shadowCloneChase.Shoot(true) != null); 
+                BulletController chaseBullet = shadowCloneChase.Shoot(true);
+                bool IsShooting = (chaseBullet != null);
 
                 if (IsShooting)
                 {
                     //射出していた場合は、チェイスを継続する
+                    this.shootData.bullet = chaseBullet;
                     this.shootData.id = id;
                     this.shootData.IsShooting = true;
                 }
