@@ -92,7 +92,9 @@ public class CharacterStatusShadowCloneStand : CharacterStatus
 	/// アクションスキル発動終了時
 	/// </summary>
 	public override void OnActionSkillFinish() {
-		stand.PlayIdleAnimation();
+		if (stand != null) {
+			stand.PlayIdleAnimation();
+		}
 	}
 
 	protected override void Update() {
