@@ -27,6 +27,7 @@ public class CharacterStatusShock : CharacterStatus
 				time = hit.statVal2;
 			}
 		}
+		this.hit = hit;
 		Setup(owner, time);
 	}
 
@@ -42,6 +43,7 @@ public class CharacterStatusShock : CharacterStatus
 		if (weaponParamStatVal2 > 0) {
 			time = weaponParamStatVal2;
 		}
+		this.hit = hit;
 		Setup(owner, time);
 	}
 
