@@ -63,6 +63,7 @@ public class CharacterStatusSleep : CharacterStatus
 		}
 		// weaponParamStatVal1 is the heal percentage. Time is weaponParamStatVal2 when positive,
 		// otherwise 10 s.
+		this.hit = hit;
 		Setup(owner, heal, time);
 	}
 	/// <summary>
@@ -72,10 +73,10 @@ public class CharacterStatusSleep : CharacterStatus
 	public void Setup(Character owner, float heal, float time)
 	{
 		effectTime = time;
-		timer = time;
 
 		healValue = (int)(owner.MaxHp * (heal / 100.0f));
 		base.Setup(owner, hit, 24);
+		timer = time;
 		statusId = 2;
 
 		owner.Idle(false);
