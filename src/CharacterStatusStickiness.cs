@@ -42,6 +42,10 @@ public class CharacterStatusStickiness : CharacterStatus
 		if (this.owner != null) {
 			// The controller is read again after the change so the tap handler is attached to the
 			// current one, which OnDestroy then detaches.
+			if (this.controller != null) {
+				UserController oldController = this.controller;
+				oldController.OnShortTapDelegate = (System.Action<Vector2>)Delegate.Remove(oldController.OnShortTapDelegate, new System.Action<Vector2>(this.OnShortTap));
+			}
 			this.controller = (this.owner.controller as UserController);
 			if (this.controller != null) {
 				UserController userController = this.controller;
