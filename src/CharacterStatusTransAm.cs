@@ -24,7 +24,7 @@ public class CharacterStatusTransAm : CharacterStatusSpaceTimeEffectBase
 	{
 		this.effectId = 3671;
 		this.intervalTime = hit.num1;
-		float a = (float)Util.Ftoi((float)hit.num2 * 0.01f);
+		float a = (float)hit.num2 * 0.01f;
 		this.poisonDamageValue = Util.Ftoi((float)owner.MaxHp * a);
 		// At least 1, so every tick deals damage.
 		this.poisonDamageValue = Mathf.Max(1, this.poisonDamageValue);
