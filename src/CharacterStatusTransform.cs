@@ -95,6 +95,9 @@ public class CharacterStatusTransform : CharacterStatus
 		}
 		this.afterHeadMesh = (gameObject.GetComponent<SkinnedMeshRenderer>() as SkinnedMeshRenderer);
 		if (this.afterHeadMesh == null) {
+			if (flag) {
+				owner.SetupStealthShader();
+			}
 			return;
 		}
 		gameObject.SetActive(true);
@@ -104,6 +107,10 @@ public class CharacterStatusTransform : CharacterStatus
 		}
 		this.afterBodyMesh = (gameObject.GetComponent<SkinnedMeshRenderer>() as SkinnedMeshRenderer);
 		if (this.afterBodyMesh == null) {
+			this.afterHeadMesh.gameObject.SetActive(false);
+			if (flag) {
+				owner.SetupStealthShader();
+			}
 			return;
 		}
 		gameObject.SetActive(true);
