@@ -22,7 +22,7 @@ public class CurveBulletController : BulletController {
     /// </summary>
     public void SetupEndPosition(Vector3 pos, iTween.EaseType easeType)
     {
-        oldPosition = pos;
+        oldPosition = transform.position;
         endPosition = pos;
 
         var vec = endPosition - transform.position;
