@@ -124,7 +124,7 @@ public class Door : PlacementObject
                 Door cast_owner = owner as Door;
                 // The graph is rebuilt once, on the first frame layer 0 is in "Opening". Later
                 // frames skip it because isMoving is false.
-                if (cast_owner.animator.GetCurrentAnimatorStateInfo(0).IsName("Opening"))
+                if (cast_owner.animator == null || cast_owner.animator.GetCurrentAnimatorStateInfo(0).IsName("Opening"))
                 {
                     cast_owner.DoUpdateDynamicGridObstacle();
                     isMoving = false;
@@ -197,7 +197,7 @@ public class Door : PlacementObject
             {
                 Door cast_owner = owner as Door;
                 // The graph is rebuilt once, on the first frame layer 0 is in "Closing".
-                if (cast_owner.animator.GetCurrentAnimatorStateInfo(0).IsName("Closing"))
+                if (cast_owner.animator == null || cast_owner.animator.GetCurrentAnimatorStateInfo(0).IsName("Closing"))
                 {
                     cast_owner.DoUpdateDynamicGridObstacle();
                     isMoving = false;
@@ -860,6 +860,9 @@ public class Door : PlacementObject
                 break;
             case (int)JudgeType.MULTIPLE_VALID_SWICTH:
                 JudgeMultipleSwitch(true, true);
+                break;
+            case (int)JudgeType.MULTIPLE_INVALID_SWITCH:
+                JudgeMultipleSwitch(false, true);
                 break;
             case (int)JudgeType.MULTIPLE_SYMBOL_ALPHA:
                 JudgeMultipleSymbolSwitch(PuzzleSwitchBase.SymbolType.Alpha, true);

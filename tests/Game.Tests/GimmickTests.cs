@@ -45,6 +45,7 @@ public class GimmickTests : EngineTest
 		Manager<SoundManager>();
 		Manager<InGameManager>();
 		Manager<MessageManager>();
+		Manager<PathFindingManager>();
 		UIManager ui = Manager<UIManager>();
 		typeof(UIManager).GetProperty("CommonUI").SetValue(ui, ((GameObject)Object.Instantiate(Resources.Load("UI/Prefabs/UI_Common"))).GetComponent<UI_Common>());
 		new GameObject("TimeManager").AddComponent<TimeManager>();
@@ -54,6 +55,9 @@ public class GimmickTests : EngineTest
 		Door door = doorObj.AddComponent<Door>();
 		var gen = new QuestGenerateModel.Stage.Door { open0 = (int)QuestGenerateModel.Stage.Door.Type.SWITCH_HONLY, open0_val1 = 1, open0_val2 = -1 };
 		door.SetupQuestData(new InGameManager.Door(new Door.SaveData(), gen));
+		// A door with no Animator that closes as soon as it is open.
+		var plainData = new InGameManager.Door(new Door.SaveData(), new QuestGenerateModel.Stage.Door { open0 = gen.open0, open0_val1 = 1, open0_val2 = -1, close0 = (int)QuestGenerateModel.Stage.Door.Type.SECOND });
+		new GameObject("plainDoor").AddComponent<Door>().SetupQuestData(plainData);
 
 		var swObj = new GameObject("switch");
 		swObj.transform.position = new Vector3(5, 0, 0);
@@ -76,5 +80,6 @@ public class GimmickTests : EngineTest
 
 		Assert.True(sw.IsValid);
 		Assert.True(door.IsOpen);
+		Assert.True(plainData.closeCount > 0);
 	}
 }
