@@ -116,6 +116,9 @@ public class DropItem : CachedObject
 		startRotateY = UnityEngine.Random.Range(0f, 360f);
 		defaultScale = Vector3.one;
 		state = State.Appear;
+		appearMoveType = AppearMoveType.Jump;
+		gettingMoveType = GettingMoveType.Liner;
+		gettingSpace = GettingSpace.World;
 		getting_time = 1f;
 		gettingRotate = 720f;
 		appearBound = 1;
@@ -350,7 +353,7 @@ public class DropItem : CachedObject
 				array[0] = ((!flag) ? new Vector3(endPosition.x - 0.1f, Mathf.Lerp(endPosition.y, base.transform.position.y, 0.2f), endPosition.z) : new Vector3(endPosition.x + 0.1f, Mathf.Lerp(endPosition.y, base.transform.position.y, 0.2f), endPosition.z));
 				array[1] = endPosition;
 				Vector3[] args = array;
-				iTween.MoveTo(base.gameObject, iTween.Hash("path", args, "timer", 0.3f, "easetype", iTween.EaseType.easeInQuad, "oncomplete", "ItemGet"));
+				iTween.MoveTo(base.gameObject, iTween.Hash("path", args, "time", 0.3f, "easetype", iTween.EaseType.easeInQuad, "oncomplete", "ItemGet"));
 				if (particle != null)
 				{
 					particle.gameObject.SetActive(value: false);
