@@ -123,7 +123,7 @@ public class ElementAttackOnSwitch : AttackSwitchBase
 
         // A mismatched element only plays a damage reaction. A matching one goes to the base
         // handling.
-        if (element != player.GetElement(ac.hit, isSkill))
+        if (player == null || element != player.GetElement(ac.hit, isSkill))
         {
             PlayHitReaction(ac);
         }
