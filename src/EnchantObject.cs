@@ -53,7 +53,9 @@ public class EnchantObject : PlacementObject
 		Hp = MaxHp = int.MaxValue;
 
 		var _baseData = baseData as InGameManager.PlacementObject;
-		atkId = _baseData.generateData.atkId;
+		if (_baseData != null && _baseData.generateData != null) {
+			atkId = _baseData.generateData.atkId;
+		}
 		if (AttackTable.Datas.ContainsKey (atkId) == false) {
 			return;
 		}
