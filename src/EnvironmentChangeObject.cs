@@ -21,9 +21,9 @@ public class EnvironmentChangeObject : PlacementObject {
 		case Refer.TimeZone.Night:
 		case Refer.TimeZone.Dark:
 		case Refer.TimeZone.Fushigi:
-			var enviroment = myTransform.Find ("env_night").gameObject;
+			var enviroment = myTransform.Find ("env_night");
 			if (enviroment != null) {
-				enviroment.SetActive (true);
+				enviroment.gameObject.SetActive (true);
 			}
 			break;
 		}
