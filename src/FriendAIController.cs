@@ -94,7 +94,7 @@ public class FriendAIController : AIControllerBase
 		} 
 		else 
 		{
-			leader = null;
+			leaderParam.Value = null;
 		}
 
 		// 範囲情報の更新.
