@@ -22,16 +22,18 @@ public class GameCenterHelper
 		RegistAuthGameCenterModelSendParam sendParam = new RegistAuthGameCenterModelSendParam();
 		
 		if( GameCenterHelper.IsGameCenterLogin() == false ){
-			// The handler is never removed from GooglePlaySignInEvent. callFlag makes this closure
-			// act only on the first event after the call, and every call adds another handler.
+			// The handler removes itself from GooglePlaySignInEvent on the first event after the call.
+			// callFlag makes this closure act only on that first event.
 			bool	callFlag	= true;	//	コールするか.
+			Action<bool>	handler	= null;
 
 			//	ログイン操作のイベントバインド.
-			Singleton<NativeReceiver>.I.GooglePlaySignInEvent += new Action<bool>( ( bool connect )=>{
+			handler = ( bool connect )=>{
 				//	コールされているならやらない.
 				if( callFlag == true ){
 					//	捨てる.
 					callFlag	= false;
+					Singleton<NativeReceiver>.I.GooglePlaySignInEvent -= handler;
 
 					if( connect == true ){
 						sendParam.playerId	= NetworkNative.getGooglePlayCurrentPlayerId();
@@ -43,7 +45,8 @@ public class GameCenterHelper
 						onComplete( false, sendParam );
 					}
 				}
-			});
+			};
+			Singleton<NativeReceiver>.I.GooglePlaySignInEvent += handler;
 			
 			//	ゲームセンターのログインパネルが表示されます.
 			Native.goGooglePlayGamesSignIn();
