@@ -1265,6 +1265,8 @@ public class InGameManager : Singleton<InGameManager>
 		UpdateSpRegenStatus();
 
 		UpdateSubBullet();
+
+		UpdateAutoMode();
 	}
 
 	protected override void OnDestroy() {
@@ -2125,12 +2127,16 @@ public class InGameManager : Singleton<InGameManager>
 		var aiPlayerList = new List<Character>();
 		
 		// 通信が切断された場所とか CoopManager の SlotList で情報を纏めるといいわ
+		var defaultPosition = defaultStartTransform.position;
+		var defaultRotation = defaultStartTransform.rotation;
 		for (int index=0; index<HandUnitsMax; ++index) {
 			
 			if (CoopManager.I.SlotList[index].status != RoomModel.SlotInfo.Status.APPLIED)
 				continue;
 			
 			var startTransform = defaultStartTransform;
+			startTransform.position = defaultPosition;
+			startTransform.rotation = defaultRotation;
 			var isApplyOffset = true;
 			// Slot 0 always uses the default start. Other slots use a server-given start if there
 			// is one, and those skip the side offset.
@@ -2182,6 +2188,9 @@ public class InGameManager : Singleton<InGameManager>
 			yield return null;
 		}
 
+		defaultStartTransform.position = defaultPosition;
+		defaultStartTransform.rotation = defaultRotation;
+
         // AI leaders are set only after every slot has spawned, so myChara is already in place.
         foreach (var aiPlayer in aiPlayerList)
         {
@@ -2207,6 +2216,8 @@ public class InGameManager : Singleton<InGameManager>
 
         // 通信が切断された場所とか CoopManager の SlotList で情報を纏めるといいわ
         var index = 0;
+        var defaultPosition = defaultStartTransform.position;
+        var defaultRotation = defaultStartTransform.rotation;
         // index runs across all clients' units, so the first client fills slots 0 to 3 and the
         // next client follows on from there.
         for (var i = 0; i < HandUnitsMax; i++)
@@ -2215,6 +2226,8 @@ public class InGameManager : Singleton<InGameManager>
                 continue;
 
             var startTransform = defaultStartTransform;
+            startTransform.position = defaultPosition;
+            startTransform.rotation = defaultRotation;
             var isApplyOffset = true;
             if (initialPositions != null && i != 0)
             {
@@ -2222,7 +2235,7 @@ public class InGameManager : Singleton<InGameManager>
                 if (ret != null)
                 {
                     startTransform.position = ret.StartPosition;
-                    startTransform.Rotate(Vector3.up * ret.rotateY);
+                    startTransform.rotation = Quaternion.Euler(new Vector3(0, ret.rotateY, 0));
                     isApplyOffset = false;
                 }
             }
@@ -2303,6 +2316,9 @@ public class InGameManager : Singleton<InGameManager>
 
             yield return null;
         }
+
+        defaultStartTransform.position = defaultPosition;
+        defaultStartTransform.rotation = defaultRotation;
 
         foreach (var aiPlayer in aiPlayerList)
         {
