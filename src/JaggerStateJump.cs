@@ -89,8 +89,6 @@ public class JaggerStateJump : CharacterState
                 owner.MoveSpeed = 0;
                 time = 0;
                 step = Step.Stop;
-            } else {
-                time += Singleton<TimeManager>.I.DeltaTime3D;
             }
             break;
         case Step.Stop:
@@ -99,7 +97,7 @@ public class JaggerStateJump : CharacterState
             }
             break;
         }
-        // Time advances here on every step, in addition to any advance inside a step.
+        // Time advances here on every step.
         time += Singleton<TimeManager>.I.DeltaTime3D;
         return this;
     }
