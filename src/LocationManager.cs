@@ -66,6 +66,7 @@ public class LocationManager : Singleton<LocationManager>
         // Reaching zero counts as a timeout, even if the status changed during the last wait.
         if (maxWait < 1)
         {
+            Input.location.Stop();
             this.CurrentStatus = STATUS.TIME_OUT;
 
             if (onComplete != null)
@@ -77,8 +78,9 @@ public class LocationManager : Singleton<LocationManager>
         }
 
         // onComplete runs on every outcome; callers must read CurrentStatus to tell them apart.
-        if (Input.location.status == LocationServiceStatus.Failed)
+        if (Input.location.status != LocationServiceStatus.Running)
         {
+            Input.location.Stop();
             this.CurrentStatus = STATUS.FAILED;
 
             if (onComplete != null)
@@ -92,7 +94,7 @@ public class LocationManager : Singleton<LocationManager>
         this.Latitude = Input.location.lastData.latitude;
         this.Longitude = Input.location.lastData.longitude;
 
-        // Stop is reached only on the success path.
+        // Stop is also called on the timeout and failure paths.
         Input.location.Stop();
 
         this.CurrentStatus = STATUS.COMPLETE;
