@@ -19,7 +19,7 @@ public class MentalUpsageParam
 		//CSVのIDと武器種別の照合から情報を引っ張りだす
 		this.weaponIndex = ( int )owner.unit.Card.WeaponType - 1;
 		//プレイヤーインフォからginiで読み込んだ武器情報を引き出す
-		if( Singleton<GlobalDataManager>.I.m_Player.info.mentalUpsage.Count > this.weaponIndex )
+		if( this.weaponIndex >= 0 && Singleton<GlobalDataManager>.I.m_Player.info.mentalUpsage.Count > this.weaponIndex )
 		{
 			this.attack_hit_count_max = Singleton<GlobalDataManager>.I.m_Player.info.mentalUpsage[ this.weaponIndex ].ahc;
 		}
