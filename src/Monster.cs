@@ -1117,7 +1117,7 @@ public class Monster : Character, ICatchable
 		if(null!=this.effectArea)
 		{
 			// notice: 新しくエリアを作る前に削除しています.
-			GameObject.Destroy(this.effectArea);
+			GameObject.Destroy(this.effectArea.gameObject);
 		}
 
 		return this.effectArea = CreateAngleArea (radius, angle, width, new Color(color.x, color.y, color.z, 1f));
