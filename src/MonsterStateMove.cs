@@ -163,6 +163,9 @@ public class MonsterStateMove : StateBase<Monster>
 				// OKならループを抜けて移動開始
 				break;
 			}
+
+			// 次の試行では別の方向を選び直す
+			startCheckY	= null;
 		}
 
 		// 足踏みするしかないなら止める
