@@ -430,7 +430,8 @@ public enum StateID : int
 		{
 			// Any earlier barrier effect is stopped first, so at most one barrier effect is
 			// tracked.
-			DestroyBarrier();
+			StopEffect(ecBarrier);
+			ecBarrier = null;
 		}
 
 		barrierTime = time;
