@@ -22,6 +22,9 @@ public class Monster_0019 : LowMonster
 	//! 炎攻撃範囲
 	private AngleArea fireBreathArea = null;
 
+	//! 炎ダメージ処理
+	private Coroutine fireDamageCoroutine = null;
+
 	//! 最初の待機モーション再生かどうか
 	private bool isInitialIdle = false;
 
@@ -136,8 +139,14 @@ public class Monster_0019 : LowMonster
 		bool flag = (bool)args[0];
 		if (true == flag)
 		{
+			ErasefireBreathArea(0f);
+			if (null != fireDamageCoroutine)
+			{
+				StopCoroutine(fireDamageCoroutine);
+				fireDamageCoroutine = null;
+			}
 			fireBreathArea = CreateAngleArea((float)args[1], (float)args[2], (float)args[3], Color.red);
-			StartCoroutine(FireDamage((int)args[4], (float)args[5]));
+			fireDamageCoroutine = StartCoroutine(FireDamage((int)args[4], (float)args[5]));
 			return;
 		}
 		if (null != fireBreathArea)
@@ -192,7 +201,7 @@ public class Monster_0019 : LowMonster
 
 			// The next tick runs as a new coroutine, started only while the area still existed at
 			// the time of this hit.
-			StartCoroutine(FireDamage(attackID, spaceTime));
+			fireDamageCoroutine = StartCoroutine(FireDamage(attackID, spaceTime));
 		}
 	}
 

@@ -4,7 +4,8 @@ using Xunit;
 
 // A player's bullet set up as the game sets one up (BulletController.Setup, SetupShootAttackCollision,
 // SetupBulletController): its trigger flies into a monster, whose hit handling takes the attack once. A breath's
-// damage tick adds a collision to the breath's area that ends alone, leaving the area.
+// damage tick adds a collision to the breath's area that ends alone, leaving the area; a breath started again
+// replaces the old area and its ticks.
 public class PhysicsTests : EngineTest
 {
 
@@ -67,5 +68,29 @@ public class PhysicsTests : EngineTest
 		// The first tick's collision (0.5 s, life 1 s) has ended; the second (1.5 s) still stands.
 		Assert.True(area != null);
 		Assert.Single(area.GetComponents<AttackCollision>());
+	}
+
+	[Fact]
+	public void BreathStartedAgainHurtsOncePerTick()
+	{
+		new GameObject("TimeManager").AddComponent<TimeManager>();
+		CharacterManager characters = Manager<CharacterManager>();
+		var lizard = new GameObject("lizard").AddComponent<Monster_0019>();
+		lizard.AttackValue = 10;
+		Character player = new GameObject("player").AddComponent<Character>();
+		player.transform.position = new Vector3(0, 0, 2);
+		player.MaxHp = 100; player.Hp = 100;
+		characters.characters.Add(player);
+		var breath = new object[] { true, 5f, 90f, 1f, 0, 1f };
+		lizard.SendMessage("CreateFireBreath", breath);
+		EngineLoop.Run(22);
+		int tick = 100 - player.Hp;
+
+		// A new breath starts before the first one's end event: its ticks replace the old ones.
+		Assert.True(tick > 0);
+		lizard.SendMessage("CreateFireBreath", breath);
+		EngineLoop.Run(30);
+		Assert.Equal(100 - 2 * tick, player.Hp);
+		Assert.Single(lizard.GetComponentsInChildren<AngleArea>(), area => area.name == "AngleArea");
 	}
 }
