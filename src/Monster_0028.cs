@@ -152,8 +152,9 @@ public class Monster_0028 : LowMonster
 	
 	IEnumerator FireDamage(float spaceTime )
 	{
+		AngleArea area = fireBreathArea;
 		yield return new WaitForSeconds(spaceTime*0.5f);
-		if (fireBreathArea != null)
+		if (fireBreathArea != null && fireBreathArea == area)
 		{
 			List<Character> charas = fireBreathArea.GetCharactersInside(fireBreathArea.FilterOwner);
 			foreach(var chara in charas)
@@ -162,7 +163,10 @@ public class Monster_0028 : LowMonster
 			}
 			
 			yield return new WaitForSeconds(spaceTime*0.5f);
-			StartCoroutine( FireDamage(spaceTime) );
+			if (fireBreathArea != null && fireBreathArea == area)
+			{
+				StartCoroutine( FireDamage(spaceTime) );
+			}
 		}
 
 		yield break;
