@@ -351,14 +351,16 @@ public class Monster_0029 : LowMonster
 		BulletController bc = Shoot( currentAttack.hitDatas[hitId], type, speed, shotTransform.position, shotTransform.rotation, AttackValue, Hit, shotTransform, false );
         bc.attackCollision.skillId = skillId;
 		
-		if( 2 < funnelId ) {
+		if( Funnels.Length - 1 <= funnelId ) {
 			Idle(false);
 		}
 		
 		FunnelController fc = bc as FunnelController;
 		fc.SetFunnelProp( funnelId, moveTime );
 		fc.SetHitCallback( OnHitFunnel );
-		Funnels[funnelId] = fc;
+		if( 0 <= funnelId && funnelId < Funnels.Length ) {
+			Funnels[funnelId] = fc;
+		}
 		
 		return bc;
     }
