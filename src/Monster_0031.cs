@@ -390,7 +390,7 @@ public class Monster_0031 : LowMonster
 		this.shotTransform.rotation = Quaternion.Euler(new Vector3(270f, 0f, 0f));
 		BulletController bulletController = this.Shoot(this.currentAttack.hitDatas[hitId], type, speed, this.shotTransform.position, this.shotTransform.rotation, this.AttackValue, this.Hit, this.shotTransform, false);
 		bulletController.attackCollision.skillId = skillId;
-		if (2 < funnelId)
+		if (2 <= funnelId)
 		{
 			this.Idle(false);
 		}
@@ -398,7 +398,10 @@ public class Monster_0031 : LowMonster
 		funnelController.SetFunnelProp(funnelId, moveTime);
 		funnelController.SetHitCallback(new System.Action<int>(this.OnHitFunnel));
 		// Overwrites whatever funnel held this slot before.
-		this.Funnels[funnelId] = funnelController;
+		if (0 <= funnelId && funnelId < this.Funnels.Length)
+		{
+			this.Funnels[funnelId] = funnelController;
+		}
 		return bulletController;
 	}
 
