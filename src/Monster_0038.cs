@@ -76,6 +76,7 @@ public class Monster_0038 : LowMonster
 		if(Physics.Raycast(ray, out raycastHit, dir.magnitude))
 		{
 			pos = raycastHit.point;
+			dir = pos - myTransform.position;
 		}
 
 		// Random.Range with ints excludes the upper bound, so divCount is 2 or 3, giving one or
