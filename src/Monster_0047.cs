@@ -75,14 +75,16 @@ public class Monster_0047 : LowMonster
 		if(Physics.Raycast(ray, out dout, toEndPos.magnitude))
 		{
 			endPos = dout.point;
+			toEndPos = endPos - myTransform.position;
 		}
 		// The integer overload excludes the maximum, so n is 2 or 3. The monster gets n-1 side
-		// points. For n=3, the steps fall at 2 and 4 units along a flattened 6-unit line.
+		// points. For n=3, the steps fall at a third and two thirds of the flattened line, 2 and 4
+		// units when it is the full 6.
 		int n = Random.Range(2, 4);
 		toEndPos.y = 0;
 		toEndPos = toEndPos / n;
 		Vector3 perp = Vector3.Cross(Vector3.up, toEndPos.normalized).normalized;
-		float sign = Random.Range(1, 2) != 0 ? -1 : 1;
+		float sign = Random.Range(0, 2) != 0 ? -1 : 1;
 		for(int i = 0; i < n - 1; ++i)
 		{
 			float perpY = Random.Range(1.0f, 2.0f);
