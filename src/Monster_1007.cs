@@ -322,9 +322,9 @@ public class Monster_1007 : MiddleMonster {
 					tailMonster.myTransform.rotation = spawnPoint.myTransform.rotation;
 					if( isCoopMode ){
 						Coop_Model_Position model = new Coop_Model_Position();
-						// The packet carries this head's position and the spawn point's yaw,
+						// The packet carries the tail's position and the spawn point's yaw,
 						// addressed to the tail's stage object id.
-						model.position = gameObject.transform.position;
+						model.position = tailMonster.myTransform.position;
 						model.direction = spawnPoint.myTransform.rotation.eulerAngles.y;
 						model.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(tailMonster);
 						Singleton<CoopManager>.I.SendInGameEventPacketBroadcast(model);
