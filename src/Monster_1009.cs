@@ -40,6 +40,9 @@ public class Monster_1009 : MiddleMonster {
 		base.Start();
 		
 		aiController = controller as EnemyAIController;
+		if( null != aiController && null != aiController.aiRuntimeController ){
+			isEscapedParameter = (AISystem.BoolParameter)aiController.aiRuntimeController.controller.GetParameter("IsEscaped");
+		}
 	}
 	
 	protected override void Update ()
@@ -120,7 +123,7 @@ public class Monster_1009 : MiddleMonster {
 	
 	// スロウエリアの破壊
 	public void DestroySlowArea(){
-		GameObject.Destroy(slowArea);
+		EraseAngleArea(slowArea);
 		slowArea = null;
 	}
 
