@@ -110,7 +110,7 @@ public class Monster_1012 : MiddleMonster
 			this.coreMonster = Singleton<CharacterManager>.I.GetEnemiesFromGroup(this.GroupID).Find((Character o) => (o.stageEnemyData == this.coreMonsterData)) as Monster_1013;
 			// The head dies together with the core. Only the original or standalone instance calls
 			// Death.
-			if (null == this.coreMonster)
+			if (null == this.coreMonster && !this.IsDead())
 			{
 				if (this.IsOriginal || this.IsStandalone)
 				{
