@@ -246,8 +246,9 @@ public class Monster_1013 : MiddleMonster
 		}
 		
 		MonsterStateModeChange state = new MonsterStateModeChange(this);
-		// The body's current yaw is passed to the mode change.
-		state.Setup(mode, actionName, this.bodyMonster.myTransform.rotation.eulerAngles.y);
+		// The body's current yaw is passed to the mode change, or the core's own when the body is
+		// absent.
+		state.Setup(mode, actionName, (null != this.bodyMonster ? this.bodyMonster.myTransform : this.myTransform).rotation.eulerAngles.y);
 		this.StateContext.SetState(state, true);
 	}
 
