@@ -251,6 +251,7 @@ public class Monster_1014 : MiddleMonster
 		// Activating again refreshes the full 30 seconds.
 		this.isFlameSkinActiveTime = FLAME_SKIN_ACTIVE_TIME_MAX;
 
+		StopEffect(this.flameSkinEffect);
 		this.flameSkinEffect = PlayEffect(2598, "Root", Vector3.up * 0.5f);
 		if (null != this.flameSkinEffect)
 		{
