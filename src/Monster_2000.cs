@@ -133,6 +133,8 @@ public class Monster_2000 : BossMonster
 			(null != this.StateContext.CurrentState) &&
 			(1 != this.StateContext.CurrentState.GetID()))
 		{
+			this.tackleTimer = 0f;
+			this.syncTacklePosCount = 0;
 			if ((null != this.isNormalTackledParameter) &&
 				(true == this.isNormalTackledParameter.Value))
 			{
@@ -606,12 +608,9 @@ public class Monster_2000 : BossMonster
 
 				//벡터사이의 각도 구하기
 
-				Vector3 pacmanToCornerRotation = Vector3.Cross(pacmanToCorner, pacmanToTarget);
-				
-				// Cross magnitude is |a|·|b|·sin of the angle, not the angle itself. Farther
-				// points score higher at the same angle, and a point straight behind scores as low
-				// as one straight ahead.
-				float angle = pacmanToCornerRotation.magnitude;
+				// The unsigned angle in degrees between the two vectors, independent of distance.
+				// A point straight behind scores 180.
+				float angle = Vector3.Angle(pacmanToCorner, pacmanToTarget);
 
 				if(angle < closestAngleToTarget)
 				{
@@ -638,9 +637,7 @@ public class Monster_2000 : BossMonster
 					Vector3 pacmanToTargetMidpoint = targetPos - myTransform.position;
 
 					//벡터사이의 각도 구하기
-					Vector3 pacmanToCornerMidpointRotation = Vector3.Cross(pacmanToCornerMidpoint, pacmanToTargetMidpoint);
-					
-					float angle = pacmanToCornerMidpointRotation.magnitude;
+					float angle = Vector3.Angle(pacmanToCornerMidpoint, pacmanToTargetMidpoint);
 
 					if(angle < closestAngleToTarget)
 					{
