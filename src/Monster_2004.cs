@@ -220,6 +220,8 @@ public class Monster_2004 : BossMonster
                 if (s1MonsterParam != null) lMonster.AddSpawnEnemyParam(s1MonsterParam);
                 if (s2MonsterParam != null) lMonster.AddSpawnEnemyParam(s2MonsterParam);
             }
+            isAttachMonsterR = true;
+            isAttachMonsterL = true;
         }
 
         // The AI controller may not be ready yet; Update retries the lookup.
