@@ -663,6 +663,7 @@ public class Monster_2010 : BossMonster
 		// The target is attached to the catch node, and its controller is turned off so it follows
 		// the node without colliding.
 		target.myTransform.parent = this.catcherTransform;
+		target.myTransform.localPosition = Vector3.zero;
 		target.myTransform.localRotation = Quaternion.identity;
 		target.characterController.enabled = false;
 	}
