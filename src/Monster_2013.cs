@@ -715,9 +715,9 @@ public class Monster_2013 : BossMonster
 		}
 		if( 0 < enemys.Count )
 		{
-			// Ordering by a fresh Guid shuffles the entries, and Take keeps at most the boss's
-			// val2 of them.
-			InGameManager.Enemy[] enemysRandom = enemys.OrderBy( i => System.Guid.NewGuid() ).Take( spawnCount ).ToArray();
+			// Ordering by a fresh Guid shuffles the entries, and Take keeps at most the room
+			// left under the boss's val2 cap.
+			InGameManager.Enemy[] enemysRandom = enemys.OrderBy( i => System.Guid.NewGuid() ).Take( spawnCount - stageCnt ).ToArray();
 			return enemysRandom;
 		}
 		return null;
