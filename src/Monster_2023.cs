@@ -201,7 +201,7 @@ public class Monster_2023 : BossMonster
 		float radius = (float)args[1];
 
 		Vector3 catchPosition = this.CatchTransform.position;
-		float scale = stageEnemyData.param.scale * radius;
+		float scale = (null != this.stageEnemyData ? stageEnemyData.param.scale : 1.0f) * radius;
 
 		// Held characters are added first, and the Contains check below keeps them from being hit
 		// twice.
