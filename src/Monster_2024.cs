@@ -283,10 +283,11 @@ public class Monster_2024 : BossMonster
 		List<Character> list = Singleton<CharacterManager>.I.GetEnemies().FindAll((Character o) => o.stageEnemyData.data.group == popMonsterData.data.group && o.stageEnemyData.data.val1 == popMonsterData.data.val1 && o.stageEnemyData.data.appear == popMonsterData.data.appear);
 		if (null != isValidPopParameter)
 		{
-			// While pop is disabled, the cooldown counts down. Pop is enabled on the first frame
+			// While the cooldown counts down, pop is disabled. Pop is enabled on the first frame
 			// after the timer reaches 0.
-			if (!isValidPopParameter.Value && 0f < popMonsterTimer)
+			if (0f < popMonsterTimer)
 			{
+				isValidPopParameter.Value = false;
 				popMonsterTimer -= Singleton<TimeManager>.I.DeltaTime3D;
 				if (0f >= popMonsterTimer)
 				{
@@ -581,11 +582,11 @@ public class Monster_2024 : BossMonster
 					num |= 1 << (LayerMask.NameToLayer("BreakableStageObject") & 0x1F);
 					num |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 0x1F);
 					num |= 1 << (LayerMask.NameToLayer("HitStageOnly") & 0x1F);
-					Vector3 vector = monster.myTransform.position - myTransform.position;
+					Vector3 vector = position - myTransform.position;
 					Ray ray = new Ray(myTransform.position, vector);
 					RaycastHit hitInfo = default(RaycastHit);
 					Vector3 vector2;
-					// If stage geometry lies between the boss and the summon, the spawn point is
+					// If stage geometry lies between the boss and the anchor, the spawn point is
 					// pulled back toward the boss by four controller radii from the hit, with y no
 					// lower than 0.
 					if (Physics.Raycast(ray, out hitInfo, vector.magnitude, num))
