@@ -352,10 +352,10 @@ public class Monster_2030 : BossMonster
 					mask |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 31);
 					mask |= 1 << (LayerMask.NameToLayer("HitStageOnly") & 31);
 
-					Vector3 global_dir = newEnemy.myTransform.position - this.myTransform.position;
+					Vector3 global_dir = newPos - this.myTransform.position;
 					Ray to_newEnemyPos_ray = new Ray(this.myTransform.position, global_dir);
 					RaycastHit hit_ptosition = new RaycastHit();
-					// If a wall lies between the boss and the minion's spawn point, the minion is
+					// If a wall lies between the boss and the minion's ring position, the minion is
 					// pulled back toward the boss by four times its radius from the hit point,
 					// with y kept at 0 or above.
 					if (Physics.Raycast(to_newEnemyPos_ray, out hit_ptosition, global_dir.magnitude, mask)) {
