@@ -296,7 +296,7 @@ public class Monster_2031 : BossMonster
 		int attackDamage = (int)args[0];
 		float radius = (float)args[1];
 		Vector3 myPos = CatchTransform.position;
-		float diameter = stageEnemyData.param.scale * radius;
+		float diameter = (null != stageEnemyData ? stageEnemyData.param.scale : 1.0f) * radius;
 
 		// Starts from everyone already caught, then adds local players within the scaled radius of
 		// the catch bone, with no one added twice.
@@ -419,7 +419,7 @@ public class Monster_2031 : BossMonster
 			growTimeDead += Singleton<TimeManager>.I.DeltaTime3D;
 			const float out_start = 0.6f;
 			const float out_end = 1.5f;
-			float out_rate = 1f;
+			float out_rate = 0f;
 			// Caps the timer at 2.5 so it stops growing once the fade is long over.
 			if(growTimeDead>out_end+1f) growTimeDead = out_end+1f;
 			// Between 0.6 and 1.5 the rate rises evenly, e.g. 1.05 gives 0.5, halving the glow;
