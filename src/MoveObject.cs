@@ -677,14 +677,15 @@ public class MoveObject : PlacementObject
 	}
 
 	/// <summary>
-	/// Clears attackability, goes Idle and refreshes the obstacles, then stores DefaultPos as the
-	/// current position.
+	/// Clears attackability, stores DefaultPos as the current position and places the block there,
+	/// then goes Idle and refreshes the obstacles.
 	/// </summary>
 	private void ResetPosition()
 	{
 		SetAttackable(false);
-		MoveEnd();
 		CurrentPos = this.DefaultPos;
+		gameObject.transform.position = CurrentPos;
+		MoveEnd();
 	}
 	
 	/// <summary>
