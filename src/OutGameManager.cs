@@ -313,7 +313,7 @@ public class OutGameManager : Singleton<OutGameManager>
 				info.isShowHint = true;
 
 				//初回OPはヒントなし		
-				if (m_NextScene == Scene.None && SceneManager.OldScene == SceneManager.Scene.OPModel)
+				if (m_CurrentScene == Scene.None && SceneManager.OldScene == SceneManager.Scene.OPModel)
 				{
 					info.isShowHint = false;
 				}
