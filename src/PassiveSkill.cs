@@ -773,7 +773,7 @@ public class PassiveSkill
 
 		public int DispType {
 				get{ return dispType; }
-				private set{ DispType = value; }
+				private set{ dispType = value; }
 		}
 
 		public int ValueType {
