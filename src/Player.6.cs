@@ -157,9 +157,12 @@ public partial class Player : Character
 			//自分はPlayerレイヤー
 			Util.SetLayerInChildren ( transform , "Player" );
 
-			prevPlayerController.enabled = true;
-			controller = prevPlayerController;
-			prevPlayerController = null;
+			if ( null != prevPlayerController )
+			{
+				prevPlayerController.enabled = true;
+				controller = prevPlayerController;
+				prevPlayerController = null;
+			}
 		}
 		else
 		{
@@ -969,7 +972,7 @@ public partial class Player : Character
 		}
 		else
 		{
-			return(base.GetNormalAttackSkillId(index));
+			return(base.GetSpecialAttackSkillId(index));
 		}
 	}
 
