@@ -409,8 +409,8 @@ public partial class Player : Character
         // Otherwise the miss is marked skipped and the session stops without subscribing to input.
         if (maxTapNumOnSkill <= 1 || tapIndexes[0] != 0)
         {
+            EndTapOnSkill2();
             IsSkipMissAction = true;
-            StopTapOnSkill2();
             return;
         }
         // Example: "0,3,4" gives three entries and at most two counted taps, which play indexes 3
@@ -595,6 +595,7 @@ public partial class Player : Character
         {
             if (OnTapOnMiss())
             {
+                IsStartMissAction = false;
                 IsSkipMissAction = true;
                 return;
             }
