@@ -119,9 +119,9 @@ public class PlayerStateDamageBlast : CharacterStateDamageBlast
 		layer_mask |= 1 << (LayerMask.NameToLayer("BreakableStageObject") & 31);
 		layer_mask |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 31);
 		layer_mask |= 1 << (LayerMask.NameToLayer("HitStageOnly") & 31);
-		// Valid only if this forward ray hits stage geometry within MoveSpeed of the front edge of
+		// Invalid if this forward ray hits stage geometry within MoveSpeed of the front edge of
 		// the collider.
-		if(!Physics.Raycast(new Ray(checkStart, owner.MoveDirection), owner.MoveSpeed, layer_mask))
+		if(Physics.Raycast(new Ray(checkStart, owner.MoveDirection), owner.MoveSpeed, layer_mask))
 		{
 			return false;
 		}
