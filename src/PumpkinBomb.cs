@@ -46,7 +46,7 @@ public class PumpkinBomb : MagicBulletController
 		}
 
 		// 最大数に達していたら古い物から破棄する
-		if(count >= 4)
+		if(count > 4)
 		{
 			bpd = oldestBomb.bpd;
 			shooter.bullets.Remove(oldestBomb.gameObject);
