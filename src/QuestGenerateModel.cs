@@ -1205,7 +1205,10 @@ public class QuestGenerateModel : BaseModel
                 {
                     var actId = CharacterStateAction.GetTapActId(actTable, i);
                     var act = Singleton<CharacterManager>.I.LoadAction(actId) as ActionObjectTable;
-                    ids.AddRange(act.GetEffectIds());
+                    if (act != null)
+                    {
+                        ids.AddRange(act.GetEffectIds());
+                    }
                 }
             }
             return ids;
