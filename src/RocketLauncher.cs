@@ -105,13 +105,14 @@ public class RocketLauncher : BreakableObjectBase {
             this.step = Step.Dead;
         
         // Outside the Playing stage state, the turret returns to Idle every frame and drops its
-        // target, lock-on effect, shoot flag and timer.
+        // target, lock-on effect, shoot flag, timer and shot count.
         if (!(Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStatePlaying)) {
 			this.DestroyLockOnEffect();
             this.step = Step.Idle;
             this.targetPosition = null;
             this.animator.SetBool("isShoot",false);
             this.shotTimer = 0f;
+            this.shotCount = 0;
             return;
         }
         
