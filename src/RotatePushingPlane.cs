@@ -115,9 +115,9 @@ public class RotatePushingPlane : PlacementObject
 		
 			Vector3 center = chara.GetCenterPosition();
 			// Turning the flattened offset by -90° about Y gives a direction tangent to the circle
-			// around the center. With the plane at height 0 and distscale 1, a character 2 units
-			// out gets a push of 4 and one 4 units out gets 16.
-			center.y = 0.0f;
+			// around the center. With distscale 1, a character 2 units out gets a push of 4 and
+			// one 4 units out gets 16.
+			center.y = this.transform.position.y;
 			float sqrdist = (center - this.transform.position).sqrMagnitude;//ジャンプ台を中心に遠い所ほど
 
 			//　ジャンプ台から矢印の向きの力
