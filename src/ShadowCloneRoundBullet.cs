@@ -118,7 +118,7 @@ public class ShadowCloneRoundBullet : ShadowCloneRound
 		// check. This includes colliders with no StageObject component at all.
 		this.hitColliderList.RemoveAll(delegate(Collider c)
 		{
-			StageObject component = c.GetComponent<StageObject>();
+			StageObject component = (c == null) ? null : c.GetComponent<StageObject>();
 			return component == null || !component.gameObject.activeSelf || component.IsDead();
 		});
 		// Bursts at most once per interval while anything stays in contact.
