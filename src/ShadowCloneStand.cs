@@ -304,7 +304,7 @@ public class ShadowCloneStand : MonoBehaviour
 		}
 		// nowCombo was already advanced past the fired step, so that step is nowCombo - 1.
 		int num = this.nowCombo - 1;
-		return (this.bulletControllerOne != null && this.attackData[num].hitOne.attackId == attackId && this.attackData[num].projectileWeaponOne.Bursts[0].OrderId == orderId) || (this.bulletControllerTwo != null && this.attackData[num].hitTwo.attackId == attackId && this.attackData[num].projectileWeaponTwo.Bursts[0].OrderId == orderId);
+		return (this.bulletControllerOne != null && this.attackData[num].hitOne.attackId == attackId && ((this.attackData[num].projectileWeaponOne.Bursts.Count > 0) ? this.attackData[num].projectileWeaponOne.Bursts[0].OrderId : (num + 1)) == orderId) || (this.bulletControllerTwo != null && this.attackData[num].hitTwo.attackId == attackId && ((this.attackData[num].projectileWeaponTwo.Bursts.Count > 0) ? this.attackData[num].projectileWeaponTwo.Bursts[0].OrderId : (num + 1)) == orderId);
 	}
 
 	public void PlayForceAttack(int comboNum)
