@@ -53,6 +53,7 @@ public class StageManagerStateContinue : StageManagerStateBase
 			// 1 used, the question shows 2 left.
 			if(continueCount <= 0 || Singleton<InGameManager>.I.result.crusadeContinueCount >= continueCount)
 			{
+				Singleton<TimeManager>.I.ResetTimeScaleFromStop();
 				Singleton<StageManager>.I.FailMission();
 				return;
 			}
