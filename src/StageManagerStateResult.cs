@@ -42,7 +42,7 @@ public class StageManagerStateResult : StageManagerStateBase
 					resultGameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Result"));
 					resultGameObject.transform.parent = Singleton<UIManager>.I.UIParent.transform;
 					resultGameObject.transform.localScale = Vector3.one;
-					resultGameObject.transform.localPosition = Vector3.one;
+					resultGameObject.transform.localPosition = Vector3.zero;
 					UI_Result result = resultGameObject.GetComponent<UI_Result>();
 
 					result.Setup(ret.result, () => {
