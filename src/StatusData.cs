@@ -272,6 +272,7 @@ public class StatusData
         PoisonGain = 0;
         DarkGain = 0;
         FreezeGain = 0;
+        DevilFreezeGain = 0;
         SpPoisonGain = 0;
         SleepGain = 0;
         ConfusionGain = 0;
