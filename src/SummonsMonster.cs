@@ -82,7 +82,7 @@ public class SummonsMonster : MiddleMonster
 			if (aiRuntimeController != null)
 			{
 				SummonsOwnerParameter = (AISystem.GameObjectParameter)aiRuntimeController.controller.GetParameter("SummonsOwner");
-				if (SummonsOwnerParameter != null)
+				if (SummonsOwnerParameter != null && SummonsOwner != null)
 				{
 					SummonsOwnerParameter.Value = SummonsOwner.gameObject;
 				}
@@ -216,7 +216,7 @@ public class SummonsMonster : MiddleMonster
 				if (aiRuntimeController != null)
 				{
 					SummonsOwnerParameter = (AISystem.GameObjectParameter)aiRuntimeController.controller.GetParameter("SummonsOwner");
-					if (SummonsOwnerParameter != null)
+					if (SummonsOwnerParameter != null && SummonsOwner != null)
 					{
 						SummonsOwnerParameter.Value = SummonsOwner.gameObject;
 					}
