@@ -191,19 +191,19 @@ public class Monster_2025 : BossMonster
         // 生み出された属性モンスター出現状況のチェック
         List<Character> chaList = Singleton<CharacterManager>.I.GetEnemiesFromGroup(GroupID);
 
-        Monster ficitonFire = chaList.Find(o => o.stageEnemyData.data.val1 == popFireEnemy.data.val1 && o.stageEnemyData.data.appear == popFireEnemy.data.appear) as Monster;
+        Monster ficitonFire = chaList.Find(o => null != popFireEnemy && o.stageEnemyData.data.val1 == popFireEnemy.data.val1 && o.stageEnemyData.data.appear == popFireEnemy.data.appear) as Monster;
         isValidFire = (null != ficitonFire);
         if (null != isValidFireParameter) {
             isValidFireParameter.Value = isValidFire;
         }
 
-        Monster ficitonIce = chaList.Find(o => o.stageEnemyData.data.val1 == popIceEnemy.data.val1 && o.stageEnemyData.data.appear == popIceEnemy.data.appear) as Monster;
+        Monster ficitonIce = chaList.Find(o => null != popIceEnemy && o.stageEnemyData.data.val1 == popIceEnemy.data.val1 && o.stageEnemyData.data.appear == popIceEnemy.data.appear) as Monster;
         isValidIce = (null != ficitonIce);
         if (null != isValidIceParameter) {
             isValidIceParameter.Value = isValidIce;
         }
 
-        Monster ficitonThunder = chaList.Find(o => o.stageEnemyData.data.val1 == popThunderEnemy.data.val1 && o.stageEnemyData.data.appear == popThunderEnemy.data.appear) as Monster;
+        Monster ficitonThunder = chaList.Find(o => null != popThunderEnemy && o.stageEnemyData.data.val1 == popThunderEnemy.data.val1 && o.stageEnemyData.data.appear == popThunderEnemy.data.appear) as Monster;
         isValidThunder = (null != ficitonThunder);
         if (null != isValidThunderParameter) {
             isValidThunderParameter.Value = isValidThunder;
