@@ -13,11 +13,11 @@ public class ThroughBulletController : BulletController
 	/// <returns></returns>
 	protected override bool IsValidCollision(Collider collider)
 	{
-		// Stage hits are accepted before the layer test, so floor contact never depends on the
+		// Stage hits are rejected before the layer test, so floor contact never depends on the
 		// StageObject filter.
 		if (IsStageCollision(collider))
 		{
-			return true;
+			return false;
 		}
 		// 無効な盤面オブジェクトには当たらない
 		if (collider.gameObject.layer == LayerMask.NameToLayer("StageObject"))
