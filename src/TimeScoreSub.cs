@@ -188,8 +188,8 @@ public class TimeScoreSub : CachedObject {
 
             // Both points are converted to parent space so the blend can go straight into
             // localPosition.
-            v4 = this.transform.parent.worldToLocalMatrix * v4;
-            v4t = this.transform.parent.worldToLocalMatrix * v4t;
+            v4 = this.transform.parent.worldToLocalMatrix.MultiplyPoint3x4((Vector3)v4);
+            v4t = this.transform.parent.worldToLocalMatrix.MultiplyPoint3x4((Vector3)v4t);
             
             // Linear blend: rateGetMove 0 is the start point, shifted in y by -100 ×
             // timeDirection, and 1 is the label.
