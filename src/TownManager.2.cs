@@ -68,7 +68,6 @@ public partial class TownManager : Singleton<TownManager> {
 		shipModel.transform.parent = transform;
 		shipModel.AddComponent<MaterialDisposer>();
 		shipModel.layer = LayerMask.NameToLayer("Stage");
-		shipModel.AddComponent<MaterialDisposer>();
 	}
 
 	public IEnumerator SetupData()
@@ -669,12 +668,12 @@ public partial class TownManager : Singleton<TownManager> {
 		Vector3 position = Vector3.zero;
 		if (RoadPosList.Count > 0)
 		{
-			targetRoad = UnityEngine.Random.Range(0, RoadPosList.Count - 1);
+			targetRoad = UnityEngine.Random.Range(0, RoadPosList.Count);
 			position = Building.GetFieldPosition(RoadPosList[targetRoad].posX, RoadPosList[targetRoad].posZ);
 		}
 		else
 		{
-			targetRoad = UnityEngine.Random.Range(0, RegionPosList.Count - 1);
+			targetRoad = UnityEngine.Random.Range(0, RegionPosList.Count);
 			position = Building.GetFieldPosition(RegionPosList[targetRoad].posX, RegionPosList[targetRoad].posZ);
 		}
 
