@@ -1070,7 +1070,7 @@ public partial class TownManager : Singleton<TownManager>
         Renderer[] renderers = gameObject.GetComponentsInChildren<Renderer>();
         foreach (Renderer r in renderers)
         {
-            Resources.UnloadAsset(r.material);
+            Resources.UnloadAsset(r.sharedMaterial);
         }
 
         if (null != fieldPanel)
@@ -1261,7 +1261,7 @@ public partial class TownManager : Singleton<TownManager>
             }
         }
 
-        if (-1 == min && -1 != max)
+        if (-1 == min && -1 == max)
         {
             return false;
         }
