@@ -433,7 +433,7 @@ public partial class TownManager : Singleton<TownManager> {
 
 						if(sel == Dialog.Result.Yes) {
 							// A retry reruns the whole coroutine.
-							StartTalkEventAssetNameActing(talkFileName);
+							StartTalkEventAssetNameActing(talkFileName, target);
 				        } else {
 							// Declining a retry leaves for the fatal scene.
 							SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
@@ -866,6 +866,7 @@ public partial class TownManager : Singleton<TownManager> {
 								SetWaitRequest(false);
 
 								if(sel == Dialog.Result.Yes) {
+									target.Level --;
 									RequestServerLevelupBuilding(target);
 								} else {
 									SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
@@ -920,6 +921,7 @@ public partial class TownManager : Singleton<TownManager> {
 						Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, result.Error,
 					    	                                         delegate(Dialog.Result sel) {
 							if(sel == Dialog.Result.Yes) {
+								target.Level --;
 								RequestServerLevelupBuilding(target);
 							} else {
 								SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);

@@ -747,6 +747,28 @@ public class TownTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// A level-up that the server refuses for want of gold asks for a retry; with the gold back, Yes builds the next
+	// level, not the one after it.
+	[Fact]
+	public void ALevelUpRetriedAfterARefusalBuildsTheNextLevel()
+	{
+		TownManager town = OpenTown();
+		Building house = Place(town, "House", 1);
+		Finish(town, house);
+		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
+		server.Restart(state => state["users"]["1"]["userStatus"]["gold"] = 0);
+
+		TapField(house);
+		Tap(town, "BuildingMenu/Base/Button LevelUp");
+		Tap(town, "UI_BuildingConfirm/Buttons/Button LevelUp");
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(RunUntil(() => common.IsOpenDialog() && common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject.activeInHierarchy));
+		server.Restart(state => state["users"]["1"]["userStatus"]["gold"] = gold);
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		Assert.True(RunUntil(() => house.Info.bLevel == 2));
+		Assert.Equal(2, house.Level);
+	}
+
 	// On a server whose day's bonus is 60 crystals, received from the present box.
 	public class WithCrystals : ScreenTest
 	{
