@@ -575,8 +575,8 @@ public partial class TownManager : Singleton<TownManager>
 
 	private IEnumerator JukeBoxRoutine()
 	{
-		// This guard stops overlapping runs. The flag is cleared only after the new BGM has
-		// started.
+		// This guard stops overlapping runs. The flag is cleared after the new BGM has
+		// started, or at once when there is no BGM to play.
 		if (isRunningJukeBox)
 		{
 			yield break;
@@ -591,6 +591,7 @@ public partial class TownManager : Singleton<TownManager>
 		SoundManager.BGM bgm = GetNextBGM();
 		if (bgm == SoundManager.BGM.None)
 		{
+			isRunningJukeBox = false;
 			yield break;
 		}
 
