@@ -587,7 +587,7 @@ public class Tutorial
 
 	public bool IsLocationSelectTutorial()
 	{
-		if ( IsTutorial() == true && CurrentStep == Step.Quest4th ) 
+		if ( IsTutorial() == true && CurrentStep == Step.LocationSelect ) 
 		{
 			return true;
 		}
@@ -908,7 +908,7 @@ public class Tutorial
 	
 	public bool IsResetUserTownAppear()
 	{
-		if ( IsResetUserGoToWorldTutorial() == true && 
+		if ( Singleton<GlobalDataManager>.I.m_IsResetUser && IsTutorial() == true && CurrentStep == Step.World && 
 		    false == Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsLocationTalk("talk_area_01_clear") ) {
 			return true;
 		}
