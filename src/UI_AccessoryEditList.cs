@@ -231,6 +231,7 @@ public class UI_AccessoryEditList : UI_AccessoryListBase
 					}
 					
 					UpdateOKButton();
+					UpdateSelectCountLabel();
 				}
 				break;
 			case "Button UnFavorite":
