@@ -423,6 +423,7 @@ public class UI_AccountLogin : MonoBehaviour
                         Singleton<GlobalDataManager>.I.m_Account.userHash = ret.result.uh;
                         SaveData.SetData(SaveData.Key.Account, Singleton<GlobalDataManager>.I.m_Account);
                         SaveData.Save();
+                        Cookie.setCookieToken(Singleton<GlobalDataManager>.I.m_Account.token);
 
                         Singleton<GlobalDataManager>.I.m_Player.info = ret.result.userInfo;
                         Singleton<GlobalDataManager>.I.m_Player.status = ret.result.userStatus;
