@@ -257,10 +257,13 @@ public partial class UI_Area : UIController {
 				Action onCompleteListItem = () => {
 					onComplete();
 				};
+				if( m_FriendListItems.Count == 0) {
+					onCompleteListItem();
+				}
 				Action onCompleteListItemLast = () => {};
 				foreach( var tuple in m_FriendListItems.Select( (v, i) => new wv<UI_FriendListItem, int>(v, i) )) {
-					// Only the last friend item calls onComplete. With an empty list it is never
-					// called.
+					// Only the last friend item calls onComplete. With an empty list it is called
+					// at once above.
 					iTween.MoveTo( tuple.v.gameObject, iTween.Hash( "x", 0, "islocal", true, "time", m_EaseTimeListItemIn * timescale, "delay", m_DelayTimeListItem * tuple.i * timescale, "easetype", m_EaseTypeListItemIn, "oncomplete", tuple.i >= m_FriendListItems.Count - 1 ? onCompleteListItem : onCompleteListItemLast ) );
 				}
 				iTween.MoveTo( m_BtnBack.gameObject, iTween.Hash( "position", m_BtnBackPos, "islocal", true, "time", m_EaseTimeButtonIn * timescale ) );
@@ -323,10 +326,13 @@ public partial class UI_Area : UIController {
 			};
 			
 			Action onCompleteListItem =  () => {};
+			if( m_FriendListItems.Count == 0) {
+				onCompleteBG();
+			}
 			foreach( var tuple in m_FriendListItems.Select( (v, i) => new wv<UI_FriendListItem, int>(v, i) )) {
 				var targetX = tuple.v.gameObject.transform.localPosition.x + A_ListItemVec3.x;
 				// Only the last friend item starts the background step. With an empty friend list
-				// no tween does, so the background keeps its height and onComplete is not called.
+				// it is started at once above.
 				iTween.MoveTo( tuple.v.gameObject, iTween.Hash( "x", targetX, "islocal", true, "time", m_EaseTimeListItemOut * timescale, "delay", m_DelayTimeListItem * tuple.i * timescale , "easetype", m_EaseTypeListItemOut, "oncomplete", tuple.i >= m_FriendListItems.Count - 1 ? onCompleteBG : onCompleteListItem ) );
 			}
 
