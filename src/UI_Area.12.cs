@@ -315,7 +315,7 @@ public partial class UI_Area : UIController
 			iTween.MoveTo(m_HeaderInfo, iTween.Hash(
 				"x", -1.0f * m_EaseHeaderOffset,
 				"islocal", true,
-				"time", m_EaseTimePanelOut,
+				"time", m_EaseTimeHeaderOut,
 				"easetype", m_EaseTypeHeaderOut,
 				"oncomplete", cfm
 			));
@@ -395,17 +395,27 @@ public partial class UI_Area : UIController
 			// button is instead set to a fixed offset from m_BtnBackPos.
 			m_LocationName.transform.localPosition += Vector3.left * m_EaseTitleLeft;
 
+			int remainTweenCount = 2;
+			Action cfm = () => {
+				--remainTweenCount;
+				if(remainTweenCount == 0) {
+					onComplete();
+				}
+			};
+
 			iTween.MoveTo(m_LocationName, iTween.Hash(
 				"x", 0,
 				"islocal", true,
 				"time", m_EaseTimeTitleIn,
-				"easetype", m_EaseTypeTitleIn
+				"easetype", m_EaseTypeTitleIn,
+				"oncomplete", cfm
 			));
 
 			iTween.MoveTo(m_BtnBack.gameObject, iTween.Hash(
 				"position", m_BtnBackPos,
 				"islocal", true,
-				"time", m_EaseTimeButtonIn
+				"time", m_EaseTimeButtonIn,
+				"oncomplete", cfm
 			));
 		}
 		#region [Method] AnimateToBackward
@@ -425,7 +435,8 @@ public partial class UI_Area : UIController
 				"position", m_BtnBackPos + Vector3.down * m_EaseButtonDown,
 				"islocal", true,
 				"time", m_EaseTimeButtonOut * timescale,
-				"easetype", m_EaseTypeButtonOut
+				"easetype", m_EaseTypeButtonOut,
+				"oncomplete", onComplete
 			));
 		}
 		#endregion
