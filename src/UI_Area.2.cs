@@ -177,7 +177,7 @@ public partial class UI_Area : UIController {
 							Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests.ForEach( ite => {
 								// Locked quests, quests not shown for coop, or epic are
 								// skipped. Among the rest, a lower QuestStatus takes over,
-								// otherwise a higher questId does.
+								// otherwise, at equal status, a higher questId does.
 								if ( ite.QuestStatus == QuestModel.Param.Status.Lock ) return;
 								if ( ite.IsShowCoop == false ) return;
 								if ( ite.IsEpic == true ) return;
@@ -186,7 +186,7 @@ public partial class UI_Area : UIController {
 									sendQuest = ite;
 								} else if ( ite.QuestStatus < sendQuest.QuestStatus ) {
 									sendQuest = ite;
-								} else if ( ite.questId > sendQuest.questId ) {
+								} else if ( ite.QuestStatus == sendQuest.QuestStatus && ite.questId > sendQuest.questId ) {
 									// より進んだクエストの場合
 									sendQuest = ite;
 								}
