@@ -29,7 +29,6 @@ public partial class UI_Area : UIController
 				string modelAssetFolder = AssetModel.Monster.GetAssetPath (monsterInfo.modelId);
 				if (!paths.Contains (modelAssetFolder))
 					paths.Add (modelAssetFolder);
-				paths.Add (modelAssetFolder);
 			}
 		}
 		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync( paths, m_PlaceCrusade, null, true, false, true ));
