@@ -292,7 +292,7 @@ public partial class UI_Area : UIController{
 				UnityEngine.Object.Destroy(current.gameObject);
 			}
 			this.m_EventSelectInfo.m_EventLocationListItems.Clear();
-			if (this.m_EventSelectInfo.m_EventLocationListItems.Count <= 0)
+			if (Singleton<GlobalDataManager>.I.m_CurrentEvent.events.Count > 0)
 			{
 				if (Singleton<GlobalDataManager>.I.m_CurrentEvent.events.Count > 0)
 				{
@@ -1125,7 +1125,7 @@ public partial class UI_Area : UIController{
 				onStartToLocation();
 				this.m_PlaceDeck.SetActive(true);
 				this.m_PlaceLocation.SetActive(false);
-				this.m_FriendInfo.AnimateToBackward(delegate
+				this.m_DeckInfo.AnimateToBackward(delegate
 				{
 					this.m_PlaceDeck.SetActive(false);
 					this.m_PlaceLocation.SetActive(true);
@@ -1390,6 +1390,7 @@ public partial class UI_Area : UIController{
 					});
 				});
 			}
+			Gesture.onPinchE -= new Gesture.PinchHandler(this.OnPinch);
 			break;
 		}
 		// This assignment must stay after the switch. Every case reads m_CurrentPlace as the place
