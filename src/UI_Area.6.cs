@@ -278,6 +278,10 @@ public partial class UI_Area : UIController
 							OutGameManager.I.ChangeScene( OutGameManager.Scene.World, true );
 						});
                     }
+					else if( onComplete != null )
+					{
+						onComplete.Invoke();
+					}
 				}
 				else if( onComplete != null )
 				{
