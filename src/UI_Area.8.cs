@@ -515,9 +515,10 @@ public partial class UI_Area : UIController
         // ギルドクエストチェック
         if( !Singleton<GlobalDataManager>.I.m_Tutorial.IsGuildQuestEnd() ) {
             if( Singleton<GlobalDataManager>.I.m_Tutorial.IsGuildEnd() ) {
+                if( m_LocationInfo.m_Quests == null ) { return; }
                 var list = m_LocationInfo.m_Quests.Where( ( q ) => { return q.locationId == Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId; } );
                 var qList = list.ToList();
-                if( Singleton<GlobalDataManager>.I.m_Tutorial.GUILD_TUTO_QUEST_ID == qList[ 0 ].questId ) {
+                if( qList.Count > 0 && Singleton<GlobalDataManager>.I.m_Tutorial.GUILD_TUTO_QUEST_ID == qList[ 0 ].questId ) {
                     if( m_FingerObjFriend != null ) {
                         Destroy( m_FingerObjFriend );
                         m_FingerObjFriend = null;
@@ -576,9 +577,10 @@ public partial class UI_Area : UIController
         // ギルドクエストチェック
         if( !Singleton<GlobalDataManager>.I.m_Tutorial.IsGuildQuestEnd() ) {
             if( Singleton<GlobalDataManager>.I.m_Tutorial.IsGuildEnd() ) {
+                if( m_LocationInfo.m_Quests == null ) { return; }
                 var list = m_LocationInfo.m_Quests.Where( ( q ) => { return q.locationId == Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId; } );
                 var qList = list.ToList();
-                if( Singleton<GlobalDataManager>.I.m_Tutorial.GUILD_TUTO_QUEST_ID == qList[ 0 ].questId ) {
+                if( qList.Count > 0 && Singleton<GlobalDataManager>.I.m_Tutorial.GUILD_TUTO_QUEST_ID == qList[ 0 ].questId ) {
                     if( m_FingerObjDeck != null ) {
                         Destroy( m_FingerObjDeck );
                         m_FingerObjDeck = null;
