@@ -810,7 +810,7 @@ public partial class UI_Area : UIController
 													  "time", m_EaseTimeListItemIn,
 													  "delay", m_DelayTimeListItem * item.i,
 													  "easetype", m_EaseTypeListItemIn,
-													  "oncomplete", (item.i >= NumEnd) ?  CompleteSafe : nop
+													  "oncomplete", (item.i == NumEnd) ?  CompleteSafe : nop
 														));
 					}
 				}
