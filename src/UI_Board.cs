@@ -169,9 +169,9 @@ public class UI_Board : MonoBehaviour
         // The assignment inside the parentheses sets a collider's enabled flag as a side effect,
         // and the whole expression is always true, so all three tab buttons start this step
         // enabled.
-        this.m_GlobalTabButton.isEnabled = ((m_GuildTabButton.collider.enabled = true) || true);
+        this.m_GlobalTabButton.isEnabled = ((m_GlobalTabButton.collider.enabled = true) || true);
         this.m_GuildTabButton.isEnabled = ((m_GuildTabButton.collider.enabled = true) || true);
-        this.m_PartyTabButton.isEnabled = ((m_GuildTabButton.collider.enabled = true) || true);
+        this.m_PartyTabButton.isEnabled = ((m_PartyTabButton.collider.enabled = true) || true);
 
         this.m_GlobalObj.SetActive(false);
         this.m_GuildObj.SetActive(false);
@@ -769,7 +769,7 @@ public class UI_Board : MonoBehaviour
                 // from it directly.
                 this.m_PartyBoardMessageLists = ret.result.messages;
                 this.CreatePartyBoardList(m_PartyBoardMessageLists);
-                this.UpdateBoardTabBadge(ret.result.partyUnreadCount, ret.result.partyUnreadCount);
+                this.UpdateBoardTabBadge(GlobalDataManager.I.m_Player.badgeStatus.chatUnreadCount.guild, ret.result.partyUnreadCount);
                 onComplete();
             }
             else
