@@ -231,7 +231,9 @@ public class UI_BoardSubMenu : MonoBehaviour {
                     break;
                 // This error only shows an OK dialog, with no retry.
                 case App.Network.Error.ERR_FRIEND_UNFOLLOW_SET_DB_ERROR:
-                    Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error);
+                    Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, (Dialog.Result res) => {
+                        Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+                    });
                     break;
                 default:
                     // Yes sends the same request again; No goes to the fatal scene.
