@@ -85,6 +85,7 @@ public class UI_BoardUnitListItem : MonoBehaviour {
             if (assets.Error != App.Network.Error.None) {
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, assets.Error, (Dialog.Result sel) => {
                     if (sel == Dialog.Result.Yes) {
+                        m_iconCardId = 0;
                         IconUpdate(board);
                     } else {
                         SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
