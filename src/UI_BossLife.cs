@@ -118,7 +118,7 @@ public class UI_BossLife : MonoBehaviour {
         // full.
         iTween.ValueTo(this.gameObject, iTween.Hash(
             "from", 0f,
-            "to", 255f,
+            "to", 1f,
             "time", 0.5f,
             "easetype", iTween.EaseType.easeInCubic,
             "onupdate", "UpdateStartBarAlpha",
@@ -170,7 +170,7 @@ public class UI_BossLife : MonoBehaviour {
     }
 
     public void CompleteStartBarAlpha() {
-        UpdateStartBarAlpha(255);
+        UpdateStartBarAlpha(1);
     }
 
     public void ResetBarWidth() {

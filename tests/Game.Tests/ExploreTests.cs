@@ -300,6 +300,9 @@ public class ExploreTests : ScreenTest
 			Assert.Equal("Monster", life.transform.Find("Label Monster Name").GetComponent<UILabel>().text);
 			exSpriteBorder[] gauges = life.transform.Find("Gauge").GetComponentsInChildren<exSpriteBorder>().Where(g => g.name.StartsWith("Sprite Gauge") && !g.name.Contains("Back")).ToArray();
 			Assert.Equal(3, gauges.Length);
+			// The gauge fades in to full opacity before the name shows.
+			Assert.True(QuestTests.RunLongUntil(() => life.transform.Find("Label Monster Name").gameObject.activeSelf));
+			Assert.All(gauges, g => Assert.Equal(1f, g.color.a));
 			QuestTests.StrikeTheLiveMonsters(0);
 			Assert.All(gauges, g => Assert.Equal(0, g.width));
 			Assert.True(QuestTests.RunLongUntil(() => Object.FindObjectOfType<UI_ExploreResult>() != null));
