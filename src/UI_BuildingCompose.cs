@@ -408,7 +408,7 @@ public class UI_BuildingCompose : MonoBehaviour
                         if (info != null)   // In case of already existed.
                         {
                             info.num ++;
-                            keepPossessions[j] += 1;
+                            keepPossessions[j] = (keepPossessions.ContainsKey(j) ? keepPossessions[j] : 0) + 1;
                         }
                         else                // In case of new added.
                         {
@@ -568,6 +568,7 @@ public class UI_BuildingCompose : MonoBehaviour
             }
 
             // Setup texture.
+            m_BuildingTexture.gameObject.SetActive(true);
             m_BuildingTexture.mainTexture = (UnityEngine.Texture)asset.asset;
         }, true, false, true);
 
@@ -792,7 +793,7 @@ public class UI_BuildingCompose : MonoBehaviour
         {
             if (tweenColorLabel == null)
             {
-                tweenColorLabel = m_ItemPossessionValueLabels[index].gameObject.AddComponent<TweenColor>();
+                tweenColorLabel = m_ItemPossessionLabels[index].gameObject.AddComponent<TweenColor>();
             }
             // Not enough items: the labels ping-pong between brown and red, one second per leg,
             // and the icon is greyed.
@@ -803,7 +804,7 @@ public class UI_BuildingCompose : MonoBehaviour
 
             if (tweenColorValueLabel == null)
             {
-                tweenColorValueLabel = m_ItemPossessionLabels[index].gameObject.AddComponent<TweenColor>();
+                tweenColorValueLabel = m_ItemPossessionValueLabels[index].gameObject.AddComponent<TweenColor>();
             }
             tweenColorValueLabel.from = color;
             tweenColorValueLabel.to = Color.red;
