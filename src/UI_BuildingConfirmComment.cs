@@ -67,12 +67,12 @@ public class UI_BuildingConfirmComment : MonoBehaviour
 			return false;
 		}
 
-		// A crystal shortage shows its message but still returns true, and the item checks below
+		// A crystal shortage shows its message and returns false, and the item checks below
 		// are not reached.
 		if( info.crystal > Singleton<GlobalDataManager>.I.m_Player.status.crystal )
 		{
 			commentLabel.text = Singleton<MessageManager>.I.GetMessage( Message.Common_msg.TOWN_CRYSTAL_SHORTAGE );
-			return true;
+			return false;
 		}
 
 		foreach (var itemInfo in info.itemInfo)
