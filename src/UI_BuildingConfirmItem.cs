@@ -85,8 +85,8 @@ public class UI_BuildingConfirmItem : MonoBehaviour
 			index++;
 		}
 
-		// Each active slot is 120 wide, and a 5 gap is added after every slot but the first. Slots
-		// fill from index 0, so three items give slot x positions of 0, 120 and 245, and a final x
+		// Each active slot is 120 wide, and a 5 gap is added before every slot but the first. Slots
+		// fill from index 0, so three items give slot x positions of 0, 125 and 250, and a final x
 		// of 370.
 		float x = 0.0f;
 		for( int i = 0; i < itemObject.Count; i++ )
@@ -96,13 +96,13 @@ public class UI_BuildingConfirmItem : MonoBehaviour
 				continue;
 			}
 
-			itemObject[i].BaseObject.transform.localPosition = new Vector3(x, 0.0f);
-
-			x += 120.0f;
 			if (i != 0)
 			{
 				x += 5.0f;
 			}
+			itemObject[i].BaseObject.transform.localPosition = new Vector3(x, 0.0f);
+
+			x += 120.0f;
 		}
 
 		vec = titleLabel.transform.localPosition;
