@@ -582,7 +582,7 @@ public class UI_BuildingConfirmParam : MonoBehaviour {
 	/// the 45 case.
 	/// </summary>
 	public int GetHeight(BuildingModel.Param data, BuildingModel.BuildingInfo info) {
-		if (0 < info.followUp && 0 < info.loveUp) {
+		if (0 >= info.costUp && 0 < info.followUp && 0 < info.loveUp) {
 			return 100;
 		}
 		if (0 < info.costUp || 0 < info.followUp || 0 < info.weaponUp || (0f < info.addMoney && 0 < info.addMoneyMax || 0f < info.addSoul && 0 < info.addSoulMax)) {
