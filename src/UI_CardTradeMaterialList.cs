@@ -435,8 +435,11 @@ public class UI_CardTradeMaterialList :UI_UnitSelectList
 			return Error.Unknown;
 		}
 
-		// This is a reference to the same object that the following lines overwrite.
-		CardTradeMaterial srcMat = m_SelectMaterials[dstIndex];
+		// A copy of the slot's previous contents, taken before the following lines overwrite it.
+		CardTradeMaterial srcMat = new CardTradeMaterial();
+		srcMat.type = m_SelectMaterials[dstIndex].type;
+		srcMat.Unit = m_SelectMaterials[dstIndex].Unit;
+		srcMat.Item = m_SelectMaterials[dstIndex].Item;
 		CardTradeMaterial.TypeIndex type = CardTradeMaterial.TypeIndex.None;
 		if( src.Type == UI_UnitListItem.UnitType.Unit ){
 			type = CardTradeMaterial.TypeIndex.Card;
