@@ -227,7 +227,7 @@ public class UI_Common : UIController
 					// The 0 to 1 tween over 3 seconds serves only as a timer.
 					Action<float> onUpdate = (float v) => {};
 
-					if( download_progress < 1.0f )			// 進捗が満たされていなければゲージ更新に戻す
+					if( download_progress >= 0.0f && download_progress < 1.0f )			// 進捗が満たされていなければゲージ更新に戻す
 					{
 						iTween.Stop(m_SpriteBG.gameObject);
 						mState = State.UpdateGauge;
