@@ -21,6 +21,7 @@ public class UI_CommonBG : MonoBehaviour
 	string m_LinkUrl;
 
 	float m_height;
+	float m_locationHeight;
 	int heightTexture;
 	int heightTextureLocationImage;
 
@@ -54,8 +55,9 @@ public class UI_CommonBG : MonoBehaviour
 		set
 		{
 			AdjustLocationHeight(value);
+			m_locationHeight = value;
 		}
-		get { return m_height; }
+		get { return m_locationHeight; }
 	}
 	void Start ()
 	{
@@ -140,7 +142,7 @@ public class UI_CommonBG : MonoBehaviour
 		float uvHeight = 1 - (currentHeight / heightTextureLocationImage);
 
 		Rect rect = m_TextureLocation.uvRect;
-		m_Texture.uvRect = new Rect(rect.xMin, uvHeight, rect.width, rect.height);
+		m_TextureLocation.uvRect = new Rect(rect.xMin, uvHeight, rect.width, rect.height);
 
 		//春秋
 		m_SpriteBar.transform.localPosition = m_TextureLocation.transform.localPosition + Vector3.down * heightTextureLocationImage;
