@@ -29,6 +29,9 @@ public class UI_CoopRetireDialog : UI_LineDialog
 	public void OnButton(GameObject buttonObj)
 	{
 		// Any button click on this dialog runs the handler passed to Open.
-		m_ButtonHandle();
+		if (m_ButtonHandle != null)
+		{
+			m_ButtonHandle();
+		}
 	}
 }
