@@ -167,6 +167,7 @@ public class UI_CrusadeReward : MonoBehaviour
 		var AllChilditems = m_FloorRewardList.transform.GetComponentsInChildren<Transform>();
 		foreach (var child in AllChilditems)
 		{
+			if (child == m_FloorRewardList.transform) continue;
 			Destroy(child.gameObject);
 		}
 	}
@@ -176,6 +177,7 @@ public class UI_CrusadeReward : MonoBehaviour
 		var AllChilditems = m_PointRewardList.transform.GetComponentsInChildren<Transform>();
 		foreach (var child in AllChilditems)
 		{
+			if (child == m_PointRewardList.transform) continue;
 			Destroy(child.gameObject);
 		}
 	}
