@@ -75,7 +75,10 @@ public class UI_DeckListItem : MonoBehaviour
                 // unit the deck holds.
                 m_HandUnitSpriteRestrictIcons[set.i].color = m_RestrictIconColor;
                 m_HandUnitSpriteRestrictIcons[set.i].gameObject.SetActive(isRestricted);
-                item.SetColorEnable(!isRestricted);
+                if (item != null)
+                {
+                    item.SetColorEnable(!isRestricted);
+                }
             }
         }
         if (helperInfo != null)
