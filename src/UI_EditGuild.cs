@@ -472,7 +472,10 @@ public class UI_EditGuild : MonoBehaviour
 					if ( 1 == ret.result.success )
 					{
 						//	ギルドＩＤ更新.
-						Singleton<GlobalDataManager>.I.m_Player.status.guildId	= 0;
+						if ( 0 == userId )
+						{
+							Singleton<GlobalDataManager>.I.m_Player.status.guildId	= 0;
+						}
 
 						//	脱退時かどうかでメッセージを変える.
 						string msg;
@@ -526,7 +529,7 @@ public class UI_EditGuild : MonoBehaviour
 					{
 						if (sel == Dialog.Result.Yes)
 						{
-							RequestWithdrawGuild( userId, onComplete );
+							RequestWithdrawGuild( userId, onComplete, isDismiss );
 						}
 						else
 						{

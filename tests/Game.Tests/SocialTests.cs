@@ -283,7 +283,7 @@ public class SocialTests : ScreenTest
 	}
 
 	// A master leaves only as the last member: with a member left the guild is kept; the master puts the
-	// member out from the member list, then leaves, and the guild is disbanded.
+	// member out from the member list and stays, then leaves, and the guild is disbanded.
 	[Fact]
 	public void TheMasterPutsTheMemberOutAndLeavingLastDisbandsTheGuild()
 	{
@@ -309,6 +309,7 @@ public class SocialTests : ScreenTest
 			CloseDialogs(Message.Common_msg.GUILD_WITHDRAW_MEMBER_CONFIRM);
 			CloseDialogs(Message.Common_msg.GUILD_DISMISS_GUILD_COMPLETE);
 			Assert.True(OutGameTests.RunUntil(() => Find<UI_Guild>() == null));
+			Assert.Equal(guildId, Singleton<GlobalDataManager>.I.m_Player.status.guildId);
 
 			edit = OpenEditGuild();
 			Assert.Equal("1/30", Text(Find<UI_GuildShowInfo>(), "Label Member Count"));
