@@ -73,8 +73,8 @@ public class UI_EventLocationListItem : MonoBehaviour
 															{
 																m_TextureHeader.gameObject.SetActive(true);
 															}
-															// Only the date and the header come back here. The
-															// name label stays hidden.
+															// The name, the date and the header come back here.
+															m_LabelName.gameObject.SetActive(true);
 															m_LabelDate.gameObject.SetActive(true);
 														},
 														true,
