@@ -599,7 +599,7 @@ public class UI_ExploreDeckEditList : UI_UnitSelectList
             if (weapon != null)
             {
                 //更新フラグの更新
-                isUpdate = unitModelParam.Weapon.weaponId != weapon.weaponId;
+                isUpdate = unitModelParam.Weapon.uwId != weapon.uwId;
             }
 
             if (isUpdate)

@@ -133,6 +133,35 @@ public class ExploreTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// In the deck edit, the Knight's weapon button lists the swords: the sword the tutorial weapon gacha gave, of the
+	// same model as the Knight's standard one, picked and decided, goes to the Knight through the server.
+	[Fact]
+	public void AnotherSwordOfTheSameModelIsEquippedFromTheDeckEdit()
+	{
+		Transform menu = OpenExplore(2);
+		bool drawn = false;
+		Singleton<NetworkManager>.I.Request<GachaWeaponExeSendParam, GachaWeaponExeModel>(GachaWeaponExeModel.URL, new GachaWeaponExeSendParam { gId = 100 }, ret =>
+		{
+			Singleton<GlobalDataManager>.I.m_Player.stockWeapons.AddRange(ret.result.weapons);
+			drawn = ret.Error == App.Network.Error.None;
+		});
+		Assert.True(OutGameTests.RunUntil(() => drawn));
+		ChooseExplore(menu, "Explore 1");
+		Tap(menu, "Deck/ButtonCardEdit");
+		UI_ExploreDeckEditList edit = menu.Find("DeckEdit").GetComponent<UI_ExploreDeckEditList>();
+		Assert.True(OutGameTests.RunUntil(() => edit.StockUnitListItems.Count(i => i.gameObject.activeInHierarchy) == 2));
+		Assert.True(UICamera.Click(edit.StockUnitListItems.Single(i => i.m_Unit?.Card.name == "Knight").gameObject));
+		Tap(edit.transform, "UI_UnitMenu(Clone)/Button Weapon Change");
+		UI_WeaponEditList list = null;
+		Assert.True(OutGameTests.RunUntil(() => (list = Object.FindObjectOfType<UI_WeaponEditList>()) != null
+			&& list.GetComponentsInChildren<UI_WeaponEditListItem>().Count(i => i.m_TextureImage.gameObject.activeSelf) == 3));
+		string uwId = Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Last().uwId;
+		Assert.True(UICamera.Click(list.GetComponentsInChildren<UI_WeaponEditListItem>().Single(i => i.m_Weapon.uwId == uwId).transform.Find("Button").gameObject));
+		Assert.True(UICamera.Click(list.transform.Find("Button Decide").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => server.Requests.Any(line => line.StartsWith("ajax/deck/updateequipment") && line.Contains("\"uwid\":\"" + uwId + "\""))));
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
 	// The explore decks 100-102 of a player's state, 100 waiting with the unit given, the others empty.
 	static JsonObject ExploreDecks(JsonNode unit)
 	{
