@@ -197,10 +197,10 @@ public class UI_ExploreMap : MonoBehaviour {
 					
 					// クエスト構成制限違反.
 				case App.Network.Error.ERR_QUEST_RESTRICT_VIOLATE: {
-					// Uses the restriction text of the current quest when there is one, otherwise
+					// Uses the restriction text of this expedition's quest when there is one, otherwise
 					// the generic message.
-					QuestModel.Param questInfo = Singleton<GlobalDataManager>.I.m_CurrentQuest;
-					if (questInfo.restrict != null && !string.IsNullOrEmpty(questInfo.restrict.text)) {
+					QuestModel.Param questInfo = m_UserExplore.questInfo;
+					if (questInfo != null && questInfo.restrict != null && !string.IsNullOrEmpty(questInfo.restrict.text)) {
 						message	= string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ERR_QUEST_RESTRICT_VIOLATE_TEXT), questInfo.restrict.text);
 					}
 					else {
