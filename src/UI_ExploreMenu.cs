@@ -1142,6 +1142,7 @@ public partial class UI_ExploreMenu : MonoBehaviour
                     // edit callback closes the editor on either result.
                     case Error.ERR_DECK_NO_SET_EQUIPMENT:
                     {
+                        UIManager.I.CommonUI.FrontalCollider = false;
                         UIManager.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, s =>
                         {
                             if (onComplete != null) onComplete(false);
