@@ -196,8 +196,8 @@ public class UI_ExploreResult : MonoBehaviour
 		foreach (var ucard in m_UserCards)
 		{
 			var cardLinq = Singleton<GlobalDataManager>.I.m_Player.stockCards.Where(c => c.ucId == ucard.before.ucId);
-			var card = cardLinq.First();
-			if (card.excludeFlag != 1)
+			var card = cardLinq.FirstOrDefault();
+			if (card != null && card.excludeFlag != 1)
 			{
 				m_ResultLoveListItems[displayCardCount].SetupCard(card, ucard, charaImages[cardCount]);
 				++displayCardCount;
@@ -509,7 +509,7 @@ public class UI_ExploreResult : MonoBehaviour
 			if (rowCount <= frameIndex)
 			{
 				updateCountOver = frameIndex - rowCount;
-				updateRowCount = updateCountOver / m_DropItemColNum;
+				updateRowCount = (updateCountOver - 1) / m_DropItemColNum;
 			}
 			float baseDelay = delayEffectTime * rowCount;
 			float dropDelay = delayEffectTime * m_DropItemColNum;
@@ -559,6 +559,10 @@ public class UI_ExploreResult : MonoBehaviour
 			DropEffect(i, m_ResultDropItems[i], m_DropItemInfos[i]);
 		}
 		DropScrollViewEffect(countDropEffect);
+		if (countDropEffect == 0)
+		{
+			++m_State;
+		}
 
 		// DropState待ち
 		while (m_State == State.Drop)
@@ -698,9 +702,10 @@ public class UI_ExploreResult : MonoBehaviour
 		m_ResultDropItems.Clear();
 		// The row count is rounded up and kept at least m_DropItemRowNum: 10 entries need 2 rows
 		// but 3 are built (24 cells), while 30 entries build 4 rows (32 cells). This runs before
-		// SumupWeaponDrop, so only item entries are counted here.
-		int rowCount = m_DropItemInfos.Count / m_DropItemColNum;
-		if (m_DropItemInfos.Count % m_DropItemColNum >= 1)
+		// SumupWeaponDrop, so the weapon entries it will add are counted from the reward here.
+		int dropInfoCount = m_DropItemInfos.Count + m_RetReward.getWeapons.Count();
+		int rowCount = dropInfoCount / m_DropItemColNum;
+		if (dropInfoCount % m_DropItemColNum >= 1)
 		{
 			++rowCount;
 		}
