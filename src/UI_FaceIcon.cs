@@ -50,6 +50,10 @@ public class UI_FaceIcon : MonoBehaviour
 	//1枚目設定フラグ
     private bool isFirstSetup = true;
 
+	// Setup で複製したマテリアル
+	private Material frameMaterialInstance = null;
+	private Material frameMaterial2Instance = null;
+
 	/// <summary>
 	/// 顔アイコンのセットアップ
 	/// 
@@ -67,12 +71,14 @@ public class UI_FaceIcon : MonoBehaviour
 		{
 			if (this.frameMaterial != null)
 			{
-				this.frame.material = (Material)Instantiate(this.frameMaterial);
+				this.frameMaterialInstance = (Material)Instantiate(this.frameMaterial);
+				this.frame.material = this.frameMaterialInstance;
 			}
 
 			if (this.frameMaterial2 != null)
 			{
-				this.frame2.material = (Material)Instantiate(this.frameMaterial2);
+				this.frameMaterial2Instance = (Material)Instantiate(this.frameMaterial2);
+				this.frame2.material = this.frameMaterial2Instance;
 			}
 
 			this.isFirstSetup = false;
@@ -249,6 +255,20 @@ public class UI_FaceIcon : MonoBehaviour
 
     private void Start()
     {
+    }
+
+    private void OnDestroy()
+    {
+        if (this.frameMaterialInstance != null)
+        {
+            Destroy(this.frameMaterialInstance);
+            this.frameMaterialInstance = null;
+        }
+        if (this.frameMaterial2Instance != null)
+        {
+            Destroy(this.frameMaterial2Instance);
+            this.frameMaterial2Instance = null;
+        }
     }
 
     public void UnloadResource()
