@@ -21,7 +21,8 @@ public class UI_FlexibleButtonTextField : UI_FlexibleTextField
 		m_Label.overflowMethod = UILabel.Overflow.ResizeHeight;
 		// Here the margin is measured from the layout as the gap between the top edges of the
 		// background and the label.
-		m_MarginHeight = (int) (m_Background.worldCorners[1].y - m_Label.worldCorners[1].y);
+		Transform bg = m_Background.transform;
+		m_MarginHeight = Mathf.RoundToInt(bg.InverseTransformPoint(m_Background.worldCorners[1]).y - bg.InverseTransformPoint(m_Label.worldCorners[1]).y);
 	}
 
 	//--------メンバ変数群--------
