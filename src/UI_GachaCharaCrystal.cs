@@ -427,7 +427,7 @@ public class UI_GachaCharaCrystal : UIController {
                 if ( timer > waitTime )
                 {
                     // The step switches to Close at once, so this branch runs only once per card.
-                    // Load is set again only in the exit action's callback.
+                    // Load is set again in the exit action's callback, or at once when there is no model.
                     step = Step.Close;
                     if ( null != player )
                     {
@@ -454,6 +454,15 @@ public class UI_GachaCharaCrystal : UIController {
                         {
 
                         } );
+                    }
+                    else
+                    {
+                        step = Step.Load;
+                        dispCharaInfoId++;
+                        if ( dispCharaInfoId >= m_GachaMaster.cardAds.Count )
+                        {
+                            dispCharaInfoId = 0;
+                        }
                     }
                 }
                 else if ( player != null )
@@ -483,6 +492,15 @@ public class UI_GachaCharaCrystal : UIController {
         {
             UnityEngine.Object.Destroy( player.gameObject );
             player = null;
+        }
+
+        if ( m_RenderTextureChara != null )
+        {
+            modelCamera.targetTexture = null;
+            information.modelView.mainTexture = null;
+            m_RenderTextureChara.Release();
+            UnityEngine.Object.Destroy( m_RenderTextureChara );
+            m_RenderTextureChara = null;
         }
     }
 

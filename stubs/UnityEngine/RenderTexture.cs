@@ -32,6 +32,11 @@ namespace UnityEngine
 		{
 			if (temp != null) DestroyImmediate(temp);
 		}
+
+		// Frees the texture's pixels; the stand-in holds none.
+		public void Release()
+		{
+		}
 	}
 
 	public enum RenderTextureFormat
