@@ -142,6 +142,7 @@ public class UI_GachaCharaInformation : MonoBehaviour {
         // white.
         tweenColor.to = new Color( 0.23f, 0.23f, 0.23f, 1 );
         tweenColor.duration = 0.5f;
+		bastup.color = startColor;
 		tweenColor.SetStartToCurrentValue();
 		tweenColor.PlayForward();
 		
