@@ -415,6 +415,15 @@ public class UI_GachaWeaponCrystal : UIController
 			weapon.CleanupModel();
 			weapon = null;
 		}
+
+		if (m_RenderTexWeaponModel != null)
+		{
+			modelCamera.targetTexture = null;
+			information.modelView.mainTexture = null;
+			m_RenderTexWeaponModel.Release();
+			Destroy(m_RenderTexWeaponModel);
+			m_RenderTexWeaponModel = null;
+		}
 	}
 	#endregion
 
