@@ -30,7 +30,7 @@ public class UI_GachaWeaponInformation : MonoBehaviour {
 	{
 		// The uv height follows value, so 0.5 shows the lower half of the render texture.
 		modelView.uvRect = new Rect (0, 0, 1, Mathf.Lerp(0.00001f, 1f, value));
-		modelView.color = Color.Lerp (new Color (1, 1, 1, 0), new Color (0, 0, 0, 1), value);
+		modelView.color = Color.Lerp (new Color (1, 1, 1, 0), new Color (1, 1, 1, 1), value);
 	}
 
 	// Use this for initialization
