@@ -81,10 +81,6 @@ public class UI_GachaWeaponParameterWindow : MonoBehaviour {
 				label.transform.localPosition = Vector3.down * (float)tmpPosY;
 				tmpPosY += (int)(fontSize + posY);
 			}
-		} else {
-			// なし.
-			m_LabelsWeaponSkill.ForEach(x => x.text = string.Empty);
-			m_LabelsWeaponSkill[0].text = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.HUD_NOSKILL);
 		}
 		// 攻撃効果.
 		if (WeaponModel.Param.HasElementDamage(weapon.elem)) {
