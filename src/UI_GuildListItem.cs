@@ -133,7 +133,11 @@ public class UI_GuildListItem : MonoBehaviour
 		m_MasterDateLabel.text = guildInfo.masterUser.userInfo.lastLogin;
 
 		m_ObjIconNoUser.SetActive(false);
-		// A unit icon is instantiated on every call, and m_UnitListItem refers to the newest one.
+		// A unit icon is instantiated on every call, and the previous call's icon is destroyed.
+		if(m_UnitListItem != null)
+		{
+			Destroy(m_UnitListItem.gameObject);
+		}
 		GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_UnitListItem")) as GameObject;
 		obj.transform.parent = m_UnitIconParent.transform;
 		obj.transform.localScale = Vector3.one;
