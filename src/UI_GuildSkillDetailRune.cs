@@ -73,7 +73,8 @@ public class UI_GuildSkillDetailRune : MonoBehaviour {
 		}
 
 		// Loops the increase bar alpha between 0.7 and 1 each second through OnUpdateColor.
-		iTween.ValueTo(gameObject, iTween.Hash("from", 0.7f, "to", 1.0f, "onupdate", "OnUpdateColor", "time", 1f, "looptype", iTween.LoopType.loop));
+		iTween.StopByName(gameObject, "IncreaseAlpha");
+		iTween.ValueTo(gameObject, iTween.Hash("name", "IncreaseAlpha", "from", 0.7f, "to", 1.0f, "onupdate", "OnUpdateColor", "time", 1f, "looptype", iTween.LoopType.loop));
 
 		// The count is reset and the highlight cleared. The caller re-highlights afterward.
 		UpdateItemNum(0);
