@@ -71,7 +71,9 @@ public class UI_GuildSkillTreeItem : MonoBehaviour {
 			m_Gem.transform.localScale = Vector3.one;
 		}
 
-		m_Gem.Setup (m_Skill, m_ParentTree);
+		if (m_Gem != null) {
+			m_Gem.Setup (m_Skill, m_ParentTree);
+		}
 		UpdateView();
 	}
 	
@@ -83,7 +85,9 @@ public class UI_GuildSkillTreeItem : MonoBehaviour {
 	public void SetPrevItem(UI_GuildSkillTreeItem prevItem) {
 		m_PrevItem = prevItem;
 		SetPrevPoint(prevItem.transform);
-		m_Gem.SetPrev (m_PrevItem.m_Skill);
+		if (m_Gem != null) {
+			m_Gem.SetPrev (m_PrevItem.m_Skill);
+		}
 		UpdateView ();
 	}
 
@@ -110,7 +114,7 @@ public class UI_GuildSkillTreeItem : MonoBehaviour {
 			} else {
 				m_SimpleLine.m_UITexture.color = new Color (0f, 0.75f, 0f, 1f);
 				openLight.gameObject.SetActive (true);
-				openLight.renderer.sharedMaterial.SetColor ("_TintColor", new Color (0.5f, 0.5f, 0.5f, palseBlight));
+				openLight.renderer.material.SetColor ("_TintColor", new Color (0.5f, 0.5f, 0.5f, palseBlight));
 			}
 		} else {
 			m_SimpleLine.m_UITexture.color = new Color (0.5f, 0.5f, 0.5f, 0.8f);
