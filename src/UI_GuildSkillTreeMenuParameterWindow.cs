@@ -15,6 +15,8 @@ public class UI_GuildSkillTreeMenuParameterWindow : UI_GuildSkillTreeMenuWindowB
         Max
     }
 
+    private UI_GuildSkillTreeMenuParameter m_LearnedPreviewParam;
+
 	void Start ()
     {
     }
@@ -40,6 +42,11 @@ public class UI_GuildSkillTreeMenuParameterWindow : UI_GuildSkillTreeMenuWindowB
         parameters[(int)ParameterType.Atk].currentValue.color   = ( m_GuildAddParam.atk >0 ) ? blueColor : whiteColor;
         parameters[(int)ParameterType.Def].currentValue.color   = ( m_GuildAddParam.def >0 ) ? blueColor : whiteColor;
         parameters[(int)ParameterType.Hit].currentValue.color   = ( m_GuildAddParam.hit >0 ) ? blueColor : whiteColor;
+
+        if (m_LearnedPreviewParam != null)
+        {
+            m_LearnedPreviewParam.currentValue.color = m_LearnedPreviewParam.addValue.color;
+        }
 
         UpdatePosition();
     }
@@ -71,6 +78,7 @@ public class UI_GuildSkillTreeMenuParameterWindow : UI_GuildSkillTreeMenuWindowB
         // happens for an unknown effect type, a skill that is not ParameterUp, or a stat with no
         // row.
         base.PreviewOn(item);
+        m_LearnedPreviewParam = null;
 
         //受け取るスキルが不正なら何もしない
         if (item.m_Skill.effectType == (int)Refer.ParameterType.Unknown)
@@ -98,6 +106,7 @@ public class UI_GuildSkillTreeMenuParameterWindow : UI_GuildSkillTreeMenuWindowB
             // A learned skill shows no arrow; its current value just takes the preview label's
             // colour.
             param.currentValue.color = param.addValue.color;
+            m_LearnedPreviewParam = param;
             return;
         }
 
@@ -166,5 +175,6 @@ public class UI_GuildSkillTreeMenuParameterWindow : UI_GuildSkillTreeMenuWindowB
     public override void PreviewOff()
     {
         base.PreviewOff();
+        m_LearnedPreviewParam = null;
     }
 }
