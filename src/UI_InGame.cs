@@ -2456,8 +2456,8 @@ public class UI_InGame : UIController
 	{
 		if(bossHpBars.Contains(bar))
 		{
-			// Removing shifts later bars down, so CurrentBossHpIndex can reuse a lower index.
-			bossHpBars.Remove(bar);
+			// The slot is cleared in place, so later bars keep their index and CurrentBossHpIndex reuses this one.
+			bossHpBars[bossHpBars.IndexOf(bar)] = null;
 		}
 	}
 	
