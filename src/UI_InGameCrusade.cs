@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class UI_InGameCrusade : MonoBehaviour 
@@ -10,7 +11,7 @@ public class UI_InGameCrusade : MonoBehaviour
 	{
 		get
 		{
-			return int.Parse(this.scoreLabel.text);
+			return int.Parse(this.scoreLabel.text, NumberStyles.Integer | NumberStyles.AllowThousands);
 		}
 		set
 		{
