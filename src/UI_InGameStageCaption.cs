@@ -254,6 +254,7 @@ public class UI_InGameStageCaption : MonoBehaviour {
 
         float setNumScale = 1.25f;
         Vector3 pos = new Vector3(0f, 0f, 0f);
+        float nowFloorBaseX = pos.x;
         int i = 0;
         {
 
@@ -278,7 +279,7 @@ public class UI_InGameStageCaption : MonoBehaviour {
                     obj.gameObject.SetActive(true);
                     obj.SetColor(setColor);
                     obj.transform.localScale = new Vector3(setNumScale, setNumScale, 1f);
-                    obj.transform.localPosition = new Vector3(pos.x + 30f * ((keta) - i), 3f, 0f);
+                    obj.transform.localPosition = new Vector3(nowFloorBaseX + 30f * ((keta) - i), 3f, 0f);
                     if (i == 0)
                     {
                         // Later elements are placed from the first digit's x plus 25. With one
@@ -332,6 +333,7 @@ public class UI_InGameStageCaption : MonoBehaviour {
         }
 
         float setNumScale2 = 0.7f;
+        float totalFloorBaseX = pos.x;
         {
             int i2 = 0;
 
@@ -356,7 +358,7 @@ public class UI_InGameStageCaption : MonoBehaviour {
                     obj.transform.localScale = new Vector3(setNumScale2, setNumScale2, 1f);
                     // Total-floor digits are smaller (scale 0.7), sit lower (y -7), and advance by
                     // 15 instead of 25.
-                    obj.transform.localPosition = new Vector3(pos.x + 30f * (keta2 - i2), -7f, 0f);
+                    obj.transform.localPosition = new Vector3(totalFloorBaseX + 30f * (keta2 - i2), -7f, 0f);
                     if (i2 == 0)
                     {
                         pos.x = obj.transform.localPosition.x + 15f;
