@@ -377,6 +377,7 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
 			nowFloorNumNum = 1;
 		}
 		float spriteScale =  1.25f;
+		float nowFloorBaseX = offsetPos.x;
 
 		{
 			int v = 1;
@@ -396,7 +397,7 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
 
 					component.SetColor( NumColor );
 					component.transform.localScale = new Vector3( spriteScale, spriteScale, 1f );
-					component.transform.localPosition = new Vector3( offsetPos.x + (30 * (nowFloorNumNum - t)), 3, 0);
+					component.transform.localPosition = new Vector3( nowFloorBaseX + (30 * (nowFloorNumNum - t)), 3, 0);
 
 					// Only the ones digit (t == 0) moves offsetPos. The slash and the total floor
 					// are laid out from it.
@@ -454,6 +455,7 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
 		}
 		// Total floor digits are drawn at half scale and lower (y = -12) than the current floor.
 		spriteScale =  0.5f;
+		float totalFloorBaseX = offsetPos.x;
 		
 		t = 0;
 		{
@@ -477,7 +479,7 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
 					
 					component.SetColor( NumColor );
 					component.transform.localScale = new Vector3( spriteScale, spriteScale, 1f );
-					component.transform.localPosition = new Vector3( offsetPos.x + (20 * (totalFloorNumNum - t)), -12, 0);
+					component.transform.localPosition = new Vector3( totalFloorBaseX + (20 * (totalFloorNumNum - t)), -12, 0);
 					
 					if( t == 0 )
 					{

@@ -86,12 +86,21 @@ public class QuestRuleTests : ScreenTest
 		Assert.Equal(2, Digit(Field<List<UI_InGameTimeAttackRemainTimeNum>>(remain, "m_totalFloorNums")[0]));
 		// 1:59 and some left of its 120 seconds.
 		Assert.Equal(1, Digit(Field<List<UI_InGameTimeAttackRemainTimeNum>>(remain, "m_timeNums")[1]));
+		// Told of 12 floors, the corner shows the total's tens digit left of its ones digit, and so does the caption.
+		Singleton<InGameManager>.I.TowerAttackFloorLevelTotal = 12;
+		EngineLoop.RunFrame();
+		var total = Field<List<UI_InGameTimeAttackRemainTimeNum>>(remain, "m_totalFloorNums");
+		Assert.Equal(new[] { 2, 1 }, total.Select(Digit));
+		Assert.True(total[1].transform.localPosition.x < total[0].transform.localPosition.x);
 
 		QuestTests.StrikeTheLiveMonsters(0);
 		FieldTests.WalkIntoTheWarp();
 		Assert.Equal(2, Singleton<InGameManager>.I.TowerAttackFloorLevel);
 		Assert.True(OutGameTests.RunUntil(() => Object.FindObjectOfType<UI_InGameStageCaption>() != null));
 		Assert.Equal("Floor 2", Object.FindObjectOfType<UI_InGameStageCaption>().transform.Find("Root/Label Caption").GetComponent<UILabel>().text);
+		total = Field<List<UI_InGameTimeAttackRemainTimeNum>>(Object.FindObjectOfType<UI_InGameStageCaption>(), "m_totalFloorNums");
+		Assert.Equal(new[] { 2, 1 }, total.Select(Digit));
+		Assert.True(total[1].transform.localPosition.x < total[0].transform.localPosition.x);
 
 		QuestTests.StrikeTheLiveMonsters(0);
 		Assert.True(QuestTests.RunLongUntil(() => Object.FindObjectOfType<UI_ResultTowerAttack>() != null));
