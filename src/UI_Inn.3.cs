@@ -185,10 +185,13 @@ public partial class UI_Inn : UIController
         /// Both enum fields are updated before the close starts, even when that close is
         /// asynchronous. For example, going from InnEnter to InnTop gives m_OldState = InnEnter, so
         /// InnTop's Open plays the slide-in. Any exception raised while calling Close or the
-        /// immediate setup is caught and discarded, so this method does not throw.
+        /// immediate setup is logged, and while the old state object is still set both enum fields
+        /// are restored, so this method does not throw.
         /// </summary>
         public void ChangeState(State state)
         {
+            State_Base prevState = State;
+            State prevOldState = m_OldState;
             m_OldState = m_CurrentState;
             m_CurrentState = state;
 
@@ -208,8 +211,14 @@ public partial class UI_Inn : UIController
                     this.SetupState(state);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                if (State == prevState)
+                {
+                    m_CurrentState = m_OldState;
+                    m_OldState = prevOldState;
+                }
+                Debug.LogException(e);
             }
         }
 
