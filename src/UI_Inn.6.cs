@@ -637,7 +637,8 @@ public partial class UI_Inn : UIController
 								{
 									// Here Yes closes back to WeaponTop instead of retrying. No
 									// goes to the fatal scene.
-									Close(State.WeaponTop, () => {});
+									Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+									owner.m_StateContext.ChangeState(State.WeaponTop);
 								}
 								else
 								{
