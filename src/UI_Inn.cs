@@ -738,7 +738,10 @@ public partial class UI_Inn : UIController
         }
         // This runs after any change above, so a newly entered state receives the press that
         // opened it.
-        this.m_StateContext.State.OnButton(buttonObj);
+        if (this.m_StateContext.State != null)
+        {
+            this.m_StateContext.State.OnButton(buttonObj);
+        }
     }
 
     private void OnButtonPress(GameObject buttonObj)
