@@ -664,6 +664,10 @@ public class UI_Intro : UIController
             // This is reached both from Update and from the skip dialog. The state is replaced
             // only after the fade-out completes, and setting FadeOut stops the Exec check from
             // running again.
+            if (this.m_State == State.FadeOut)
+            {
+                return;
+            }
             TransitionManager.TransitionInfo ti = new TransitionManager.TransitionInfo();
 
             ti.onComplete = () =>
