@@ -142,8 +142,8 @@ public class UI_Life : MonoBehaviour
 		// A point behind the camera has negative depth and its viewport coordinates come out
 		// mirrored, so x and y are flipped back to the correct side.
 		if (pos.z < 0) {
-			pos.x = pos.x * -1;
-			pos.y = pos.y * -1;
+			pos.x = 1f - pos.x;
+			pos.y = 1f - pos.y;
 		}
 		
 		if(CameraManager.I.root2D != null)
@@ -230,6 +230,10 @@ public class UI_Life : MonoBehaviour
 			if (iconType == IconType.FookTarget)
 			{
 				exIcon.gameObject.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
+			}
+			else
+			{
+				exIcon.gameObject.transform.localScale = Vector3.one;
 			}
 		}
 	}
