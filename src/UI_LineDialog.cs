@@ -39,12 +39,12 @@ public class UI_LineDialog : MonoBehaviour {
 	
 	public void Open(string text, LineDialogOpenInfo info, Action onComplete = null)
 	{
-		m_CompleteHandle = onComplete;
-		gameObject.SetActive(true);
 		// Any moves still running from an earlier banner are completed before the new text is
 		// placed at the start position.
 		iTween.StopAndCompleteByName(gameObject, "OpenLineDialog1");
 		iTween.StopAndCompleteByName(gameObject, "OpenLineDialog2");
+		m_CompleteHandle = onComplete;
+		gameObject.SetActive(true);
 		gameObject.transform.localPosition = info.m_BeginPosition;
 		m_LabelBody.text = text;
 
