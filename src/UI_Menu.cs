@@ -1585,20 +1585,23 @@ public class UI_Menu : UIController
 			component.Open(delegate
 			{
 				bool callFlag = true;
-				// callFlag makes only the first sign-in event count. Later events reaching this
-				// handler do nothing.
-				Singleton<NativeReceiver>.I.GooglePlaySignInEvent += delegate(bool connect)
+				Action<bool> handler = null;
+				// callFlag makes only the first sign-in event count, and the handler then removes
+				// itself from the event.
+				handler = delegate(bool connect)
 				{
 					if (!callFlag)
 					{
 						return;
 					}
 					callFlag = false;
+					Singleton<NativeReceiver>.I.GooglePlaySignInEvent -= handler;
 					if (connect)
 					{
 						onSuccuessSignedin();
 					}
 				};
+				Singleton<NativeReceiver>.I.GooglePlaySignInEvent += handler;
 				Native.goGooglePlayGamesSignInForce();
 				// The dialog is destroyed right after sign-in starts. The event handler outlives
 				// it.
@@ -1656,6 +1659,10 @@ public class UI_Menu : UIController
 		Singleton<NetworkManager>.I.Request<UserSnsInfoModel>(UserSnsInfoModel.URL, delegate(UserSnsInfoModel userSnsInfo)
 		{
 			this.isSnsInfoRequesting = false;
+			if (userSnsInfo.Error != Network.Error.None)
+			{
+				return;
+			}
 			foreach (UserSnsInfoModel.SnsInfo current in userSnsInfo.result.infoList)
 			{
 				if (current.rewards != null && current.rewards.Length > 0)
