@@ -33,8 +33,14 @@ public class UI_MessageList : UnityEngine.MonoBehaviour
 
 	public void MessageListItemCreate(Chat.ChatModel chatModel)
 	{
-		chatModel.param = new Chat.ChatModel.Param();
-		chatModel.param.chatInfo = new System.Collections.Generic.List<Chat.ChatInfo>();
+		if (chatModel.param == null)
+		{
+			chatModel.param = new Chat.ChatModel.Param();
+		}
+		if (chatModel.param.chatInfo == null)
+		{
+			chatModel.param.chatInfo = new System.Collections.Generic.List<Chat.ChatInfo>();
+		}
 		for (int i = 0; i < chatModel.param.chatInfo.Count; i++)
 		{
 			UnityEngine.GameObject gameObject = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("UI/Prefabs/UI_MessageListItem"));
