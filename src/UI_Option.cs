@@ -158,6 +158,8 @@ public class UI_Option : MonoBehaviour
 		SwitchButton(Singleton<GlobalDataManager>.I.m_Config.graphicsMode == ConfigModel.Param.GraphicsModeType.Performance,	m_SpriteGraphicsModePerformance,	m_SpriteGraphicsModeQuality,	m_SpriteGraphicsModeCursor);
 		SwitchButton(Singleton<GlobalDataManager>.I.m_Player.info.IsStopperSet,												m_SpriteStopperON,					m_SpriteStopperOFF,				m_SpriteStopperCursor);
 		SwitchButton(Singleton<GlobalDataManager>.I.m_Player.info.IsParentPassSet,											m_SpriteParentON,					m_SpriteParentOFF,				m_SpriteParentCursor);
+		SwitchButton(Singleton<GlobalDataManager>.I.m_Config.isAlwaysRandomMatching,										m_SpriteMatchingON,					m_SpriteMatchingOFF,			m_SpriteMatchingCursor);
+		SwitchButton(Singleton<GlobalDataManager>.I.m_Config.isLowMemoryMode,												m_SpriteLowMemoryON,				m_SpriteLowMemoryOFF,			m_SpriteLowMemoryCursor);
 
 		UpdateHelperCursor();
 		UpdateScreenCursors();
@@ -688,7 +690,7 @@ public class UI_Option : MonoBehaviour
 		// スキルボタン位置
 		flag = true;
 		if (Singleton<GlobalDataManager>.I.m_Config.skillButton == ConfigModel.Param.SkillButtonPos.Unknown) {
-			flag = Singleton<GlobalDataManager>.I.m_Config.handednessType == ConfigModel.Param.HandednessType.L;
+			flag = Singleton<GlobalDataManager>.I.m_Config.handednessType == ConfigModel.Param.HandednessType.R;
 		} else {
 			flag = Singleton<GlobalDataManager>.I.m_Config.skillButton == ConfigModel.Param.SkillButtonPos.R;
 		}

@@ -20,10 +20,15 @@ public class MenuTests : ScreenTest
 	public void TheOptionsStopperSwitchTurnsOnThroughTheServerAndTheBackButtonCloses()
 	{
 		UI_Menu menu = OpenCommonMenu();
+		ConfigModel.Param config = Singleton<GlobalDataManager>.I.m_Config;
+		config.isAlwaysRandomMatching = config.isLowMemoryMode = true;
 		Assert.True(UICamera.Click(menu.transform.Find("Common Menu/Button (Option) CommonMenu").gameObject));
 		UI_Option option = UnityEngine.Object.FindObjectOfType<UI_Option>();
-		// A new player's stopper is off: the OFF side is the selected one and cannot be pressed again.
+		// A new player's stopper is off: the OFF side is the selected one and cannot be pressed again. The matching
+		// and the low memory mode, set on, show their ON sides selected.
 		Assert.False(option.transform.Find("Button Stopper OFF").GetComponent<Collider>().enabled);
+		Assert.False(option.transform.Find("Group Matching/Button Matching ON").GetComponent<Collider>().enabled);
+		Assert.False(option.transform.Find("Sub Option Quality/Group Low Memory/BTN_LOWMEM_ON").GetComponent<Collider>().enabled);
 
 		Assert.True(UICamera.Click(option.transform.Find("Button Stopper ON").gameObject));
 		UI_Common common = Singleton<UIManager>.I.CommonUI;
