@@ -491,7 +491,7 @@ public class UI_Portal : UIController //TopMenu
 		///<summary>外からこのオブジェクト情報を元にメニューに向かって直接アニメーションして、完了時onCompleteを呼ぶ</summary>
 		public void AnimateFromBackWard(Action onComplete)
 		{
-			int remainTweenCount = 5;
+			int remainTweenCount = 1 + (m_CreateButton != null ? 1 : 0) + (m_JoinButton != null ? 1 : 0) + (m_BackButton != null ? 1 : 0);
 			Action function = () =>
 			{
 				--remainTweenCount;
@@ -517,7 +517,7 @@ public class UI_Portal : UIController //TopMenu
 					"x", 0,
 					"islocal", true,
 					"time", m_EaseTimeButtonOut,
-					"easetype", m_EaseTimeButtonOut,
+					"easetype", m_EaseTypeButtonOut,
 					"oncomplete", function
 				));
 			}
@@ -529,7 +529,7 @@ public class UI_Portal : UIController //TopMenu
 					"x", 0,
 					"islocal", true,
 					"time", m_EaseTimeButtonOut,
-					"easetype", m_EaseTimeButtonOut,
+					"easetype", m_EaseTypeButtonOut,
 					"oncomplete", function
 				));
 			}
@@ -550,7 +550,7 @@ public class UI_Portal : UIController //TopMenu
 		///<summary>外からこのオブジェクト情報を元にメニューに戻ってくるアニメーションをします.完了時onCompleteを呼ぶ</summary>
 		public void AnimateListsFromBackWard(Action onComplete)
 		{
-			int remainTweenCount = 5;
+			int remainTweenCount = (null != m_FollowJoinButton) ? 6 : 5;
 
 			Action function = () =>
 			{
@@ -562,7 +562,7 @@ public class UI_Portal : UIController //TopMenu
 			};
 
 			iTween.MoveTo(m_QuestInfo, iTween.Hash(
-				"x", Vector3.left * m_EaseLocationOffset,
+				"x", -m_EaseLocationOffset,
 				"islocal", true, 
 				"time", m_EaseTimeLocationOut,
 				"easetype", m_EaseTypeLocationOut,
@@ -570,40 +570,40 @@ public class UI_Portal : UIController //TopMenu
 			));
 
 			iTween.MoveTo(m_CreateButton, iTween.Hash(
-				"x", Vector3.right * m_EaseButtonOffset,
+				"x", m_EaseButtonOffset,
 				"islocal", true, 
 				"time", m_EaseTimeButtonOut,
-				"easetype", m_EaseTimeButtonOut,
+				"easetype", m_EaseTypeButtonOut,
 				"oncomplete", function
 			));
 			iTween.MoveTo(m_JoinButton, iTween.Hash(
-				"x", Vector3.right * m_EaseButtonOffset,
+				"x", m_EaseButtonOffset,
 				"islocal", true, 
 				"time", m_EaseTimeButtonOut,
-				"easetype", m_EaseTimeButtonOut,
+				"easetype", m_EaseTypeButtonOut,
 				"oncomplete", function
 			));
 
 			iTween.MoveTo(m_RandomJoinButton, iTween.Hash(
-				"x", Vector3.right * m_EaseButtonOffset,
+				"x", m_EaseButtonOffset,
 				"islocal", true, 
 				"time", m_EaseTimeButtonOut,
-				"easetype", m_EaseTimeButtonOut,
+				"easetype", m_EaseTypeButtonOut,
 				"oncomplete", function
 			));
 			if (null != m_FollowJoinButton)
 			{
 				iTween.MoveTo(m_FollowJoinButton, iTween.Hash(
-					"x", Vector3.right * m_EaseButtonOffset,
+					"x", m_EaseButtonOffset,
 					"islocal", true, 
 					"time", m_EaseTimeButtonOut,
-					"easetype", m_EaseTimeButtonOut,
+					"easetype", m_EaseTypeButtonOut,
 					"oncomplete", function
 				));
 			}
 
 			iTween.MoveTo(m_BackButton, iTween.Hash(
-				"y", Vector3.down * m_EaseClaseButtonOffset,
+				"y", -m_EaseClaseButtonOffset,
 				"islocal", true, 
 				"time", m_EaseTimeBackButtonOut,
 				"easetype", m_EaseTypeBackButtonOut,
@@ -707,23 +707,23 @@ public class UI_Portal : UIController //TopMenu
 				}
 			};
 			iTween.MoveTo(m_HeaderInfo, iTween.Hash(
-				"x", Vector3.left * m_EaseHeaderOffset,
+				"x", -m_EaseHeaderOffset,
 				"islocal", true,
 				"time", m_EaseTimePanelOut,
 				"easetype", m_EaseTypeHeaderOut,
 				"oncomplete", function
 			));
 			iTween.MoveTo(m_NumPanel, iTween.Hash(
-				"x", Vector3.left * m_EasePanelOffset,
+				"x", -m_EasePanelOffset,
 				"islocal", true,
 				"time", m_EaseTimePanelOut,
 				"easetype", m_EaseTypePanelOut,
 				"oncomplete", function
 			));
 			iTween.MoveTo(m_FooterInfo, iTween.Hash(
-				"y", Vector3.down * m_EaseFooterOffset,
+				"y", -m_EaseFooterOffset,
 				"islocal", true,
-				"time", m_EaseTypeFooterOut,
+				"time", m_EaseTimeFooterOut,
 				"easetype", m_EaseTypeFooterOut,
 				"oncomplete", function
 			));
