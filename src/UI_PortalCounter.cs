@@ -49,6 +49,11 @@ public class UI_PortalCounter : MonoBehaviour
 	private BlurEffect m_Blur3d;
 
 	/// <summary>
+	/// 再生中のコルーチン.
+	/// </summary>
+	private Coroutine m_PlayCoroutine;
+
+	/// <summary>
 	/// カメラをセット.
 	/// </summary>
 	/// <param name="active">Active.</param>
@@ -111,7 +116,11 @@ public class UI_PortalCounter : MonoBehaviour
 	{
 		if (onUpdate != null || onComplete != null)
 		{
-			StartCoroutine(PlayAnimation_Impl(anim, index, onUpdate, onComplete));
+			if (m_PlayCoroutine != null)
+			{
+				StopCoroutine(m_PlayCoroutine);
+			}
+			m_PlayCoroutine = StartCoroutine(PlayAnimation_Impl(anim, index, onUpdate, onComplete));
 		}
 		else
 		{
