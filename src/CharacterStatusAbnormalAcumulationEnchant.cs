@@ -93,6 +93,10 @@ public class CharacterStatusAbnormalAcumulationEnchant : CharacterStatus
 
     protected override void DestoryEffect()
     {
+        if (!Singleton<EffectManager>.IsValid())
+        {
+            return;
+        }
         for (int i = 0; i < (int)Attach.eMax; ++i)
         {
             if (effectControllers[i] != null)
