@@ -125,7 +125,7 @@ public class Monster_1001 : MiddleMonster
 	/// <summary>劣化範囲を解除.</summary>
 	public void DestroySlowArea()
 	{
-		GameObject.Destroy( slowArea );
+		EraseAngleArea( slowArea );
 		slowArea = null;
 	}
 
