@@ -84,7 +84,7 @@ public class FunnelController : BulletController
 	public void SetupEndPosition(Vector3 pos, iTween.EaseType easeType)
 	{
 		step = Step.Moving;
-		oldPosition = pos;
+		oldPosition = transform.position;
 		endPosition = pos;
 
 		// Path: start, then 1.5 ahead, pushed 2.5 right for id 0 and 2.5 left for id 2, other ids
