@@ -226,10 +226,10 @@ public class Monster_2012 : BossMonster
 		}
 
 		if (null != isValidPopParameter) {
-			// The cooldown only runs while IsValidPop is false. After PopEnemy sets it to 30, it
-			// clamps at 0, and the next frame sets the flag true. The flag is also forced true
-			// whenever it is already true or the timer is zero.
-			if (!isValidPopParameter.Value && 0.0f < popMonsterTimer) {
+			// While the cooldown runs, IsValidPop is false. After PopEnemy sets it to 30, it
+			// clamps at 0, and the next frame sets the flag true.
+			if (0.0f < popMonsterTimer) {
+				isValidPopParameter.Value = false;
 				popMonsterTimer -= Singleton<TimeManager>.I.DeltaTime3D;
 				if (0.0f >= popMonsterTimer) {
 					popMonsterTimer = 0.0f;
@@ -504,10 +504,11 @@ public class Monster_2012 : BossMonster
 	private IEnumerator FireDamage(int attackID, float spaceTime)
 	{
 		// With spaceTime 1.0, hits land at 0.5, 1.5, 2.5 seconds and so on, until fireBreathArea
-		// is null at a check.
+		// is null or another area at a check.
+		AngleArea area = fireBreathArea;
 		yield return new WaitForSeconds (spaceTime * 0.5f);
 
-		if (fireBreathArea != null) {
+		if (fireBreathArea != null && fireBreathArea == area) {
 			List<Character> charas = fireBreathArea.GetCharactersInside(fireBreathArea.FilterOwner);
 			List<StageObject> objs = fireBreathArea.GetStageObjectsInside(fireBreathArea.FilterOtherTeamId);
 
@@ -536,7 +537,9 @@ public class Monster_2012 : BossMonster
 
 			// Repeats by starting a new coroutine rather than looping, after the second
 			// half-interval wait.
-			StartCoroutine (FireDamage (attackID, spaceTime));
+			if (fireBreathArea != null && fireBreathArea == area) {
+				StartCoroutine (FireDamage (attackID, spaceTime));
+			}
 		}
 	}
 	#endregion
@@ -772,10 +775,10 @@ public class Monster_2012 : BossMonster
 					mask |= 1 << (LayerMask.NameToLayer ("StageCharaHit") & 0x1F);
 					mask |= 1 << (LayerMask.NameToLayer ("HitStageOnly") & 0x1F);
 
-					Vector3 normal = (chara.myTransform.position - myTransform.position);
+					Vector3 normal = (pos - myTransform.position);
 					Ray shieldRay = new Ray (myTransform.position, normal);
 					RaycastHit hit = new RaycastHit ();
-					// If stage geometry lies between the boss and the spawned minion, the minion
+					// If stage geometry lies between the boss and the minion's point, the minion
 					// is placed at the hit point. It is pulled back toward the boss by four
 					// controller radii, so a radius of 0.5 gives 2 units, and y is kept at 0 or
 					// above.
