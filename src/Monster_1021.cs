@@ -357,11 +357,12 @@ public class Monster_1021 : BossMonster
         // 召喚までのクールタイム
         if(null != this.isValidPopParameter)
         {
-            // The timer only counts down while IsValidPop is false. Once it reaches 0, the next
+            // While the timer counts down, IsValidPop is off. Once it reaches 0, the next
             // frame turns the flag on. The flag stays on until the limit check below or other AI
             // code clears it.
-            if(!this.isValidPopParameter.Value && 0 < this.popMonsterTimer)
+            if(0 < this.popMonsterTimer)
             {
+                this.isValidPopParameter.Value = false;
                 this.popMonsterTimer -= Singleton<TimeManager>.I.DeltaTime3D;
                 if(0 >= this.popMonsterTimer)
                 {
@@ -764,7 +765,7 @@ public class Monster_1021 : BossMonster
                 lMask |= 1 << (LayerMask.NameToLayer("HitStageOnly") & 31);
 
                 //| ボスから召喚モンスターへのレイを判定
-                Vector3 rayDirection = monster.myTransform.position - this.myTransform.position;
+                Vector3 rayDirection = spawnPos - this.myTransform.position;
                 var ray2 = new Ray(this.myTransform.position, rayDirection);
                 RaycastHit hit2 = new RaycastHit();
 
