@@ -290,10 +290,11 @@ public class Monster_2022 : BossMonster
 		List<Character> list = Singleton<CharacterManager>.I.GetEnemies().FindAll((Character o) => o.stageEnemyData.data.group == this.popMonsterData.data.group && o.stageEnemyData.data.val1 == this.popMonsterData.data.val1 && o.stageEnemyData.data.appear == this.popMonsterData.data.appear);
 		if (null != this.isValidPopParameter)
 		{
-			// The cooldown counts down only while IsValidPop is false. Once it reaches 0, or if
-			// the flag is already true, the flag is set true.
-			if (!this.isValidPopParameter.Value && 0f < this.popMonsterTimer)
+			// While the cooldown counts down, IsValidPop is false. Once it reaches 0, the flag
+			// is set true.
+			if (0f < this.popMonsterTimer)
 			{
+				this.isValidPopParameter.Value = false;
 				this.popMonsterTimer -= Singleton<TimeManager>.I.DeltaTime3D;
 				if (0f >= this.popMonsterTimer)
 				{
@@ -622,10 +623,10 @@ public class Monster_2022 : BossMonster
 								layerMask |= 1 << (LayerMask.NameToLayer("BreakableStageObject") & 31);
 								layerMask |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 31);
 								layerMask |= 1 << (LayerMask.NameToLayer("HitStageOnly") & 31);
-								Vector3 vector = monster.myTransform.position - base.myTransform.position;
+								Vector3 vector = position - base.myTransform.position;
 								Ray ray = new Ray(base.myTransform.position, vector);
 								RaycastHit raycastHit = default(RaycastHit);
-								// The ray runs from the boss toward the monster's current
+								// The ray runs from the boss toward the monster's named
 								// position. If stage geometry lies in between, the monster is
 								// placed 4 radii back from the hit point on the boss side, with y
 								// clamped to at least 0.
