@@ -315,9 +315,9 @@ public class Monster_1025 : MiddleMonster
 					stageMask |= 1 << (int)LayerMask.NameToLayer("StageCharaHit");		// 未確認だが必要かもしれない項目.
 					stageMask |= 1 << (int)LayerMask.NameToLayer("HitStageOnly");		// 未確認だが必要かもしれない項目.
 					
-					// The ray goes from the dragon toward the minion's spawned position and is
+					// The ray goes from the dragon toward the minion's summon point and is
 					// limited to the distance between them.
-					Vector3 vec = entity.myTransform.position - myTransform.position;
+					Vector3 vec = popPosition - myTransform.position;
 					Ray ray = new Ray(myTransform.position, vec);
 					RaycastHit raycastHit = new RaycastHit();
 					if( Physics.Raycast(ray, out raycastHit, vec.magnitude, stageMask) )
