@@ -942,7 +942,7 @@ public class UI_PortalRoomMenu : UI_PortalRoomBase
             accessoryEquipObject = null;
             Owner.cameraPlayer.transform.localPosition = cameraPos;
 
-            if (weapon != null && clientInfo.UnitParam.Weapon.weaponId != weapon.weaponId)
+            if (weapon != null && clientInfo.UnitParam.Weapon.uwId != weapon.uwId)
             {
                 Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
                 var param = new DeckUpdateEquipmentSendParam();
