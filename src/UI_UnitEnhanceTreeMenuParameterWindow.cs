@@ -24,6 +24,8 @@ public class UI_UnitEnhanceTreeMenuParameterWindow : UI_UnitEnhanceTreeMenuWindo
 	/// </summary>
 	int[] exceedParameters = new int[(int)ParameterType.Max];
 
+	UI_UnitEnhanceTreeMenuParameter m_LearnedPreviewParam;
+
 	// Use this for initialization
 	void Start () 
 	{
@@ -48,6 +50,11 @@ public class UI_UnitEnhanceTreeMenuParameterWindow : UI_UnitEnhanceTreeMenuWindo
 		parameters[(int)ParameterType.Atk].currentValue.color = (unit.SkillAddAtk <= 0 ? normalColor : addColor);
 		parameters[(int)ParameterType.Def].currentValue.color = (unit.SkillAddDef <= 0 ? normalColor : addColor);
 		parameters[(int)ParameterType.Hit].currentValue.color = (unit.SkillAddHit <= 0 ? normalColor : addColor);
+
+		if(m_LearnedPreviewParam != null)
+		{
+			m_LearnedPreviewParam.currentValue.color = m_LearnedPreviewParam.addValue.color;
+		}
 
 		UpdatePosition();
 	}
@@ -95,6 +102,7 @@ public class UI_UnitEnhanceTreeMenuParameterWindow : UI_UnitEnhanceTreeMenuWindo
 					if(target != null)
 					{
 						target.currentValue.color = target.addValue.color;
+						m_LearnedPreviewParam = target;
 					}
 				}
 			}
@@ -240,6 +248,7 @@ public class UI_UnitEnhanceTreeMenuParameterWindow : UI_UnitEnhanceTreeMenuWindo
 	public override void PreviewOff()
 	{
 		base.PreviewOff();
+		m_LearnedPreviewParam = null;
 
 		// The totals must be cleared here, or the next node preview would add onto the previous
 		// one.
