@@ -210,8 +210,8 @@ public class AddTimeScore : CachedObject
 		// ■位置決定
 
 		// 移動先のローカル座標取得
-		Vector4 saLocal = base.transform.parent.worldToLocalMatrix * ((Vector4)Get2DStartPosition());
-		Vector4 wpLocal = base.transform.parent.worldToLocalMatrix * ((Vector4)parentLabel.transform.position);
+		Vector4 saLocal = base.transform.parent.worldToLocalMatrix.MultiplyPoint3x4(Get2DStartPosition());
+		Vector4 wpLocal = base.transform.parent.worldToLocalMatrix.MultiplyPoint3x4(parentLabel.transform.position);
 
 		// ローカル座標で移動後の座標を取る
 		saLocal.x = (wpLocal.x * rateGetMove) + (saLocal.x * (1 - rateGetMove));
