@@ -579,6 +579,7 @@ public class UI_UnitListItem : MonoBehaviour
 				{
 					if( sel == Dialog.Result.Yes )
 					{
+						m_iconCardId = 0;
 						IconUpdate();
 					}
 					else
