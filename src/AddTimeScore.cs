@@ -147,12 +147,13 @@ public class AddTimeScore : CachedObject
 	public Vector3 Get2DStartPosition()
 	{
 		// Projects the 3D world point to the screen and back out through the 2D camera. A point
-		// behind the camera (z < 0) has its whole vector negated. If either camera is missing, the
-		// local position captured in Start is used instead.
+		// behind the camera (z < 0) comes out mirrored, so x and y are flipped back about the
+		// screen's centre. If either camera is missing, the local position captured in Start is
+		// used instead.
 		if (Singleton<CameraManager>.I.root3D != null && Singleton<CameraManager>.I.root2D != null)
 		{
 			Vector3 ssp = Singleton<CameraManager>.I.root3D.WorldToScreenPoint(startPosition);
-			if (ssp.z < 0.0f) ssp *= -1.0f;
+			if (ssp.z < 0.0f) { ssp.x = Screen.width - ssp.x; ssp.y = Screen.height - ssp.y; }
 			ssp.z = 0.0f;
 			return Singleton<CameraManager>.I.root2D.ScreenToWorldPoint(ssp);
 		}

@@ -123,11 +123,12 @@ public class TimeScoreSub : CachedObject {
         if (Singleton<CameraManager>.I.root3D != null && Singleton<CameraManager>.I.root2D != null)
         {
             Vector3 pos = Singleton<CameraManager>.I.root3D.WorldToScreenPoint(this.startPosition);
-            // A point behind the 3D camera gives a negative z, so the whole vector is negated to
-            // make z positive.
+            // A point behind the 3D camera gives a negative z and comes out mirrored, so x and y
+            // are flipped back about the screen's centre.
             if (pos.z < 0)
             {
-                pos *= -1;
+                pos.x = Screen.width - pos.x;
+                pos.y = Screen.height - pos.y;
             }
 
             pos.z = 0;
