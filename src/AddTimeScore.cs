@@ -90,7 +90,7 @@ public class AddTimeScore : CachedObject
 			x -= 35.0f;
 
 			// 百の位を置く
-			if (v100 > 0)
+			if ((v100 > 0) || (v1000 > 0))
 			{
 				sprV100.gameObject.SetActive(true);
 				sprV100.SetSprite(sprV100.atlas,
@@ -147,12 +147,13 @@ public class AddTimeScore : CachedObject
 	public Vector3 Get2DStartPosition()
 	{
 		// Projects the 3D world point to the screen and back out through the 2D camera. A point
-		// behind the camera (z < 0) has its whole vector negated. If either camera is missing, the
-		// local position captured in Start is used instead.
+		// behind the camera (z < 0) comes out mirrored, so x and y are flipped back about the
+		// screen's centre. If either camera is missing, the local position captured in Start is
+		// used instead.
 		if (Singleton<CameraManager>.I.root3D != null && Singleton<CameraManager>.I.root2D != null)
 		{
 			Vector3 ssp = Singleton<CameraManager>.I.root3D.WorldToScreenPoint(startPosition);
-			if (ssp.z < 0.0f) ssp *= -1.0f;
+			if (ssp.z < 0.0f) { ssp.x = Screen.width - ssp.x; ssp.y = Screen.height - ssp.y; }
 			ssp.z = 0.0f;
 			return Singleton<CameraManager>.I.root2D.ScreenToWorldPoint(ssp);
 		}
@@ -210,8 +211,8 @@ public class AddTimeScore : CachedObject
 		// ■位置決定
 
 		// 移動先のローカル座標取得
-		Vector4 saLocal = base.transform.parent.worldToLocalMatrix * ((Vector4)Get2DStartPosition());
-		Vector4 wpLocal = base.transform.parent.worldToLocalMatrix * ((Vector4)parentLabel.transform.position);
+		Vector4 saLocal = base.transform.parent.worldToLocalMatrix.MultiplyPoint3x4(Get2DStartPosition());
+		Vector4 wpLocal = base.transform.parent.worldToLocalMatrix.MultiplyPoint3x4(parentLabel.transform.position);
 
 		// ローカル座標で移動後の座標を取る
 		saLocal.x = (wpLocal.x * rateGetMove) + (saLocal.x * (1 - rateGetMove));

@@ -123,11 +123,12 @@ public class TimeScoreSub : CachedObject {
         if (Singleton<CameraManager>.I.root3D != null && Singleton<CameraManager>.I.root2D != null)
         {
             Vector3 pos = Singleton<CameraManager>.I.root3D.WorldToScreenPoint(this.startPosition);
-            // A point behind the 3D camera gives a negative z, so the whole vector is negated to
-            // make z positive.
+            // A point behind the 3D camera gives a negative z and comes out mirrored, so x and y
+            // are flipped back about the screen's centre.
             if (pos.z < 0)
             {
-                pos *= -1;
+                pos.x = Screen.width - pos.x;
+                pos.y = Screen.height - pos.y;
             }
 
             pos.z = 0;
@@ -188,8 +189,8 @@ public class TimeScoreSub : CachedObject {
 
             // Both points are converted to parent space so the blend can go straight into
             // localPosition.
-            v4 = this.transform.parent.worldToLocalMatrix * v4;
-            v4t = this.transform.parent.worldToLocalMatrix * v4t;
+            v4 = this.transform.parent.worldToLocalMatrix.MultiplyPoint3x4((Vector3)v4);
+            v4t = this.transform.parent.worldToLocalMatrix.MultiplyPoint3x4((Vector3)v4t);
             
             // Linear blend: rateGetMove 0 is the start point, shifted in y by -100 ×
             // timeDirection, and 1 is the label.
