@@ -94,6 +94,14 @@ public class TownTests : ScreenTest
 		Assert.True(RunUntil(() => Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.Find(o => o.ubId == building.Info.ubId).status == (int)Refer.TownBuildingStatusType.Complecated));
 	}
 
+	// The building tapped on the field, its menu's level-up, and the level-up confirmed.
+	static void LevelUp(TownManager town, Building building)
+	{
+		TapField(building);
+		Tap(town, "BuildingMenu/Base/Button LevelUp");
+		Tap(town, "UI_BuildingConfirm/Buttons/Button LevelUp");
+	}
+
 	[Fact]
 	public void APlacedBuildingIsBuiltAndItsConstructionFinishes()
 	{
@@ -246,9 +254,7 @@ public class TownTests : ScreenTest
 		Finish(town, house);
 		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
 
-		TapField(house);
-		Tap(town, "BuildingMenu/Base/Button LevelUp");
-		Tap(town, "UI_BuildingConfirm/Buttons/Button LevelUp");
+		LevelUp(town, house);
 		Assert.True(RunUntil(() => house.Info.bLevel == 2));
 		Assert.Equal(2, house.Level);
 		Assert.True(house.isStartup);
@@ -258,6 +264,25 @@ public class TownTests : ScreenTest
 		Finish(town, house);
 		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.Find(o => o.ubId == house.Info.ubId).bLevel);
 		Assert.Equal("", errors.ToString());
+	}
+
+	// A level-up that the server refuses for want of gold asks for a retry; with the gold back, Yes builds the next
+	// level, not the one after it.
+	[Fact]
+	public void ALevelUpRetriedAfterARefusalBuildsTheNextLevel()
+	{
+		TownManager town = OpenTown();
+		Building house = Place(town, "House", 1);
+		Finish(town, house);
+		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
+		server.Restart(state => state["users"]["1"]["userStatus"]["gold"] = 0);
+
+		LevelUp(town, house);
+		Assert.True(RunUntil(() => Singleton<UIManager>.I.CommonUI.IsOpenDialog()));
+		server.Restart(state => state["users"]["1"]["userStatus"]["gold"] = gold);
+		ClickDialog("Button Yes");
+		Assert.True(RunUntil(() => house.Info.bLevel == 2));
+		Assert.Equal(2, house.Level);
 	}
 
 	// A finger touches the walking citizen and lifts.
@@ -745,28 +770,6 @@ public class TownTests : ScreenTest
 		Assert.Equal(2, (int)town.EvolutionCardAfter.evolveStep);
 		Assert.Contains(Singleton<GlobalDataManager>.I.m_Player.stockItems, o => o.iId == 301 && o.num == 1);
 		Assert.Equal("", errors.ToString());
-	}
-
-	// A level-up that the server refuses for want of gold asks for a retry; with the gold back, Yes builds the next
-	// level, not the one after it.
-	[Fact]
-	public void ALevelUpRetriedAfterARefusalBuildsTheNextLevel()
-	{
-		TownManager town = OpenTown();
-		Building house = Place(town, "House", 1);
-		Finish(town, house);
-		int gold = Singleton<GlobalDataManager>.I.m_Player.status.gold;
-		server.Restart(state => state["users"]["1"]["userStatus"]["gold"] = 0);
-
-		TapField(house);
-		Tap(town, "BuildingMenu/Base/Button LevelUp");
-		Tap(town, "UI_BuildingConfirm/Buttons/Button LevelUp");
-		UI_Common common = Singleton<UIManager>.I.CommonUI;
-		Assert.True(RunUntil(() => common.IsOpenDialog() && common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject.activeInHierarchy));
-		server.Restart(state => state["users"]["1"]["userStatus"]["gold"] = gold);
-		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
-		Assert.True(RunUntil(() => house.Info.bLevel == 2));
-		Assert.Equal(2, house.Level);
 	}
 
 	// On a server whose day's bonus is 60 crystals, received from the present box.
