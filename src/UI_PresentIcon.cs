@@ -24,6 +24,9 @@ public class UI_PresentIcon : MonoBehaviour
 	/// </summary>
 	private string m_pathAsset;
 
+	private int m_SmallIconWidth;
+	private int m_SmallIconHeight;
+
 	public class IconInfo
 	{
 		public enum Type
@@ -260,6 +263,9 @@ public class UI_PresentIcon : MonoBehaviour
 		m_TextureWeaponIcon.gameObject.SetActive(false);
 		m_TextureAccessoryIcon.gameObject.SetActive(false);
 		m_SpriteElmIcon.gameObject.SetActive(false);
+		if (m_SmallIconWidth == 0) { m_SmallIconWidth = m_SpriteIconSmall.width; m_SmallIconHeight = m_SpriteIconSmall.height; }
+		m_SpriteIconSmall.width = m_SmallIconWidth;
+		m_SpriteIconSmall.height = m_SmallIconHeight;
 		m_NumLabel.text = string.Empty;
 
 		switch (info.type)
@@ -436,8 +442,7 @@ public class UI_PresentIcon : MonoBehaviour
 			case IconInfo.Type.Soul:
 				m_SpriteIconSmall.gameObject.SetActive(true);
 				m_SpriteIconSmall.spriteName = "icn_soul";
-				// This size stays on m_SpriteIconSmall, because the Gold and Elite cases do not
-				// reset it.
+				// This size is replaced by the default size at the start of the next call.
 				m_SpriteIconSmall.width = 42;
 				m_SpriteIconSmall.height = 51;
 				if(num>0){
