@@ -20,6 +20,8 @@ public class UI_RankUp : MonoBehaviour {
 	private Logo rankupLogo = null;
 	private bool bOpen;
 
+	private bool m_IsShowingList;
+
 	private bool m_IsOutGame;
 
 	private List<BuildingCompleteModel.OpenBuilding> openBuildingList;
@@ -34,6 +36,7 @@ public class UI_RankUp : MonoBehaviour {
 			return;
 		}
 		bOpen = true;
+		m_IsShowingList = false;
 		m_IsOutGame = isOutGame;
 
 
@@ -78,6 +81,10 @@ public class UI_RankUp : MonoBehaviour {
 		StartCoroutine(ShowOpenBuilding());
 	}
 	private IEnumerator ShowOpenBuilding() {
+		if (m_IsShowingList) {
+			yield break;
+		}
+		m_IsShowingList = true;
 		yield return StartCoroutine(ShowBuildingAllDialog(openBuildingList));
 		bOpen = false;
 		StartCoroutine(CloseRankup());
