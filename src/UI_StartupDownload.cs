@@ -312,7 +312,7 @@ public class UI_StartupDownload : UIController
 
 			bulkdownloadInfoObj.gameObject.SetActive(false);
 
-			UnityEngine.Object.Destroy(bulkdownloadInfoObj);
+			UnityEngine.Object.Destroy(bulkdownloadInfoObj.gameObject);
 
 			bulkdownloadInfoObj = null;
 			
@@ -407,7 +407,7 @@ public class UI_StartupDownload : UIController
 				Singleton<ResourceManager>.I.LoadAsyncRequest(paths, Singleton<GlobalDataManager>.I, (assets) => {
 					if (assets.error != 0)
 					{
-						Singleton<OutGameManager>.I.ChangeScene(OutGameManager.Scene.Fatal, true);
+						ChangeFatal();
 						return;
 					}
 
