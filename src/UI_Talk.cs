@@ -1393,6 +1393,7 @@ public class UI_Talk : UIController
                         };
 
                         iTween.ValueTo(this.owner.gameObject, iTween.Hash(
+                            "name", "TextureFadeBG",
                             "from", 1,
                             "to", 0,
                             "time", m_Time,
@@ -1465,6 +1466,11 @@ public class UI_Talk : UIController
                         TransitionManager.I.ColorOut(info);
                     }
                     break;
+                case "IN_BACK":
+                case "OUT_BACK":
+                    iTween.StopByName(this.owner.gameObject, "TextureFadeBG");
+                    this.owner.m_TextureFadeBG.color = new Color(m_Color.r, m_Color.g, m_Color.b, (m_Type == "IN_BACK") ? 0.0f : 1.0f);
+                    return true;
                 default:
                     //引数が足りない場合はさくっと次へ.
                     return true;
@@ -2408,7 +2414,8 @@ public class UI_Talk : UIController
         this.locationPrefabObject.transform.localScale = Vector3.one;
         
         {
-            var bgCamera = this.locationPrefabObject.transform.FindChild("BGCamera").GetComponent<Camera>();
+            var bgCameraTransform = this.locationPrefabObject.transform.FindChild("BGCamera");
+            var bgCamera = (bgCameraTransform != null) ? bgCameraTransform.GetComponent<Camera>() : null;
             CreateRenderTexture();
             if(bgCamera != null) {
                 var rect = bgCamera.rect;
