@@ -108,6 +108,7 @@ public class UI_TouchEffect : MonoBehaviour
 		// Clears tap effects left mid-play when this was disabled.
 		foreach (var item in m_TapEffectItems)
 		{
+			item.m_Timer = 1.0f;
 			item.Close();
 		}
 	}
