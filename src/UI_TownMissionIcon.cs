@@ -35,6 +35,7 @@ public class UI_TownMissionIcon : MonoBehaviour
     private string description = string.Empty;
     private List<GlobalDataManager.Item> items = new List<GlobalDataManager.Item>();
     private IconInfo m_info;
+    private GameObject m_UnitListItemView;
 
     public class IconInfo
     {
@@ -297,6 +298,15 @@ public class UI_TownMissionIcon : MonoBehaviour
         m_pathAsset = string.Empty;
     }
 
+    private void DestroyUnitListItemView()
+    {
+        if (m_UnitListItemView != null)
+        {
+            Destroy(m_UnitListItemView);
+            m_UnitListItemView = null;
+        }
+    }
+
     /// <summary>
     /// 指定したタウンミッションのアイコン表示。
     /// </summary>
@@ -330,6 +340,13 @@ public class UI_TownMissionIcon : MonoBehaviour
         m_SpriteElmIcon.gameObject.SetActive(false);
         m_SpriteIconExp.gameObject.SetActive(false);
         m_LabelValue.gameObject.SetActive(false);
+        m_TextureAccessoryIcon.gameObject.SetActive(false);
+        m_SpriteWeaponElmIcon.gameObject.SetActive(false);
+        foreach (var rarity in m_SpriteWeaponRarities)
+        {
+            rarity.gameObject.SetActive(false);
+        }
+        DestroyUnitListItemView();
         // All rarity slots are hidden first so only the one chosen for a Sum reward stays visible
         // when the icon is reused.
         foreach (var rarity in m_SpriteSumRarities)
@@ -349,6 +366,7 @@ public class UI_TownMissionIcon : MonoBehaviour
                     // Its scale and position are reset so it fits the placeholder regardless of
                     // the prefab's saved transform.
                     GameObject item_view = Instantiate(Resources.Load("UI/Prefabs/UI_UnitListItem")) as GameObject;
+                    m_UnitListItemView = item_view;
                     item_view.transform.parent = m_PlaceUnitListItem.transform;
                     item_view.transform.localScale = Vector3.one;
                     item_view.transform.localPosition = Vector3.zero;
@@ -586,6 +604,12 @@ public class UI_TownMissionIcon : MonoBehaviour
         m_SpriteElmIcon.gameObject.SetActive(false);
         m_SpriteIconExp.gameObject.SetActive(false);
         m_LabelValue.gameObject.SetActive(false);
+        m_SpriteWeaponElmIcon.gameObject.SetActive(false);
+        foreach (var rarity in m_SpriteWeaponRarities)
+        {
+            rarity.gameObject.SetActive(false);
+        }
+        DestroyUnitListItemView();
         foreach (var rarity in m_SpriteSumRarities)
         {
             rarity.gameObject.SetActive(false);
@@ -597,6 +621,7 @@ public class UI_TownMissionIcon : MonoBehaviour
                 if (info.cardModel != null)
                 {
                     GameObject item_view = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("UI/Prefabs/UI_UnitListItem")) as GameObject;
+                    m_UnitListItemView = item_view;
                     item_view.transform.parent = m_PlaceUnitListItem.transform;
                     item_view.transform.localScale = Vector3.one;
                     item_view.transform.localPosition = Vector3.zero;
