@@ -38,10 +38,11 @@ public class UI_TradeShopListIconItem : MonoBehaviour
 		if (iconType == TradeShopListModel.TradeItemInfo.IconType.Item)
 		{
 			string imagePath = ItemModel.GetImagePath(this.m_ItemInfo.id);
+			this.m_pathAsset = imagePath;
 			// Only item icons load a texture, and it stays hidden until the load finishes. The
 			// callback checks for null because the icon may be destroyed before the load returns.
 			this.m_TextureImage.gameObject.SetActive(false);
-			Singleton<ResourceManager>.I.LoadAsyncRequest(imagePath, this.m_TextureImage, delegate(AssetModel asset)
+			Singleton<ResourceManager>.I.LoadAsyncRequest(imagePath, this, delegate(AssetModel asset)
 			{
 				if (this.m_TextureImage != null && asset != null && asset.asset != null)
 				{
