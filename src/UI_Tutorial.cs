@@ -220,7 +220,7 @@ public class UI_Tutorial : MonoBehaviour
 		}
 		Singleton<ResourceManager>.I.LoadAsyncRequest(text, this, delegate(AssetModel asset)
 		{
-			if (this.m_TextureImage != null)
+			if (this.m_TextureImage != null && this.m_LastPath == text)
 			{
 				this.m_TextureImage.mainTexture = (asset.asset as Texture2D);
 				this.m_TextureImage.gameObject.SetActive(true);
