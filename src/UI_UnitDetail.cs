@@ -407,7 +407,11 @@ public class UI_UnitDetail : MonoBehaviour {
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, (sel) => {
                     if (sel == Dialog.Result.Yes)
                     {
+                        bool isActiveTop = m_IsActiveTopMenuOnOpen;
+                        bool isActiveBottom = m_IsActiveBottomMenuOnOpen;
                         Open(unit, type, onButton);
+                        m_IsActiveTopMenuOnOpen = isActiveTop;
+                        m_IsActiveBottomMenuOnOpen = isActiveBottom;
                     }
                     else
                     {
@@ -446,7 +450,11 @@ public class UI_UnitDetail : MonoBehaviour {
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, (sel) => {
                     if (sel == Dialog.Result.Yes)
                     {
+                        bool isActiveTop = m_IsActiveTopMenuOnOpen;
+                        bool isActiveBottom = m_IsActiveBottomMenuOnOpen;
                         Open(unit, type, onButton);
+                        m_IsActiveTopMenuOnOpen = isActiveTop;
+                        m_IsActiveBottomMenuOnOpen = isActiveBottom;
                     }
                     else
                     {
@@ -754,8 +762,8 @@ public class UI_UnitDetail : MonoBehaviour {
             if(m_TextureSpecialChara2!= null && m_Unit.Card.HasPrevCardId && asset.results.ContainsKey(imageLegacyEvolPath))
                 m_TextureSpecialChara2.mainTexture = asset.results[imageLegacyEvolPath].asset as Texture2D;
 
-            // Rarity below 5 uses frameTexRare123; every other rarity uses frameTexRare45.
-            if (m_TextureSpecialFrame != null && m_Unit.Card.rarity < 5)
+            // Rarity below 4 uses frameTexRare123; every other rarity uses frameTexRare45.
+            if (m_TextureSpecialFrame != null && m_Unit.Card.rarity < 4)
                 m_TextureSpecialFrame.mainTexture = frameTexRare123;
             else
                 m_TextureSpecialFrame.mainTexture = frameTexRare45;
@@ -1038,13 +1046,13 @@ public class UI_UnitDetail : MonoBehaviour {
     }
 
     /// <summary>
-    /// Shows the button only when the card has a previous card, which is when two evol images can
-    /// exist.
+    /// Shows the button only when an evolved card has a previous card, which is when two evol
+    /// images can exist.
     /// </summary>
     private void ReqShowChangeEvolImageBtn()
     {
         // 2つあるときに切り替えボタンを表示
-        if (m_Unit.Card.HasPrevCardId)
+        if (m_isEvolved && m_Unit.Card.HasPrevCardId)
         {
             m_ButtonChageEvolImage.gameObject.SetActive(true);
         }
