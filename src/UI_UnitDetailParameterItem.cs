@@ -77,10 +77,11 @@ public class UI_UnitDetailParameterItem : MonoBehaviour {
 	}
 
 	public void InitParam() {
-        baseValue.text = string.Empty;
-		weaponValue.text   = string.Empty;
-        skillValue.text    = string.Empty;
-        totalValue.text    = string.Empty;
+        if(baseValue != null) baseValue.text = string.Empty;
+		if(weaponValue != null) weaponValue.text   = string.Empty;
+		if(townValue != null) townValue.text     = string.Empty;
+        if(skillValue != null) skillValue.text    = string.Empty;
+        if(totalValue != null) totalValue.text    = string.Empty;
         m_nSkillValue      = 0;
     }
 }
