@@ -164,7 +164,9 @@ public class UI_UnitDetailParameterWindow : MonoBehaviour {
 		m_LabelName.text = UserInfoModel.GetMaskedName(unit.Name);
 		m_LabelNickName.text = UserInfoModel.GetMaskedName(unit.Card.nickName);
 		// 出身情報表示
-		SetupTribe( unit , m_LabelTribe );
+		if (m_LabelTribe != null){
+			SetupTribe( unit , m_LabelTribe );
+		}
 		// 所有者
 		if( isMine ){
 			// Evolution Potential
