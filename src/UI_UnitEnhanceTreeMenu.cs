@@ -312,7 +312,7 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
                 , gameObject));
 
         // New Appear
-        float offsetX2 = (!bRight) ? -panel.width : panel.width;
+        float offsetX2 = (!bRight) ? -panelWidth : panelWidth;
         // The incoming page is activated and placed one panel width away, on the side opposite the
         // outgoing page's exit, before sliding to 0.
         menus[(int)nextMenuType].gameObject.SetActive(true);
