@@ -26,6 +26,11 @@ public class UI_UnitEnhanceTreeMenuParameterWindow : UI_UnitEnhanceTreeMenuWindo
 
 	UI_UnitEnhanceTreeMenuParameter m_LearnedPreviewParam;
 
+	/// <summary>
+	/// True while the limit-break preview tints the stat rows, so Update leaves their colors alone.
+	/// </summary>
+	bool colorPreviewActive = false;
+
 	// Use this for initialization
 	void Start () 
 	{
@@ -45,11 +50,14 @@ public class UI_UnitEnhanceTreeMenuParameterWindow : UI_UnitEnhanceTreeMenuWindo
 		// This tint marks stats already raised by learned skills. Combo gets no tint check here.
 		var addColor = new Color(128.0f/255.0f, 1.0f, 1.0f);
 
-		parameters[(int)ParameterType.HP].currentValue.color = (unit.SkillAddHP <= 0 ? normalColor : addColor);
-		parameters[(int)ParameterType.SP].currentValue.color = (unit.SkillAddSP <= 0 ? normalColor : addColor);
-		parameters[(int)ParameterType.Atk].currentValue.color = (unit.SkillAddAtk <= 0 ? normalColor : addColor);
-		parameters[(int)ParameterType.Def].currentValue.color = (unit.SkillAddDef <= 0 ? normalColor : addColor);
-		parameters[(int)ParameterType.Hit].currentValue.color = (unit.SkillAddHit <= 0 ? normalColor : addColor);
+		if(!colorPreviewActive)
+		{
+			parameters[(int)ParameterType.HP].currentValue.color = (unit.SkillAddHP <= 0 ? normalColor : addColor);
+			parameters[(int)ParameterType.SP].currentValue.color = (unit.SkillAddSP <= 0 ? normalColor : addColor);
+			parameters[(int)ParameterType.Atk].currentValue.color = (unit.SkillAddAtk <= 0 ? normalColor : addColor);
+			parameters[(int)ParameterType.Def].currentValue.color = (unit.SkillAddDef <= 0 ? normalColor : addColor);
+			parameters[(int)ParameterType.Hit].currentValue.color = (unit.SkillAddHit <= 0 ? normalColor : addColor);
+		}
 
 		if(m_LearnedPreviewParam != null)
 		{
@@ -208,6 +216,7 @@ public class UI_UnitEnhanceTreeMenuParameterWindow : UI_UnitEnhanceTreeMenuWindo
         {
             // 5 is (int)ParameterType.Combo.
             const int comboParamter = 5;
+            colorPreviewActive = true;
             foreach (var parameter in parameters)
             {
                 if (parameter == parameters[comboParamter]) // コンボ部分の表示は変わらない
@@ -248,6 +257,7 @@ public class UI_UnitEnhanceTreeMenuParameterWindow : UI_UnitEnhanceTreeMenuWindo
 	public override void PreviewOff()
 	{
 		base.PreviewOff();
+		colorPreviewActive = false;
 		m_LearnedPreviewParam = null;
 
 		// The totals must be cleared here, or the next node preview would add onto the previous
