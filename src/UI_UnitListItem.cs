@@ -636,6 +636,7 @@ public class UI_UnitListItem : MonoBehaviour
 
 		// Unit
 		m_Unit = null;
+		m_iconCardId = 0;
 
 		m_UnitType = UnitType.ItemAsUnit;
 
