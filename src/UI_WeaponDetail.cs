@@ -308,7 +308,7 @@ public class UI_WeaponDetail : UIController
 						m_LabelEvolutionName.text = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_EVOL_WARN_LIMIT);
 						m_LabelEvolutionName.color = Color.red;
 						m_LabelEVolutionLevel.text = "-";
-						m_LabelEvolutionName.color = Color.red;
+						m_LabelEVolutionLevel.color = Color.red;
 						// With no evolution target the OK button is always disabled, even when
 						// every cost is met.
 						isEnough = false;
