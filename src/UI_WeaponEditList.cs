@@ -862,6 +862,10 @@ public partial class UI_WeaponEditList : UIController
 		{
 			m_EaseUnitName.ResetPosition();
 		}
+		if (m_EaseParam != null)
+		{
+			m_EaseParam.ResetPosition();
+		}
 		if (m_EaseGold != null)
 		{
 			m_EaseGold.ResetPosition();
