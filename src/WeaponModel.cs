@@ -435,7 +435,7 @@ public class WeaponModel : BaseModel
 				case (int)Refer.Element_BreakType.Freeze:
 					return "txt_freeze";
 				case (int)Refer.Element_BreakType.Petrification:
-					return "txt_poison";
+					return "txt_petrification";
 				case (int)Refer.Element_BreakType.Sleep:
 					return "txt_sleep";
 				case (int)Refer.Element_BreakType.DevilFreeze:
