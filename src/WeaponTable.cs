@@ -11,6 +11,7 @@ public class WeaponTable {
 	{
 		// A missing resource leaves the table empty instead of keeping the previous load.
 		Datas.Clear();
+		keys.Clear();
 		TextAsset textTable = Resources.Load(path) as TextAsset;
 		if (textTable == null) {
 			return;
