@@ -276,6 +276,10 @@ public class QuestTests : ScreenTest
 		Assert.True(RunLongUntil(() => (dialog = result.GetComponentInChildren<UI_ResultOpenBuildingDialog>()) != null));
 		// The master's rank 5 raises the house's number and the aether well's and gold mine's level and number.
 		Assert.Equal(5, dialog.transform.Find("List/Grid").childCount);
+		// The rank-up's own OK, pressed while the list shows, opens no second list.
+		Assert.True(UICamera.Click(result.GetComponentInChildren<UI_RankUp>().transform.Find("Button OK").gameObject));
+		EngineLoop.Run(5);
+		Assert.Single(result.GetComponentsInChildren<UI_ResultOpenBuildingDialog>());
 		Assert.True(UICamera.Click(dialog.transform.Find("Button OK").gameObject));
 		PlayTheRankUp(result);
 		Assert.Equal(5, Singleton<GlobalDataManager>.I.m_Player.status.level);
