@@ -324,19 +324,30 @@ public class CrusadeTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
-	// The page's Reset, answered Yes, starts the player again on the first floor with no points; the best stay.
+	static int CardsOnTheRewardIcons(UI_Area area) => area.GetComponentsInChildren<UI_TownMissionIcon>().Sum(icon => icon.GetComponentsInChildren<UI_UnitListItem>().Length);
+
+	// The page's Reset, answered Yes, starts the player again on the first floor with no points; the best stay. The
+	// hard floor's reward icon (a card, floor 3), drawn again, still holds one card.
 	[Fact]
 	public void ThePagesResetPutsTheFloorAndThePointsBack()
 	{
+		GameServerProcess.Current.Restart(state =>
+		{
+			state["crusade"]["eventFloors"] = new JsonObject { ["hard"] = 4 };
+			state["crusade"]["rewards"]["rewardFloorPresents"].AsArray().Add(JsonNode.Parse("{\"targetNum\": 3, \"items\": [{\"type\": 1, \"id\": 100001, \"num\": 1, \"rarity\": 1}]}"));
+		});
 		UI_Area area = OpenThePage(OutGameTests.OpenArea(user =>
 		{
 			user["crusade"] = new JsonObject { ["eventId"] = 3, ["floor"] = 3, ["maxFloor"] = 3, ["point"] = 50, ["maxPoint"] = 50, ["totalPoint"] = 50 };
 		}));
 		Assert.Equal("3", Label(area, "Floor"));
+		Assert.Equal(1, CardsOnTheRewardIcons(area));
 		Assert.True(UICamera.Click(area.transform.Find("Crusade/Button Reset").gameObject));
 		Answer("Button Yes", "CRUSADE_RESET_END");
 		Assert.True(OutGameTests.RunUntil(() => Label(area, "Floor") == "1"));
 		Assert.Equal(new[] { "0", "3", "50" }, new[] { "Point", "MaxFloor", "MaxPoint" }.Select(name => Label(area, name)));
+		EngineLoop.RunFrame();
+		Assert.Equal(1, CardsOnTheRewardIcons(area));
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 }
