@@ -262,8 +262,8 @@ public partial class UI_Area : UIController
 				viewInfo.LocationPrefabObject.transform.localPosition = Vector3.zero;
 				viewInfo.LocationPrefabObject.transform.localScale = Vector3.one;
 
-				var bgCamera = viewInfo.LocationPrefabObject.transform.
-						FindChild("BGCamera").GetComponent<Camera>();
+				var bgCameraTransform = viewInfo.LocationPrefabObject.transform.FindChild("BGCamera");
+				var bgCamera = (bgCameraTransform != null) ? bgCameraTransform.GetComponent<Camera>() : null;
 				if (bgCamera != null)
 				{
 					// The viewport rect is saved and restored around the targetTexture assignment
