@@ -305,7 +305,8 @@ public partial class UI_Area : UIController
                     m_LocationInfo.LocationPrefabObject.transform.localScale = Vector3.one;
 
                     // バックグラウンドカメラのRenderTextureを変更
-                    var backgroundCamera = m_LocationInfo.LocationPrefabObject.transform.FindChild("BGCamera").GetComponent<Camera>();
+                    var backgroundCameraTransform = m_LocationInfo.LocationPrefabObject.transform.FindChild("BGCamera");
+                    var backgroundCamera = (backgroundCameraTransform != null) ? backgroundCameraTransform.GetComponent<Camera>() : null;
                     if (backgroundCamera != null)
                     {
                         // The viewport rect is saved and reapplied so it stays as authored after
