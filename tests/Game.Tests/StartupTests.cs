@@ -30,13 +30,14 @@ public class StartupTests : ScreenTest
 	public void ANewPlayersFirstStartDownloadsEveryFileAndGoesOnToTheDream()
 	{
 		UI_BulkDownloadInfo info = StartDownload();
+		GameObject panel = info.gameObject;
 		// The screen's label follows the count on its own next frame.
 		UILabel total = info.transform.Find("Label Progress Total").GetComponent<UILabel>();
 		Assert.True(OutGameTests.RunUntil(() => Singleton<NetworkManager>.I.BulkDownloadCompleteCount > 0 && total.text.EndsWith("/" + FileCount)));
 
 		AssertDownloadCompleteDialog();
 		Assert.Equal(FileCount, Singleton<NetworkManager>.I.BulkDownloadCompleteCount);
-		Assert.True(info == null);
+		Assert.True(info == null && panel == null);
 		Assert.True(UICamera.Click(Common.CurrentDialog.transform.Find("Anchor/Button OK").gameObject));
 		Assert.True(OutGameTests.RunUntil(() => Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Dream));
 		Assert.Equal(FileCount, server.Requests.Count(line => line.StartsWith("assets/")));
