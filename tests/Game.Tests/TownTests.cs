@@ -335,6 +335,27 @@ public class TownTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// Skip during the talk's background fade stops at its screen fade-in, and its first line then waits for a tap.
+	[Fact]
+	public void SkipDuringABackgroundFadeStopsAtTheScreensFadeIn()
+	{
+		TownManager town = OpenTown(() => OutGameTests.OpenArea(user =>
+		{
+			user["cards"][0]["talkEventName0"] = "talk_card_fade_back";
+			user["cards"][0]["talkEventName0Status"] = 1;
+		}));
+		GameObject balloon = town.transform.Find("EventLogo(Clone)").gameObject;
+		Assert.True(RunUntil(() => balloon.activeSelf));
+		Assert.True(UICamera.Click(balloon));
+		UI_Talk talk = Singleton<UIManager>.I.CommonUI.Talk;
+		UITexture fade = talk.transform.Find("Texture Fade BG").GetComponent<UITexture>();
+		Assert.True(RunUntil(() => fade.color.a > 0f && fade.color.a < 1f));
+		Assert.True(UICamera.Click(talk.transform.Find("Button Skip Talk").gameObject));
+		Assert.True(RunUntil(() => Singleton<UIManager>.I.CommonUI.FadeTexture.color.a <= 0f && TutorialTests.TalkLines(talk).Length > 0));
+		EngineLoop.Run(30);
+		Assert.Equal(new[] { "Talk 1" }, TutorialTests.TalkLines(talk));
+	}
+
 	[Fact]
 	public void TheRecordButtonShowsThePlayersLimitsAndCloses()
 	{

@@ -90,7 +90,7 @@ public class TutorialTests : ScreenTest
 	}
 
 	// The lines of a talk's rows, as far as they are shown.
-	static string[] TalkLines(UI_Talk talk) => talk.transform.Find("Talk List").GetComponentsInChildren<UI_TalkListItem>()
+	internal static string[] TalkLines(UI_Talk talk) => talk.transform.Find("Talk List").GetComponentsInChildren<UI_TalkListItem>()
 		.Select(item => item.LabelMessage.text.Replace("[FFFFFF]", "")).ToArray();
 
 	// Complete as the server leaves it: the soul board's end and the guild opened.
