@@ -335,9 +335,10 @@ public class TownTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
-	// Skip during the talk's background fade stops at its screen fade-in, and its first line then waits for a tap.
+	// A card's talk over a location without its own camera plays; Skip during its background fade stops at its screen
+	// fade-in, and its first line then waits for a tap.
 	[Fact]
-	public void SkipDuringABackgroundFadeStopsAtTheScreensFadeIn()
+	public void ATalkOverALocationWithoutACameraPlaysAndSkipDuringItsBackgroundFadeStopsAtTheScreensFadeIn()
 	{
 		TownManager town = OpenTown(() => OutGameTests.OpenArea(user =>
 		{
