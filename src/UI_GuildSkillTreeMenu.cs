@@ -334,7 +334,7 @@ public class UI_GuildSkillTreeMenu : MonoBehaviour
 
 
         //表示するメニューのスライドイン
-        float inStartX = (bSlideLeft == false) ? (-panel.width) : panel.width;
+        float inStartX = (bSlideLeft == false) ? (-panelWidth) : panelWidth;
         menus[(int)appearType].gameObject.SetActive(true);
         menus[(int)appearType].gameObject.transform.localPosition = new Vector3(inStartX, 0f, 0f);
         iTween.MoveTo(menus[(int)appearType].gameObject,
