@@ -121,4 +121,22 @@ public class EnhanceTests : ScreenTest
 		Assert.Equal(0, (int)Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.Card.exceedCnt);
 		Assert.Equal("", errors.ToString());
 	}
+
+	// From four limit breaks on, the limit break's preview tints the parameter rows but Combo green, frame after
+	// frame; cancelled, they are white again.
+	[Fact]
+	public void TheLimitBreakPreviewOfFourBreaksTintsTheRows()
+	{
+		UI_UnitEnhanceTree tree = OpenTree(InnTests.OpenInn(() => OutGameTests.OpenArea(user => user["cards"][0]["exceedCnt"] = 4)));
+		Assert.True(UICamera.Click(tree.m_Menu.limitBreakButton.gameObject));
+		EngineLoop.Run(5);
+		var rows = tree.m_Menu.menus[0].parameters;
+		Assert.Equal(new Color(0.5f, 1, 0.5f, 1), rows[3].currentValue.color);
+		Assert.Equal(Color.white, rows[5].currentValue.color);
+
+		Assert.True(UICamera.Click(tree.m_Menu.m_UI_UnitEnhanceLimitBreakDetail.transform.Find("Button Cancel").gameObject));
+		EngineLoop.Run(5);
+		Assert.Equal(Color.white, rows[3].currentValue.color);
+		Assert.Equal("", errors.ToString());
+	}
 }
