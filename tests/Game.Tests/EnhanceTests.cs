@@ -34,6 +34,30 @@ public class EnhanceTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// A detail request the server refuses (here for a lost session) asks to retry; retried with Yes, the detail
+	// stands, and back gives the menus closed for it back.
+	[Fact]
+	public void TheRetriedDetailStillGivesItsMenusBack()
+	{
+		UI_Inn inn = InnTests.OpenInn();
+		OutGameManager manager = Singleton<OutGameManager>.I;
+		GlobalDataManager.Account account = Singleton<GlobalDataManager>.I.m_Account;
+		string token = account.token;
+		account.token = "sid=lost";
+		Assert.True(UICamera.Click(inn.GetComponentInChildren<UI_UnitBar>().GetComponentInChildren<UI_UnitListItem>().gameObject));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		account.token = token;
+		Assert.True(UICamera.Click(common.CurrentDialog.transform.Find("Anchor/Button Yes").gameObject));
+		UI_UnitDetail detail = manager.Menu.UnitDetail;
+		UILabel name = detail.transform.Find("Anchor Page/Page Panel/Grid/Page Param/Label Name").GetComponent<UILabel>();
+		Assert.True(OutGameTests.RunUntil(() => name.text == "Hero"));
+
+		Assert.True(UICamera.Click(detail.transform.Find("Button (btn_no)").gameObject));
+		Assert.True(manager.Menu.IsActiveBottomMenu());
+		Assert.Equal("", errors.ToString());
+	}
+
 	// With weapon skills open (the state's isWeaponSkillOpen), the unit's detail is the weapon-skill layout: it asks
 	// usercarddetailweaponskill for the details of the weapon's skills, which its skill button then shows.
 	[Fact]
