@@ -156,50 +156,50 @@ public class CharacterStatusPartyRegen : CharacterStatusSpaceTimeEffectBase
     }
 
     /// <summary>
-    /// flag: owner is on the party side, which includes any non-coop game. flag2: owner is in
+    /// isOwnerOnPartySide: owner is on the party side, which includes any non-coop game. isOwnerInBuddyMembers: owner is in
     /// buddyMembers. Coop modes other than 2p set neither, so nobody gets a copy.
     /// </summary>
     private void SetPartyPlayer()
     {
-        bool flag = false;
-        bool flag2 = false;
+        bool isOwnerOnPartySide = false;
+        bool isOwnerInBuddyMembers = false;
         Player player = this.owner as Player;
         if (!Singleton<CoopManager>.I.IsCoop)
         {
-            flag = true;
+            isOwnerOnPartySide = true;
         }
         else if (Singleton<CoopManager>.I.IsCoop2p)
         {
-            using (List<Player>.Enumerator enumerator = Singleton<InGameManager>.I.partyMembers.GetEnumerator())
+            using (List<Player>.Enumerator ownerPartyEnumerator = Singleton<InGameManager>.I.partyMembers.GetEnumerator())
             {
-                while (enumerator.MoveNext())
+                while (ownerPartyEnumerator.MoveNext())
                 {
-                    Player a = enumerator.Current;
-                    if (player == a)
+                    Player partyMember = ownerPartyEnumerator.Current;
+                    if (player == partyMember)
                     {
-                        flag = true;
+                        isOwnerOnPartySide = true;
                     }
                 }
             }
-            using (List<Player>.Enumerator enumerator2 = Singleton<InGameManager>.I.buddyMembers.GetEnumerator())
+            using (List<Player>.Enumerator ownerBuddyEnumerator = Singleton<InGameManager>.I.buddyMembers.GetEnumerator())
             {
-                while (enumerator2.MoveNext())
+                while (ownerBuddyEnumerator.MoveNext())
                 {
-                    Player a2 = enumerator2.Current;
-                    if (player == a2)
+                    Player buddyMember = ownerBuddyEnumerator.Current;
+                    if (player == buddyMember)
                     {
-                        flag2 = true;
+                        isOwnerInBuddyMembers = true;
                     }
                 }
             }
         }
-        if (flag)
+        if (isOwnerOnPartySide)
         {
-            using (List<Character>.Enumerator enumerator3 = Singleton<CharacterManager>.I.characters.GetEnumerator())
+            using (List<Character>.Enumerator partySideEnumerator = Singleton<CharacterManager>.I.characters.GetEnumerator())
             {
-                while (enumerator3.MoveNext())
+                while (partySideEnumerator.MoveNext())
                 {
-                    Character character = enumerator3.Current;
+                    Character character = partySideEnumerator.Current;
                     if (!(character == null))
                     {
                         if (character.IsEnemy())
@@ -210,27 +210,27 @@ public class CharacterStatusPartyRegen : CharacterStatusSpaceTimeEffectBase
                         {
                             continue;
                         }
-                        Player player2 = character as Player;
-                        if (player == player2)
+                        Player partySidePlayer = character as Player;
+                        if (player == partySidePlayer)
                         {
                             continue;
                         }
-                        bool flag3;
+                        bool isPartySidePlayerInParty;
                         if (Singleton<CoopManager>.I.IsCoop2p)
                         {
-                            flag3 = false;
-                            using (List<Player>.Enumerator enumerator4 = Singleton<InGameManager>.I.partyMembers.GetEnumerator())
+                            isPartySidePlayerInParty = false;
+                            using (List<Player>.Enumerator partySidePlayerEnumerator = Singleton<InGameManager>.I.partyMembers.GetEnumerator())
                             {
-                                while (enumerator4.MoveNext())
+                                while (partySidePlayerEnumerator.MoveNext())
                                 {
-                                    Player a3 = enumerator4.Current;
-                                    if (player2 == a3)
+                                    Player partySideMember = partySidePlayerEnumerator.Current;
+                                    if (partySidePlayer == partySideMember)
                                     {
-                                        flag3 = true;
+                                        isPartySidePlayerInParty = true;
                                     }
                                 }
                             }
-                            if (!flag3)
+                            if (!isPartySidePlayerInParty)
                             {
                                 continue;
                             }
@@ -247,52 +247,52 @@ public class CharacterStatusPartyRegen : CharacterStatusSpaceTimeEffectBase
                 return;
             }
         }
-        if (flag2)
+        if (isOwnerInBuddyMembers)
         {
             // Buddy side: non-enemy characters except the owner and myChara. In 2p, they must also
             // be in buddyMembers.
-            using (List<Character>.Enumerator enumerator5 = Singleton<CharacterManager>.I.characters.GetEnumerator())
+            using (List<Character>.Enumerator buddySideEnumerator = Singleton<CharacterManager>.I.characters.GetEnumerator())
             {
-                while (enumerator5.MoveNext())
+                while (buddySideEnumerator.MoveNext())
                 {
-                    Character character2 = enumerator5.Current;
-                    if (!(character2 == null))
+                    Character buddySideCharacter = buddySideEnumerator.Current;
+                    if (!(buddySideCharacter == null))
                     {
-                        if (character2.IsEnemy())
+                        if (buddySideCharacter.IsEnemy())
                         {
                             continue;
                         }
-                        Player player3 = character2 as Player;
-                        if (player == player3)
+                        Player buddySidePlayer = buddySideCharacter as Player;
+                        if (player == buddySidePlayer)
                         {
                             continue;
                         }
-                        bool flag4;
+                        bool isBuddySidePlayerInBuddies;
                         if (Singleton<CoopManager>.I.IsCoop2p)
                         {
-                            flag4 = false;
-                            using (List<Player>.Enumerator enumerator6 = Singleton<InGameManager>.I.buddyMembers.GetEnumerator())
+                            isBuddySidePlayerInBuddies = false;
+                            using (List<Player>.Enumerator buddySidePlayerEnumerator = Singleton<InGameManager>.I.buddyMembers.GetEnumerator())
                             {
-                                while (enumerator6.MoveNext())
+                                while (buddySidePlayerEnumerator.MoveNext())
                                 {
-                                    Player a4 = enumerator6.Current;
-                                    if (player3 == a4)
+                                    Player buddySideMember = buddySidePlayerEnumerator.Current;
+                                    if (buddySidePlayer == buddySideMember)
                                     {
-                                        flag4 = true;
+                                        isBuddySidePlayerInBuddies = true;
                                     }
                                 }
                             }
-                            if (!flag4)
+                            if (!isBuddySidePlayerInBuddies)
                             {
                                 continue;
                             }
                         }
-                        if (character2 == Singleton<CharacterManager>.I.myChara)
+                        if (buddySideCharacter == Singleton<CharacterManager>.I.myChara)
                         {
                             continue;
                         }
-                        CharacterStatusPartyRegen status2 = character2.SetupPartyRegen(this.heal, this.hit, false);
-                        character2.SetStatusList(status2);
+                        CharacterStatusPartyRegen buddySideStatus = buddySideCharacter.SetupPartyRegen(this.heal, this.hit, false);
+                        buddySideCharacter.SetStatusList(buddySideStatus);
                     }
                 }
             }
