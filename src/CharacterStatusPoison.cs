@@ -29,13 +29,13 @@ public class CharacterStatusPoison : CharacterStatusSpaceTimeEffectBase
         get
         {
             // Each tick deals at least 1. For example, 3 * 0.2 = 0.6 becomes 1.
-            float num = this.damageValue * this.damageRate;
-            int num2 = (int)num;
-            if (num2 < 1)
+            float scaledDamage = this.damageValue * this.damageRate;
+            int tickDamage = (int)scaledDamage;
+            if (tickDamage < 1)
             {
-                num2 = 1;
+                tickDamage = 1;
             }
-            return num2;
+            return tickDamage;
         }
     }
 
