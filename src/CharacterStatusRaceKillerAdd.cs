@@ -14,12 +14,12 @@ public class CharacterStatusRaceKillerAdd : CharacterStatus
     {
         // num2 is the effect id, and 0 or less means no effect.
         this.DestoryEffect();
-        int num = 0;
+        int effectId = 0;
         if (0 < hit.num2)
         {
-            num = hit.num2;
+            effectId = hit.num2;
         }
-        base.Setup(owner, hit, num);
+        base.Setup(owner, hit, effectId);
         this.statusId = 53;
         // A num0 of 0 or less keeps the previous groupId.
         if (0 < hit.num0)
