@@ -18,10 +18,10 @@ public class CharacterStatusRevengeBarrier : CharacterStatus
         {
             effect = hit.num2;
         }
-        int num = 1;
-        if (0 < num)
+        int initialHitCount = 1;
+        if (0 < initialHitCount)
         {
-            this.hitCount = num;
+            this.hitCount = initialHitCount;
         }
         base.Setup(owner, hit, effect);
         this.statusId = 60;
