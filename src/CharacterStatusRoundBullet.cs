@@ -14,9 +14,9 @@ public class CharacterStatusRoundBullet : CharacterStatusShadowCloneRound
         {
             return;
         }
-        if (this.mineNum > 3)
+        if (this.mineNum > MAX_ROUND_BULLET)
         {
-            this.mineNum = 3;
+            this.mineNum = MAX_ROUND_BULLET;
         }
         this.mineEffectTime = hit.Num1;
         base.Setup(owner, hit, 0);
@@ -30,13 +30,13 @@ public class CharacterStatusRoundBullet : CharacterStatusShadowCloneRound
                 // Bullet i reads the hit row at orderId + i + 1. That row's num0, num0+1 and
                 // num0+2 are its three effect ids.
                 AttackTable.HitData hitData = data.hitDatas[hit.orderId + (i + 1)];
-                int num = hitData.num0;
-                int num2 = hitData.num0 + 1;
-                int num3 = hitData.num0 + 2;
-                EffectController ec = base.CreateEffect(num);
+                int bulletEffectId = hitData.num0;
+                int burstEffectId = hitData.num0 + 1;
+                int finishEffectId = hitData.num0 + 2;
+                EffectController ec = base.CreateEffect(bulletEffectId);
                 ShadowCloneRoundBullet shadowCloneRoundBullet = ec.gameObject.AddComponent<ShadowCloneRoundBullet>();
                 // value and num2 are percents, so 50 becomes 0.5.
-                shadowCloneRoundBullet.Setup(i, owner, ec, num2, num3, hit.value * 0.01f, hit.num2 * 0.01f, hitData);
+                shadowCloneRoundBullet.Setup(i, owner, ec, burstEffectId, finishEffectId, hit.value * 0.01f, hit.num2 * 0.01f, hitData);
                 this.shadowCloneMine[i] = shadowCloneRoundBullet;
             }
         }
