@@ -122,17 +122,16 @@ public class CharacterStatusRule : CharacterStatus
 
     public virtual void PlayBreakEffect()
     {
-        // This local shadows the component's own transform, so the effect attaches to the owner's
-        // status transform.
-        Transform transform = owner.statusTransform;
+        // The effect attaches to the owner's status transform.
+        Transform statusTransform = owner.statusTransform;
         this.breakEffect = EffectManager.I.Create(
             this.breakRuleEffectId,
-            transform
+            statusTransform
             );
         // Create may return null, in which case breakEffect is left null and nothing is attached.
         if (this.breakEffect != null)
         {
-            this.breakEffect.Parent = transform;
+            this.breakEffect.Parent = statusTransform;
             this.breakEffect.LocalPosition = Vector3.zero;
             this.breakEffect.LocalScale = Vector3.one;
             // The effect stays at the status transform's origin at unit scale and does not follow
