@@ -14,15 +14,15 @@ public class CharacterStatusShadowCloneFunnelAuto : CharacterStatusShadowCloneFu
 		this.effectTime = hit.num2;
 		base.Setup(owner, hit, 0);
 		this.statusId = 89;
-		int num = 2;
-		for (int i = 0; i < num; i++)
+		int funnelCount = (int)FunnelType.Max;
+		for (int i = 0; i < funnelCount; i++)
 		{
 			// Slots that already hold a funnel are kept, so a repeated Setup adds no duplicate
 			// components.
 			if (this.shadowCloneFunnels[i] == null)
 			{
 				ShadowCloneFunnelAuto shadowCloneFunnelAuto = owner.gameObject.AddComponent<ShadowCloneFunnelAuto>();
-				shadowCloneFunnelAuto.Setup(i, num, owner, this.funnelEffectId, CharacterStatusShadowCloneFunnel.FUNNEL_POSITION[i], this.projectileWeapon, hit);
+				shadowCloneFunnelAuto.Setup(i, funnelCount, owner, this.funnelEffectId, CharacterStatusShadowCloneFunnel.FUNNEL_POSITION[i], this.projectileWeapon, hit);
 				this.shadowCloneFunnels[i] = shadowCloneFunnelAuto;
 			}
 		}
