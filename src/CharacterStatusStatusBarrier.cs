@@ -15,17 +15,17 @@ public class CharacterStatusStatusBarrier : CharacterStatus
 			return;
 		}
 		// Fallback effect id, used when the hit data supplies none.
-		int num = 3151;
+		int effectId = 3151;
 		if (0 < hit.num2) {
-			num = hit.num2;
+			effectId = hit.num2;
 		}
-		base.Setup(owner, hit, num);
+		base.Setup(owner, hit, effectId);
 		this.statusId = 77;
-		int num2 = (int)hit.Num0;
+		int absorbableHitCount = (int)hit.Num0;
 		// With a non-positive count, hitCount stays at zero, so OnBarriered never ends the barrier
 		// and only the timer can.
-		if (0 < num2) {
-			this.hitCount = num2;
+		if (0 < absorbableHitCount) {
+			this.hitCount = absorbableHitCount;
 		}
 		if (partyFlag) {
 			this.SetupPartyMember(hit);
@@ -93,17 +93,17 @@ public class CharacterStatusStatusBarrier : CharacterStatus
 				// The barrier goes to partyMembers if the owner is in that list, otherwise to
 				// buddyMembers.
 				if (Singleton<InGameManager>.I.partyMembers.Exists(p => p == ownerPlayer)) {
-					using (List<Player>.Enumerator enumerator = Singleton<InGameManager>.I.partyMembers.GetEnumerator()) {
-						while (enumerator.MoveNext()) {
-							Player character2 = enumerator.Current;
-							action((Character)character2);
+					using (List<Player>.Enumerator partyEnumerator = Singleton<InGameManager>.I.partyMembers.GetEnumerator()) {
+						while (partyEnumerator.MoveNext()) {
+							Player partyMember = partyEnumerator.Current;
+							action((Character)partyMember);
 						}
 					}
 				} else {
-					using (List<Player>.Enumerator enumerator2 = Singleton<InGameManager>.I.buddyMembers.GetEnumerator()) {
-						while (enumerator2.MoveNext()) {
-							Player character3 = enumerator2.Current;
-							action((Character)character3);
+					using (List<Player>.Enumerator buddyEnumerator = Singleton<InGameManager>.I.buddyMembers.GetEnumerator()) {
+						while (buddyEnumerator.MoveNext()) {
+							Player buddyMember = buddyEnumerator.Current;
+							action((Character)buddyMember);
 						}
 					}
 				}
@@ -114,11 +114,11 @@ public class CharacterStatusStatusBarrier : CharacterStatus
 				return;
 			}
 			List<Character> userPlayers = Singleton<CharacterManager>.I.GetUserPlayers();
-			using (List<Character>.Enumerator enumerator3 = userPlayers.GetEnumerator()) {
-				while (enumerator3.MoveNext()) {
-					Character character4 = enumerator3.Current;
-					if (!(character4 == Singleton<CharacterManager>.I.helper)) {
-						action(character4);
+			using (List<Character>.Enumerator userPlayerEnumerator = userPlayers.GetEnumerator()) {
+				while (userPlayerEnumerator.MoveNext()) {
+					Character userPlayer = userPlayerEnumerator.Current;
+					if (!(userPlayer == Singleton<CharacterManager>.I.helper)) {
+						action(userPlayer);
 					}
 				}
 			}
