@@ -71,7 +71,7 @@ public class CharacterStatusStickiness : CharacterStatus
 			return;
 		}
 		this.remainTouchCount--;
-		Transform transform = this.owner.statusTransform;
-		Singleton<EffectManager>.I.Create(EffectManager.Effect.StickinessTap, transform);
+		Transform statusTransform = this.owner.statusTransform;
+		Singleton<EffectManager>.I.Create(EffectManager.Effect.StickinessTap, statusTransform);
 	}
 }
