@@ -98,9 +98,9 @@ public class CharacterStatusSummonsMonster : CharacterStatus
 	{
 		this.IsSummons = true;
 		this.IsSummonsSkill = isSummonsSkill;
-		bool flag = Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop;
-		bool flag2 = flag && Singleton<CoopManager>.I.IsRoomOwner();
-		if (flag && !flag2) {
+		bool isCoop = Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop;
+		bool isRoomOwner = isCoop && Singleton<CoopManager>.I.IsRoomOwner();
+		if (isCoop && !isRoomOwner) {
 			return;
 		}
 		int objectId = Singleton<StageManager>.I.SpawnSummonsMonster(this.param);
@@ -117,12 +117,12 @@ public class CharacterStatusSummonsMonster : CharacterStatus
 		}
 		// Broadcasts the final position and facing so other clients place the monster the same
 		// way.
-		if (flag) {
-			Coop_Model_Position coop_Model_Position = new Coop_Model_Position();
-			coop_Model_Position.position = this.usingMonster.myTransform.position;
-			coop_Model_Position.direction = this.usingMonster.myTransform.rotation.eulerAngles.y;
-			coop_Model_Position.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(this.usingMonster);
-			Singleton<CoopManager>.I.SendInGameEventPacketBroadcast<Coop_Model_Position>(coop_Model_Position, true, null);
+		if (isCoop) {
+			Coop_Model_Position positionPacket = new Coop_Model_Position();
+			positionPacket.position = this.usingMonster.myTransform.position;
+			positionPacket.direction = this.usingMonster.myTransform.rotation.eulerAngles.y;
+			positionPacket.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(this.usingMonster);
+			Singleton<CoopManager>.I.SendInGameEventPacketBroadcast<Coop_Model_Position>(positionPacket, true, null);
 		}
 	}
 
@@ -133,9 +133,9 @@ public class CharacterStatusSummonsMonster : CharacterStatus
 	public void Summons(bool isSummonsSkill = false, bool setupTransform = false)
 	{
 		Vector3 pos = Vector3.zero;
-		bool flag = false;
+		bool isPlayerStart = false;
 		if (Singleton<StageManager>.IsValid()) {
-			Transform startTransform = Singleton<StageManager>.I.GetStartTransform(out flag);
+			Transform startTransform = Singleton<StageManager>.I.GetStartTransform(out isPlayerStart);
 			if (startTransform != null) {
 				pos = startTransform.position + Vector3.up * 0.01f;
 			}
@@ -173,50 +173,50 @@ public class CharacterStatusSummonsMonster : CharacterStatus
 	/// </summary>
 	public void SetupTransform(Character chara, Vector3 popPosition, Quaternion popRotation)
 	{
-		int num = 0;
-		num |= 1 << (LayerMask.NameToLayer("Stage") & 0x1F);
-		num |= 1 << (LayerMask.NameToLayer("StageAction") & 0x1F);
-		num |= 1 << (LayerMask.NameToLayer("StageObject") & 0x1F);
-		num |= 1 << (LayerMask.NameToLayer("BreakableStageObject") & 0x1F);
-		num |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 0x1F);
-		num |= 1 << (LayerMask.NameToLayer("HitStageOnly") & 0x1F);
-		num |= 1 << (LayerMask.NameToLayer("Monster") & 0x1F);
+		int obstacleLayerMask = 0;
+		obstacleLayerMask |= 1 << (LayerMask.NameToLayer("Stage") & 0x1F);
+		obstacleLayerMask |= 1 << (LayerMask.NameToLayer("StageAction") & 0x1F);
+		obstacleLayerMask |= 1 << (LayerMask.NameToLayer("StageObject") & 0x1F);
+		obstacleLayerMask |= 1 << (LayerMask.NameToLayer("BreakableStageObject") & 0x1F);
+		obstacleLayerMask |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 0x1F);
+		obstacleLayerMask |= 1 << (LayerMask.NameToLayer("HitStageOnly") & 0x1F);
+		obstacleLayerMask |= 1 << (LayerMask.NameToLayer("Monster") & 0x1F);
 		// Clearance of just over one body width: radius 0.5 gives 1.05.
-		float num2 = chara.characterController.radius * 2.1f;
-		Vector3 a = popPosition - this.owner.myTransform.position;
+		float clearance = chara.characterController.radius * 2.1f;
+		Vector3 popDirection = popPosition - this.owner.myTransform.position;
 		// The ray reaches past the target by the clearance so obstacles just beyond it are caught.
-		a += a.normalized * num2;
-		Ray ray = new Ray(this.owner.myTransform.position, a);
+		popDirection += popDirection.normalized * clearance;
+		Ray ray = new Ray(this.owner.myTransform.position, popDirection);
 		RaycastHit raycastHit = default(RaycastHit);
-		if (Physics.Raycast(ray, out raycastHit, a.magnitude, num)) {
+		if (Physics.Raycast(ray, out raycastHit, popDirection.magnitude, obstacleLayerMask)) {
 			// Steps back from the hit point toward the owner by the clearance, and never below y
 			// 0.
-			Vector3 a2 = raycastHit.point + (a * -1f).normalized * num2;
-			if (0f > a2.y) {
-				a2.y = 0f;
+			Vector3 steppedBackPosition = raycastHit.point + (popDirection * -1f).normalized * clearance;
+			if (0f > steppedBackPosition.y) {
+				steppedBackPosition.y = 0f;
 			}
-			popPosition = a2;
-			Vector3 a3 = popPosition - this.owner.myTransform.position;
-			Ray ray2 = new Ray(this.owner.myTransform.position, a3);
+			popPosition = steppedBackPosition;
+			Vector3 adjustedDirection = popPosition - this.owner.myTransform.position;
+			Ray adjustedRay = new Ray(this.owner.myTransform.position, adjustedDirection);
 			// If the path to the adjusted point is still blocked, use the owner's position.
-			if (Physics.Raycast(ray2, out raycastHit, a3.magnitude, num)) {
+			if (Physics.Raycast(adjustedRay, out raycastHit, adjustedDirection.magnitude, obstacleLayerMask)) {
 				popPosition = this.owner.myTransform.position;
 			}
 		}
-		int num3 = 0;
-		num3 |= 1 << (LayerMask.NameToLayer("Stage") & 0x1F);
-		num3 |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 0x1F);
-		Ray ray3 = new Ray(popPosition, Vector3.down);
+		int groundLayerMask = 0;
+		groundLayerMask |= 1 << (LayerMask.NameToLayer("Stage") & 0x1F);
+		groundLayerMask |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 0x1F);
+		Ray downRay = new Ray(popPosition, Vector3.down);
 		// Needs ground below and stage geometry in all four horizontal directions. Otherwise the
 		// owner's position is used.
-		if (!Physics.Raycast(ray3, float.PositiveInfinity, num3)) {
+		if (!Physics.Raycast(downRay, float.PositiveInfinity, groundLayerMask)) {
 			popPosition = this.owner.myTransform.position;
 		} else {
-			Ray ray4 = new Ray(popPosition, Vector3.forward);
-			Ray ray5 = new Ray(popPosition, Vector3.back);
-			Ray ray6 = new Ray(popPosition, Vector3.right);
-			Ray ray7 = new Ray(popPosition, Vector3.left);
-			if (!Physics.Raycast(ray4, float.PositiveInfinity, num3) || !Physics.Raycast(ray5, float.PositiveInfinity, num3) || !Physics.Raycast(ray6, float.PositiveInfinity, num3) || !Physics.Raycast(ray7, float.PositiveInfinity, num3)) {
+			Ray forwardRay = new Ray(popPosition, Vector3.forward);
+			Ray backRay = new Ray(popPosition, Vector3.back);
+			Ray rightRay = new Ray(popPosition, Vector3.right);
+			Ray leftRay = new Ray(popPosition, Vector3.left);
+			if (!Physics.Raycast(forwardRay, float.PositiveInfinity, groundLayerMask) || !Physics.Raycast(backRay, float.PositiveInfinity, groundLayerMask) || !Physics.Raycast(rightRay, float.PositiveInfinity, groundLayerMask) || !Physics.Raycast(leftRay, float.PositiveInfinity, groundLayerMask)) {
 				popPosition = this.owner.myTransform.position;
 			}
 		}
