@@ -24,8 +24,8 @@ public class CharacterStatusTransAm : CharacterStatusSpaceTimeEffectBase
 	{
 		this.effectId = 3671;
 		this.intervalTime = hit.num1;
-		float a = (float)hit.num2 * 0.01f;
-		this.poisonDamageValue = Util.Ftoi((float)owner.MaxHp * a);
+		float poisonDamageRate = (float)hit.num2 * 0.01f;
+		this.poisonDamageValue = Util.Ftoi((float)owner.MaxHp * poisonDamageRate);
 		// At least 1, so every tick deals damage.
 		this.poisonDamageValue = Mathf.Max(1, this.poisonDamageValue);
 		base.Setup(owner, hit, this.effectId);
@@ -59,10 +59,10 @@ public class CharacterStatusTransAm : CharacterStatusSpaceTimeEffectBase
 			return;
 		}
 		if (this.effect == null || this.effect.IsDestroyed) {
-			Transform transform = this.owner.statusTransform;
-			this.effect = Singleton<EffectManager>.I.Create(this.effectId, transform);
+			Transform statusTransform = this.owner.statusTransform;
+			this.effect = Singleton<EffectManager>.I.Create(this.effectId, statusTransform);
 			if (this.effect != null) {
-				this.effect.Parent = transform;
+				this.effect.Parent = statusTransform;
 				this.effect.LocalPosition = Vector3.zero;
 				this.effect.LocalScale = Vector3.one;
 				this.effect.isDependRotation = false;
