@@ -81,66 +81,66 @@ public class CharacterStatusTransform : CharacterStatus
 		this.buffData.checkCategory3 = hitData.num2;
 		base.Setup(owner, hit, this.buffEffectId);
 		this.statusId = 73;
-		bool flag = false;
+		bool wasStealthActive = false;
 		// The stealth shader is cleared before the mesh swap and reapplied afterwards so the new
 		// meshes get it too.
 		if (owner.IsActiveStealthShader) {
 			owner.ResetStealthShader();
-			flag = true;
+			wasStealthActive = true;
 		}
-		GameObject gameObject = owner.transform.Find("head2").gameObject;
+		GameObject meshObject = owner.transform.Find("head2").gameObject;
 		// Early returns leave playFlag false, so the next Setup runs in full again.
-		if (gameObject == null) {
+		if (meshObject == null) {
 			return;
 		}
-		this.afterHeadMesh = (gameObject.GetComponent<SkinnedMeshRenderer>() as SkinnedMeshRenderer);
+		this.afterHeadMesh = meshObject.GetComponent<SkinnedMeshRenderer>();
 		if (this.afterHeadMesh == null) {
-			if (flag) {
+			if (wasStealthActive) {
 				owner.SetupStealthShader();
 			}
 			return;
 		}
-		gameObject.SetActive(true);
-		gameObject = owner.transform.Find("body2").gameObject;
-		if (gameObject == null) {
+		meshObject.SetActive(true);
+		meshObject = owner.transform.Find("body2").gameObject;
+		if (meshObject == null) {
 			return;
 		}
-		this.afterBodyMesh = (gameObject.GetComponent<SkinnedMeshRenderer>() as SkinnedMeshRenderer);
+		this.afterBodyMesh = meshObject.GetComponent<SkinnedMeshRenderer>();
 		if (this.afterBodyMesh == null) {
 			this.afterHeadMesh.gameObject.SetActive(false);
-			if (flag) {
+			if (wasStealthActive) {
 				owner.SetupStealthShader();
 			}
 			return;
 		}
-		gameObject.SetActive(true);
+		meshObject.SetActive(true);
 		// A combined mesh is hidden as one object. Otherwise head and body are hidden separately.
-		Transform transform = owner.transform.Find("CombinedSkinnedMesh");
-		if (transform == null) {
+		Transform combinedMeshTransform = owner.transform.Find("CombinedSkinnedMesh");
+		if (combinedMeshTransform == null) {
 			this.beforeHeadObject = owner.transform.Find("head").gameObject;
 			this.beforeBodyObject = owner.transform.Find("body").gameObject;
 			this.beforeHeadObject.SetActive(false);
 			this.beforeBodyObject.SetActive(false);
 		} else {
-			this.beforeObject = transform.gameObject;
+			this.beforeObject = combinedMeshTransform.gameObject;
 			this.beforeObject.SetActive(false);
 		}
-		bool flag2 = false;
+		bool isToonRendererAdded = false;
 		if (Singleton<GraphicsManager>.I.IsToonRenderesMaterial(this.afterHeadMesh.sharedMaterial)) {
 			owner.ToonRenderers.Add(this.afterHeadMesh);
-			flag2 = true;
+			isToonRendererAdded = true;
 		}
 		if (Singleton<GraphicsManager>.I.IsToonRenderesMaterial(this.afterBodyMesh.sharedMaterial)) {
 			owner.ToonRenderers.Add(this.afterBodyMesh);
-			flag2 = true;
+			isToonRendererAdded = true;
 		}
 		this.PlayGroundEffect();
 		this.PlaySpecialEffect();
 		// Shaders are rebuilt only if a toon renderer was added.
-		if (flag2) {
+		if (isToonRendererAdded) {
 			owner.SetupDefaultShader();
 		}
-		if (flag) {
+		if (wasStealthActive) {
 			owner.SetupStealthShader();
 		}
 		this.playFlag = true;
@@ -227,10 +227,10 @@ public class CharacterStatusTransform : CharacterStatus
 	protected override void OnDestroy()
 	{
 		// Stealth is cleared while the meshes are restored, then reapplied at the end.
-		bool flag = false;
+		bool wasStealthActive = false;
 		if (this.owner.IsActiveStealthShader) {
 			this.owner.ResetStealthShader();
-			flag = true;
+			wasStealthActive = true;
 		}
 		if (this.afterHeadMesh != null) {
 			this.owner.ToonRenderers.Remove(this.afterHeadMesh);
@@ -269,7 +269,7 @@ public class CharacterStatusTransform : CharacterStatus
 			}
 			this.specialEffectCon = null;
 		}
-		if (flag) {
+		if (wasStealthActive) {
 			this.owner.SetupStealthShader();
 		}
 		if (Singleton<EffectManager>.IsValid() && 0 < this.finishEffectId) {
