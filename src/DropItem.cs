@@ -133,9 +133,9 @@ public class DropItem : CachedObject
 		}
 		// Getting may move the hierarchy onto the UI layer, so reuse must put it back on layer 0.
 		Transform[] componentsInChildren = GetComponentsInChildren<Transform>(includeInactive: true);
-		foreach (Transform transform in componentsInChildren)
+		foreach (Transform childTransform in componentsInChildren)
 		{
-			transform.gameObject.layer = 0;
+			childTransform.gameObject.layer = 0;
 		}
 		m_Item.type = Refer.ItemType.None;
 		m_Item.name = null;
@@ -146,7 +146,7 @@ public class DropItem : CachedObject
 	public override void Start()
 	{
 		base.Start();
-		float num = 0f;
+		float launchSpeed = 0f;
 		if (model == null)
 		{
 			model = base.gameObject;
@@ -155,14 +155,14 @@ public class DropItem : CachedObject
 		{
 			model2.transform.parent = model.transform;
 		}
-		// num is the upward launch speed. Types not listed keep the defaults: Jump appear, Liner
+		// launchSpeed is the upward launch speed. Types not listed keep the defaults: Jump appear, Liner
 		// getting, World space.
 		switch (m_Item.type)
 		{
 		case Refer.ItemType.Gold:
 			getting_time = 0.5f;
 			omegaY = 1f;
-			num = UnityEngine.Random.Range(5f, 8f);
+			launchSpeed = UnityEngine.Random.Range(5f, 8f);
 			gettingSpace = GettingSpace.UI;
 			gettingMoveType = GettingMoveType.Curve;
 			appearBound = 2;
@@ -171,7 +171,7 @@ public class DropItem : CachedObject
 			getting_time = 0.5f;
 			omegaY = 0.25f;
 			postureRot = Quaternion.Euler(UnityEngine.Random.Range(0, 360), UnityEngine.Random.Range(0, 360), UnityEngine.Random.Range(0, 360));
-			num = UnityEngine.Random.Range(5f, 8f);
+			launchSpeed = UnityEngine.Random.Range(5f, 8f);
 			gettingSpace = GettingSpace.UI;
 			gettingMoveType = GettingMoveType.Curve;
 			appearBound = 2;
@@ -190,7 +190,7 @@ public class DropItem : CachedObject
 			getting_time = 1f;
 			omegaY = 0.25f;
 			gettingMoveType = GettingMoveType.Spin;
-			num = UnityEngine.Random.Range(6f, 9f);
+			launchSpeed = UnityEngine.Random.Range(6f, 9f);
 			break;
 		case Refer.ItemType.Weapon:
 			getting_time = 0.5f;
@@ -209,13 +209,13 @@ public class DropItem : CachedObject
 			appearMoveType = AppearMoveType.FloatSpin;
 			break;
 		case Refer.ItemType.Sp:
-			num = UnityEngine.Random.Range(5f, 8f);
+			launchSpeed = UnityEngine.Random.Range(5f, 8f);
 			getting_time = 1f;
 			omegaY = 0f;
 			gettingMoveType = GettingMoveType.Spin;
 			break;
 		case Refer.ItemType.Hp:
-			num = UnityEngine.Random.Range(5f, 8f);
+			launchSpeed = UnityEngine.Random.Range(5f, 8f);
 			getting_time = 1f;
 			omegaY = 0f;
 			gettingMoveType = GettingMoveType.Spin;
@@ -225,7 +225,7 @@ public class DropItem : CachedObject
 		if (m_Item.type != Refer.ItemType.Card)
 		{
 			// Random horizontal drift of 0.25–1 in any direction, plus the vertical launch speed.
-			velocity = Quaternion.Euler(0f, UnityEngine.Random.Range(0f, 360f), 0f) * Vector3.right * UnityEngine.Random.Range(0.25f, 1f) + Vector3.up * num;
+			velocity = Quaternion.Euler(0f, UnityEngine.Random.Range(0f, 360f), 0f) * Vector3.right * UnityEngine.Random.Range(0.25f, 1f) + Vector3.up * launchSpeed;
 		}
 		if (trail != null)
 		{
@@ -293,8 +293,8 @@ public class DropItem : CachedObject
 			{
 				// timer counts down from 1, so the max keeps the factor at 1 and the model stays
 				// at appearScale.
-				float num = Mathf.Max(1f, (0.5f - timer) / 0.5f);
-				model.transform.localScale = defaultScale * num * appearScale;
+				float scaleFactor = Mathf.Max(1f, (0.5f - timer) / 0.5f);
+				model.transform.localScale = defaultScale * scaleFactor * appearScale;
 				timer -= deltaTime;
 				break;
 			}
@@ -344,16 +344,15 @@ public class DropItem : CachedObject
 				{
 					componentsInChildren[i].gameObject.layer = LayerMask.NameToLayer("WCAT_UI");
 				}
-				bool flag = UnityEngine.Random.Range(0, 2) == 0;
+				bool isRightSide = UnityEngine.Random.Range(0, 2) == 0;
 				Vector3 endPosition = GetEndPosition();
-				Vector3[] array = new Vector3[2];
+				Vector3[] pathPoints = new Vector3[2];
 				// The single waypoint sits 0.1 to a random side of the icon, 20% of the way toward
 				// the item's height, which gives a curved path. ItemGet runs when the path
 				// completes.
-				array[0] = ((!flag) ? new Vector3(endPosition.x - 0.1f, Mathf.Lerp(endPosition.y, base.transform.position.y, 0.2f), endPosition.z) : new Vector3(endPosition.x + 0.1f, Mathf.Lerp(endPosition.y, base.transform.position.y, 0.2f), endPosition.z));
-				array[1] = endPosition;
-				Vector3[] args = array;
-				iTween.MoveTo(base.gameObject, iTween.Hash("path", args, "time", 0.3f, "easetype", iTween.EaseType.easeInQuad, "oncomplete", "ItemGet"));
+				pathPoints[0] = ((!isRightSide) ? new Vector3(endPosition.x - 0.1f, Mathf.Lerp(endPosition.y, base.transform.position.y, 0.2f), endPosition.z) : new Vector3(endPosition.x + 0.1f, Mathf.Lerp(endPosition.y, base.transform.position.y, 0.2f), endPosition.z));
+				pathPoints[1] = endPosition;
+				iTween.MoveTo(base.gameObject, iTween.Hash("path", pathPoints, "time", 0.3f, "easetype", iTween.EaseType.easeInQuad, "oncomplete", "ItemGet"));
 				if (particle != null)
 				{
 					particle.gameObject.SetActive(value: false);
@@ -389,16 +388,16 @@ public class DropItem : CachedObject
 	private void UpdateGetting()
 	{
 		timer -= Singleton<TimeManager>.I.DeltaTime3D;
-		float num = Mathf.Max(0f, timer / getting_time);
+		float progress = Mathf.Max(0f, timer / getting_time);
 		// Ease-in from 0 at the start to 1 at the end: 1 - cos of the elapsed fraction times 90°.
-		num = Mathf.Cos(((float)Math.PI / 180f) * ((1f - num) * 90f));
-		num = 1f - num;
+		progress = Mathf.Cos(((float)Math.PI / 180f) * ((1f - progress) * 90f));
+		progress = 1f - progress;
 		switch (gettingMoveType)
 		{
 		case GettingMoveType.Liner:
 			rotateY += omegaY * 1460f * Singleton<TimeManager>.I.DeltaTime3D;
-			base.transform.position = GetEndPosition() + distance * (1f - num * num);
-			model.transform.localScale = defaultScale * Mathf.Max(1f, appearScale * (1f - num));
+			base.transform.position = GetEndPosition() + distance * (1f - progress * progress);
+			model.transform.localScale = defaultScale * Mathf.Max(1f, appearScale * (1f - progress));
 			if (timer <= 0f || Singleton<CharacterManager>.I.myChara == null)
 			{
 				ItemGet();
@@ -408,7 +407,7 @@ public class DropItem : CachedObject
 			rotateY += omegaY * 1460f * Singleton<TimeManager>.I.DeltaTime3D;
 			// Orbits the end point by up to gettingRotate while the offset shrinks to 20% of the
 			// start distance.
-			base.transform.position = GetEndPosition() + Quaternion.Euler(0f, gettingRotate * num, 0f) * (distance * (1f - num * 0.8f));
+			base.transform.position = GetEndPosition() + Quaternion.Euler(0f, gettingRotate * progress, 0f) * (distance * (1f - progress * 0.8f));
 			if (timer <= 0f || Singleton<CharacterManager>.I.myChara == null)
 			{
 				ItemGet();
