@@ -162,12 +162,12 @@ public class EffectManager : Singleton<EffectManager>
 	}
 
 	/// <summary>
-	/// Keeps num effects of id ready.
+	/// Keeps count effects of id ready.
 	/// </summary>
-	public void PreCacheEffect(int id, int num)
+	public void PreCacheEffect(int id, int count)
 	{
 		List<EffectController> cache = GetCache(id);
-		while (cache.Count < num)
+		while (cache.Count < count)
 		{
 			EffectController effect = InstantiateEffect(id);
 			effect.gameObject.SetActive(false);
@@ -260,11 +260,11 @@ public class EffectManager : Singleton<EffectManager>
 
 	private EffectController InstantiateEffect(int id)
 	{
-		GameObject obj = Instantiate(LoadPrefab(id)) as GameObject;
-		EffectController effect = obj.GetComponent<EffectController>();
+		GameObject effectObject = Instantiate(LoadPrefab(id)) as GameObject;
+		EffectController effect = effectObject.GetComponent<EffectController>();
 		if (effect == null)
 		{
-			effect = obj.AddComponent<EffectController>();
+			effect = effectObject.AddComponent<EffectController>();
 		}
 		effect.Id = id;
 		return effect;
