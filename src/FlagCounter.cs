@@ -19,9 +19,9 @@ public class FlagCounter : MonoBehaviour
 	{
 		if (!Singleton<StageManager>.IsValid()) return;
 
-		List<FlagSwitch> list = Singleton<StageManager>.I.GetInvalidFlagSwitchObject();
-		if (list == null) return;
+		List<FlagSwitch> invalidFlagSwitches = Singleton<StageManager>.I.GetInvalidFlagSwitchObject();
+		if (invalidFlagSwitches == null) return;
 
-		label.text = list.Count.ToString();
+		label.text = invalidFlagSwitches.Count.ToString();
 	}
 }
