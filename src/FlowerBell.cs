@@ -135,14 +135,14 @@ public class FlowerBell : BreakableObjectBase {
 
 	private void SetupSoundId()
 	{
-		string name = gameObject.name;
+		string objectName = gameObject.name;
 		// An object whose name is not listed keeps spo_001. A listed text that names no SE member
 		// makes Enum.Parse throw.
-		if (soundDic.ContainsKey (name) == false) {
+		if (soundDic.ContainsKey (objectName) == false) {
 			return;
 		}
-		string text = soundDic [name];
-		this.soundId = (SoundManager.SE)System.Enum.Parse (typeof(SoundManager.SE), text);
+		string seName = soundDic [objectName];
+		this.soundId = (SoundManager.SE)System.Enum.Parse (typeof(SoundManager.SE), seName);
 	}
 
 
