@@ -75,13 +75,13 @@ public class HourglassSwitch : AttackSwitchBase
         sandEnd = myTransform.Find("sand/end_sand").gameObject;
         sandEnd2 = myTransform.Find("sand/end_sand_DUP1").gameObject;
 
-        var list = new List<Renderer>();
-        list.AddRange(sandIdle.GetComponentsInChildren<Renderer>());
-        list.AddRange(sandStart.GetComponentsInChildren<Renderer>());
-        list.AddRange(sandStart2.GetComponentsInChildren<Renderer>());
-        list.AddRange(sandEnd.GetComponentsInChildren<Renderer>());
-        list.AddRange(sandEnd2.GetComponentsInChildren<Renderer>());
-        sandRenders = list.ToArray();
+        var sandRendererList = new List<Renderer>();
+        sandRendererList.AddRange(sandIdle.GetComponentsInChildren<Renderer>());
+        sandRendererList.AddRange(sandStart.GetComponentsInChildren<Renderer>());
+        sandRendererList.AddRange(sandStart2.GetComponentsInChildren<Renderer>());
+        sandRendererList.AddRange(sandEnd.GetComponentsInChildren<Renderer>());
+        sandRendererList.AddRange(sandEnd2.GetComponentsInChildren<Renderer>());
+        sandRenders = sandRendererList.ToArray();
 
         sandLightShader = Resources.Load("Common/Shaders/StageObjectAdd", typeof(Shader)) as Shader;
         sandDefaultShader = Resources.Load("Common/Shaders/StageObjectOpa", typeof(Shader)) as Shader;
