@@ -864,13 +864,13 @@ public class InGameManager : Singleton<InGameManager>
 
     private List<UnitModel.Param> GetPlayerUnits()
     {
-        var list = new List<UnitModel.Param>();
+        var playerUnits = new List<UnitModel.Param>();
         if (CoopManager.I.IsCoop4)
         {
             foreach (var client in CoopManager.I.ClientList)
             {
                 if (client == null) continue;
-                list.Add(client.UnitParam);
+                playerUnits.Add(client.UnitParam);
             }
         }
         else if (CoopManager.I.IsCoop2p)
@@ -878,15 +878,15 @@ public class InGameManager : Singleton<InGameManager>
             foreach (var client in CoopManager.I.ClientList)
             {
                 if (client == null) continue;
-                list.AddRange(client.UnitParams);
+                playerUnits.AddRange(client.UnitParams);
             }
         }
         else
         {
-            list.AddRange(GlobalDataManager.I.m_Player.CurrentDeck.HandUnits);
-            if (GlobalDataManager.I.m_Helper != null) list.Add(GlobalDataManager.I.m_Helper);
+            playerUnits.AddRange(GlobalDataManager.I.m_Player.CurrentDeck.HandUnits);
+            if (GlobalDataManager.I.m_Helper != null) playerUnits.Add(GlobalDataManager.I.m_Helper);
         }
-        return list;
+        return playerUnits;
     }
 
 	private void PreCacheStageObject() {
@@ -949,8 +949,8 @@ public class InGameManager : Singleton<InGameManager>
 		}
 		
 		case 1: { // 捕まっても自分に戻る
-			var list = CharacterManager.I.GetEnemies();
-			foreach( Character enemy in list ) {
+			var enemyCharacters = CharacterManager.I.GetEnemies();
+			foreach( Character enemy in enemyCharacters ) {
 				Player p = enemy as Player;
 				// Only enemies that are Player characters are frozen into the posed animation.
 				if( p == null )
@@ -1843,10 +1843,10 @@ public class InGameManager : Singleton<InGameManager>
 				};
 				// Failure hints rotate through the four entries. A stored value of 5 shows entry 1
 				// and stores 2 for next time.
-				var num = GlobalDataManager.I.m_CommonSaveData.showParam.questFailedHint % hint.Length;
+				var hintIndex = GlobalDataManager.I.m_CommonSaveData.showParam.questFailedHint % hint.Length;
 				GlobalDataManager.I.m_CommonSaveData.showParam.questFailedHint = (GlobalDataManager.I.m_CommonSaveData.showParam.questFailedHint + 1) % hint.Length;
 
-				var msg = hint[num];
+				var msg = hint[hintIndex];
 
 				var act = new Action<Dialog.Result>(r => {
 					StartCoroutine(WaitForSecondsIgnoreTimeScale(0.25f, () => {
@@ -2397,12 +2397,12 @@ public class InGameManager : Singleton<InGameManager>
 
     private UserStatusModel.AddParameter GetTownParam(int userId)
     {
-        var list = GlobalDataManager.I.m_CurrentGeneratedQuest.playerAddParams;
+        var userAddParams = GlobalDataManager.I.m_CurrentGeneratedQuest.playerAddParams;
         // With no per-user list, or no entry for this user, the local player's own parameters are
         // used.
-        if (list == null)
+        if (userAddParams == null)
             return GlobalDataManager.I.m_Player.addParameter;
-        foreach (var param in list)
+        foreach (var param in userAddParams)
         {
             if (param == null) continue;
             if (param.userId == userId) return param;
