@@ -317,14 +317,14 @@ public partial class Player : Character
         }
     }
 
-    void SetActionSkillCategoryBuff(PassiveSkill.ActionSkillCategoryBuff[] array)
+    void SetActionSkillCategoryBuff(PassiveSkill.ActionSkillCategoryBuff[] categoryBuffs)
     {
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < categoryBuffs.Length; i++)
         {
             // This requires InitActionSkillCategoryBuff to have run first, and the input array
             // must not exceed the category count.
-            actionSkillCategoryBuffArray[i].atkUpRate += array[i].atkUpRate;
-            actionSkillCategoryBuffArray[i].elementAtkUpRate += array[i].elementAtkUpRate;
+            actionSkillCategoryBuffArray[i].atkUpRate += categoryBuffs[i].atkUpRate;
+            actionSkillCategoryBuffArray[i].elementAtkUpRate += categoryBuffs[i].elementAtkUpRate;
         }
     }
 
