@@ -35,11 +35,11 @@ public partial class Player : Character
             {
                 if (Singleton<CoopManager>.I.SlotList[i].status != RoomModel.SlotInfo.Status.APPLIED)
                     continue;
-                var ci = Singleton<CoopManager>.I.SlotList[i].clientInfo;
-                if (ci == null)
+                var clientInfo = Singleton<CoopManager>.I.SlotList[i].clientInfo;
+                if (clientInfo == null)
                     continue;
-                var up = ci.UnitParam;
-                if (up == null)
+                var unitParam = clientInfo.UnitParam;
+                if (unitParam == null)
                     continue;
 
                 count++;
@@ -560,12 +560,12 @@ public partial class Player : Character
 
         if (Singleton<StageManager>.IsValid())
         {
-            Transform transform = Singleton<StageManager>.I.GetStartTransform(out isPlayerStart);
-            if (transform != null)
+            Transform startTransform = Singleton<StageManager>.I.GetStartTransform(out isPlayerStart);
+            if (startTransform != null)
             {
                 // The position is lifted slightly so the player lands above the ground rather than
                 // in it. With no stage or start point the target is the world origin.
-                pos = transform.position + Vector3.up * 0.01f;
+                pos = startTransform.position + Vector3.up * 0.01f;
             }
         }
 
@@ -914,10 +914,10 @@ public partial class Player : Character
 				&& this.PlayerSlotNo != -1 && Singleton<CoopManager>.I.SlotList.Length > this.PlayerSlotNo
 				&& Singleton<CoopManager>.I.SlotList[this.PlayerSlotNo] != null)
 			{
-                var ci = Singleton<CoopManager>.I.SlotList[this.PlayerSlotNo].clientInfo;
-                if (ci != null)
+                var clientInfo = Singleton<CoopManager>.I.SlotList[this.PlayerSlotNo].clientInfo;
+                if (clientInfo != null)
                 {
-					userName = ci.userName;
+					userName = clientInfo.userName;
 				}
 			}
 		
@@ -1075,13 +1075,13 @@ public partial class Player : Character
     private void SuccessJustGurd(DamageData damage)
     {
         CachedObject cachedObject = Singleton<CachedObjectManager>.I.BorrowObject(UnityEngine.Resources.Load("Common/Prefabs/JustGuardFont") as GameObject);
-        GameObject gameObject = cachedObject.gameObject;
-        gameObject.transform.parent = Singleton<InGameManager>.I.InGameUI.damageFontRoot;
+        GameObject fontObject = cachedObject.gameObject;
+        fontObject.transform.parent = Singleton<InGameManager>.I.InGameUI.damageFontRoot;
         // The world position is mapped to screen space by the 3D camera, then back by the 2D
         // camera, so the font sits over the character in the UI layer.
         Vector3 position = Singleton<CameraManager>.I.root2D.camera.ScreenToWorldPoint(Singleton<CameraManager>.I.root3D.camera.WorldToScreenPoint(this.myTransform.position));
         position.z = -0.05f;
-        gameObject.transform.position = position;
+        fontObject.transform.position = position;
 
         this.DeleteJustGurdEffect();
         this.m_JustGurdEffect = Singleton<EffectManager>.I.Create(EffectManager.Effect.JustGurd, this.myTransform);
