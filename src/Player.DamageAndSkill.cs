@@ -60,14 +60,14 @@ public partial class Player : Character
         }
 
         // This is true only for a puppet attacker when neither side is an enemy puppet.
-        bool flag = attacker.IsPuppet && (!IsEnemyPuppet && !attacker.IsEnemyPuppet);
+        bool isPuppetAttacker = attacker.IsPuppet && (!IsEnemyPuppet && !attacker.IsEnemyPuppet);
 
         // Support hits (heal, reinforcement, status recovery, SP heal) are never treated as puppet
         // attacks, whatever the puppet flags say.
         return IsHealAttackCollision(ac.hit.effect) ||
             IsReinforcementAttackCollision(ac.hit.effect, ac.hit.value) ||
             IsStatusRecoveryAttackCollision(ac.hit.effect) ||
-            IsSpHealAttackCollision(ac.hit.effect) ? false : flag;
+            IsSpHealAttackCollision(ac.hit.effect) ? false : isPuppetAttacker;
     }
 
     protected override bool IsDamageableState(GameObject hitObj, AttackCollision ac)
