@@ -186,20 +186,20 @@ public partial class Player : Character
 		// 状態異常ステータス現象状態
 		if ( statusAilmentCondtionsDown.Any() ) {
 			foreach ( StatusAilmentConditionDown condition in statusAilmentCondtionsDown ) {
-				bool flag = false;
+				bool isConditionMet = false;
 				// targetStatus 0 means the condition applies under any bad status.
 				if ( condition.targetStatus != 0 ) {
 					CharacterStatus status = GetStatus(condition.targetStatus);
 					if ( status != null ) {
-						flag = true;
+						isConditionMet = true;
 					}
 				} else {
 					if ( HaveBadStatus() ) {
-						flag = true;
+						isConditionMet = true;
 					}
 				}
 				
-				if ( flag ) {
+				if ( isConditionMet ) {
 					atkRate -= condition.atkDownRate;
 					defRate -= condition.defDownRate;
 					hitRate -= condition.hitDownRate;
