@@ -994,24 +994,24 @@ public partial class Player : Character
 	/// <returns></returns>
 	private int GetSpecialAttackActionAddNum()
 	{
-		int num = 0;
+		int actionAddNum = 0;
 
 		CharacterStatusChangeNormalAttack statusCNA = GetStatus( Refer.Status.ChangeNormalAttack ) as CharacterStatusChangeNormalAttack;
 
 		// ChangeNormalAttack takes precedence over Transform; the two are never summed.
 		if (statusCNA != null)
 		{
-			num += statusCNA.SpecialAttackActionAddNum;
+			actionAddNum += statusCNA.SpecialAttackActionAddNum;
 		}
 		else
 		{
 			CharacterStatusTransform statusTransform =  GetStatus( Refer.Status.Transform ) as CharacterStatusTransform;
 			if (statusTransform != null) {
-				num += statusTransform.SpecialAttackActionAddNum;
+				actionAddNum += statusTransform.SpecialAttackActionAddNum;
 			}
 		}
 
-		return ( num );
+		return ( actionAddNum );
 	}
 
 	/// <summary>
