@@ -301,8 +301,8 @@ public class InGameManager : Singleton<InGameManager>
 		public XorInt gold;
 		public XorInt soul;
 		public XorInt crusadeEventId;
-		public int crusadeFloor = (int)0;
-		public int crusadeContinueCount = (int)0;
+		public int crusadeFloor = 0;
+		public int crusadeContinueCount = 0;
 		public List<XorInt> cardIds = new List<XorInt>();
 		public List<XorInt> weaponIds = new List<XorInt>();
 		public List<XorInt> ornamentIds = new List<XorInt>();
@@ -1496,14 +1496,14 @@ public class InGameManager : Singleton<InGameManager>
         foreach (var w in CharacterManager.I.characters) {
             if (w == null)
                 continue;
-            var st = (w as StageObject).GetStatus(Refer.Status.PartyRegen) as CharacterStatusPartyRegen;
-            if (st != null) {
-                st.UpdatePartyRegen();
+            var partyRegen = (w as StageObject).GetStatus(Refer.Status.PartyRegen) as CharacterStatusPartyRegen;
+            if (partyRegen != null) {
+                partyRegen.UpdatePartyRegen();
             }
 
-            var st2 = (w as StageObject).GetStatus(Refer.Status.PartySPRegen) as CharacterStatusSpPartyRegen;
-            if (st2 != null) {
-                st2.UpdatePartyRegen();
+            var partySpRegen = (w as StageObject).GetStatus(Refer.Status.PartySPRegen) as CharacterStatusSpPartyRegen;
+            if (partySpRegen != null) {
+                partySpRegen.UpdatePartyRegen();
             }
 
             // オーケストラのバフを常時で評価
@@ -3991,8 +3991,8 @@ public class TreasureBox : Data {
 			
 			questData = new StageObject.QuestData();
 			// Treasure boxes get 1 HP of 1.
-			questData.hp = (int)1;
-			questData.maxHp = (int)1;
+			questData.hp = 1;
+			questData.maxHp = 1;
 		}
 	
 		public TreasureBox() {}
