@@ -819,10 +819,10 @@ public partial class Player : Character
         // The colour fades from the default at a full shield to red when empty: a shield at 30 of
         // 100 gives 0.3 × default + 0.7 × red. With no maximum the ratio is 0, so it is fully red.
         float mul = ((int)ShieldValueMax <= 0) ? (0f) : ((float)(int)ShieldValue / (float)(int)ShieldValueMax);
-        Color cur2 = altColor * mul + red * (1f - mul);
+        Color shieldColor = altColor * mul + red * (1f - mul);
 
         // Alpha is fixed at 0.5, whatever the blend gives.
-        cur2.a = 0.5f; 
+        shieldColor.a = 0.5f; 
         foreach ( ParticleSystem p in m_ShieldEffect.particles ) {
             if( p.name == "Ig_ring_A" || p.name == "Ig_ring_B") { // ふちの輪は赤くしない
                 continue;
@@ -831,11 +831,11 @@ public partial class Player : Character
             Material m =p.renderer.material; 
             if (m.HasProperty("_InnerColor"))
             {
-                m.SetColor("_InnerColor", cur2);
+                m.SetColor("_InnerColor", shieldColor);
             }
             if (m.HasProperty("_TintColor"))
             {
-                m.SetColor("_TintColor", cur2);
+                m.SetColor("_TintColor", shieldColor);
             }
         }
     }
