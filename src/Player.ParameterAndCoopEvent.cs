@@ -703,10 +703,10 @@ public partial class Player : Character
 		if ( IsDead() ) {
 			return;
 		}
-		StageObject obj = Singleton<StageManager>.I.GetStageObject(
+		StageObject ringleaderObject = Singleton<StageManager>.I.GetStageObject(
 								puppetRingleaderObjectId);
 		// A missing ringleader object counts the same as a dead one.
-		if ( (obj == null) || obj.IsDead() ) {
+		if ( (ringleaderObject == null) || ringleaderObject.IsDead() ) {
 			Death();
 		}
 	}
