@@ -16,17 +16,17 @@ public class ScalableAngleArea : AngleArea
 	{
 		if (chara.IsTargetable)
 		{
-			Vector3 vector = chara.GetWeakPointTransform().position - myTransform.position;
-			vector.y = 0f;
+			Vector3 toTarget = chara.GetWeakPointTransform().position - myTransform.position;
+			toTarget.y = 0f;
 			// The reach grows with the parent's x scale and the target's weak point radius, so a
 			// large target counts as inside sooner.
-			float num = base.radius * myTransform.parent.localScale.x + chara.GetWeakPointRadius();
-			if (vector.sqrMagnitude < num * num)
+			float reach = base.radius * myTransform.parent.localScale.x + chara.GetWeakPointRadius();
+			if (toTarget.sqrMagnitude < reach * reach)
 			{
-				float num2 = Vector3.Dot(owner.myTransform.forward, vector.normalized);
+				float forwardDot = Vector3.Dot(owner.myTransform.forward, toTarget.normalized);
 				// Half the degree is compared on each side of the owner's forward direction; 90
 				// degrees passes when the dot product is above cos 45, about 0.707.
-				return num2 > Mathf.Cos((float)Math.PI / 180f * base.degree * 0.5f);
+				return forwardDot > Mathf.Cos((float)Math.PI / 180f * base.degree * 0.5f);
 			}
 		}
 		return false;
