@@ -49,15 +49,15 @@ public class ParameterUpBuffNumBoost
 	/// </summary>
 	private int GetTargetBuffCount(Character chara)
 	{
-		int num = 0;
+		int buffCount = 0;
 		foreach (Refer.Status status in TargetStatus)
 		{
 			if (chara.GetStatus(status) is CharacterStatus)
 			{
-				num++;
+				buffCount++;
 			}
 		}
-		return num;
+		return buffCount;
 	}
 
 
