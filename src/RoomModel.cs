@@ -187,8 +187,7 @@ public class RoomModel : BaseModel {
 		public WeaponModel.Param GetWeapon(string uwId, Refer.WeaponType weaponType)
 		{
 			if (this.weapons != null) {
-				WeaponModel.Param[] array = this.weapons;
-				foreach (WeaponModel.Param weaponModel in array) {
+				foreach (WeaponModel.Param weaponModel in this.weapons) {
 					if (weaponModel.uwId == uwId) {
 						return weaponModel;
 					}
@@ -203,8 +202,7 @@ public class RoomModel : BaseModel {
 		public AccessoryModel.Param GetAccessory(string uaId)
 		{
 			if (this.accessories != null) {
-				AccessoryModel.Param[] array = this.accessories;
-				foreach (AccessoryModel.Param accessoryModel in array) {
+				foreach (AccessoryModel.Param accessoryModel in this.accessories) {
 					if (accessoryModel.uaId == uaId) {
 						return accessoryModel;
 					}
@@ -219,8 +217,7 @@ public class RoomModel : BaseModel {
 		public CardModel.Param GetCard(string ucId)
 		{
 			if (this.cards != null) {
-				CardModel.Param[] array = this.cards;
-				foreach (CardModel.Param cardModel in array) {
+				foreach (CardModel.Param cardModel in this.cards) {
 					if (cardModel.ucId == ucId) {
 						return cardModel;
 					}
