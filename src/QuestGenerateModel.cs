@@ -1410,7 +1410,7 @@ public class QuestGenerateModel : BaseModel
                     // type.
                     for (var i = 1; i <= hitNum; i ++)
                     {
-                        var hitInfo = hits.Find((hit2) => hit2.orderId == baseOrderId + i);
+                        var hitInfo = hits.Find((otherHit) => otherHit.orderId == baseOrderId + i);
                         if (hitInfo != null &&
                             hitInfo.num0 > 0)
                         {
