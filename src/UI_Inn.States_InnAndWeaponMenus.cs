@@ -11,31 +11,31 @@ public partial class UI_Inn : UIController
 	{
 		private void UpdateInnTopView()
 		{
-			List<UnitModel.Param> list = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits;
+			List<UnitModel.Param> handUnits = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits;
 
 			// The per-index comparison below only runs when the counts match, which keeps
-			// list[wv6.i] in range.
-			bool isDifferentHand = owner.m_LastHandUnitUeIds.Count != list.Count;
+			// handUnits[indexedUeId.i] in range.
+			bool isDifferentHand = owner.m_LastHandUnitUeIds.Count != handUnits.Count;
 
 			if (!isDifferentHand)
 			{
-				foreach (var wv6 in owner.m_LastHandUnitUeIds.Select((string v, int i) => new wv<string, int>(v, i)))
+				foreach (var indexedUeId in owner.m_LastHandUnitUeIds.Select((string v, int i) => new wv<string, int>(v, i)))
 				{
-					isDifferentHand |= (list[wv6.i].ueId != wv6.v);
+					isDifferentHand |= (handUnits[indexedUeId.i].ueId != indexedUeId.v);
 				}
 			}
 
 			if (isDifferentHand)
 			{
 				// 差し替えがあったのでキャラクターをロードし直す
-				owner.LoadAsyncCharacter(list, delegate()
+				owner.LoadAsyncCharacter(handUnits, delegate()
 				{
 					// 配置が済んだら配置にウォークする
-					foreach (UI_Inn.CharacterInfo current in owner.m_InnCharacterInfos)
+					foreach (UI_Inn.CharacterInfo info in owner.m_InnCharacterInfos)
 					{
-						if (current.m_Character != null)
+						if (info.m_Character != null)
 						{
-							owner.WalkCharacter(current, UI_Inn.CharacterInfo.CharaStandPosTable[current.m_PlacementIndex], 1f);
+							owner.WalkCharacter(info, UI_Inn.CharacterInfo.CharaStandPosTable[info.m_PlacementIndex], 1f);
 						}
 					}
 				});
@@ -86,9 +86,9 @@ public partial class UI_Inn : UIController
 			if (startInfo.m_PlacementIndex == endInfo.m_PlacementIndex) return;
 
 			// スワッブ
-			int temp = startInfo.m_PlacementIndex;
+			int startPlacementIndex = startInfo.m_PlacementIndex;
 			startInfo.m_PlacementIndex = endInfo.m_PlacementIndex;
-			endInfo.m_PlacementIndex = temp;
+			endInfo.m_PlacementIndex = startPlacementIndex;
 
 			owner.WalkCharacter(startInfo, UI_Inn.CharacterInfo.CharaStandPosTable[startInfo.m_PlacementIndex], 0f);
 			owner.WalkCharacter(endInfo, UI_Inn.CharacterInfo.CharaStandPosTable[endInfo.m_PlacementIndex], 0f);
@@ -102,10 +102,10 @@ public partial class UI_Inn : UIController
 			// characters take 0..n-1 in their current order and invalid ones fill the rest. LINQ
 			// orderby is stable, so ties keep list order. Example: valid at 3 and 1 plus one
 			// invalid gives 1→0, 3→1, invalid→2.
-			var list = from w in owner.m_InnCharacterInfos orderby (!w.IsValid() ? owner.m_InnCharacterInfos.Count : w.m_PlacementIndex) select w;
-			foreach (var wv5 in list.Select((UI_Inn.CharacterInfo v, int i) => new wv<UI_Inn.CharacterInfo, int>(v, i)))
+			var orderedInfos = from w in owner.m_InnCharacterInfos orderby (!w.IsValid() ? owner.m_InnCharacterInfos.Count : w.m_PlacementIndex) select w;
+			foreach (var indexedInfo in orderedInfos.Select((UI_Inn.CharacterInfo v, int i) => new wv<UI_Inn.CharacterInfo, int>(v, i)))
 			{
-				wv5.v.m_PlacementIndex = wv5.i;
+				indexedInfo.v.m_PlacementIndex = indexedInfo.i;
 			}
 		}
 
@@ -115,43 +115,43 @@ public partial class UI_Inn : UIController
 		/// </summary>
 		private void RotationCharacterPlacement(bool isLeft)
 		{
-			List<int> list = new List<int>();
-			List<UI_Inn.CharacterInfo> list2 = owner.m_InnCharacterInfos.FindAll((UI_Inn.CharacterInfo u) => u.IsValid());
+			List<int> targetIndices = new List<int>();
+			List<UI_Inn.CharacterInfo> validInfos = owner.m_InnCharacterInfos.FindAll((UI_Inn.CharacterInfo u) => u.IsValid());
 
-			foreach (var wv4 in list2.Select((UI_Inn.CharacterInfo v, int i) => new wv<UI_Inn.CharacterInfo, int>(v, i)))
+			foreach (var indexedInfo in validInfos.Select((UI_Inn.CharacterInfo v, int i) => new wv<UI_Inn.CharacterInfo, int>(v, i)))
 			{
-				List<int> list3 = new List<int>();
+				List<int> candidateIndices = new List<int>();
 
 				if (isLeft)
 				{
 					// Each list holds the target slots to try in order, ending with the
 					// character's own slot as a fallback. Example, left with only slots 0 and 2
 					// filled: 0 skips 1 and 3 and lands on 2, while 2 lands on 0, so the two swap.
-					switch (wv4.v.m_PlacementIndex)
+					switch (indexedInfo.v.m_PlacementIndex)
 					{
 					case 0:
-						list3.Add(1);
-						list3.Add(3);
-						list3.Add(2);
-						list3.Add(wv4.v.m_PlacementIndex);
+						candidateIndices.Add(1);
+						candidateIndices.Add(3);
+						candidateIndices.Add(2);
+						candidateIndices.Add(indexedInfo.v.m_PlacementIndex);
 						break;
 					case 1:
-						list3.Add(3);
-						list3.Add(2);
-						list3.Add(0);
-						list3.Add(wv4.v.m_PlacementIndex);
+						candidateIndices.Add(3);
+						candidateIndices.Add(2);
+						candidateIndices.Add(0);
+						candidateIndices.Add(indexedInfo.v.m_PlacementIndex);
 						break;
 					case 2:
-						list3.Add(0);
-						list3.Add(1);
-						list3.Add(3);
-						list3.Add(wv4.v.m_PlacementIndex);
+						candidateIndices.Add(0);
+						candidateIndices.Add(1);
+						candidateIndices.Add(3);
+						candidateIndices.Add(indexedInfo.v.m_PlacementIndex);
 						break;
 					case 3:
-						list3.Add(2);
-						list3.Add(0);
-						list3.Add(1);
-						list3.Add(wv4.v.m_PlacementIndex);
+						candidateIndices.Add(2);
+						candidateIndices.Add(0);
+						candidateIndices.Add(1);
+						candidateIndices.Add(indexedInfo.v.m_PlacementIndex);
 						break;
 					default:
 						break;
@@ -159,47 +159,47 @@ public partial class UI_Inn : UIController
 				}
 				else
 				{
-					switch (wv4.v.m_PlacementIndex)
+					switch (indexedInfo.v.m_PlacementIndex)
 					{
 					case 0:
-						list3.Add(2);
-						list3.Add(3);
-						list3.Add(1);
-						list3.Add(wv4.v.m_PlacementIndex);
+						candidateIndices.Add(2);
+						candidateIndices.Add(3);
+						candidateIndices.Add(1);
+						candidateIndices.Add(indexedInfo.v.m_PlacementIndex);
 						break;
 					case 1:
-						list3.Add(0);
-						list3.Add(2);
-						list3.Add(3);
-						list3.Add(wv4.v.m_PlacementIndex);
+						candidateIndices.Add(0);
+						candidateIndices.Add(2);
+						candidateIndices.Add(3);
+						candidateIndices.Add(indexedInfo.v.m_PlacementIndex);
 						break;
 					case 2:
-						list3.Add(3);
-						list3.Add(1);
-						list3.Add(0);
-						list3.Add(wv4.v.m_PlacementIndex);
+						candidateIndices.Add(3);
+						candidateIndices.Add(1);
+						candidateIndices.Add(0);
+						candidateIndices.Add(indexedInfo.v.m_PlacementIndex);
 						break;
 					case 3:
-						list3.Add(1);
-						list3.Add(0);
-						list3.Add(2);
-						list3.Add(wv4.v.m_PlacementIndex);
+						candidateIndices.Add(1);
+						candidateIndices.Add(0);
+						candidateIndices.Add(2);
+						candidateIndices.Add(indexedInfo.v.m_PlacementIndex);
 						break;
 					default:
 						break;
 					}
 				}
 
-				foreach (int current in list3)
+				foreach (int candidateIndex in candidateIndices)
 				{
-					UI_Inn.CharacterInfo characterInfoByPlacementIndex = owner.GetCharacterInfoByPlacementIndex(current);
+					UI_Inn.CharacterInfo candidateInfo = owner.GetCharacterInfoByPlacementIndex(candidateIndex);
 					// Only occupied slots are targets, so occupied slots are permuted among
 					// themselves and no one walks into an empty stand position.
-					if (!characterInfoByPlacementIndex.IsValid())
+					if (!candidateInfo.IsValid())
 					{
 						continue;
 					}
-					list.Add(current);
+					targetIndices.Add(candidateIndex);
 
 					break;
 				}
@@ -207,17 +207,17 @@ public partial class UI_Inn : UIController
 
 			// An index outside 0-3 matches no case and gets no target. The counts then differ and
 			// nobody moves, but the view is still refreshed.
-			if (list.Count == list2.Count)
+			if (targetIndices.Count == validInfos.Count)
 			{
-				foreach (var wv3 in list2.Select((UI_Inn.CharacterInfo v, int i) => new wv<UI_Inn.CharacterInfo, int>(v, i)))
+				foreach (var indexedInfo in validInfos.Select((UI_Inn.CharacterInfo v, int i) => new wv<UI_Inn.CharacterInfo, int>(v, i)))
 				{
 					// Characters whose slot is unchanged do not walk.
-					if (wv3.v.m_PlacementIndex == list[wv3.i])
+					if (indexedInfo.v.m_PlacementIndex == targetIndices[indexedInfo.i])
 					{
 						continue;
 					}
-					wv3.v.m_PlacementIndex = list[wv3.i];
-					owner.WalkCharacter(wv3.v, UI_Inn.CharacterInfo.CharaStandPosTable[wv3.v.m_PlacementIndex], 0f);
+					indexedInfo.v.m_PlacementIndex = targetIndices[indexedInfo.i];
+					owner.WalkCharacter(indexedInfo.v, UI_Inn.CharacterInfo.CharaStandPosTable[indexedInfo.v.m_PlacementIndex], 0f);
 				}
 			}
 			UpdateInnTopView();
@@ -325,14 +325,14 @@ public partial class UI_Inn : UIController
 			{
 				// 終わったので状態遷移
 				// ただし差分がないのであればリクエストはしない
-				List<UnitModel.Param> list = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits;
+				List<UnitModel.Param> handUnits = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits;
 
 				// The count check is short-circuited before the per-slot comparison, so units[u.i]
 				// is only read when both arrays have the same length. A changed deck number alone
 				// also counts as a change. A null, empty or over-4 result takes the else branch
 				// and sends nothing.
 				if ( units != null && units.Length <= 4 && units.Length > 0 &&
-					(list.Count != units.Length || list.Select((UnitModel.Param v, int i) => new wv<UnitModel.Param, int>(v, i)).Where((wv<UnitModel.Param, int> u) => u.v != units[u.i]).Count() > 0 || deckNo != Singleton<GlobalDataManager>.I.m_Player.status.deckNo)
+					(handUnits.Count != units.Length || handUnits.Select((UnitModel.Param v, int i) => new wv<UnitModel.Param, int>(v, i)).Where((wv<UnitModel.Param, int> u) => u.v != units[u.i]).Count() > 0 || deckNo != Singleton<GlobalDataManager>.I.m_Player.status.deckNo)
 				)
 				{
 					// フレンドデッキが更新されている可能性があるのでリクエストする
@@ -505,29 +505,29 @@ public partial class UI_Inn : UIController
 		private void UpdateChara()
 		{
 			// 差分を適用するために現在のデッキと比較する
-			List<UnitModel.Param> list = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits;
+			List<UnitModel.Param> handUnits = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits;
 
-			bool isDifferentHand = owner.m_LastHandUnitUeIds.Count != list.Count;
+			bool isDifferentHand = owner.m_LastHandUnitUeIds.Count != handUnits.Count;
 
 			if (!isDifferentHand)
 			{
-				foreach (var wv3 in owner.m_LastHandUnitUeIds.Select((string v, int i) => new wv<string, int>(v, i)))
+				foreach (var indexedUeId in owner.m_LastHandUnitUeIds.Select((string v, int i) => new wv<string, int>(v, i)))
 				{
-					isDifferentHand |= (list[wv3.i].ueId != wv3.v);
+					isDifferentHand |= (handUnits[indexedUeId.i].ueId != indexedUeId.v);
 				}
 			}
 
 			if (isDifferentHand)
 			{
 				// 差し替えがあったのでキャラクターをロードし直す
-				owner.LoadAsyncCharacter(list, delegate()
+				owner.LoadAsyncCharacter(handUnits, delegate()
 				{
 					// 配置が済んだら配置にウォークする
-					foreach (UI_Inn.CharacterInfo current in owner.m_InnCharacterInfos)
+					foreach (UI_Inn.CharacterInfo info in owner.m_InnCharacterInfos)
 					{
-						if (current.m_Character != null)
+						if (info.m_Character != null)
 						{
-							owner.WalkCharacter(current, UI_Inn.CharacterInfo.CharaStandPosTable[current.m_PlacementIndex], 1f);
+							owner.WalkCharacter(info, UI_Inn.CharacterInfo.CharaStandPosTable[info.m_PlacementIndex], 1f);
 						}
 					}
 				});
@@ -794,13 +794,13 @@ public partial class UI_Inn : UIController
 		{
 			Func<GameObject, GameObject> createFinger = delegate(GameObject parent)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Finger")) as GameObject;
-				gameObject.transform.parent = parent.transform;
+				GameObject finger = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Finger")) as GameObject;
+				finger.transform.parent = parent.transform;
 				// The scale is reset after parenting so the finger sits at the button's origin at
 				// its own size.
-				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.localPosition = Vector3.zero;
-				return gameObject;
+				finger.transform.localScale = Vector3.one;
+				finger.transform.localPosition = Vector3.zero;
+				return finger;
 			};
 
 			if (Singleton<GlobalDataManager>.I.m_Tutorial.IsWeaponEnhanceTutorial())
