@@ -667,8 +667,8 @@ public partial class UI_Inn : UIController
             // ぼかしイン/背景フェードイン
             iTween.ValueTo(blur.gameObject,
                 iTween.Hash(
-                    "from", (int)0,
-                    "to", (int)1,
+                    "from", 0,
+                    "to", 1,
                     "time", m_BlurInTime,
                     "onupdate", (System.Action<float>)((v) =>
                     {
@@ -732,8 +732,8 @@ public partial class UI_Inn : UIController
                 // ぼかしアウト/背景フェードアウト
                 iTween.ValueTo(blur.gameObject,
                     iTween.Hash(
-                        "from", (int)1,
-                        "to", (int)0,
+                        "from", 1,
+                        "to", 0,
                         "time", m_BlurOutTime,
                         "onupdate", (System.Action<float>)((v) =>
                         {
