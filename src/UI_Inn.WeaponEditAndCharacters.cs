@@ -50,10 +50,10 @@ public partial class UI_Inn : UIController {
 				weaponEditList.m_OnClose = delegate (WeaponModel.Param weapon) {
 					bool bUpdate = weapon != null && weapon.uwId != editUnit.Weapon.uwId;
 					if(bUpdate == true) {
-						DeckUpdateEquipmentSendParam sendParam2 = new DeckUpdateEquipmentSendParam();
-						sendParam2.ueid = editUnit.ueId;
-						sendParam2.uwid = weapon.uwId;
-						RequestWeaponUpdate( sendParam2, () => { oncomplete(); }, () => { oncomplete(); } );
+						DeckUpdateEquipmentSendParam sendParam = new DeckUpdateEquipmentSendParam();
+						sendParam.ueid = editUnit.ueId;
+						sendParam.uwid = weapon.uwId;
+						RequestWeaponUpdate( sendParam, () => { oncomplete(); }, () => { oncomplete(); } );
 					}
 					else
 					{
@@ -66,10 +66,10 @@ public partial class UI_Inn : UIController {
 				accessoryEditList.m_OnClose = delegate(AccessoryModel.Param accessory) {
 					bool bUpdate = accessory != null && accessory.uaId != editUnit.Accessory.uaId;
 					if(bUpdate == true) {
-						DeckUpdateAttachmentSendParam sendParam2 = new DeckUpdateAttachmentSendParam();
-						sendParam2.ueid = editUnit.ueId;
-						sendParam2.uaid = accessory.uaId;
-						RequestAttachmentUpdate( sendParam2, () => { oncomplete(); }, () => { oncomplete(); } );
+						DeckUpdateAttachmentSendParam sendParam = new DeckUpdateAttachmentSendParam();
+						sendParam.ueid = editUnit.ueId;
+						sendParam.uaid = accessory.uaId;
+						RequestAttachmentUpdate( sendParam, () => { oncomplete(); }, () => { oncomplete(); } );
 					}
 					else
 					{
@@ -122,8 +122,8 @@ public partial class UI_Inn : UIController {
 							else {
 								// The unit that lost the weapon gets the default weapon of the
 								// same type. onClose runs only after that load.
-								WeaponModel.Param weapon2 = WeaponModel.GetDefaultWeapon( weapon.WeaponType );
-								LoadCharacterWeapon( snatchedUnit, weapon2, onClose );
+								WeaponModel.Param snatchedUnitDefaultWeapon = WeaponModel.GetDefaultWeapon( weapon.WeaponType );
+								LoadCharacterWeapon( snatchedUnit, snatchedUnitDefaultWeapon, onClose );
 							}
 						} );
 					},
@@ -160,8 +160,8 @@ public partial class UI_Inn : UIController {
 								weaponEditList.m_OnSwitchAccessory();
 							}
 							else {
-								WeaponModel.Param defaultWeapon2 = WeaponModel.GetDefaultWeapon( weapon.WeaponType );
-								LoadCharacterWeapon( snatchedUnit, defaultWeapon2 );
+								WeaponModel.Param snatchedUnitDefaultWeapon = WeaponModel.GetDefaultWeapon( weapon.WeaponType );
+								LoadCharacterWeapon( snatchedUnit, snatchedUnitDefaultWeapon );
 								weaponEditList.m_OnSwitchAccessory();
 							}
 							// RequestWeaponUpdate leaves FrontalCollider set on success, so it is
