@@ -829,8 +829,7 @@ public class OutGameManager : Singleton<OutGameManager>
 					}
 
 					// リスト上のAssetを回して判定。
-					string addAsset = a;
-					list.Add(addAsset);
+					list.Add(a);
 				}
 
 				// Stops at the first changed bundle, shows the dialog and reports false.
