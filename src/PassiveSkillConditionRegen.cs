@@ -159,8 +159,8 @@ public class PassiveSkillConditionRegen : PassiveSKillComponent
 		{
 			if (effectController == null || effectController.IsDestroyed)
 			{
-				var transform = this.character.transform;
-				this.effectController = Singleton<EffectManager>.I.Create(this.description.effect, transform);	// Unit基底
+				var characterTransform = this.character.transform;
+				this.effectController = Singleton<EffectManager>.I.Create(this.description.effect, characterTransform);	// Unit基底
 				if (this.effectController != null)
 				{
 					// Attached to the target cursor and scaled by the character's radius, not by
