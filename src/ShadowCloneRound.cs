@@ -103,8 +103,8 @@ public class ShadowCloneRound : MonoBehaviour
 			{
 				while (enumerator.MoveNext())
 				{
-					StageObject current = enumerator.Current;
-					PlacementObject placementObject = current as PlacementObject;
+					StageObject stageObject = enumerator.Current;
+					PlacementObject placementObject = stageObject as PlacementObject;
 					if (!(placementObject == null) && this.IsInside(placementObject, this.range))
 					{
 						list.Add(placementObject);
@@ -143,10 +143,10 @@ public class ShadowCloneRound : MonoBehaviour
 		}
 		// Distance is measured on the horizontal plane only. The radii add up: radius 2.5 with
 		// weak point radius 0.5 counts as inside below 3.0, compared squared.
-		Vector3 vector = chara.GetWeakPointTransform(null).position - base.transform.position;
-		vector.y = 0f;
-		float num = radius + chara.GetWeakPointRadius();
-		if (vector.sqrMagnitude < num * num)
+		Vector3 offset = chara.GetWeakPointTransform(null).position - base.transform.position;
+		offset.y = 0f;
+		float reach = radius + chara.GetWeakPointRadius();
+		if (offset.sqrMagnitude < reach * reach)
 		{
 			return true;
 		}
@@ -203,26 +203,26 @@ public class ShadowCloneRound : MonoBehaviour
 		}
 		// A single collision is built per trigger and shared by every character the burst hurts.
 		AttackCollision attackCollision = this.CreateAttackColision();
-		Character component = collider.GetComponent<Character>();
-		if (component != null && component != this.owner)
+		Character hitCharacter = collider.GetComponent<Character>();
+		if (hitCharacter != null && hitCharacter != this.owner)
 		{
-			if (component.gameObject.layer == LayerMask.NameToLayer("CharacterIgnore") || component.IsDead() || component.Hp == 0 || !this.IsDamageableState(component))
+			if (hitCharacter.gameObject.layer == LayerMask.NameToLayer("CharacterIgnore") || hitCharacter.IsDead() || hitCharacter.Hp == 0 || !this.IsDamageableState(hitCharacter))
 			{
 				return;
 			}
 			// Target 0 hits any other character regardless of relationship. Other values require
 			// an enemy relationship.
-			if (this.hit.target == 0 || component.IsMatchedRerationShip(this.owner as StageObject, Relationship.Type.Enemy))
+			if (this.hit.target == 0 || hitCharacter.IsMatchedRerationShip(this.owner as StageObject, Relationship.Type.Enemy))
 			{
 				this.OnBurst(attackCollision);
 			}
 		}
 		else
 		{
-			HitListener component2 = collider.GetComponent<HitListener>();
+			HitListener hitListener = collider.GetComponent<HitListener>();
 			// HitListener objects only burst for target 0 or 5, and only when the owner is on the
 			// user team.
-			if (component2 != null && (this.hit.target == 0 || this.hit.target == 5) && this.owner.TeamID == InGameManager.GetUserTeamId())
+			if (hitListener != null && (this.hit.target == 0 || this.hit.target == 5) && this.owner.TeamID == InGameManager.GetUserTeamId())
 			{
 				this.OnBurst(attackCollision);
 			}
@@ -252,9 +252,9 @@ public class ShadowCloneRound : MonoBehaviour
 		// A non-null list, even an empty one, destroys the clone.
 		if (charactersInside != null)
 		{
-			foreach (Character current in charactersInside)
+			foreach (Character character in charactersInside)
 			{
-				current.BeHurt(current.gameObject, ac);
+				character.BeHurt(character.gameObject, ac);
 			}
 			this.OnBurstDestory();
 		}
@@ -270,12 +270,12 @@ public class ShadowCloneRound : MonoBehaviour
 		// entirely.
 		if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop && this.owner.IsOriginal)
 		{
-			Coop_Model_ShadowCloneRoundCrush coop_Model_ShadowCloneRoundCrush = new Coop_Model_ShadowCloneRoundCrush();
-			coop_Model_ShadowCloneRoundCrush.bodyId = this.id;
-			coop_Model_ShadowCloneRoundCrush.isBurst = isBurst;
-			coop_Model_ShadowCloneRoundCrush.isChase = isChase;
-			coop_Model_ShadowCloneRoundCrush.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(this.owner);
-			Singleton<CoopManager>.I.SendInGameEventPacketBroadcast<Coop_Model_ShadowCloneRoundCrush>(coop_Model_ShadowCloneRoundCrush, true, null);
+			Coop_Model_ShadowCloneRoundCrush model = new Coop_Model_ShadowCloneRoundCrush();
+			model.bodyId = this.id;
+			model.isBurst = isBurst;
+			model.isChase = isChase;
+			model.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(this.owner);
+			Singleton<CoopManager>.I.SendInGameEventPacketBroadcast<Coop_Model_ShadowCloneRoundCrush>(model, true, null);
 		}
 	}
 
@@ -292,16 +292,16 @@ public class ShadowCloneRound : MonoBehaviour
 			// A monster owner's orbit radius is 1.5 times its stage scale. Other owners keep 0.75.
 			this.scale = monster.stageEnemyData.param.scale * 1.5f;
 		}
-		float value = this.scale;
+		float targetDistance = this.scale;
 		// Zero means not yet set, so the first frame snaps to the radius. After that it eases at
 		// 5*dt; with dt 0.02, it closes 10% of the gap per frame.
 		if (this.nowDistance == 0f)
 		{
-			this.nowDistance = value;
+			this.nowDistance = targetDistance;
 		}
 		else
 		{
-			this.nowDistance = Mathf.Lerp(this.nowDistance, value, 5f * dt);
+			this.nowDistance = Mathf.Lerp(this.nowDistance, targetDistance, 5f * dt);
 		}
 		// The angle advances speed degrees per second from defaultAngle. At 40, two seconds puts
 		// the clone 80 degrees further round.
