@@ -67,16 +67,15 @@ public class ShadowCloneRoundBullet : ShadowCloneRound
 		this.hitIntervalCount = 0f;
 		this.hitIntervalMax = interval;
 		this.rootTransform = owner.SearchTransform("Root");
-		Transform[] componentsInChildren = this.effectController.myTransform.GetComponentsInChildren<Transform>();
-		Transform[] array = componentsInChildren;
+		Transform[] children = this.effectController.myTransform.GetComponentsInChildren<Transform>();
 		// Every child named "hit_collider" gets a relay, but hitCollider keeps only the last one
 		// found.
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < children.Length; i++)
 		{
-			Transform transform = array[i];
-			if (transform.name == "hit_collider")
+			Transform child = children[i];
+			if (child.name == "hit_collider")
 			{
-				this.hitCollider = transform.gameObject.AddComponent<ShadowCloneRoundBullet.SendHitCollider>();
+				this.hitCollider = child.gameObject.AddComponent<ShadowCloneRoundBullet.SendHitCollider>();
 				this.hitCollider.Setup(this);
 			}
 		}
@@ -118,8 +117,8 @@ public class ShadowCloneRoundBullet : ShadowCloneRound
 		// check. This includes colliders with no StageObject component at all.
 		this.hitColliderList.RemoveAll(delegate(Collider c)
 		{
-			StageObject component = (c == null) ? null : c.GetComponent<StageObject>();
-			return component == null || !component.gameObject.activeSelf || component.IsDead();
+			StageObject stageObject = (c == null) ? null : c.GetComponent<StageObject>();
+			return stageObject == null || !stageObject.gameObject.activeSelf || stageObject.IsDead();
 		});
 		// Bursts at most once per interval while anything stays in contact.
 		if (this.hitIntervalCount <= 0f && this.hitColliderList.Count > 0)
@@ -130,13 +129,13 @@ public class ShadowCloneRoundBullet : ShadowCloneRound
 		// returning.
 		if (this.rootTransform != null)
 		{
-			bool flag = false;
+			bool isReturning = false;
 			if (this.owner as Player != null)
 			{
 				Player player = this.owner as Player;
-				flag = player.IsReturning;
+				isReturning = player.IsReturning;
 			}
-			if (!flag)
+			if (!isReturning)
 			{
 				Vector3 position = this.effectController.myTransform.position;
 				position.y = this.rootTransform.position.y;
@@ -154,8 +153,8 @@ public class ShadowCloneRoundBullet : ShadowCloneRound
 			{
 				while (enumerator.MoveNext())
 				{
-					Character current = enumerator.Current;
-					current.BeHurt(current.gameObject, ac);
+					Character character = enumerator.Current;
+					character.BeHurt(character.gameObject, ac);
 				}
 			}
 		}
@@ -166,8 +165,8 @@ public class ShadowCloneRoundBullet : ShadowCloneRound
 			{
 				while (enumerator2.MoveNext())
 				{
-					PlacementObject current2 = enumerator2.Current;
-					current2.BeHurt(ac);
+					PlacementObject placementObject = enumerator2.Current;
+					placementObject.BeHurt(ac);
 				}
 			}
 		}
@@ -192,41 +191,41 @@ public class ShadowCloneRoundBullet : ShadowCloneRound
 		{
 			return;
 		}
-		bool flag = false;
-		Character component = collider.GetComponent<Character>();
-		if (component != null && component != this.owner)
+		bool isHit = false;
+		Character hitCharacter = collider.GetComponent<Character>();
+		if (hitCharacter != null && hitCharacter != this.owner)
 		{
-			if (component.gameObject.layer == LayerMask.NameToLayer("CharacterIgnore") || component.IsDead() || component.Hp == 0 || !this.IsDamageableState(component))
+			if (hitCharacter.gameObject.layer == LayerMask.NameToLayer("CharacterIgnore") || hitCharacter.IsDead() || hitCharacter.Hp == 0 || !this.IsDamageableState(hitCharacter))
 			{
 				return;
 			}
-			if (this.hit.target == 0 || component.IsMatchedRerationShip(this.owner as StageObject, Relationship.Type.Enemy))
+			if (this.hit.target == 0 || hitCharacter.IsMatchedRerationShip(this.owner as StageObject, Relationship.Type.Enemy))
 			{
-				flag = true;
+				isHit = true;
 			}
 		}
 		else
 		{
-			PlacementObject component2 = collider.GetComponent<PlacementObject>();
-			if (this.IsBreakebleObject(component2))
+			PlacementObject placementObject = collider.GetComponent<PlacementObject>();
+			if (this.IsBreakebleObject(placementObject))
 			{
 				AttackCollision attackCollision = this.CreateAttackColision();
-				if (component2.IsValidAttackRelationship(attackCollision))
+				if (placementObject.IsValidAttackRelationship(attackCollision))
 				{
-					flag = true;
+					isHit = true;
 				}
 			}
 			else
 			{
-				HitListener component3 = collider.GetComponent<HitListener>();
-				if (component3 != null && (this.hit.target == 0 || this.hit.target == 5) && this.owner.TeamID == InGameManager.GetUserTeamId())
+				HitListener hitListener = collider.GetComponent<HitListener>();
+				if (hitListener != null && (this.hit.target == 0 || this.hit.target == 5) && this.owner.TeamID == InGameManager.GetUserTeamId())
 				{
-					flag = true;
+					isHit = true;
 				}
 			}
 		}
 		// A collider is listed at most once and leaves the list on trigger exit.
-		if (flag && !this.hitColliderList.Contains(collider))
+		if (isHit && !this.hitColliderList.Contains(collider))
 		{
 			this.hitColliderList.Add(collider);
 		}
