@@ -141,21 +141,21 @@ public class ShadowCloneStand : MonoBehaviour
 		}
 		if (this.skillId > 0)
 		{
-			bool flag = false;
+			bool hasClip = false;
 			// The id is zero-padded to eight digits, so 20015 looks for "anm_00020015".
-			string text = "anm_" + this.skillId.ToString("00000000");
+			string clipName = "anm_" + this.skillId.ToString("00000000");
 			foreach (AnimationState animationState in this.standAnimation)
 			{
-				if (animationState.name == text)
+				if (animationState.name == clipName)
 				{
-					flag = true;
+					hasClip = true;
 					break;
 				}
 			}
-			if (flag)
+			if (hasClip)
 			{
 				this.SetStandMotionSpeed(1f);
-				this.standAnimation.Play(text);
+				this.standAnimation.Play(clipName);
 				// Playing a skill clip resets the combo, so the next normal attack starts at step
 				// 0.
 				this.attackFlag = false;
@@ -178,18 +178,18 @@ public class ShadowCloneStand : MonoBehaviour
 		this.standEffectController = Singleton<EffectManager>.I.Create(this.effectId, this.owner.transform);
 		this.standEffectController.isManaged = false;
 		this.shootPos = this.standEffectController.transform.FindChild("ShootPos");
-		Transform transform = this.standEffectController.transform.FindChild("majin");
-		if (transform != null)
+		Transform animationTransform = this.standEffectController.transform.FindChild("majin");
+		if (animationTransform != null)
 		{
-			this.standAnimation = transform.GetComponent<Animation>();
+			this.standAnimation = animationTransform.GetComponent<Animation>();
 			// Clip names are stored in the Animation's enumeration order. Combo steps index into
 			// this order.
 			this.animationClips = new string[this.standAnimation.GetClipCount()];
-			int num = 0;
+			int clipIndex = 0;
 			foreach (AnimationState animationState in this.standAnimation)
 			{
-				this.animationClips[num] = animationState.clip.name;
-				num++;
+				this.animationClips[clipIndex] = animationState.clip.name;
+				clipIndex++;
 			}
 			this.PlayIdleAnimation();
 		}
@@ -244,12 +244,12 @@ public class ShadowCloneStand : MonoBehaviour
 		this.DestroyStand();
 		if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop && this.owner.IsOriginal)
 		{
-			Coop_Model_ShadowCloneStandCrush coop_Model_ShadowCloneStandCrush = new Coop_Model_ShadowCloneStandCrush();
-			coop_Model_ShadowCloneStandCrush.bodyId = this.id;
-			coop_Model_ShadowCloneStandCrush.type = Coop_Model_ShadowCloneStandCrush.Type.Crush;
-			coop_Model_ShadowCloneStandCrush.comboNum = 0;
-			coop_Model_ShadowCloneStandCrush.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(this.owner);
-			Singleton<CoopManager>.I.SendInGameEventPacketBroadcast<Coop_Model_ShadowCloneStandCrush>(coop_Model_ShadowCloneStandCrush, true, null);
+			Coop_Model_ShadowCloneStandCrush model = new Coop_Model_ShadowCloneStandCrush();
+			model.bodyId = this.id;
+			model.type = Coop_Model_ShadowCloneStandCrush.Type.Crush;
+			model.comboNum = 0;
+			model.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(this.owner);
+			Singleton<CoopManager>.I.SendInGameEventPacketBroadcast<Coop_Model_ShadowCloneStandCrush>(model, true, null);
 		}
 	}
 
@@ -303,8 +303,8 @@ public class ShadowCloneStand : MonoBehaviour
 			return false;
 		}
 		// nowCombo was already advanced past the fired step, so that step is nowCombo - 1.
-		int num = this.nowCombo - 1;
-		return (this.bulletControllerOne != null && this.attackData[num].hitOne.attackId == attackId && ((this.attackData[num].projectileWeaponOne.Bursts.Count > 0) ? this.attackData[num].projectileWeaponOne.Bursts[0].OrderId : (num + 1)) == orderId) || (this.bulletControllerTwo != null && this.attackData[num].hitTwo.attackId == attackId && ((this.attackData[num].projectileWeaponTwo.Bursts.Count > 0) ? this.attackData[num].projectileWeaponTwo.Bursts[0].OrderId : (num + 1)) == orderId);
+		int firedStep = this.nowCombo - 1;
+		return (this.bulletControllerOne != null && this.attackData[firedStep].hitOne.attackId == attackId && ((this.attackData[firedStep].projectileWeaponOne.Bursts.Count > 0) ? this.attackData[firedStep].projectileWeaponOne.Bursts[0].OrderId : (firedStep + 1)) == orderId) || (this.bulletControllerTwo != null && this.attackData[firedStep].hitTwo.attackId == attackId && ((this.attackData[firedStep].projectileWeaponTwo.Bursts.Count > 0) ? this.attackData[firedStep].projectileWeaponTwo.Bursts[0].OrderId : (firedStep + 1)) == orderId);
 	}
 
 	public void PlayForceAttack(int comboNum)
@@ -360,9 +360,9 @@ public class ShadowCloneStand : MonoBehaviour
 			this.bulletControllerOne.burstTransformPosition = this.standEffectController.transform.localPosition;
 			// The burst offset comes from burstRange. 110120 gives X (110.12 - 100) / 10 = 1.012
 			// and Z (120 - 100) / 10 = 2.0. Values below 1000 give X 0, so 150 gives Z 5.0.
-			float num = (this.bulletControllerOne.weaponData.burstRange >= 1000f) ? (((float)this.bulletControllerOne.weaponData.burstRange / 1000f - 100f) / 10f) : 0f;
-			float num2 = (((float)this.bulletControllerOne.weaponData.burstRange % 1000f - 100f) / 10f);
-			this.bulletControllerOne.acTransformPosition = new Vector3(num, 0f, num2);
+			float burstOffsetX = (this.bulletControllerOne.weaponData.burstRange >= 1000f) ? ((this.bulletControllerOne.weaponData.burstRange / 1000f - 100f) / 10f) : 0f;
+			float burstOffsetZ = ((this.bulletControllerOne.weaponData.burstRange % 1000f - 100f) / 10f);
+			this.bulletControllerOne.acTransformPosition = new Vector3(burstOffsetX, 0f, burstOffsetZ);
 		}
 		if (this.attackData[this.nowCombo].projectileWeaponTwo != null)
 		{
@@ -376,19 +376,19 @@ public class ShadowCloneStand : MonoBehaviour
 			this.bulletControllerTwo.burstSpeed = atkSpeed;
 			this.bulletControllerTwo.burstTransformParent = this.owner.myTransform;
 			this.bulletControllerTwo.burstTransformPosition = this.standEffectController.transform.localPosition;
-			float num3 = (this.bulletControllerTwo.weaponData.burstRange >= 1000f) ? (((float)this.bulletControllerTwo.weaponData.burstRange / 1000f - 100f) / 10f) : 0f;
-			float num4 = (((float)this.bulletControllerTwo.weaponData.burstRange % 1000f - 100f) / 10f);
-			this.bulletControllerTwo.acTransformPosition = new Vector3(num3, 0f, num4);
+			float burstOffsetX = (this.bulletControllerTwo.weaponData.burstRange >= 1000f) ? ((this.bulletControllerTwo.weaponData.burstRange / 1000f - 100f) / 10f) : 0f;
+			float burstOffsetZ = ((this.bulletControllerTwo.weaponData.burstRange % 1000f - 100f) / 10f);
+			this.bulletControllerTwo.acTransformPosition = new Vector3(burstOffsetX, 0f, burstOffsetZ);
 		}
 		if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop && this.owner.IsOriginal)
 		{
-			Coop_Model_ShadowCloneStandCrush coop_Model_ShadowCloneStandCrush = new Coop_Model_ShadowCloneStandCrush();
-			coop_Model_ShadowCloneStandCrush.bodyId = this.id;
-			coop_Model_ShadowCloneStandCrush.type = Coop_Model_ShadowCloneStandCrush.Type.Attack;
+			Coop_Model_ShadowCloneStandCrush model = new Coop_Model_ShadowCloneStandCrush();
+			model.bodyId = this.id;
+			model.type = Coop_Model_ShadowCloneStandCrush.Type.Attack;
 			// The step index sent is the one about to fire, before the increment below.
-			coop_Model_ShadowCloneStandCrush.comboNum = this.nowCombo;
-			coop_Model_ShadowCloneStandCrush.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(this.owner);
-			Singleton<CoopManager>.I.SendInGameEventPacketBroadcast<Coop_Model_ShadowCloneStandCrush>(coop_Model_ShadowCloneStandCrush, true, null);
+			model.comboNum = this.nowCombo;
+			model.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(this.owner);
+			Singleton<CoopManager>.I.SendInGameEventPacketBroadcast<Coop_Model_ShadowCloneStandCrush>(model, true, null);
 		}
 		this.SetStandMotionSpeed(atkSpeed);
 		// Clip nowCombo + 1 skips the idle clip. This needs at least maxComboNum + 1 clips.
