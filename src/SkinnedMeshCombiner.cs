@@ -20,11 +20,11 @@ public class SkinnedMeshCombiner : MonoBehaviour
 			SkinnedMeshRenderer renderer;
 			if (material == null || !combined.TryGetValue(material, out renderer))
 			{
-				GameObject obj = new GameObject("Combined_" + ((material != null) ? material.name : part.name));
-				obj.transform.parent = transform;
-				obj.transform.localPosition = Vector3.zero;
-				obj.transform.localRotation = Quaternion.identity;
-				renderer = obj.AddComponent<SkinnedMeshRenderer>();
+				GameObject combinedObject = new GameObject("Combined_" + ((material != null) ? material.name : part.name));
+				combinedObject.transform.parent = transform;
+				combinedObject.transform.localPosition = Vector3.zero;
+				combinedObject.transform.localRotation = Quaternion.identity;
+				renderer = combinedObject.AddComponent<SkinnedMeshRenderer>();
 				renderer.sharedMaterial = material;
 				renderer.localBounds = part.localBounds;
 				if (material != null)
