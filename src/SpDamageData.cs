@@ -28,17 +28,17 @@ public class SpDamageData
     {
         // The buff adds to the base value in proportion; a value of 20 with a rate of 0.5 gives
         // 30.
-        float num = hit.value + hit.value * actionSkillBuffRate;
+        float buffedValue = hit.value + hit.value * actionSkillBuffRate;
         switch (hit.type)
         {
             // Type 0 is a flat amount, truncated toward zero.
             case 0:
-                return (int)num;
+                return (int)buffedValue;
             case 1:
             case 5:
                 // Types 1 and 5 take a percentage of the attack value; attack 200 with 30 gives
                 // 60.
-                return Util.Ftoi((float)attackValue * num / 100f);
+                return Util.Ftoi((float)attackValue * buffedValue / 100f);
             default:
                 // Any other type passes the attack value through unchanged.
                 return attackValue;
