@@ -27,16 +27,16 @@ public class SpHealData
     /// </summary>
     public static int CalculateHealValue(int attackValue, AttackTable.HitData hit, float actionSkillBuffRate)
     {
-        float num = hit.value + hit.value * actionSkillBuffRate;
+        float buffedValue = hit.value + hit.value * actionSkillBuffRate;
         switch (hit.type)
         {
             // A flat heal, with the fraction cut off.
             case 0:
-                return (int)num;
+                return (int)buffedValue;
             case 1:
             case 5:
                 // A heal as a percentage of attack; attack 150 with 40 gives 60.
-                return Util.Ftoi((float)attackValue * num / 100f);
+                return Util.Ftoi((float)attackValue * buffedValue / 100f);
             default:
                 return attackValue;
         }
