@@ -434,11 +434,11 @@ public class StageManagerStateStageClear : StageManagerStateBase
 				if (original != null)
 				{
 					cameraAnimePlayer = Singleton<CameraManager>.I.root3D.gameObject.AddComponent<CameraAnimePlayer>();
-					GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(original);
-					gameObject.transform.parent = appearlChara.myTransform;
+					GameObject cameraAnimeObject = (GameObject)UnityEngine.Object.Instantiate(original);
+					cameraAnimeObject.transform.parent = appearlChara.myTransform;
 					// Auto-destroy is off, so this component lives until OnExit destroys it.
 					cameraAnimePlayer.IsAutoDestroy = false;
-					cameraAnimePlayer.Play(gameObject);
+					cameraAnimePlayer.Play(cameraAnimeObject);
 				}
 				Singleton<SoundManager>.I.Play(SoundManager.JINGLE.Missioncomplete, false);
 				DropItem[] dropItems = Singleton<StageManager>.I.gameObject.GetComponentsInChildren<DropItem>();
