@@ -56,15 +56,15 @@ public class TownUserController : UserControllerBase
 				return;
 			}
 			Player player = owner as Player;
-			Vector3 vector = townCharacter.myTransform.position - owner.myTransform.position;
+			Vector3 toTownCharacter = townCharacter.myTransform.position - owner.myTransform.position;
 			// Flattening to the ground plane keeps the turn a pure yaw, even when the two stand at
 			// different heights.
-			vector.y = 0f;
-			owner.TargetRotate = Util.LookRotation(vector);
+			toTownCharacter.y = 0f;
+			owner.TargetRotate = Util.LookRotation(toTownCharacter);
 			CharacterStateAction characterStateAction = player.PlayEmotion(Refer.EmotionType.Handwaving, true);
 			characterStateAction.isLookTarget = true;
 			// The townsperson faces the reverse direction, so both end up looking at each other.
-			StartCoroutine(Greet(townCharacter, -vector, 1f));
+			StartCoroutine(Greet(townCharacter, -toTownCharacter, 1f));
 		}
 	}
 
