@@ -115,28 +115,28 @@ public class UI_AccessoryListBase : MonoBehaviour
 	}
 	public virtual void Awake()
 	{
-		Transform transform = base.gameObject.transform;
-		this.m_AccessoryNameLabel = transform.FindChild("Anchor AccessoryName/Sprite Name BG/Label Name").GetComponent<UILabel>();
-		for (int i = 0; i < 3; i++)
+		Transform rootTransform = base.gameObject.transform;
+		this.m_AccessoryNameLabel = rootTransform.FindChild("Anchor AccessoryName/Sprite Name BG/Label Name").GetComponent<UILabel>();
+		for (int i = 0; i < UI_AccessoryListBase.PASSIVE_SKILL_MAX; i++)
 		{
-			this.m_PassiveSkillLabels[i] = transform.FindChild("Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill " + (i + 1).ToString() + "/Label Auto Skill Name").GetComponent<UILabel>();
+			this.m_PassiveSkillLabels[i] = rootTransform.FindChild("Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill " + (i + 1).ToString() + "/Label Auto Skill Name").GetComponent<UILabel>();
 			this.m_PassiveSkillLabels[i].text = string.Empty;
 		}
-		this.m_FavoriteButton = transform.FindChild("Anchor AccessoryName/Button Favorite").GetComponent<UIButton>();
-		this.m_UnFavoriteButton = transform.FindChild("Anchor AccessoryName/Button UnFavorite").GetComponent<UIButton>();
-		this.m_AccessoryNumLabel = transform.FindChild("Anchor Bottom/Sprite Footer BG 1/Sprite Frame Count/Label Count").GetComponent<UILabel>();
-		this.m_PageNumLabel = transform.FindChild("Anchor Bottom/Sprite Footer BG 1/Sprite Frame PageNum/Label PageNum").GetComponent<UILabel>();
-		this.m_AccessoryMaxLabel = transform.FindChild("Anchor Bottom/Sprite Footer BG 1/Sprite (bg_portalroom_ring)/Label Max").GetComponent<UILabel>();
-		this.m_OKButton = transform.FindChild("Anchor Bottom/Sprite Footer BG 1/Button Decide").GetComponent<UIButton>();
-		this.m_OKSprite = transform.FindChild("Anchor Bottom/Sprite Footer BG 1/Button Decide").GetComponent<UISprite>();
-		this.m_OKTextSprite = transform.FindChild("Anchor Bottom/Sprite Footer BG 1/Button Decide/Sprite (bg_basecolor01)").GetComponent<UISprite>();
-		this.m_AccessoryList = transform.FindChild("Anchor List/Sprite List BG/Panel AccessoryListItem").GetComponent<UIPanel>();
-		this.m_ScrollBar = transform.FindChild("Anchor Bottom/Sprite Footer BG 0/Scroll Bar").GetComponent<UIScrollBar>();
-		this.m_NoItemLabel = transform.FindChild("Anchor List/Sprite List BG/Label No Item").GetComponent<UILabel>();
-		this.m_SelectCursor = transform.FindChild("Anchor List/Sprite List BG/Panel AccessoryListItem/Sprite Cursor").gameObject;
-		this.m_PageCursorRight = transform.FindChild("Anchor List/Sprite List BG/Panel/cursor_right").gameObject;
-		this.m_PageCursorLeft = transform.FindChild("Anchor List/Sprite List BG/Panel/cursor_left").gameObject;
-		this.m_LabelSort = transform.FindChild("Anchor Bottom/Button Rotation/Label Sort").GetComponent<UILabel>();
+		this.m_FavoriteButton = rootTransform.FindChild("Anchor AccessoryName/Button Favorite").GetComponent<UIButton>();
+		this.m_UnFavoriteButton = rootTransform.FindChild("Anchor AccessoryName/Button UnFavorite").GetComponent<UIButton>();
+		this.m_AccessoryNumLabel = rootTransform.FindChild("Anchor Bottom/Sprite Footer BG 1/Sprite Frame Count/Label Count").GetComponent<UILabel>();
+		this.m_PageNumLabel = rootTransform.FindChild("Anchor Bottom/Sprite Footer BG 1/Sprite Frame PageNum/Label PageNum").GetComponent<UILabel>();
+		this.m_AccessoryMaxLabel = rootTransform.FindChild("Anchor Bottom/Sprite Footer BG 1/Sprite (bg_portalroom_ring)/Label Max").GetComponent<UILabel>();
+		this.m_OKButton = rootTransform.FindChild("Anchor Bottom/Sprite Footer BG 1/Button Decide").GetComponent<UIButton>();
+		this.m_OKSprite = rootTransform.FindChild("Anchor Bottom/Sprite Footer BG 1/Button Decide").GetComponent<UISprite>();
+		this.m_OKTextSprite = rootTransform.FindChild("Anchor Bottom/Sprite Footer BG 1/Button Decide/Sprite (bg_basecolor01)").GetComponent<UISprite>();
+		this.m_AccessoryList = rootTransform.FindChild("Anchor List/Sprite List BG/Panel AccessoryListItem").GetComponent<UIPanel>();
+		this.m_ScrollBar = rootTransform.FindChild("Anchor Bottom/Sprite Footer BG 0/Scroll Bar").GetComponent<UIScrollBar>();
+		this.m_NoItemLabel = rootTransform.FindChild("Anchor List/Sprite List BG/Label No Item").GetComponent<UILabel>();
+		this.m_SelectCursor = rootTransform.FindChild("Anchor List/Sprite List BG/Panel AccessoryListItem/Sprite Cursor").gameObject;
+		this.m_PageCursorRight = rootTransform.FindChild("Anchor List/Sprite List BG/Panel/cursor_right").gameObject;
+		this.m_PageCursorLeft = rootTransform.FindChild("Anchor List/Sprite List BG/Panel/cursor_left").gameObject;
+		this.m_LabelSort = rootTransform.FindChild("Anchor Bottom/Button Rotation/Label Sort").GetComponent<UILabel>();
 		this.m_ScrollView = this.m_AccessoryList.gameObject.GetComponent<UIScrollView>();
 		// Dragging the scroll view is off; pages change by swipe or arrow instead.
 		this.m_ScrollView.enabled = false;
@@ -175,10 +175,10 @@ public class UI_AccessoryListBase : MonoBehaviour
 			Ray ray = Singleton<UIManager>.I.UICamera.camera.ScreenPointToRay(this.m_InputDownPos);
 			// Raycast with the same layer mask and range the UI camera uses for its events. A
 			// range of zero or less falls back to the far-minus-near clip distance.
-			int num = Singleton<UIManager>.I.UICamera.camera.cullingMask & Singleton<UIManager>.I.UICamera.eventReceiverMask;
-			float num2 = (Singleton<UIManager>.I.UICamera.rangeDistance <= 0f) ? (Singleton<UIManager>.I.UICamera.camera.farClipPlane - Singleton<UIManager>.I.UICamera.camera.nearClipPlane) : Singleton<UIManager>.I.UICamera.rangeDistance;
+			int eventMask = Singleton<UIManager>.I.UICamera.camera.cullingMask & Singleton<UIManager>.I.UICamera.eventReceiverMask;
+			float rayDistance = (Singleton<UIManager>.I.UICamera.rangeDistance <= 0f) ? (Singleton<UIManager>.I.UICamera.camera.farClipPlane - Singleton<UIManager>.I.UICamera.camera.nearClipPlane) : Singleton<UIManager>.I.UICamera.rangeDistance;
 			RaycastHit raycastHit;
-			if (Physics.Raycast(ray, out raycastHit, num2, num))
+			if (Physics.Raycast(ray, out raycastHit, rayDistance, eventMask))
 			{
 				this.m_StartDraggingObject = raycastHit.collider.gameObject;
 			}
@@ -204,9 +204,9 @@ public class UI_AccessoryListBase : MonoBehaviour
 	/// </summary>
 	public virtual void Resume()
 	{
-		foreach (UI_WeaponEditList.GameObjectEase current in this.m_EaseObjectList)
+		foreach (UI_WeaponEditList.GameObjectEase easeObject in this.m_EaseObjectList)
 		{
-			current.ResetPosition();
+			easeObject.ResetPosition();
 		}
 		this.m_IsClosing = false;
 		this.m_IsMovingPage = false;
@@ -240,9 +240,9 @@ public class UI_AccessoryListBase : MonoBehaviour
 	}
 	protected IEnumerator OpenEaseInRoutine(Action oncomplete)
 	{
-		foreach (UI_WeaponEditList.GameObjectEase current in this.m_EaseObjectList)
+		foreach (UI_WeaponEditList.GameObjectEase easeObject in this.m_EaseObjectList)
 		{
-			current.EaseIn(delegate
+			easeObject.EaseIn(delegate
 			{
 			});
 		}
@@ -253,9 +253,9 @@ public class UI_AccessoryListBase : MonoBehaviour
 		while (!end)
 		{
 			end = true;
-			foreach (UI_WeaponEditList.GameObjectEase current2 in this.m_EaseObjectList)
+			foreach (UI_WeaponEditList.GameObjectEase easeObject in this.m_EaseObjectList)
 			{
-				if (current2.Tweening)
+				if (easeObject.Tweening)
 				{
 					end = false;
 				}
@@ -267,9 +267,9 @@ public class UI_AccessoryListBase : MonoBehaviour
 	}
 	protected IEnumerator CloseEaseOutRoutine(Action oncomplete)
 	{
-		foreach (UI_WeaponEditList.GameObjectEase current in this.m_EaseObjectList)
+		foreach (UI_WeaponEditList.GameObjectEase easeObject in this.m_EaseObjectList)
 		{
-			current.EaseOut(delegate
+			easeObject.EaseOut(delegate
 			{
 			});
 		}
@@ -279,9 +279,9 @@ public class UI_AccessoryListBase : MonoBehaviour
 		while (!end)
 		{
 			end = true;
-			foreach (UI_WeaponEditList.GameObjectEase current2 in this.m_EaseObjectList)
+			foreach (UI_WeaponEditList.GameObjectEase easeObject in this.m_EaseObjectList)
 			{
-				if (current2.Tweening)
+				if (easeObject.Tweening)
 				{
 					end = false;
 				}
@@ -362,16 +362,16 @@ public class UI_AccessoryListBase : MonoBehaviour
 			orderedEnumerable = descendingList;
 		}
 		IOrderedEnumerable<AccessoryModel.Param> orderby = orderedEnumerable;
-		List<AccessoryModel.Param> list = new List<AccessoryModel.Param>();
+		List<AccessoryModel.Param> sortedAccessories = new List<AccessoryModel.Param>();
 		if (orderby != null)
 		{
-			foreach (AccessoryModel.Param current in orderby)
+			foreach (AccessoryModel.Param accessory in orderby)
 			{
-				list.Add(current);
+				sortedAccessories.Add(accessory);
 			}
 			// The field now holds a new list, so the next ClearList empties this copy and not the
 			// caller's list.
-			this.m_AccessoryParamList = list;
+			this.m_AccessoryParamList = sortedAccessories;
 		}
 		if (this.m_AccessoryParamList.Count == 0)
 		{
@@ -386,15 +386,15 @@ public class UI_AccessoryListBase : MonoBehaviour
 		// When the filter hides some accessories but at least one is still shown, one extra slot
 		// is counted for the filter-active button so it gets a cell of its own. 12 shown items
 		// plus the button make 13 slots and a second page.
-		if (accessories.Count<AccessoryModel.Param>() > list.Count<AccessoryModel.Param>() && list.Count<AccessoryModel.Param>() > 0)
+		if (accessories.Count<AccessoryModel.Param>() > sortedAccessories.Count<AccessoryModel.Param>() && sortedAccessories.Count<AccessoryModel.Param>() > 0)
 		{
 			this.m_TotalAccessoryCount++;
 		}
 		// m_MaxListPageNum is the zero-based index of the last page. 25 slots give 25/12 = 2, so
 		// pages 0 to 2. 24 slots also give 2, but the exact multiple drops it to 1. Zero slots
 		// leave it at 0.
-		this.m_MaxListPageNum = this.m_TotalAccessoryCount / 12;
-		if (this.m_TotalAccessoryCount % 12 == 0 && this.m_TotalAccessoryCount > 0)
+		this.m_MaxListPageNum = this.m_TotalAccessoryCount / UI_AccessoryListBase.LIST_VISIBLE_MAX;
+		if (this.m_TotalAccessoryCount % UI_AccessoryListBase.LIST_VISIBLE_MAX == 0 && this.m_TotalAccessoryCount > 0)
 		{
 			this.m_MaxListPageNum--;
 		}
@@ -404,50 +404,50 @@ public class UI_AccessoryListBase : MonoBehaviour
 		{
 			this.m_CurrentListPageNum = 0;
 		}
-		int num = this.m_CurrentListPageNum * 12;
-		int num2 = num + 12;
+		int pageStart = this.m_CurrentListPageNum * UI_AccessoryListBase.LIST_VISIBLE_MAX;
+		int pageEnd = pageStart + UI_AccessoryListBase.LIST_VISIBLE_MAX;
 		string path = "UI/Prefabs/UI_AccessoryListItem";
 		for (int i = 0; i < this.m_AccessoryParamList.Count; i++)
 		{
-			if (i < num2)
+			if (i < pageEnd)
 			{
-				if (i >= num)
+				if (i >= pageStart)
 				{
 					AccessoryModel.Param param = this.m_AccessoryParamList[i];
 					UnitModel.Param equipedUnit = this.GetEquipedUnit(param);
-					GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load(path)) as GameObject;
-					gameObject.transform.parent = this.m_AccessoryList.transform;
-					gameObject.transform.localScale = Vector3.one;
+					GameObject itemObject = UnityEngine.Object.Instantiate(Resources.Load(path)) as GameObject;
+					itemObject.transform.parent = this.m_AccessoryList.transform;
+					itemObject.transform.localScale = Vector3.one;
 					// Cells fill column by column, three per column and four columns per page.
 					// Slot k sits at x = -256 + 173*(k/3), y = -116*(k%3 - 1). Slot 0 is (-256,
 					// 116), slot 2 is (-256, -116), slot 3 is (-83, 116) and slot 11 is (263,
 					// -116). These literals mirror the LIST_ constants, so both must change
 					// together.
-					float x = -256f + 173f * (float)((i - num) / 3);
-					float y = -116f * (float)((i - num) % 3 - 1);
-					gameObject.transform.localPosition = new Vector3(x, y, 0f);
-					UI_AccessoryListItem component = gameObject.GetComponent<UI_AccessoryListItem>();
-					component.m_IsEnable = true;
-					component.Setup(param, true);
-					component.SetEquiped(equipedUnit != null, equipedUnit);
-					this.m_AccessoryItemList.Add(component);
+					float x = -256f + 173f * (float)((i - pageStart) / 3);
+					float y = -116f * (float)((i - pageStart) % 3 - 1);
+					itemObject.transform.localPosition = new Vector3(x, y, 0f);
+					UI_AccessoryListItem listItem = itemObject.GetComponent<UI_AccessoryListItem>();
+					listItem.m_IsEnable = true;
+					listItem.Setup(param, true);
+					listItem.SetEquiped(equipedUnit != null, equipedUnit);
+					this.m_AccessoryItemList.Add(listItem);
 				}
 			}
 		}
 		// The filter button takes the slot just after the last item, and only on the last page.
 		// With 13 slots it lands in slot 0 of page 1.
-		if (accessories.Count<AccessoryModel.Param>() > list.Count<AccessoryModel.Param>() && list.Count<AccessoryModel.Param>() > 0 && this.m_CurrentListPageNum == this.m_MaxListPageNum)
+		if (accessories.Count<AccessoryModel.Param>() > sortedAccessories.Count<AccessoryModel.Param>() && sortedAccessories.Count<AccessoryModel.Param>() > 0 && this.m_CurrentListPageNum == this.m_MaxListPageNum)
 		{
 			int count = this.m_AccessoryParamList.Count;
 			if (this.m_FilterActiveButtonObject == null)
 			{
 				this.m_FilterActiveButtonObject = (UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_AccessoryEdit_FilterActiveButton")) as GameObject);
 			}
-			float x2 = -256f + 173f * (float)((count - num) / 3);
-			float y2 = -116f * (float)((count - num) % 3 - 1);
+			float buttonX = -256f + 173f * (float)((count - pageStart) / 3);
+			float buttonY = -116f * (float)((count - pageStart) % 3 - 1);
 			this.m_FilterActiveButtonObject.transform.parent = this.m_AccessoryList.transform;
 			this.m_FilterActiveButtonObject.transform.localScale = Vector3.one;
-			this.m_FilterActiveButtonObject.transform.localPosition = new Vector3(x2, y2, 0f);
+			this.m_FilterActiveButtonObject.transform.localPosition = new Vector3(buttonX, buttonY, 0f);
 			this.m_FilterActiveButtonObject.SetActive(true);
 		}
 		else if (this.m_FilterActiveButtonObject != null)
@@ -475,9 +475,9 @@ public class UI_AccessoryListBase : MonoBehaviour
 	public void ClearList()
 	{
 		this.m_AccessoryParamList.Clear();
-		foreach (UI_AccessoryListItem current in this.m_AccessoryItemList)
+		foreach (UI_AccessoryListItem listItem in this.m_AccessoryItemList)
 		{
-			UnityEngine.Object.Destroy(current.gameObject);
+			UnityEngine.Object.Destroy(listItem.gameObject);
 		}
 		this.m_AccessoryItemList.Clear();
 		Util.ClearPanelScroll(this.m_AccessoryList, Vector3.zero);
@@ -487,7 +487,7 @@ public class UI_AccessoryListBase : MonoBehaviour
 	{
 		if (accessory == null)
 		{
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < UI_AccessoryListBase.PASSIVE_SKILL_MAX; i++)
 			{
 				this.m_PassiveSkillLabels[i].text = string.Empty;
 			}
@@ -553,10 +553,10 @@ public class UI_AccessoryListBase : MonoBehaviour
 		List<UnitModel.Param> equipmentsAccessory = new List<UnitModel.Param>();
 		Singleton<GlobalDataManager>.I.m_Player.decks.ForEach(delegate(DeckModel.Param deck)
 		{
-			IEnumerable<UnitModel.Param> collection = from u in deck.units
+			IEnumerable<UnitModel.Param> unitsWithAccessory = from u in deck.units
 			where u.uaId != "0"
 			select u;
-			equipmentsAccessory.AddRange(collection);
+			equipmentsAccessory.AddRange(unitsWithAccessory);
 		});
 		return equipmentsAccessory;
 	}
@@ -594,12 +594,12 @@ public class UI_AccessoryListBase : MonoBehaviour
 		UnitModel.Param result = null;
 		if (this.m_UnitList != null)
 		{
-			IEnumerable<UnitModel.Param> enumerable = from u in this.m_UnitList
+			IEnumerable<UnitModel.Param> matchingUnits = from u in this.m_UnitList
 			where u.uaId == accessory.uaId
 			select u;
-			if (enumerable.Count<UnitModel.Param>() > 0)
+			if (matchingUnits.Count<UnitModel.Param>() > 0)
 			{
-				result = enumerable.First<UnitModel.Param>();
+				result = matchingUnits.First<UnitModel.Param>();
 			}
 		}
 		return result;
@@ -671,10 +671,10 @@ public class UI_AccessoryListBase : MonoBehaviour
 	/// </summary>
 	protected void RequestAccessoryUpdateFavorite(Action onComplete = null)
 	{
-		AccessoryUpdateFavoriteSendParam accessoryUpdateFavoriteSendParam = new AccessoryUpdateFavoriteSendParam();
-		accessoryUpdateFavoriteSendParam.SetupParam();
+		AccessoryUpdateFavoriteSendParam sendParam = new AccessoryUpdateFavoriteSendParam();
+		sendParam.SetupParam();
 		Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
-		Singleton<NetworkManager>.I.Request<AccessoryUpdateFavoriteSendParam, AccessoryUpdateFavoriteModel>(AccessoryUpdateFavoriteModel.URL, accessoryUpdateFavoriteSendParam, delegate(AccessoryUpdateFavoriteModel ret)
+		Singleton<NetworkManager>.I.Request<AccessoryUpdateFavoriteSendParam, AccessoryUpdateFavoriteModel>(AccessoryUpdateFavoriteModel.URL, sendParam, delegate(AccessoryUpdateFavoriteModel ret)
 		{
 			if (App.Network.Error.NONE != ret.Error)
 			{
@@ -725,7 +725,7 @@ public class UI_AccessoryListBase : MonoBehaviour
 		{
 			yield break;
 		}
-		if (distance < -100f)
+		if (distance < -UI_AccessoryListBase.LIST_CHANGE_SWIPE_DISTANCE)
 		{
 			if (this.m_CurrentListPageNum - 1 < 0)
 			{
@@ -834,8 +834,8 @@ public class UI_AccessoryListBase : MonoBehaviour
 		{
 			while (enumerator.MoveNext())
 			{
-				UI_AccessoryListItem current = enumerator.Current;
-				if (!current.IsFinishLoading())
+				UI_AccessoryListItem listItem = enumerator.Current;
+				if (!listItem.IsFinishLoading())
 				{
 					return false;
 				}
@@ -865,8 +865,7 @@ public class UI_AccessoryListBase : MonoBehaviour
 		}
 		else
 		{
-			string name = buttonObj.name;
-			switch (name)
+			switch (buttonObj.name)
 			{
 			case "Button Rotation":
 				this.OnOpenSortListEvent();
@@ -885,11 +884,11 @@ public class UI_AccessoryListBase : MonoBehaviour
 		// refresh the label and the close callback.
 		if (this.m_AccessorySortList == null)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_AccessorySortList")) as GameObject;
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.zero;
-			this.m_AccessorySortList = gameObject.GetComponent<UI_AccessorySortList>();
+			GameObject sortListObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_AccessorySortList")) as GameObject;
+			sortListObject.transform.parent = base.transform;
+			sortListObject.transform.localScale = Vector3.one;
+			sortListObject.transform.localPosition = Vector3.zero;
+			this.m_AccessorySortList = sortListObject.GetComponent<UI_AccessorySortList>();
 			this.m_AccessorySortList.gameObject.SetActive(false);
 			this.m_AccessorySortList.SetUp(accessories);
 		}
@@ -915,8 +914,7 @@ public class UI_AccessoryListBase : MonoBehaviour
 	{
 		// A sort type not listed below gives the blank message.
 		Common_msg message = Common_msg.BLANK;
-		ConfigModel.Param.SortTypeAccessory sortTypeAccessory = type;
-		switch (sortTypeAccessory)
+		switch (type)
 		{
 		case ConfigModel.Param.SortTypeAccessory.Date:
 			message = Common_msg.CMN_GET_DATE;
@@ -938,8 +936,7 @@ public class UI_AccessoryListBase : MonoBehaviour
 	}
 	protected Func<AccessoryModel.Param, int> SortTypeToSortFunc(ConfigModel.Param.SortTypeAccessory s)
 	{
-		ConfigModel.Param.SortTypeAccessory sortTypeAccessory = s;
-		switch (sortTypeAccessory)
+		switch (s)
 		{
 		case ConfigModel.Param.SortTypeAccessory.Rare:
 			return (AccessoryModel.Param w) => w.rar;
@@ -959,8 +956,7 @@ public class UI_AccessoryListBase : MonoBehaviour
 		// Rarity r is checked against filter value r + 10, so rarity 1 is checked against 11.
 		// Accessories whose value is in the saved filter list are hidden, so an empty list shows
 		// everything.
-		bool flag = !this.m_filterTypesAccessory.Contains((ConfigModel.Param.FilterTypeAccessory)(w.rarity + 11 - 1));
-		return flag;
+		return !this.m_filterTypesAccessory.Contains((ConfigModel.Param.FilterTypeAccessory)(w.rarity + 11 - 1));
 	}
 	public void UpdateAccessoryPriceLabels()
 	{
