@@ -197,12 +197,12 @@ public class UI_BrigadeStatus : MonoBehaviour
 		{
 			// Items are placed 120 units apart, and the (i - 1) shifts the first one up. Example:
 			// i = 0 gives y = 120, i = 1 gives 0, i = 2 gives -120.
-			GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_BuildingBonusItem")) as GameObject;
-			gameObject.transform.parent = m_PanelItemList.transform;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.up * (i - 1) * -120f;
-			UI_BuildingBonusItem component = gameObject.GetComponent<UI_BuildingBonusItem>();
-			component.Open(bonus[i]);
+			GameObject bonusItemObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_BuildingBonusItem")) as GameObject;
+			bonusItemObject.transform.parent = m_PanelItemList.transform;
+			bonusItemObject.transform.localScale = Vector3.one;
+			bonusItemObject.transform.localPosition = Vector3.up * (i - 1) * -120f;
+			UI_BuildingBonusItem bonusItem = bonusItemObject.GetComponent<UI_BuildingBonusItem>();
+			bonusItem.Open(bonus[i]);
 		}
 	}
 
@@ -210,17 +210,17 @@ public class UI_BrigadeStatus : MonoBehaviour
 	{
 		for (int i = 0; i < m_TribeMaster.Count; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_CharatypeButton")) as GameObject;
-			gameObject.transform.parent = charaTypeStatusPanel.transform;
-			gameObject.transform.localScale = Vector3.one;
+			GameObject charatypeButtonObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_CharatypeButton")) as GameObject;
+			charatypeButtonObject.transform.parent = charaTypeStatusPanel.transform;
+			charatypeButtonObject.transform.localScale = Vector3.one;
 			// Four columns 155 apart starting at x = -235, with rows 90 apart starting at y = -75.
 			// Example: i = 5 gives x = 155 - 235 = -80 and y = -90 - 75 = -165.
-			gameObject.transform.localPosition = new Vector3(i % 4 * 155 - 235, -90 * (i / 4) - 75);
-			UI_CharatypeButton component = gameObject.GetComponent<UI_CharatypeButton>();
+			charatypeButtonObject.transform.localPosition = new Vector3(i % 4 * 155 - 235, -90 * (i / 4) - 75);
+			UI_CharatypeButton charatypeButton = charatypeButtonObject.GetComponent<UI_CharatypeButton>();
 			// The click handler finds the tribe by shortName, so shortNames must be unique. With
 			// duplicates, the first match wins.
-			component.Setup(m_TribeMaster[i].shortName, OnButtonCharaTypeDetail);
-			component.name = m_TribeMaster[i].id.ToString();
+			charatypeButton.Setup(m_TribeMaster[i].shortName, OnButtonCharaTypeDetail);
+			charatypeButton.name = m_TribeMaster[i].id.ToString();
 		}
 	}
 
@@ -229,17 +229,17 @@ public class UI_BrigadeStatus : MonoBehaviour
 	/// </summary>
 	private void SetTextValue(UILabel label, int value)
 	{
-		string text = string.Empty;
+		string valueText = string.Empty;
 		if (value < 0)
 		{
-			text = "-";
+			valueText = "-";
 		}
 		else if (value > 0)
 		{
-			text = "+";
+			valueText = "+";
 		}
-		text += Mathf.Abs(value);
-		label.text = text;
+		valueText += Mathf.Abs(value);
+		label.text = valueText;
 	}
 
 	private void OnButtonClose()
@@ -253,13 +253,13 @@ public class UI_BrigadeStatus : MonoBehaviour
 	private void OnButtonJobDetail(GameObject obj)
 	{
 		// A button named "Button Sword" yields "Sword".
-		string text = obj.name.Replace("Button ", string.Empty);
+		string jobName = obj.name.Replace("Button ", string.Empty);
 		// Taps on the job already shown, or taps made while the slide tween named "move" runs, are
 		// ignored so slides never overlap.
-		if (!(text == currentJob) && !iTween.IsRunningByName(weaponAddParamObject, "move"))
+		if (!(jobName == currentJob) && !iTween.IsRunningByName(weaponAddParamObject, "move"))
 		{
 			jobCursor.transform.position = obj.transform.position;
-			ChangeJobDetail(text);
+			ChangeJobDetail(jobName);
 		}
 	}
 
@@ -573,10 +573,9 @@ public class UI_BrigadeStatus : MonoBehaviour
 	/// </summary>
 	private void TogglePanel(GameObject panelObject)
 	{
-		GameObject[] array = m_PanelObjects;
-		foreach (GameObject gameObject in array)
+		foreach (GameObject panel in m_PanelObjects)
 		{
-			gameObject.SetActive(gameObject == panelObject);
+			panel.SetActive(panel == panelObject);
 		}
 		if (panelObject == jobStatusPanel)
 		{
@@ -590,21 +589,20 @@ public class UI_BrigadeStatus : MonoBehaviour
 
 	private void ToggleButton(GameObject buttonObject)
 	{
-		GameObject[] array = m_NavButtons;
-		foreach (GameObject gameObject in array)
+		foreach (GameObject navButton in m_NavButtons)
 		{
-			UIButton component = gameObject.GetComponent<UIButton>();
-			if (!(component == null))
+			UIButton button = navButton.GetComponent<UIButton>();
+			if (!(button == null))
 			{
-				if (gameObject == buttonObject)
+				if (navButton == buttonObject)
 				{
 					// The active tab's button is disabled, both UIButton and collider, so it
 					// cannot be pressed again. Buttons without a UIButton are skipped.
-					component.isEnabled = (component.collider.enabled = false);
+					button.isEnabled = (button.collider.enabled = false);
 				}
 				else
 				{
-					component.isEnabled = (component.collider.enabled = true);
+					button.isEnabled = (button.collider.enabled = true);
 				}
 			}
 		}
@@ -613,29 +611,29 @@ public class UI_BrigadeStatus : MonoBehaviour
 	private List<TownMasterModel.BuildingBonus> GetActiveBuildingBonus()
 	{
 		TownManager townManager = Singleton<TownManager>.I;
-		List<TownMasterModel.BuildingBonus> list = new List<TownMasterModel.BuildingBonus>();
+		List<TownMasterModel.BuildingBonus> activeBonuses = new List<TownMasterModel.BuildingBonus>();
 		// Buildings with status 2 do not count toward any bonus.
 		List<TownModel.BuiltBuildingInfo> builtBuildings = townManager.Data.userCityBuildingArr.FindAll((TownModel.BuiltBuildingInfo o) => o.status != 2);
 		foreach (TownMasterModel.BuildingBonus bonus in Singleton<GlobalDataManager>.I.townMaster.cityBuildingBonusMasterArr)
 		{
 			// A bonus is active only when every target is met. A bonus with no targets is always
 			// active.
-			bool flag = true;
+			bool isActive = true;
 			foreach (TownMasterModel.BuildingTarget target in bonus.targetBuildingIds)
 			{
 				// value1 is the required count of built buildings with that id. Example:
 				// buildingId 7 with value1 2 needs at least two such buildings.
 				if (builtBuildings.FindAll((TownModel.BuiltBuildingInfo o) => o.bId == target.buildingId).Count < target.value1)
 				{
-					flag = false;
+					isActive = false;
 					break;
 				}
 			}
-			if (flag)
+			if (isActive)
 			{
-				list.Add(bonus);
+				activeBonuses.Add(bonus);
 			}
 		}
-		return list;
+		return activeBonuses;
 	}
 }
