@@ -48,9 +48,9 @@ public class UI_BuildingConfirmButton : MonoBehaviour
 		TownMasterModel.Buildable current = Singleton<TownManager>.I.GetActiveBuildableInfo( data.bId );
 		TownMasterModel.Buildable next = Singleton<TownManager>.I.GetNextBuildableInfo( data.bId );
 
-		// flag stays true only if every check below passes. Each failing check overwrites
+		// canProceed stays true only if every check below passes. Each failing check overwrites
 		// warningMessage, so the last failing one decides what the dialog says.
-		bool flag = true;
+		bool canProceed = true;
 
 		// 新規作成時には軍団レベルチェック
 		if( bUpgrade == false )
@@ -59,14 +59,14 @@ public class UI_BuildingConfirmButton : MonoBehaviour
 			if (current.level > Singleton<GlobalDataManager>.I.m_Player.status.level)
 			{
 				warningMessage = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TOWN_WARNING_UNDER_BRIGADELEVEL_MSG), current.level);
-				flag = false;
+				canProceed = false;
 			}
 
 			// 施設の最大数をチェック
 			if (current.bNum <= Singleton<TownManager>.I.GetBuildingCount(data.bId))
 			{
 				warningMessage = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TOWN_WARNING_MAX_CONSTRUCTION);
-				flag = false;
+				canProceed = false;
 			}
 		}
 
@@ -85,14 +85,14 @@ public class UI_BuildingConfirmButton : MonoBehaviour
 				warningMessage = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TOWN_WARNING_UNDER_BRIGADELEVEL_MSG), next.level);
 			}
 
-			flag = false;
+			canProceed = false;
 		}
 
 		// 必要なゴールドをチェック
 		if (info.money > Singleton<GlobalDataManager>.I.m_Player.status.gold)
 		{
 			warningMessage = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TOWN_GOLD_SHORTAGE);
-			flag = false;
+			canProceed = false;
 		}
 
 		// 必要なアイテムチェック
@@ -103,7 +103,7 @@ public class UI_BuildingConfirmButton : MonoBehaviour
 			if( stockItem == null || itemInfo.num > stockItem.num )
 			{
 				warningMessage = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TOWN_ITEM_SHORTAGE));
-				flag = false;
+				canProceed = false;
 			}
 		}
 
@@ -117,7 +117,7 @@ public class UI_BuildingConfirmButton : MonoBehaviour
 
 		if (bUpgrade == true)
 		{
-			if( flag == true)
+			if( canProceed == true)
 			{
 				enableLvupButton.gameObject.SetActive( true );
 			}
@@ -128,7 +128,7 @@ public class UI_BuildingConfirmButton : MonoBehaviour
 		}
 		else
 		{
-			if( flag == true)
+			if( canProceed == true)
 			{
 				enableBuildButton.gameObject.SetActive( true );
 			}
