@@ -92,24 +92,24 @@ public class UI_BulkDownloadInfo : MonoBehaviour
 
 	private void syncProgress()
 	{
-		float num = Singleton<NetworkManager>.I.GetBulkDownloadProgress();
+		float downloadProgress = Singleton<NetworkManager>.I.GetBulkDownloadProgress();
 		// Negative progress is shown as 0.
-		if (num < 0f)
+		if (downloadProgress < 0f)
 		{
-			num = 0f;
+			downloadProgress = 0f;
 		}
 		// Floored, so 0.999 shows 99% and 100% appears only at exactly 1.
-		int num2 = Mathf.FloorToInt(num * 100f);
-		Log(string.Format("{0} {1}", num, num2));
-		if (num2 != m_OldRatio)
+		int percent = Mathf.FloorToInt(downloadProgress * 100f);
+		Log(string.Format("{0} {1}", downloadProgress, percent));
+		if (percent != m_OldRatio)
 		{
-			LabelProgress.text = string.Format("{0}%", num2);
-			m_OldRatio = num2;
+			LabelProgress.text = string.Format("{0}%", percent);
+			m_OldRatio = percent;
 		}
-		if (num != m_OldProgress)
+		if (downloadProgress != m_OldProgress)
 		{
-			Progress.fillAmount = num;
-			m_OldProgress = num;
+			Progress.fillAmount = downloadProgress;
+			m_OldProgress = downloadProgress;
 		}
 	}
 
