@@ -163,8 +163,7 @@ public class UI_CardTradePrizeList : UI_UnitSelectList {
 	/// Only one slot exists, so every index gets the same fixed position.
 	/// </summary>
 	public override Vector3 GetDeckCharaPos( int index ) {
-		Vector3 rtnPos = new Vector3( -3.5f, 3.5f, -18 );
-		return rtnPos;
+		return new Vector3( -3.5f, 3.5f, -18 );
 	}
 
 	/// <summary>
