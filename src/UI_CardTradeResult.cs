@@ -175,7 +175,7 @@ public partial class UI_CardTradeResult: MonoBehaviour {
 		sendParam.ucId = unit.Card.ucId;
 		
 		Singleton<NetworkManager>.I.Request<DeckUserCardDetailSendParam, DeckUserCardDetailModel>(DeckUserCardDetailModel.URL, sendParam, (ret) => { 
-			DeckUserCardDetailModel detailModel = (DeckUserCardDetailModel)ret;
+			DeckUserCardDetailModel detailModel = ret;
 			
 			App.Network.Error error = detailModel.Error;
 			if(error != App.Network.Error.None) {
