@@ -32,8 +32,8 @@ public class UI_DeckListItem : MonoBehaviour
             Singleton<OutGameManager>.I.Menu.OpenUnitDetail(item.m_Unit, null);
         });
         {
-            var list = deck.HandUnits.Select((v, i) => new { v = v, i = i });
-            foreach (var set in list)
+            var indexedHandUnits = deck.HandUnits.Select((v, i) => new { v = v, i = i });
+            foreach (var set in indexedHandUnits)
             {
                 UI_UnitListItem item = null;
                 // Items are built lazily, and only for positions that have a parent slot; hand
@@ -90,11 +90,11 @@ public class UI_DeckListItem : MonoBehaviour
             // The helper item is built on first use and is only shown or hidden after that.
             if (m_FriendUnitListItems == null)
             {
-                GameObject obj2 = Instantiate(Resources.Load("UI/Prefabs/UI_UnitListItem")) as GameObject;
-                obj2.transform.parent = m_FriendUnitListItemParents.transform;
-                obj2.transform.localScale = Vector3.one;
-                obj2.transform.localPosition = Vector3.zero;
-                m_FriendUnitListItems = obj2.GetComponent<UI_UnitListItem>();
+                GameObject helperItemObject = Instantiate(Resources.Load("UI/Prefabs/UI_UnitListItem")) as GameObject;
+                helperItemObject.transform.parent = m_FriendUnitListItemParents.transform;
+                helperItemObject.transform.localScale = Vector3.one;
+                helperItemObject.transform.localPosition = Vector3.zero;
+                m_FriendUnitListItems = helperItemObject.GetComponent<UI_UnitListItem>();
             }
             else
             {
