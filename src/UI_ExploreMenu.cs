@@ -797,15 +797,15 @@ public partial class UI_ExploreMenu : MonoBehaviour
         if (userExplore != null && deckItem != null)
         {
             bool haveMainMember = deckItem.HaveMainMember();
-            bool b = userExplore.CurrentStatus == UserExploreModel.Param.Status.Standby &&
+            bool canChallenge = userExplore.CurrentStatus == UserExploreModel.Param.Status.Standby &&
                      userExplore.deck.HandUnits.Count > 0 &&
                      !haveMainMember;
 
             // The collider and the button state are set together, so a disabled challenge button
             // also stops receiving clicks. Starting needs Standby status, at least one hand unit
             // and no main-deck member.
-            m_ButtonChallenge.collider.enabled = m_ButtonChallenge.isEnabled = b;
-            m_ChallengeSweepObj.SetActive(b);
+            m_ButtonChallenge.collider.enabled = m_ButtonChallenge.isEnabled = canChallenge;
+            m_ChallengeSweepObj.SetActive(canChallenge);
 
             // Retire is offered only while the expedition is in progress.
             m_ButtonRetire.gameObject.SetActive(userExplore.CurrentStatus == UserExploreModel.Param.Status.Progress);
