@@ -336,9 +336,9 @@ public class UI_ExploreResult : MonoBehaviour
 		}
 
 		int addGold = m_RetReward.getMoney;
-		// Called on each tween update with val going from 0 to 1, and shows the scaled amount;
-		// e.g. addGold 12000 at val 0.5 shows "6,000".
-		System.Action<float> UpdateGoldView = val =>
+		// Called on each tween update with progress going from 0 to 1, and shows the scaled amount;
+		// e.g. addGold 12000 at progress 0.5 shows "6,000".
+		System.Action<float> UpdateGoldView = progress =>
 		{
 			++m_CountSE;
 			if (m_CountSE % 2 == 0)
@@ -346,8 +346,8 @@ public class UI_ExploreResult : MonoBehaviour
 				Singleton<SoundManager>.I.Play(SoundManager.SE.count, false, 5);
 			}
 
-			float num = (float)addGold * val;
-			m_LabelGoldAdd.text = num.ToString("#,0");
+			float shownGold = (float)addGold * progress;
+			m_LabelGoldAdd.text = shownGold.ToString("#,0");
 		};
 
 		// Forces the final value so the label is exact even when Skip cuts the tween short, then
@@ -400,7 +400,7 @@ public class UI_ExploreResult : MonoBehaviour
 		}
 
 		int addSoul = m_RetReward.getSoul;
-		System.Action<float> UpdateSoulView = val =>
+		System.Action<float> UpdateSoulView = progress =>
 		{
 			++m_CountSE;
 			if (m_CountSE % 2 == 0)
@@ -408,8 +408,8 @@ public class UI_ExploreResult : MonoBehaviour
 				Singleton<SoundManager>.I.Play(SoundManager.SE.count, false, 5);
 			}
 
-			float num = (float)addSoul * val;
-			m_LabelSoulAdd.text = num.ToString("#,0");
+			float shownSoul = (float)addSoul * progress;
+			m_LabelSoulAdd.text = shownSoul.ToString("#,0");
 		};
 
 		// Advances Soul to Drop after showing the exact final amount.
@@ -589,9 +589,9 @@ public class UI_ExploreResult : MonoBehaviour
 	/// </summary>
 	public void moveScrollView(float moveVal)
 	{
-		float val = moveVal - m_StartScrollDiff;
-		m_StartScrollDiff += val;
-		m_PlaceCard.GetComponent<UIScrollView>().MoveRelative(new Vector3(0, val, 0));
+		float delta = moveVal - m_StartScrollDiff;
+		m_StartScrollDiff += delta;
+		m_PlaceCard.GetComponent<UIScrollView>().MoveRelative(new Vector3(0, delta, 0));
 	}
 	/// <summary>
 	/// Cell colliders are turned on only after the last cell has been revealed.
