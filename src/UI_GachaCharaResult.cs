@@ -151,10 +151,8 @@ public class UI_GachaCharaResult : UIController
 
 	IEnumerator OpenImp(GachaExeModel.Param param, System.Action<bool> onComplete)
 	{
-		GachaExeModel.Param p = param;
-		System.Action<bool> oc = onComplete;
-		this.gachaResult = p;
-		this.completeCallback = oc;
+		this.gachaResult = param;
+		this.completeCallback = onComplete;
 
 		List<string> paths = new List<string>();
 
@@ -227,9 +225,9 @@ public class UI_GachaCharaResult : UIController
 
 		if (gachaResult.presentItems.Count > 0)
 		{
-			foreach (var param1 in gachaResult.presentItems.Select((v, i) => new { Value = v, Index = i }))
+			foreach (var indexedPresentItem in gachaResult.presentItems.Select((v, i) => new { Value = v, Index = i }))
 			{
-				GachaExeModel.PresentItem presentItem = param1.Value;
+				GachaExeModel.PresentItem presentItem = indexedPresentItem.Value;
 
 				// The displayed count comes from the order entry with the same iId, not from the
 				// present item.
