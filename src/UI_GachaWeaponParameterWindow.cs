@@ -36,8 +36,8 @@ public class UI_GachaWeaponParameterWindow : MonoBehaviour {
 
 		// 技
 		if (m_LabelsWeaponSkill != null && m_LabelsWeaponSkill.Count > 0) {
-			int num = weapon.SkillCount;
-			if (num == 0) {
+			int skillCount = weapon.SkillCount;
+			if (skillCount == 0) {
 				// なし.
 				m_LabelsWeaponSkill.ForEach(x => x.text = string.Empty);
 				m_LabelsWeaponSkill[0].text = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.HUD_NOSKILL);
@@ -48,7 +48,7 @@ public class UI_GachaWeaponParameterWindow : MonoBehaviour {
 				foreach (var t in m_LabelsWeaponSkill.Select((v, i) => new { v, i })) {
 					int i = t.i;
 					UILabel v = t.v;
-					if (i < num) {
+					if (i < skillCount) {
 						switch (i) {
 						case 0:
 							v.text = weapon.wsName1;
