@@ -276,8 +276,8 @@ public class UI_GachaWeaponResult : UIController {
 		// 技
 		if (weaponInfo.weaponSkillNameList != null && weaponInfo.weaponSkillNameList.Count > 0) {
 			WeaponModel.Param w = m_Weapon;
-			int num = w.SkillCount;
-			if (num == 0) {
+			int skillCount = w.SkillCount;
+			if (skillCount == 0) {
 				// なし.
 				weaponInfo.weaponSkillNameList.ForEach(x => x.text = string.Empty);
 				weaponInfo.weaponSkillNameList[0].text = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.HUD_NOSKILL);
@@ -285,7 +285,7 @@ public class UI_GachaWeaponResult : UIController {
 				foreach (var t in weaponInfo.weaponSkillNameList.Select((v, i) => new { v, i })) {
 					int i = t.i;
 					UILabel v = t.v;
-					if (i < num) {
+					if (i < skillCount) {
 						switch (i) {
 						case 0:
 							v.text = w.wsName1;
@@ -421,7 +421,7 @@ public class UI_GachaWeaponResult : UIController {
 		var obj = Instantiate(Resources.Load("UI/Prefabs/UI_SimpleTalk")) as GameObject;
 		obj.transform.parent = parent.transform;
 		obj.transform.localScale = Vector3.one;
-		m_SimpleTalk = obj.GetComponent<UI_SimpleTalk>() as UI_SimpleTalk;
+		m_SimpleTalk = obj.GetComponent<UI_SimpleTalk>();
 
 		return m_SimpleTalk;        
 	}
