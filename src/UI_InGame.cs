@@ -963,12 +963,12 @@ public class UI_InGame : UIController
 			oldHp = hp;
 			for (int i = 0; i < myCharaHpLabel.Count; i++) {
 				exSprite label = myCharaHpLabel[i];
-				int val = hp % 10;
+				int digit = hp % 10;
 				// Label 0 is the ones digit and always shows, so 0 is drawn as "0". 305 on four
 				// labels shows 5, 0, 3, and the fourth label is hidden.
 				if (i == 0 || hp > 0) {
 					label.gameObject.SetActive(true);
-					label.SetSprite(label.atlas, label.atlas.GetIndexByName("battle_font_" + val));
+					label.SetSprite(label.atlas, label.atlas.GetIndexByName("battle_font_" + digit));
 					label.Commit();
 				} else {
 					label.gameObject.SetActive(false);
@@ -987,10 +987,10 @@ public class UI_InGame : UIController
 			pos.x = 0;
 			for (int i = 0; i < myCharaMaxHpLabel.Count; i++) {
 				exSprite label = myCharaMaxHpLabel[i];
-				int val = maxHp % 10;
+				int digit = maxHp % 10;
 				if (i == 0 || maxHp > 0) {
 					label.gameObject.SetActive(true);
-					label.SetSprite(label.atlas, label.atlas.GetIndexByName("battle_font_" + val));
+					label.SetSprite(label.atlas, label.atlas.GetIndexByName("battle_font_" + digit));
 					label.Commit();
 					pos.x += 11;
 				} else {
@@ -1009,10 +1009,10 @@ public class UI_InGame : UIController
 			oldSp = sp;
 			for (int i = 0; i < myCharaSpLabel.Count; i++) {
 				exSprite label = myCharaSpLabel[i];
-				int val = sp % 10;
+				int digit = sp % 10;
 				if (i == 0 || sp > 0) {
 					label.gameObject.SetActive(true);
-					label.SetSprite(label.atlas, label.atlas.GetIndexByName("battle_font_" + val));
+					label.SetSprite(label.atlas, label.atlas.GetIndexByName("battle_font_" + digit));
 					label.Commit();
 				} else {
 					label.gameObject.SetActive(false);
@@ -1029,10 +1029,10 @@ public class UI_InGame : UIController
 			pos.x = 0;
 			for (int i = 0; i < myCharaMaxSpLabel.Count; i++) {
 				exSprite label = myCharaMaxSpLabel[i];
-				int val = maxSp % 10;
+				int digit = maxSp % 10;
 				if (i == 0 || maxSp > 0) {
 					label.gameObject.SetActive(true);
-					label.SetSprite(label.atlas, label.atlas.GetIndexByName("battle_font_" + val));
+					label.SetSprite(label.atlas, label.atlas.GetIndexByName("battle_font_" + digit));
 					label.Commit();
 					pos.x += 11;
 				} else {
@@ -1051,10 +1051,10 @@ public class UI_InGame : UIController
 			oldShield = sld;
 			for (int i = 0; i < myCharaShieldLabel.Count; i++) {
 				exSprite label = myCharaShieldLabel[i];
-				int val = sld % 10;
+				int digit = sld % 10;
 				if (i == 0 || sld > 0) {
 					label.gameObject.SetActive(true);
-					label.SetSprite(label.atlas, label.atlas.GetIndexByName("battle_font_" + val));
+					label.SetSprite(label.atlas, label.atlas.GetIndexByName("battle_font_" + digit));
 					label.Commit();
 				} else {
 					label.gameObject.SetActive(false);
@@ -2163,7 +2163,7 @@ public class UI_InGame : UIController
 		}
 		
 		// switch charachange
-		for(int i = 0; i < 4; i++)
+		for(int i = 0; i < maxPlayerNum; i++)
 		{
 			// Character-change tweens are finished first, so none keeps moving an icon after
 			// SetupTransforms places it.
@@ -2235,11 +2235,11 @@ public class UI_InGame : UIController
 		// slot number as is.
 		if(Singleton<CoopManager>.I.IsCoop2p)
 		{
-			List<Player> list = Singleton<InGameManager>.I.partyMembers;
+			List<Player> partyMembers = Singleton<InGameManager>.I.partyMembers;
 			
-			for (int i = 0; i < list.Count; ++i)
+			for (int i = 0; i < partyMembers.Count; ++i)
 			{
-				if (list[i].PlayerSlotNo == slotNo)
+				if (partyMembers[i].PlayerSlotNo == slotNo)
 				{
 					return i;
 				}
