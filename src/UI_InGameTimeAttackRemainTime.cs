@@ -226,9 +226,9 @@ public class UI_InGameTimeAttackRemainTime : MonoBehaviour
             numColor.b = numColor.g = (1.0f - waveLevel);
         }
 
-        foreach(var num in m_timeNums)
+        foreach(var timeNum in m_timeNums)
         {
-            num.SetColor(numColor);
+            timeNum.SetColor(numColor);
         }
 
         spriteNumColon.color = numColor;
@@ -364,9 +364,9 @@ public class UI_InGameTimeAttackRemainTime : MonoBehaviour
     {
         // After this the list is empty, so Update stops drawing digits until Setup runs again.
         // Only the callback passed in is called.
-        foreach(var num in m_timeNums)
+        foreach(var timeNum in m_timeNums)
         {
-            Destroy(num.gameObject);
+            Destroy(timeNum.gameObject);
         }
         m_timeNums.Clear();
 
