@@ -272,9 +272,9 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
 			numColor.b = numColor.g = 1f - warningLv;
 		}
 
-		foreach( UI_InGameTimeAttackRemainTimeNum num in m_timeNums )
+		foreach( UI_InGameTimeAttackRemainTimeNum timeNum in m_timeNums )
 		{
-			num.SetColor( numColor );
+			timeNum.SetColor( numColor );
 		}
 
 		spriteTimerNumColon.color = numColor;
@@ -297,7 +297,7 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
 			{
 				spriteWaveBottom.height = (int)pw;
 				Vector3 pos = spriteWaveBottom.transform.localPosition;
-					pos.y = (float)(ph * -1.0f);
+					pos.y = (ph * -1.0f);
 				spriteWaveBottom.transform.localPosition = pos;
 
 				spriteWaveBottom.color = waveColor;
@@ -354,7 +354,7 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
 			// Counts the digits of the current floor, capped at the number of slots. A floor of 0
 			// counts as 0 digits and is raised to 1 below, so "0" is still shown.
 			int v = 1;
-			foreach( UI_InGameTimeAttackRemainTimeNum component in m_nowFloorNums )
+			foreach( UI_InGameTimeAttackRemainTimeNum floorDigit in m_nowFloorNums )
 			{	
 				int t2 = leastFloor;
 				if( nowFloorNumNum > 0 )
@@ -381,7 +381,7 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
 
 		{
 			int v = 1;
-			foreach( UI_InGameTimeAttackRemainTimeNum component in m_nowFloorNums )
+			foreach( UI_InGameTimeAttackRemainTimeNum floorDigit in m_nowFloorNums )
 			{
 				if( nowFloorNumNum > t )
 				{
@@ -392,23 +392,23 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
 					}
 					l %= 10;
 					
-					component.SetNum( l );
-					component.gameObject.SetActive( true );
+					floorDigit.SetNum( l );
+					floorDigit.gameObject.SetActive( true );
 
-					component.SetColor( NumColor );
-					component.transform.localScale = new Vector3( spriteScale, spriteScale, 1f );
-					component.transform.localPosition = new Vector3( nowFloorBaseX + (30 * (nowFloorNumNum - t)), 3, 0);
+					floorDigit.SetColor( NumColor );
+					floorDigit.transform.localScale = new Vector3( spriteScale, spriteScale, 1f );
+					floorDigit.transform.localPosition = new Vector3( nowFloorBaseX + (30 * (nowFloorNumNum - t)), 3, 0);
 
 					// Only the ones digit (t == 0) moves offsetPos. The slash and the total floor
 					// are laid out from it.
 					if( t == 0 )
 					{
-						offsetPos.x = component.transform.localPosition.x+25;
+						offsetPos.x = floorDigit.transform.localPosition.x+25;
 					}
 				}
 				else
 				{
-					component.gameObject.SetActive( false );
+					floorDigit.gameObject.SetActive( false );
 				}
 				v*=10;
 				t++;
@@ -431,7 +431,7 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
 
 			int totalFloorNum = InGameManager.I.TowerAttackFloorLevelTotal;
 
-			foreach( UI_InGameTimeAttackRemainTimeNum component in m_totalFloorNums )
+			foreach( UI_InGameTimeAttackRemainTimeNum floorDigit in m_totalFloorNums )
 			{	
 				int t2 = totalFloorNum;
 				if( totalFloorNumNum > 0 )
@@ -463,7 +463,7 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
 
 			int totalFloorNum = InGameManager.I.TowerAttackFloorLevelTotal;
 
-			foreach( UI_InGameTimeAttackRemainTimeNum component in m_totalFloorNums )
+			foreach( UI_InGameTimeAttackRemainTimeNum floorDigit in m_totalFloorNums )
 			{
 				if( totalFloorNumNum > t )
 				{
@@ -474,21 +474,21 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
 					}
 					l %= 10;
 					
-					component.SetNum( l );
-					component.gameObject.SetActive( true );
+					floorDigit.SetNum( l );
+					floorDigit.gameObject.SetActive( true );
 					
-					component.SetColor( NumColor );
-					component.transform.localScale = new Vector3( spriteScale, spriteScale, 1f );
-					component.transform.localPosition = new Vector3( totalFloorBaseX + (20 * (totalFloorNumNum - t)), -12, 0);
+					floorDigit.SetColor( NumColor );
+					floorDigit.transform.localScale = new Vector3( spriteScale, spriteScale, 1f );
+					floorDigit.transform.localPosition = new Vector3( totalFloorBaseX + (20 * (totalFloorNumNum - t)), -12, 0);
 					
 					if( t == 0 )
 					{
-						offsetPos.x = component.transform.localPosition.x + 10;
+						offsetPos.x = floorDigit.transform.localPosition.x + 10;
 					}
 				}
 				else
 				{
-					component.gameObject.SetActive( false );
+					floorDigit.gameObject.SetActive( false );
 				}
 				v*=10;
 				t++;
@@ -676,21 +676,21 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
 	/// </summary>
 	public void Close( Action onComplete )
 	{
-		foreach( UI_InGameTimeAttackRemainTimeNum component in m_timeNums )
+		foreach( UI_InGameTimeAttackRemainTimeNum timeNum in m_timeNums )
 		{
-			GameObject.Destroy( component.gameObject );
+			GameObject.Destroy( timeNum.gameObject );
 		}
 		m_timeNums.Clear();
 
-		foreach( UI_InGameTimeAttackRemainTimeNum component in m_nowFloorNums )
+		foreach( UI_InGameTimeAttackRemainTimeNum floorDigit in m_nowFloorNums )
 		{
-			GameObject.Destroy( component.gameObject );
+			GameObject.Destroy( floorDigit.gameObject );
 		}
 		m_nowFloorNums.Clear();
 
-		foreach( UI_InGameTimeAttackRemainTimeNum component in m_totalFloorNums )
+		foreach( UI_InGameTimeAttackRemainTimeNum floorDigit in m_totalFloorNums )
 		{
-			GameObject.Destroy( component.gameObject );
+			GameObject.Destroy( floorDigit.gameObject );
 		}
 		m_totalFloorNums.Clear();
 
