@@ -57,11 +57,11 @@ public class UI_ItemIcon : MonoBehaviour
             for (int i = 0; (i < this.m_Numbers.Count); i++)
             {
                 exSprite number = this.m_Numbers[i];
-                int num = (rest % 10);
+                int digit = (rest % 10);
                 // The ones digit is always shown, so zero reads "0". Leading zeros are hidden.
                 if (i == 0 || rest > 0) {
                     number.gameObject.SetActive(true);
-                    number.SetSprite(number.atlas, number.atlas.GetIndexByName("battle_font_" + num), false);
+                    number.SetSprite(number.atlas, number.atlas.GetIndexByName("battle_font_" + digit), false);
                     number.Commit();
                 } else {
                     number.gameObject.SetActive(false);
