@@ -80,20 +80,20 @@ public class UI_ItemShop : MonoBehaviour
 			row = row.parent;
 		}
 		var shopItem = m_ShopItems[int.Parse(row.name)];
-		int num = row.GetComponentInChildren<UI_NumSelector>().Value;
-		if (shopItem.crystal * num > Singleton<GlobalDataManager>.I.m_Player.status.crystal)
+		int quantity = row.GetComponentInChildren<UI_NumSelector>().Value;
+		if (shopItem.crystal * quantity > Singleton<GlobalDataManager>.I.m_Player.status.crystal)
 		{
 			UIController.OpenCrystalShortageDialog();
 			return;
 		}
-		RequestBuy(shopItem, num);
+		RequestBuy(shopItem, quantity);
 	}
 
-	private void RequestBuy(ItemShopListModel.Param shopItem, int num)
+	private void RequestBuy(ItemShopListModel.Param shopItem, int quantity)
 	{
 		var req = new ItemShopBuyModel.RequestItemBuy();
 		req.sId = shopItem.sId;
-		req.num = num;
+		req.num = quantity;
 		req.nowCrystal = Singleton<GlobalDataManager>.I.m_Player.status.crystal;
 		Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
 		Singleton<NetworkManager>.I.Request<ItemShopBuyModel.RequestItemBuy, ItemShopBuyModel>(ItemShopBuyModel.RequestItemBuy.URL, req, (ItemShopBuyModel ret) =>
