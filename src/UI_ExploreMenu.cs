@@ -849,7 +849,7 @@ public partial class UI_ExploreMenu : MonoBehaviour
 
         Action<ExploreStartModel> onComp = (ret) =>
         {
-            Action al = () =>
+            Action onSuccess = () =>
             {
                 OutGameManager.I.Menu.RefreshTopMenu();
                 // The input blocker is cleared only on success. The retry path sets it again when
@@ -867,7 +867,7 @@ public partial class UI_ExploreMenu : MonoBehaviour
                 PlayDepatureCutScene(userExplore);
             };
 
-            Action ex = () =>
+            Action onError = () =>
             {
                 UIManager.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, s =>
                 {
@@ -886,12 +886,12 @@ public partial class UI_ExploreMenu : MonoBehaviour
             {
                 case Error.None:
                     {
-                        al();
+                        onSuccess();
                         break;
                     }
                 default:
                     {
-                        ex();
+                        onError();
                         break;
                     }
             }
