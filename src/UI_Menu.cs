@@ -175,10 +175,10 @@ public class UI_Menu : UIController
 		{
 			while (enumerator.MoveNext())
 			{
-				UIAnchor current = enumerator.Current;
+				UIAnchor anchor = enumerator.Current;
 				// Anchors position against the system GUI camera, so UIManager must have that
 				// camera ready before this menu wakes.
-				current.uiCamera = Singleton<UIManager>.I.SystemGUICamera.camera;
+				anchor.uiCamera = Singleton<UIManager>.I.SystemGUICamera.camera;
 			}
 		}
 		// Unit detail must exist before CloseAll, which hides it, and before OpenUnitDetail, which
@@ -191,10 +191,10 @@ public class UI_Menu : UIController
 		// run.
 		if (this.facebookLoginRewardIcon == null)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_TownMissionIcon"));
-			gameObject.transform.parent = this.facebookLoginRewardIconLocator;
-			gameObject.transform.localPosition = Vector3.zero;
-			this.facebookLoginRewardIcon = gameObject.GetComponent<UI_TownMissionIcon>();
+			GameObject iconObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_TownMissionIcon"));
+			iconObject.transform.parent = this.facebookLoginRewardIconLocator;
+			iconObject.transform.localPosition = Vector3.zero;
+			this.facebookLoginRewardIcon = iconObject.GetComponent<UI_TownMissionIcon>();
 		}
 	}
 	private void Update()
@@ -208,10 +208,10 @@ public class UI_Menu : UIController
 		// seconds and the date are not shifted. For example, 10:05:03 gives (10+16)%24 = 2 and
 		// shows "PST 2:05:03 AM". Hour 20 gives 12, shown as "12" with PM. Hour 8 gives 0, shown
 		// as "12 AM".
-		int num = (currentTime.Hour + 16) % 24;
+		int hour = (currentTime.Hour + 16) % 24;
 		// The zone text is fixed, so it always reads "PST". Minutes and seconds below 10 get a
 		// leading zero; the hour never does.
-		return new System.Text.StringBuilder().Append("PST").Append(" ").Append((num % 12 != 0) ? (num % 12).ToString() : "12").Append(":" + ((currentTime.Minute >= 10) ? string.Empty : "0")).Append(currentTime.Minute.ToString()).Append(":" + ((currentTime.Second >= 10) ? string.Empty : "0")).Append(currentTime.Second.ToString()).Append(" ").Append((num >= 12) ? "PM" : "AM").ToString();
+		return new System.Text.StringBuilder().Append("PST").Append(" ").Append((hour % 12 != 0) ? (hour % 12).ToString() : "12").Append(":" + ((currentTime.Minute >= 10) ? string.Empty : "0")).Append(currentTime.Minute.ToString()).Append(":" + ((currentTime.Second >= 10) ? string.Empty : "0")).Append(currentTime.Second.ToString()).Append(" ").Append((hour >= 12) ? "PM" : "AM").ToString();
 	}
 	private void OnApplicationPause(bool pauseStatus)
 	{
@@ -245,12 +245,12 @@ public class UI_Menu : UIController
 		// The prefab is chosen from IsEnableWeaponSkill when it is built. If that flag changes,
 		// InitUnitDetail must run again for the other layout to appear.
 		string path = (!Singleton<GlobalDataManager>.I.m_Player.IsEnableWeaponSkill) ? "UI/Prefabs/UI_UnitDetail" : "UI/Prefabs/UI_UnitDetail_v2";
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load(path)) as GameObject;
-		gameObject.transform.parent = base.transform;
-		gameObject.transform.localScale = Vector3.one;
+		GameObject unitDetailObject = UnityEngine.Object.Instantiate(Resources.Load(path)) as GameObject;
+		unitDetailObject.transform.parent = base.transform;
+		unitDetailObject.transform.localScale = Vector3.one;
 		// Sets the world position, not the local one, to z = -1.
-		gameObject.transform.position = Vector3.back;
-		this.m_UnitDetail = gameObject.GetComponent<UI_UnitDetail>();
+		unitDetailObject.transform.position = Vector3.back;
+		this.m_UnitDetail = unitDetailObject.GetComponent<UI_UnitDetail>();
 	}
 	private void DestroyUnitDetail()
 	{
@@ -262,18 +262,18 @@ public class UI_Menu : UIController
 	}
 	private void CreateWeaponSkillDetail(bool isOpenAccessorySkill)
 	{
-		string text = "UI/Prefabs/UI_WeaponSkillDetail";
+		string prefabPath = "UI/Prefabs/UI_WeaponSkillDetail";
 		if (isOpenAccessorySkill)
 		{
-			text = "UI/Prefabs/UI_WeaponSkillDetail_v2";
+			prefabPath = "UI/Prefabs/UI_WeaponSkillDetail_v2";
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load(text)) as GameObject;
-		if (gameObject != null)
+		GameObject weaponSkillDetailObject = UnityEngine.Object.Instantiate(Resources.Load(prefabPath)) as GameObject;
+		if (weaponSkillDetailObject != null)
 		{
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.position = Vector3.zero;
-			this.m_WeaponSkillDetail = gameObject.GetComponent<UI_WeaponSkillDetail>();
+			weaponSkillDetailObject.transform.parent = base.transform;
+			weaponSkillDetailObject.transform.localScale = Vector3.one;
+			weaponSkillDetailObject.transform.position = Vector3.zero;
+			this.m_WeaponSkillDetail = weaponSkillDetailObject.GetComponent<UI_WeaponSkillDetail>();
 		}
 	}
 	private void DestroyWeaponSkillDetail()
@@ -858,12 +858,12 @@ public class UI_Menu : UIController
 		{
 			while (enumerator.MoveNext())
 			{
-				UIAnchor current = enumerator.Current;
-				Vector3 localPosition = current.gameObject.transform.localPosition;
+				UIAnchor anchor = enumerator.Current;
+				Vector3 localPosition = anchor.gameObject.transform.localPosition;
 				// Zeroes each anchored button's local y so that only the parent's slide moves them
 				// vertically. x and z are kept.
 				localPosition.y = 0f;
-				current.gameObject.transform.localPosition = localPosition;
+				anchor.gameObject.transform.localPosition = localPosition;
 			}
 		}
 		if (time == 0f)
@@ -896,10 +896,10 @@ public class UI_Menu : UIController
 		{
 			while (enumerator.MoveNext())
 			{
-				UIAnchor current = enumerator.Current;
-				Vector3 localPosition = current.gameObject.transform.localPosition;
+				UIAnchor anchor = enumerator.Current;
+				Vector3 localPosition = anchor.gameObject.transform.localPosition;
 				localPosition.y = 0f;
-				current.gameObject.transform.localPosition = localPosition;
+				anchor.gameObject.transform.localPosition = localPosition;
 			}
 		}
 		if (time == 0f)
@@ -991,11 +991,11 @@ public class UI_Menu : UIController
 		{
 			UnityEngine.Object.Destroy(this.m_UserStatus.gameObject);
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_UserStatus")) as GameObject;
-		gameObject.transform.parent = base.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
-		this.m_UserStatus = gameObject.GetComponent<UI_UserStatus>();
+		GameObject userStatusObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_UserStatus")) as GameObject;
+		userStatusObject.transform.parent = base.transform;
+		userStatusObject.transform.localPosition = Vector3.zero;
+		userStatusObject.transform.localScale = Vector3.one;
+		this.m_UserStatus = userStatusObject.GetComponent<UI_UserStatus>();
 		this.m_UserStatus.Open(leader, userInfo, userStatus, delegate
 		{
 			UnityEngine.Object.Destroy(this.m_UserStatus.gameObject);
@@ -1009,11 +1009,11 @@ public class UI_Menu : UIController
 		{
 			UnityEngine.Object.Destroy(this.m_ItemList.gameObject);
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_ItemList")) as GameObject;
-		gameObject.transform.parent = base.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
-		this.m_ItemList = gameObject.GetComponent<UI_ItemList>();
+		GameObject itemListObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_ItemList")) as GameObject;
+		itemListObject.transform.parent = base.transform;
+		itemListObject.transform.localPosition = Vector3.zero;
+		itemListObject.transform.localScale = Vector3.one;
+		this.m_ItemList = itemListObject.GetComponent<UI_ItemList>();
 		this.m_ItemList.Open(Singleton<GlobalDataManager>.I.m_Player.stockItems);
 		this.m_ItemList.m_OnClose = delegate
 		{
@@ -1032,11 +1032,11 @@ public class UI_Menu : UIController
 		{
 			UnityEngine.Object.Destroy(this.m_TownMission.gameObject);
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_TownMission")) as GameObject;
-		gameObject.transform.parent = base.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
-		this.m_TownMission = gameObject.GetComponent<UI_TownMission>();
+		GameObject townMissionObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_TownMission")) as GameObject;
+		townMissionObject.transform.parent = base.transform;
+		townMissionObject.transform.localPosition = Vector3.zero;
+		townMissionObject.transform.localScale = Vector3.one;
+		this.m_TownMission = townMissionObject.GetComponent<UI_TownMission>();
 		this.m_TownMission.Open(tapTarget, delegate(bool result)
 		{
 			UnityEngine.Object.Destroy(this.m_TownMission.gameObject);
@@ -1076,11 +1076,11 @@ public class UI_Menu : UIController
 		// with it.
 		if (this.m_BoardNotify == null)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_BoardNotify")) as GameObject;
-			gameObject.transform.parent = this.m_TopMenuStatus.transform;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.zero;
-			this.m_BoardNotify = gameObject.GetComponent<UI_BoardNotify>();
+			GameObject boardNotifyObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_BoardNotify")) as GameObject;
+			boardNotifyObject.transform.parent = this.m_TopMenuStatus.transform;
+			boardNotifyObject.transform.localScale = Vector3.one;
+			boardNotifyObject.transform.localPosition = Vector3.zero;
+			this.m_BoardNotify = boardNotifyObject.GetComponent<UI_BoardNotify>();
 		}
 		this.m_BoardNotify.Open(boardMessageList);
 		// The handler is reassigned on every call. Any item opens the board on the Guild tab,
@@ -1093,18 +1093,18 @@ public class UI_Menu : UIController
 	}
 	private void CreateBoard(UI_Board.TabType tabType)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Board"), Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject boardObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Board"), Vector3.zero, Quaternion.identity) as GameObject;
 		// Parented to the system GUI camera, outside this menu, so CloseAll does not remove it and
 		// the instance is not tracked here.
-		gameObject.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
-		UI_Board component = gameObject.GetComponent<UI_Board>();
-		if (component == null)
+		boardObject.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
+		boardObject.transform.localPosition = Vector3.zero;
+		boardObject.transform.localScale = Vector3.one;
+		UI_Board board = boardObject.GetComponent<UI_Board>();
+		if (board == null)
 		{
 			return;
 		}
-		component.Open(this.m_TopMenu, tabType);
+		board.Open(this.m_TopMenu, tabType);
 	}
 	private GameObject tradeShopObj;
 	private UI_TradeShop tradeShop;
@@ -1142,19 +1142,19 @@ public class UI_Menu : UIController
 		}
 		if (Singleton<GlobalDataManager>.I.m_Player.status.level < 1)
 		{
-			string text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.MENU_RANK_LACK), 1);
-			UI_WaitStatusDialog.OpenWaitStatusDialog(text, 1f);
+			string rankLackMessage = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.MENU_RANK_LACK), 1);
+			UI_WaitStatusDialog.OpenWaitStatusDialog(rankLackMessage, 1f);
 			return;
 		}
 		this.DestroyFinger(true);
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Guild")) as GameObject;
-		gameObject.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localPosition = Vector3.zero;
-		UI_Guild component = gameObject.GetComponent<UI_Guild>();
+		GameObject guildObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Guild")) as GameObject;
+		guildObject.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
+		guildObject.transform.localScale = Vector3.one;
+		guildObject.transform.localPosition = Vector3.zero;
+		UI_Guild guild = guildObject.GetComponent<UI_Guild>();
 		// m_GuildCloseCallBack is one-shot: it runs and is cleared on close, so a caller must set
 		// it again before each opening.
-		component.m_OnClose = delegate(bool isFinish)
+		guild.m_OnClose = delegate(bool isFinish)
 		{
 			if (this.m_GuildCloseCallBack != null)
 			{
@@ -1193,8 +1193,8 @@ public class UI_Menu : UIController
 				GameObject stampObj = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_LoginStamp"));
 				stampObj.transform.parent = base.gameObject.transform;
 				stampObj.transform.localScale = Vector3.one;
-				UI_LoginStamp component = stampObj.GetComponent<UI_LoginStamp>();
-				component.Open(ret.result, UI_LoginStamp.Type.Login, delegate
+				UI_LoginStamp loginStamp = stampObj.GetComponent<UI_LoginStamp>();
+				loginStamp.Open(ret.result, UI_LoginStamp.Type.Login, delegate
 				{
 					UnityEngine.Object.Destroy(stampObj.gameObject);
 				});
@@ -1228,11 +1228,11 @@ public class UI_Menu : UIController
 			{
 				UnityEngine.Object.Destroy(this.m_Present.gameObject);
 			}
-			GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Present")) as GameObject;
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
-			this.m_Present = gameObject.GetComponent<UI_Present>();
+			GameObject presentObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Present")) as GameObject;
+			presentObject.transform.parent = base.transform;
+			presentObject.transform.localPosition = Vector3.zero;
+			presentObject.transform.localScale = Vector3.one;
+			this.m_Present = presentObject.GetComponent<UI_Present>();
 			this.m_Present.Open(delegate
 			{
 				UnityEngine.Object.Destroy(this.m_Present.gameObject);
@@ -1267,11 +1267,11 @@ public class UI_Menu : UIController
 		{
 			UnityEngine.Object.Destroy(this.m_Option.gameObject);
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Option")) as GameObject;
-		gameObject.transform.parent = base.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
-		this.m_Option = gameObject.GetComponent<UI_Option>();
+		GameObject optionObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Option")) as GameObject;
+		optionObject.transform.parent = base.transform;
+		optionObject.transform.localPosition = Vector3.zero;
+		optionObject.transform.localScale = Vector3.one;
+		this.m_Option = optionObject.GetComponent<UI_Option>();
 		this.m_Option.Open(false, delegate
 		{
 			UnityEngine.Object.Destroy(this.m_Option.gameObject);
@@ -1285,10 +1285,10 @@ public class UI_Menu : UIController
 		{
 			return;
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Purchase")) as GameObject;
-		gameObject.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localPosition = Vector3.zero;
+		GameObject purchaseObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Purchase")) as GameObject;
+		purchaseObject.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
+		purchaseObject.transform.localScale = Vector3.one;
+		purchaseObject.transform.localPosition = Vector3.zero;
 	}
 	private void OnBuyRestBonus()
 	{
@@ -1296,10 +1296,10 @@ public class UI_Menu : UIController
 		{
 			return;
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_RestBonusRefill")) as GameObject;
-		gameObject.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localPosition = Vector3.zero;
+		GameObject restBonusRefillObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_RestBonusRefill")) as GameObject;
+		restBonusRefillObject.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
+		restBonusRefillObject.transform.localScale = Vector3.one;
+		restBonusRefillObject.transform.localPosition = Vector3.zero;
 	}
 	private void OnButtonMutualFollow(GameObject buttonObj)
 	{
@@ -1311,11 +1311,11 @@ public class UI_Menu : UIController
 		{
 			UnityEngine.Object.Destroy(this.m_MutualFollow.gameObject);
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_MutualFollow")) as GameObject;
-		gameObject.transform.parent = base.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
-		this.m_MutualFollow = gameObject.GetComponent<UI_MutualFollow>();
+		GameObject mutualFollowObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_MutualFollow")) as GameObject;
+		mutualFollowObject.transform.parent = base.transform;
+		mutualFollowObject.transform.localPosition = Vector3.zero;
+		mutualFollowObject.transform.localScale = Vector3.one;
+		this.m_MutualFollow = mutualFollowObject.GetComponent<UI_MutualFollow>();
 		this.m_MutualFollow.Open(delegate
 		{
 			UnityEngine.Object.Destroy(this.m_MutualFollow.gameObject);
@@ -1347,22 +1347,22 @@ public class UI_Menu : UIController
 		{
 			return;
 		}
-		bool flag = false;
+		bool isFirstOpen = false;
 		// The "achievement_start" marker is saved before the panel opens, so the tutorial form
 		// shows only the first time.
 		if (!Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial("achievement_start"))
 		{
 			Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("achievement_start");
-			flag = true;
+			isFirstOpen = true;
 		}
 		this.DestroyFinger(true);
 		// With isQuest true the generic badge refresh is skipped, so this callback updates only
 		// the achievement badge.
 		Singleton<OutGameManager>.I.Menu.OpenTownMission(null, delegate
 		{
-			int num = Singleton<GlobalDataManager>.I.m_Player.badgeStatus.achievementCount.getAllCount();
-			this.m_BadgeAchievemnt.SetNum(num);
-		}, true, flag);
+			int achievementCount = Singleton<GlobalDataManager>.I.m_Player.badgeStatus.achievementCount.getAllCount();
+			this.m_BadgeAchievemnt.SetNum(achievementCount);
+		}, true, isFirstOpen);
 	}
 	private void StartUnlockMenuButtonEffect(UIButton button, GameObject label, string msg)
 	{
@@ -1475,8 +1475,8 @@ public class UI_Menu : UIController
 			// The town button requires level 1; the message is formatted with that level.
 			if (Singleton<GlobalDataManager>.I.m_Player.status.level < 1)
 			{
-				string text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.MENU_RANK_LACK), 1);
-				UI_WaitStatusDialog.OpenWaitStatusDialog(text, 1f);
+				string rankLackMessage = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.MENU_RANK_LACK), 1);
+				UI_WaitStatusDialog.OpenWaitStatusDialog(rankLackMessage, 1f);
 				return;
 			}
 			SceneManager.ChangeOutGame(OutGameManager.Scene.Town);
@@ -1487,8 +1487,8 @@ public class UI_Menu : UIController
 		case "Button (btn_bottom_portal)":
 			if (Singleton<GlobalDataManager>.I.m_Player.status.level < 1)
 			{
-				string text2 = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.MENU_RANK_LACK), 1);
-				UI_WaitStatusDialog.OpenWaitStatusDialog(text2, 1f);
+				string rankLackMessage = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.MENU_RANK_LACK), 1);
+				UI_WaitStatusDialog.OpenWaitStatusDialog(rankLackMessage, 1f);
 				return;
 			}
 			SceneManager.ChangeOutGame(OutGameManager.Scene.Portal);
@@ -1515,10 +1515,10 @@ public class UI_Menu : UIController
 			return;
 		case "Button (Story) CommonMenu":
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Test")) as GameObject;
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.zero;
+			GameObject testObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Test")) as GameObject;
+			testObject.transform.parent = base.transform;
+			testObject.transform.localScale = Vector3.one;
+			testObject.transform.localPosition = Vector3.zero;
 			return;
 		}
 		case "Button (Help) CommonMenu":
@@ -1581,8 +1581,8 @@ public class UI_Menu : UIController
 			dialogObj.transform.parent = base.transform;
 			dialogObj.transform.localScale = Vector3.one;
 			dialogObj.transform.localPosition = Vector3.zero;
-			UI_GoogleAchievementDialog component = dialogObj.GetComponent<UI_GoogleAchievementDialog>();
-			component.Open(delegate
+			UI_GoogleAchievementDialog achievementDialog = dialogObj.GetComponent<UI_GoogleAchievementDialog>();
+			achievementDialog.Open(delegate
 			{
 				bool callFlag = true;
 				Action<bool> handler = null;
@@ -1663,12 +1663,12 @@ public class UI_Menu : UIController
 			{
 				return;
 			}
-			foreach (UserSnsInfoModel.SnsInfo current in userSnsInfo.result.infoList)
+			foreach (UserSnsInfoModel.SnsInfo snsInfo in userSnsInfo.result.infoList)
 			{
-				if (current.rewards != null && current.rewards.Length > 0)
+				if (snsInfo.rewards != null && snsInfo.rewards.Length > 0)
 				{
-					UserSnsInfoModel.SnsLoginReward reward = current.rewards[0];
-					if (current.SnsType == UserSnsInfoModel.SNS_TYPE.FACEBOOK)
+					UserSnsInfoModel.SnsLoginReward reward = snsInfo.rewards[0];
+					if (snsInfo.SnsType == UserSnsInfoModel.SNS_TYPE.FACEBOOK)
 					{
 						this.EnableFacebookReward(reward);
 					}
