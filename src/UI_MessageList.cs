@@ -43,21 +43,21 @@ public class UI_MessageList : UnityEngine.MonoBehaviour
 		}
 		for (int i = 0; i < chatModel.param.chatInfo.Count; i++)
 		{
-			UnityEngine.GameObject gameObject = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("UI/Prefabs/UI_MessageListItem"));
-			gameObject.transform.parent = this.m_MessageListItemParent.transform;
-			gameObject.name = i.ToString();
-			gameObject.transform.localScale = UnityEngine.Vector3.one;
-			gameObject.transform.localPosition = UnityEngine.Vector3.zero;
-			this.m_MessageList.Add(gameObject);
-			UI_MessageListItem component = gameObject.GetComponent<UI_MessageListItem>();
-			component.SetUp(chatModel.param.chatInfo[i]);
-			int height = component.ChatBgSprite.height;
+			UnityEngine.GameObject itemObject = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("UI/Prefabs/UI_MessageListItem"));
+			itemObject.transform.parent = this.m_MessageListItemParent.transform;
+			itemObject.name = i.ToString();
+			itemObject.transform.localScale = UnityEngine.Vector3.one;
+			itemObject.transform.localPosition = UnityEngine.Vector3.zero;
+			this.m_MessageList.Add(itemObject);
+			UI_MessageListItem messageListItem = itemObject.GetComponent<UI_MessageListItem>();
+			messageListItem.SetUp(chatModel.param.chatInfo[i]);
+			int height = messageListItem.ChatBgSprite.height;
 			this.m_height.Add(height);
 			if (i != 0)
 			{
                 // Each item is placed at the previous item's y minus the previous item's height.
                 // With heights 120 then 80, items land at y 0, -120 and -200.
-                gameObject.transform.localPosition = gameObject.transform.localPosition + new UnityEngine.Vector3(0f, (float)(-this.m_height[i - 1]) + this.m_MessageList[i - 1].transform.localPosition.y, 0f);
+                itemObject.transform.localPosition = itemObject.transform.localPosition + new UnityEngine.Vector3(0f, (float)(-this.m_height[i - 1]) + this.m_MessageList[i - 1].transform.localPosition.y, 0f);
 			}
 		}
 	}
