@@ -667,34 +667,34 @@ public class UI_Option : MonoBehaviour
 	private void UpdateScreenCursors()
 	{
 		// フレンドアイコン位置
-		bool flag = true;
+		bool isRight = true;
 		// An Unknown position falls back to handedness, so a config that never set the position
 		// still shows a cursor. For the friend icon, right handedness selects R.
 		if (Singleton<GlobalDataManager>.I.m_Config.friendIcon == ConfigModel.Param.FriendIconPos.Unknown) {
-			flag = Singleton<GlobalDataManager>.I.m_Config.handednessType == ConfigModel.Param.HandednessType.R;
+			isRight = Singleton<GlobalDataManager>.I.m_Config.handednessType == ConfigModel.Param.HandednessType.R;
 		} else {
-			flag = Singleton<GlobalDataManager>.I.m_Config.friendIcon == ConfigModel.Param.FriendIconPos.R;
+			isRight = Singleton<GlobalDataManager>.I.m_Config.friendIcon == ConfigModel.Param.FriendIconPos.R;
 		}
-		SwitchButton(flag, m_SpriteFriendIconPosR, m_SpriteFriendIconPosL, m_SpriteFriendIconCursor);
+		SwitchButton(isRight, m_SpriteFriendIconPosR, m_SpriteFriendIconPosL, m_SpriteFriendIconCursor);
 
 		// ミニマップ位置
-		flag = true;
+		isRight = true;
 		// The mini map uses the same fallback: right handedness selects R.
 		if (Singleton<GlobalDataManager>.I.m_Config.miniMap == ConfigModel.Param.MiniMapPos.Unknown) {
-			flag = Singleton<GlobalDataManager>.I.m_Config.handednessType == ConfigModel.Param.HandednessType.R;
+			isRight = Singleton<GlobalDataManager>.I.m_Config.handednessType == ConfigModel.Param.HandednessType.R;
 		} else {
-			flag = Singleton<GlobalDataManager>.I.m_Config.miniMap == ConfigModel.Param.MiniMapPos.R;
+			isRight = Singleton<GlobalDataManager>.I.m_Config.miniMap == ConfigModel.Param.MiniMapPos.R;
 		}
-		SwitchButton(flag, m_SpriteMiniMapPosR, m_SpriteMiniMapPosL, m_SpriteMiniMapCursor);
+		SwitchButton(isRight, m_SpriteMiniMapPosR, m_SpriteMiniMapPosL, m_SpriteMiniMapCursor);
 
 		// スキルボタン位置
-		flag = true;
+		isRight = true;
 		if (Singleton<GlobalDataManager>.I.m_Config.skillButton == ConfigModel.Param.SkillButtonPos.Unknown) {
-			flag = Singleton<GlobalDataManager>.I.m_Config.handednessType == ConfigModel.Param.HandednessType.R;
+			isRight = Singleton<GlobalDataManager>.I.m_Config.handednessType == ConfigModel.Param.HandednessType.R;
 		} else {
-			flag = Singleton<GlobalDataManager>.I.m_Config.skillButton == ConfigModel.Param.SkillButtonPos.R;
+			isRight = Singleton<GlobalDataManager>.I.m_Config.skillButton == ConfigModel.Param.SkillButtonPos.R;
 		}
-		SwitchButton(flag, m_SpriteSkillButtonPosR, m_SpriteSkillButtonPosL, m_SpriteSkillButtonCursor);
+		SwitchButton(isRight, m_SpriteSkillButtonPosR, m_SpriteSkillButtonPosL, m_SpriteSkillButtonCursor);
 	}
 
 	//----------------------------------------------------------------------------------------------
@@ -702,8 +702,8 @@ public class UI_Option : MonoBehaviour
 	//----------------------------------------------------------------------------------------------
 	private void UpdateHelperCursor()
 	{
-		bool flag = Singleton<GlobalDataManager>.I.m_Config.noHelperLocation == ConfigModel.Param.NoHelperLocation.Up;
-		SwitchButton(flag, m_SpriteNoHelperLocationUp, m_SpriteNoHelperLocationDown, m_SpriteNoHelperLocationCursor);
+		bool isUp = Singleton<GlobalDataManager>.I.m_Config.noHelperLocation == ConfigModel.Param.NoHelperLocation.Up;
+		SwitchButton(isUp, m_SpriteNoHelperLocationUp, m_SpriteNoHelperLocationDown, m_SpriteNoHelperLocationCursor);
 	}
 
 	//----------------------------------------------------------------------------------------------
