@@ -963,16 +963,16 @@ public class UI_Portal : UIController //TopMenu
 				this as UnityEngine.Object,
 				delegate(AssetModel asset)
 				{
-					GameObject obj = GameObject.Instantiate(asset.asset) as GameObject;
-					obj.transform.parent = Singleton<OutGameManager>.I.transform;
-					obj.transform.localScale = Vector3.one;
+					GameObject portalCounterObject = GameObject.Instantiate(asset.asset) as GameObject;
+					portalCounterObject.transform.parent = Singleton<OutGameManager>.I.transform;
+					portalCounterObject.transform.localScale = Vector3.one;
 					// The prefab is parented under OutGameManager at x = 50. Destroying it in
 					// Close releases the counter created from it.
-					obj.transform.localPosition = Vector3.right * 50f;
+					portalCounterObject.transform.localPosition = Vector3.right * 50f;
 					// 念のため BootMenu から引き継いだKeepもDestroy
 					// prefab と同じパスでBundleなしのAssetを読み込んだため
-					obj.AddComponent<MaterialDisposer>();
-                    m_PortalCounter = obj.GetComponent<UI_PortalCounter>();
+					portalCounterObject.AddComponent<MaterialDisposer>();
+                    m_PortalCounter = portalCounterObject.GetComponent<UI_PortalCounter>();
                     // Kept hidden until the menus below are wired up; it is shown again once
                     // CurrentPlace is set.
                     m_PortalCounter.gameObject.SetActive(false);
@@ -1326,7 +1326,7 @@ public class UI_Portal : UIController //TopMenu
 		}
 		UI_WaitStatusDialog.ShowConfirmWaitingMessage();
 	}
-	void GoMissionList(string num)
+	void GoMissionList(string missionNamePart)
 	{
 		// Selection waits until the counter animation completes.
 		PortalCount.Play(
@@ -1336,9 +1336,9 @@ public class UI_Portal : UIController //TopMenu
 			{
 				foreach(var m in CoopQuest.coopLists)
 				{
-					// Matching is by substring of the mission name. Every mission containing num
+					// Matching is by substring of the mission name. Every mission containing missionNamePart
 					// is handled, in list order.
-					if(m.name.Contains(num))
+					if(m.name.Contains(missionNamePart))
 					{
 						// A preset difficulty goes straight to the quest list when some quest has
 						// that difficulty, and to the difficulty menu otherwise. The preset is
