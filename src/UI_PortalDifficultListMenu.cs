@@ -114,23 +114,23 @@ public class UI_PortalDifficultListMenu : MonoBehaviour
 				boardStatus = QuestModel.Param.Status.ClearedComplete;
 			}
 			
-			GameObject obj = (Instantiate(Resources.Load("UI/Prefabs/UI_PortalDifficultListItem")) as GameObject);
+			GameObject itemObject = (Instantiate(Resources.Load("UI/Prefabs/UI_PortalDifficultListItem")) as GameObject);
 			//transform
-			obj.transform.parent = itemRoot.transform;
+			itemObject.transform.parent = itemRoot.transform;
 			// The first row sits at itemBaseHeight and each later row 190 lower, for example 0,
 			// -190 and -380 for a base of 0.
-			obj.transform.localPosition = Vector3.up * y_position;
-			obj.transform.localScale = Vector3.one;
+			itemObject.transform.localPosition = Vector3.up * y_position;
+			itemObject.transform.localScale = Vector3.one;
 			//setup ui info
-			UI_PortalDifficultListItem item = obj.GetComponent<UI_PortalDifficultListItem>();
+			UI_PortalDifficultListItem item = itemObject.GetComponent<UI_PortalDifficultListItem>();
 			item.Setup(difficulty, boardStatus
 			           , sameDifficultyNum, sameDifficultyClearedNum
 			           );
-			item.m_OnButton = (i) =>
+			item.m_OnButton = (pressedItem) =>
 			{
-				Portal.OnSelectDifficulty(i.Difficulty);
+				Portal.OnSelectDifficulty(pressedItem.Difficulty);
 			};
-			itemList.Add(obj);
+			itemList.Add(itemObject);
 			y_position = y_position - 190.0f;
 		}
 		// The scroll panel goes back to the origin so the rebuilt list starts at its top row.
@@ -138,9 +138,9 @@ public class UI_PortalDifficultListMenu : MonoBehaviour
 	}
 	private void DestroyListItem()
 	{
-		foreach (var obj in itemList)
+		foreach (var item in itemList)
 		{
-			Destroy(obj);
+			Destroy(item);
 		}
 		itemList.Clear();
 	}
