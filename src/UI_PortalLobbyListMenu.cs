@@ -108,9 +108,9 @@ public class UI_PortalLobbyListMenu : MonoBehaviour
 
     private void DestroyListItem()
     {
-        foreach (var obj in itemList)
+        foreach (var item in itemList)
         {
-            Destroy(obj);
+            Destroy(item);
         }
         itemList.Clear();
     }
