@@ -39,17 +39,17 @@ public class UI_PortalMissionListMenu : MonoBehaviour
 		float y = itemBaseHeight;
 		for (int i = 0; i < missionList.Count; i++)
 		{
-			GameObject obj = Instantiate(itemTemplate) as GameObject;
-			obj.name = i.ToString();
-			obj.transform.parent = itemRoot.transform;
-			obj.transform.localPosition = Vector3.up * y;
-			obj.transform.localScale = Vector3.one;
-			obj.SetActive(true);
-			obj.GetComponentInChildren<UILabel>().text = missionList[i].name;
-			UIButtonMessage message = obj.GetComponent<UIButtonMessage>();
+			GameObject itemObject = Instantiate(itemTemplate) as GameObject;
+			itemObject.name = i.ToString();
+			itemObject.transform.parent = itemRoot.transform;
+			itemObject.transform.localPosition = Vector3.up * y;
+			itemObject.transform.localScale = Vector3.one;
+			itemObject.SetActive(true);
+			itemObject.GetComponentInChildren<UILabel>().text = missionList[i].name;
+			UIButtonMessage message = itemObject.GetComponent<UIButtonMessage>();
 			message.target = this.gameObject;
 			message.functionName = "OnClickMission";
-			itemList.Add(obj);
+			itemList.Add(itemObject);
 			y -= itemHeight;
 		}
 		Util.ClearPanelScroll(itemRoot.GetComponent<UIPanel>(), Vector3.zero);
@@ -57,9 +57,9 @@ public class UI_PortalMissionListMenu : MonoBehaviour
 
 	public void Close()
 	{
-		foreach (var obj in itemList)
+		foreach (var item in itemList)
 		{
-			Destroy(obj);
+			Destroy(item);
 		}
 		itemList.Clear();
 	}
