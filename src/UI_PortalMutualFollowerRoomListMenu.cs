@@ -40,20 +40,20 @@ public class UI_PortalMutualFollowerRoomListMenu : MonoBehaviour
 		{
 			LobbyInfo lobby = LobbiesInfo[i];
 			HelperInfo host = HelpersInfo.Find(h => h.userInfo.id == lobby.hostUserId);
-			GameObject obj = Instantiate(itemTemplate) as GameObject;
-			obj.name = i.ToString();
-			obj.transform.parent = itemRoot.transform;
-			obj.transform.localPosition = Vector3.up * y;
-			obj.transform.localScale = Vector3.one;
-			obj.SetActive(true);
-			UILabel[] labels = obj.GetComponentsInChildren<UILabel>();
+			GameObject itemObject = Instantiate(itemTemplate) as GameObject;
+			itemObject.name = i.ToString();
+			itemObject.transform.parent = itemRoot.transform;
+			itemObject.transform.localPosition = Vector3.up * y;
+			itemObject.transform.localScale = Vector3.one;
+			itemObject.SetActive(true);
+			UILabel[] labels = itemObject.GetComponentsInChildren<UILabel>();
 			labels[0].text = host == null ? string.Empty : host.userInfo.name;
 			labels[1].text = lobby.questInfo == null ? string.Empty : lobby.questInfo.name;
 			labels[2].text = lobby.questInfo == null ? string.Empty : new string('★', lobby.questInfo.difficulty);
-			UIButtonMessage message = obj.GetComponent<UIButtonMessage>();
+			UIButtonMessage message = itemObject.GetComponent<UIButtonMessage>();
 			message.target = this.gameObject;
 			message.functionName = "OnClickRoom";
-			itemList.Add(obj);
+			itemList.Add(itemObject);
 			y -= itemHeight;
 		}
 		Util.ClearPanelScroll(itemRoot.GetComponent<UIPanel>(), Vector3.zero);
@@ -64,9 +64,9 @@ public class UI_PortalMutualFollowerRoomListMenu : MonoBehaviour
 	/// </summary>
 	public void Close(bool isCloseTitle = true)
 	{
-		foreach (var obj in itemList)
+		foreach (var item in itemList)
 		{
-			Destroy(obj);
+			Destroy(item);
 		}
 		itemList.Clear();
 		if (isCloseTitle)
