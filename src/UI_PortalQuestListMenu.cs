@@ -82,35 +82,35 @@ public class UI_PortalQuestListMenu : MonoBehaviour
 		
 		// A difficulty of zero means no filter; any other value keeps only quests of exactly that
 		// difficulty.
-		var IList = (Portal.SelectDifficult == 0)?
+		var filteredQuests = (Portal.SelectDifficult == 0)?
 			questList :
 				questList.Where( q=>q.difficulty == Portal.SelectDifficult );
 		
 		// マニュアルマッチング
 		float y = this.itemBaseHeight;
-		foreach(var quest in IList)
+		foreach(var quest in filteredQuests)
 		{
-					GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_QuestListItem")) as GameObject;
-					obj.transform.parent = this.itemRoot.transform;
-					obj.transform.localPosition = Vector3.up * y;
-					obj.transform.localScale = Vector3.one;
+					GameObject itemObject = Instantiate(Resources.Load("UI/Prefabs/UI_QuestListItem")) as GameObject;
+					itemObject.transform.parent = this.itemRoot.transform;
+					itemObject.transform.localPosition = Vector3.up * y;
+					itemObject.transform.localScale = Vector3.one;
 
 					// 項目として初期化
-					UI_QuestListItem item = obj.GetComponent<UI_QuestListItem>();
-					item.Open(quest, (tItem)=>{
+					UI_QuestListItem item = itemObject.GetComponent<UI_QuestListItem>();
+					item.Open(quest, (selectedItem)=>{
 						// The picked quest is stored globally before the forward animation, and
 						// the portal is told only once that animation completes.
-						Singleton<GlobalDataManager>.I.m_CurrentQuest = tItem.m_Quest;
+						Singleton<GlobalDataManager>.I.m_CurrentQuest = selectedItem.m_Quest;
 
 			this.Portal.m_LocationInfo.m_ListItems = itemList.ToList();
 			this.Portal.m_LocationInfo.AnimateToForward(
 				()=>{
 				this.Portal.m_LocationInfo.m_ListItems.Clear();
-				this.Portal.OnSelectCoopQuest(tItem.m_CoopQuest);
+				this.Portal.OnSelectCoopQuest(selectedItem.m_CoopQuest);
 			}
 			);						
 					});
-					itemList.Add(obj);
+					itemList.Add(itemObject);
 					
 					y -= 165.0f;
 				
@@ -122,15 +122,15 @@ public class UI_PortalQuestListMenu : MonoBehaviour
 		// With random matching offered, the clip region is 600 tall instead of 780, the dummy
 		// collider item moves to 88, and the mini scroll collider replaces the full one.
 		if(Singleton<CoopManager>.I.isAutoMatchingOpen){
-			var trollContent = this.itemRoot.GetComponent<UIPanel>(); 
-			trollContent.baseClipRegion = new Vector4(0, 90, 960, 600);
+			var scrollPanel = this.itemRoot.GetComponent<UIPanel>(); 
+			scrollPanel.baseClipRegion = new Vector4(0, 90, 960, 600);
 			this.itemRoot.transform.FindChild("Collider Dummy Item").transform.localPosition = new Vector2(0, 88);
 			this.ScrollCollider.SetActive(false);
 			this.ScrollColliderMini.SetActive(true);
 		}
 		else{
-			var trollContent = this.itemRoot.GetComponent<UIPanel>(); 
-			trollContent.baseClipRegion = new Vector4(0, 90, 960, 780);
+			var scrollPanel = this.itemRoot.GetComponent<UIPanel>(); 
+			scrollPanel.baseClipRegion = new Vector4(0, 90, 960, 780);
 			this.itemRoot.transform.FindChild("Collider Dummy Item").transform.localPosition = new Vector2(0, 0);
 			this.ScrollCollider.GetComponent<BoxCollider>().size = new Vector3(960, 836, 0);
 			this.ScrollCollider.SetActive(true);
@@ -144,9 +144,9 @@ public class UI_PortalQuestListMenu : MonoBehaviour
 	private void DestroyListItem()
 	{
 		// Runs from Close, which is called before each Open and on destroy.
-		foreach(var obj in this.itemList)
+		foreach(var item in this.itemList)
 		{
-			Destroy(obj);
+			Destroy(item);
 		}
 		itemList.Clear();
 	}	
