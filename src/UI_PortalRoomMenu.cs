@@ -423,10 +423,10 @@ public class UI_PortalRoomMenu : UI_PortalRoomBase
     }
 
     // スロットIDの取得（ボタンイベント用
-    public int getSlotIndex(UI_PortalPlayer obj)
+    public int getSlotIndex(UI_PortalPlayer player)
     {
         // Returns -1 when the object is not in the current slot array.
-        return Array.IndexOf(Slots, obj);
+        return Array.IndexOf(Slots, player);
     }
 
     private void Update()
@@ -696,12 +696,12 @@ public class UI_PortalRoomMenu : UI_PortalRoomBase
             Destroy(inviteToMulti.gameObject);
         }
         var prefab = Resources.Load("UI/Prefabs/UI_InviteToMulti") as GameObject;
-        var obj = Instantiate(prefab) as GameObject;
-        obj.transform.parent = transform;
-        obj.transform.localPosition = Vector3.zero;
-        obj.transform.localScale = Vector3.one;
+        var inviteToMultiObject = Instantiate(prefab) as GameObject;
+        inviteToMultiObject.transform.parent = transform;
+        inviteToMultiObject.transform.localPosition = Vector3.zero;
+        inviteToMultiObject.transform.localScale = Vector3.one;
 
-        this.inviteToMulti = obj.GetComponent<UI_InviteToMulti>();
+        this.inviteToMulti = inviteToMultiObject.GetComponent<UI_InviteToMulti>();
         this.inviteToMulti.Open(()=>
         {
             GameObject.Destroy(this.inviteToMulti.gameObject);
@@ -1253,11 +1253,11 @@ public class UI_PortalRoomMenu : UI_PortalRoomBase
         }
 
         var prefab = Resources.Load("UI/Prefabs/UI_UnitEditList") as GameObject;
-        var obj = Instantiate(prefab) as GameObject;
-        obj.transform.parent = Singleton<UIManager>.I.UICamera.transform;
-        obj.transform.localScale = Vector3.one;
-        obj.transform.localPosition = Vector3.zero;
-        this.unitEditList = obj.GetComponent<UI_UnitEditList>();
+        var unitEditListObject = Instantiate(prefab) as GameObject;
+        unitEditListObject.transform.parent = Singleton<UIManager>.I.UICamera.transform;
+        unitEditListObject.transform.localScale = Vector3.one;
+        unitEditListObject.transform.localPosition = Vector3.zero;
+        this.unitEditList = unitEditListObject.GetComponent<UI_UnitEditList>();
 
         ScreenOut();
         unitEditList.gameObject.SetActive(true);
