@@ -79,15 +79,15 @@ public class UI_PortalTopMenu : MonoBehaviour
 	/// </summary>
 	private void MoveToPortalRoomListView( UI_PortalCounter.Anim animMode, System.Action OnAnimationComplete )
 	{
-		List<GameObject> list = new List<GameObject>();
+		List<GameObject> visibleItems = new List<GameObject>();
 		foreach (GameObject item in missionListMenu.ItemList)
 		{
 			if((-1.03 <= item.transform.position.y) && (item.transform.position.y < 0.95))
 			{
-				list.Add(item);
+				visibleItems.Add(item);
 			}
 		}
-		Owner.m_TopInfo.m_ListItems = list.ToList();
+		Owner.m_TopInfo.m_ListItems = visibleItems.ToList();
 		
 		Owner.m_TopInfo.AnimateToForward(() =>
 		{
