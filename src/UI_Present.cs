@@ -78,11 +78,11 @@ public class UI_Present : MonoBehaviour {
 		m_SpriteReceiveAll.spriteName        = bEnableBatch ? "btn_common_yes" : "btn_common2_disable";
 
 		foreach(var i in m_Presents.Select((v, i) => { return new { v=v, i=i }; })) {
-			var obj	= Instantiate(Resources.Load("UI/Prefabs/UI_PresentListItem")) as GameObject;
-			obj.transform.parent = m_PresentList.transform;
-			obj.transform.localScale = Vector3.one;
-			obj.transform.localPosition = Vector3.up*240 + Vector3.down*160*i.i;
-			var item = obj.GetComponent<UI_PresentListItem>();
+			var itemObject	= Instantiate(Resources.Load("UI/Prefabs/UI_PresentListItem")) as GameObject;
+			itemObject.transform.parent = m_PresentList.transform;
+			itemObject.transform.localScale = Vector3.one;
+			itemObject.transform.localPosition = Vector3.up*240 + Vector3.down*160*i.i;
+			var item = itemObject.GetComponent<UI_PresentListItem>();
 			m_PresentListItems.Add(item);
 			item.Open(i.v, RequestReceivePresent);
 		}
