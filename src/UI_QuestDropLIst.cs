@@ -111,12 +111,12 @@ public class UI_QuestDropLIst : MonoBehaviour {
 		}
 
 		// 次の情報を追加
-		var obj = GameObject.Instantiate( Resources.Load( "UI/Prefabs/UI_ResultDropItem" ) ) as GameObject;
-		obj.transform.parent = locator;
-		obj.transform.localScale = Vector3.one;
-		obj.transform.localPosition = Vector3.zero;
+		var itemObject = GameObject.Instantiate( Resources.Load( "UI/Prefabs/UI_ResultDropItem" ) ) as GameObject;
+		itemObject.transform.parent = locator;
+		itemObject.transform.localScale = Vector3.one;
+		itemObject.transform.localPosition = Vector3.zero;
 
-		var item = obj.GetComponent<UI_ResultDropItem>();
+		var item = itemObject.GetComponent<UI_ResultDropItem>();
 		// Empty slots are tracked too, so clearObjects removes them as well.
 		m_ResultDropItems.Add( item );
 
