@@ -205,18 +205,18 @@ public class UI_Result : MonoBehaviour
 			{
 				path = "Logo/Prefabs/logo_kyoryokuboost";
 			}
-			Object obj = Resources.Load(path);
-			if( obj != null )
+			Object boostLogoPrefab = Resources.Load(path);
+			if( boostLogoPrefab != null )
 			{
 				{
-					LogoItemBoost logoItemBoost = ((GameObject)GameObject.Instantiate(obj)).GetComponent<LogoItemBoost>();
+					LogoItemBoost logoItemBoost = ((GameObject)GameObject.Instantiate(boostLogoPrefab)).GetComponent<LogoItemBoost>();
 					logoItemBoost.transform.parent = m_PlaceLogoBoost1.transform;
 					logoItemBoost.transform.localPosition = Vector3.zero;
 					logoItemBoost.transform.localScale = Vector3.one;
 					// タイムアタック用の表示でも使う
 					if( isTimeAttack )
 					{
-						LogoItemBoost timeAttackBoost = ((GameObject)GameObject.Instantiate(obj)).GetComponent<LogoItemBoost>();
+						LogoItemBoost timeAttackBoost = ((GameObject)GameObject.Instantiate(boostLogoPrefab)).GetComponent<LogoItemBoost>();
 						timeAttackBoost.transform.parent = m_PlaceTimeAttackLogoItemBoost.transform;
 						timeAttackBoost.transform.localPosition = Vector3.zero;
 						timeAttackBoost.transform.localScale = Vector3.one;
@@ -239,10 +239,10 @@ public class UI_Result : MonoBehaviour
 					{
 						// Goes to the second logo slot when a boost logo already occupies the
 						// first.
-						GameObject obj = (GameObject)GameObject.Instantiate(logoRestbonus);
-						(obj ).transform.parent = (m_Result.IsBoosted() == false) ? m_PlaceLogoBoost1.transform : m_PlaceLogoBoost2.transform;
-						(obj).transform.localPosition = Vector3.zero;
-						(obj).transform.localScale = Vector3.one;
+						GameObject restBonusLogoObject = (GameObject)GameObject.Instantiate(logoRestbonus);
+						(restBonusLogoObject ).transform.parent = (m_Result.IsBoosted() == false) ? m_PlaceLogoBoost1.transform : m_PlaceLogoBoost2.transform;
+						(restBonusLogoObject).transform.localPosition = Vector3.zero;
+						(restBonusLogoObject).transform.localScale = Vector3.one;
 					}
 				}));
 		}
@@ -1214,9 +1214,9 @@ public class UI_Result : MonoBehaviour
 		{
 			yield return new WaitForSeconds(0.8f);
 			Singleton<SoundManager>.I.Play(SoundManager.JINGLE.Result_itemget, false);
-			Object gameObj = Resources.Load("UI/Prefabs/UI_ResultGuildRanking");
-			GameObject obj = GameObject.Instantiate(gameObj) as GameObject;
-			UI_ResultGuildRanking resultGuildRanking = obj.GetComponent<UI_ResultGuildRanking>();
+			Object guildRankingPrefab = Resources.Load("UI/Prefabs/UI_ResultGuildRanking");
+			GameObject guildRankingObject = GameObject.Instantiate(guildRankingPrefab) as GameObject;
+			UI_ResultGuildRanking resultGuildRanking = guildRankingObject.GetComponent<UI_ResultGuildRanking>();
 			resultGuildRanking.transform.parent = base.transform;
 			resultGuildRanking.transform.localPosition = Vector3.zero;
 			resultGuildRanking.transform.localScale = Vector3.one;
@@ -2083,14 +2083,14 @@ public class UI_Result : MonoBehaviour
 			{
 				for (int j = 0; j < m_DropItemColNum; ++j)
 				{
-					GameObject obj = (GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_ResultDropItem"))) as GameObject;
-					obj.transform.parent = m_PlaceCard.transform;
-					obj.transform.localScale = Vector3.one;
+					GameObject dropItemObject = (GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_ResultDropItem"))) as GameObject;
+					dropItemObject.transform.parent = m_PlaceCard.transform;
+					dropItemObject.transform.localScale = Vector3.one;
 					// Slots are laid out 80 units apart, row i downward and column j to the right
 					// from the parent's origin.
-					obj.transform.localPosition = (m_DropItemMarginV * i) + (m_DropItemMarginH * j);
+					dropItemObject.transform.localPosition = (m_DropItemMarginV * i) + (m_DropItemMarginH * j);
 
-					UI_ResultDropItem resultDropItem = obj.GetComponent<UI_ResultDropItem>();
+					UI_ResultDropItem resultDropItem = dropItemObject.GetComponent<UI_ResultDropItem>();
 					m_ResultDropItems.Add(resultDropItem);
 				}
 			}
@@ -2125,12 +2125,12 @@ public class UI_Result : MonoBehaviour
 			{
 				for (int j = 0; j < m_DropItemColNum; ++j)
 				{
-					GameObject obj = (GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_ResultDropItem"))) as GameObject;
-					obj.transform.parent = m_PlaceTimeAttackCard.transform;
-					obj.transform.localScale = Vector3.one;
-					obj.transform.localPosition = (m_DropItemMarginV * i) + (m_DropItemMarginH * j);
+					GameObject dropItemObject = (GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_ResultDropItem"))) as GameObject;
+					dropItemObject.transform.parent = m_PlaceTimeAttackCard.transform;
+					dropItemObject.transform.localScale = Vector3.one;
+					dropItemObject.transform.localPosition = (m_DropItemMarginV * i) + (m_DropItemMarginH * j);
 
-					UI_ResultDropItem resultDropItem = obj.GetComponent<UI_ResultDropItem>();
+					UI_ResultDropItem resultDropItem = dropItemObject.GetComponent<UI_ResultDropItem>();
 					m_ResultTimeAttackItems.Add(resultDropItem);
 				}
 			}
@@ -2143,8 +2143,8 @@ public class UI_Result : MonoBehaviour
 		if( IsTowerAttack() )
 		{
 			// Created here rather than in OpenImp because LoadAssets reads its reward paths.
-			GameObject go = GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_ResultTowerAttack")) as GameObject;
-			resultTowerAttack = go.GetComponent<UI_ResultTowerAttack>();
+			GameObject towerAttackObject = GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_ResultTowerAttack")) as GameObject;
+			resultTowerAttack = towerAttackObject.GetComponent<UI_ResultTowerAttack>();
 			resultTowerAttack.Init(m_Result);
 		}
 
@@ -2331,18 +2331,18 @@ public class UI_Result : MonoBehaviour
 			m_SliderExp.value = 1f;
 			
 			m_NowLevel++;
-			GameObject obj;
+			GameObject rankUpObject;
 			if (m_IsOutGame)
 			{
-				obj = (GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_OutGameRankUp"))) as GameObject;
+				rankUpObject = (GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_OutGameRankUp"))) as GameObject;
 			}
 			else
 			{
-				obj = (GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_RankUp"))) as GameObject;
+				rankUpObject = (GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_RankUp"))) as GameObject;
 			}
 
 
-			UI_RankUp rankup = obj.GetComponent<UI_RankUp>();
+			UI_RankUp rankup = rankUpObject.GetComponent<UI_RankUp>();
 			rankup.transform.parent = base.transform;
 			rankup.transform.localPosition = Vector3.zero;
 			rankup.transform.localScale = Vector3.one;
@@ -2439,8 +2439,8 @@ public class UI_Result : MonoBehaviour
 		if (m_NowBpLevel < m_Result.userStatus.after.bpLevel)
 		{
 			m_NowBpLevel++;
-			GameObject obj = (GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_ClassUp"))) as GameObject;
-			UI_ClassUp classup = obj.GetComponent<UI_ClassUp>();
+			GameObject classUpObject = (GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_ClassUp"))) as GameObject;
+			UI_ClassUp classup = classUpObject.GetComponent<UI_ClassUp>();
 			classup.transform.parent = base.transform;
 			classup.transform.localPosition = Vector3.zero;
 			classup.transform.localScale = Vector3.one;
@@ -2698,7 +2698,7 @@ public class UI_Result : MonoBehaviour
 			yield return new WaitForEndOfFrame();
 		}
 
-		int num = 0;
+		int openingItemCount = 0;
 		string message = string.Empty;
 
 		foreach (UI_ResultLoveListItem item in m_ResultLoveListItems)
@@ -2708,7 +2708,7 @@ public class UI_Result : MonoBehaviour
 				continue;
 			}
 
-			num++;
+			openingItemCount++;
 
 			// A card is named in the message only when its bond level rose in this quest and is
 			// now 5 or higher.
@@ -2716,11 +2716,11 @@ public class UI_Result : MonoBehaviour
 			{
 				message += string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.RESULT_FRIENDLY_NAME), item.m_Card.name);
 			}
-			item.Open(() => { num--; });
+			item.Open(() => { openingItemCount--; });
 		}
 
 		SkipAuto();
-		while (num > 0)
+		while (openingItemCount > 0)
 		{
 			yield return new WaitForEndOfFrame();
 		}
@@ -2845,12 +2845,12 @@ public class UI_Result : MonoBehaviour
 			yield break;
 		}
 
-		foreach (string name in getAccessories)
+		foreach (string accessoryId in getAccessories)
 		{
 			AccessoryModel.Param accessory = null;
-			foreach (AccessoryModel.Param temp in Singleton<GlobalDataManager>.I.m_Player.stockAccessories)
+			foreach (AccessoryModel.Param stockAccessory in Singleton<GlobalDataManager>.I.m_Player.stockAccessories)
 			{
-				if (temp.uaId == name) { accessory = temp; break; }
+				if (stockAccessory.uaId == accessoryId) { accessory = stockAccessory; break; }
 			}
 			// An id not found in stockAccessories is skipped without a dialog. Dialogs for the
 			// rest appear one at a time.
@@ -2887,12 +2887,12 @@ public class UI_Result : MonoBehaviour
 			yield break;
 		}
 
-		foreach (string name in getAccessories)
+		foreach (string accessoryId in getAccessories)
 		{
 			AccessoryModel.Param accessory = null;
-			foreach (AccessoryModel.Param temp in Singleton<GlobalDataManager>.I.m_Player.stockAccessories)
+			foreach (AccessoryModel.Param stockAccessory in Singleton<GlobalDataManager>.I.m_Player.stockAccessories)
 			{ 
-				if (temp.uaId == name) { accessory = temp; break; }
+				if (stockAccessory.uaId == accessoryId) { accessory = stockAccessory; break; }
 			}
 			if (accessory == null)
 			{
