@@ -18,11 +18,11 @@ public class UI_ResultOpenBuildingDialog : MonoBehaviour {
 		m_OnClose = onClose;
 		gameObject.SetActive(true);
 		foreach (var info in infos) {
-			var obj = GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_ResultOpenBuildingListItem")) as GameObject;
-			obj.transform.parent = m_Grid.transform;
-			obj.transform.localPosition = Vector3.zero;
-			obj.transform.localScale = Vector3.one;
-			obj.GetComponent<UI_ResultOpenBuildingListItem>().SetItem(info);
+			var itemObject = GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_ResultOpenBuildingListItem")) as GameObject;
+			itemObject.transform.parent = m_Grid.transform;
+			itemObject.transform.localPosition = Vector3.zero;
+			itemObject.transform.localScale = Vector3.one;
+			itemObject.GetComponent<UI_ResultOpenBuildingListItem>().SetItem(info);
 		}
 		m_Grid.Reposition();
 		m_ScrollView.ResetPosition();
