@@ -40,11 +40,11 @@ public class UI_ResultRewardDialog : MonoBehaviour {
 
 		m_NoItemLabel.gameObject.SetActive(dataList.Count == 0);
 		for (int i = 0; i < dataList.Count; i++) {
-			var obj = GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_ResultRewardListItem")) as GameObject;
-			obj.transform.parent = m_ListRoot.transform;
-			obj.transform.localPosition = Vector3.down * m_ListItemHeight * i;
-			obj.transform.localScale = Vector3.one;
-			var item = obj.GetComponent<UI_ResultRewardListItem>();
+			var itemObject = GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_ResultRewardListItem")) as GameObject;
+			itemObject.transform.parent = m_ListRoot.transform;
+			itemObject.transform.localPosition = Vector3.down * m_ListItemHeight * i;
+			itemObject.transform.localScale = Vector3.one;
+			var item = itemObject.GetComponent<UI_ResultRewardListItem>();
 			item.SetItem(dataList[i]);
 			m_ListItems.Add(item);
 		}
