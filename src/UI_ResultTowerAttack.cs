@@ -88,11 +88,11 @@ public class UI_ResultTowerAttack : MonoBehaviour
 			{
 				info.texture = assets.results[info.texturePath].asset as Texture2D;
 			}
-			GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_ResultDropItem")) as GameObject;
-			obj.transform.parent = m_RewardItemRoot.transform;
-			obj.transform.localPosition = m_RewardItemMargin * i;
-			obj.transform.localScale = Vector3.one;
-			UI_ResultDropItem item = obj.GetComponent<UI_ResultDropItem>();
+			GameObject itemObject = Instantiate(Resources.Load("UI/Prefabs/UI_ResultDropItem")) as GameObject;
+			itemObject.transform.parent = m_RewardItemRoot.transform;
+			itemObject.transform.localPosition = m_RewardItemMargin * i;
+			itemObject.transform.localScale = Vector3.one;
+			UI_ResultDropItem item = itemObject.GetComponent<UI_ResultDropItem>();
 			item.Open(info);
 			m_RewardItems.Add(item);
 		}
