@@ -474,8 +474,8 @@ public class UI_Talk : UIController
                 return setupBackline(null);
             }
             // A path that was not preloaded loads as null, which hides the background.
-            var obj = this.owner.Load(m_Path);
-            return setupBackline(obj as GameObject);
+            var background = this.owner.Load(m_Path);
+            return setupBackline(background as GameObject);
         }
 
         public override bool Skip()
@@ -516,8 +516,8 @@ public class UI_Talk : UIController
             {
                 return setupBackline(null);
             }
-            var obj = this.owner.Load(m_Path);
-            return setupBackline(obj as Texture2D);
+            var background = this.owner.Load(m_Path);
+            return setupBackline(background as Texture2D);
         }
 
         public override bool Skip()
@@ -528,9 +528,9 @@ public class UI_Talk : UIController
         public override List<string> GetAssetPaths()
         {
             if (string.IsNullOrEmpty(m_Path)) { return null; }
-            var list = new List<string>();
-            list.Add(m_Path);
-            return list;
+            var paths = new List<string>();
+            paths.Add(m_Path);
+            return paths;
         }
     }
 
@@ -548,7 +548,7 @@ public class UI_Talk : UIController
         public override bool Play()
         {
             string path = GetImgPath();
-            var obj = this.owner.Load(path);
+            var image = this.owner.Load(path);
             var type = TalkCharaType.NORMAL;
 
             // catora or skytanuki.
@@ -559,17 +559,17 @@ public class UI_Talk : UIController
 
             if (m_Target == Target.L || m_Target == Target.ALL || m_Target == Target.LR)
             {
-                this.owner.m_TextureL.mainTexture = obj as Texture;
+                this.owner.m_TextureL.mainTexture = image as Texture;
                 this.owner.m_EmoItemL.SetPositionByCharaType(type);
             }
             if (m_Target == Target.C || m_Target == Target.ALL)
             {
-                this.owner.m_TextureC.mainTexture = obj as Texture;
+                this.owner.m_TextureC.mainTexture = image as Texture;
                 this.owner.m_EmoItemC.SetPositionByCharaType(type);
             }
             if (m_Target == Target.R || m_Target == Target.ALL || m_Target == Target.LR)
             {
-                this.owner.m_TextureR.mainTexture = obj as Texture;
+                this.owner.m_TextureR.mainTexture = image as Texture;
                 this.owner.m_EmoItemR.SetPositionByCharaType(type);
             }
             return true;
@@ -672,7 +672,7 @@ public class UI_Talk : UIController
             m_Target = ParseTarget(args[1]);
         }
 
-        private void UpdateParam(GameObject obj, UITexture tex, float v, Target target)
+        private void UpdateParam(GameObject adjustTextureObject, UITexture tex, float v, Target target)
         {
             // Slides a character in from the outside and fades it in as v goes 0→1. With OutX 250
             // and InX 200, per is 50. At v=0, L sits at -250, C at -50 and R at 250. At v=1, L
@@ -683,10 +683,10 @@ public class UI_Talk : UIController
                              (target == Target.C) ? -(0.0f + calcW) :
                              (this.owner.m_TestCharaInX + calcW);
             
-            var vec = obj.transform.localPosition;
+            var vec = adjustTextureObject.transform.localPosition;
             vec.x = posX;
             vec.y = 20.0f;
-            obj.transform.localPosition = vec;
+            adjustTextureObject.transform.localPosition = vec;
             Color color = tex.color;
             color.a = v;
             tex.color = color;
@@ -806,7 +806,7 @@ public class UI_Talk : UIController
         /// Same positions as IN, but y is left untouched and v runs 1→0, so the character slides
         /// outward while fading.
         /// </summary>
-        private void UpdateParam(GameObject obj, UITexture tex, float v, Target target)
+        private void UpdateParam(GameObject adjustTextureObject, UITexture tex, float v, Target target)
         {
             var per = this.owner.m_TestCharaOutX - this.owner.m_TestCharaInX;
             float calcW = per * (1.0f - v);
@@ -814,9 +814,9 @@ public class UI_Talk : UIController
                          (target == Target.C) ? -(0.0f + calcW) :
                          (this.owner.m_TestCharaInX + calcW);
             
-            var vec = obj.transform.localPosition;
+            var vec = adjustTextureObject.transform.localPosition;
             vec.x = posX;
-            obj.transform.localPosition = vec;
+            adjustTextureObject.transform.localPosition = vec;
             Color color = tex.color;
             color.a = v;
             tex.color = color;
@@ -961,24 +961,24 @@ public class UI_Talk : UIController
             // A NORMAL line with no speaker name is shown as a monologue.
             if (string.IsNullOrEmpty(name) && talkType == TalkType.NORMAL) { talkType = TalkType.MONOLOGUE; }
             
-            GameObject item = null;
+            GameObject itemObject = null;
             switch (talkType)
             {
                 case TalkType.NORMAL:
-                    item = Object.Instantiate(Resources.Load("UI/Prefabs/UI_TalkListItem")) as GameObject;
+                    itemObject = Object.Instantiate(Resources.Load("UI/Prefabs/UI_TalkListItem")) as GameObject;
                     break;
                 default:
                     // The prefab name is the base name plus the TalkType name, e.g.
                     // UI_TalkListItemSHOUT. Renaming an enum value breaks loading its prefab.
-                    item = Object.Instantiate(Resources.Load("UI/Prefabs/UI_TalkListItem" + talkType)) as GameObject;
+                    itemObject = Object.Instantiate(Resources.Load("UI/Prefabs/UI_TalkListItem" + talkType)) as GameObject;
                     break;
             }
-            if (item != null)
+            if (itemObject != null)
             {
-                item.transform.parent = this.owner.m_TalkList.transform;
-                item.transform.localScale = Vector3.one;
-                item.transform.localPosition = Vector3.zero;
-                var talkListItem = item.GetComponent<UI_TalkListItem>();
+                itemObject.transform.parent = this.owner.m_TalkList.transform;
+                itemObject.transform.localScale = Vector3.one;
+                itemObject.transform.localPosition = Vector3.zero;
+                var talkListItem = itemObject.GetComponent<UI_TalkListItem>();
                 talkListItem.owner = this.owner;
                 talkListItem.ShakeMode = shakeMode;
                 talkListItem.m_DoesSupressTalkSE = this.owner.m_Controller.m_DoesSupressNextTalkSE;
@@ -2515,8 +2515,8 @@ public class UI_Talk : UIController
 
         var loadRequested = new System.Action<AssetModel>(asset =>
         {
-            string tmp = (asset.asset as TextAsset == null) ? string.Empty : (asset.asset as TextAsset).text ?? string.Empty;
-            text = tmp.Clone() as string;
+            string loadedText = (asset.asset as TextAsset == null) ? string.Empty : (asset.asset as TextAsset).text ?? string.Empty;
+            text = loadedText.Clone() as string;
             // The text is copied out before the bundle is unloaded.
             asset.UnloadAssetBundle(true);
             if (onComplete != null) {
