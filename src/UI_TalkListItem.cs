@@ -289,11 +289,11 @@ public class UI_TalkListItem : MonoBehaviour
 	/// </summary>
 	public int GetWindowSize(int lineCount)
 	{
-		int num = Mathf.Clamp(lineCount - 1, 0, this.LabelMessage.maxLineCount - 1);
+		int extraLineCount = Mathf.Clamp(lineCount - 1, 0, this.LabelMessage.maxLineCount - 1);
 		
-		num = this.mMaxLine - 1;
+		extraLineCount = this.mMaxLine - 1;
 		
-		return this.m_WindowHeightDefault + this.LineHeight * num;
+		return this.m_WindowHeightDefault + this.LineHeight * extraLineCount;
 	}
 
 	public int GetItemSize()
@@ -305,7 +305,7 @@ public class UI_TalkListItem : MonoBehaviour
 	
 	public int GetItemSize(int lineCount)
 	{
-		int num = this.GetWindowSize(this.mMaxLine);
+		int windowSize = this.GetWindowSize(this.mMaxLine);
 		
 		// NORMAL and STRONG reserve the centre ear's height; every other type reserves a fixed 30.
 		int earSize = this.mTalkType == UI_Talk.TalkType.NORMAL ||
@@ -313,7 +313,7 @@ public class UI_TalkListItem : MonoBehaviour
 
 		int padding = 5;
 
-		return num + earSize + padding;
+		return windowSize + earSize + padding;
 	}
 	
 	/// <summary>
