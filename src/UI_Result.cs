@@ -447,7 +447,7 @@ public class UI_Result : MonoBehaviour
 
 			int rest_time = m_Result.retRewards.timeAttackRewards.getRestTime;
 			
-			System.Action<float> UpdateRestTImeView = (float val) =>
+			System.Action<float> UpdateRestTimeView = (float val) =>
 			{
 				m_CountSE++;
 				// The counting sound plays on every second update to halve how often it sounds.
@@ -479,7 +479,7 @@ public class UI_Result : MonoBehaviour
 			System.Action CompleteRestTimeView = () =>
 			{
 				Singleton<SoundManager>.I.Play(SoundManager.SE.gold, false, 0.0f);
-				UpdateRestTImeView(1);
+				UpdateRestTimeView(1);
 				m_State++;
 			};
 
@@ -490,7 +490,7 @@ public class UI_Result : MonoBehaviour
 						"from", 0,
 		                "to", 1,
 		                "time", (rest_time <= 0) ? 0.01f : 1f,
-		                "onupdate", UpdateRestTImeView,
+		                "onupdate", UpdateRestTimeView,
 						"oncomplete", CompleteRestTimeView));
 		}
 		else
@@ -945,10 +945,10 @@ public class UI_Result : MonoBehaviour
 					int rowNum = m_DropItemRowNum * m_DropItemColNum;
 					int scrollMoveframe = 0;
 					int yMin = 0;
-					float velocity1 = frameTime * rowNum;
-					float velocity2 = frameTime * m_DropItemColNum;
+					float firstScrollDelay = frameTime * rowNum;
+					float scrollInterval = frameTime * m_DropItemColNum;
 					float scrollVal = 77;
-					float scollTime = 0.3f;
+					float scrollTime = 0.3f;
 					if (rowNum <= frameIndex)
 					{
 						// 何回移動させるか計算
@@ -970,7 +970,7 @@ public class UI_Result : MonoBehaviour
 							iTween.Hash("name", "drop_TimeAttackscrollViewMove",
 								"from", 0f,
 								"to", scrollVal,
-								"time", scollTime,
+								"time", scrollTime,
 								"onupdate", "moveTimeAttackScrollView"));
 					};
 					if (rowNum < frameIndex)
@@ -982,7 +982,7 @@ public class UI_Result : MonoBehaviour
 									"from", 0,
 									"to", 1,
 									"time", frameTime,
-									"delay", velocity1 + (i * velocity2),
+									"delay", firstScrollDelay + (i * scrollInterval),
 									"onupdate", string.Empty,
 									"oncomplete", complete));
 						}
@@ -1545,10 +1545,10 @@ public class UI_Result : MonoBehaviour
 					int rowNum = m_DropItemRowNum * m_DropItemColNum;
 					int scrollMoveframe = 0;
 					int yMin = 0;
-					float velocity1 = frameTime * rowNum;
-					float velocity2 = frameTime * m_DropItemColNum;
+					float firstScrollDelay = frameTime * rowNum;
+					float scrollInterval = frameTime * m_DropItemColNum;
 					float scrollVal = 77;
-					float scollTime = 0.3f;
+					float scrollTime = 0.3f;
 					if(rowNum <= frameIndex)
 					{
 						// 何回移動させるか計算
@@ -1568,7 +1568,7 @@ public class UI_Result : MonoBehaviour
 							iTween.Hash("name", "drop_scrollViewMove",
 								"from", 0f,
 								"to", scrollVal,
-								"time", scollTime,
+								"time", scrollTime,
 								"onupdate", "moveScrollView"));
 					};
 					// Only strictly more than 24 items scroll. Exactly 24 fill the visible grid
@@ -1582,7 +1582,7 @@ public class UI_Result : MonoBehaviour
 									"from", 0,
 									"to", 1,
 									"time", frameTime,
-									"delay", velocity1 + (i * velocity2),
+									"delay", firstScrollDelay + (i * scrollInterval),
 									"onupdate", string.Empty,
 									"oncomplete", complete));
 						}
@@ -2294,18 +2294,18 @@ public class UI_Result : MonoBehaviour
 		m_SliderExp.value = GetExpSliderValue(m_NowLevel, m_NowExp);
 		
 		// The gain label is written only once the shown value passes the starting exp.
-		int val2 = (int)m_NowExp - m_Result.userStatus.before.exp;
-		if (val2 > 0)
+		int expGain = (int)m_NowExp - m_Result.userStatus.before.exp;
+		if (expGain > 0)
 		{
-			m_LabelExpAdd.text = string.Format("(↑{0:#,0})", val2);
+			m_LabelExpAdd.text = string.Format("(↑{0:#,0})", expGain);
 			m_LabelExp.color = m_LabelExpAdd.color;
 		}
 
 		m_LabelLevel.text = m_NowLevel.ToString();
-		int val3 = m_NowLevel - m_Result.userStatus.before.level;
-		if (val3 > 0)
+		int levelGain = m_NowLevel - m_Result.userStatus.before.level;
+		if (levelGain > 0)
 		{
-			m_LabelLevelAdd.text = string.Format("(↑{0:#,0})", val3);
+			m_LabelLevelAdd.text = string.Format("(↑{0:#,0})", levelGain);
 			m_LabelLevel.color = m_LabelLevelAdd.color;
 		}
 
@@ -2417,10 +2417,10 @@ public class UI_Result : MonoBehaviour
 		m_NowBp = val;
 		m_LabelTotalBp.text = m_NowBp.ToString("#,0");
 		m_SliderTotalBp.value = GetBpSliderValue(m_NowBpLevel, m_NowBp);
-		int val2 = (int)m_NowBp - m_Result.userStatus.before.bp;
-		if (val2 > 0)
+		int bpGain = (int)m_NowBp - m_Result.userStatus.before.bp;
+		if (bpGain > 0)
 		{
-			m_LabelBp.text = val2.ToString("#,0");
+			m_LabelBp.text = bpGain.ToString("#,0");
 		}
 		m_LabelBpClass.text = GetBpName(m_NowBpLevel);
 
@@ -3050,16 +3050,16 @@ public class UI_Result : MonoBehaviour
 				m_PlaceLogoBoost1.gameObject.SetActive(false);
 				m_PlaceLogoBoost2.gameObject.SetActive(false);
 				float delay = 0.25f;
-				Hashtable ht = iTween.Hash(
+				Hashtable playerWindowTween = iTween.Hash(
 					"position", m_WindowPlayer.transform.localPosition + Vector3.left * 860,
 		            "time", delay,
 		            "islocal", true);
-				iTween.MoveTo(m_WindowPlayer.gameObject, ht);
-				Hashtable ht2 = iTween.Hash(
+				iTween.MoveTo(m_WindowPlayer.gameObject, playerWindowTween);
+				Hashtable wonWindowTween = iTween.Hash(
 					"position", m_WindowWon.transform.localPosition + Vector3.left * 860f,
 		            "time", delay,
 		            "islocal", true);
-				iTween.MoveTo(m_WindowWon.gameObject, ht2);
+				iTween.MoveTo(m_WindowWon.gameObject, wonWindowTween);
 
 			},
 			onComplete);
