@@ -459,12 +459,12 @@ public class UI_Talk : UIController
 
         public override bool Play()
         {
-            System.Func<GameObject, bool> setupBackline = (tex) =>
+            System.Func<GameObject, bool> setupBackline = (locationObject) =>
             {
-                this.owner.m_TextureBG.gameObject.SetActive((tex != null));
-                if (tex != null)
+                this.owner.m_TextureBG.gameObject.SetActive((locationObject != null));
+                if (locationObject != null)
                 {
-                    this.owner.InstantiateLocationObject(tex);
+                    this.owner.InstantiateLocationObject(locationObject);
                 }
                 return true;
             };
