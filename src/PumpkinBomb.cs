@@ -6,14 +6,14 @@ using UnityEngine;
 /// </summary>
 public class PumpkinBomb : MagicBulletController
 {
-    protected int bpd = 0;
+    protected int bombId = 0;
 	public Animator animator = null;
 
     public int Id
     {
         get
         {
-            return bpd;
+            return bombId;
         }
     }
 
@@ -48,13 +48,13 @@ public class PumpkinBomb : MagicBulletController
 		// 最大数に達していたら古い物から破棄する
 		if(count > 4)
 		{
-			bpd = oldestBomb.bpd;
+			bombId = oldestBomb.bombId;
 			shooter.bullets.Remove(oldestBomb.gameObject);
 			GameObject.Destroy(oldestBomb.gameObject);
 		}
 		else
 		{
-			bpd = count - 1;
+			bombId = count - 1;
 		}
 
 		animator = this.GetComponentInChildren<Animator>();
@@ -148,7 +148,7 @@ public class PumpkinBomb : MagicBulletController
         if( CoopManager.IsValid() && CoopManager.I.IsCoop && shooter.IsOriginal )
         {
             var pacp = new Coop_Model_PumpkinBomCrush();
-            pacp.bodyId = bpd;
+            pacp.bodyId = bombId;
             pacp.dest_object_id = 1001;
             pacp.shooterId = StageManager.I.GetStageObjectId(shooter);
 

@@ -44,14 +44,14 @@ public class PumpkinBombHeal : PumpkinBomb
 		}
 
 		// Over the cap, for example max 2 with three matches, the first bomb is removed and
-		// destroyed and this one takes its Id. Otherwise bpd is the count, including this bomb.
+		// destroyed and this one takes its Id. Otherwise bombId is the count, including this bomb.
 		if( count > maxCount ) {
-			bpd = cur.Id;
+			bombId = cur.Id;
 			//	古い
 			shooter.bullets.Remove( cur.gameObject );
 			GameObject.Destroy( cur.gameObject );
 		} else {
-			bpd = count;
+			bombId = count;
 		}
 
 		animator = GetComponentInChildren<Animator>();
@@ -138,7 +138,7 @@ public class PumpkinBombHeal : PumpkinBomb
 		if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop && (colliHitOther != null)) {
 			//	協力プレイの場合、破壊通知
 			Coop_Model_PumpkinBomCrush request = new Coop_Model_PumpkinBomCrush ();
-			request.bodyId = bpd;
+			request.bodyId = bombId;
 			request.dest_object_id = 1001;
 			//	shooterIdを通知する。
 			request.shooterId = Singleton<StageManager>.I.GetStageObjectId(shooter);
