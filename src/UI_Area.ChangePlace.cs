@@ -49,11 +49,11 @@ public partial class UI_Area : UIController{
 			this.m_MapInfo.m_ButtonCrusade.gameObject.SetActive(false);
 			// Row callbacks are dropped before the rows are destroyed, so a pending click cannot
 			// reach a removed row. The list is emptied so the next friend visit starts fresh.
-			foreach (UI_FriendListItem current in this.m_FriendInfo.m_FriendListItems)
+			foreach (UI_FriendListItem friendListItem in this.m_FriendInfo.m_FriendListItems)
 			{
-				current.m_OnButton = null;
-				current.m_OnButtonBG = null;
-				UnityEngine.Object.Destroy(current.gameObject);
+				friendListItem.m_OnButton = null;
+				friendListItem.m_OnButtonBG = null;
+				UnityEngine.Object.Destroy(friendListItem.gameObject);
 			}
 			this.m_FriendInfo.m_FriendListItems.Clear();
 			System.GC.Collect();
@@ -61,15 +61,15 @@ public partial class UI_Area : UIController{
 		System.Action onCompleteToMap = delegate
 		{
 			this.ForceRefresh();
-			foreach (UI_QuestListItem current in this.m_LocationInfo.m_QuestListItems)
+			foreach (UI_QuestListItem questListItem in this.m_LocationInfo.m_QuestListItems)
 			{
-				UnityEngine.Object.Destroy(current.gameObject);
+				UnityEngine.Object.Destroy(questListItem.gameObject);
 			}
 			this.m_LocationInfo.m_QuestListItems.Clear();
 			this.CleanUpLocationPrefab();
-			foreach (UI_EventLocationListItem current2 in this.m_EventSelectInfo.m_EventLocationListItems)
+			foreach (UI_EventLocationListItem eventLocationListItem in this.m_EventSelectInfo.m_EventLocationListItems)
 			{
-				UnityEngine.Object.Destroy(current2.gameObject);
+				UnityEngine.Object.Destroy(eventLocationListItem.gameObject);
 			}
 			this.m_EventSelectInfo.m_EventLocationListItems.Clear();
 			if (this.m_MapInfo.m_EventBanner != null)
@@ -250,12 +250,12 @@ public partial class UI_Area : UIController{
 															if (param != null && !Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsLocationTalk("reviewlink"))
 															{
 																Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetLocationTalk("reviewlink");
-																GameObject gameObject = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("UI/Prefabs/UI_US/UI_ReviewDialog")) as GameObject;
-																gameObject.transform.parent = Singleton<UIManager>.I.CommonUI.m_ObjectLayer[6].transform;
-																gameObject.transform.localScale = Vector3.one;
-																gameObject.transform.localPosition = Vector3.zero;
-																UI_ReviewDialog component = gameObject.GetComponent<UI_ReviewDialog>();
-																component.Open();
+																GameObject reviewDialogObject = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("UI/Prefabs/UI_US/UI_ReviewDialog")) as GameObject;
+																reviewDialogObject.transform.parent = Singleton<UIManager>.I.CommonUI.m_ObjectLayer[6].transform;
+																reviewDialogObject.transform.localScale = Vector3.one;
+																reviewDialogObject.transform.localPosition = Vector3.zero;
+																UI_ReviewDialog reviewDialog = reviewDialogObject.GetComponent<UI_ReviewDialog>();
+																reviewDialog.Open();
 															}
 														}
 													});
@@ -287,36 +287,36 @@ public partial class UI_Area : UIController{
 			this.m_PlaceSearchNum.SetActive(false);
 			this.m_DropWeapon.gameObject.SetActive(false);
 			Util.ClearPanelScroll(this.m_EventSelectInfo.m_EventLocationList, Vector3.zero);
-			foreach (UI_EventLocationListItem current in this.m_EventSelectInfo.m_EventLocationListItems)
+			foreach (UI_EventLocationListItem eventLocationListItem in this.m_EventSelectInfo.m_EventLocationListItems)
 			{
-				UnityEngine.Object.Destroy(current.gameObject);
+				UnityEngine.Object.Destroy(eventLocationListItem.gameObject);
 			}
 			this.m_EventSelectInfo.m_EventLocationListItems.Clear();
 			if (Singleton<GlobalDataManager>.I.m_CurrentEvent.events.Count > 0)
 			{
 				if (Singleton<GlobalDataManager>.I.m_CurrentEvent.events.Count > 0)
 				{
-					foreach (var current2 in Singleton<GlobalDataManager>.I.m_CurrentEvent.events.Select((LocationEventModel.Param v, int i) => new
+					foreach (var indexedEvent in Singleton<GlobalDataManager>.I.m_CurrentEvent.events.Select((LocationEventModel.Param v, int i) => new
 					{
 						v,
 						i
 					}))
 					{
-						GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_EventLocationListItem")) as GameObject;
-						gameObject.transform.parent = this.m_EventSelectInfo.m_EventLocationList.transform;
-						gameObject.transform.localScale = Vector3.one;
+						GameObject listItemObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_EventLocationListItem")) as GameObject;
+						listItemObject.transform.parent = this.m_EventSelectInfo.m_EventLocationList.transform;
+						listItemObject.transform.localScale = Vector3.one;
 						// Rows stack downward by 190 from y = 160. Index 0 sits at 160, index 1 at
 						// -30 and index 2 at -220.
-						gameObject.transform.localPosition = Vector3.up * 160f + Vector3.down * 190f * (float)current2.i;
-						UI_EventLocationListItem component = gameObject.GetComponent<UI_EventLocationListItem>();
+						listItemObject.transform.localPosition = Vector3.up * 160f + Vector3.down * 190f * (float)indexedEvent.i;
+						UI_EventLocationListItem eventLocationListItem = listItemObject.GetComponent<UI_EventLocationListItem>();
 						// Locked events get no tap handler.
-						if (current2.v.IsLockedEvent)
+						if (indexedEvent.v.IsLockedEvent)
 						{
-							component.Open(current2.v, null);
+							eventLocationListItem.Open(indexedEvent.v, null);
 						}
-						else if (current2.v.IsAreaChange)
+						else if (indexedEvent.v.IsAreaChange)
 						{
-							component.Open(current2.v, delegate(LocationEventModel.Param ret)
+							eventLocationListItem.Open(indexedEvent.v, delegate(LocationEventModel.Param ret)
 							{
 								// A tap changes scene only when the event names a positive area
 								// id. Otherwise it does nothing.
@@ -329,25 +329,25 @@ public partial class UI_Area : UIController{
 						}
 						else
 						{
-							component.Open(current2.v, delegate(LocationEventModel.Param ret)
+							eventLocationListItem.Open(indexedEvent.v, delegate(LocationEventModel.Param ret)
 							{
 								Singleton<GlobalDataManager>.I.m_CurrentLocation = ret;
 								this.m_LocationInfo.m_Quests = Singleton<GlobalDataManager>.I.m_CurrentEvent.quests;
 								this.ChangePlace(UI_Area.Place.Location);
 							});
 						}
-						this.m_EventSelectInfo.m_EventLocationListItems.Add(component);
+						this.m_EventSelectInfo.m_EventLocationListItems.Add(eventLocationListItem);
 						// The background comes from the first event only, either as an image
 						// texture or as a location prefab.
-						if (current2.i == 0)
+						if (indexedEvent.i == 0)
 						{
-							if (current2.v.IsEventBgImage())
+							if (indexedEvent.v.IsEventBgImage())
 							{
-								this.LoadLocationImageTexture(this.m_EventSelectInfo, preloadedEventBg, current2.v, null);
+								this.LoadLocationImageTexture(this.m_EventSelectInfo, preloadedEventBg, indexedEvent.v, null);
 							}
 							else
 							{
-								this.LoadLocationPrefab(this.m_EventSelectInfo, current2.v);
+								this.LoadLocationPrefab(this.m_EventSelectInfo, indexedEvent.v);
 							}
 						}
 					}
@@ -357,11 +357,11 @@ public partial class UI_Area : UIController{
 			{
 				this.LoadLocationImageTexture(this.m_EventSelectInfo, preloadedEventBg, null, LocationEventModel.Param.GetAdvertiseNotFoundImgPath());
 			}
-			using (List<UI_EventLocationListItem>.Enumerator enumerator3 = this.m_EventSelectInfo.m_EventLocationListItems.GetEnumerator())
+			using (List<UI_EventLocationListItem>.Enumerator enumerator = this.m_EventSelectInfo.m_EventLocationListItems.GetEnumerator())
 			{
-				while (enumerator3.MoveNext())
+				while (enumerator.MoveNext())
 				{
-					UI_EventLocationListItem item = enumerator3.Current;
+					UI_EventLocationListItem item = enumerator.Current;
 					bool isCompleted = false;
 					QuestModel.Param.Status status = QuestModel.Param.Status.Normal;
 					// Status priority: no quests means Lock; any New quest means New; any quest
@@ -432,8 +432,8 @@ public partial class UI_Area : UIController{
 				if (this.m_Resources.results.ContainsKey(weaponAssetPath))
 				{
 					GameObject prefab = this.m_Resources.results[weaponAssetPath].asset as GameObject;
-					GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(prefab);
-					this.m_DropWeapon.Open(Singleton<GlobalDataManager>.I.m_CurrentLocation.epic.weapon, gameObject);
+					GameObject weaponObject = (GameObject)UnityEngine.Object.Instantiate(prefab);
+					this.m_DropWeapon.Open(Singleton<GlobalDataManager>.I.m_CurrentLocation.epic.weapon, weaponObject);
 				}
 			}
 			if (Singleton<GlobalDataManager>.I.m_CurrentLocation.IsEventBgImage())
@@ -446,11 +446,11 @@ public partial class UI_Area : UIController{
 			}
 			this.UpdateQuestList();
 			this.m_LocationInfo.m_ShowParamIndex = this.ChangeQuestViewMode(0);
-			foreach (UI_FriendListItem current in this.m_FriendInfo.m_FriendListItems)
+			foreach (UI_FriendListItem friendListItem in this.m_FriendInfo.m_FriendListItems)
 			{
-				current.m_OnButton = null;
-				current.m_OnButtonBG = null;
-				UnityEngine.Object.Destroy(current.gameObject);
+				friendListItem.m_OnButton = null;
+				friendListItem.m_OnButtonBG = null;
+				UnityEngine.Object.Destroy(friendListItem.gameObject);
 			}
 			this.m_FriendInfo.m_FriendListItems.Clear();
 			System.GC.Collect();
@@ -471,11 +471,11 @@ public partial class UI_Area : UIController{
 			this.m_PlaceDeck.SetActive(false);
 			this.m_PlaceCoop.SetActive(false);
 			this.m_PlaceSearchNum.SetActive(false);
-			foreach (UI_FriendListItem current in this.m_FriendInfo.m_FriendListItems)
+			foreach (UI_FriendListItem friendListItem in this.m_FriendInfo.m_FriendListItems)
 			{
-				current.m_OnButton = null;
-				current.m_OnButtonBG = null;
-				UnityEngine.Object.Destroy(current.gameObject);
+				friendListItem.m_OnButton = null;
+				friendListItem.m_OnButtonBG = null;
+				UnityEngine.Object.Destroy(friendListItem.gameObject);
 			}
 			this.m_FriendInfo.m_FriendListItems.Clear();
 			System.GC.Collect();
@@ -494,24 +494,24 @@ public partial class UI_Area : UIController{
 				// because changing the list while it is being enumerated makes the next MoveNext
 				// throw. This reorders the shared list (the quest's npc list or
 				// m_FriendInfo.m_HelperInfos), not a copy.
-				foreach (HelperInfo current2 in helperList)
+				foreach (HelperInfo helperInfo in helperList)
 				{
-					if (current2.nobodyState == 1)
+					if (helperInfo.nobodyState == 1)
 					{
-						helperList.Remove(current2);
-						helperList.Insert(0, current2);
+						helperList.Remove(helperInfo);
+						helperList.Insert(0, helperInfo);
 						break;
 					}
 				}
 			}
 			else
 			{
-				foreach (HelperInfo current3 in helperList)
+				foreach (HelperInfo helperInfo in helperList)
 				{
-					if (current3.nobodyState == 1)
+					if (helperInfo.nobodyState == 1)
 					{
-						helperList.Remove(current3);
-						helperList.Add(current3);
+						helperList.Remove(helperInfo);
+						helperList.Add(helperInfo);
 						break;
 					}
 				}
@@ -528,7 +528,7 @@ public partial class UI_Area : UIController{
 				helperList = coopList;
 			}
 			int skippedCount = 0;
-			foreach (var current4 in helperList.Select((HelperInfo v, int i) => new
+			foreach (var indexedHelper in helperList.Select((HelperInfo v, int i) => new
 			{
 				v,
 				i
@@ -537,7 +537,7 @@ public partial class UI_Area : UIController{
 				// This is declared inside the loop, so each icon click closure below captures its
 				// own row rather than the last one.
 				UI_FriendListItem friendListItem;
-				FriendInfo friendInfo = current4.v;
+				FriendInfo friendInfo = indexedHelper.v;
 				// When the quest does not allow playing without a helper, the nobody row is not
 				// built and is counted toward skippedCount.
 				if (friendInfo.IsNobody && !Singleton<GlobalDataManager>.I.m_CurrentQuest.IsEnableNoHelper)
@@ -546,24 +546,24 @@ public partial class UI_Area : UIController{
 				}
 				else
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_FriendListItemQuest")) as GameObject;
-					gameObject.transform.parent = this.m_FriendInfo.m_FriendList.transform;
-					gameObject.transform.localScale = Vector3.one;
+					GameObject listItemObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_FriendListItemQuest")) as GameObject;
+					listItemObject.transform.parent = this.m_FriendInfo.m_FriendList.transform;
+					listItemObject.transform.localScale = Vector3.one;
 					// Skipped rows leave no gap. With y = 255 - 160 * (i - skippedCount), if index
 					// 1 is skipped, index 2 lands at y = 95, right under index 0 at 255.
-					gameObject.transform.localPosition = Vector3.up * 255f + Vector3.down * 160f * (float)(current4.i - skippedCount);
-					friendListItem = gameObject.GetComponent<UI_FriendListItem>();
-					if (current4.v.IsCoop)
+					listItemObject.transform.localPosition = Vector3.up * 255f + Vector3.down * 160f * (float)(indexedHelper.i - skippedCount);
+					friendListItem = listItemObject.GetComponent<UI_FriendListItem>();
+					if (indexedHelper.v.IsCoop)
 					{
 						UI_FriendListItem.DispType type = UI_FriendListItem.DispType.COOP;
 						// coopType 2 builds a disabled coop row. Tapping it only shows the denial
 						// dialog.
-						if (current4.v.coopType == 2)
+						if (indexedHelper.v.coopType == 2)
 						{
 							type = UI_FriendListItem.DispType.DISABLE_COOP;
 						}
 						friendListItem.CreateItem(null, type);
-						if (current4.v.coopType == 2)
+						if (indexedHelper.v.coopType == 2)
 						{
 							friendListItem.m_OnButton = delegate(UI_FriendListItem Item)
 							{
@@ -597,19 +597,19 @@ public partial class UI_Area : UIController{
 						// Writes the NPC flag onto the shared unit, so it stays set on this helper
 						// info after the list closes.
 						friendInfo.Unit.isNpc = (npcList.Count > 0);
-						UI_FriendListItem.DispType type2 = UI_FriendListItem.DispType.SELECT;
+						UI_FriendListItem.DispType dispType = UI_FriendListItem.DispType.SELECT;
 						if (npcList.Count > 0)
 						{
 							if (Singleton<GlobalDataManager>.I.m_CurrentQuest.IsEnableToVoteFourStarProject())
 							{
-								type2 = UI_FriendListItem.DispType.SELECT_FOURSTAR;
+								dispType = UI_FriendListItem.DispType.SELECT_FOURSTAR;
 							}
 							else
 							{
-								type2 = UI_FriendListItem.DispType.SELECT_NPC;
+								dispType = UI_FriendListItem.DispType.SELECT_NPC;
 							}
 						}
-						friendListItem.CreateItem(friendInfo, type2);
+						friendListItem.CreateItem(friendInfo, dispType);
 						friendListItem.m_OnButton = delegate(UI_FriendListItem item)
 						{
 							int eventCode = Singleton<GlobalDataManager>.I.m_CurrentQuest.eventCode;
@@ -629,8 +629,8 @@ public partial class UI_Area : UIController{
 					}
 					else if (Singleton<GlobalDataManager>.I.m_CurrentQuest.IsEnableNoHelper)
 					{
-						UI_FriendListItem.DispType type3 = UI_FriendListItem.DispType.NOBODY;
-						friendListItem.CreateItem(null, type3);
+						UI_FriendListItem.DispType dispType = UI_FriendListItem.DispType.NOBODY;
+						friendListItem.CreateItem(null, dispType);
 						friendListItem.m_OnButton = delegate(UI_FriendListItem item)
 						{
 							// A null helper means the deck is opened without a helper.
@@ -653,9 +653,9 @@ public partial class UI_Area : UIController{
 		};
 		System.Action onCompleteToFriend = delegate
 		{
-			foreach (UI_QuestListItem current in this.m_LocationInfo.m_QuestListItems)
+			foreach (UI_QuestListItem questListItem in this.m_LocationInfo.m_QuestListItems)
 			{
-				UnityEngine.Object.Destroy(current.gameObject);
+				UnityEngine.Object.Destroy(questListItem.gameObject);
 			}
 			this.m_LocationInfo.m_QuestListItems.Clear();
 			this.TutorialFriendTalkEvent();
@@ -677,7 +677,7 @@ public partial class UI_Area : UIController{
 				// During the tutorial the deck list cannot be scrolled.
 				this.m_DeckInfo.m_DeckList.gameObject.GetComponent<UIScrollView>().enabled = false;
 			}
-			foreach (var current in Singleton<GlobalDataManager>.I.m_Player.decks.Select((DeckModel.Param v, int i) => new
+			foreach (var indexedDeck in Singleton<GlobalDataManager>.I.m_Player.decks.Select((DeckModel.Param v, int i) => new
 			{
 				v,
 				i
@@ -687,25 +687,25 @@ public partial class UI_Area : UIController{
 				// Deck list items persist across visits. New ones are made only when there are
 				// more decks than existing items, and all of them are reopened with the current
 				// helper.
-				if (current.i >= this.m_DeckInfo.m_DeckListItems.Count)
+				if (indexedDeck.i >= this.m_DeckInfo.m_DeckListItems.Count)
 				{
-					UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("UI/Prefabs/UI_DeckListItem")) as UnityEngine.GameObject;
-					gameObject.name = "UI_DeckListItem" + current.i;
-					gameObject.transform.parent = this.m_DeckInfo.m_DeckList.transform;
-					gameObject.transform.localScale = UnityEngine.Vector3.one;
+					UnityEngine.GameObject listItemObject = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("UI/Prefabs/UI_DeckListItem")) as UnityEngine.GameObject;
+					listItemObject.name = "UI_DeckListItem" + indexedDeck.i;
+					listItemObject.transform.parent = this.m_DeckInfo.m_DeckList.transform;
+					listItemObject.transform.localScale = UnityEngine.Vector3.one;
 					// Only newly created items get a position. Each one sits 720 apart, relative
 					// to the current deck. With deckNo 2, deck 0 goes to x = -1440 and deck 2 to x
 					// = 0. Reused items keep the position they already had.
-					gameObject.transform.localPosition = UnityEngine.Vector3.right * 720f * (float)(current.i - Singleton<GlobalDataManager>.I.m_Player.status.deckNo);
-					deckListItem = gameObject.GetComponent<UI_DeckListItem>();
+					listItemObject.transform.localPosition = UnityEngine.Vector3.right * 720f * (float)(indexedDeck.i - Singleton<GlobalDataManager>.I.m_Player.status.deckNo);
+					deckListItem = listItemObject.GetComponent<UI_DeckListItem>();
 					this.m_DeckInfo.m_DeckListItems.Add(deckListItem);
 				}
 				else
 				{
-					deckListItem = this.m_DeckInfo.m_DeckListItems[current.i];
+					deckListItem = this.m_DeckInfo.m_DeckListItems[indexedDeck.i];
 				}
-				deckListItem.Open(current.v, Singleton<GlobalDataManager>.I.m_HelperInfo, this.m_PlaceDeck);
-				if (current.i == Singleton<GlobalDataManager>.I.m_Player.status.deckNo)
+				deckListItem.Open(indexedDeck.v, Singleton<GlobalDataManager>.I.m_HelperInfo, this.m_PlaceDeck);
+				if (indexedDeck.i == Singleton<GlobalDataManager>.I.m_Player.status.deckNo)
 				{
 					// Centres the list on the player's current deck.
 					this.OnCenterOfChild(deckListItem.gameObject);
@@ -799,9 +799,9 @@ public partial class UI_Area : UIController{
 			base.StartCoroutine(this.LoadAsyncCrusadeTopData(delegate
 			{
 				this.PlayBackground();
-				foreach (CrusadeBosssInfo current in Singleton<GlobalDataManager>.I.m_CrusadeStatus.bossMonster.infos)
+				foreach (CrusadeBosssInfo bossInfo in Singleton<GlobalDataManager>.I.m_CrusadeStatus.bossMonster.infos)
 				{
-					base.StartCoroutine(this.CreateCrusadeBoss(current));
+					base.StartCoroutine(this.CreateCrusadeBoss(bossInfo));
 				}
 			}));
 		};
@@ -810,8 +810,7 @@ public partial class UI_Area : UIController{
 			this.ForceRefresh();
 			this.SetOverAll(false);
 		};
-		UI_Area.Place place2 = place;
-		switch (place2)
+		switch (place)
 		{
 		case UI_Area.Place.Map:
 			// onStartToMap hides every other panel. Each branch below turns the departing panel
@@ -841,10 +840,10 @@ public partial class UI_Area : UIController{
 			else if (this.m_CurrentPlace == UI_Area.Place.EventSelect)
 			{
 				this.m_CommonBG.SetActive(true);
-				UI_CommonBG component = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
-				component.Init();
-				component.SetCommonBGMode(false);
-				component.LinkUrl = string.Empty;
+				UI_CommonBG commonBG = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
+				commonBG.Init();
+				commonBG.SetCommonBGMode(false);
+				commonBG.LinkUrl = string.Empty;
 				this.m_PlaceEventSelect.SetActive(true);
 				this.m_EventSelectInfo.AnimateToBackward(delegate
 				{
@@ -897,10 +896,10 @@ public partial class UI_Area : UIController{
 			else if (this.m_CurrentPlace == UI_Area.Place.Crusade)
 			{
 				this.m_CommonBG.SetActive(true);
-				UI_CommonBG component2 = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
-				component2.Init();
-				component2.SetCommonBGMode(false);
-				component2.LinkUrl = string.Empty;
+				UI_CommonBG commonBG = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
+				commonBG.Init();
+				commonBG.SetCommonBGMode(false);
+				commonBG.LinkUrl = string.Empty;
 				this.m_CrusadeInfo.AnimateToBackward(delegate
 				{
 					this.m_CommonBG.SetActive(false);
@@ -952,9 +951,9 @@ public partial class UI_Area : UIController{
 				this.m_MapInfo.AnimateToForWard(delegate
 				{
 					this.m_CommonBG.SetActive(true);
-					UI_CommonBG component = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
-					component.Init();
-					component.SetCommonBGMode(false);
+					UI_CommonBG commonBG = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
+					commonBG.Init();
+					commonBG.SetCommonBGMode(false);
 					this.m_LocationInfo.m_WindowImage.SetActive(true);
 					onStartToEventSelect();
 					this.m_EventSelectInfo.AnimateFromBackWard(delegate
@@ -972,19 +971,19 @@ public partial class UI_Area : UIController{
 					// Waits one frame before the slide-in starts.
 					base.StartCoroutine(this.WaitOneFrame(delegate
 					{
-						UI_CommonBG component = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
-						component.Init();
+						UI_CommonBG commonBG = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
+						commonBG.Init();
 						this.m_EventSelectInfo.AnimateFromForward(delegate
 						{
 							this.m_EventSelectInfo.m_BtnBack.transform.localPosition = this.m_EventSelectInfo.m_BtnBackPos;
 							Vector3 localPosition = this.m_EventSelectInfo.m_LocationName.transform.localPosition;
 							localPosition.x = 0f;
 							this.m_EventSelectInfo.m_LocationName.transform.localPosition = localPosition;
-							foreach (UI_EventLocationListItem current in this.m_EventSelectInfo.m_EventLocationListItems)
+							foreach (UI_EventLocationListItem eventLocationListItem in this.m_EventSelectInfo.m_EventLocationListItems)
 							{
-								Vector3 localPosition2 = current.transform.localPosition;
-								localPosition2.x = 0f;
-								current.transform.localPosition = localPosition2;
+								Vector3 itemPosition = eventLocationListItem.transform.localPosition;
+								itemPosition.x = 0f;
+								eventLocationListItem.transform.localPosition = itemPosition;
 							}
 							onCompleteToEventSelect();
 						});
@@ -1030,10 +1029,10 @@ public partial class UI_Area : UIController{
 						this.m_PlaceLocation.SetActive(true);
 						this.m_CommonBG.SetActive(true);
 						this.m_LocationInfo.m_WindowImage.SetActive(true);
-						UI_CommonBG component = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
-						component.Init();
+						UI_CommonBG commonBG = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
+						commonBG.Init();
 						// The background starts at zero height for the entrance animation.
-						component.Height = 0f;
+						commonBG.Height = 0f;
 						this.m_LocationInfo.AnimateFromBackWard(delegate
 						{
 							onCompleteToLocation();
@@ -1054,9 +1053,9 @@ public partial class UI_Area : UIController{
 					{
 						base.StartCoroutine(this.WaitOneFrame(delegate
 						{
-							UI_CommonBG component = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
-							component.Init();
-							component.SetCommonBGMode(false);
+							UI_CommonBG commonBG = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
+							commonBG.Init();
+							commonBG.SetCommonBGMode(false);
 							onStartToLocation();
 							base.StartCoroutine(this.WaitLocationTextureLoad(delegate
 							{
@@ -1107,15 +1106,15 @@ public partial class UI_Area : UIController{
 						Vector3 localPosition = this.m_LocationInfo.m_LocationName.transform.localPosition;
 						localPosition.x = 0f;
 						this.m_LocationInfo.m_LocationName.transform.localPosition = localPosition;
-						foreach (UI_QuestListItem current in this.m_LocationInfo.m_QuestListItems)
+						foreach (UI_QuestListItem questListItem in this.m_LocationInfo.m_QuestListItems)
 						{
-							Vector3 localPosition2 = current.transform.localPosition;
-							localPosition2.x = 0f;
-							current.transform.localPosition = localPosition2;
+							Vector3 itemPosition = questListItem.transform.localPosition;
+							itemPosition.x = 0f;
+							questListItem.transform.localPosition = itemPosition;
 						}
-						UI_CommonBG component = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
-						component.Height = this.m_LocationInfo.CommonBGHeight;
-						component.HeightLocationImg = this.m_LocationInfo.CommonBGHeight;
+						UI_CommonBG commonBG = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
+						commonBG.Height = this.m_LocationInfo.CommonBGHeight;
+						commonBG.HeightLocationImg = this.m_LocationInfo.CommonBGHeight;
 						onCompleteToLocation();
 					});
 				});
@@ -1136,15 +1135,15 @@ public partial class UI_Area : UIController{
 						Vector3 localPosition = this.m_LocationInfo.m_LocationName.transform.localPosition;
 						localPosition.x = 0f;
 						this.m_LocationInfo.m_LocationName.transform.localPosition = localPosition;
-						foreach (UI_QuestListItem current in this.m_LocationInfo.m_QuestListItems)
+						foreach (UI_QuestListItem questListItem in this.m_LocationInfo.m_QuestListItems)
 						{
-							Vector3 localPosition2 = current.transform.localPosition;
-							localPosition2.x = 0f;
-							current.transform.localPosition = localPosition2;
+							Vector3 itemPosition = questListItem.transform.localPosition;
+							itemPosition.x = 0f;
+							questListItem.transform.localPosition = itemPosition;
 						}
-						UI_CommonBG component = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
-						component.Height = this.m_LocationInfo.CommonBGHeight;
-						component.HeightLocationImg = this.m_LocationInfo.CommonBGHeight;
+						UI_CommonBG commonBG = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
+						commonBG.Height = this.m_LocationInfo.CommonBGHeight;
+						commonBG.HeightLocationImg = this.m_LocationInfo.CommonBGHeight;
 						onCompleteToLocation();
 					});
 				});
@@ -1152,8 +1151,8 @@ public partial class UI_Area : UIController{
 			else
 			{
 				// From any other place, the location is shown without animation.
-				UI_CommonBG component3 = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
-				component3.Init();
+				UI_CommonBG commonBG = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
+				commonBG.Init();
 				onStartToLocation();
 				onCompleteToLocation();
 			}
@@ -1197,15 +1196,15 @@ public partial class UI_Area : UIController{
 						Vector3 localPosition = this.m_FriendInfo.m_LocationName.transform.localPosition;
 						localPosition.x = 0f;
 						this.m_FriendInfo.m_LocationName.transform.localPosition = localPosition;
-						foreach (UI_FriendListItem current in this.m_FriendInfo.m_FriendListItems)
+						foreach (UI_FriendListItem friendListItem in this.m_FriendInfo.m_FriendListItems)
 						{
-							Vector3 localPosition2 = current.transform.localPosition;
-							localPosition2.x = 0f;
-							current.transform.localPosition = localPosition2;
+							Vector3 itemPosition = friendListItem.transform.localPosition;
+							itemPosition.x = 0f;
+							friendListItem.transform.localPosition = itemPosition;
 						}
-						UI_CommonBG component = this.m_FriendInfo.CommonBG.GetComponent<UI_CommonBG>();
-						component.Height = this.m_FriendInfo.CommonBGHeight;
-						component.HeightLocationImg = this.m_FriendInfo.CommonBGHeight;
+						UI_CommonBG commonBG = this.m_FriendInfo.CommonBG.GetComponent<UI_CommonBG>();
+						commonBG.Height = this.m_FriendInfo.CommonBGHeight;
+						commonBG.HeightLocationImg = this.m_FriendInfo.CommonBGHeight;
 						onCompleteToFriend();
 					});
 				});
@@ -1225,15 +1224,15 @@ public partial class UI_Area : UIController{
 						Vector3 localPosition = this.m_FriendInfo.m_LocationName.transform.localPosition;
 						localPosition.x = 0f;
 						this.m_FriendInfo.m_LocationName.transform.localPosition = localPosition;
-						foreach (UI_FriendListItem current in this.m_FriendInfo.m_FriendListItems)
+						foreach (UI_FriendListItem friendListItem in this.m_FriendInfo.m_FriendListItems)
 						{
-							Vector3 localPosition2 = current.transform.localPosition;
-							localPosition2.x = 0f;
-							current.transform.localPosition = localPosition2;
+							Vector3 itemPosition = friendListItem.transform.localPosition;
+							itemPosition.x = 0f;
+							friendListItem.transform.localPosition = itemPosition;
 						}
-						UI_CommonBG component = this.m_FriendInfo.CommonBG.GetComponent<UI_CommonBG>();
-						component.Height = this.m_FriendInfo.CommonBGHeight;
-						component.HeightLocationImg = this.m_FriendInfo.CommonBGHeight;
+						UI_CommonBG commonBG = this.m_FriendInfo.CommonBG.GetComponent<UI_CommonBG>();
+						commonBG.Height = this.m_FriendInfo.CommonBGHeight;
+						commonBG.HeightLocationImg = this.m_FriendInfo.CommonBGHeight;
 						onCompleteToFriend();
 					});
 				});
@@ -1376,9 +1375,9 @@ public partial class UI_Area : UIController{
 				});
 				this.m_MapInfo.AnimateToForWard(delegate
 				{
-					UI_CommonBG component = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
-					component.Init();
-					component.SetCommonBGMode(false);
+					UI_CommonBG commonBG = this.m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
+					commonBG.Init();
+					commonBG.SetCommonBGMode(false);
 					this.m_LocationInfo.m_WindowImage.SetActive(true);
 					onStartToCrusade();
 					this.m_EventSelectInfo.AnimateFromBackWard(delegate
