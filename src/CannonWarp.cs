@@ -22,16 +22,16 @@ public class CannonWarp : PlacementObject
 		public void Setup(CannonWarp cannonWarp)
 		{
 			this.cannonWarp = cannonWarp;
-			Transform component = base.GetComponent<Transform>();
+			Transform listenerTransform = base.GetComponent<Transform>();
 			// Parenting at zero local offset keeps the copied capsule aligned with the cannon's
 			// capsule.
-			component.parent = cannonWarp.myTransform;
-			component.localPosition = Vector3.zero;
+			listenerTransform.parent = cannonWarp.myTransform;
+			listenerTransform.localPosition = Vector3.zero;
 			CapsuleCollider capsuleCollider = base.gameObject.AddComponent<CapsuleCollider>();
-			CapsuleCollider component2 = cannonWarp.GetComponent<CapsuleCollider>();
-			capsuleCollider.height = component2.height;
-			capsuleCollider.radius = component2.radius;
-			capsuleCollider.center = component2.center;
+			CapsuleCollider cannonCollider = cannonWarp.GetComponent<CapsuleCollider>();
+			capsuleCollider.height = cannonCollider.height;
+			capsuleCollider.radius = cannonCollider.radius;
+			capsuleCollider.center = cannonCollider.center;
 			capsuleCollider.isTrigger = true;
 		}
 
@@ -280,12 +280,12 @@ public class CannonWarp : PlacementObject
             collider.gameObject.layer == LayerMask.NameToLayer("CharacterIgnore") ||
             collider.gameObject.layer == LayerMask.NameToLayer("Telepo"))
         {
-            StageObject component = collider.gameObject.GetComponent<StageObject>();
-            if (component == null)
+            StageObject stageObject = collider.gameObject.GetComponent<StageObject>();
+            if (stageObject == null)
             {
                 return;
             }
-            Player player = component as Player;
+            Player player = stageObject as Player;
             if (null == player)
             {
                 return;
@@ -298,7 +298,7 @@ public class CannonWarp : PlacementObject
             {
                 return;
             }
-            if (component.IsMirror || component.IsPuppet)
+            if (stageObject.IsMirror || stageObject.IsPuppet)
             {
                 return;
             }
@@ -338,8 +338,8 @@ public class CannonWarp : PlacementObject
         target.StateContext.SetState(state, true);
         if (helper != null && helper.IsAlive())
         {
-            CharacterStateCannonWarp state2 = new CharacterStateCannonWarp(helper, this, shootPointIndex);
-            helper.StateContext.SetState(state2, true);
+            CharacterStateCannonWarp helperState = new CharacterStateCannonWarp(helper, this, shootPointIndex);
+            helper.StateContext.SetState(helperState, true);
         }
         PlayEffect();
         target = null;
@@ -355,8 +355,8 @@ public class CannonWarp : PlacementObject
         // Only a living helper joins the cannon together with the player.
         if (helper != null && helper.IsAlive())
         {
-            CharacterStateStandbyCannonWarp state2 = new CharacterStateStandbyCannonWarp(helper, this);
-            helper.StateContext.SetState(state2, true);
+            CharacterStateStandbyCannonWarp helperState = new CharacterStateStandbyCannonWarp(helper, this);
+            helper.StateContext.SetState(helperState, true);
             helper.OnStartCannonWarp();
         }
     }
@@ -390,8 +390,8 @@ public class CannonWarp : PlacementObject
     /// </summary>
     private Quaternion LookRotation(Vector3 forward)
     {
-        Vector3 forward2 = new Vector3(forward.x, 0f, forward.z);
-        return Util.LookRotation(forward2);
+        Vector3 flatForward = new Vector3(forward.x, 0f, forward.z);
+        return Util.LookRotation(flatForward);
     }
 
     /// <summary>
@@ -407,8 +407,8 @@ public class CannonWarp : PlacementObject
         }
         if (sqrMagnitude < 144f)
         {
-            float x = -6f * Mathf.Sqrt(sqrMagnitude) + 102f;
-            return Quaternion.Euler(new Vector3(x, 0f, 0f));
+            float pitch = -6f * Mathf.Sqrt(sqrMagnitude) + 102f;
+            return Quaternion.Euler(new Vector3(pitch, 0f, 0f));
         }
         return Quaternion.Euler(new Vector3(30f, 0f, 0f));
     }
@@ -544,8 +544,8 @@ public class CannonWarp : PlacementObject
 
     private void SetupTelepoListener()
     {
-        GameObject gameObject = new GameObject("telepo listener");
-        TelepoListener telepoListener = gameObject.AddComponent<TelepoListener>();
+        GameObject listenerObject = new GameObject("telepo listener");
+        TelepoListener telepoListener = listenerObject.AddComponent<TelepoListener>();
         telepoListener.Setup(this);
     }
 }
