@@ -133,12 +133,12 @@ public class CharacterStatusOrchestraBuff : CharacterStatus
 			// Num0 is the added duration. If it is 0, the remaining time is kept as it is and
 			// GetBuffTime is not applied.
 			this.localTime = hit.Num0;
-			float num = restTime + this.localTime;
+			float buffTime = restTime + this.localTime;
 			if (this.localTime != 0f)
 			{
-				num = this.owner.GetBuffTime(num);
+				buffTime = this.owner.GetBuffTime(buffTime);
 			}
-			this.Time = num;
+			this.Time = buffTime;
 			
 			// Points scale with the boost rate. For example, Num1 10 with boost 0.5 adds 15
 			// points, capped at orchestraPointMax.
@@ -146,24 +146,24 @@ public class CharacterStatusOrchestraBuff : CharacterStatus
 			
 			// Num2 is a percent. For example, Num2 20 with boost 0.5 gives 0.2 * 1.5 = 0.3.
 			// Effects not listed below add only time and points.
-			float num2 = hit.Num2 * 0.01f * (1f + this.owner.OrchestraBuffBoostRate);
+			float addRate = hit.Num2 * 0.01f * (1f + this.owner.OrchestraBuffBoostRate);
 			Refer.Status effect = (Refer.Status)hit.effect;
 			switch (effect)
 			{
 			case Refer.Status.OrchestraAtkBuff:
-				this.AtkUpRate += num2;
+				this.AtkUpRate += addRate;
 				break;
 			case Refer.Status.OrchestraDefBuff:
-				this.DefUpRate += num2;
+				this.DefUpRate += addRate;
 				break;
 			case Refer.Status.OrchestraSpeedBuff:
-				this.SpeedUpRate += num2;
+				this.SpeedUpRate += addRate;
 				break;
 			case Refer.Status.OrchestraAtkSpeedBuff:
-				this.AtkSpeedUpRate += num2;
+				this.AtkSpeedUpRate += addRate;
 				break;
 			case Refer.Status.OrchestraDamageCutBuff:
-				this.DamageCutRate += num2;
+				this.DamageCutRate += addRate;
 				break;
 			}
 		}
@@ -204,21 +204,21 @@ public class CharacterStatusOrchestraBuff : CharacterStatus
 		this.parameter.Setup(owner);
 		// The current timer is passed in so the new duration stacks on the time left.
 		this.parameter.AddParameter(hit, this.timer);
-		int num = 0;
+		int effectId = 0;
         if (0f < this.parameter.OrchestraPoint)
         {
             // Tier from points: 1-20 gives 0, 21-40 gives 1, and so on, with 81 and above clamped
             // to 4. Fractional points below 1 also land on tier 0.
             int index = ((int)this.parameter.OrchestraPoint) - 1;
-            int num2 = Mathf.Clamp(index / ORCHESTRA_EFFECT_SEGMENT, 0, ORCHESTRA_EFFECT_LIST.Length - 1);
-            num = (int)ORCHESTRA_EFFECT_LIST[num2];
+            int tier = Mathf.Clamp(index / ORCHESTRA_EFFECT_SEGMENT, 0, ORCHESTRA_EFFECT_LIST.Length - 1);
+            effectId = (int)ORCHESTRA_EFFECT_LIST[tier];
 		}
 		// With no points the id stays 0 and any shown tier effect is removed.
-		if (num <= 0)
+		if (effectId <= 0)
 		{
 			this.DestoryEffect();
 		}
-		base.Setup(owner, hit, num);
+		base.Setup(owner, hit, effectId);
 		this.statusId = 64;
 		UserController userController = owner.GetComponent<UserController>();
 		if (userController != null)
@@ -239,8 +239,8 @@ public class CharacterStatusOrchestraBuff : CharacterStatus
 		// is still running.
 		if (Singleton<InGameManager>.IsValid() && !Singleton<InGameManager>.I.IsMissionFinished() && Singleton<StageManager>.IsValid() && Singleton<SoundManager>.IsValid() && Singleton<SoundManager>.I.IsPlayingBGM() && Singleton<SoundManager>.I.m_LastBgmIndex == ORCHESTRA_BGM)
 		{
-		    UserController component = this.owner.GetComponent<UserController>();
-			if (component != null)
+		    UserController userController = this.owner.GetComponent<UserController>();
+			if (userController != null)
 			{
 				Singleton<StageManager>.I.PlayBGM(0f);
 			}
@@ -334,11 +334,11 @@ public class CharacterStatusOrchestraBuff : CharacterStatus
 				return;
 			}
 			List<Character> userPlayers = Singleton<CharacterManager>.I.GetUserPlayers();
-			foreach (Character character2 in userPlayers)
+			foreach (Character userPlayer in userPlayers)
 			{
-				if (!(character2 == Singleton<CharacterManager>.I.helper))
+				if (!(userPlayer == Singleton<CharacterManager>.I.helper))
 				{
-					action(character2);
+					action(userPlayer);
 				}
 			}
 		}
