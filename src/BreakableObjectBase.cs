@@ -114,11 +114,11 @@ public abstract class BreakableObjectBase : PlacementObject
 		
 		// 自分のMAXHPの100％より１回復につき３％追加.
 		// 最低１は稼ぐよ.
-		int num = Singleton<CharacterManager>.I.myChara.MaxHp / 100;
-		if (num <= 0) { num = 1; }
+		int hpTotal = Singleton<CharacterManager>.I.myChara.MaxHp / 100;
+		if (hpTotal <= 0) { hpTotal = 1; }
 		
 		// The int overload of Random.Range excludes the maximum, so this argument is 3, 4 or 5.
-		items.AddRange(CreateHpDropItems(num, Random.Range(3, 6)));
+		items.AddRange(CreateHpDropItems(hpTotal, Random.Range(3, 6)));
 	}
 	
 	
