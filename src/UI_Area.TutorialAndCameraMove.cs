@@ -63,14 +63,14 @@ public partial class UI_Area : UIController
 			{
 				UI_AreaLocation last = m_AreaLocations[m_AreaLocations.Count - 1];
 				
-				UI_Finger obj = CreateFinger(last.gameObject, true, true);
+				UI_Finger finger = CreateFinger(last.gameObject, true, true);
 				// The finger is shrunk to half size, and in texture mode it is raised 100 units.
-				obj.transform.localScale = 0.5f * Vector3.one; // <== しょうがない調整
-				obj.m_ConstOffset = ((last.IsTextureMode == true) ? (100f) : (0f)) * Vector3.up; // <== しょうがない調整
+				finger.transform.localScale = 0.5f * Vector3.one; // <== しょうがない調整
+				finger.m_ConstOffset = ((last.IsTextureMode == true) ? (100f) : (0f)) * Vector3.up; // <== しょうがない調整
 				
-				obj.SetBillBoardCamera(m_MapInfo.m_3DCamera);
+				finger.SetBillBoardCamera(m_MapInfo.m_3DCamera);
 				// This layer lets the finger be drawn separately from the map.
-				obj.gameObject.layer = LayerMask.NameToLayer("TutorialFinger"); // 指示者用レイヤー
+				finger.gameObject.layer = LayerMask.NameToLayer("TutorialFinger"); // 指示者用レイヤー
 			}
 		}
 	}
@@ -113,11 +113,11 @@ public partial class UI_Area : UIController
 			
 			if (0 < m_FriendInfo.m_FriendListItems.Count) // フレンドアイテムが存在している場合
 			{
-				var where = (from q in m_LocationInfo.m_Quests where q.locationId == Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId select q);
-				var list = where.ToList();
+				var questQuery = (from q in m_LocationInfo.m_Quests where q.locationId == Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId select q);
+				var locationQuests = questQuery.ToList();
 				// The current quest is compared with the first quest at the current location, in
 				// m_Quests order.
-				if (m_CurrentLocationNo == m_AreaLocations.Count - 1 && Singleton<GlobalDataManager>.I.m_CurrentQuest.questId == list[0].questId) // 最後のネストかつ最後のクエストの場合
+				if (m_CurrentLocationNo == m_AreaLocations.Count - 1 && Singleton<GlobalDataManager>.I.m_CurrentQuest.questId == locationQuests[0].questId) // 最後のネストかつ最後のクエストの場合
 				{
 					m_FingerObjFriend = CreateFinger(m_FriendInfo.m_FriendListItems[0].gameObject, true, true);
 				}
@@ -139,9 +139,9 @@ public partial class UI_Area : UIController
 			// 前回の追跡オブジェクトを特殊消去
 			if (m_FingerObjDeck != null) { Destroy(m_FingerObjDeck); m_FingerObjDeck = null; }
 			
-			var where = (from q in m_LocationInfo.m_Quests where q.locationId == Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId select q);
-			var list = where.ToList();
-			if (m_CurrentLocationNo == m_AreaLocations.Count - 1 && Singleton<GlobalDataManager>.I.m_CurrentQuest.questId == list[0].questId) // 最後のネストかつ最後のクエストの場合
+			var questQuery = (from q in m_LocationInfo.m_Quests where q.locationId == Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId select q);
+			var locationQuests = questQuery.ToList();
+			if (m_CurrentLocationNo == m_AreaLocations.Count - 1 && Singleton<GlobalDataManager>.I.m_CurrentQuest.questId == locationQuests[0].questId) // 最後のネストかつ最後のクエストの場合
 			{
 				m_FingerObjDeck = CreateFinger(m_DeckInfo.m_ButtonOK.gameObject, true, true);
 			}
@@ -164,10 +164,10 @@ public partial class UI_Area : UIController
         // is made.
         DestroySimpleTalk();
 
-        GameObject obj = GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_SimpleTalk")) as GameObject;
-        obj.transform.parent = parent.transform;
-        obj.transform.localScale = Vector3.one;
-        m_SimpleTalk = obj.GetComponent<UI_SimpleTalk>();
+        GameObject simpleTalkObject = GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_SimpleTalk")) as GameObject;
+        simpleTalkObject.transform.parent = parent.transform;
+        simpleTalkObject.transform.localScale = Vector3.one;
+        m_SimpleTalk = simpleTalkObject.GetComponent<UI_SimpleTalk>();
 
         return m_SimpleTalk;
     }
@@ -233,11 +233,11 @@ public partial class UI_Area : UIController
         var position = m_MapInfo.m_3DCamera.transform.localPosition;
         var adjustedPosition = new Vector3(position.x, 0, -1000f);
         var adjustedRotation = Quaternion.Euler(Vector3.zero);
-        var position2 = m_MapInfo.m_Holizon.transform.localPosition;
-        var adjustedPosition2 = new Vector3(position2.x, 128f, m_MapInfo.m_Holizon.transform.localPosition.z);
+        var horizonPosition = m_MapInfo.m_Holizon.transform.localPosition;
+        var adjustedHorizonPosition = new Vector3(horizonPosition.x, 128f, m_MapInfo.m_Holizon.transform.localPosition.z);
         m_MapInfo.m_3DCamera.transform.localPosition = adjustedPosition;
         m_MapInfo.m_3DCamera.transform.localRotation = adjustedRotation;
-        m_MapInfo.m_Holizon.transform.localPosition = adjustedPosition2;
+        m_MapInfo.m_Holizon.transform.localPosition = adjustedHorizonPosition;
     }
 
     /// <summary>
@@ -519,23 +519,23 @@ public partial class UI_Area : UIController
 
         // The end chain is reversed so that it runs from its root out to endNo.
         endList.Reverse();
-        int s = startList.Count - 1;
-        int e = 0;
+        int startIndex = startList.Count - 1;
+        int endIndex = 0;
 
         // The first start-chain entry also found in the end chain is the shared ancestor. With
         // none found, the whole start chain is followed by the whole end chain.
-        foreach (int num in startList)
+        foreach (int locationIndex in startList)
         {
-            if (endList.Contains(num))
+            if (endList.Contains(locationIndex))
             {
-                s = startList.IndexOf(num);
-                e = endList.IndexOf(num);
+                startIndex = startList.IndexOf(locationIndex);
+                endIndex = endList.IndexOf(locationIndex);
                 break;
             }
         }
-        // Example: start chain 3,2,0 and reversed end chain 0,1,4 meet at 0 (s=2, e=0). That gives
+        // Example: start chain 3,2,0 and reversed end chain 0,1,4 meet at 0 (startIndex=2, endIndex=0). That gives
         // 3,2,0,0,1,4, and Distinct drops the repeat to give 3,2,0,1,4.
-        return startList.GetRange(0, s + 1).Concat(endList.GetRange(e, endList.Count - e)).Distinct().ToList();
+        return startList.GetRange(0, startIndex + 1).Concat(endList.GetRange(endIndex, endList.Count - endIndex)).Distinct().ToList();
     }
 
     /// <summary>
@@ -610,9 +610,9 @@ public partial class UI_Area : UIController
         {
             // The page number is the name's suffix, so "UI_DeckListItem3" gives 3. Names that do
             // not parse are ignored.
-            string s = centeredObject.name.Replace("UI_DeckListItem", string.Empty);
+            string pageText = centeredObject.name.Replace("UI_DeckListItem", string.Empty);
             int no = 0;
-            if (int.TryParse(s, out no))
+            if (int.TryParse(pageText, out no))
             {
                 m_DeckInfo.m_CurrentDeckNo = no;
 
@@ -742,11 +742,11 @@ public partial class UI_Area : UIController
 
         Singleton<SoundManager>.I.Play(request.seIndex, true, 0f);
 
-        UnityEngine.Object obj = Singleton<ResourceManager>.I.Load(pathCutScene);
-        GameObject gameObj = GameObject.Instantiate(obj) as GameObject;
-        Singleton<CutSceneManager>.I.Play(gameObj, null, true);
+        UnityEngine.Object cutScenePrefab = Singleton<ResourceManager>.I.Load(pathCutScene);
+        GameObject cutSceneObject = GameObject.Instantiate(cutScenePrefab) as GameObject;
+        Singleton<CutSceneManager>.I.Play(cutSceneObject, null, true);
         // The cut scene is placed 2000 units below the origin.
-        gameObj.transform.localPosition = Vector3.down * 2000f;
+        cutSceneObject.transform.localPosition = Vector3.down * 2000f;
         // Screen sleep is blocked during playback. On completion it is allowed again with 30
         // seconds.
         Singleton<GlobalDataManager>.I.SetSleepTimeOutEnable(false);
