@@ -517,9 +517,9 @@ public partial class UI_Area : UIController
         if( !Singleton<GlobalDataManager>.I.m_Tutorial.IsGuildQuestEnd() ) {
             if( Singleton<GlobalDataManager>.I.m_Tutorial.IsGuildEnd() ) {
                 if( m_LocationInfo.m_Quests == null ) { return; }
-                var list = m_LocationInfo.m_Quests.Where( ( q ) => { return q.locationId == Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId; } );
-                var qList = list.ToList();
-                if( qList.Count > 0 && Singleton<GlobalDataManager>.I.m_Tutorial.GUILD_TUTO_QUEST_ID == qList[ 0 ].questId ) {
+                var questQuery = m_LocationInfo.m_Quests.Where( ( q ) => { return q.locationId == Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId; } );
+                var locationQuests = questQuery.ToList();
+                if( locationQuests.Count > 0 && Singleton<GlobalDataManager>.I.m_Tutorial.GUILD_TUTO_QUEST_ID == locationQuests[ 0 ].questId ) {
                     if( m_FingerObjFriend != null ) {
                         Destroy( m_FingerObjFriend );
                         m_FingerObjFriend = null;
@@ -558,14 +558,14 @@ public partial class UI_Area : UIController
                                 }
                             }
 
-                            var simpleTalk2 = CreateSimpleTalk( Singleton<UIManager>.I.SystemGUIParent );
-                            var info2 = new UI_SimpleTalk.OpenInfo();
-                            var pageInfo2 = new UI_SimpleTalk.PageInfo();
-                            pageInfo2.m_WindowPos.y *= -1;
-                            pageInfo2.m_Body = Singleton<MessageManager>.I.GetMessage( Message.Common_msg.TUTO_TALK_GUILD8 );
-                            pageInfo2.SetCharacter( 10500150 );
-                            info2.m_PageInfos.Add( pageInfo2 );
-                            simpleTalk2.Open( info2, () => {
+                            var nextSimpleTalk = CreateSimpleTalk( Singleton<UIManager>.I.SystemGUIParent );
+                            var nextOpenInfo = new UI_SimpleTalk.OpenInfo();
+                            var nextPageInfo = new UI_SimpleTalk.PageInfo();
+                            nextPageInfo.m_WindowPos.y *= -1;
+                            nextPageInfo.m_Body = Singleton<MessageManager>.I.GetMessage( Message.Common_msg.TUTO_TALK_GUILD8 );
+                            nextPageInfo.SetCharacter( 10500150 );
+                            nextOpenInfo.m_PageInfos.Add( nextPageInfo );
+                            nextSimpleTalk.Open( nextOpenInfo, () => {
                                 DestroySimpleTalk();
                             });
                         } );
@@ -579,9 +579,9 @@ public partial class UI_Area : UIController
         if( !Singleton<GlobalDataManager>.I.m_Tutorial.IsGuildQuestEnd() ) {
             if( Singleton<GlobalDataManager>.I.m_Tutorial.IsGuildEnd() ) {
                 if( m_LocationInfo.m_Quests == null ) { return; }
-                var list = m_LocationInfo.m_Quests.Where( ( q ) => { return q.locationId == Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId; } );
-                var qList = list.ToList();
-                if( qList.Count > 0 && Singleton<GlobalDataManager>.I.m_Tutorial.GUILD_TUTO_QUEST_ID == qList[ 0 ].questId ) {
+                var questQuery = m_LocationInfo.m_Quests.Where( ( q ) => { return q.locationId == Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId; } );
+                var locationQuests = questQuery.ToList();
+                if( locationQuests.Count > 0 && Singleton<GlobalDataManager>.I.m_Tutorial.GUILD_TUTO_QUEST_ID == locationQuests[ 0 ].questId ) {
                     if( m_FingerObjDeck != null ) {
                         Destroy( m_FingerObjDeck );
                         m_FingerObjDeck = null;
