@@ -637,7 +637,7 @@ public partial class UI_Area : UIController
 			{
 				Singleton<SoundManager>.I.Play( SoundManager.SE.result_star );
 			};
-			Action onComplete2 = () =>
+			Action onSpawnComplete = () =>
 			{
 				OnAreaLocationSpawnNext ( no + 1, onComplete );
 			};
@@ -646,7 +646,7 @@ public partial class UI_Area : UIController
 			// this tween completes, so reveals run one at a time.
 			newLocation.transform.localScale = Vector3.zero;
 			iTween.ScaleTo( newLocation.gameObject, iTween.Hash( "scale", Vector3.one * newLocation.m_iconScale, "islocal", true, "time", m_IconTime, "delay", m_IconDelay,
-															"easetype", iTween.EaseType.easeOutBack, "onstart", onStart, "oncomplete", onComplete2 ) );
+															"easetype", iTween.EaseType.easeOutBack, "onstart", onStart, "oncomplete", onSpawnComplete ) );
 		}
 		else
 		{
@@ -660,7 +660,7 @@ public partial class UI_Area : UIController
 	/// </summary>
 	private void OnAreaLocationSpawnEnd ( Action onComplete )
 	{
-		Action kari1 = () =>
+		Action finishSpawn = () =>
 		{
 			OutGameManager.I.Menu.OpenTopMenu();
 			OutGameManager.I.Menu.OpenBottomMenu();
@@ -675,7 +675,7 @@ public partial class UI_Area : UIController
 				onComplete.Invoke();
 		};
 
-		kari1.Invoke();
+		finishSpawn.Invoke();
 	}
 
 	/// <summary>
