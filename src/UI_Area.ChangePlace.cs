@@ -159,8 +159,8 @@ public partial class UI_Area : UIController{
 														bool isExploreOpen = Singleton<GlobalDataManager>.I.isExploreOpen;
 														bool isShowExploreShortCut = Singleton<GlobalDataManager>.I.m_Config.isShowExploreShortCut;
 														this.m_MapInfo.m_ButtonExplore.gameObject.SetActive(isExploreOpen && isShowExploreShortCut);
-														bool active = Singleton<GlobalDataManager>.I.isShowTownMissionShortCut && Singleton<GlobalDataManager>.I.m_Config.isShowTownMissionShortCut;
-														this.m_MapInfo.m_ButtonTownMission.SetActive(active);
+														bool isShowTownMission = Singleton<GlobalDataManager>.I.isShowTownMissionShortCut && Singleton<GlobalDataManager>.I.m_Config.isShowTownMissionShortCut;
+														this.m_MapInfo.m_ButtonTownMission.SetActive(isShowTownMission);
 														// Only one difficulty control is used, chosen by
 														// IsSwitchBtnFlag, and it appears only once the area
 														// has been cleared.
@@ -203,11 +203,11 @@ public partial class UI_Area : UIController{
 															// next location minus m_Ofs, bringing that location
 															// to the m_Ofs point. Timing comes from the fields
 															// m_CameraTime and m_CameraDelay.
-															Vector3 localPosition = (this.m_AreaLocations[nextLocationNo].transform.localPosition - this.m_Ofs) * -1f;
+															Vector3 rootPosition = (this.m_AreaLocations[nextLocationNo].transform.localPosition - this.m_Ofs) * -1f;
 															iTween.MoveTo(this.m_MapInfo.m_3DRoot.gameObject, iTween.Hash(new object[]
 															{
 																"position",
-																localPosition,
+																rootPosition,
 																"islocal",
 																true,
 																"time",
@@ -244,10 +244,10 @@ public partial class UI_Area : UIController{
 														// again however the dialog is closed.
 														if (Singleton<GlobalDataManager>.I.m_CurrentArea.areaId == 2)
 														{
-															QuestModel.Param param = (from quest in Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests
+															QuestModel.Param clearedQuest = (from quest in Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests
 															where quest.questId == 7 && quest.IsCleared
 															select quest).FirstOrDefault<QuestModel.Param>();
-															if (param != null && !Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsLocationTalk("reviewlink"))
+															if (clearedQuest != null && !Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsLocationTalk("reviewlink"))
 															{
 																Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetLocationTalk("reviewlink");
 																GameObject reviewDialogObject = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("UI/Prefabs/UI_US/UI_ReviewDialog")) as GameObject;
@@ -925,10 +925,10 @@ public partial class UI_Area : UIController{
 		{
 			// Starts loading the first event's background image while the map animates out, so the
 			// texture may already be there when onStartToEventSelect runs.
-			LocationEventModel.Param param = Singleton<GlobalDataManager>.I.m_CurrentEvent.events.FirstOrDefault<LocationEventModel.Param>();
-			if (param != null && param.IsEventBgImage())
+			LocationEventModel.Param firstEvent = Singleton<GlobalDataManager>.I.m_CurrentEvent.events.FirstOrDefault<LocationEventModel.Param>();
+			if (firstEvent != null && firstEvent.IsEventBgImage())
 			{
-				Singleton<ResourceManager>.I.LoadAsyncRequest(param.GetImageAssetPath(), this, delegate(AssetModel asset)
+				Singleton<ResourceManager>.I.LoadAsyncRequest(firstEvent.GetImageAssetPath(), this, delegate(AssetModel asset)
 				{
 					preloadedEventBg = (asset.asset as Texture);
 				}, true, false, true);
