@@ -586,12 +586,12 @@ public partial class UI_Area : UIController {
 
 		Singleton<ResourceManager>.I.LoadAsyncRequest( path, m_PlaceCrusade, ( AssetModel asset ) => {
 			backgourndPrefab = asset.asset as GameObject;
-			var o = GameObject.Instantiate( backgourndPrefab ) as GameObject;
-			o.transform.parent		= m_CrusadeInfo.m_BackgroudRoot.transform;
-			o.transform.localScale	= Vector3.one;
-			o.transform.localPosition = Vector3.zero;
+			var background = GameObject.Instantiate( backgourndPrefab ) as GameObject;
+			background.transform.parent		= m_CrusadeInfo.m_BackgroudRoot.transform;
+			background.transform.localScale	= Vector3.one;
+			background.transform.localPosition = Vector3.zero;
 			// The instance is kept in m_BackgroundObj so CloseCrusadeTOP can destroy it.
-			m_CrusadeInfo.m_BackgroundObj = o;
+			m_CrusadeInfo.m_BackgroundObj = background;
 		});
 	}
 
