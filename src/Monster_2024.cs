@@ -225,21 +225,21 @@ public class Monster_2024 : BossMonster
 		}
 		if (isAttracted)
 		{
-			foreach (Character item in Singleton<CharacterManager>.I.GetFriends(null))
+			foreach (Character friend in Singleton<CharacterManager>.I.GetFriends(null))
 			{
-				if (item.gameObject.activeInHierarchy && !item.IsDead() && item.characterController.enabled)
+				if (friend.gameObject.activeInHierarchy && !friend.IsDead() && friend.characterController.enabled)
 				{
 					// Characters are matched to catch positions by name. A character without a
 					// position is not pulled.
-					Monster_2024.CatchPos catchPos = catchPosList.Find((Monster_2024.CatchPos cp) => cp.charaName == item.name);
+					Monster_2024.CatchPos catchPos = catchPosList.Find((Monster_2024.CatchPos cp) => cp.charaName == friend.name);
 					if (catchPos != null)
 					{
-						Vector3 vector = item.myTransform.position - catchPos.pos;
-						vector.y = 0f;
-						vector.Normalize();
+						Vector3 awayDirection = friend.myTransform.position - catchPos.pos;
+						awayDirection.y = 0f;
+						awayDirection.Normalize();
 						// This pulls horizontally toward the character's own catch position at 2
 						// units per second. SimpleMove ignores y and applies gravity.
-						item.characterController.SimpleMove(-vector * 2f);
+						friend.characterController.SimpleMove(-awayDirection * 2f);
 					}
 				}
 			}
@@ -280,7 +280,7 @@ public class Monster_2024 : BossMonster
 			return;
 		}
 		// Counts the live summons built from the same template.
-		List<Character> list = Singleton<CharacterManager>.I.GetEnemies().FindAll((Character o) => o.stageEnemyData.data.group == popMonsterData.data.group && o.stageEnemyData.data.val1 == popMonsterData.data.val1 && o.stageEnemyData.data.appear == popMonsterData.data.appear);
+		List<Character> summons = Singleton<CharacterManager>.I.GetEnemies().FindAll((Character o) => o.stageEnemyData.data.group == popMonsterData.data.group && o.stageEnemyData.data.val1 == popMonsterData.data.val1 && o.stageEnemyData.data.appear == popMonsterData.data.appear);
 		if (null != isValidPopParameter)
 		{
 			// While the cooldown counts down, pop is disabled. Pop is enabled on the first frame
@@ -300,7 +300,7 @@ public class Monster_2024 : BossMonster
 			}
 			// A pop adds two monsters, so it is blocked whenever alive + 2 exceeds popLimit. With
 			// a limit of 2, one live summon blocks it.
-			if (list.Count + 2 > popLimit)
+			if (summons.Count + popNum > popLimit)
 			{
 				isValidPopParameter.Value = false;
 			}
@@ -452,16 +452,16 @@ public class Monster_2024 : BossMonster
 		ruleApplyCharas = GetPlayersInsideSensorArea();
 		foreach (Character ruleApplyChara in ruleApplyCharas)
 		{
-			Transform transform = ruleApplyChara.statusTransform;
-			EffectController item = Singleton<EffectManager>.I.Create(effId, transform);
-			if (item != null)
+			Transform effectParent = ruleApplyChara.statusTransform;
+			EffectController rouletteEffect = Singleton<EffectManager>.I.Create(effId, effectParent);
+			if (rouletteEffect != null)
 			{
-				item.Parent = transform;
-				item.LocalPosition = Vector3.zero;
-				item.LocalScale = Vector3.one;
+				rouletteEffect.Parent = effectParent;
+				rouletteEffect.LocalPosition = Vector3.zero;
+				rouletteEffect.LocalScale = Vector3.one;
 				// The effect follows the status node but keeps its own rotation.
-				item.isDependRotation = false;
-				rouletteEffectList.Add(item);
+				rouletteEffect.isDependRotation = false;
+				rouletteEffectList.Add(rouletteEffect);
 			}
 		}
 	}
@@ -478,15 +478,15 @@ public class Monster_2024 : BossMonster
 			return new List<Character>();
 		}
 		List<Character> charactersInsideSensorArea = GetCharactersInsideSensorArea();
-		List<Character> list = new List<Character>();
-		foreach (Character item in charactersInsideSensorArea)
+		List<Character> players = new List<Character>();
+		foreach (Character character in charactersInsideSensorArea)
 		{
-			if (!item.IsEnemy())
+			if (!character.IsEnemy())
 			{
-				list.Add(item);
+				players.Add(character);
 			}
 		}
-		return list;
+		return players;
 	}
 
 	public void Warp(int type)
@@ -508,12 +508,12 @@ public class Monster_2024 : BossMonster
 	private void PopEnemy(object[] args)
 	{
 		// args holds two node names, one spawn anchor per summoned monster.
-		string text = (string)args[0];
-		string text2 = (string)args[1];
-		Transform[] array = new Transform[2];
-		array[0] = SearchTransform(text);
-		array[1] = SearchTransform(text2);
-		if (null == array[0] || null == array[1])
+		string firstNodeName = (string)args[0];
+		string secondNodeName = (string)args[1];
+		Transform[] anchors = new Transform[2];
+		anchors[0] = SearchTransform(firstNodeName);
+		anchors[1] = SearchTransform(secondNodeName);
+		if (null == anchors[0] || null == anchors[1])
 		{
 			return;
 		}
@@ -521,10 +521,10 @@ public class Monster_2024 : BossMonster
 		{
 			return;
 		}
-		bool flag = Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop;
-		bool flag2 = flag && Singleton<CoopManager>.I.IsRoomOwner();
+		bool isCoop = Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop;
+		bool isRoomOwner = isCoop && Singleton<CoopManager>.I.IsRoomOwner();
 		// In co-op, only the room owner spawns. Positions are then broadcast to the others.
-		if ((flag && !flag2) || baseData == null || ((InGameManager.Enemy)baseData).data == null)
+		if ((isCoop && !isRoomOwner) || baseData == null || ((InGameManager.Enemy)baseData).data == null)
 		{
 			return;
 		}
@@ -533,31 +533,31 @@ public class Monster_2024 : BossMonster
 		{
 			return;
 		}
-		Dictionary<int, List<InGameManager.Enemy>> dictionary = new Dictionary<int, List<InGameManager.Enemy>>();
-		if (!dictionary.ContainsKey(popMonsterData.data.spawnId))
+		Dictionary<int, List<InGameManager.Enemy>> enemiesBySpawnId = new Dictionary<int, List<InGameManager.Enemy>>();
+		if (!enemiesBySpawnId.ContainsKey(popMonsterData.data.spawnId))
 		{
-			dictionary.Add(popMonsterData.data.spawnId, new List<InGameManager.Enemy>());
+			enemiesBySpawnId.Add(popMonsterData.data.spawnId, new List<InGameManager.Enemy>());
 		}
 		// Two copies of the template are spawned at the template's spawn id.
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < popNum; i++)
 		{
 			InGameManager.Enemy enemy = new InGameManager.Enemy(popMonsterData.param, popMonsterData.data);
 			enemy.isItemDroped = true;
-			dictionary[enemy.data.spawnId].Add(enemy);
+			enemiesBySpawnId[enemy.data.spawnId].Add(enemy);
 		}
-		using (Dictionary<int, List<InGameManager.Enemy>>.Enumerator enumerator = dictionary.GetEnumerator())
+		using (Dictionary<int, List<InGameManager.Enemy>>.Enumerator enumerator = enemiesBySpawnId.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				KeyValuePair<int, List<InGameManager.Enemy>> current = enumerator.Current;
-				int[] array2 = Singleton<StageManager>.I.SpawnEnemies(current, false);
-				if (array2 == null)
+				KeyValuePair<int, List<InGameManager.Enemy>> spawnGroup = enumerator.Current;
+				int[] spawnedIds = Singleton<StageManager>.I.SpawnEnemies(spawnGroup, false);
+				if (spawnedIds == null)
 				{
 					continue;
 				}
-				foreach (wv<int, int> current2 in array2.Select((int v, int i) => new wv<int, int>(v, i)))
+				foreach (wv<int, int> spawned in spawnedIds.Select((int v, int i) => new wv<int, int>(v, i)))
 				{
-					Monster monster = Singleton<StageManager>.I.GetStageObject(current2.v) as Monster;
+					Monster monster = Singleton<StageManager>.I.GetStageObject(spawned.v) as Monster;
 					if (null == monster)
 					{
 						continue;
@@ -568,52 +568,52 @@ public class Monster_2024 : BossMonster
 					}
 					// Spawn index i pairs with anchor i. Any extra monsters keep their spawned
 					// position.
-					if (array.Length <= current2.i)
+					if (anchors.Length <= spawned.i)
 					{
 						continue;
 					}
-					Vector3 position = array[current2.i].position;
-					int num = 0;
+					Vector3 position = anchors[spawned.i].position;
+					int stageMask = 0;
 					// & 0x1F keeps the shift within 0..31. An unknown layer name (-1) becomes bit
 					// 31.
-					num |= 1 << (LayerMask.NameToLayer("Stage") & 0x1F);
-					num |= 1 << (LayerMask.NameToLayer("StageAction") & 0x1F);
-					num |= 1 << (LayerMask.NameToLayer("StageObject") & 0x1F);
-					num |= 1 << (LayerMask.NameToLayer("BreakableStageObject") & 0x1F);
-					num |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 0x1F);
-					num |= 1 << (LayerMask.NameToLayer("HitStageOnly") & 0x1F);
-					Vector3 vector = position - myTransform.position;
-					Ray ray = new Ray(myTransform.position, vector);
+					stageMask |= 1 << (LayerMask.NameToLayer("Stage") & 0x1F);
+					stageMask |= 1 << (LayerMask.NameToLayer("StageAction") & 0x1F);
+					stageMask |= 1 << (LayerMask.NameToLayer("StageObject") & 0x1F);
+					stageMask |= 1 << (LayerMask.NameToLayer("BreakableStageObject") & 0x1F);
+					stageMask |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 0x1F);
+					stageMask |= 1 << (LayerMask.NameToLayer("HitStageOnly") & 0x1F);
+					Vector3 toAnchor = position - myTransform.position;
+					Ray ray = new Ray(myTransform.position, toAnchor);
 					RaycastHit hitInfo = default(RaycastHit);
-					Vector3 vector2;
+					Vector3 pulledBackPosition;
 					// If stage geometry lies between the boss and the anchor, the spawn point is
 					// pulled back toward the boss by four controller radii from the hit, with y no
 					// lower than 0.
-					if (Physics.Raycast(ray, out hitInfo, vector.magnitude, num))
+					if (Physics.Raycast(ray, out hitInfo, toAnchor.magnitude, stageMask))
 					{
-						vector2 = hitInfo.point + (vector * -1f).normalized * (monster.characterController.radius * 4f);
-						if (0f > vector2.y)
+						pulledBackPosition = hitInfo.point + (toAnchor * -1f).normalized * (monster.characterController.radius * 4f);
+						if (0f > pulledBackPosition.y)
 						{
-							vector2.y = 0f;
+							pulledBackPosition.y = 0f;
 						}
-						position = vector2;
+						position = pulledBackPosition;
 					}
-					int num2 = 0;
-					num2 |= 1 << (LayerMask.NameToLayer("Stage") & 0x1F);
-					num2 |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 0x1F);
+					int groundMask = 0;
+					groundMask |= 1 << (LayerMask.NameToLayer("Stage") & 0x1F);
+					groundMask |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 0x1F);
 					// The point must have floor below and walls in all four horizontal directions.
 					// Otherwise, the monster is placed at the boss.
-					if (!Physics.Raycast(new Ray(position, Vector3.down), float.PositiveInfinity, num2))
+					if (!Physics.Raycast(new Ray(position, Vector3.down), float.PositiveInfinity, groundMask))
 					{
 						position = myTransform.position;
 					}
-					else if (!Physics.Raycast(new Ray(position, Vector3.forward), float.PositiveInfinity, num2) || !Physics.Raycast(new Ray(position, Vector3.back), float.PositiveInfinity, num2) || !Physics.Raycast(new Ray(position, Vector3.right), float.PositiveInfinity, num2) || !Physics.Raycast(new Ray(position, Vector3.left), float.PositiveInfinity, num2))
+					else if (!Physics.Raycast(new Ray(position, Vector3.forward), float.PositiveInfinity, groundMask) || !Physics.Raycast(new Ray(position, Vector3.back), float.PositiveInfinity, groundMask) || !Physics.Raycast(new Ray(position, Vector3.right), float.PositiveInfinity, groundMask) || !Physics.Raycast(new Ray(position, Vector3.left), float.PositiveInfinity, groundMask))
 					{
 						position = myTransform.position;
 					}
 					monster.myTransform.position = position;
 					monster.myTransform.rotation = myTransform.rotation;
-					if (flag)
+					if (isCoop)
 					{
 						Coop_Model_Position coop_Model_Position = new Coop_Model_Position();
 						coop_Model_Position.position = monster.myTransform.position;
@@ -625,19 +625,19 @@ public class Monster_2024 : BossMonster
 			}
 		}
 		// Starts the 30-second cooldown that UpdatePopMonster counts down.
-		popMonsterTimer = 30f;
+		popMonsterTimer = WaitPopMonsterTime;
 	}
 
 	public void CreateCatchPos(int effectId)
 	{
-		List<Character> list = Singleton<CharacterManager>.I.SearchValidFriends();
-		foreach (Character item in list)
+		List<Character> friends = Singleton<CharacterManager>.I.SearchValidFriends();
+		foreach (Character friend in friends)
 		{
 			Monster_2024.CatchPos catchPos = new Monster_2024.CatchPos();
 			// Each catch position is fixed at where its character stood when this was called.
-			catchPos.pos = item.myTransform.position;
+			catchPos.pos = friend.myTransform.position;
 			catchPos.efc = Singleton<EffectManager>.I.Create(effectId, catchPos.pos, Quaternion.identity);
-			catchPos.charaName = item.name;
+			catchPos.charaName = friend.name;
 			catchPosList.Add(catchPos);
 		}
 		if (0 < catchPosList.Count)
@@ -652,14 +652,14 @@ public class Monster_2024 : BossMonster
 		{
 			while (enumerator.MoveNext())
 			{
-				Monster_2024.CatchPos current = enumerator.Current;
-				if (current == null)
+				Monster_2024.CatchPos catchPos = enumerator.Current;
+				if (catchPos == null)
 				{
 					continue;
 				}
-				if (null != current.efc)
+				if (null != catchPos.efc)
 				{
-					Singleton<EffectManager>.I.Destroy(current.efc, true);
+					Singleton<EffectManager>.I.Destroy(catchPos.efc, true);
 				}
 			}
 		}
@@ -678,22 +678,22 @@ public class Monster_2024 : BossMonster
 		}
 		float catchRange = (float)args[0];
 		string nodeName = (string)args[1];
-		Transform transform = SearchTransform(nodeName);
-		if (null == transform)
+		Transform nodeTransform = SearchTransform(nodeName);
+		if (null == nodeTransform)
 		{
 			return;
 		}
-		SetCatchTransform(transform);
-		List<Character> list = Singleton<CharacterManager>.I.SearchValidFriends();
-		foreach (Character item in list)
+		SetCatchTransform(nodeTransform);
+		List<Character> friends = Singleton<CharacterManager>.I.SearchValidFriends();
+		foreach (Character friend in friends)
 		{
 			// Only characters owned on this client are caught. Others are handled by their own
 			// clients.
-			if (!item.IsOriginal && !item.IsStandalone)
+			if (!friend.IsOriginal && !friend.IsStandalone)
 			{
 				continue;
 			}
-			CharacterStatePredation characterStatePredation = item.StateContext.CurrentState as CharacterStatePredation;
+			CharacterStatePredation characterStatePredation = friend.StateContext.CurrentState as CharacterStatePredation;
 			if (characterStatePredation != null)
 			{
 				continue;
@@ -702,7 +702,7 @@ public class Monster_2024 : BossMonster
 			{
 				// Compares squared distances. A character stops at the first position that catches
 				// it.
-				if ((item.GetCenterPosition() - catchPos.pos).sqrMagnitude < catchRange * catchRange && CatchCharacter(item))
+				if ((friend.GetCenterPosition() - catchPos.pos).sqrMagnitude < catchRange * catchRange && CatchCharacter(friend))
 				{
 					break;
 				}
@@ -718,8 +718,7 @@ public class Monster_2024 : BossMonster
 			// A very small box, at scale 0.1, on the boss. Each held character is hit at its weak
 			// point.
 			AttackCollision attackCollision = AttackCollision.CreateAttackBoxCollision(this, base.gameObject, currentAttack, attackId, Vector3.zero, Vector3.one, string.Empty, 0.1f);
-			Character[] array = catchCharacters;
-			foreach (Character character in array)
+			foreach (Character character in catchCharacters)
 			{
 				character.BeHurt(character.GetWeakPointTransform(this).gameObject, attackCollision);
 			}
@@ -751,7 +750,7 @@ public class Monster_2024 : BossMonster
 	{
 		// args holds the hit index, the float value passed to Shoot, and the effect id.
 		int attackIndex = (int)args[0];
-		float num = (float)args[1];
+		float speed = (float)args[1];
 		int effectId = (int)args[2];
 		Vector3 position = myTransform.position + myTransform.rotation * (Vector3.forward * 2f);
 		if (TargetObject != null)
@@ -771,7 +770,7 @@ public class Monster_2024 : BossMonster
 			}
 		}
 		int attackValue = GetAttackValue(currentAttack.hitDatas[attackIndex]);
-		BulletController bulletController = Shoot(currentAttack.hitDatas[attackIndex], effectId, num, position, Util.LookRotation(Vector3.down), attackValue, Hit, myTransform, false);
+		BulletController bulletController = Shoot(currentAttack.hitDatas[attackIndex], effectId, speed, position, Util.LookRotation(Vector3.down), attackValue, Hit, myTransform, false);
 		if (bulletController.attackCollision != null)
 		{
 			// Tags the bullet with the current action skill, or -1 if no action is running.
