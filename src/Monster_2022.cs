@@ -85,10 +85,10 @@ public class Monster_2022 : BossMonster
 		{
 			while (enumerator.MoveNext())
 			{
-				System.Collections.Generic.KeyValuePair<int, InGameManager.Stage> current = enumerator.Current;
-				if (current.Value.enemies.Contains(base.stageEnemyData))
+				System.Collections.Generic.KeyValuePair<int, InGameManager.Stage> stageEntry = enumerator.Current;
+				if (stageEntry.Value.enemies.Contains(base.stageEnemyData))
 				{
-					stage = current.Value;
+					stage = stageEntry.Value;
 					break;
 				}
 			}
@@ -230,20 +230,20 @@ public class Monster_2022 : BossMonster
 			{
 				while (enumerator.MoveNext())
 				{
-					Character current = enumerator.Current;
-					if (current.gameObject.activeInHierarchy && !current.IsDead() && current.characterController.enabled)
+					Character friend = enumerator.Current;
+					if (friend.gameObject.activeInHierarchy && !friend.IsDead() && friend.characterController.enabled)
 					{
 						// Catch positions are matched by object name. Characters without one are
 						// not pulled.
-						Monster_2022.CatchPos catchPos = this.catchPosList.Find((Monster_2022.CatchPos cp) => cp.charaName == ((UnityEngine.Object)current).name);
+						Monster_2022.CatchPos catchPos = this.catchPosList.Find((Monster_2022.CatchPos cp) => cp.charaName == ((UnityEngine.Object)friend).name);
 						if (catchPos != null)
 						{
-							Vector3 vector = current.myTransform.position - catchPos.pos;
-							vector.y = 0f;
-							vector.Normalize();
+							Vector3 awayDirection = friend.myTransform.position - catchPos.pos;
+							awayDirection.y = 0f;
+							awayDirection.Normalize();
 							// SimpleMove takes a speed, so this pulls at 2 units per second
 							// horizontally toward the recorded position.
-							current.characterController.SimpleMove(-vector * 2f);
+							friend.characterController.SimpleMove(-awayDirection * 2f);
 						}
 					}
 				}
@@ -287,7 +287,7 @@ public class Monster_2022 : BossMonster
 		}
 		// Live pop monsters are recognised by the same group, val1 and appear values as
 		// popMonsterData.
-		List<Character> list = Singleton<CharacterManager>.I.GetEnemies().FindAll((Character o) => o.stageEnemyData.data.group == this.popMonsterData.data.group && o.stageEnemyData.data.val1 == this.popMonsterData.data.val1 && o.stageEnemyData.data.appear == this.popMonsterData.data.appear);
+		List<Character> summons = Singleton<CharacterManager>.I.GetEnemies().FindAll((Character o) => o.stageEnemyData.data.group == this.popMonsterData.data.group && o.stageEnemyData.data.val1 == this.popMonsterData.data.val1 && o.stageEnemyData.data.appear == this.popMonsterData.data.appear);
 		if (null != this.isValidPopParameter)
 		{
 			// While the cooldown counts down, IsValidPop is false. Once it reaches 0, the flag
@@ -308,7 +308,7 @@ public class Monster_2022 : BossMonster
 			// Popping is blocked when the live pop monsters plus the two about to spawn would
 			// exceed popLimit. With the default limit of 2, a single live pop monster blocks it (1
 			// + 2 > 2).
-			if (list.Count + 2 > this.popLimit)
+			if (summons.Count + popNum > this.popLimit)
 			{
 				this.isValidPopParameter.Value = false;
 			}
@@ -401,8 +401,8 @@ public class Monster_2022 : BossMonster
 		{
 			while (enumerator.MoveNext())
 			{
-				EffectController current = enumerator.Current;
-				base.StopEffect(current);
+				EffectController rouletteEffect = enumerator.Current;
+				base.StopEffect(rouletteEffect);
 			}
 		}
 		this.rouletteEffectList.Clear();
@@ -450,9 +450,9 @@ public class Monster_2022 : BossMonster
 		{
 			while (enumerator.MoveNext())
 			{
-				Character current = enumerator.Current;
-				AttackCollision attackCollision = AttackCollision.CreateAttackBoxCollision(this, current.gameObject, data, 0, Vector3.zero, Vector3.zero, string.Empty, elementRate);
-				current.BeHurt(current.gameObject, attackCollision);
+				Character ruleApplyChara = enumerator.Current;
+				AttackCollision attackCollision = AttackCollision.CreateAttackBoxCollision(this, ruleApplyChara.gameObject, data, 0, Vector3.zero, Vector3.zero, string.Empty, elementRate);
+				ruleApplyChara.BeHurt(ruleApplyChara.gameObject, attackCollision);
 			}
 		}
 		this.timeFromPreviosRule = 0f;
@@ -476,8 +476,8 @@ public class Monster_2022 : BossMonster
 		{
 			while (enumerator.MoveNext())
 			{
-				Character current = enumerator.Current;
-				Transform statusTransform = current.statusTransform;
+				Character ruleApplyChara = enumerator.Current;
+				Transform statusTransform = ruleApplyChara.statusTransform;
 				EffectController effectController = Singleton<EffectManager>.I.Create(effId, statusTransform);
 				if (effectController != null)
 				{
@@ -503,19 +503,19 @@ public class Monster_2022 : BossMonster
 			return new List<Character>();
 		}
 		List<Character> charactersInsideSensorArea = base.GetCharactersInsideSensorArea();
-		List<Character> list = new List<Character>();
+		List<Character> players = new List<Character>();
 		using (List<Character>.Enumerator enumerator = charactersInsideSensorArea.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				Character current = enumerator.Current;
-				if (!current.IsEnemy())
+				Character character = enumerator.Current;
+				if (!character.IsEnemy())
 				{
-					list.Add(current);
+					players.Add(character);
 				}
 			}
 		}
-		return list;
+		return players;
 	}
 
 	public void Warp(int type)
@@ -543,14 +543,14 @@ public class Monster_2022 : BossMonster
 
 	private void PopEnemy(object[] args)
 	{
-		string name = (string)args[0];
-		string name2 = (string)args[1];
-		Transform[] array = new Transform[]
+		string firstNodeName = (string)args[0];
+		string secondNodeName = (string)args[1];
+		Transform[] anchors = new Transform[]
 		{
-			base.SearchTransform(name),
-			base.SearchTransform(name2)
+			base.SearchTransform(firstNodeName),
+			base.SearchTransform(secondNodeName)
 		};
-		if (null == array[0] || null == array[1])
+		if (null == anchors[0] || null == anchors[1])
 		{
 			return;
 		}
@@ -558,10 +558,10 @@ public class Monster_2022 : BossMonster
 		{
 			return;
 		}
-		bool flag = Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop;
-		bool flag2 = flag && Singleton<CoopManager>.I.IsRoomOwner();
+		bool isCoop = Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop;
+		bool isRoomOwner = isCoop && Singleton<CoopManager>.I.IsRoomOwner();
 		// In co-op only the room owner spawns. The resulting positions are broadcast below.
-		if (flag && !flag2)
+		if (isCoop && !isRoomOwner)
 		{
 			return;
 		}
@@ -575,34 +575,34 @@ public class Monster_2022 : BossMonster
 		{
 			return;
 		}
-		Dictionary<int, List<InGameManager.Enemy>> dictionary = new Dictionary<int, List<InGameManager.Enemy>>();
+		Dictionary<int, List<InGameManager.Enemy>> enemiesBySpawnId = new Dictionary<int, List<InGameManager.Enemy>>();
 		// Both copies share the template's spawnId, so this map holds a single entry.
-		if (!dictionary.ContainsKey(this.popMonsterData.data.spawnId))
+		if (!enemiesBySpawnId.ContainsKey(this.popMonsterData.data.spawnId))
 		{
-			dictionary.Add(this.popMonsterData.data.spawnId, new List<InGameManager.Enemy>());
+			enemiesBySpawnId.Add(this.popMonsterData.data.spawnId, new List<InGameManager.Enemy>());
 		}
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < popNum; i++)
 		{
 			InGameManager.Enemy enemy = new InGameManager.Enemy(this.popMonsterData.param, this.popMonsterData.data);
 			enemy.isItemDroped = true;
-			dictionary[enemy.data.spawnId].Add(enemy);
+			enemiesBySpawnId[enemy.data.spawnId].Add(enemy);
 		}
-		using (Dictionary<int, List<InGameManager.Enemy>>.Enumerator enumerator = dictionary.GetEnumerator())
+		using (Dictionary<int, List<InGameManager.Enemy>>.Enumerator enumerator = enemiesBySpawnId.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				KeyValuePair<int, List<InGameManager.Enemy>> current = enumerator.Current;
-				int[] array2 = Singleton<StageManager>.I.SpawnEnemies(current, false);
-				if (array2 == null)
+				KeyValuePair<int, List<InGameManager.Enemy>> spawnGroup = enumerator.Current;
+				int[] spawnedIds = Singleton<StageManager>.I.SpawnEnemies(spawnGroup, false);
+				if (spawnedIds == null)
 				{
 					continue;
 				}
-				using (IEnumerator<wv<int, int>> enumerator2 = array2.Select((int v, int index) => new wv<int, int>(v, index)).GetEnumerator())
+				using (IEnumerator<wv<int, int>> spawnedEnumerator = spawnedIds.Select((int v, int index) => new wv<int, int>(v, index)).GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (spawnedEnumerator.MoveNext())
 					{
-						wv<int, int> w = enumerator2.Current;
-						Monster monster = Singleton<StageManager>.I.GetStageObject(w.v) as Monster;
+						wv<int, int> spawned = spawnedEnumerator.Current;
+						Monster monster = Singleton<StageManager>.I.GetStageObject(spawned.v) as Monster;
 						if (!(null == monster))
 						{
 							if (null != base.TargetObject)
@@ -611,50 +611,50 @@ public class Monster_2022 : BossMonster
 							}
 							// The i-th spawned monster goes to the i-th named transform. Any
 							// beyond the two keep their spawn position.
-							if (array.Length > w.i)
+							if (anchors.Length > spawned.i)
 							{
-								Vector3 position = array[w.i].position;
-								int layerMask = 0;
+								Vector3 position = anchors[spawned.i].position;
+								int stageMask = 0;
 								// NameToLayer returns -1 for an unknown layer. The mask keeps the
 								// shift within 0..31.
-								layerMask |= 1 << (LayerMask.NameToLayer("Stage") & 31);
-								layerMask |= 1 << (LayerMask.NameToLayer("StageAction") & 31);
-								layerMask |= 1 << (LayerMask.NameToLayer("StageObject") & 31);
-								layerMask |= 1 << (LayerMask.NameToLayer("BreakableStageObject") & 31);
-								layerMask |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 31);
-								layerMask |= 1 << (LayerMask.NameToLayer("HitStageOnly") & 31);
-								Vector3 vector = position - base.myTransform.position;
-								Ray ray = new Ray(base.myTransform.position, vector);
+								stageMask |= 1 << (LayerMask.NameToLayer("Stage") & 31);
+								stageMask |= 1 << (LayerMask.NameToLayer("StageAction") & 31);
+								stageMask |= 1 << (LayerMask.NameToLayer("StageObject") & 31);
+								stageMask |= 1 << (LayerMask.NameToLayer("BreakableStageObject") & 31);
+								stageMask |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 31);
+								stageMask |= 1 << (LayerMask.NameToLayer("HitStageOnly") & 31);
+								Vector3 toAnchor = position - base.myTransform.position;
+								Ray ray = new Ray(base.myTransform.position, toAnchor);
 								RaycastHit raycastHit = default(RaycastHit);
 								// The ray runs from the boss toward the monster's named
 								// position. If stage geometry lies in between, the monster is
 								// placed 4 radii back from the hit point on the boss side, with y
 								// clamped to at least 0.
-								if (Physics.Raycast(ray, out raycastHit, vector.magnitude, layerMask))
+								if (Physics.Raycast(ray, out raycastHit, toAnchor.magnitude, stageMask))
 								{
-									Vector3 vector2 = raycastHit.point + (vector * -1f).normalized * (monster.characterController.radius * 4f);
-									if (0f > vector2.y)
+									Vector3 pulledBackPosition = raycastHit.point + (toAnchor * -1f).normalized * (monster.characterController.radius * 4f);
+									if (0f > pulledBackPosition.y)
 									{
-										vector2.y = 0f;
+										pulledBackPosition.y = 0f;
 									}
-									position = vector2;
+									position = pulledBackPosition;
 								}
-								int layerMask2 = 0;
-								layerMask2 |= 1 << (LayerMask.NameToLayer("Stage") & 31);
-								layerMask2 |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 31);
+								int groundMask = 0;
+								groundMask |= 1 << (LayerMask.NameToLayer("Stage") & 31);
+								groundMask |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 31);
 								// A point with no floor below, or with no stage in any of the four
 								// horizontal directions, falls back to the boss position.
-								if (!Physics.Raycast(new Ray(position, Vector3.down), float.PositiveInfinity, layerMask2))
+								if (!Physics.Raycast(new Ray(position, Vector3.down), float.PositiveInfinity, groundMask))
 								{
 									position = base.myTransform.position;
 								}
-								else if (!Physics.Raycast(new Ray(position, Vector3.forward), float.PositiveInfinity, layerMask2) || !Physics.Raycast(new Ray(position, Vector3.back), float.PositiveInfinity, layerMask2) || !Physics.Raycast(new Ray(position, Vector3.right), float.PositiveInfinity, layerMask2) || !Physics.Raycast(new Ray(position, Vector3.left), float.PositiveInfinity, layerMask2))
+								else if (!Physics.Raycast(new Ray(position, Vector3.forward), float.PositiveInfinity, groundMask) || !Physics.Raycast(new Ray(position, Vector3.back), float.PositiveInfinity, groundMask) || !Physics.Raycast(new Ray(position, Vector3.right), float.PositiveInfinity, groundMask) || !Physics.Raycast(new Ray(position, Vector3.left), float.PositiveInfinity, groundMask))
 								{
 									position = base.myTransform.position;
 								}
 								monster.myTransform.position = position;
 								monster.myTransform.rotation = base.myTransform.rotation;
-								if (flag)
+								if (isCoop)
 								{
 									Coop_Model_Position coop_Model_Position = new Coop_Model_Position();
 									coop_Model_Position.position = monster.myTransform.position;
@@ -669,24 +669,24 @@ public class Monster_2022 : BossMonster
 			}
 		}
 		// Starts the 30-second cooldown checked in UpdatePopMonster.
-		this.popMonsterTimer = 30f;
+		this.popMonsterTimer = WaitPopMonsterTime;
 	}
 
 	public void CreateCatchPos(int effectId)
 	{
 		// Each valid friend's current position is recorded as a pull point, with an effect left
 		// there. Pulling starts only if at least one was recorded.
-		List<Character> list = Singleton<CharacterManager>.I.SearchValidFriends();
-		using (List<Character>.Enumerator enumerator = list.GetEnumerator())
+		List<Character> friends = Singleton<CharacterManager>.I.SearchValidFriends();
+		using (List<Character>.Enumerator enumerator = friends.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				Character current = enumerator.Current;
+				Character friend = enumerator.Current;
 				this.catchPosList.Add(new Monster_2022.CatchPos
 				{
-					pos = current.myTransform.position,
-					efc = Singleton<EffectManager>.I.Create(effectId, current.myTransform.position, Quaternion.identity),
-					charaName = ((UnityEngine.Object)current).name
+					pos = friend.myTransform.position,
+					efc = Singleton<EffectManager>.I.Create(effectId, friend.myTransform.position, Quaternion.identity),
+					charaName = ((UnityEngine.Object)friend).name
 				});
 			}
 		}
@@ -702,12 +702,12 @@ public class Monster_2022 : BossMonster
 		{
 			while (enumerator.MoveNext())
 			{
-				Monster_2022.CatchPos current = enumerator.Current;
-				if (current != null)
+				Monster_2022.CatchPos catchPos = enumerator.Current;
+				if (catchPos != null)
 				{
-					if (null != current.efc)
+					if (null != catchPos.efc)
 					{
-						Singleton<EffectManager>.I.Destroy(current.efc, true);
+						Singleton<EffectManager>.I.Destroy(catchPos.efc, true);
 					}
 				}
 			}
@@ -726,33 +726,33 @@ public class Monster_2022 : BossMonster
 			return;
 		}
 		float radius = (float)args[0];
-		string name = (string)args[1];
-		Transform transform = base.SearchTransform(name);
-		if (null == transform)
+		string nodeName = (string)args[1];
+		Transform nodeTransform = base.SearchTransform(nodeName);
+		if (null == nodeTransform)
 		{
 			return;
 		}
-		base.SetCatchTransform(transform);
-		List<Character> list = Singleton<CharacterManager>.I.SearchValidFriends();
-		using (List<Character>.Enumerator enumerator = list.GetEnumerator())
+		base.SetCatchTransform(nodeTransform);
+		List<Character> friends = Singleton<CharacterManager>.I.SearchValidFriends();
+		using (List<Character>.Enumerator enumerator = friends.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				Character current = enumerator.Current;
+				Character friend = enumerator.Current;
 				// Each peer catches only the characters it owns. Characters already in a predation
 				// state are skipped.
-				if (current.IsOriginal || current.IsStandalone)
+				if (friend.IsOriginal || friend.IsStandalone)
 				{
-					if (!(current.StateContext.CurrentState is CharacterStatePredation))
+					if (!(friend.StateContext.CurrentState is CharacterStatePredation))
 					{
-						using (List<Monster_2022.CatchPos>.Enumerator enumerator2 = this.catchPosList.GetEnumerator())
+						using (List<Monster_2022.CatchPos>.Enumerator catchPosEnumerator = this.catchPosList.GetEnumerator())
 						{
-							while (enumerator2.MoveNext())
+							while (catchPosEnumerator.MoveNext())
 							{
-								Monster_2022.CatchPos current2 = enumerator2.Current;
+								Monster_2022.CatchPos catchPos = catchPosEnumerator.Current;
 								// After the first successful catch, the loop stops so one
 								// character is not caught twice.
-								if ((current.GetCenterPosition() - current2.pos).sqrMagnitude < radius * radius && base.CatchCharacter(current))
+								if ((friend.GetCenterPosition() - catchPos.pos).sqrMagnitude < radius * radius && base.CatchCharacter(friend))
 								{
 									break;
 								}
@@ -771,10 +771,9 @@ public class Monster_2022 : BossMonster
 		{
 			// Every caught character is hit by one shared collision, at element rate 0.1.
 			AttackCollision attackCollision = AttackCollision.CreateAttackBoxCollision(this, base.gameObject, this.currentAttack, attackId, Vector3.zero, Vector3.one, string.Empty, 0.1f);
-			Character[] array = catchCharacters;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < catchCharacters.Length; i++)
 			{
-				Character character = array[i];
+				Character character = catchCharacters[i];
 				character.BeHurt(character.GetWeakPointTransform(this).gameObject, attackCollision);
 			}
 		}
@@ -805,16 +804,16 @@ public class Monster_2022 : BossMonster
 	public void DropBullet(object[] args)
 	{
 		int index = (int)args[0];
-		float height = (float)args[1];
-		int targetNum = (int)args[2];
+		float speed = (float)args[1];
+		int bulletId = (int)args[2];
 		// The aim point defaults to 2 units ahead of the boss, or the target's position if there
 		// is one. It is raised 5 units and the bullet fires straight down.
-		Vector3 vector = base.myTransform.position + base.myTransform.rotation * (Vector3.forward * 2f);
+		Vector3 position = base.myTransform.position + base.myTransform.rotation * (Vector3.forward * 2f);
 		if (null != base.TargetObject)
 		{
-			vector = base.TargetObject.myTransform.position;
+			position = base.TargetObject.myTransform.position;
 		}
-		vector += Vector3.up * 5f;
+		position += Vector3.up * 5f;
 		int skillId = -1;
 		if (base.StateContext != null && base.StateContext.CurrentState != null)
 		{
@@ -826,7 +825,7 @@ public class Monster_2022 : BossMonster
 		}
 		// index must be within currentAttack.hitDatas.
 		int attackValue = this.GetAttackValue(this.currentAttack.hitDatas[index]);
-		BulletController bulletController = this.Shoot(this.currentAttack.hitDatas[index], targetNum, height, vector, Util.LookRotation(Vector3.down), attackValue, this.Hit, base.myTransform, false);
+		BulletController bulletController = this.Shoot(this.currentAttack.hitDatas[index], bulletId, speed, position, Util.LookRotation(Vector3.down), attackValue, this.Hit, base.myTransform, false);
 		if (bulletController.attackCollision != null)
 		{
 			// The skill id stays -1 when the boss is not in an action state.
