@@ -55,7 +55,7 @@ public class Monster_2014 : BossMonster
 		base.Update();
 
 		// Helpers are recounted every frame, so killed ones free up room under maxPopMonster.
-		var list = Singleton<CharacterManager>.I.GetEnemies().FindAll(o =>
+		var popMonsters = Singleton<CharacterManager>.I.GetEnemies().FindAll(o =>
 		{
 			return o.stageEnemyData != null && popMonsterData != null ?
 				(o.stageEnemyData.data.group == popMonsterData.data.group
@@ -63,7 +63,7 @@ public class Monster_2014 : BossMonster
 				&& o.stageEnemyData.data.appear == popMonsterData.data.appear)
 				: false;
 		});
-		this.popMonsterCount = list.Count;
+		this.popMonsterCount = popMonsters.Count;
 
 		// Only the original or standalone instance looks for the master and decides whether this
 		// boss dies with it.
@@ -135,9 +135,9 @@ public class Monster_2014 : BossMonster
 		this.Skill(this.GetEnemySkillId(0));
 	}
 
-	public void MirrorSkill(int num)
+	public void MirrorSkill(int skillIndex)
 	{
-		this.Skill(this.GetEnemySkillId(num));
+		this.Skill(this.GetEnemySkillId(skillIndex));
 	}
 
 	private void PopEnemy(int count)
@@ -166,29 +166,29 @@ public class Monster_2014 : BossMonster
 			return;
 
 		// Every copy shares popMonsterData's spawnId, so this dictionary only ever holds one key.
-		var dic = new Dictionary<int, List<InGameManager.Enemy>>();
-		if (!dic.ContainsKey(this.popMonsterData.data.spawnId))
+		var enemiesBySpawnId = new Dictionary<int, List<InGameManager.Enemy>>();
+		if (!enemiesBySpawnId.ContainsKey(this.popMonsterData.data.spawnId))
 		{
-			dic.Add(this.popMonsterData.data.spawnId, new List<InGameManager.Enemy>());
+			enemiesBySpawnId.Add(this.popMonsterData.data.spawnId, new List<InGameManager.Enemy>());
 		}
 
 		for (int i = 0; i < count; i++)
 		{
-			var enemy0 = new InGameManager.Enemy(this.popMonsterData.param, this.popMonsterData.data);
-			enemy0.isItemDroped = true;
+			var enemy = new InGameManager.Enemy(this.popMonsterData.param, this.popMonsterData.data);
+			enemy.isItemDroped = true;
 
-			dic[enemy0.data.spawnId].Add(enemy0);
+			enemiesBySpawnId[enemy.data.spawnId].Add(enemy);
 		}
 
-		foreach (var o in dic)
+		foreach (var spawnGroup in enemiesBySpawnId)
 		{
-			var ids = Singleton<StageManager>.I.SpawnEnemies(o, false);
+			var ids = Singleton<StageManager>.I.SpawnEnemies(spawnGroup, false);
 			if (null == ids)
 				continue;
 
-			foreach (var o2 in ids.Select((v, i) => new { v, i }))
+			foreach (var spawned in ids.Select((v, i) => new { v, i }))
 			{
-				var monster = Singleton<StageManager>.I.GetStageObject(o2.v) as Monster;
+				var monster = Singleton<StageManager>.I.GetStageObject(spawned.v) as Monster;
 				if (null == monster)
 					continue;
 
@@ -196,7 +196,7 @@ public class Monster_2014 : BossMonster
 				// 0°, 90°, 180° and 270° from this boss's facing, at distance radius × scale.
 				float angle = 360f / ids.Count();
 				var position = this.myTransform.position + (this.myTransform.rotation
-					* Quaternion.AngleAxis(angle * o2.i, Vector3.up)
+					* Quaternion.AngleAxis(angle * spawned.i, Vector3.up)
 					* Vector3.forward * (this.characterController.radius * this.stageEnemyData.param.scale));
 
 				int mask = 0;
@@ -208,7 +208,7 @@ public class Monster_2014 : BossMonster
 				if (!Physics.Raycast(ray, float.PositiveInfinity, mask))
 				{
 					position = this.masterMonster.myTransform.position + (this.masterMonster.myTransform.rotation
-						* Quaternion.AngleAxis(angle * o2.i, Vector3.up)
+						* Quaternion.AngleAxis(angle * spawned.i, Vector3.up)
 						* Vector3.forward * (this.characterController.radius * this.masterMonster.stageEnemyData.param.scale));
 				}
 				else
@@ -221,15 +221,15 @@ public class Monster_2014 : BossMonster
 					layerMask |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 31);
 					layerMask |= 1 << (LayerMask.NameToLayer("HitStageOnly") & 31);
 
-					var vv = this.myTransform.position - this.masterMonster.myTransform.position;
-					var rrr = new Ray(this.masterMonster.myTransform.position, vv);
-					RaycastHit hit0;
+					var masterToBoss = this.myTransform.position - this.masterMonster.myTransform.position;
+					var masterRay = new Ray(this.masterMonster.myTransform.position, masterToBoss);
+					RaycastHit hitInfo;
 					// If stage geometry lies between the master and this boss, the ring is moved
 					// to the master too, so helpers are not placed beyond that obstacle.
-					if (Physics.Raycast(rrr, out hit0, vv.magnitude, layerMask))
+					if (Physics.Raycast(masterRay, out hitInfo, masterToBoss.magnitude, layerMask))
 					{
 						position = this.masterMonster.myTransform.position + (this.masterMonster.myTransform.rotation
-						* Quaternion.AngleAxis(angle * o2.i, Vector3.up)
+						* Quaternion.AngleAxis(angle * spawned.i, Vector3.up)
 						* Vector3.forward * (this.characterController.radius * this.masterMonster.stageEnemyData.param.scale));
 					}
 				}
