@@ -669,14 +669,14 @@ public class Monster_1021 : BossMonster
      */
     private void PopEnemy(object[] args)
     {
-        string objName1 = (string)args[0];
-        string objName2 = (string)args[1];
+        string firstNodeName = (string)args[0];
+        string secondNodeName = (string)args[1];
 
-        Transform[] tramList = new Transform[2];
-        tramList[0] = SearchTransform(objName1);
-        tramList[1] = SearchTransform(objName2);
+        Transform[] anchors = new Transform[2];
+        anchors[0] = SearchTransform(firstNodeName);
+        anchors[1] = SearchTransform(secondNodeName);
 
-        if (null == tramList[0] || null == tramList[1])
+        if (null == anchors[0] || null == anchors[1])
         {
             return;
         }
@@ -704,7 +704,7 @@ public class Monster_1021 : BossMonster
         }
 
         // 配置位置取得
-        EnemySpawnPoint spawnPoint = Singleton<StageManager>.I.GetEnemySpawnPoint((int)wave.spawnId);
+        EnemySpawnPoint spawnPoint = Singleton<StageManager>.I.GetEnemySpawnPoint(wave.spawnId);
         if (null == spawnPoint)
         {
             return;
@@ -728,12 +728,12 @@ public class Monster_1021 : BossMonster
             int[] instanceIdArray = Singleton<StageManager>.I.SpawnEnemies(spawnEnemies, false);
             if (null == instanceIdArray) { continue; }
             // Each spawned monster is paired with the transform at its index. The first instance
-            // goes to tramList[0] and the second to tramList[1]; any extra instance keeps its
+            // goes to anchors[0] and the second to anchors[1]; any extra instance keeps its
             // spawner position.
             var instanceIdAndIndexArray = instanceIdArray.Select((int v, int i) => new wv<int, int>(v, i));
-            foreach (var item in instanceIdAndIndexArray)
+            foreach (var spawned in instanceIdAndIndexArray)
             {
-                var monster = Singleton<StageManager>.I.GetStageObject(item.v) as Monster;
+                var monster = Singleton<StageManager>.I.GetStageObject(spawned.v) as Monster;
 
                 if (null == monster)
                 {
@@ -747,10 +747,10 @@ public class Monster_1021 : BossMonster
                     monster.AddHate(TargetObject, 0.0f, 1.0f);
                 }
 
-                if (tramList.Length <= item.i) { continue; }
+                if (anchors.Length <= spawned.i) { continue; }
 
                 // 座標は指定されたTransformの位置
-                Vector3 spawnPos = tramList[item.i].position;
+                Vector3 spawnPos = anchors[spawned.i].position;
 
                 // Ray飛ばしてStageを当たり判定にする
                 // Layerビット対象レイヤ取得（通常のStage）
@@ -766,14 +766,14 @@ public class Monster_1021 : BossMonster
 
                 //| ボスから召喚モンスターへのレイを判定
                 Vector3 rayDirection = spawnPos - this.myTransform.position;
-                var ray2 = new Ray(this.myTransform.position, rayDirection);
-                RaycastHit hit2 = new RaycastHit();
+                var bossToSpawnRay = new Ray(this.myTransform.position, rayDirection);
+                RaycastHit hitInfo = new RaycastHit();
 
                 // 間にStageと当たり判定があった場合
-                if (Physics.Raycast(ray2, out hit2, rayDirection.magnitude, lMask))
+                if (Physics.Raycast(bossToSpawnRay, out hitInfo, rayDirection.magnitude, lMask))
                 {
                     //| 当たり判定のところより手前の座標をスポーン場所に設定し直す
-                    var hitPos = hit2.point + (rayDirection * -1).normalized * (monster.characterController.radius * 4.0f);
+                    var hitPos = hitInfo.point + (rayDirection * -1).normalized * (monster.characterController.radius * 4.0f);
                     if (0f > hitPos.y)
                     {
                         hitPos.y = 0f;
@@ -880,11 +880,11 @@ public class Monster_1021 : BossMonster
         if (this.catchPosList.Count <= 0) { return; }
 
         float radius = (float)args[0];
-        string name = (string)args[1];
-        Transform trans = SearchTransform(name);
-        if(null == trans) { return; }
+        string nodeName = (string)args[1];
+        Transform nodeTransform = SearchTransform(nodeName);
+        if(null == nodeTransform) { return; }
         
-        this.SetCatchTransform(trans);
+        this.SetCatchTransform(nodeTransform);
 
         //| 範囲から検索
         var charas = Singleton<CharacterManager>.I.SearchValidFriends();
@@ -933,9 +933,9 @@ public class Monster_1021 : BossMonster
             return;
         }
         AttackCollision atkCol = AttackCollision.CreateAttackBoxCollision(this, this.gameObject, this.currentAttack, attackId, Vector3.zero, Vector3.one, string.Empty, 0.1f);
-        foreach (var item in chara)
+        foreach (var character in chara)
         {
-            item.BeHurt(item.GetWeakPointTransform(this).gameObject, atkCol);
+            character.BeHurt(character.GetWeakPointTransform(this).gameObject, atkCol);
         }
     }
 
@@ -979,8 +979,8 @@ public class Monster_1021 : BossMonster
     public void DropBullet(object[] args)
     {
         int hitIndex = (int)args[0];
-        float radius = (float)args[1];
-        int num = (int)args[2];
+        float speed = (float)args[1];
+        int bulletId = (int)args[2];
         // The default drop point is 2 units in front of the boss. With a target, the bullets fall
         // onto the target instead, always starting 5 units above.
         Vector3 pos = myTransform.position + myTransform.rotation * (Vector3.forward * 2);
@@ -995,22 +995,22 @@ public class Monster_1021 : BossMonster
 
         // The bullet's collision is tagged with the current skill id, or -1 when the boss is not
         // in an action state.
-        int content = -1;
+        int skillId = -1;
         if (this.StateContext != null && this.StateContext.CurrentState != null)
         {
             CharacterStateAction stateAction = StateContext.CurrentState as CharacterStateAction;
             if (stateAction != null)
             {
-                content = stateAction.SkillId;
+                skillId = stateAction.SkillId;
             }
         }
 
         int damage = this.GetAttackValue(currentAttack.hitDatas[hitIndex]);
-        BulletController bullet = this.Shoot(currentAttack.hitDatas[hitIndex], num, radius, pos, Util.LookRotation(Vector3.down),
+        BulletController bullet = this.Shoot(currentAttack.hitDatas[hitIndex], bulletId, speed, pos, Util.LookRotation(Vector3.down),
             damage, this.Hit, this.myTransform, false);
         if (bullet.attackCollision != null)
         {
-            bullet.attackCollision.skillId = content;
+            bullet.attackCollision.skillId = skillId;
         }
     }
 }
