@@ -1190,13 +1190,13 @@ public class Monster : Character, ICatchable
 		return result;
 	}
 
-	protected bool IsBack(StageObject obj)
+	protected bool IsBack(StageObject attacker)
 	{
-		if (null == obj)
+		if (null == attacker)
 			return false;
 
 		Vector3 forward = myTransform.forward;
-		Vector3 direction = obj.myTransform.position - myTransform.position;
+		Vector3 direction = attacker.myTransform.position - myTransform.position;
 		float angle = Vector3.Angle(forward, direction);
 
 		// Vector3.Angle is in 0..180, so "behind" is any angle above 120 degrees, a 120-degree
@@ -1787,11 +1787,11 @@ public class Monster : Character, ICatchable
 	/// <returns></returns>
 	public static List<int> GetEffectIds(QuestGenerateModel.Param quest)
 	{
-		List<int> list = new List<int>();
+		List<int> effectIds = new List<int>();
 		// Returns an empty list when CharacterManager is absent, since actions cannot be loaded.
 		if (!Singleton<CharacterManager>.IsValid())
 		{
-			return list;
+			return effectIds;
 		}
 
 		foreach (QuestGenerateModel.Monster m in quest.monsters)
@@ -1801,7 +1801,7 @@ public class Monster : Character, ICatchable
 			// id, add the same ids more than once.
 			if (monsterEffects.ContainsKey(scriptNo))
 			{
-				list.AddRange(monsterEffects[scriptNo]);
+				effectIds.AddRange(monsterEffects[scriptNo]);
 			}
 
 			if (monsterActions.ContainsKey(scriptNo))
@@ -1811,13 +1811,13 @@ public class Monster : Character, ICatchable
 					ActionObjectTable actionTable = Singleton<CharacterManager>.I.LoadAction(actionId) as ActionObjectTable;
 					if (actionTable != null)
 					{
-						list.AddRange(actionTable.GetEffectIds());
+						effectIds.AddRange(actionTable.GetEffectIds());
 					}
 				}
 			}
 		}
 
-		return list;
+		return effectIds;
 	}
 
 	public static bool IsCreateModel(int monsterId) 
