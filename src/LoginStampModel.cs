@@ -141,10 +141,10 @@ public class LoginStampModel : BaseModel
 		/// </summary>
 		private int getVal(int defaultValue=1) {
 			if(string.IsNullOrEmpty(this.val))return defaultValue;
-			int num = defaultValue;
-			if (Int32.TryParse(this.val, out num))
+			int parsedValue = defaultValue;
+			if (Int32.TryParse(this.val, out parsedValue))
             {
-				return num;
+				return parsedValue;
 			}
 			return defaultValue;
         }
@@ -154,20 +154,20 @@ public class LoginStampModel : BaseModel
 		private int getVal0() {
 			if(string.IsNullOrEmpty(this.val))return -1;
 			var strings = this.val.Split( new char[]{','} );
-			int num = 0;
-			if (Int32.TryParse(strings[0], out num))
+			int parsedValue = 0;
+			if (Int32.TryParse(strings[0], out parsedValue))
 			{
-				return num;
+				return parsedValue;
 			}
 			return -1;
 		}
 		private int getVal1() {
 			if(string.IsNullOrEmpty(this.val))return -1;
 			var strings = this.val.Split( new char[]{','} );
-			int num = 0;
-            if ((strings.Length > 1) && Int32.TryParse(strings[1], out num))
+			int parsedValue = 0;
+            if ((strings.Length > 1) && Int32.TryParse(strings[1], out parsedValue))
             {
-				return num;
+				return parsedValue;
 			}
 			return -1;
 		}
