@@ -201,8 +201,8 @@ public class Monster_0005 : LowMonster
 		}
 		// The search centre is the midpoint between the body and the catch bone.
 		Vector3 pos = ( ( myTransform.position + CatchTransform.position ) * 0.5f );
-		List< Character > list = Singleton< CharacterManager >.I.SearchValidFriends();
-		foreach( Character entry in list )
+		List< Character > friends = Singleton< CharacterManager >.I.SearchValidFriends();
+		foreach( Character entry in friends )
 		{
 			// Only characters marked IsOriginal or IsStandalone are candidates, and those in a
 			// predation state are skipped.
@@ -354,15 +354,15 @@ public class Monster_0005 : LowMonster
 		// horizontally away from the creature with magnitude 4 (2 × 2), then all are released.
 		AttackCollision ac = AttackCollision.CreateAttackBoxCollision( this, gameObject,  currentAttack, attackId, Vector3.zero, Vector3.one, string.Empty, 0.1f );
 		Character[] charas = GetCatchCharacters();
-		foreach( Character obj in charas )
+		foreach( Character character in charas )
 		{
-			obj.BeHurt( obj.GetWeakPointTransform( this ).gameObject, ac );
+			character.BeHurt( character.GetWeakPointTransform( this ).gameObject, ac );
 			// この結果相手が吹き飛ぶ
 			// 転がって突っ込んできてからのなので、方向はこっち基準
-			Vector3 dir = obj.myTransform.position - myTransform.position;
+			Vector3 dir = character.myTransform.position - myTransform.position;
 			dir.y = 0.0f;
 			dir.Normalize();
-			obj.DamageBlast( dir * 2.0f * 2.0f );
+			character.DamageBlast( dir * 2.0f * 2.0f );
 		}
 		ReleaseAllCatchCharacter( true );
 	}
