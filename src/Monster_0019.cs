@@ -136,8 +136,8 @@ public class Monster_0019 : LowMonster
 		// With args[0] true, args[1] to args[3] are floats for the area, args[4] is the int attack
 		// id and args[5] is the float interval. With false, only args[3] is read, as the erase
 		// time. Boxed types must match exactly.
-		bool flag = (bool)args[0];
-		if (true == flag)
+		bool isCreate = (bool)args[0];
+		if (true == isCreate)
 		{
 			ErasefireBreathArea(0f);
 			if (null != fireDamageCoroutine)
@@ -191,10 +191,10 @@ public class Monster_0019 : LowMonster
 				chara.BeHurt(chara.gameObject, attackCollision);
 			}
 
-			foreach (StageObject obj in objs)
+			foreach (StageObject stageObject in objs)
 			{
-				DamageData damageData = attackCollision.CreateDamageData(obj.defence);
-				obj.Damage(damageData);
+				DamageData damageData = attackCollision.CreateDamageData(stageObject.defence);
+				stageObject.Damage(damageData);
 			}
 
 			yield return new WaitForSeconds (spaceTime * 0.5f);
