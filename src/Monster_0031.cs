@@ -423,15 +423,15 @@ public class Monster_0031 : LowMonster
     /// </summary>
     private int CheckFunnels()
 	{
-		int num = 0;
+		int funnelCount = 0;
 		for (int i = 0; i < this.Funnels.Length; i++)
 		{
 			if (null != this.Funnels[i])
 			{
-				num++;
+				funnelCount++;
 			}
 		}
-		return num;
+		return funnelCount;
 	}
 
 	public IEnumerator FunnelBeam(int hitId, int type, float speed, int funnelId, int bulletNum, float shotSpan)
