@@ -161,14 +161,14 @@ public class Monster_1002 : MiddleMonster
 	/// <summary>Create death flower.</summary>
 	public void SproutDeathFlowers()
 	{
-		List<StageEvent> list = Singleton<StageManager>.I.SearchEvents( DeathFlowerEventID );
+		List<StageEvent> deathFlowers = Singleton<StageManager>.I.SearchEvents( DeathFlowerEventID );
 		const int count = 10;
 		// Caps the flowers under DeathFlowerEventID at 10 and spawns only the shortfall. With 7
 		// present, 3 spawn, with delays of 0, 0.2 and 0.4 s.
-		if( count > list.Count ){
+		if( count > deathFlowers.Count ){
 			// Sprout now.
-			int s = 0;
-			for( int i = list.Count; i < count; ++i ){
+			int sproutIndex = 0;
+			for( int i = deathFlowers.Count; i < count; ++i ){
 				// Distance is 25–100% of the radius, within ±half the area's degree of facing.
 				Vector3 pos = ( Vector3.forward * Random.Range( effectArea.radius * 0.25f, effectArea.radius ) );
 				Quaternion rot = Quaternion.Euler( 0.0f, Random.Range( -effectArea.degree * 0.5f, effectArea.degree * 0.5f ), 0.0f );
@@ -178,8 +178,8 @@ public class Monster_1002 : MiddleMonster
 				// Spawned at zero scale, then grown to full size by iTween over 0.5 s, each one
 				// 0.2 s after the previous.
 				StageObject flower = Singleton<StageManager>.I.PopPlacementObject( 10013, pos, Util.LookRotation( diff ) * Quaternion.Euler( 0.0f, Random.Range( -15.0f, 15.0f ), 0.0f ), new Vector3( 0.0f, 0.0f, 0.0f ), DeathFlowerEventID );
-				iTween.ScaleTo( flower.gameObject, iTween.Hash( "scale", Vector3.one, "time", 0.5f, "delay", s * 0.2f, "easetype", iTween.EaseType.easeOutBack ) );
-				++s;
+				iTween.ScaleTo( flower.gameObject, iTween.Hash( "scale", Vector3.one, "time", 0.5f, "delay", sproutIndex * 0.2f, "easetype", iTween.EaseType.easeOutBack ) );
+				++sproutIndex;
 			}
 		}
 
