@@ -161,9 +161,9 @@ public class Monster_1009 : MiddleMonster {
 					chara.BeHurt(chara.GetWeakPointTransform(this).gameObject, ac);
 				}
 			}
-			foreach( var obj in objs ){
-				DamageData damage = ac.CreateDamageData( obj.defence, false );
-				obj.Damage( damage );
+			foreach( var stageObject in objs ){
+				DamageData damage = ac.CreateDamageData( stageObject.defence, false );
+				stageObject.Damage( damage );
 			}	
 
 			yield return new WaitForSeconds(collisionInterval * 0.5f);
