@@ -182,7 +182,7 @@ public partial class TownManager : Singleton<TownManager>
             return;
         }
         // 街以外の状態の時
-        if (null != state.CurrentState && 1 != state.CurrentState.GetID())
+        if (null != state.CurrentState && (int)StateID.Idle != state.CurrentState.GetID())
         {
             return;
         }
@@ -303,7 +303,7 @@ public partial class TownManager : Singleton<TownManager>
         }
         
         // 街以外の状態の時
-        if (null != state.CurrentState && 1 != state.CurrentState.GetID())
+        if (null != state.CurrentState && (int)StateID.Idle != state.CurrentState.GetID())
         {
             return;
         }
@@ -338,11 +338,11 @@ public partial class TownManager : Singleton<TownManager>
         Building hit_building = null;
 
         {
-            RaycastHit hitInfo2;
+            RaycastHit buildingHitInfo;
 
-            if (Singleton<CameraManager>.I.GetHitInfoAtRayCastfromScreen(screen_pos, out hitInfo2, 1 << LayerMask.NameToLayer("StageObject")))
+            if (Singleton<CameraManager>.I.GetHitInfoAtRayCastfromScreen(screen_pos, out buildingHitInfo, 1 << LayerMask.NameToLayer("StageObject")))
             {
-                hit_building = hitInfo2.collider.GetComponentInParent<Building>();
+                hit_building = buildingHitInfo.collider.GetComponentInParent<Building>();
             }
         }
 
@@ -601,19 +601,19 @@ public partial class TownManager : Singleton<TownManager>
         // Results come back in the order of buildParams, looked up by bId. bIds must be unique
         // within one call, because CreateBuildings keys its dictionary by bId and a duplicate
         // makes Add throw. The bId 0 building becomes CityBases.
-        yield return StartCoroutine(this.CreateBuildings(buildParams, (Dictionary<int, Building> b) =>
+        yield return StartCoroutine(this.CreateBuildings(buildParams, (Dictionary<int, Building> createdBuildings) =>
             {
                 List<Building> retbuildings = new List<Building>();
-                foreach (var temp in buildParams)
+                foreach (var buildParam in buildParams)
                 {
-                    retbuildings.Add(b[temp.Key.bId]);
+                    retbuildings.Add(createdBuildings[buildParam.Key.bId]);
                 }
 
-                if (null != b)
+                if (null != createdBuildings)
                 {
-                    if (b.ContainsKey(0))
+                    if (createdBuildings.ContainsKey(0))
                     {
-                        CityBases = b[0];
+                        CityBases = createdBuildings[0];
                     }
                 }
 
@@ -635,34 +635,34 @@ public partial class TownManager : Singleton<TownManager>
 
         bool created = true;
         Dictionary<int, Building> retBuildings = new Dictionary<int, Building>();
-        foreach (var temp in buildParams)
+        foreach (var buildParam in buildParams)
         {
             if (!created)
             {
                 created = true;
-                GameObject newObj2 = GameObject.Instantiate(newObj) as GameObject;
-                newObj2.transform.parent = buildingRoot.transform;
-                newObj2.transform.position = Vector3.zero;
-                newObj2.transform.rotation = Quaternion.Euler(0, 0, 0);
-                newObj = newObj2;
+                GameObject copiedObject = GameObject.Instantiate(newObj) as GameObject;
+                copiedObject.transform.parent = buildingRoot.transform;
+                copiedObject.transform.position = Vector3.zero;
+                copiedObject.transform.rotation = Quaternion.Euler(0, 0, 0);
+                newObj = copiedObject;
             }
             created = false;
-            BuildingModel.BuildingInfo info = temp.Value.cityBuildlingLevelMasterArr.Find(o => o.bLevel == temp.Key.bLevel);
+            BuildingModel.BuildingInfo info = buildParam.Value.cityBuildlingLevelMasterArr.Find(o => o.bLevel == buildParam.Key.bLevel);
             Building building = newObj.GetComponent<Building>();
-            building.Level = temp.Key.bLevel;
-            building.Data = temp.Value;
-            building.GridX = temp.Value.gridX;
-            building.GridZ = temp.Value.gridZ;
+            building.Level = buildParam.Key.bLevel;
+            building.Data = buildParam.Value;
+            building.GridX = buildParam.Value.gridX;
+            building.GridZ = buildParam.Value.gridZ;
             building.IsTargetable = false;
-            building.DirectionType = (Refer.TownDirectionType)temp.Key.rotation;
+            building.DirectionType = (Refer.TownDirectionType)buildParam.Key.rotation;
             building.RotateModelObject();
-            TownMasterModel.UnionInfo union_info = Singleton<GlobalDataManager>.I.townMaster.GetUnionData(temp.Value.bId);
+            TownMasterModel.UnionInfo union_info = Singleton<GlobalDataManager>.I.townMaster.GetUnionData(buildParam.Value.bId);
             building.UnionInfo = union_info;
-            TownMasterModel.TradeShopInfo trade_shop_info = Singleton<GlobalDataManager>.I.townMaster.cityTradeShopBuildingMasterArr.Find(o => o.bId == temp.Value.bId);            
+            TownMasterModel.TradeShopInfo trade_shop_info = Singleton<GlobalDataManager>.I.townMaster.cityTradeShopBuildingMasterArr.Find(o => o.bId == buildParam.Value.bId);            
             building.trade_shop_info = trade_shop_info;
-            building.SetPosition(temp.Key.posX, temp.Key.posZ, false);
+            building.SetPosition(buildParam.Key.posX, buildParam.Key.posZ, false);
             building.UpdatePosition(1f, true);
-            retBuildings.Add(temp.Key.bId, building);
+            retBuildings.Add(buildParam.Key.bId, building);
         }
         
         if (null != onComplete)
