@@ -462,7 +462,7 @@ public partial class TownManager : Singleton<TownManager> {
 			float angle = (float)360/(float)unitNum;
 			foreach( var unit in units )
 			{
-				TownCharacter character = Singleton<CharacterManager>.I.PopTownCharacter(unit, position + Quaternion.Euler(0, -30 + (float)angle * (float)unitIndex, 0) * Vector3.forward * 0.8f, Quaternion.identity);
+				TownCharacter character = Singleton<CharacterManager>.I.PopTownCharacter(unit, position + Quaternion.Euler(0, -30 + angle * (float)unitIndex, 0) * Vector3.forward * 0.8f, Quaternion.identity);
 				bathCharas.Add(character);
 				++unitIndex;
 			}
@@ -568,8 +568,8 @@ public partial class TownManager : Singleton<TownManager> {
 		//作成待ちのキャラ削除
 		foreach (Character character in carpenterList)
 		{
-			TownCarpenterController chara = (TownCarpenterController)character.controller;
-			if (chara.Step == TownCarpenterController.StepID.Idle)
+			TownCarpenterController carpenterController = (TownCarpenterController)character.controller;
+			if (carpenterController.Step == TownCarpenterController.StepID.Idle)
 			{
 				Destroy(character.gameObject);
 				characterList.Add(character);
