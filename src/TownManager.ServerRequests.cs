@@ -469,13 +469,13 @@ public partial class TownManager : Singleton<TownManager>
 								target.Info.status = ( int )Refer.TownBuildingStatusType.Complecated;
 
 								// 表示モデルを変更する
-								BuildingModel.BuildingInfo info2nd = target.Data.cityBuildlingLevelMasterArr.Find(o => o.bLevel == target.Level);
+								BuildingModel.BuildingInfo levelInfo = target.Data.cityBuildlingLevelMasterArr.Find(o => o.bLevel == target.Level);
 								// The carpenter is sent back only after the new model has loaded.
 								// The callback casts target.Character.controller, so a character
 								// must still be set by then.
-								target.CreateModelObjectAsync(info2nd.GetModelId(Data.shipThemeOrder), true, (retObj)=>{
-									TownCarpenterController carpenter0 = (TownCarpenterController)target.Character.controller;
-									carpenter0.ReturnBackCityBase();
+								target.CreateModelObjectAsync(levelInfo.GetModelId(Data.shipThemeOrder), true, (retObj)=>{
+									TownCarpenterController carpenter = (TownCarpenterController)target.Character.controller;
+									carpenter.ReturnBackCityBase();
 									target.SetCharacter(null);
 								});
 								
