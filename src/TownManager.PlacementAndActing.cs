@@ -344,10 +344,10 @@ public partial class TownManager : Singleton<TownManager> {
 																// assetName is a comma-separated list. The first
 																// entry tagged "[ta]" names the talk file, with the
 																// tag removed, so "x,[ta]y" gives "y".
-																string[] array = info.assetName.Split(new char[]{','});
-														        for(int i = 0; i < array.Length; ++i){
-														            if(array[i].Contains("[ta]")) {
-														                talkFile = array[i].Replace("[ta]", string.Empty);
+																string[] assetNames = info.assetName.Split(new char[]{','});
+														        for(int i = 0; i < assetNames.Length; ++i){
+														            if(assetNames[i].Contains("[ta]")) {
+														                talkFile = assetNames[i].Replace("[ta]", string.Empty);
 														                break;
 														            }
 														        }
