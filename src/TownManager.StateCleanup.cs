@@ -11,7 +11,7 @@ public class TownStateCleanup : StateBase<TownManager>
 
 	public override int GetID()
 	{
-		return 4;
+		return (int)TownManager.StateID.Cleanup;
 	}
 	
 	public override void Start()
