@@ -11,7 +11,7 @@ public class TownStateIdle : StateBase<TownManager>
 
 	public override int GetID()
 	{
-		return 1;
+		return (int)TownManager.StateID.Idle;
 	}
 	
 	public override void Start()
