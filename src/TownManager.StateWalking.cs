@@ -9,7 +9,7 @@ public class TownStateWalking : StateBase<TownManager>
 
 	public override int GetID()
 	{
-		return 2;
+		return (int)TownManager.StateID.Walking;
 	}
 	
 	/// <summary>
