@@ -386,11 +386,11 @@ public class Monster_2007 : BossMonster
 								}
 							}
 
-							float d = (character.GetCenterPosition() - myTransform.position).magnitude;
+							float distance = (character.GetCenterPosition() - myTransform.position).magnitude;
 							// This compares the gap between the two bodies' surfaces, not the
 							// centre distance. For example, radii 2 and 0.5 with centres 2.7 apart
 							// leave a gap of 0.2, which is under dist 0.3, so it hits.
-							if(d - thisRadius - character.GetRadius() < dist) 
+							if(distance - thisRadius - character.GetRadius() < dist) 
 							{
 								// A newly seen character starts at 0 and is hit at once. After
 								// that it waits CounterBarrierAttackTimerMax (0.5 s) between hits.
@@ -445,7 +445,7 @@ public class Monster_2007 : BossMonster
 		if(0 < catcherRadius && null != CatchTransform)
 		{
 			// 球判定の中心位置を算出(喰らい判定は球2つでが伸びているような判定)
-			Vector3 c = (myTransform.position + CatchTransform.position) * 0.5f;
+			Vector3 center = (myTransform.position + CatchTransform.position) * 0.5f;
 
 			// 喰らい判定
             List<Character> characters = Singleton<CharacterManager>.I.SearchValidFriends();
@@ -466,8 +466,8 @@ public class Monster_2007 : BossMonster
 				}
 
 				// 球判定
-				Vector3 v = character.GetCenterPosition() - c;
-				if(v.sqrMagnitude < catcherRadius * catcherRadius)
+				Vector3 toCharacter = character.GetCenterPosition() - center;
+				if(toCharacter.sqrMagnitude < catcherRadius * catcherRadius)
 				{
 					// This check repeats every frame while catcherRadius is above 0, until
 					// EndCatch sets it to 0.
@@ -557,13 +557,13 @@ public class Monster_2007 : BossMonster
 		// missing, catcherRadius keeps its old value.
 		ReleaseAllCatchCharacter(false);
 
-		Transform transform = SearchTransform(transformName);
-		if(null == transform)
+		Transform nodeTransform = SearchTransform(transformName);
+		if(null == nodeTransform)
 		{
 			return;
 		}
 
-		SetCatchTransform(transform);
+		SetCatchTransform(nodeTransform);
 
 		// The radius scales with the enemy. For example, scale 2 and coef 1.5 give a catch radius
 		// of 3.
@@ -612,7 +612,7 @@ public class Monster_2007 : BossMonster
 		if(null != trans)
 		{
 			// 中心座標の算出(モンスターと埋め込み位置の中心位置)
-			Vector3 c = (myTransform.position + trans.position) * 0.5f;
+			Vector3 center = (myTransform.position + trans.position) * 0.5f;
 
 			// 補食対象のリストを取得する
 			Character[] catchChars = GetCatchCharacters();
@@ -635,8 +635,8 @@ public class Monster_2007 : BossMonster
 				{
 					// 補食していなくても、
 					// 判定位置の球内に入っていたら、判定に含める
-					Vector3 v = character.GetCenterPosition() - c;
-					if(v.sqrMagnitude < radius * radius)
+					Vector3 toCharacter = character.GetCenterPosition() - center;
+					if(toCharacter.sqrMagnitude < radius * radius)
 					{
 						characterList.Add(character);
 					}
@@ -792,9 +792,9 @@ public class Monster_2007 : BossMonster
 
 		// Old effects are stopped first so repeated calls do not stack duplicate weapon effects.
 		StopWeaponEffect(am);
-		EffectController eR = PlayEffect(am.WeaponEffectId, am.WeaponEffectTransformNameR);
-		EffectController eL = PlayEffect(am.WeaponEffectId, am.WeaponEffectTransformNameL);
-		am.SetWeaponEffect(eR, eL);
+		EffectController rightEffect = PlayEffect(am.WeaponEffectId, am.WeaponEffectTransformNameR);
+		EffectController leftEffect = PlayEffect(am.WeaponEffectId, am.WeaponEffectTransformNameL);
+		am.SetWeaponEffect(rightEffect, leftEffect);
 	}
 
 	/// <summary>バトルモードの武器エフェクトの除去</summary>
