@@ -149,12 +149,12 @@ public class Monster_1002 : MiddleMonster
 	/// <summary>種設置開始処理.</summary>
 	public void CreateSeedAngleArea( object[] args )
 	{
-		float s = ( float )args[ 0 ];
-		float w = ( float )args[ 1 ];
-		float d = ( float )args[ 2 ];
+		float radius = ( float )args[ 0 ];
+		float degree = ( float )args[ 1 ];
+		float width = ( float )args[ 2 ];
 		// SproutDeathFlowers reads radius and degree from effectArea and erases it, so this must
 		// run first.
-		effectArea = CreateAngleArea( s, w, d, Color.white );
+		effectArea = CreateAngleArea( radius, degree, width, Color.white );
 		effectArea.gameObject.name = "SeedArea";
 	}
 
