@@ -90,8 +90,8 @@ public partial class TownManager : Singleton<TownManager>
         chara.transform.position = CityBases.ModelObject.transform.position;
         chara.StatusColor = characterColor;
 
-        var conroller = chara.gameObject.AddComponent<TownCarpenterController>();
-        conroller.StartBuilding(target_building);
+        var carpenterController = chara.gameObject.AddComponent<TownCarpenterController>();
+        carpenterController.StartBuilding(target_building);
 
         carpenterList.Add(chara);
 
@@ -397,13 +397,13 @@ public partial class TownManager : Singleton<TownManager>
         if (isScreenShotMode)
         {
             float nowTime = Time.time;
-            float durtationTime = nowTime - screenOutBeginTime;
+            float durationTime = nowTime - screenOutBeginTime;
             
-            if (isFullScreenMode && durtationTime > timeForScreenShotMode)
+            if (isFullScreenMode && durationTime > timeForScreenShotMode)
             {
                 ScreenInForScreenShot(timeForScreenShotMode);
             }
-            else if (!isFullScreenMode && durtationTime > timeForScreenShotMode/2f)
+            else if (!isFullScreenMode && durationTime > timeForScreenShotMode/2f)
             {
                 ScreenOutTopStatus(timeForScreenShotMode);
             }
@@ -967,7 +967,7 @@ public partial class TownManager : Singleton<TownManager>
 
     public void DestroyAllBuilding(bool bAll = true)
     {
-        List<Building> retb = new List<Building>();
+        List<Building> keptBuildings = new List<Building>();
         foreach (var building in buildings)
         {
             // With bAll false the bId 0 building is kept. The list is rebuilt rather than edited
@@ -976,14 +976,14 @@ public partial class TownManager : Singleton<TownManager>
             {
                 if (building.Data.bId == 0)
                 {
-                    retb.Add(building);
+                    keptBuildings.Add(building);
                     continue;
                 }
             }
             Destroy(building.gameObject);
         }
 
-        buildings = retb;
+        buildings = keptBuildings;
     }
 
     #region 状態切り替え用GameObject Message受け取りメソッド群
