@@ -185,11 +185,11 @@ public partial class TownManager : Singleton<TownManager>
 						}
 
 						// 更新前のランクとリージョンを保持
-						int roopLv = Singleton<GlobalDataManager>.I.m_Player.status.level;
+						int levelBefore = Singleton<GlobalDataManager>.I.m_Player.status.level;
 						// Level and regionId are captured before userStatus and regionId are
 						// overwritten below. Comparing against them decides whether the rank-up
 						// and region actings run.
-						int roopRegionId = Singleton<GlobalDataManager>.I.m_Player.town.regionId;
+						int regionIdBefore = Singleton<GlobalDataManager>.I.m_Player.town.regionId;
 
 						// 建築作業フラグを停止させる(ちょっと乱暴だけど、これで一応動作するはず)
 						target.Info.buildRestTime = new System.TimeSpan().ToString();
@@ -221,13 +221,13 @@ public partial class TownManager : Singleton<TownManager>
 						}
 
 						// ランクアップ処理
-						if(Singleton<GlobalDataManager>.I.m_Player.status.level != roopLv)
+						if(Singleton<GlobalDataManager>.I.m_Player.status.level != levelBefore)
 						{
 							StartCoroutine(CoroutineProcessRankupActing(string.Empty, result.result.openBuildList));
 						}
 
 						// リージョン解放の処理
-						if(roopRegionId != Singleton<GlobalDataManager>.I.m_Player.town.regionId)
+						if(regionIdBefore != Singleton<GlobalDataManager>.I.m_Player.town.regionId)
 						{
 							StartRegionUpgradeActing();
 						}
@@ -879,19 +879,19 @@ public partial class TownManager : Singleton<TownManager>
 			requestData.ubIds.Add(ubId);
 		}
 
-		TownGetGoldsModel resultDate = null;
+		TownGetGoldsModel resultData = null;
 		yield return StartCoroutine
 			(Singleton<NetworkManager>.I.RequestCoroutine<TownGetGoldsModel.RequestGetGolds, TownGetGoldsModel>
-			 (TownGetGoldsModel.RequestGetGolds.path, requestData, (result) => { resultDate = result; } ));
+			 (TownGetGoldsModel.RequestGetGolds.path, requestData, (result) => { resultData = result; } ));
 
-		// resultDate is set inside the callback, so this relies on RequestCoroutine having called
-		// it before it finishes. Otherwise resultDate is still null here.
-		switch(resultDate.Error)
+		// resultData is set inside the callback, so this relies on RequestCoroutine having called
+		// it before it finishes. Otherwise resultData is still null here.
+		switch(resultData.Error)
 		{
 			case Error.None:
 
 				// ユーザーのステータス更新
-				Singleton<GlobalDataManager>.I.m_Player.status = resultDate.result.userStatus;
+				Singleton<GlobalDataManager>.I.m_Player.status = resultData.result.userStatus;
 
 				Singleton<GlobalDataManager>.I.SaveTownMissionAccessToken();
 
@@ -917,7 +917,7 @@ public partial class TownManager : Singleton<TownManager>
 			default:
 				Singleton<UIManager>.I.CommonUI.OpenDialog(
 					Dialog.Type.YesNo,
-					resultDate.Error,
+					resultData.Error,
 					(sel) =>
 					{
 						SetWaitRequest(false);
