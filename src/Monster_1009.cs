@@ -105,12 +105,12 @@ public class Monster_1009 : MiddleMonster {
 	public void CreateSlowArea(object[] args){
 		// Emptying the list lets every character be hurt once by the new area.
 		DamagedCharacters.Clear();
-		// The arguments are length, oribeta and angle, in that order, passed to CreateAngleArea
+		// The arguments are radius, degree and width, in that order, passed to CreateAngleArea
 		// with a white colour.
-		float length = (float)args[0];
-		float oribeta = (float)args[1];
-		float angle = (float)args[2];
-		slowArea = CreateAngleArea(length, oribeta, angle, Color.white);	
+		float radius = (float)args[0];
+		float degree = (float)args[1];
+		float width = (float)args[2];
+		slowArea = CreateAngleArea(radius, degree, width, Color.white);	
 	}
 
 	// スロウエリアで巡らせる糸のアタックを実行する
