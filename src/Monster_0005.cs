@@ -33,10 +33,10 @@ public class Monster_0005 : LowMonster
 	{
 		base.Start();
 
-		Transform t = myTransform.FindChild("body");
+		Transform body = myTransform.FindChild("body");
 		// Unity's renderer.material gives this creature its own material instance, so the shader
 		// and colour changes here affect only this creature.
-		stealthMat = t.renderer.material;
+		stealthMat = body.renderer.material;
 		EnemyAIController aictrl = controller as EnemyAIController;
 		if( null != aictrl && null != aictrl.aiRuntimeController )
 		{
