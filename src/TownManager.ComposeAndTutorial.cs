@@ -636,17 +636,17 @@ public partial class TownManager : Singleton<TownManager>
 				if (r.materials[i].shader.name.Contains("Mobile/Unlit (Supports Lightmap)"))
 				{
 					r.materials[i].shader = Shader.Find("Custom/Town/Unlit (Supports Lightmap)");
-					r.materials[i].SetColor("_Color", colors[2]);
+					r.materials[i].SetColor("_Color", colors[(int)ColorIndex.Ship]);
 				}
 				else if (r.materials[i].shader.name.Contains("Unlit/Transparent"))
 				{
 					r.materials[i].shader = Shader.Find("Custom/Town/Transparent Color");
-					r.materials[i].SetColor("_Color", colors[2]);
+					r.materials[i].SetColor("_Color", colors[(int)ColorIndex.Ship]);
 				}
 				else if (r.materials[i].shader.name.Contains("Custom/Stage/Object/Cut"))
 				{
 					r.materials[i].shader = Shader.Find("Custom/Town/Object/Cut");
-					r.materials[i].SetColor("_Color", colors[2]);
+					r.materials[i].SetColor("_Color", colors[(int)ColorIndex.Ship]);
 				}
 			}
 		}
@@ -659,12 +659,12 @@ public partial class TownManager : Singleton<TownManager>
 				if (r.materials[i].shader.name.Contains("Mobile/Unlit (Supports Lightmap)"))
 				{
 					r.materials[i].shader = Shader.Find("Custom/Town/Unlit (Supports Lightmap)");
-					r.materials[i].SetColor("_Color", colors[3]);
+					r.materials[i].SetColor("_Color", colors[(int)ColorIndex.Field]);
 				}
 				else if (r.materials[i].shader.name.Contains("Unlit/Transparent"))
 				{
 					r.materials[i].shader = Shader.Find("Custom/Town/Transparent Color");
-					r.materials[i].SetColor("_Color", colors[3]);
+					r.materials[i].SetColor("_Color", colors[(int)ColorIndex.Field]);
 				}
 			}
 		}
@@ -677,12 +677,12 @@ public partial class TownManager : Singleton<TownManager>
 				if (r.materials[i].shader.name.Contains("Mobile/Unlit (Supports Lightmap)"))
 				{
 					r.materials[i].shader = Shader.Find("Custom/Town/Unlit (Supports Lightmap)");
-					r.materials[i].SetColor("_Color", colors[1]);
+					r.materials[i].SetColor("_Color", colors[(int)ColorIndex.Sky]);
 				}
 				else if (r.materials[i].shader.name.Contains("Mobile/Particles/Alpha Blended"))
 				{
 					r.materials[i].shader = Shader.Find("Custom/Town/Alpha Blended");
-					r.materials[i].SetColor("_Color", colors[1]);
+					r.materials[i].SetColor("_Color", colors[(int)ColorIndex.Sky]);
 				}
 			}
 		}
