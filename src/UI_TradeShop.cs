@@ -59,12 +59,12 @@ public partial class UI_TradeShop : MonoBehaviour
 			UnityEngine.Object.Destroy(transform.gameObject);
 		}
 		this.m_RequirementMyItemPosition.transform.position = this.m_defaultRequirementMyItemPosition;
-		foreach (Transform transform2 in this.m_PanelItemList.transform)
+		foreach (Transform itemTransform in this.m_PanelItemList.transform)
 		{
-			UnityEngine.Object.Destroy(transform2.gameObject);
+			UnityEngine.Object.Destroy(itemTransform.gameObject);
 		}
-		UIGrid component = this.m_PanelItemList.GetComponent<UIGrid>();
-		component.Reposition();
+		UIGrid grid = this.m_PanelItemList.GetComponent<UIGrid>();
+		grid.Reposition();
 	}
 
 	/// <summary>
@@ -79,10 +79,10 @@ public partial class UI_TradeShop : MonoBehaviour
 		this.m_LabelNotFound.gameObject.SetActive(this.m_TradeShop.tradeShopItem.Count == 0);
 		foreach (TradeShopListItemModel.Param info in this.m_TradeShop.tradeShopItem)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_TradeShopListItem")) as GameObject;
-			gameObject.transform.parent = this.m_PanelItemList.transform;
-			gameObject.transform.localScale = Vector3.one;
-			UI_TradeShopListItem item = gameObject.GetComponent<UI_TradeShopListItem>();
+			GameObject itemObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_TradeShopListItem")) as GameObject;
+			itemObject.transform.parent = this.m_PanelItemList.transform;
+			itemObject.transform.localScale = Vector3.one;
+			UI_TradeShopListItem item = itemObject.GetComponent<UI_TradeShopListItem>();
 			bool isEnable = info.requirement.TrueForAll(delegate(TradeShopListModel.TradeItemInfo requirement)
 			{
 				if (requirement.iconType != TradeShopListModel.TradeItemInfo.IconType.Item)
@@ -138,31 +138,31 @@ public partial class UI_TradeShop : MonoBehaviour
 		TradeCompleteSendParam tradeCompleteSendParam = new TradeCompleteSendParam();
 		tradeCompleteSendParam.id = info.id;
 		tradeCompleteSendParam.bId = this.m_buildingId;
-		List<string> list = new List<string>();
+		List<string> nowItems = new List<string>();
 		foreach (TradeShopListModel.TradeItemInfo tradeItemInfo in info.requirement)
 		{
 			// Each requirement is sent as "type:id:count", where count is the player's current
 			// stock of that item, or 0 if none is held. For example, type 1, id 5 with 3 held
 			// gives "1:5:3". Requirements that are not items end after the second colon. The stock
 			// lookup matches on iId, not id.
-			string text = string.Empty;
-			text = text + tradeItemInfo.type + ":";
-			text = text + tradeItemInfo.id + ":";
+			string requirementText = string.Empty;
+			requirementText = requirementText + tradeItemInfo.type + ":";
+			requirementText = requirementText + tradeItemInfo.id + ":";
 			if (tradeItemInfo.iconType == TradeShopListModel.TradeItemInfo.IconType.Item)
 			{
-				ItemModel.Param param = Singleton<GlobalDataManager>.I.m_Player.stockItems.Find((ItemModel.Param o) => o.iId == tradeItemInfo.iId);
-				if (param != null)
+				ItemModel.Param stock = Singleton<GlobalDataManager>.I.m_Player.stockItems.Find((ItemModel.Param o) => o.iId == tradeItemInfo.iId);
+				if (stock != null)
 				{
-					text += param.num;
+					requirementText += stock.num;
 				}
 				else
 				{
-					text += 0;
+					requirementText += 0;
 				}
 			}
-			list.Add(text);
+			nowItems.Add(requirementText);
 		}
-		tradeCompleteSendParam.nowItems = list;
+		tradeCompleteSendParam.nowItems = nowItems;
 		Singleton<NetworkManager>.I.Request<TradeCompleteSendParam, TradeCompleteModel>(TradeCompleteModel.URL, tradeCompleteSendParam, delegate(TradeCompleteModel ret)
 		{
 			Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
@@ -213,8 +213,8 @@ public partial class UI_TradeShop : MonoBehaviour
 
 	private void OnSelectItem(UI_TradeShopListItem item)
 	{
-		string text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ITEM_TRADE_CONFIRM), item.m_Info.itemTitle);
-		Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, text, delegate(Dialog.Result s)
+		string message = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ITEM_TRADE_CONFIRM), item.m_Info.itemTitle);
+		Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, message, delegate(Dialog.Result s)
 		{
 			if (s == Dialog.Result.Yes)
 			{
