@@ -105,7 +105,7 @@ public class UI_Tutorial : MonoBehaviour
 		};
 		// The "wait" tween animates nothing. It serves as a 5 s timer that a tap can complete
 		// early.
-		Action action = delegate
+		Action onTitleInComplete = delegate
 		{
 			onTitleUpdate(1f);
 			iTween.ValueTo(base.gameObject, iTween.Hash(new object[]
@@ -139,7 +139,7 @@ public class UI_Tutorial : MonoBehaviour
 			"onupdate",
 			onTitleUpdate,
 			"oncomplete",
-			action
+			onTitleInComplete
 		}));
 		this.m_SpriteBodyBG.gameObject.SetActive(false);
 		this.m_TextureImage.gameObject.SetActive(false);
@@ -165,13 +165,13 @@ public class UI_Tutorial : MonoBehaviour
 			{
 				// Truncating to int gives the number of characters revealed. The next arrow
 				// appears only once the whole body is visible.
-				int num = (int)v;
-				this.m_LabelBody.text = this.m_Body.Substring(0, num);
-				this.m_SpriteBodyNext.gameObject.SetActive(num >= this.m_Body.Length);
+				int revealedCount = (int)v;
+				this.m_LabelBody.text = this.m_Body.Substring(0, revealedCount);
+				this.m_SpriteBodyNext.gameObject.SetActive(revealedCount >= this.m_Body.Length);
 			};
 			// Forces the full text on completion, in case the last update stopped short of the
 			// length.
-			Action action = delegate
+			Action onBodyComplete = delegate
 			{
 				onBodyUpdate((float)this.m_Body.Length);
 			};
@@ -191,7 +191,7 @@ public class UI_Tutorial : MonoBehaviour
 				"onupdate",
 				onBodyUpdate,
 				"oncomplete",
-				action
+				onBodyComplete
 			}));
 			this.m_TextureImage.gameObject.SetActive(!string.IsNullOrEmpty(pageInfo.m_Image));
 			this.RequestImage(pageInfo.m_Image);
@@ -204,23 +204,23 @@ public class UI_Tutorial : MonoBehaviour
 
 	public void RequestImage(string fileName)
 	{
-		string text = string.Format("Tutorial/{0}.png", fileName);
+		string path = string.Format("Tutorial/{0}.png", fileName);
 		// A repeated path keeps the current texture. An empty name still records its path and
 		// leaves the image hidden.
-		if (this.m_LastPath == text)
+		if (this.m_LastPath == path)
 		{
 			return;
 		}
-		this.m_LastPath = text;
+		this.m_LastPath = path;
 		this.m_TextureImage.mainTexture = null;
 		this.m_TextureImage.gameObject.SetActive(false);
 		if (string.IsNullOrEmpty(fileName))
 		{
 			return;
 		}
-		Singleton<ResourceManager>.I.LoadAsyncRequest(text, this, delegate(AssetModel asset)
+		Singleton<ResourceManager>.I.LoadAsyncRequest(path, this, delegate(AssetModel asset)
 		{
-			if (this.m_TextureImage != null && this.m_LastPath == text)
+			if (this.m_TextureImage != null && this.m_LastPath == path)
 			{
 				this.m_TextureImage.mainTexture = (asset.asset as Texture2D);
 				this.m_TextureImage.gameObject.SetActive(true);
