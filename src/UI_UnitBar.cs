@@ -59,22 +59,22 @@ public class UI_UnitBar : MonoBehaviour
 		this.m_LvLabel.text = this.m_Unit.Level.ToString();
 		// Leader and member marks are mutually exclusive, chosen by comparing ueId with the deck's
 		// hand leader.
-		bool flag = this.m_Unit.ueId == Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.ueId;
-		this.m_ObjectLeaderMark.SetActive(flag);
-		this.m_ObjectMemberMark.SetActive(!flag);
+		bool isLeader = this.m_Unit.ueId == Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.ueId;
+		this.m_ObjectLeaderMark.SetActive(isLeader);
+		this.m_ObjectMemberMark.SetActive(!isLeader);
 		// Removes the icon from any previous Open so repeated calls do not stack icons.
 		if (this.m_UnitListItem != null)
 		{
 			UnityEngine.Object.Destroy(this.m_UnitListItem.gameObject);
 			this.m_UnitListItem = null;
 		}
-		GameObject obj = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_UnitListItem")) as GameObject;
+		GameObject iconObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_UnitListItem")) as GameObject;
 		// Assigning transform.parent keeps the world transform, so local scale and position are
 		// reset afterwards to fit the parent.
-		obj.transform.parent = this.m_ParentUnitListItem.transform;
-		obj.transform.localScale = Vector3.one;
-		obj.transform.localPosition = Vector3.zero;
-		this.m_UnitListItem = obj.GetComponent<UI_UnitListItem>();
+		iconObject.transform.parent = this.m_ParentUnitListItem.transform;
+		iconObject.transform.localScale = Vector3.one;
+		iconObject.transform.localPosition = Vector3.zero;
+		this.m_UnitListItem = iconObject.GetComponent<UI_UnitListItem>();
 		this.m_UnitListItem.Open(this.m_Unit, UI_UnitListItem.ParamShowType.None, false, false, 0);
 		// The icon opens unit detail only after the soul board tutorial ends. Before that, no
 		// click handler is assigned.
