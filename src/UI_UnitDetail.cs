@@ -354,11 +354,11 @@ public class UI_UnitDetail : MonoBehaviour {
             m_UnitListItem = null;
         }
 
-        GameObject obj =  Instantiate(Resources.Load("UI/Prefabs/UI_UnitListItem")) as GameObject;
-        obj.transform.parent = m_UnitIconParent.transform;
-        obj.transform.localScale = Vector3.one;
-        obj.transform.localPosition = Vector3.zero;
-        m_UnitListItem = obj.GetComponent<UI_UnitListItem>();
+        GameObject iconObject =  Instantiate(Resources.Load("UI/Prefabs/UI_UnitListItem")) as GameObject;
+        iconObject.transform.parent = m_UnitIconParent.transform;
+        iconObject.transform.localScale = Vector3.one;
+        iconObject.transform.localPosition = Vector3.zero;
+        m_UnitListItem = iconObject.GetComponent<UI_UnitListItem>();
         m_UnitListItem.Open(unit, UI_UnitListItem.ParamShowType.None, false, false, 0);
         m_UnitListItem.SetTouchEnable(false);
 
@@ -401,8 +401,8 @@ public class UI_UnitDetail : MonoBehaviour {
         send.npc = unit.isNpc ? 1 : 0;
         Singleton<NetworkManager>.I.Request<DeckUserCardDetailSendParam, DeckUserCardDetailModel>(DeckUserCardDetailModel.URL, send, (ret) =>
         {
-            var paserError = ret.Error;
-            if (paserError != Network.Error.None)
+            var error = ret.Error;
+            if (error != Network.Error.None)
             {
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, (sel) => {
                     if (sel == Dialog.Result.Yes)
@@ -444,8 +444,8 @@ public class UI_UnitDetail : MonoBehaviour {
 
         Singleton<NetworkManager>.I.Request<DeckUserCardDetailWeaponSkillSendParam, DeckUserCardDetailWeaponSkillModel>(DeckUserCardDetailWeaponSkillModel.URL, send, (ret) =>
         {
-            var paserError = ret.Error;
-            if (paserError != Network.Error.None)
+            var error = ret.Error;
+            if (error != Network.Error.None)
             {
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, (sel) => {
                     if (sel == Dialog.Result.Yes)
@@ -833,11 +833,11 @@ public class UI_UnitDetail : MonoBehaviour {
             {
                 // The enhancement tree is parented to this screen at zero scale and 1500 units
                 // below. Its close callback destroys it.
-                var obj = Instantiate(Resources.Load("UI/Prefabs/SoulBoard/UI_UnitEnhanceTree")) as GameObject;
-                obj.transform.parent = transform;
-                obj.transform.localScale = Vector3.zero;
-                obj.transform.localPosition = new Vector3(0, -1500, 0);
-                var tree = obj.GetComponent<UI_UnitEnhanceTree>();
+                var treeObject = Instantiate(Resources.Load("UI/Prefabs/SoulBoard/UI_UnitEnhanceTree")) as GameObject;
+                treeObject.transform.parent = transform;
+                treeObject.transform.localScale = Vector3.zero;
+                treeObject.transform.localPosition = new Vector3(0, -1500, 0);
+                var tree = treeObject.GetComponent<UI_UnitEnhanceTree>();
                 tree.m_OnClose = () =>
                 {
                     Destroy(tree.gameObject);
@@ -1026,8 +1026,8 @@ public class UI_UnitDetail : MonoBehaviour {
             return;
         }
 
-        bool isDisplaiedTexture0 = m_TextureSpecialChara.isActiveAndEnabled;
-        if (isDisplaiedTexture0)
+        bool isSpecialCharaDisplayed = m_TextureSpecialChara.isActiveAndEnabled;
+        if (isSpecialCharaDisplayed)
         {
             m_TextureSpecialChara2.transform.localPosition = m_TextureSpecialChara.transform.localPosition;
             m_TextureSpecialChara2.transform.localScale = m_TextureSpecialChara.transform.localScale;
