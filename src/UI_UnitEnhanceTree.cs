@@ -274,20 +274,20 @@ public class UI_UnitEnhanceTree : UIController
 	                    m_SimpleTalk = CreateSimpleTalk(Singleton<UIManager>.I.SystemGUIParent);
 	                    UI_SimpleTalk.OpenInfo info = new UI_SimpleTalk.OpenInfo();
 
-	                    UI_SimpleTalk.PageInfo pf = new UI_SimpleTalk.PageInfo();
+	                    UI_SimpleTalk.PageInfo firstPage = new UI_SimpleTalk.PageInfo();
 								
-	                    pf.m_Body = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TUTO_TALK_SOUL_ENHANCE_1);
-	                    pf.SetCharacter(20600000);
+	                    firstPage.m_Body = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TUTO_TALK_SOUL_ENHANCE_1);
+	                    firstPage.SetCharacter(20600000);
 
-	                    info.m_PageInfos.Add(pf);
+	                    info.m_PageInfos.Add(firstPage);
 						
 	                    if(m_StartItemComponent.isValid)
 	                    {
-	                        var pf1 = new UI_SimpleTalk.PageInfo();
-	                        pf1.m_Body = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TUTO_TALK_SOUL_ENHANCE_2);
-	                        pf1.SetCharacter(20600000);
+	                        var secondPage = new UI_SimpleTalk.PageInfo();
+	                        secondPage.m_Body = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TUTO_TALK_SOUL_ENHANCE_2);
+	                        secondPage.SetCharacter(20600000);
 
-	                        info.m_PageInfos.Add(pf1);
+	                        info.m_PageInfos.Add(secondPage);
 	                    }
 
 
@@ -361,12 +361,12 @@ public class UI_UnitEnhanceTree : UIController
         }
         else
         {
-            int ii=0;
+            int gemIndex=0;
             foreach(var item in limitBreakGems)
             {
                 item.gameObject.SetActive(true);
                 // Gems below exceedCnt are lit, e.g. exceedCnt 2 lights the first two.
-                if (ii < m_Unit.Card.exceedCnt)
+                if (gemIndex < m_Unit.Card.exceedCnt)
                 {
                     item.isValid = true;
                 }
@@ -375,7 +375,7 @@ public class UI_UnitEnhanceTree : UIController
                     item.isValid = false;
                     
                 }
-                ++ii;
+                ++gemIndex;
             }
         }
 
@@ -836,12 +836,12 @@ public class UI_UnitEnhanceTree : UIController
         foreach (var i in items)
         {
             var cost = i;
-            var stock = Singleton<GlobalDataManager>.I.m_Player.stockItems.Find(delegate(ItemModel.Param ii) {
-                return ii.iId == cost.iId;
+            var stock = Singleton<GlobalDataManager>.I.m_Player.stockItems.Find(delegate(ItemModel.Param stockItem) {
+                return stockItem.iId == cost.iId;
             });
             // An item absent from stock counts as 0; an empty cost list always passes.
-            var num = stock == null ? 0 : stock.num;
-            if (num < cost.num)
+            var heldCount = stock == null ? 0 : stock.num;
+            if (heldCount < cost.num)
             {
                 return false;
             }
@@ -866,11 +866,11 @@ public class UI_UnitEnhanceTree : UIController
         m_SimpleTalk = CreateSimpleTalk(Singleton<UIManager>.I.SystemGUIParent);
         UI_SimpleTalk.OpenInfo info = new UI_SimpleTalk.OpenInfo();
 
-        UI_SimpleTalk.PageInfo pf = new UI_SimpleTalk.PageInfo();
+        UI_SimpleTalk.PageInfo page = new UI_SimpleTalk.PageInfo();
 
-        pf.m_Body = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TUTO_TALK_SOUL_END);
-        pf.SetCharacter(20600000);
-        info.m_PageInfos.Add(pf);
+        page.m_Body = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TUTO_TALK_SOUL_END);
+        page.SetCharacter(20600000);
+        info.m_PageInfos.Add(page);
 
         m_SimpleTalk.Open(info, new System.Action(() => {
             // The tutorial's end flags are stored when the last page closes; the learn end keeps the inn from
