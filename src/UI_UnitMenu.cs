@@ -50,15 +50,15 @@ public class UI_UnitMenu : MonoBehaviour {
 			this.m_UnitListItem = null;
 		}
 
-		GameObject	obj = Instantiate( Resources.Load( "UI/Prefabs/UI_UnitListItem" ) ) as GameObject;
-		obj.transform.parent		= m_ParentUnitListItem.transform;
+		GameObject	itemObject = Instantiate( Resources.Load( "UI/Prefabs/UI_UnitListItem" ) ) as GameObject;
+		itemObject.transform.parent		= m_ParentUnitListItem.transform;
 		// After reparenting, scale and position are reset so the item sits at the parent's origin
 		// at unit scale.
-		obj.transform.localScale	= Vector3.one;
-		obj.transform.localPosition	= Vector3.zero;
+		itemObject.transform.localScale	= Vector3.one;
+		itemObject.transform.localPosition	= Vector3.zero;
 
 		// 初期化&ボタン登録
-		this.m_UnitListItem = obj.GetComponent<UI_UnitListItem>();
+		this.m_UnitListItem = itemObject.GetComponent<UI_UnitListItem>();
 		this.m_UnitListItem.Open( this.m_Unit, UI_UnitListItem.ParamShowType.None, false, false );
 		// Clicking the list item opens the detail view for the unit that item holds.
 		this.m_UnitListItem.m_OnClick = delegate(UI_UnitListItem item) {
@@ -109,14 +109,14 @@ public class UI_UnitMenu : MonoBehaviour {
 	/// </summary>
 	private void SetupTribe(UnitModel.Param unit, UILabel label)
 	{
-		var list = unit.Card.TribeNames;
+		var tribeNames = unit.Card.TribeNames;
 		// The text is cleared first because names are appended with +=. An empty list leaves it
 		// empty.
 		label.text = string.Empty;
 
-		if ( list.Count > 0 )
+		if ( tribeNames.Count > 0 )
 		{
-			var lots = list.Select((v,i) => new 
+			var lots = tribeNames.Select((v,i) => new 
 				{
 					v = v,
 					i = i,
