@@ -527,9 +527,9 @@ public class UI_UnitSelectList : MonoBehaviour
 		UpdateStockItems(false);
 		UpdateSelectItems();
 
-		foreach (var info2 in m_CharacterInfos)
+		foreach (var characterInfo in m_CharacterInfos)
 		{
-			info2.m_CharacterParent.transform.localPosition = (bNextDecl) ? CharacterInfo.PosDeckIn : CharacterInfo.PosDeckOut;
+			characterInfo.m_CharacterParent.transform.localPosition = (bNextDecl) ? CharacterInfo.PosDeckIn : CharacterInfo.PosDeckOut;
 		}
 		bool bLoad = true;
 		// UpdateCharacter snaps every parent to its deck position before this callback runs. The
@@ -538,10 +538,10 @@ public class UI_UnitSelectList : MonoBehaviour
 		{
 			for (int j = 0; j < m_SelectUnits.Length; j++)
 			{
-				CharacterInfo info3 = GetCharacterInfoByPlacementIndex(j);
-				if (info3 != null)
+				CharacterInfo characterInfo = GetCharacterInfoByPlacementIndex(j);
+				if (characterInfo != null)
 				{
-					info3.m_CharacterParent.transform.localPosition = (!bNextDecl) ? CharacterInfo.PosDeckOut : CharacterInfo.PosDeckIn;
+					characterInfo.m_CharacterParent.transform.localPosition = (!bNextDecl) ? CharacterInfo.PosDeckOut : CharacterInfo.PosDeckIn;
 				}
 			}
 			bLoad = false;
@@ -1656,17 +1656,17 @@ public class UI_UnitSelectList : MonoBehaviour
 		};
 		Action onUpdate = delegate ()
 		{
-			Vector3 vector = characterParent.transform.localPosition - oldPosition;
+			Vector3 movement = characterParent.transform.localPosition - oldPosition;
 			// Frames with no movement are skipped so the heading is not reset by Atan2(0, 0).
-			if (0.0 >= vector.sqrMagnitude)
+			if (0.0 >= movement.sqrMagnitude)
 			{
 				return;
 			}
 			// Atan2 returns radians, and 57.29578 converts them to degrees. Moving along +z gives
 			// 90, so after subtracting 90 that direction maps to 0, the same angle used for idle
 			// on completion.
-			float num = Mathf.Atan2(vector.z, vector.x) * 57.29578f;
-			float eulerAngles = num - 90f;
+			float movementAngle = Mathf.Atan2(movement.z, movement.x) * 57.29578f;
+			float eulerAngles = movementAngle - 90f;
 			if (null != info.m_Character)
 			{
 				info.m_Character.TargetRotate = Quaternion.AngleAxis(eulerAngles, Vector3.down);
