@@ -173,30 +173,30 @@ public class UI_WeaponShop : MonoBehaviour {
 		m_AnimatorInputEnhanceEffect.gameObject.SetActive(false);
 		m_AnimatorInputEvolutionEffect.gameObject.SetActive(false);
 		m_AnimatorOutputBackEffect.gameObject.SetActive(false);
-		List<string> list = new List<string>();
-		string modelPath = weaponOld.GetModelPath();
-		string modelPath2 = weaponNew.GetModelPath();
-		string modelPath3 = null;
-		string modelPath4 = null;
-		list.Add(modelPath);
-		list.Add(modelPath2);
+		List<string> modelPaths = new List<string>();
+		string oldModelPath = weaponOld.GetModelPath();
+		string newModelPath = weaponNew.GetModelPath();
+		string oldSubModelPath = null;
+		string newSubModelPath = null;
+		modelPaths.Add(oldModelPath);
+		modelPaths.Add(newModelPath);
 		// Only a DoubleSword has a second model, which is loaded as a sub weapon from
 		// GetModelPath(true).
 		switch (weaponNew.WeaponType) {
 		case Refer.WeaponType.DoubleSword:
-			modelPath4 = weaponNew.GetModelPath(true);
-			list.Add(modelPath4);
+			newSubModelPath = weaponNew.GetModelPath(true);
+			modelPaths.Add(newSubModelPath);
 			break;
 		}
 		switch (weaponOld.WeaponType) {
 		case Refer.WeaponType.DoubleSword:
-			modelPath3 = weaponOld.GetModelPath(true);
-			list.Add(modelPath3);
+			oldSubModelPath = weaponOld.GetModelPath(true);
+			modelPaths.Add(oldSubModelPath);
 			break;
 		}
 		// The callback runs after all paths in the list have loaded. The scene is built entirely
 		// inside it.
-		Singleton<ResourceManager>.I.LoadAsyncRequest(list, this, delegate (AssetsModel assets) {
+		Singleton<ResourceManager>.I.LoadAsyncRequest(modelPaths, this, delegate (AssetsModel assets) {
 			if (assets.Error != 0) {
 				// On a load error, Yes retries the whole event with the same arguments. Any other
 				// answer leaves for the Fatal scene.
@@ -209,8 +209,8 @@ public class UI_WeaponShop : MonoBehaviour {
 				});
 				return;
 			}
-			UnityEngine.Object asset = assets.results[modelPath].asset;
-			if (asset != null) {
+			UnityEngine.Object oldAsset = assets.results[oldModelPath].asset;
+			if (oldAsset != null) {
 				// A model left by an earlier run is destroyed before the new one is placed.
 				if (m_WeaponObjectOld != null) {
 					UnityEngine.Object.Destroy(m_WeaponObjectOld);
@@ -221,16 +221,16 @@ public class UI_WeaponShop : MonoBehaviour {
 				if (m_ParentInputWeapon == null) {
 					return;
 				}
-				m_WeaponObjectOld = UnityEngine.Object.Instantiate(asset) as GameObject;
+				m_WeaponObjectOld = UnityEngine.Object.Instantiate(oldAsset) as GameObject;
 				m_WeaponObjectOld.transform.parent = m_ParentInputWeapon.transform;
 				m_WeaponObjectOld.layer = m_ParentInputWeapon.layer;
 				m_WeaponObjectOld.transform.localPosition = WeaponPositionTable[(int)(weaponOld.WeaponType - 1)];
 				m_WeaponObjectOld.transform.localScale = WeaponScaleTable[(int)(weaponOld.WeaponType - 1)];
 				m_WeaponObjectOld.transform.localRotation = WeaponRotationTable[(int)(weaponOld.WeaponType - 1)];
 			}
-			if (modelPath3 != null) {
-				UnityEngine.Object asset2 = assets.results[modelPath3].asset;
-				if (asset2 != null) {
+			if (oldSubModelPath != null) {
+				UnityEngine.Object oldSubAsset = assets.results[oldSubModelPath].asset;
+				if (oldSubAsset != null) {
 					if (m_WeaponObjectOldSub != null) {
 						UnityEngine.Object.Destroy(m_WeaponObjectOldSub);
 						m_WeaponObjectOldSub = null;
@@ -238,7 +238,7 @@ public class UI_WeaponShop : MonoBehaviour {
 					if (m_ParentInputWeapon == null) {
 						return;
 					}
-					m_WeaponObjectOldSub = UnityEngine.Object.Instantiate(asset2) as GameObject;
+					m_WeaponObjectOldSub = UnityEngine.Object.Instantiate(oldSubAsset) as GameObject;
 					m_WeaponObjectOldSub.transform.parent = m_ParentInputWeapon.transform;
 					m_WeaponObjectOldSub.layer = m_ParentInputWeapon.layer;
 					m_WeaponObjectOldSub.transform.localPosition = SubWeaponPositionTable[(int)(weaponOld.WeaponType - 1)];
@@ -246,8 +246,8 @@ public class UI_WeaponShop : MonoBehaviour {
 					m_WeaponObjectOldSub.transform.localRotation = SubWeaponRotationTable[(int)(weaponOld.WeaponType - 1)];
 				}
 			}
-			UnityEngine.Object asset3 = assets.results[modelPath2].asset;
-			if (asset3 != null) {
+			UnityEngine.Object newAsset = assets.results[newModelPath].asset;
+			if (newAsset != null) {
 				if (m_WeaponObjectNew != null) {
 					UnityEngine.Object.Destroy(m_WeaponObjectNew);
 					m_WeaponObjectNew = null;
@@ -255,16 +255,16 @@ public class UI_WeaponShop : MonoBehaviour {
 				if (parentOutputWeapon == null) {
 					return;
 				}
-				m_WeaponObjectNew = UnityEngine.Object.Instantiate(asset3) as GameObject;
+				m_WeaponObjectNew = UnityEngine.Object.Instantiate(newAsset) as GameObject;
 				m_WeaponObjectNew.transform.parent = parentOutputWeapon.transform;
 				m_WeaponObjectNew.layer = parentOutputWeapon.layer;
 				m_WeaponObjectNew.transform.localPosition = WeaponPositionTable[(int)(weaponNew.WeaponType - 1)];
 				m_WeaponObjectNew.transform.localScale = WeaponScaleTable[(int)(weaponNew.WeaponType - 1)];
 				m_WeaponObjectNew.transform.localRotation = WeaponRotationTable[(int)(weaponNew.WeaponType - 1)];
 			}
-			if (modelPath4 != null) {
-				UnityEngine.Object asset4 = assets.results[modelPath4].asset;
-				if (asset4 != null) {
+			if (newSubModelPath != null) {
+				UnityEngine.Object newSubAsset = assets.results[newSubModelPath].asset;
+				if (newSubAsset != null) {
 					if (m_WeaponObjectNewSub != null) {
 						UnityEngine.Object.Destroy(m_WeaponObjectNewSub);
 						m_WeaponObjectNewSub = null;
@@ -272,7 +272,7 @@ public class UI_WeaponShop : MonoBehaviour {
 					if (parentOutputWeapon == null) {
 						return;
 					}
-					m_WeaponObjectNewSub = UnityEngine.Object.Instantiate(asset4) as GameObject;
+					m_WeaponObjectNewSub = UnityEngine.Object.Instantiate(newSubAsset) as GameObject;
 					m_WeaponObjectNewSub.transform.parent = parentOutputWeapon.transform;
 					m_WeaponObjectNewSub.layer = parentOutputWeapon.layer;
 					m_WeaponObjectNewSub.transform.localPosition = SubWeaponPositionTable[(int)(weaponNew.WeaponType - 1)];
@@ -326,11 +326,11 @@ public class UI_WeaponShop : MonoBehaviour {
 				if (isEnhanceMode) {
 					// The result panel is parented to the shared UI root rather than to this
 					// screen. It is destroyed before the scene closes or continues.
-					GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_WeaponEnhanceResult")) as GameObject;
-					gameObject.transform.parent = Singleton<UIManager>.I.UIParent.transform;
-					gameObject.transform.localScale = Vector3.one;
-					gameObject.transform.localPosition = Vector3.zero;
-					UI_WeaponEnhanceResult weaponEnhanceResult = gameObject.GetComponent<UI_WeaponEnhanceResult>();
+					GameObject enhanceResultObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_WeaponEnhanceResult")) as GameObject;
+					enhanceResultObject.transform.parent = Singleton<UIManager>.I.UIParent.transform;
+					enhanceResultObject.transform.localScale = Vector3.one;
+					enhanceResultObject.transform.localPosition = Vector3.zero;
+					UI_WeaponEnhanceResult weaponEnhanceResult = enhanceResultObject.GetComponent<UI_WeaponEnhanceResult>();
 					weaponEnhanceResult.m_WeaponBefore = weaponOld;
 					weaponEnhanceResult.m_WeaponAfter = weaponNew;
 					weaponEnhanceResult.m_OnButton = delegate(bool bDecide)
@@ -351,11 +351,11 @@ public class UI_WeaponShop : MonoBehaviour {
 						}
 					};
 				} else {
-					GameObject gameObject2 = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_WeaponEvolutionResult")) as GameObject;
-					gameObject2.transform.parent = Singleton<UIManager>.I.UIParent.transform;
-					gameObject2.transform.localScale = Vector3.one;
-					gameObject2.transform.localPosition = Vector3.zero;
-					UI_WeaponEvolutionResult weaponEvolutionResult = gameObject2.GetComponent<UI_WeaponEvolutionResult>();
+					GameObject evolutionResultObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_WeaponEvolutionResult")) as GameObject;
+					evolutionResultObject.transform.parent = Singleton<UIManager>.I.UIParent.transform;
+					evolutionResultObject.transform.localScale = Vector3.one;
+					evolutionResultObject.transform.localPosition = Vector3.zero;
+					UI_WeaponEvolutionResult weaponEvolutionResult = evolutionResultObject.GetComponent<UI_WeaponEvolutionResult>();
 					weaponEvolutionResult.m_WeaponAfter = weaponNew;
 					weaponEvolutionResult.m_OnButton = delegate
 					{
@@ -399,11 +399,11 @@ public class UI_WeaponShop : MonoBehaviour {
 	/// Without a callback the clip is only started. With one, a coroutine waits for the clip to
 	/// end.
 	/// </summary>
-	private void PlayAnimation(Animation anim, string index, Action onComplete = null) {
+	private void PlayAnimation(Animation anim, string clipName, Action onComplete = null) {
 		if (onComplete != null) {
-			StartCoroutine(PlayAnimation_Impl(anim, index, onComplete));
+			StartCoroutine(PlayAnimation_Impl(anim, clipName, onComplete));
 		} else {
-			anim.Play(index);
+			anim.Play(clipName);
 		}
 	}
 
@@ -412,8 +412,8 @@ public class UI_WeaponShop : MonoBehaviour {
 	/// exits and onComplete still runs. If this behaviour is disabled, the coroutine stops and
 	/// onComplete never runs.
 	/// </summary>
-	private IEnumerator PlayAnimation_Impl(Animation anim, string index, Action onComplete) {
-		anim.Play(index);
+	private IEnumerator PlayAnimation_Impl(Animation anim, string clipName, Action onComplete) {
+		anim.Play(clipName);
 		while (anim != null && anim.isPlaying) {
 			yield return new WaitForEndOfFrame();
 		}
