@@ -110,13 +110,13 @@ public class UI_WeaponSkillDetail : MonoBehaviour
             {
                 continue;
             }
-            var obj = m_SKillDetailItems[x.i];
-            if ((obj == null))
+            var detailItem = m_SKillDetailItems[x.i];
+            if ((detailItem == null))
             {
                 continue;
             }
-            obj.gameObject.SetActive(true);
-            obj.Setup(x.v, m_ForceNoDetailFlag);
+            detailItem.gameObject.SetActive(true);
+            detailItem.Setup(x.v, m_ForceNoDetailFlag);
         }
 
         int listHeight = 270;
@@ -136,13 +136,13 @@ public class UI_WeaponSkillDetail : MonoBehaviour
         int pos = 0;
 
         /// 上詰めで再設置
-        foreach (UI_WeaponSkillDetailItem obj in m_SKillDetailItems)
+        foreach (UI_WeaponSkillDetailItem detailItem in m_SKillDetailItems)
         {
-            if ((obj != null) && (obj.gameObject.activeSelf))
+            if ((detailItem != null) && (detailItem.gameObject.activeSelf))
             {
                 // Vector3.down * pos sets y to -pos, so rows stack downward from the top.
-                obj.gameObject.transform.localPosition = Vector3.down * pos;
-                pos += obj.ItemHeight + baseSpace;
+                detailItem.gameObject.transform.localPosition = Vector3.down * pos;
+                pos += detailItem.ItemHeight + baseSpace;
             }
         }
     }
@@ -171,13 +171,13 @@ public class UI_WeaponSkillDetail : MonoBehaviour
             {
                 continue;
             }
-            var obj = m_AccessorySkillDetailItems[i];
-            if ((obj == null))
+            var detailItem = m_AccessorySkillDetailItems[i];
+            if ((detailItem == null))
             {
                 continue;
             }
-            obj.gameObject.SetActive(true);
-            obj.Setup(skill, m_ForceNoDetailFlag);
+            detailItem.gameObject.SetActive(true);
+            detailItem.Setup(skill, m_ForceNoDetailFlag);
         }
 
         int listHeight = 180;
@@ -201,12 +201,12 @@ public class UI_WeaponSkillDetail : MonoBehaviour
         int pos = 0;
 
         /// 上詰めで再設置
-        foreach (UI_WeaponSkillDetailItem obj in m_AccessorySkillDetailItems)
+        foreach (UI_WeaponSkillDetailItem detailItem in m_AccessorySkillDetailItems)
         {
-            if ((obj != null) && (obj.gameObject.activeSelf))
+            if ((detailItem != null) && (detailItem.gameObject.activeSelf))
             {
-                obj.gameObject.transform.localPosition = Vector3.down * pos;
-                pos += obj.ItemHeight + baseSpace;
+                detailItem.gameObject.transform.localPosition = Vector3.down * pos;
+                pos += detailItem.ItemHeight + baseSpace;
             }
         }
     }
@@ -227,53 +227,53 @@ public class UI_WeaponSkillDetail : MonoBehaviour
         }
         m_AccessorySkills.Clear();
 
-        Skill skill = new Skill();
+        Skill weaponSkill1 = new Skill();
         // Every row shares the unit's reduction flag and ratio. With no unit, there is no
         // reduction and the ratio is 0, which gives the normal cost colour.
-        skill.IsSpReduction = m_Unit != null ? m_Unit.SkillIsSpCostResuction : false;
-        skill.ReductRatio = m_Unit != null ? m_Unit.SkillSpCostReductionRate : 0f;
-        skill.Type = m_Weapon.wsType1;
-        skill.Id = m_Weapon.wsId1;
-        skill.Name = m_Weapon.wsName1;
-        skill.Desc = m_Weapon.wsDesc1;
+        weaponSkill1.IsSpReduction = m_Unit != null ? m_Unit.SkillIsSpCostResuction : false;
+        weaponSkill1.ReductRatio = m_Unit != null ? m_Unit.SkillSpCostReductionRate : 0f;
+        weaponSkill1.Type = m_Weapon.wsType1;
+        weaponSkill1.Id = m_Weapon.wsId1;
+        weaponSkill1.Name = m_Weapon.wsName1;
+        weaponSkill1.Desc = m_Weapon.wsDesc1;
         // A unit's passive skills may change the shown cost. With no unit, the weapon's own cost
         // is shown.
-        skill.Sp = m_Unit != null ? m_Unit.GetSPCostWithPassiveSkill(m_Weapon.wsSp1) : (m_Weapon.wsSp1);
-        skill.ColorType = m_Weapon.wsDType1;
-        m_Skills.Add(skill);
+        weaponSkill1.Sp = m_Unit != null ? m_Unit.GetSPCostWithPassiveSkill(m_Weapon.wsSp1) : (m_Weapon.wsSp1);
+        weaponSkill1.ColorType = m_Weapon.wsDType1;
+        m_Skills.Add(weaponSkill1);
 
-        Skill skill2 = new Skill();
-        skill2.IsSpReduction = m_Unit != null ? m_Unit.SkillIsSpCostResuction : false;
-        skill2.ReductRatio = m_Unit != null ? m_Unit.SkillSpCostReductionRate : 0f;
-        skill2.Type = m_Weapon.wsType2;
-        skill2.Id = m_Weapon.wsId2;
-        skill2.Name = m_Weapon.wsName2;
-        skill2.Desc = m_Weapon.wsDesc2;
-        skill2.Sp = m_Unit != null ? m_Unit.GetSPCostWithPassiveSkill(m_Weapon.wsSp2) : (m_Weapon.wsSp2);
-        skill2.ColorType = m_Weapon.wsDType2;
-        m_Skills.Add(skill2);
+        Skill weaponSkill2 = new Skill();
+        weaponSkill2.IsSpReduction = m_Unit != null ? m_Unit.SkillIsSpCostResuction : false;
+        weaponSkill2.ReductRatio = m_Unit != null ? m_Unit.SkillSpCostReductionRate : 0f;
+        weaponSkill2.Type = m_Weapon.wsType2;
+        weaponSkill2.Id = m_Weapon.wsId2;
+        weaponSkill2.Name = m_Weapon.wsName2;
+        weaponSkill2.Desc = m_Weapon.wsDesc2;
+        weaponSkill2.Sp = m_Unit != null ? m_Unit.GetSPCostWithPassiveSkill(m_Weapon.wsSp2) : (m_Weapon.wsSp2);
+        weaponSkill2.ColorType = m_Weapon.wsDType2;
+        m_Skills.Add(weaponSkill2);
 
-        Skill skill3 = new Skill();
-        skill3.IsSpReduction = m_Unit != null ? m_Unit.SkillIsSpCostResuction : false;
-        skill3.ReductRatio = m_Unit != null ? m_Unit.SkillSpCostReductionRate : 0f;
-        skill3.Type = m_Weapon.wsType3;
-        skill3.Id = (int)m_Weapon.wsId3;
-        skill3.Name = m_Weapon.wsName3;
-        skill3.Desc = m_Weapon.wsDesc3;
-        skill3.Sp = m_Unit != null ? m_Unit.GetSPCostWithPassiveSkill(m_Weapon.wsSp3) : (m_Weapon.wsSp3);
-        skill3.ColorType = m_Weapon.wsDType3;
-        m_Skills.Add(skill3);
+        Skill weaponSkill3 = new Skill();
+        weaponSkill3.IsSpReduction = m_Unit != null ? m_Unit.SkillIsSpCostResuction : false;
+        weaponSkill3.ReductRatio = m_Unit != null ? m_Unit.SkillSpCostReductionRate : 0f;
+        weaponSkill3.Type = m_Weapon.wsType3;
+        weaponSkill3.Id = (int)m_Weapon.wsId3;
+        weaponSkill3.Name = m_Weapon.wsName3;
+        weaponSkill3.Desc = m_Weapon.wsDesc3;
+        weaponSkill3.Sp = m_Unit != null ? m_Unit.GetSPCostWithPassiveSkill(m_Weapon.wsSp3) : (m_Weapon.wsSp3);
+        weaponSkill3.ColorType = m_Weapon.wsDType3;
+        m_Skills.Add(weaponSkill3);
 
-        Skill skill4 = new Skill();
-        skill4.IsSpReduction = m_Unit != null ? m_Unit.SkillIsSpCostResuction : false;
-        skill4.ReductRatio = m_Unit != null ? m_Unit.SkillSpCostReductionRate : 0f;
-        skill4.Type = m_Weapon.wsType4;
-        skill4.Id = (int)m_Weapon.wsId4;
-        skill4.Name = m_Weapon.wsName4;
-        skill4.Desc = m_Weapon.wsDesc4;
-        skill4.Sp = m_Unit != null ? m_Unit.GetSPCostWithPassiveSkill(m_Weapon.wsSp4) : (m_Weapon.wsSp4);
-        skill4.ColorType = m_Weapon.wsDType4;
-        m_Skills.Add(skill4);
+        Skill weaponSkill4 = new Skill();
+        weaponSkill4.IsSpReduction = m_Unit != null ? m_Unit.SkillIsSpCostResuction : false;
+        weaponSkill4.ReductRatio = m_Unit != null ? m_Unit.SkillSpCostReductionRate : 0f;
+        weaponSkill4.Type = m_Weapon.wsType4;
+        weaponSkill4.Id = (int)m_Weapon.wsId4;
+        weaponSkill4.Name = m_Weapon.wsName4;
+        weaponSkill4.Desc = m_Weapon.wsDesc4;
+        weaponSkill4.Sp = m_Unit != null ? m_Unit.GetSPCostWithPassiveSkill(m_Weapon.wsSp4) : (m_Weapon.wsSp4);
+        weaponSkill4.ColorType = m_Weapon.wsDType4;
+        m_Skills.Add(weaponSkill4);
 
         // Accessory skills are built only under the same unlock and equip conditions that
         // SetupAccessorySkillDetailItems checks. The early return leaves the accessory list empty.
@@ -287,35 +287,35 @@ public class UI_WeaponSkillDetail : MonoBehaviour
             // action row instead of the "no skill" auto row.
             if (m_Skills[0].Type == 0) { m_Skills[0].Type = 1; } // 武器スキルが0(スキルなし)なら、１(アクションスキル)に変更する
             // Accessory skills never set Sp, so it stays 0.
-            Skill skill5 = new Skill();
-            skill5.IsSpReduction = m_Unit != null ? m_Unit.SkillIsSpCostResuction : false;
-            skill5.ReductRatio = m_Unit != null ? m_Unit.SkillSpCostReductionRate : 0f;
-            skill5.Type = m_Accessory.sType1;
-            skill5.Id = m_Accessory.sId1;
-            skill5.Name = m_Accessory.sName1;
-            skill5.Desc = m_Accessory.sDesc1;
-            skill5.ColorType = m_Accessory.sDType1;
-            m_AccessorySkills.Add(skill5);
+            Skill accessorySkill1 = new Skill();
+            accessorySkill1.IsSpReduction = m_Unit != null ? m_Unit.SkillIsSpCostResuction : false;
+            accessorySkill1.ReductRatio = m_Unit != null ? m_Unit.SkillSpCostReductionRate : 0f;
+            accessorySkill1.Type = m_Accessory.sType1;
+            accessorySkill1.Id = m_Accessory.sId1;
+            accessorySkill1.Name = m_Accessory.sName1;
+            accessorySkill1.Desc = m_Accessory.sDesc1;
+            accessorySkill1.ColorType = m_Accessory.sDType1;
+            m_AccessorySkills.Add(accessorySkill1);
 
-            Skill skill6 = new Skill();
-            skill6.IsSpReduction = m_Unit != null ? m_Unit.SkillIsSpCostResuction : false;
-            skill6.ReductRatio = m_Unit != null ? m_Unit.SkillSpCostReductionRate : 0f;
-            skill6.Type = m_Accessory.sType2;
-            skill6.Id = m_Accessory.sId2;
-            skill6.Name = m_Accessory.sName2;
-            skill6.Desc = m_Accessory.sDesc2;
-            skill6.ColorType = m_Accessory.sDType2;
-            m_AccessorySkills.Add(skill6);
+            Skill accessorySkill2 = new Skill();
+            accessorySkill2.IsSpReduction = m_Unit != null ? m_Unit.SkillIsSpCostResuction : false;
+            accessorySkill2.ReductRatio = m_Unit != null ? m_Unit.SkillSpCostReductionRate : 0f;
+            accessorySkill2.Type = m_Accessory.sType2;
+            accessorySkill2.Id = m_Accessory.sId2;
+            accessorySkill2.Name = m_Accessory.sName2;
+            accessorySkill2.Desc = m_Accessory.sDesc2;
+            accessorySkill2.ColorType = m_Accessory.sDType2;
+            m_AccessorySkills.Add(accessorySkill2);
 
-            Skill skill7 = new Skill();
-            skill7.IsSpReduction = m_Unit != null ? m_Unit.SkillIsSpCostResuction : false;
-            skill7.ReductRatio = m_Unit != null ? m_Unit.SkillSpCostReductionRate : 0f;
-            skill7.Type = m_Accessory.sType3;
-            skill7.Id = (int)m_Accessory.sId3;
-            skill7.Name = m_Accessory.sName3;
-            skill7.Desc = m_Accessory.sDesc3;
-            skill7.ColorType = m_Accessory.sDType3;
-            m_AccessorySkills.Add(skill7);
+            Skill accessorySkill3 = new Skill();
+            accessorySkill3.IsSpReduction = m_Unit != null ? m_Unit.SkillIsSpCostResuction : false;
+            accessorySkill3.ReductRatio = m_Unit != null ? m_Unit.SkillSpCostReductionRate : 0f;
+            accessorySkill3.Type = m_Accessory.sType3;
+            accessorySkill3.Id = (int)m_Accessory.sId3;
+            accessorySkill3.Name = m_Accessory.sName3;
+            accessorySkill3.Desc = m_Accessory.sDesc3;
+            accessorySkill3.ColorType = m_Accessory.sDType3;
+            m_AccessorySkills.Add(accessorySkill3);
         }
     }
 
