@@ -28,12 +28,12 @@ public class UI_World : UIController
 				onComplete(false);
 				return;
 			}
-			var list = ret.result.worlds;
-			var current = list.FirstOrDefault(w => w.id == Singleton<GlobalDataManager>.I.m_CommonSaveData.lastWorldId) ?? list[0];
-			Singleton<GlobalDataManager>.I.m_CurrentWorld = current;
-			Singleton<GlobalDataManager>.I.m_CommonSaveData.lastWorldId = current.id;
+			var worlds = ret.result.worlds;
+			var currentWorld = worlds.FirstOrDefault(w => w.id == Singleton<GlobalDataManager>.I.m_CommonSaveData.lastWorldId) ?? worlds[0];
+			Singleton<GlobalDataManager>.I.m_CurrentWorld = currentWorld;
+			Singleton<GlobalDataManager>.I.m_CommonSaveData.lastWorldId = currentWorld.id;
 
-			foreach (AreaModel.Param area in current.areas)
+			foreach (AreaModel.Param area in currentWorld.areas)
 			{
 				if (area.AreaStatus >= AreaModel.Param.Status.Maintenance || !Singleton<OutGameManager>.I.isAreaInCurrentWorldMapPage(area.areaId))
 				{
@@ -45,9 +45,9 @@ public class UI_World : UIController
 				item.transform.localScale = Vector3.one;
 				item.SetActive(true);
 				item.GetComponentInChildren<UILabel>().text = area.name;
-				UIButtonMessage message = item.GetComponent<UIButtonMessage>();
-				message.target = this.gameObject;
-				message.functionName = "OnClickArea";
+				UIButtonMessage buttonMessage = item.GetComponent<UIButtonMessage>();
+				buttonMessage.target = this.gameObject;
+				buttonMessage.functionName = "OnClickArea";
 			}
 			m_Grid.Reposition();
 			base.Open(onComplete);
