@@ -84,12 +84,12 @@ public static class Util
 	/// </summary>
 	public static GameObject Instantiate(GameObject prefab, Transform parent)
 	{
-		GameObject obj = UnityEngine.Object.Instantiate(prefab) as GameObject;
-		obj.transform.parent = parent;
-		obj.transform.localPosition = Vector3.zero;
-		obj.transform.localRotation = Quaternion.identity;
-		obj.transform.localScale = Vector3.one;
-		return obj;
+		GameObject copy = UnityEngine.Object.Instantiate(prefab) as GameObject;
+		copy.transform.parent = parent;
+		copy.transform.localPosition = Vector3.zero;
+		copy.transform.localRotation = Quaternion.identity;
+		copy.transform.localScale = Vector3.one;
+		return copy;
 	}
 
 	/// <summary>
