@@ -57,19 +57,19 @@ public class ZoneHealBulletController : PumpkinBomb
 	void Start()
 	{
 		int count = 0;
-		ZoneHealBulletController cur = null;
+		ZoneHealBulletController firstZone = null;
 
 		// Counts every zone in shooter.bullets, whatever its burretId, including this one.
-		foreach( var obj in shooter.bullets ) {
-			if( obj == null ) {
+		foreach( var bulletObject in shooter.bullets ) {
+			if( bulletObject == null ) {
 				continue;
 			}
-			var zone = obj.GetComponent<ZoneHealBulletController>();
+			var zone = bulletObject.GetComponent<ZoneHealBulletController>();
 			if( zone==null ) {
 				continue;
 			}
-			if( cur==null )
-				cur = zone;
+			if( firstZone==null )
+				firstZone = zone;
 			++count;
 		}
 
@@ -77,10 +77,10 @@ public class ZoneHealBulletController : PumpkinBomb
 		// inherits its id.
 		if( count > placementMax ) {
 			//	最初のIDを引き継ぐ
-			id = cur.id;
+			id = firstZone.id;
 			//	古い
-			shooter.bullets.Remove( cur.gameObject );
-			GameObject.Destroy( cur.gameObject );
+			shooter.bullets.Remove( firstZone.gameObject );
+			GameObject.Destroy( firstZone.gameObject );
 		} else {
 			id = count-1;
 		}
