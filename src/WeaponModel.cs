@@ -462,25 +462,25 @@ public class WeaponModel : BaseModel
 		/// </summary>
 		public List<string> GetMotionPathInGame() {
 
-			List<string> list = new List<string>();
+			List<string> motionPaths = new List<string>();
 
 			if (wsType1 == 1) {
-				AddActionSkillMotionPath(wsId1, list);
+				AddActionSkillMotionPath(wsId1, motionPaths);
 			}
 			if (wsType2 == 1) {
-				AddActionSkillMotionPath(wsId2, list);
+				AddActionSkillMotionPath(wsId2, motionPaths);
 			}
 			if (wsType3 == 1) {
-				AddActionSkillMotionPath((int)wsId3, list);
+				AddActionSkillMotionPath((int)wsId3, motionPaths);
 			}
 			if (wsType4 == 1) {
-				AddActionSkillMotionPath((int)wsId4, list);
+				AddActionSkillMotionPath((int)wsId4, motionPaths);
 			}
 
-			return list;
+			return motionPaths;
 		}
 
-		private void AddActionSkillMotionPath(int actionSkillId, List<string> list) {
+		private void AddActionSkillMotionPath(int actionSkillId, List<string> motionPaths) {
 
 			// Skill ids or attack ids missing from the tables are skipped without error.
 			if (ActionSkillTable.Datas.ContainsKey(actionSkillId)) {
@@ -502,7 +502,7 @@ public class WeaponModel : BaseModel
 							}
 							//アニメーションの読み込みは読み込んでいる本体を読み込むようにする。
 							//ファイルはPath指定にすり替えているので、予めpath名を指定しておく
-							list.Add(motionPath + ao.animeName + motionExtention);
+							motionPaths.Add(motionPath + ao.animeName + motionExtention);
 
 							//タッチ行動の場合はタッチバリエーション文字列を追加する
 							if (actionSkill.Touchable && ao != null) {
@@ -510,7 +510,7 @@ public class WeaponModel : BaseModel
 								// without prefix or extension.
 								for (int touchCount = 0; touchCount < actionSkill.TouchActionLength; touchCount++) {
 									string touchMotion = ao.animeName + "_tap_" + touchCount;
-									list.Add(touchMotion);
+									motionPaths.Add(touchMotion);
 								}
 							}
 						}
@@ -568,13 +568,13 @@ public class WeaponModel : BaseModel
 	{
 		// D8 zero-pads the id, so 1234 gives "Weapon/Prefabs/wep_00001234.prefab". "_sub" goes
 		// before the extension.
-		string text = string.Format("Weapon/Prefabs/wep_{0:D8}", weaponId);
+		string path = string.Format("Weapon/Prefabs/wep_{0:D8}", weaponId);
 		if (isSub)
 		{
-			text += "_sub";
+			path += "_sub";
 		}
-		text += ".prefab";
-		return text;
+		path += ".prefab";
+		return path;
 	}
 	
 	public static string GetImagePath(int weaponId)
@@ -589,8 +589,7 @@ public class WeaponModel : BaseModel
 		// default weapon, so the list must not be empty.
 		int index = (int)weaponType - 1;
 		index = Mathf.Clamp(index, 0, Singleton<GlobalDataManager>.I.m_Environment.defaultWeapons.weapons.Count - 1);
-		WeaponModel.Param param = Singleton<GlobalDataManager>.I.m_Environment.defaultWeapons.weapons[index];
-		return param;
+		return Singleton<GlobalDataManager>.I.m_Environment.defaultWeapons.weapons[index];
 	}
 	
 	/// <summary>
@@ -637,13 +636,13 @@ public class WeaponModel : BaseModel
 	
 	public static List<WeaponModel.Param> GetEvolveMaterialsForWeapon(WeaponModel.Param weaponToEvolve)
 	{
-		List<WeaponModel.Param> list = new List<WeaponModel.Param>();
+		List<WeaponModel.Param> materials = new List<WeaponModel.Param>();
 		// Each cost entry is resolved independently and capped at its own num.
-		foreach (WeaponModel.EvolveItemParam current in weaponToEvolve.itemCost)
+		foreach (WeaponModel.EvolveItemParam evolveItem in weaponToEvolve.itemCost)
 		{
-			list.AddRange(WeaponModel.GetEvolveMaterialsForWeaponList(weaponToEvolve, current, true));
+			materials.AddRange(WeaponModel.GetEvolveMaterialsForWeaponList(weaponToEvolve, evolveItem, true));
 		}
-		return list;
+		return materials;
 	}
 	
 	public static int GetEvolveMaterialsNum(WeaponModel.Param weaponToEvolve, WeaponModel.EvolveItemParam evolveItem)
@@ -659,26 +658,26 @@ public class WeaponModel : BaseModel
 		List<string> disabledUwids = new List<string>();
 		Singleton<GlobalDataManager>.I.m_Player.decks.ForEach(delegate(DeckModel.Param deck)
 		{
-			IEnumerable<string> collection = from u in deck.units
+			IEnumerable<string> equippedUwids = from u in deck.units
 			where u.UwId != "0"
 			select u.UwId;
-			disabledUwids.AddRange(collection);
+			disabledUwids.AddRange(equippedUwids);
 		});
 		// The weapon being evolved cannot consume itself.
 		disabledUwids.Add(weaponToEvolve.uwId);
 		// Only spare weapons whose wId equals the required item id qualify.
-		List<WeaponModel.Param> result = Singleton<GlobalDataManager>.I.m_Player.stockWeapons.FindAll((WeaponModel.Param w) => w.wId == evolveItem.iId && !disabledUwids.Contains(w.uwId));
+		List<WeaponModel.Param> materials = Singleton<GlobalDataManager>.I.m_Player.stockWeapons.FindAll((WeaponModel.Param w) => w.wId == evolveItem.iId && !disabledUwids.Contains(w.uwId));
 		// Lowest level first, so the cap keeps the lowest-level copies. Order among equal levels
 		// is not fixed.
-		result.Sort(delegate(WeaponModel.Param a, WeaponModel.Param b)
+		materials.Sort(delegate(WeaponModel.Param a, WeaponModel.Param b)
 		{
 			return a.level.CompareTo(b.level);
 		});
 		// With 5 matches and num 3, the last 2 are dropped and 3 remain.
-		if (shouldCut && result.Count<WeaponModel.Param>() > evolveItem.num)
+		if (shouldCut && materials.Count<WeaponModel.Param>() > evolveItem.num)
 		{
-			result.RemoveRange(evolveItem.num, result.Count<WeaponModel.Param>() - evolveItem.num);
+			materials.RemoveRange(evolveItem.num, materials.Count<WeaponModel.Param>() - evolveItem.num);
 		}
-		return result;
+		return materials;
 	}
 }
