@@ -658,15 +658,15 @@ public partial class UI_WeaponEditList : UIController
 	/// </summary>
 	private void Awake()
 	{
-		UIButtonMessage uIButtonMessage = null;
+		UIButtonMessage buttonMessage = null;
 		m_SpriteCursorLeft.gameObject.AddComponent<BoxCollider>().size = new Vector3(70f, 160f, 1f);
-		uIButtonMessage = m_SpriteCursorLeft.gameObject.AddComponent<UIButtonMessage>();
-		uIButtonMessage.target = base.gameObject;
-		uIButtonMessage.functionName = "OnButton";
+		buttonMessage = m_SpriteCursorLeft.gameObject.AddComponent<UIButtonMessage>();
+		buttonMessage.target = base.gameObject;
+		buttonMessage.functionName = "OnButton";
 		m_SpriteCursorRight.gameObject.AddComponent<BoxCollider>().size = new Vector3(70f, 160f, 1f);
-		uIButtonMessage = m_SpriteCursorRight.gameObject.AddComponent<UIButtonMessage>();
-		uIButtonMessage.target = base.gameObject;
-		uIButtonMessage.functionName = "OnButton";
+		buttonMessage = m_SpriteCursorRight.gameObject.AddComponent<UIButtonMessage>();
+		buttonMessage.target = base.gameObject;
+		buttonMessage.functionName = "OnButton";
 		m_EquipIconParent = base.transform.FindChild("Anchor UnitName/Sprite Status/Sprite Equip");
 	}
 
@@ -716,10 +716,10 @@ public partial class UI_WeaponEditList : UIController
 	public void Open(List<WeaponModel.Param> weapons, Vector3 modelPosition, List<UnitModel.Param> equipments = null, UnitModel.Param unit = null)
 	{
 		bool isEnableAccessory = Singleton<GlobalDataManager>.I.m_Player.IsEnableAccessory;
-		Transform transform = base.gameObject.transform.FindChild("Anchor WeaponName/Button Accessory");
-		if (transform != null)
+		Transform accessoryButtonTransform = base.gameObject.transform.FindChild("Anchor WeaponName/Button Accessory");
+		if (accessoryButtonTransform != null)
 		{
-			m_ButtonAccessory = transform.GetComponent<UIButton>();
+			m_ButtonAccessory = accessoryButtonTransform.GetComponent<UIButton>();
 		}
 		if (m_ButtonAccessory != null)
 		{
@@ -737,8 +737,8 @@ public partial class UI_WeaponEditList : UIController
 		// Panels are moved to their hidden positions before anything is filled in, so the later
 		// ease-in starts off screen.
 		ReadyToEaseInUI();
-		WeaponModel.Param equipein = ((unit != null) ? unit.Weapon : null);
-		m_TempWeapon = (m_EquipedWeapon = equipein);
+		WeaponModel.Param unitWeapon = ((unit != null) ? unit.Weapon : null);
+		m_TempWeapon = (m_EquipedWeapon = unitWeapon);
 		if (m_SelectWeapons != null)
 		{
 			m_SelectWeapons.Clear();
@@ -750,7 +750,7 @@ public partial class UI_WeaponEditList : UIController
 		m_ScrollView = m_WeaponList.gameObject.GetComponent<UIScrollView>();
 		m_ScrollView.enabled = false;
 		isMovingPage = false;
-		m_EquipWeapon = equipein;
+		m_EquipWeapon = unitWeapon;
 		m_Weapons = weapons;
 		m_Equipments = equipments;
 		m_CurrentListPageNum = 0;
@@ -759,11 +759,11 @@ public partial class UI_WeaponEditList : UIController
 			m_TempWeapon = null;
 		}
 		// The last argument is true only when the unit has a weapon.
-		SetupWeapoList(weapons, equipein, equipments, !(equipein == null));
-		SetupSortList(weapons, equipein, equipments);
+		SetupWeapoList(weapons, unitWeapon, equipments, !(unitWeapon == null));
+		SetupSortList(weapons, unitWeapon, equipments);
 		System.Action c = delegate
 		{
-			OnUpdateWeaponList(equipein);
+			OnUpdateWeaponList(unitWeapon);
 			OnAttachWeapon(m_TempWeapon);
 			EaseInUI();
 			UpdateTutorialFinger();
@@ -949,7 +949,7 @@ public partial class UI_WeaponEditList : UIController
 	/// </summary>
 	private UnitModel.Param GetEquipedUnit(WeaponModel.Param weapon, List<UnitModel.Param> units)
 	{
-		UnitModel.Param result = null;
+		UnitModel.Param equipedUnit = null;
 		if (units != null)
 		{
 			IEnumerable<UnitModel.Param> source = from u in units
@@ -957,10 +957,10 @@ public partial class UI_WeaponEditList : UIController
 				select u;
 			if (source.Count() > 0)
 			{
-				result = source.First();
+				equipedUnit = source.First();
 			}
 		}
-		return result;
+		return equipedUnit;
 	}
 
 	/// <summary>
@@ -977,18 +977,18 @@ public partial class UI_WeaponEditList : UIController
 		m_SpriteCursorLeft.gameObject.SetActive(false);
 		foreach (UI_WeaponEditListItem item in m_WeaponListItems)
 		{
-			BoxCollider coll = item.GetComponentInChildren<BoxCollider>();
-			if (coll != null)
+			BoxCollider itemCollider = item.GetComponentInChildren<BoxCollider>();
+			if (itemCollider != null)
 			{
-				coll.enabled = false;
+				itemCollider.enabled = false;
 			}
 		}
 		m_SpriteCursor.gameObject.SetActive(false);
 		m_ScrollView.enabled = false;
-		SpringPanel springpanel = m_WeaponList.gameObject.GetComponent<SpringPanel>();
-		if (springpanel != null)
+		SpringPanel springPanel = m_WeaponList.gameObject.GetComponent<SpringPanel>();
+		if (springPanel != null)
 		{
-			Object.Destroy(springpanel);
+			Object.Destroy(springPanel);
 		}
 		// Rebuilding destroys the current items, so waiting here keeps an item from being removed
 		// while its icon is still loading.
@@ -1169,8 +1169,7 @@ public partial class UI_WeaponEditList : UIController
 			return UI_WeaponEditListItem.InfoType.Price;
 		default:
 		{
-			UI_WeaponEditListItem.InfoType result = ((mMode == MODE.SELL) ? UI_WeaponEditListItem.InfoType.Favorite : UI_WeaponEditListItem.InfoType.None);
-			return result;
+			return ((mMode == MODE.SELL) ? UI_WeaponEditListItem.InfoType.Favorite : UI_WeaponEditListItem.InfoType.None);
 		}
 		}
 	}
@@ -1211,9 +1210,9 @@ public partial class UI_WeaponEditList : UIController
 	/// </summary>
 	protected bool FilterWeapon(WeaponModel.Param w)
 	{
-		bool flag = mMode != MODE.EQUIPMENT && FilterTypes.Contains((ConfigModel.Param.FilterTypeWeapon)w.WeaponType);
-		flag = flag || FilterTypes.Contains((ConfigModel.Param.FilterTypeWeapon)(w.rarity + 11 - 1));
-		return !flag;
+		bool isFilteredOut = mMode != MODE.EQUIPMENT && FilterTypes.Contains((ConfigModel.Param.FilterTypeWeapon)w.WeaponType);
+		isFilteredOut = isFilteredOut || FilterTypes.Contains((ConfigModel.Param.FilterTypeWeapon)(w.rarity + 11 - 1));
+		return !isFilteredOut;
 	}
 
 	/// <summary>
@@ -1226,15 +1225,15 @@ public partial class UI_WeaponEditList : UIController
 		ClearList();
 		System.Func<WeaponModel.Param, int> sortFunc = SortTypeToSortFunc(SortType);
 		IEnumerable<WeaponModel.Param> filtered = weapons.Where((WeaponModel.Param w) => FilterWeapon(w));
-		List<WeaponModel.Param> list = ((SortOrder == ConfigModel.Param.SortOrder.ASC) ? filtered.OrderBy(sortFunc) : filtered.OrderByDescending(sortFunc)).ToList();
-		m_IsFiltered = list.Count < weapons.Count;
-		m_LabelNoItem.gameObject.SetActive(list.Count == 0);
-		m_TotalWeaponCount = list.Count;
+		List<WeaponModel.Param> sortedWeapons = ((SortOrder == ConfigModel.Param.SortOrder.ASC) ? filtered.OrderBy(sortFunc) : filtered.OrderByDescending(sortFunc)).ToList();
+		m_IsFiltered = sortedWeapons.Count < weapons.Count;
+		m_LabelNoItem.gameObject.SetActive(sortedWeapons.Count == 0);
+		m_TotalWeaponCount = sortedWeapons.Count;
 		// m_MaxListPageNum is the zero-based index of the last page: 18 items give pages 0 and 1.
-		m_MaxListPageNum = (list.Count > 0) ? (list.Count - 1) / LIST_VISIBLE_MAX : 0;
+		m_MaxListPageNum = (sortedWeapons.Count > 0) ? (sortedWeapons.Count - 1) / LIST_VISIBLE_MAX : 0;
 		if (isShowEquipedPage && equipedWeapon != null)
 		{
-			int index = list.FindIndex((WeaponModel.Param w) => w.uwId == equipedWeapon.uwId);
+			int index = sortedWeapons.FindIndex((WeaponModel.Param w) => w.uwId == equipedWeapon.uwId);
 			if (index >= 0)
 			{
 				m_CurrentListPageNum = index / LIST_VISIBLE_MAX;
@@ -1245,17 +1244,17 @@ public partial class UI_WeaponEditList : UIController
 			m_CurrentListPageNum = 0;
 		}
 		int start = m_CurrentListPageNum * LIST_VISIBLE_MAX;
-		int end = Mathf.Min(start + LIST_VISIBLE_MAX, list.Count);
+		int end = Mathf.Min(start + LIST_VISIBLE_MAX, sortedWeapons.Count);
 		UI_WeaponEditListItem.InfoType infoType = GetItemInfoType();
 		for (int i = start; i < end; i++)
 		{
-			WeaponModel.Param weapon = list[i];
-			GameObject gameObject = Object.Instantiate(Resources.Load("UI/Prefabs/UI_WeaponEditListItem")) as GameObject;
-			gameObject.transform.parent = m_WeaponList.transform;
-			gameObject.transform.localScale = Vector3.one;
+			WeaponModel.Param weapon = sortedWeapons[i];
+			GameObject itemObject = Object.Instantiate(Resources.Load("UI/Prefabs/UI_WeaponEditListItem")) as GameObject;
+			itemObject.transform.parent = m_WeaponList.transform;
+			itemObject.transform.localScale = Vector3.one;
 			int slot = i - start;
-			gameObject.transform.localPosition = new Vector3(236f * (float)(slot / ROW_MAX - 1), -236f * ((float)(slot % ROW_MAX) - (float)(ROW_MAX - 1) * 0.5f), 0f);
-			UI_WeaponEditListItem item = gameObject.GetComponent<UI_WeaponEditListItem>();
+			itemObject.transform.localPosition = new Vector3(236f * (float)(slot / ROW_MAX - 1), -236f * ((float)(slot % ROW_MAX) - (float)(ROW_MAX - 1) * 0.5f), 0f);
+			UI_WeaponEditListItem item = itemObject.GetComponent<UI_WeaponEditListItem>();
 			item.Open(weapon, true);
 			UnitModel.Param equipedUnit = GetEquipedUnit(weapon, equipments);
 			item.SetEquiped(equipedUnit != null, equipedUnit);
@@ -1288,12 +1287,12 @@ public partial class UI_WeaponEditList : UIController
 	{
 		if (m_SortList == null)
 		{
-			GameObject gameObject = Object.Instantiate(Resources.Load("UI/Prefabs/UI_WeaponSortList")) as GameObject;
-			gameObject.transform.parent = base.transform;
-			GameObjectHelper.SetLayerRecursively(gameObject, gameObject.transform.parent.gameObject.layer);
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.zero;
-			m_SortList = gameObject.GetComponent<UI_WeaponSortList>();
+			GameObject sortListObject = Object.Instantiate(Resources.Load("UI/Prefabs/UI_WeaponSortList")) as GameObject;
+			sortListObject.transform.parent = base.transform;
+			GameObjectHelper.SetLayerRecursively(sortListObject, sortListObject.transform.parent.gameObject.layer);
+			sortListObject.transform.localScale = Vector3.one;
+			sortListObject.transform.localPosition = Vector3.zero;
+			m_SortList = sortListObject.GetComponent<UI_WeaponSortList>();
 			m_SortList.gameObject.SetActive(false);
 		}
 		m_LabelSort.text = SortTypeToMessage(SortType);
@@ -1487,8 +1486,8 @@ public partial class UI_WeaponEditList : UIController
 				onComplete();
 				return;
 			}
-			string message2 = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_EQUIP_CONFIRM_SWAP), equipedUnit.Name);
-			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, message2, delegate(Dialog.Result sel)
+			string swapMessage = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_EQUIP_CONFIRM_SWAP), equipedUnit.Name);
+			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, swapMessage, delegate(Dialog.Result sel)
 			{
 				if (sel != Dialog.Result.No)
 				{
@@ -1516,8 +1515,8 @@ public partial class UI_WeaponEditList : UIController
 				onComplete();
 				return;
 			}
-			List<WeaponModel.Param> list = m_SelectWeapons.Where((WeaponModel.Param x) => x.rar >= RARITY_SELL_WARN).ToList();
-			if (list.Count == 0)
+			List<WeaponModel.Param> rareWeapons = m_SelectWeapons.Where((WeaponModel.Param x) => x.rar >= RARITY_SELL_WARN).ToList();
+			if (rareWeapons.Count == 0)
 			{
 				onComplete();
 				return;
@@ -1722,14 +1721,14 @@ public partial class UI_WeaponEditList : UIController
 		}
 		if (m_WeaponListItems != null)
 		{
-			int num = m_CurrentListPageNum + 1;
-			int num2 = m_MaxListPageNum + 1;
-			int num3 = m_WeaponListItems.Where((UI_WeaponEditListItem x) => x.m_Weapon.weaponId > 0).Count();
+			int currentPage = m_CurrentListPageNum + 1;
+			int pageCount = m_MaxListPageNum + 1;
+			int filledItemCount = m_WeaponListItems.Where((UI_WeaponEditListItem x) => x.m_Weapon.weaponId > 0).Count();
 			int maxWeapon = Singleton<GlobalDataManager>.I.m_Player.status.maxWeapon;
 			m_LabelWeaponCount.text = m_TotalWeaponCount.ToString("#,0");
 			m_LabelWeaponMax.text = maxWeapon.ToString("#,0");
-			m_LabelPageCount.text = $"{num}/{num2}";
-			if (num < num2)
+			m_LabelPageCount.text = $"{currentPage}/{pageCount}";
+			if (currentPage < pageCount)
 			{
 				if (!m_SpriteCursorRight.gameObject.activeSelf)
 				{
@@ -1740,7 +1739,7 @@ public partial class UI_WeaponEditList : UIController
 			{
 				m_SpriteCursorRight.gameObject.SetActive(false);
 			}
-			if (num > 1)
+			if (currentPage > 1)
 			{
 				if (!m_SpriteCursorLeft.gameObject.activeSelf)
 				{
@@ -1836,11 +1835,11 @@ public partial class UI_WeaponEditList : UIController
 		SetButtonOKEnable(bEnable: true);
 		// UwId 0 marks the default weapon entry: its name comes from the default weapon of its
 		// type and no level is shown.
-		bool flag = weapon.UwId == 0;
+		bool isDefaultWeapon = weapon.UwId == 0;
 		// EQUIPMENT mode prefixes stat values with "+".
-		string message = ((mMode != MODE.EQUIPMENT) ? string.Empty : "+");
-		string message2 = Singleton<MessageManager>.I.GetMessage(Common_msg.HUD_NOSKILL_L);
-		if (flag)
+		string statPrefix = ((mMode != MODE.EQUIPMENT) ? string.Empty : "+");
+		string noSkillText = Singleton<MessageManager>.I.GetMessage(Common_msg.HUD_NOSKILL_L);
+		if (isDefaultWeapon)
 		{
 			m_LabelLevel.text = string.Empty;
 			m_LabelLevel.gameObject.SetActive(false);
@@ -1852,16 +1851,16 @@ public partial class UI_WeaponEditList : UIController
 			m_LabelLevel.text = $"{weapon.level}/{weapon.levelMax}";
 			m_LabelName.text = weapon.name;
 		}
-		m_LabelAtk.text = message + weapon.atk.ToString("#,0");
-		m_LabelDef.text = message + weapon.def.ToString("#,0");
-		m_LabelHit.text = message + weapon.hit.ToString("#,0");
+		m_LabelAtk.text = statPrefix + weapon.atk.ToString("#,0");
+		m_LabelDef.text = statPrefix + weapon.def.ToString("#,0");
+		m_LabelHit.text = statPrefix + weapon.hit.ToString("#,0");
 		if (m_LabelWeaponSkill1 != null)
 		{
-			m_LabelWeaponSkill1.text = ((!string.IsNullOrEmpty(weapon.wsName1)) ? weapon.wsName1 : message2);
+			m_LabelWeaponSkill1.text = ((!string.IsNullOrEmpty(weapon.wsName1)) ? weapon.wsName1 : noSkillText);
 		}
 		if (weapon.HasElementDamage())
 		{
-			m_LabelElm.text = message + weapon.elemAtk.ToString("#,0");
+			m_LabelElm.text = statPrefix + weapon.elemAtk.ToString("#,0");
 			m_LabelElmName.gameObject.SetActive(true);
 			m_LabelElmName.text = weapon.GetElementName();
 			m_SpriteElm.gameObject.SetActive(true);
@@ -1886,41 +1885,41 @@ public partial class UI_WeaponEditList : UIController
 			m_SpriteBad.gameObject.SetActive(false);
 		}
 		// Star i shows when i < rarity, so rarity 4 lights stars 0 to 3.
-		foreach (var item in m_SpriteRare.Select((UISprite v, int i) => new
+		foreach (var rarityStar in m_SpriteRare.Select((UISprite v, int i) => new
 		{
 			v = v,
 			i = i
 		}))
 		{
-			item.v.spriteName = weapon.GetRarityStarSpriteName();
-			item.v.gameObject.SetActive(item.i < weapon.rarity);
+			rarityStar.v.spriteName = weapon.GetRarityStarSpriteName();
+			rarityStar.v.gameObject.SetActive(rarityStar.i < weapon.rarity);
 		}
-		foreach (var item2 in m_SpriteEvolFrame.Select((UISprite v, int i) => new
+		foreach (var evolFrame in m_SpriteEvolFrame.Select((UISprite v, int i) => new
 		{
 			v = v,
 			i = i
 		}))
 		{
 			// Frame i shows when i < evolMax, so evolMax 3 shows frames 0 to 2.
-			item2.v.gameObject.SetActive(item2.i < weapon.evolMax);
+			evolFrame.v.gameObject.SetActive(evolFrame.i < weapon.evolMax);
 		}
-		foreach (var item3 in m_SpriteEvolIcon.Select((UISprite v, int i) => new
+		foreach (var evolIcon in m_SpriteEvolIcon.Select((UISprite v, int i) => new
 		{
 			v = v,
 			i = i
 		}))
 		{
-			item3.v.spriteName = weapon.GetSpriteElmName();
+			evolIcon.v.spriteName = weapon.GetSpriteElmName();
 			// Icon i shows when i <= evolStep, so evolStep 0 still lights icon 0 and evolStep 2
 			// lights icons 0 to 2.
-			item3.v.gameObject.SetActive(item3.i <= weapon.evolStep);
+			evolIcon.v.gameObject.SetActive(evolIcon.i <= weapon.evolStep);
 		}
 		// The cursor sits on the item holding this weapon; when the weapon is not on the current
 		// page the cursor is hidden.
-		UI_WeaponEditListItem uI_WeaponEditListItem = m_WeaponListItems.Find((UI_WeaponEditListItem i) => i.m_Weapon.uwId == weapon.uwId);
-		if (uI_WeaponEditListItem != null)
+		UI_WeaponEditListItem cursorItem = m_WeaponListItems.Find((UI_WeaponEditListItem i) => i.m_Weapon.uwId == weapon.uwId);
+		if (cursorItem != null)
 		{
-			m_SpriteCursor.transform.localPosition = uI_WeaponEditListItem.transform.localPosition;
+			m_SpriteCursor.transform.localPosition = cursorItem.transform.localPosition;
 		}
 		else
 		{
@@ -1931,9 +1930,9 @@ public partial class UI_WeaponEditList : UIController
 		// tutorial update.
 		if (m_Player != null)
 		{
-			List<string> list = new List<string>();
+			List<string> modelPaths = new List<string>();
 			string modelPath = WeaponModel.GetModelPath(weapon.weaponId);
-			list.Add(modelPath);
+			modelPaths.Add(modelPath);
 			string subModelPath = null;
 			if (weapon.WeaponType == Refer.WeaponType.DoubleSword)
 			{
@@ -1942,9 +1941,9 @@ public partial class UI_WeaponEditList : UIController
 				{
 					return;
 				}
-				list.Add(subModelPath);
+				modelPaths.Add(subModelPath);
 			}
-			Singleton<ResourceManager>.I.LoadAsyncRequest(list, this, delegate(AssetsModel assets)
+			Singleton<ResourceManager>.I.LoadAsyncRequest(modelPaths, this, delegate(AssetsModel assets)
 			{
 				// this != null uses Unity's destroyed-object check, so a load finishing after the
 				// screen was destroyed is ignored. The old paths are unloaded only after the new
@@ -1984,7 +1983,7 @@ public partial class UI_WeaponEditList : UIController
 	{
 		if (m_LabelName != null)
 		{
-			int num = (m_SelectWeapons == null) ? 0 : m_SelectWeapons.Count;
+			int selectedCount = (m_SelectWeapons == null) ? 0 : m_SelectWeapons.Count;
 			switch (mMode)
 			{
 			case MODE.ENHANCE:
@@ -1997,13 +1996,13 @@ public partial class UI_WeaponEditList : UIController
 				m_LabelName.text = Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_DEFAULTMSG_EVOLVE);
 				break;
 			case MODE.SELL:
-				m_LabelName.text = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_DEFAULTMSG_SELL), num, SEQ_SELL_MAX);
+				m_LabelName.text = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_DEFAULTMSG_SELL), selectedCount, SEQ_SELL_MAX);
 				break;
 			case MODE.TRADE_PRIZE:
 				m_LabelName.text = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_TRADE_SELECT_RECEIVE));
 				break;
 			case MODE.TRADE_MATERIAL:
-				m_LabelName.text = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_TRADE_SELECT_PAY), num, TRADE_SELECT_MAX);
+				m_LabelName.text = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_TRADE_SELECT_PAY), selectedCount, TRADE_SELECT_MAX);
 				break;
 			default:
 				m_LabelName.text = string.Empty;
@@ -2105,22 +2104,22 @@ public partial class UI_WeaponEditList : UIController
 		{
 			return;
 		}
-		List<UI_WeaponEditListItem> list = m_WeaponListItems.Where((UI_WeaponEditListItem x) => x.m_Weapon.uwId == weapon.uwId).ToList();
-		if (list != null && list.Count > 0)
+		List<UI_WeaponEditListItem> matchingItems = m_WeaponListItems.Where((UI_WeaponEditListItem x) => x.m_Weapon.uwId == weapon.uwId).ToList();
+		if (matchingItems != null && matchingItems.Count > 0)
 		{
-			UnitModel.Param equipedUnit = list[0].m_EquipedUnit;
+			UnitModel.Param equipedUnit = matchingItems[0].m_EquipedUnit;
 			if (equipedUnit != null)
 			{
-				string message = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_SELL_WARN_EQUIP), equipedUnit.Name);
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message, null);
+				string equipedWarning = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_SELL_WARN_EQUIP), equipedUnit.Name);
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, equipedWarning, null);
 				return;
 			}
 		}
 		if (m_SelectWeapons.Contains(weapon))
 		{
-			if (list != null && list.Count > 0)
+			if (matchingItems != null && matchingItems.Count > 0)
 			{
-				list.ForEach(delegate(UI_WeaponEditListItem x)
+				matchingItems.ForEach(delegate(UI_WeaponEditListItem x)
 				{
 					x.OnSelect(isSelect: false);
 				});
@@ -2131,29 +2130,29 @@ public partial class UI_WeaponEditList : UIController
 		{
 			if (weapon.favorite)
 			{
-				string message2 = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_SELL_WARN_FAVARITE));
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message2, null);
+				string favoriteWarning = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_SELL_WARN_FAVARITE));
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, favoriteWarning, null);
 				return;
 			}
 			if (m_SelectWeapons.Count >= SEQ_SELL_MAX)
 			{
-				string message3 = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_SELL_WARN_MULTI_LIMIT), SEQ_SELL_MAX);
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message3, null);
+				string limitWarning = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_SELL_WARN_MULTI_LIMIT), SEQ_SELL_MAX);
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, limitWarning, null);
 				return;
 			}
 			if (weapon.mTradeType == WeaponModel.Param.TradeType.IsExchanged)
 			{
-				string message4 = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_SELL_WARN_EXCHANGED));
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message4, null);
+				string exchangedWarning = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_SELL_WARN_EXCHANGED));
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, exchangedWarning, null);
 			}
 			else if (weapon.rar > RARITY_SELL_WARN)
 			{
-				string message5 = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_SELL_WARN_HIRARE));
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message5, null);
+				string highRarityWarning = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_SELL_WARN_HIRARE));
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, highRarityWarning, null);
 			}
-			if (list != null && list.Count > 0)
+			if (matchingItems != null && matchingItems.Count > 0)
 			{
-				list.ForEach(delegate(UI_WeaponEditListItem x)
+				matchingItems.ForEach(delegate(UI_WeaponEditListItem x)
 				{
 					x.OnSelect(isSelect: true);
 				});
@@ -2182,35 +2181,35 @@ public partial class UI_WeaponEditList : UIController
 		{
 			return;
 		}
-		List<UI_WeaponEditListItem> list = m_WeaponListItems.Where((UI_WeaponEditListItem x) => x.m_Weapon.uwId == weapon.uwId).ToList();
-		if (list != null && list.Count > 0)
+		List<UI_WeaponEditListItem> matchingItems = m_WeaponListItems.Where((UI_WeaponEditListItem x) => x.m_Weapon.uwId == weapon.uwId).ToList();
+		if (matchingItems != null && matchingItems.Count > 0)
 		{
-			UI_WeaponEditListItem uI_WeaponEditListItem = list[0];
-			if (uI_WeaponEditListItem.m_Weapon.mTradeType == WeaponModel.Param.TradeType.NotCovered)
+			UI_WeaponEditListItem weaponItem = matchingItems[0];
+			if (weaponItem.m_Weapon.mTradeType == WeaponModel.Param.TradeType.NotCovered)
 			{
-				string message = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_TRADE_WARN_COMMON));
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message, null);
+				string commonWarning = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_TRADE_WARN_COMMON));
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, commonWarning, null);
 				return;
 			}
-			if (uI_WeaponEditListItem.m_Weapon.mTradeType == WeaponModel.Param.TradeType.IsExchanged)
+			if (weaponItem.m_Weapon.mTradeType == WeaponModel.Param.TradeType.IsExchanged)
 			{
-				string message2 = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_TRADE_WARN_TRADED));
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message2, null);
+				string tradedWarning = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_TRADE_WARN_TRADED));
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, tradedWarning, null);
 				return;
 			}
-			UnitModel.Param equipedUnit = uI_WeaponEditListItem.m_EquipedUnit;
+			UnitModel.Param equipedUnit = weaponItem.m_EquipedUnit;
 			if (equipedUnit != null)
 			{
-				string message3 = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_TRADE_WARN_EQUIPED), equipedUnit.Name);
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message3, null);
+				string equipedWarning = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_TRADE_WARN_EQUIPED), equipedUnit.Name);
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, equipedWarning, null);
 				return;
 			}
 		}
 		if (m_SelectWeapons.Contains(weapon))
 		{
-			if (list != null && list.Count > 0)
+			if (matchingItems != null && matchingItems.Count > 0)
 			{
-				list.ForEach(delegate(UI_WeaponEditListItem x)
+				matchingItems.ForEach(delegate(UI_WeaponEditListItem x)
 				{
 					x.OnSelect(isSelect: false);
 				});
@@ -2221,21 +2220,21 @@ public partial class UI_WeaponEditList : UIController
 		{
 			if (weapon.favorite)
 			{
-				string message4 = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_TRADE_WARN_FAVARITE));
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message4, null);
+				string favoriteWarning = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_TRADE_WARN_FAVARITE));
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, favoriteWarning, null);
 				return;
 			}
 			if (m_SelectWeapons.Count >= TRADE_SELECT_MAX)
 			{
-				string message5 = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_TRADE_WARN_LIMIT), TRADE_SELECT_MAX);
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message5, null);
+				string limitWarning = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.WEAPON_TRADE_WARN_LIMIT), TRADE_SELECT_MAX);
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, limitWarning, null);
 				return;
 			}
 			if (DoesAcceptWeaponToTrade(weapon))
 			{
-				if (list != null && list.Count > 0)
+				if (matchingItems != null && matchingItems.Count > 0)
 				{
-					list.ForEach(delegate(UI_WeaponEditListItem x)
+					matchingItems.ForEach(delegate(UI_WeaponEditListItem x)
 					{
 						x.OnSelect(isSelect: true);
 					});
@@ -2262,19 +2261,19 @@ public partial class UI_WeaponEditList : UIController
 	/// </summary>
 	private void LoadWeaponObject(WeaponModel.Param weapon)
 	{
-		string text = WeaponModel.GetModelPath(weapon.weaponId);
-		if (text == null)
+		string modelPath = WeaponModel.GetModelPath(weapon.weaponId);
+		if (modelPath == null)
 		{
 			return;
 		}
-		if (m_LastPathMain == text)
+		if (m_LastPathMain == modelPath)
 		{
 			m_WeaponObjectParent.gameObject.SetActive(true);
 			m_WeaponObjectParent.transform.localRotation = Quaternion.identity;
 			return;
 		}
-		List<string> list = new List<string>();
-		list.Add(text);
+		List<string> modelPaths = new List<string>();
+		modelPaths.Add(modelPath);
 		string subModelPath = null;
 		if (weapon.WeaponType == Refer.WeaponType.DoubleSword)
 		{
@@ -2283,7 +2282,7 @@ public partial class UI_WeaponEditList : UIController
 			{
 				return;
 			}
-			list.Add(subModelPath);
+			modelPaths.Add(subModelPath);
 		}
 		if (m_WeaponObject != null)
 		{
@@ -2295,7 +2294,7 @@ public partial class UI_WeaponEditList : UIController
 			Object.Destroy(m_WeaponObjectSub);
 			m_WeaponObjectSub = null;
 		}
-		Singleton<ResourceManager>.I.LoadAsyncRequest(list, this, delegate(AssetsModel assets)
+		Singleton<ResourceManager>.I.LoadAsyncRequest(modelPaths, this, delegate(AssetsModel assets)
 		{
 			// Objects are destroyed again because another load may have finished while this one
 			// was pending. Tables are indexed by (int)WeaponType - 1, so type value 1 uses entry
@@ -2315,32 +2314,32 @@ public partial class UI_WeaponEditList : UIController
 				}
 				if (!(m_WeaponObjectParent == null))
 				{
-					UnityEngine.Object asset = assets.results[text].asset;
-					if (!(asset == null))
+					UnityEngine.Object modelAsset = assets.results[modelPath].asset;
+					if (!(modelAsset == null))
 					{
-						m_WeaponObject = (Object.Instantiate(asset) as GameObject);
+						m_WeaponObject = (Object.Instantiate(modelAsset) as GameObject);
 						m_WeaponObject.AddComponent<MaterialDisposer>();
 						m_WeaponObject.transform.parent = m_WeaponObjectParent.transform;
 						Util.SetLayerInChildren(m_WeaponObject.transform, "SystemGUI");
 						m_WeaponObject.transform.localPosition = WeaponPositionTable[(int)weapon.WeaponType - 1];
 						m_WeaponObject.transform.localScale = WeaponScaleTable[(int)weapon.WeaponType - 1];
 						m_WeaponObject.transform.localRotation = WeaponRotationTable[(int)weapon.WeaponType - 1];
-						if (!string.IsNullOrEmpty(m_LastPathMain) && text != m_LastPathMain)
+						if (!string.IsNullOrEmpty(m_LastPathMain) && modelPath != m_LastPathMain)
 						{
 							Singleton<ResourceManager>.I.Unload(m_LastPathMain, this);
 						}
-						m_LastPathMain = text;
+						m_LastPathMain = modelPath;
 						// The sub model gets no MaterialDisposer; if its asset is missing the
 						// method returns with only the main model shown and the sub path cache
 						// unchanged.
 						if (weapon.WeaponType == Refer.WeaponType.DoubleSword)
 						{
-							UnityEngine.Object asset2 = assets.results[subModelPath].asset;
-							if (asset2 == null)
+							UnityEngine.Object subModelAsset = assets.results[subModelPath].asset;
+							if (subModelAsset == null)
 							{
 								return;
 							}
-							m_WeaponObjectSub = (Object.Instantiate(asset2) as GameObject);
+							m_WeaponObjectSub = (Object.Instantiate(subModelAsset) as GameObject);
 							m_WeaponObjectSub.transform.parent = m_WeaponObjectParent.transform;
 							Util.SetLayerInChildren(m_WeaponObjectSub.transform, "SystemGUI");
 							m_WeaponObjectSub.transform.localPosition = SubWeaponPositionTable[(int)weapon.WeaponType - 1];
@@ -2373,9 +2372,9 @@ public partial class UI_WeaponEditList : UIController
 			m_InputDownPos = Input.mousePosition;
 			Ray ray = Singleton<UIManager>.I.UICamera.camera.ScreenPointToRay(m_InputDownPos);
 			int layerMask = Singleton<UIManager>.I.UICamera.camera.cullingMask & Singleton<UIManager>.I.UICamera.eventReceiverMask;
-			float num = ((!(Singleton<UIManager>.I.UICamera.rangeDistance > 0f)) ? (Singleton<UIManager>.I.UICamera.camera.farClipPlane - Singleton<UIManager>.I.UICamera.camera.nearClipPlane) : Singleton<UIManager>.I.UICamera.rangeDistance);
+			float rayDistance = ((!(Singleton<UIManager>.I.UICamera.rangeDistance > 0f)) ? (Singleton<UIManager>.I.UICamera.camera.farClipPlane - Singleton<UIManager>.I.UICamera.camera.nearClipPlane) : Singleton<UIManager>.I.UICamera.rangeDistance);
 			RaycastHit hitInfo;
-			if (Physics.Raycast(ray, out hitInfo, num, layerMask))
+			if (Physics.Raycast(ray, out hitInfo, rayDistance, layerMask))
 			{
 				m_StartDraggingObject = hitInfo.collider.gameObject;
 			}
@@ -2691,10 +2690,10 @@ public partial class UI_WeaponEditList : UIController
 				item.SetFavorite(isFavorite);
 			}
 		});
-		WeaponModel.Param param = Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Find((WeaponModel.Param item) => item.UwId == m_TempWeapon.UwId);
-		if (param != null)
+		WeaponModel.Param stockWeapon = Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Find((WeaponModel.Param item) => item.UwId == m_TempWeapon.UwId);
+		if (stockWeapon != null)
 		{
-			param.favorite = isFavorite;
+			stockWeapon.favorite = isFavorite;
 		}
 		// Re-running the mode handler toggles a selected weapon off, so marking a selected weapon
 		// as favourite removes it from the sell or trade selection, where favourites are refused.
@@ -2703,10 +2702,10 @@ public partial class UI_WeaponEditList : UIController
 			OnAttachWeaponList(m_TempWeapon);
 		}
 		UpdateButtonFavorite();
-		string text = "weapon_favorite_first";
-		if (!Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial(text))
+		string tutorialKey = "weapon_favorite_first";
+		if (!Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial(tutorialKey))
 		{
-			Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial(text);
+			Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial(tutorialKey);
 			string message = string.Format(Singleton<MessageManager>.I.GetMessage(Common_msg.TUTO_WEAPON_FAV));
 			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message, null);
 		}
@@ -2816,14 +2815,14 @@ public partial class UI_WeaponEditList : UIController
 			}
 			if (m_TempWeapon == null)
 			{
-				UI_WeaponEditListItem uI_WeaponEditListItem = null;
+				UI_WeaponEditListItem lastItem = null;
 				if (m_WeaponListItems.Count > 0)
 				{
-					uI_WeaponEditListItem = m_WeaponListItems[m_WeaponListItems.Count - 1];
+					lastItem = m_WeaponListItems[m_WeaponListItems.Count - 1];
 				}
-				if (uI_WeaponEditListItem != null)
+				if (lastItem != null)
 				{
-					CreateFinger(uI_WeaponEditListItem.gameObject);
+					CreateFinger(lastItem.gameObject);
 				}
 			}
 			else
@@ -2888,18 +2887,18 @@ public partial class UI_WeaponEditList : UIController
 	{
 		if (!(m_EquipIconParent == null) && m_Unit != null)
 		{
-			string text = string.Empty;
-			Transform transform = m_EquipIconParent.FindChild("Sprite Equip Weapon");
-			if (transform != null)
+			string iconSpriteName = string.Empty;
+			Transform weaponIconTransform = m_EquipIconParent.FindChild("Sprite Equip Weapon");
+			if (weaponIconTransform != null)
 			{
-				text = ((m_Unit.Weapon != null && m_Unit.Weapon.UwId > 0) ? "icn_equip_wep" : "pl_equip_wep");
-				transform.GetComponent<UISprite>().spriteName = text;
+				iconSpriteName = ((m_Unit.Weapon != null && m_Unit.Weapon.UwId > 0) ? "icn_equip_wep" : "pl_equip_wep");
+				weaponIconTransform.GetComponent<UISprite>().spriteName = iconSpriteName;
 			}
-			Transform transform2 = m_EquipIconParent.FindChild("Sprite Equip Accessory");
-			if (transform2 != null)
+			Transform accessoryIconTransform = m_EquipIconParent.FindChild("Sprite Equip Accessory");
+			if (accessoryIconTransform != null)
 			{
-				text = ((m_Unit.Accessory == null || m_Unit.Accessory.UaId <= 0) ? "pl_equip_acs" : "icn_equip_acs");
-				transform2.GetComponent<UISprite>().spriteName = text;
+				iconSpriteName = ((m_Unit.Accessory == null || m_Unit.Accessory.UaId <= 0) ? "pl_equip_acs" : "icn_equip_acs");
+				accessoryIconTransform.GetComponent<UISprite>().spriteName = iconSpriteName;
 			}
 		}
 	}
