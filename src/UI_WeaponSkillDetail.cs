@@ -311,7 +311,7 @@ public class UI_WeaponSkillDetail : MonoBehaviour
             accessorySkill3.IsSpReduction = m_Unit != null ? m_Unit.SkillIsSpCostResuction : false;
             accessorySkill3.ReductRatio = m_Unit != null ? m_Unit.SkillSpCostReductionRate : 0f;
             accessorySkill3.Type = m_Accessory.sType3;
-            accessorySkill3.Id = (int)m_Accessory.sId3;
+            accessorySkill3.Id = m_Accessory.sId3;
             accessorySkill3.Name = m_Accessory.sName3;
             accessorySkill3.Desc = m_Accessory.sDesc3;
             accessorySkill3.ColorType = m_Accessory.sDType3;
