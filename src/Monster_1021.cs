@@ -730,7 +730,7 @@ public class Monster_1021 : BossMonster
             // Each spawned monster is paired with the transform at its index. The first instance
             // goes to anchors[0] and the second to anchors[1]; any extra instance keeps its
             // spawner position.
-            var instanceIdAndIndexArray = instanceIdArray.Select((int v, int i) => new wv<int, int>(v, i));
+            var instanceIdAndIndexArray = instanceIdArray.Select((int v, int i) => new WithIndex<int, int>(v, i));
             foreach (var spawned in instanceIdAndIndexArray)
             {
                 var monster = Singleton<StageManager>.I.GetStageObject(spawned.v) as Monster;

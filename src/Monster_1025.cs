@@ -287,7 +287,7 @@ public class Monster_1025 : MiddleMonster
 			
 			// wv pairs each object ID with its index i, which selects the summon point. Indices
 			// past the end of popPosTransform are skipped below.
-			foreach (var wv in objectIds.Select((v,i) => new wv<int, int>(v,i)))
+			foreach (var wv in objectIds.Select((v,i) => new WithIndex<int, int>(v,i)))
 			{
 				Character entity = Singleton<StageManager>.I.GetStageObject (wv.v) as Character;
 				if (null == entity)

@@ -350,7 +350,7 @@ public class Monster_2010 : BossMonster
 				continue;
 			}
 			
-			foreach( wv<int, int> pair2 in spawnedObjectIDs.Select( ( v, i ) => new wv<int, int>( v, i ) ) )
+			foreach( WithIndex<int, int> pair2 in spawnedObjectIDs.Select( ( v, i ) => new WithIndex<int, int>( v, i ) ) )
 			{
 				Monster spawnedMonster = StageManager.I.GetStageObject( pair2.v ) as Monster;
 
@@ -479,7 +479,7 @@ public class Monster_2010 : BossMonster
 				continue;
 			}
 		
-			foreach( wv<int, int> pair2 in spawnedObjectIDs.Select( ( v, i ) => new wv<int, int>( v, i ) ) )
+			foreach( WithIndex<int, int> pair2 in spawnedObjectIDs.Select( ( v, i ) => new WithIndex<int, int>( v, i ) ) )
 			{
 				Monster spawnedMonster = StageManager.I.GetStageObject( pair2.v ) as Monster;
 

@@ -747,8 +747,8 @@ public class Monster_2012 : BossMonster
 			}
 			// Select's index overload pairs each spawned id with its position in the returned
 			// array; that position picks the summon transform.
-			IEnumerable<wv<int, int>> ids = spawnedCharaObjIds.Select( (System.Func<int, int, wv<int, int>>)((v, i) => new wv<int,int>(v,i)) );
-			foreach (wv<int,int> id in ids) {
+			IEnumerable<WithIndex<int, int>> ids = spawnedCharaObjIds.Select( (System.Func<int, int, WithIndex<int, int>>)((v, i) => new WithIndex<int,int>(v,i)) );
+			foreach (WithIndex<int,int> id in ids) {
 				Character chara = Singleton<StageManager>.I.GetStageObject (id.v) as Character;
 				if (null == chara) {
 					continue;

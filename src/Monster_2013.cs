@@ -804,7 +804,7 @@ public class Monster_2013 : BossMonster
 		{
 			return;
 		}
-		IEnumerable<wv<int,int>> wvs = sids.Select((v, i) => new wv<int,int>(v, i));
+		IEnumerable<WithIndex<int,int>> wvs = sids.Select((v, i) => new WithIndex<int,int>(v, i));
 		foreach( var wv in wvs )
 		{
 			Monster monster = StageManager.I.GetStageObject( wv.v ) as Monster;

@@ -862,7 +862,7 @@ public class Monster_2016 : BossMonster
 				continue;		// モンスターが召喚できなかった
 			}
 
-			foreach (var wvPair in monsterIds.Select((v, i) => new wv<int, int>(v, i)))
+			foreach (var wvPair in monsterIds.Select((v, i) => new WithIndex<int, int>(v, i)))
 			{
 				Monster monster = Singleton<StageManager>.I.GetStageObject(wvPair.v) as Monster;
 				if (null == monster)

@@ -597,11 +597,11 @@ public class Monster_2022 : BossMonster
 				{
 					continue;
 				}
-				using (IEnumerator<wv<int, int>> spawnedEnumerator = spawnedIds.Select((int v, int index) => new wv<int, int>(v, index)).GetEnumerator())
+				using (IEnumerator<WithIndex<int, int>> spawnedEnumerator = spawnedIds.Select((int v, int index) => new WithIndex<int, int>(v, index)).GetEnumerator())
 				{
 					while (spawnedEnumerator.MoveNext())
 					{
-						wv<int, int> spawned = spawnedEnumerator.Current;
+						WithIndex<int, int> spawned = spawnedEnumerator.Current;
 						Monster monster = Singleton<StageManager>.I.GetStageObject(spawned.v) as Monster;
 						if (!(null == monster))
 						{

@@ -555,7 +555,7 @@ public class Monster_2024 : BossMonster
 				{
 					continue;
 				}
-				foreach (wv<int, int> spawned in spawnedIds.Select((int v, int i) => new wv<int, int>(v, i)))
+				foreach (WithIndex<int, int> spawned in spawnedIds.Select((int v, int i) => new WithIndex<int, int>(v, i)))
 				{
 					Monster monster = Singleton<StageManager>.I.GetStageObject(spawned.v) as Monster;
 					if (null == monster)

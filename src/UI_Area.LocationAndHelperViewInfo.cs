@@ -33,7 +33,7 @@ public partial class UI_Area : UIController {
 			// index is -1, so no tween reaches onCompleteBG and onComplete is not called from
 			// here.
 			int lastCountIndex = m_QuestListItems.Count >= QuestListItemTweenCount ? QuestListItemTweenCount-1 : m_QuestListItems.Count - 1;
-			foreach( var tuple in m_QuestListItems.Select( (v, i) => new wv<UI_QuestListItem, int>(v, i) )) {
+			foreach( var tuple in m_QuestListItems.Select( (v, i) => new WithIndex<UI_QuestListItem, int>(v, i) )) {
 				// The target is relative to the current x. Starting this while an earlier slide is
 				// still under way sends the item further than one offset.
 				var targetX = tuple.v.gameObject.transform.localPosition.x + A_ListItemVec3.x;
@@ -65,7 +65,7 @@ public partial class UI_Area : UIController {
 			var A_ListItemVec3 = Vector3.left * m_EaseListItemLeft;
 			// Items are shifted left first so the tween to local x = 0 slides them back in. This
 			// assumes each item rests at x = 0.
-			foreach( var tuple in m_QuestListItems.Select( (v, i) => new wv<UI_QuestListItem, int>(v, i) )) {
+			foreach( var tuple in m_QuestListItems.Select( (v, i) => new WithIndex<UI_QuestListItem, int>(v, i) )) {
 				tuple.v.gameObject.transform.localPosition += A_ListItemVec3;
 			}
 			
@@ -81,7 +81,7 @@ public partial class UI_Area : UIController {
 			// 1) ends the sequence, so with an empty list onComplete is never reached.
 			Action onCompleteTitle = () => {
 				Action onCompleteListItemLast = () => {};
-				foreach( var tuple in m_QuestListItems.Select( (v, i) => new wv<UI_QuestListItem, int>(v, i) )) {
+				foreach( var tuple in m_QuestListItems.Select( (v, i) => new WithIndex<UI_QuestListItem, int>(v, i) )) {
 					iTween.MoveTo( tuple.v.gameObject, iTween.Hash( "x", 0, "islocal", true, "time", m_EaseTimeListItemIn, "delay", m_DelayTimeListItem * tuple.i, "easetype", iTween.EaseType.easeInBack, "oncomplete", tuple.i >= m_QuestListItems.Count - 1 ? onCompleteListItem : onCompleteListItemLast ) );
 				}
 			};
@@ -261,7 +261,7 @@ public partial class UI_Area : UIController {
 					onCompleteListItem();
 				}
 				Action onCompleteListItemLast = () => {};
-				foreach( var tuple in m_FriendListItems.Select( (v, i) => new wv<UI_FriendListItem, int>(v, i) )) {
+				foreach( var tuple in m_FriendListItems.Select( (v, i) => new WithIndex<UI_FriendListItem, int>(v, i) )) {
 					// Only the last friend item calls onComplete. With an empty list it is called
 					// at once above.
 					iTween.MoveTo( tuple.v.gameObject, iTween.Hash( "x", 0, "islocal", true, "time", m_EaseTimeListItemIn * timescale, "delay", m_DelayTimeListItem * tuple.i * timescale, "easetype", m_EaseTypeListItemIn, "oncomplete", tuple.i >= m_FriendListItems.Count - 1 ? onCompleteListItem : onCompleteListItemLast ) );
@@ -297,7 +297,7 @@ public partial class UI_Area : UIController {
 			}
 			
 			Action onCompleteListItemLast = () => {};
-			foreach( var tuple in m_FriendListItems.Select( (v, i) => new wv<UI_FriendListItem, int>(v, i) )) {
+			foreach( var tuple in m_FriendListItems.Select( (v, i) => new WithIndex<UI_FriendListItem, int>(v, i) )) {
 				var targetX = tuple.v.gameObject.transform.localPosition.x + A_ListItemVec3.x;
 				iTween.MoveTo( tuple.v.gameObject, iTween.Hash( "x", targetX, "islocal", true, "time", m_EaseTimeListItemOut, "delay", m_DelayTimeListItem * tuple.i * timescale, "easetype", m_EaseTypeListItemOut, "oncomplete", tuple.i >= m_FriendListItems.Count - 1 ? onCompleteListItem : onCompleteListItemLast ) );
 			}
@@ -329,7 +329,7 @@ public partial class UI_Area : UIController {
 			if( m_FriendListItems.Count == 0) {
 				onCompleteBG();
 			}
-			foreach( var tuple in m_FriendListItems.Select( (v, i) => new wv<UI_FriendListItem, int>(v, i) )) {
+			foreach( var tuple in m_FriendListItems.Select( (v, i) => new WithIndex<UI_FriendListItem, int>(v, i) )) {
 				var targetX = tuple.v.gameObject.transform.localPosition.x + A_ListItemVec3.x;
 				// Only the last friend item starts the background step. With an empty friend list
 				// it is started at once above.
@@ -346,7 +346,7 @@ public partial class UI_Area : UIController {
 			}
 			// ListItem
 			var A_ListItemVec3 = Vector3.left * m_EaseListItemLeft;
-			foreach( var tuple in m_FriendListItems.Select( (v, i) => new wv<UI_FriendListItem, int>(v, i) )) {
+			foreach( var tuple in m_FriendListItems.Select( (v, i) => new WithIndex<UI_FriendListItem, int>(v, i) )) {
 				tuple.v.gameObject.transform.localPosition += A_ListItemVec3;
 			}
 			
@@ -358,7 +358,7 @@ public partial class UI_Area : UIController {
 				
 			Action onCompleteTitle = () => {
 				Action onCompleteListItemLast = () => {};
-				foreach( var tuple in m_FriendListItems.Select( (v, i) => new wv<UI_FriendListItem, int>(v, i) )) {
+				foreach( var tuple in m_FriendListItems.Select( (v, i) => new WithIndex<UI_FriendListItem, int>(v, i) )) {
 					iTween.MoveTo( tuple.v.gameObject, iTween.Hash( "x", 0, "islocal", true, "time", m_EaseTimeListItemIn, "delay", m_DelayTimeListItem * tuple.i, "easetype", iTween.EaseType.easeInBack, "oncomplete", tuple.i >= m_FriendListItems.Count - 1 ? onCompleteListItem : onCompleteListItemLast ) );
 				}
 			};

@@ -214,7 +214,7 @@ public class UI_GachaWeaponResultMulti : MonoBehaviour
 		//----------------------------------
 		//	リスト順に並べる.
 		//----------------------------------
-		foreach( wv<GachaWeaponResultInfo,int> w in m_GachaWeaponResultInfoList.Select((v, i) => new wv<GachaWeaponResultInfo,int>( v, i ))){
+		foreach( WithIndex<GachaWeaponResultInfo,int> w in m_GachaWeaponResultInfoList.Select((v, i) => new WithIndex<GachaWeaponResultInfo,int>( v, i ))){
 			if( weapons.Count <= w.i ){
 				w.v.m_Icon.gameObject.SetActive( false );
 				continue;

@@ -19,7 +19,7 @@ public partial class UI_Inn : UIController
 
 			if (!isDifferentHand)
 			{
-				foreach (var indexedUeId in owner.m_LastHandUnitUeIds.Select((string v, int i) => new wv<string, int>(v, i)))
+				foreach (var indexedUeId in owner.m_LastHandUnitUeIds.Select((string v, int i) => new WithIndex<string, int>(v, i)))
 				{
 					isDifferentHand |= (handUnits[indexedUeId.i].ueId != indexedUeId.v);
 				}
@@ -103,7 +103,7 @@ public partial class UI_Inn : UIController
 			// orderby is stable, so ties keep list order. Example: valid at 3 and 1 plus one
 			// invalid gives 1→0, 3→1, invalid→2.
 			var orderedInfos = from w in owner.m_InnCharacterInfos orderby (!w.IsValid() ? owner.m_InnCharacterInfos.Count : w.m_PlacementIndex) select w;
-			foreach (var indexedInfo in orderedInfos.Select((UI_Inn.CharacterInfo v, int i) => new wv<UI_Inn.CharacterInfo, int>(v, i)))
+			foreach (var indexedInfo in orderedInfos.Select((UI_Inn.CharacterInfo v, int i) => new WithIndex<UI_Inn.CharacterInfo, int>(v, i)))
 			{
 				indexedInfo.v.m_PlacementIndex = indexedInfo.i;
 			}
@@ -118,7 +118,7 @@ public partial class UI_Inn : UIController
 			List<int> targetIndices = new List<int>();
 			List<UI_Inn.CharacterInfo> validInfos = owner.m_InnCharacterInfos.FindAll((UI_Inn.CharacterInfo u) => u.IsValid());
 
-			foreach (var indexedInfo in validInfos.Select((UI_Inn.CharacterInfo v, int i) => new wv<UI_Inn.CharacterInfo, int>(v, i)))
+			foreach (var indexedInfo in validInfos.Select((UI_Inn.CharacterInfo v, int i) => new WithIndex<UI_Inn.CharacterInfo, int>(v, i)))
 			{
 				List<int> candidateIndices = new List<int>();
 
@@ -209,7 +209,7 @@ public partial class UI_Inn : UIController
 			// nobody moves, but the view is still refreshed.
 			if (targetIndices.Count == validInfos.Count)
 			{
-				foreach (var indexedInfo in validInfos.Select((UI_Inn.CharacterInfo v, int i) => new wv<UI_Inn.CharacterInfo, int>(v, i)))
+				foreach (var indexedInfo in validInfos.Select((UI_Inn.CharacterInfo v, int i) => new WithIndex<UI_Inn.CharacterInfo, int>(v, i)))
 				{
 					// Characters whose slot is unchanged do not walk.
 					if (indexedInfo.v.m_PlacementIndex == targetIndices[indexedInfo.i])
@@ -332,7 +332,7 @@ public partial class UI_Inn : UIController
 				// also counts as a change. A null, empty or over-4 result takes the else branch
 				// and sends nothing.
 				if ( units != null && units.Length <= 4 && units.Length > 0 &&
-					(handUnits.Count != units.Length || handUnits.Select((UnitModel.Param v, int i) => new wv<UnitModel.Param, int>(v, i)).Where((wv<UnitModel.Param, int> u) => u.v != units[u.i]).Count() > 0 || deckNo != Singleton<GlobalDataManager>.I.m_Player.status.deckNo)
+					(handUnits.Count != units.Length || handUnits.Select((UnitModel.Param v, int i) => new WithIndex<UnitModel.Param, int>(v, i)).Where((WithIndex<UnitModel.Param, int> u) => u.v != units[u.i]).Count() > 0 || deckNo != Singleton<GlobalDataManager>.I.m_Player.status.deckNo)
 				)
 				{
 					// フレンドデッキが更新されている可能性があるのでリクエストする
@@ -511,7 +511,7 @@ public partial class UI_Inn : UIController
 
 			if (!isDifferentHand)
 			{
-				foreach (var indexedUeId in owner.m_LastHandUnitUeIds.Select((string v, int i) => new wv<string, int>(v, i)))
+				foreach (var indexedUeId in owner.m_LastHandUnitUeIds.Select((string v, int i) => new WithIndex<string, int>(v, i)))
 				{
 					isDifferentHand |= (handUnits[indexedUeId.i].ueId != indexedUeId.v);
 				}

@@ -159,7 +159,7 @@ public class UI_WeaponShop : MonoBehaviour {
 	/// new model goes under the output parent chosen by the new weapon's type.
 	/// </summary>
 	private void PlayWeaponEvent(bool isEnhanceMode, WeaponModel.Param weaponOld, WeaponModel.Param weaponNew, Action onComplete = null, Action<Action> onContinue = null) {
-		foreach (wv<GameObject, int> item in m_ObjectInputRunes.Select((GameObject v, int i) => new wv<GameObject, int>(v, i))) {
+		foreach (WithIndex<GameObject, int> item in m_ObjectInputRunes.Select((GameObject v, int i) => new WithIndex<GameObject, int>(v, i))) {
 			item.v.gameObject.SetActive(true);
 		}
 		// m_ParentOutputWeapons needs one entry per weapon type, in WeaponType order. Only the

@@ -1,10 +1,14 @@
 /// <summary>
-/// 値と番号の組. An element of a sequence with its index, as Select((v, i) => ...) gives them;
-/// the same pair as wv under the name BulletController uses.
+/// 値と番号の組. An element of a sequence with its index, as Select((v, i) => ...) gives them.
 /// </summary>
-public class WithIndex<TValue, TIndex> : wv<TValue, TIndex>
+public class WithIndex<TValue, TIndex>
 {
-	public WithIndex(TValue v, TIndex i) : base(v, i)
+	public TValue v;
+	public TIndex i;
+
+	public WithIndex(TValue v, TIndex i)
 	{
+		this.v = v;
+		this.i = i;
 	}
 }
