@@ -285,11 +285,11 @@ public class Monster_1025 : MiddleMonster
 			if (null == objectIds)
 				continue;
 			
-			// wv pairs each object ID with its index i, which selects the summon point. Indices
+			// indexedId pairs each object ID with its index i, which selects the summon point. Indices
 			// past the end of popPosTransform are skipped below.
-			foreach (var wv in objectIds.Select((v,i) => new WithIndex<int, int>(v,i)))
+			foreach (var indexedId in objectIds.Select((v,i) => new WithIndex<int, int>(v,i)))
 			{
-				Character entity = Singleton<StageManager>.I.GetStageObject (wv.v) as Character;
+				Character entity = Singleton<StageManager>.I.GetStageObject (indexedId.v) as Character;
 				if (null == entity)
 					continue;
 				
@@ -298,11 +298,11 @@ public class Monster_1025 : MiddleMonster
 				// 被っている状態で攻撃判定が発生すると、スカる可能性がある.
 				if(null == characterController)
 					continue;
-				if( popPosTransform.Length <= wv.i )
+				if( popPosTransform.Length <= indexedId.i )
 					continue;
 				
 				// 自身の位置に被るような箇所から出現させない対応を行う.
-				Vector3 popPosition = popPosTransform[wv.i].position;
+				Vector3 popPosition = popPosTransform[indexedId.i].position;
 				if( null != entity.characterController )
 				{
 					// Mask of stage collision layers, used to detect a wall between the dragon and
