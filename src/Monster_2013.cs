@@ -804,10 +804,10 @@ public class Monster_2013 : BossMonster
 		{
 			return;
 		}
-		IEnumerable<WithIndex<int,int>> wvs = sids.Select((v, i) => new WithIndex<int,int>(v, i));
-		foreach( var wv in wvs )
+		IEnumerable<WithIndex<int,int>> indexedIds = sids.Select((v, i) => new WithIndex<int,int>(v, i));
+		foreach( var indexedId in indexedIds )
 		{
-			Monster monster = StageManager.I.GetStageObject( wv.v ) as Monster;
+			Monster monster = StageManager.I.GetStageObject( indexedId.v ) as Monster;
 			if( null == monster )
 			{
 				continue;
