@@ -862,9 +862,9 @@ public class Monster_2016 : BossMonster
 				continue;		// モンスターが召喚できなかった
 			}
 
-			foreach (var wvPair in monsterIds.Select((v, i) => new WithIndex<int, int>(v, i)))
+			foreach (var indexedId in monsterIds.Select((v, i) => new WithIndex<int, int>(v, i)))
 			{
-				Monster monster = Singleton<StageManager>.I.GetStageObject(wvPair.v) as Monster;
+				Monster monster = Singleton<StageManager>.I.GetStageObject(indexedId.v) as Monster;
 				if (null == monster)
 				{
 					continue;
@@ -873,7 +873,7 @@ public class Monster_2016 : BossMonster
 				// Example: four summons sit at 0, 90, 180 and 270 degrees from the boss's facing.
 				// Their distance is twice the controller radius times the stage scale.
 				float deg = 360f / monsterIds.Count();
-				Vector3 pos = myTransform.position + myTransform.rotation * Quaternion.Euler(0, deg * wvPair.i, 0) * Vector3.forward * (characterController.radius * 2 * stageEnemyData.param.scale);
+				Vector3 pos = myTransform.position + myTransform.rotation * Quaternion.Euler(0, deg * indexedId.i, 0) * Vector3.forward * (characterController.radius * 2 * stageEnemyData.param.scale);
 				monster.myTransform.position = pos;
 				monster.myTransform.rotation = myTransform.rotation;
 
