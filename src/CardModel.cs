@@ -1598,8 +1598,7 @@ public class CardModel : BaseModel
         public bool HasAlreadyJoined {
             get {
                 // Any non-zero haveFlag counts as owned, not just 1.
-                int num = ( haveFlag != 0 ) ? 1 : 0;
-                return num != 0;
+                return haveFlag != 0;
             }
         }
 
