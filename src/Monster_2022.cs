@@ -220,7 +220,7 @@ public class Monster_2022 : BossMonster
 		this.timeFromPreviosRule += Singleton<TimeManager>.I.DeltaTime3D;
 		// The roulette rule becomes available 30 seconds after the last ApplyRule, which resets
 		// the timer.
-		if (this.timeFromPreviosRule > 30f && null != this.isValidRuleParameter && !this.isValidRuleParameter.Value)
+		if (this.timeFromPreviosRule > WaitPopMonsterTime && null != this.isValidRuleParameter && !this.isValidRuleParameter.Value)
 		{
 			this.isValidRuleParameter.Value = true;
 		}
