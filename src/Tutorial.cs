@@ -908,8 +908,7 @@ public class Tutorial
 	
 	public bool IsResetUserTownAppear()
 	{
-		if ( Singleton<GlobalDataManager>.I.m_IsResetUser && IsTutorial() == true && CurrentStep == Step.World && 
-		    false == Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsLocationTalk("talk_area_01_clear") ) {
+		if ( Singleton<GlobalDataManager>.I.m_IsResetUser && IsTownAppear() == true ) {
 			return true;
 		}
 		return false;
