@@ -207,7 +207,6 @@ public class Monster_2004 : BossMonster
             if (rMonsterParam != null && (int)rMonsterParam.monsterId / 10 == 2000005)
             {
                 rMonster = (Monster_2005)PopEnemy(rMonsterParam, StageObject.FindTransformInChildren(myTransform, "Arm_R_pos"));
-                isAttachMonsterR = true;
                 rMonster.SetPopEnemyMaxCount(popEnemyMaxCount);
                 if (s1MonsterParam != null) rMonster.AddSpawnEnemyParam(s1MonsterParam);
                 if (s2MonsterParam != null) rMonster.AddSpawnEnemyParam(s2MonsterParam);
@@ -215,7 +214,6 @@ public class Monster_2004 : BossMonster
             if (lMonsterParam != null && (int)lMonsterParam.monsterId / 10 == 2000006)
             {
                 lMonster = (Monster_2006)PopEnemy(lMonsterParam, StageObject.FindTransformInChildren(myTransform, "Arm_L_pos"));
-                isAttachMonsterL = true;
                 lMonster.SetPopEnemyMaxCount(popEnemyMaxCount);
                 if (s1MonsterParam != null) lMonster.AddSpawnEnemyParam(s1MonsterParam);
                 if (s2MonsterParam != null) lMonster.AddSpawnEnemyParam(s2MonsterParam);
