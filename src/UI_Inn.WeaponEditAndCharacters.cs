@@ -594,14 +594,14 @@ public partial class UI_Inn : UIController {
 		info.m_Character.PlayMotionSwing();
 	}
 
-	private void PlayAnimation(Animation anim, string index, Action onComplete)
+	private void PlayAnimation(Animation anim, string clipName, Action onComplete)
 	{
-		StartCoroutine( PlayAnimation_Impl( anim, index, onComplete ) );
+		StartCoroutine( PlayAnimation_Impl( anim, clipName, onComplete ) );
 	}
 
-	private IEnumerator PlayAnimation_Impl(Animation anim, string index, Action onComplete)
+	private IEnumerator PlayAnimation_Impl(Animation anim, string clipName, Action onComplete)
 	{
-		anim.Play( index );
+		anim.Play( clipName );
 		// The null check ends the wait if the Animation is destroyed. onComplete still runs.
 		while(anim != null && anim.isPlaying) {
 			yield return new WaitForEndOfFrame();
