@@ -352,6 +352,18 @@ public class UI_GachaCharaCrystal : UIController {
         m_SpriteBG.height = BG_HEIGHT_SIMPLE;
     }
 
+    // Loads the next card. The index wraps to zero after the last card; with three cards the order
+    // is 0, 1, 2, 0.
+    private void StepToNextCard()
+    {
+        step = Step.Load;
+        dispCharaInfoId++;
+        if ( dispCharaInfoId >= m_GachaMaster.cardAds.Count )
+        {
+            dispCharaInfoId = 0;
+        }
+    }
+
     /// <summary>
     /// キャラクター情報を閉じる処理.
     /// </summary>
@@ -434,14 +446,7 @@ public class UI_GachaCharaCrystal : UIController {
                         var action = player.PlayActionPath( player.EquipWeapon.type == Refer.WeaponType.RiderLance?"act_00000010_rider":"act_00000010" , Character.ActingActionMode.Normal, false );
                         action.onCompleteAction = () =>
                         {
-                            step = Step.Load;
-                            // The index wraps to zero after the last card; with three cards the
-                            // order is 0, 1, 2, 0.
-                            dispCharaInfoId++;
-                            if ( dispCharaInfoId >= m_GachaMaster.cardAds.Count )
-                            {
-                                dispCharaInfoId = 0;
-                            }
+                            StepToNextCard();
 
                             if ( player != null )
                             {
@@ -457,12 +462,7 @@ public class UI_GachaCharaCrystal : UIController {
                     }
                     else
                     {
-                        step = Step.Load;
-                        dispCharaInfoId++;
-                        if ( dispCharaInfoId >= m_GachaMaster.cardAds.Count )
-                        {
-                            dispCharaInfoId = 0;
-                        }
+                        StepToNextCard();
                     }
                 }
                 else if ( player != null )
