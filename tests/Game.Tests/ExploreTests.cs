@@ -139,13 +139,9 @@ public class ExploreTests : ScreenTest
 	public void AnotherSwordOfTheSameModelIsEquippedFromTheDeckEdit()
 	{
 		Transform menu = OpenExplore(2);
-		bool drawn = false;
-		Singleton<NetworkManager>.I.Request<GachaWeaponExeSendParam, GachaWeaponExeModel>(GachaWeaponExeModel.URL, new GachaWeaponExeSendParam { gId = 100 }, ret =>
-		{
-			Singleton<GlobalDataManager>.I.m_Player.stockWeapons.AddRange(ret.result.weapons);
-			drawn = ret.Error == App.Network.Error.None;
-		});
-		Assert.True(OutGameTests.RunUntil(() => drawn));
+		GachaWeaponExeModel drawn = InnWeaponTests.Send<GachaWeaponExeSendParam, GachaWeaponExeModel>(GachaWeaponExeModel.URL, new GachaWeaponExeSendParam { gId = 100 });
+		Assert.Equal(App.Network.Error.None, drawn.Error);
+		Singleton<GlobalDataManager>.I.m_Player.stockWeapons.AddRange(drawn.result.weapons);
 		ChooseExplore(menu, "Explore 1");
 		Tap(menu, "Deck/ButtonCardEdit");
 		UI_ExploreDeckEditList edit = menu.Find("DeckEdit").GetComponent<UI_ExploreDeckEditList>();

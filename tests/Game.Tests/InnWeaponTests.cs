@@ -21,7 +21,7 @@ public class InnWeaponTests : ScreenTest
 	}
 
 	// A request through the game's own network, as its screens send it: the answer.
-	static TModel Send<TSend, TModel>(string url, TSend param) where TModel : BaseModel, new()
+	internal static TModel Send<TSend, TModel>(string url, TSend param) where TModel : BaseModel, new()
 	{
 		TModel answer = null;
 		Singleton<NetworkManager>.I.Request<TSend, TModel>(url, param, ret => answer = ret);
