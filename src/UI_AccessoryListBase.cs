@@ -349,23 +349,20 @@ public class UI_AccessoryListBase : MonoBehaviour
 		// OrderBy is stable, so items with equal keys keep the order of the input list.
 		if (this.m_sortOrderAccessory == ConfigModel.Param.SortOrderAccessory.ASC)
 		{
-			IOrderedEnumerable<AccessoryModel.Param> ascendingList = from w in accessories.Where((AccessoryModel.Param w) => this.FilterAccessory(w))
+			orderedEnumerable = from w in accessories.Where((AccessoryModel.Param w) => this.FilterAccessory(w))
 			orderby sortFunc(w)
 			select w;
-			orderedEnumerable = ascendingList;
 		}
 		else
 		{
-			IOrderedEnumerable<AccessoryModel.Param> descendingList = from w in accessories.Where((AccessoryModel.Param w) => this.FilterAccessory(w))
+			orderedEnumerable = from w in accessories.Where((AccessoryModel.Param w) => this.FilterAccessory(w))
 			orderby sortFunc(w) descending
 			select w;
-			orderedEnumerable = descendingList;
 		}
-		IOrderedEnumerable<AccessoryModel.Param> orderby = orderedEnumerable;
 		List<AccessoryModel.Param> sortedAccessories = new List<AccessoryModel.Param>();
-		if (orderby != null)
+		if (orderedEnumerable != null)
 		{
-			foreach (AccessoryModel.Param accessory in orderby)
+			foreach (AccessoryModel.Param accessory in orderedEnumerable)
 			{
 				sortedAccessories.Add(accessory);
 			}
