@@ -269,10 +269,9 @@ public class UI_BrigadeStatus : MonoBehaviour
 	/// </summary>
 	private void SetJobDetailInfo(string job)
 	{
-		string text = job;
-		if (text != null)
+		if (job != null)
 		{
-			switch (text)
+			switch (job)
 			{
 			case "Sword":
 				SetJobDetailSword();
