@@ -174,9 +174,7 @@ public partial class UI_CardTradeResult: MonoBehaviour {
 		var sendParam = new DeckUserCardDetailSendParam();
 		sendParam.ucId = unit.Card.ucId;
 		
-		Singleton<NetworkManager>.I.Request<DeckUserCardDetailSendParam, DeckUserCardDetailModel>(DeckUserCardDetailModel.URL, sendParam, (ret) => { 
-			DeckUserCardDetailModel detailModel = ret;
-			
+		Singleton<NetworkManager>.I.Request<DeckUserCardDetailSendParam, DeckUserCardDetailModel>(DeckUserCardDetailModel.URL, sendParam, (detailModel) => { 
 			App.Network.Error error = detailModel.Error;
 			if(error != App.Network.Error.None) {
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, detailModel.Error, (dialogRet) => {
