@@ -686,6 +686,7 @@ public class BulletController : MonoBehaviour
 		// For each Burst at index i, waits the WaitTime of the sub bullet with BurstNo i, then
 		// creates it for the matching OrderId in burstIndexs. burstIndexs must not be null.
 		AttackTable.Data atkData = AttackTable.Datas[AttackId];
+		boxCollider = attackCollision.GetComponent<BoxCollider>();
 
 		var bursts = weaponData.Bursts.Select(
 			(v, i) => { return new WithIndex<GlobalDataManager.ProjectileWeapon.Burst, int>(v, i); });

@@ -9,7 +9,7 @@ using Xunit;
 public class PhysicsTests : EngineTest
 {
 
-	static BulletController Fire(StageObject shooter, Vector3 direction)
+	static BulletController Fire(StageObject shooter, Vector3 direction, GlobalDataManager.ProjectileWeapon weapon = null)
 	{
 		var obj = new GameObject("wep_blt_00000001");
 		obj.layer = LayerMask.NameToLayer("PlayerAction");
@@ -18,7 +18,7 @@ public class PhysicsTests : EngineTest
 		obj.AddComponent<Rigidbody>().useGravity = false;
 		BulletController bullet = obj.AddComponent<BulletController>();
 		bullet.attackCollision = obj.AddComponent<AttackCollision>();
-		var weapon = new GlobalDataManager.ProjectileWeapon { burretId = 1, lifeTime = 2, hitCount = 1 };
+		weapon = weapon ?? new GlobalDataManager.ProjectileWeapon { burretId = 1, lifeTime = 2, hitCount = 1 };
 		bullet.Setup(weapon, shooter.transform);
 		bullet.SetupShootAttackCollision(shooter, (float)weapon.lifeTime, null, 30, 0);
 		bullet.SetupBulletController(shooter, 10f, 30, null);
@@ -47,6 +47,32 @@ public class PhysicsTests : EngineTest
 		EngineLoop.Run(50);
 		Assert.True(miss == null);
 		Assert.Equal(70, monster.Hp);
+	}
+
+	[Fact]
+	public void MultiBurstBulletMakesItsBurstAttack()
+	{
+		new GameObject("TimeManager").AddComponent<TimeManager>();
+		Manager<GlobalDataManager>();
+		var quest = new QuestGenerateModel.Param();
+		quest.attacks.Add(new QuestGenerateModel.Attack { atkId = 1, hits = { new QuestGenerateModel.Attack.HitInfo() } });
+		AttackTable.Setup(quest);
+		var shooter = new GameObject("player").AddComponent<StageObject>();
+		var monsterObj = new GameObject("monster");
+		monsterObj.layer = LayerMask.NameToLayer("Monster");
+		monsterObj.transform.position = new Vector3(0, 0, 3);
+		monsterObj.AddComponent<BoxCollider>();
+		monsterObj.AddComponent<Character>();
+
+		var weapon = new GlobalDataManager.ProjectileWeapon { burretId = 1, lifeTime = 2, hitCount = 1 };
+		weapon.Bursts.Add(new GlobalDataManager.ProjectileWeapon.Burst { Range = 3, LifeTime = 1, wait = 1 });
+		BulletController bullet = Fire(shooter, Vector3.forward, weapon);
+		bullet.AttackId = 1;
+		bullet.burstIndexs = new System.Collections.Generic.List<int> { 0 };
+		EngineLoop.Run(20);
+
+		// The burst's collision takes the burst's range.
+		Assert.Equal(3f, bullet.GetComponentsInChildren<AttackCollision>()[1].GetComponent<BoxCollider>().size.x);
 	}
 
 	[Fact]
