@@ -687,6 +687,8 @@ public class BulletController : MonoBehaviour
 		// creates it for the matching OrderId in burstIndexs. burstIndexs must not be null.
 		AttackTable.Data atkData = AttackTable.Datas[AttackId];
 		boxCollider = attackCollision.GetComponent<BoxCollider>();
+		// Set at once, so a hit during the waits starts no second burst.
+		isBursted = true;
 
 		var bursts = weaponData.Bursts.Select(
 			(v, i) => { return new WithIndex<GlobalDataManager.ProjectileWeapon.Burst, int>(v, i); });

@@ -71,8 +71,9 @@ public class PhysicsTests : EngineTest
 		bullet.burstIndexs = new System.Collections.Generic.List<int> { 0 };
 		EngineLoop.Run(20);
 
-		// The burst's collision takes the burst's range.
-		Assert.Equal(3f, bullet.GetComponentsInChildren<AttackCollision>()[1].GetComponent<BoxCollider>().size.x);
+		// One burst, whose collision takes the burst's range.
+		AttackCollision burst = Assert.Single(bullet.GetComponentsInChildren<AttackCollision>(), ac => ac.gameObject != bullet.gameObject);
+		Assert.Equal(3f, burst.GetComponent<BoxCollider>().size.x);
 	}
 
 	[Fact]
