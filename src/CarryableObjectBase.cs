@@ -240,7 +240,7 @@ public class CarryableObjectBase : BreakableObjectBase {
 			case (int)EnableTouchType.DefenceTarget:
 				 if(listener != null ) {
 					Character c = listener.parentChara;
-					// Any character whose TargetId is 1 qualifies, whatever its layer.
+					// Any character whose TargetId is 1 qualifies, whatever its layer; only a player can carry.
 					if (c != null && c.TargetId == 1) {
 						isValidTouch = true;
 					}
@@ -251,7 +251,7 @@ public class CarryableObjectBase : BreakableObjectBase {
 		// 誰かモテた場合は、もってるかもってないかを判定
 		if(isValidTouch) {
 			Player p = listener.parentChara.gameObject.GetComponent<Player>();
-			if(!p.IsValidCarrying()) {
+			if(p == null || !p.IsValidCarrying()) {
 				validate = false;
 			}
 		} else {

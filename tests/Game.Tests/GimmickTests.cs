@@ -39,6 +39,27 @@ public class GimmickTests : EngineTest
 	}
 
 	[Fact]
+	public void DefenceTargetCarryableTouchedByAPartnerMonster()
+	{
+		Manager<StageManager>();
+		var quest = new QuestGenerateModel.Param();
+		quest.attacks.Add(new QuestGenerateModel.Attack { atkId = 1, hits = { new QuestGenerateModel.Attack.HitInfo { statVal1 = 3 } } });
+		AttackTable.Setup(quest);
+		var obj = new GameObject("carryable");
+		obj.AddComponent<BoxCollider>().isTrigger = true;
+		CarryableObjectBase carryable = obj.AddComponent<CarryableObjectBase>();
+		carryable.SetupQuestData(new InGameManager.PlacementObject(new PlacementObject.SaveData(), new QuestGenerateModel.Stage.PlacementObject { atkId = 1 }, true));
+		Monster partner = new GameObject("partner").AddComponent<Monster>();
+		partner.TargetId = 1;
+		var pusher = new GameObject("pusher");
+		pusher.AddComponent<CharacterPushListener>().parentChara = partner;
+
+		// A target that is no player cannot carry it: the touch passes without a throw.
+		typeof(CarryableObjectBase).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.Invoke(carryable, new object[] { pusher.AddComponent<SphereCollider>() });
+	}
+
+	[Fact]
 	public void PushSwitchPressedOpensItsDoor()
 	{
 		StageManager sm = Manager<StageManager>();
