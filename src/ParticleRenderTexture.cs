@@ -79,16 +79,16 @@ public class ParticleRenderTexture : MonoBehaviour
 		
 		
 		// 再生後テクスチャ解放
-		StartCoroutine(ReleaseTexuter());
+		StartCoroutine(ReleaseTexuter(tex));
 	}
 
-	IEnumerator ReleaseTexuter()
+	IEnumerator ReleaseTexuter(RenderTexture tex)
 	{
 		// Checks once per frame until the particle system stops.
 		while (m_Particle.isPlaying)
 			yield return null;
 		
-		RenderTexture.ReleaseTemporary(m_Camera.targetTexture);
+		RenderTexture.ReleaseTemporary(tex);
 		
 		m_Camera.enabled = false;
 		m_UITexture.enabled = false;

@@ -77,6 +77,22 @@ public class PhysicsTests : EngineTest
 	}
 
 	[Fact]
+	public void ParticleTexturePlayedAgainReleasesBothTextures()
+	{
+		var obj = new GameObject("effect");
+		obj.AddComponent<ParticleSystem>().duration = 1;
+		ParticleRenderTexture effect = obj.AddComponent<ParticleRenderTexture>();
+		effect.Play();
+		RenderTexture first = obj.GetComponentInChildren<Camera>().targetTexture;
+		EngineLoop.Run(5);
+		effect.Play();
+		EngineLoop.Run(40);
+
+		// The first playback's texture is released too.
+		Assert.True(first == null);
+	}
+
+	[Fact]
 	public void BreathKeepsItsAreaWhenATickCollisionEnds()
 	{
 		new GameObject("TimeManager").AddComponent<TimeManager>();
