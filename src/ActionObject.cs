@@ -81,15 +81,15 @@ public class ActionObject
 		public bool HasExecutiveEffect()
 		{
 			// Outside low-memory mode every event counts. In low-memory mode an event needs an
-			// effect id > 0 plus either a hit type or at least one action.
+			// effect id > 0 with a hit type, or at least one action, whose effects it may use.
 			if (!Singleton<GlobalDataManager>.I.m_Config.isLowMemoryMode)
 			{
 				return true;
 			}
 
-			return (effect != null && effect.id > 0) &&
-				((hit != null && !string.IsNullOrEmpty(hit.type)) ||
-				(actions != null && actions.Count > 0));
+			return ((effect != null && effect.id > 0) &&
+				(hit != null && !string.IsNullOrEmpty(hit.type))) ||
+				(actions != null && actions.Count > 0);
 		}
 	}
 

@@ -95,6 +95,18 @@ public class BattleTests : EngineTest
 		Assert.Equal(100 - 1 - 3 * 3, monster.Hp);
 	}
 
+	[Fact]
+	public void LowMemoryModeStillPreloadsTheEffectsOfAnEventsActions()
+	{
+		Manager<GlobalDataManager>().m_Config.isLowMemoryMode = true;
+		var table = new OrderingActionTable();
+		table.actions.Add(new OrderingAction { name = "PlayEffect", Args = { OrderingAction.EffectIdType } });
+		var action = new ActionObject();
+		action.events.Add(new ActionObject.Event { actions = { new OrderingActionTable.Executer { name = "PlayEffect", args = { "7" } } } });
+
+		Assert.Equal(new[] { 7 }, action.GetEffectIds(table));
+	}
+
 	// The AI definition a human enemy loads (AISystem/Player/EnemyAI_...): think of the next attack id.
 	static AISystem.AIController ThinkingAI()
 	{
