@@ -120,7 +120,8 @@ public class CharacterStatusShadowCloneStand : CharacterStatus
 		}
 	}
 	
-	private void OnDestroy() {
+	protected override void OnDestroy() {
+		base.OnDestroy();
 		DestroyShadowClone(0);
 	}
 

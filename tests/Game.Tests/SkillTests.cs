@@ -29,4 +29,28 @@ public class SkillTests : ScreenTest
 		Assert.Equal(10, (int)player.Sp);
 		Assert.Equal(string.Empty, errors.ToString());
 	}
+
+	// A player on the battle's tables, with attack 1 of two hits for the shadow clones' statuses.
+	static Player ClonePlayer()
+	{
+		var quest = new QuestGenerateModel.Param();
+		var attack = new QuestGenerateModel.Attack { atkId = 1 };
+		attack.hits.Add(new QuestGenerateModel.Attack.HitInfo());
+		attack.hits.Add(new QuestGenerateModel.Attack.HitInfo { orderId = 1 });
+		quest.attacks.Add(attack);
+		Player player = BattleTests.Managers(quest).CreatePlayer(10100000, Vector3.zero, Quaternion.identity, CardModel.Param.JobStyleScene.InGame);
+		EngineLoop.RunFrame();
+		return player;
+	}
+
+	// A shadow stand that runs out (num1, 1 second) leaves its owner's statuses, as every status does.
+	[Fact]
+	public void AShadowStandThatRunsOutLeavesItsOwnersStatuses()
+	{
+		Player player = ClonePlayer();
+		player.AddStatusComponent<CharacterStatusShadowCloneStand>(new AttackTable.HitData { attackId = 1, num1 = 1, num2 = 0 });
+		EngineLoop.Run(60);
+		var statuses = (System.Collections.Generic.List<CharacterStatus>)typeof(StageObject).GetField("statusList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(player);
+		Assert.DoesNotContain(statuses, s => s is CharacterStatusShadowCloneStand);
+	}
 }
