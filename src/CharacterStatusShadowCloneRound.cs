@@ -97,7 +97,7 @@ public class CharacterStatusShadowCloneRound : CharacterStatus {
 	public virtual void DestroyMine(int id, bool isBurst = false, bool isChase = false,  bool isSend = true) {
 		// Out-of-range ids and empty slots do nothing, so repeated calls for the same id are a
 		// no-op.
-		if (id < 0 || mineNum <= id || shadowCloneMine[id] == null) {
+		if (id < 0 || MAX_CLONE <= id || shadowCloneMine[id] == null) {
 			return;
 		}
 
@@ -119,7 +119,7 @@ public class CharacterStatusShadowCloneRound : CharacterStatus {
 	}
 
 	protected void AllDestroyMine(bool isSend = true) {
-		for (int id = 0; id < mineNum; id++) {
+		for (int id = 0; id < MAX_CLONE; id++) {
 			DestroyMine(id, false, false, isSend);
 		}
 	}

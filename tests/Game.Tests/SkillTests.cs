@@ -53,4 +53,15 @@ public class SkillTests : ScreenTest
 		var statuses = (System.Collections.Generic.List<CharacterStatus>)typeof(StageObject).GetField("statusList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(player);
 		Assert.DoesNotContain(statuses, s => s is CharacterStatusShadowCloneStand);
 	}
+
+	// Set up again with fewer clones (num2), the round status keeps only the new ones.
+	[Fact]
+	public void ARoundOfClonesSetUpAgainWithFewerKeepsOnlyTheNewOnes()
+	{
+		Player player = ClonePlayer();
+		var round = player.AddStatusComponent<CharacterStatusShadowCloneRound>(new AttackTable.HitData { attackId = 1, num1 = 10, num2 = 3 });
+		round.Setup(player, new AttackTable.HitData { attackId = 1, num1 = 10, num2 = 1 });
+		EngineLoop.RunFrame();
+		Assert.Single(Object.FindObjectsOfType<ShadowCloneRound>());
+	}
 }
