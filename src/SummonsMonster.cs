@@ -323,6 +323,7 @@ public class SummonsMonster : MiddleMonster
 		{
 			// Calls base.Death directly, skipping this class's return-instead-of-death override.
 			base.Death();
+			return;
 		}
 
 		//指定スキルを再生
