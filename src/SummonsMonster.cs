@@ -355,9 +355,9 @@ public class SummonsMonster : MiddleMonster
 	/// <summary>
 	/// スキル_開始
 	/// </summary>
-	public override CharacterStateAction Skill(int skillId, int attackId)
+	public override CharacterStateAction Skill(int skillId)
 	{
-		CharacterStateAction state = base.Skill(skillId, attackId);
+		CharacterStateAction state = base.Skill(skillId);
 
 		// Skills are matched by skill ID, not by slot number.
 		if (skillId == GetEnemySkillId(ReturningActionSkillNo))

@@ -64,4 +64,23 @@ public class SkillTests : ScreenTest
 		EngineLoop.RunFrame();
 		Assert.Single(Object.FindObjectsOfType<ShadowCloneRound>());
 	}
+
+	// A summoned black dog's return action plays its return skill (its slot 1) and marks it returning, so that its
+	// summoner's death does not start the return again every frame.
+	[Fact]
+	public void ASummonsReturnActionMarksItReturning()
+	{
+		var quest = new QuestGenerateModel.Param();
+		quest.monsters.Add(new QuestGenerateModel.Monster { id = 1027, skillId2 = 5 });
+		quest.actionSkills.Add(new QuestGenerateModel.ActionSkill { skillId = 5 });
+		BattleTests.Managers(quest);
+		var obj = new GameObject("Monster_1027");
+		new GameObject("HitForOtherChara").transform.parent = obj.transform;
+		obj.AddComponent<Animation>();
+		Monster_1027 dog = obj.AddComponent<Monster_1027>();
+		dog.MonsterId = 1027;
+		EngineLoop.RunFrame();
+		dog.ReturningAction();
+		Assert.True(dog.IsReturning);
+	}
 }
