@@ -319,9 +319,9 @@ public class UI_WeaponShop : MonoBehaviour {
 					});
 				};
 				if (isEnhanceMode) {
-					Singleton<SoundManager>.I.Play(SoundManager.SE.evolution, false);
-				} else {
 					Singleton<SoundManager>.I.Play(SoundManager.SE.strengthen, false);
+				} else {
+					Singleton<SoundManager>.I.Play(SoundManager.SE.evolution, false);
 				}
 				if (isEnhanceMode) {
 					// The result panel is parented to the shared UI root rather than to this
