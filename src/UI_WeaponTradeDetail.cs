@@ -201,6 +201,8 @@ public class UI_WeaponTradeDetail : MonoBehaviour
 				GameObject.Destroy(m_WeaponObjectSub);
 				m_WeaponObjectSub = null;
 			}
+			// The callback may come after another Open, so it keeps the type of the weapon it loads.
+			Refer.WeaponType weaponType = m_Weapon.WeaponType;
 			Singleton<ResourceManager>.I.LoadAsyncRequest(paths, this, (AssetsModel assets) => {
 				// Unity's == reports a destroyed component as null. The callback can arrive after
 				// this panel is gone.
@@ -230,14 +232,14 @@ public class UI_WeaponTradeDetail : MonoBehaviour
 				m_WeaponObject.transform.parent = m_WeaponObjectParent.transform;
 				Util.SetLayerInChildren(m_WeaponObject.transform, "SystemGUI");
 
-				m_WeaponObject.transform.localPosition = WeaponPositionTable[(int)m_Weapon.WeaponType-1];
-				m_WeaponObject.transform.localScale = WeaponScaleTable[(int)m_Weapon.WeaponType-1];
-				m_WeaponObject.transform.localRotation = WeaponRotationTable[(int)m_Weapon.WeaponType-1];
+				m_WeaponObject.transform.localPosition = WeaponPositionTable[(int)weaponType-1];
+				m_WeaponObject.transform.localScale = WeaponScaleTable[(int)weaponType-1];
+				m_WeaponObject.transform.localRotation = WeaponRotationTable[(int)weaponType-1];
 
 				m_LastPathMain = pathMain;
 
 				//サブ武器情報
-					switch (m_Weapon.WeaponType)
+					switch (weaponType)
 					{
 					case Refer.WeaponType.DoubleSword:
 						UnityEngine.Object objSub = assets.results[pathSub].asset;
@@ -248,9 +250,9 @@ public class UI_WeaponTradeDetail : MonoBehaviour
 						m_WeaponObjectSub.transform.parent = m_WeaponObjectParent.transform;
 						Util.SetLayerInChildren(m_WeaponObjectSub.transform, "SystemGUI");
 
-						m_WeaponObjectSub.transform.localPosition = SubWeaponPositionTable[(int)m_Weapon.WeaponType-1];
-						m_WeaponObjectSub.transform.localScale = SubWeaponScaleTable[(int)m_Weapon.WeaponType-1];
-						m_WeaponObjectSub.transform.localRotation = SubWeaponRotationTable[(int)m_Weapon.WeaponType-1];
+						m_WeaponObjectSub.transform.localPosition = SubWeaponPositionTable[(int)weaponType-1];
+						m_WeaponObjectSub.transform.localScale = SubWeaponScaleTable[(int)weaponType-1];
+						m_WeaponObjectSub.transform.localRotation = SubWeaponRotationTable[(int)weaponType-1];
 						break;
 					}
 

@@ -139,6 +139,19 @@ public class PartyTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// A detail opened again before its prize's model is in (a sword, then two swords): the last prize's two models stand.
+	[Fact]
+	public void ATradeDetailOpenedAgainWhileItsModelLoadsShowsTheLastPrize()
+	{
+		OutGameTests.OpenTitle();
+		UI_WeaponTradeDetail detail = ((GameObject)Object.Instantiate(Resources.Load("UI/Prefabs/UI_WeaponTradeDetail_v2"))).GetComponent<UI_WeaponTradeDetail>();
+		detail.Open(new WeaponModel.Param { wId = 10001 }, new System.Collections.Generic.List<WeaponModel.Param>());
+		detail.Open(new WeaponModel.Param { wId = 70001 }, new System.Collections.Generic.List<WeaponModel.Param>());
+		EngineLoop.Run(2);
+		Assert.Equal(2, detail.transform.Find("m_WeaponObjectParent").childCount);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
 	// The box's accessory is worn by the leader: deck edit, the leader's unit menu, its weapon, then its accessory.
 	[Fact]
 	public void TheLeaderWearsTheAccessoryFromTheBox()
