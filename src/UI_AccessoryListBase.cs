@@ -297,7 +297,7 @@ public class UI_AccessoryListBase : MonoBehaviour
 	public void UpdateAccessoryNumLabel()
 	{
 		this.m_AccessoryMaxLabel.text = Singleton<GlobalDataManager>.I.m_Player.status.maxWeapon.ToString();
-		this.m_AccessoryNumLabel.text = this.m_TotalAccessoryCount.ToString();
+		this.m_AccessoryNumLabel.text = this.m_AccessoryParamList.Count.ToString();
 	}
 	public void UpdatePageNumLabel()
 	{

@@ -267,6 +267,17 @@ public class InnWeaponTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// Of two rings, the one of rarity 2 hidden by the saved filter: the count shows the one ring listed.
+	[Fact]
+	public void TheAccessoryCountShowsTheRingsThatTheFilterLeaves()
+	{
+		WeaponModel.Param drawn = OpenWeaponTopWithARing(out UI_Inn inn, 2);
+		Singleton<GlobalDataManager>.I.m_Player.stockAccessories[1].rarity = 2;
+		Singleton<GlobalDataManager>.I.m_CommonSaveData.filter.accessoryEditFilterTypes.Add(ConfigModel.Param.FilterTypeAccessory.Rare2);
+		UI_AccessoryEditList accessories = OpenAccessoriesAndTapTheRing(OpenListAndTap(inn, "Button (Sell) WeaponTop", UI_Inn.State.WeaponSell, drawn.uwId));
+		Assert.Equal("1", accessories.transform.Find("Anchor Bottom/Sprite Footer BG 1/Sprite Frame Count/Label Count").GetComponent<UILabel>().text);
+	}
+
 	// The hero's sword at its level cap, with a spare sword and 500 gold, evolves by taps into the Sword+ that the hero
 	// then carries into the quest: the monster's blows hurt the hero with no error and the quest clears.
 	[Fact]
