@@ -33,6 +33,9 @@ public class UI_GachaWeaponParameterWindow : MonoBehaviour {
 		if (hit != null) {
 			hit.text = weapon.maxHit.ToString();
 		}
+		if (agi != null) {
+			agi.text = weapon.maxAgi.ToString();
+		}
 
 		// 技
 		if (m_LabelsWeaponSkill != null && m_LabelsWeaponSkill.Count > 0) {

@@ -125,7 +125,7 @@ public class GachaTests : ScreenTest
 	public class WithAds : ScreenTest
 	{
 		public WithAds() : base("{\"nextUserId\": 1, \"users\": {}, \"cardAds\": [{\"cId\": 10100100, \"rar\": 3, \"name\": \"Swordsman\"}, {\"cId\": 10300100, \"rar\": 3, \"name\": \"Archer\"}],"
-			+ " \"weaponAds\": [{\"wId\": 10001, \"rar\": 1, \"name\": \"Sword\"}, {\"wId\": 20001, \"rar\": 1, \"name\": \"Axe\"}]}")
+			+ " \"weaponAds\": [{\"wId\": 10001, \"rar\": 1, \"name\": \"Sword\", \"maxAgi\": 7}, {\"wId\": 20001, \"rar\": 1, \"name\": \"Axe\"}]}")
 		{
 		}
 
@@ -154,6 +154,15 @@ public class GachaTests : ScreenTest
 			Assert.True(UICamera.Click(weapon.transform.Find("Information/Button Prev").gameObject));
 			Assert.Equal("Axe", name.text);
 			Assert.Equal(string.Empty, errors.ToString());
+		}
+
+		// The weapon banner's parameters give its first weapon's highest agility.
+		[Fact]
+		public void TheWeaponBannerShowsItsWeaponsAgility()
+		{
+			Assert.True(UICamera.Click(OpenGacha().transform.Find("Button Tab Weapon").gameObject));
+			UI_GachaWeaponParameterWindow parameter = Object.FindObjectsOfType<UI_GachaWeaponCrystal>().Single(c => c.WeaponInfo.Id == GachaWeaponInfoModel.Param.Info.GACHA_INDEX.JUWEL_SINGLE).GetComponentInChildren<UI_GachaWeaponParameterWindow>();
+			Assert.Equal("7", parameter.transform.Find("agi").GetComponent<UILabel>().text);
 		}
 	}
 }
