@@ -110,12 +110,16 @@ public class StateContext<T> : IStateContext where T : UnityEngine.MonoBehaviour
 		}
 
 		// Start may itself call SetState. The loop keeps calling Start on each newer state until
-		// one leaves CurrentState unchanged.
+		// one leaves CurrentState unchanged, or sets none, which ends this Update.
 		while (isChanged)
 		{
 			IState before_start = CurrentState;
 
 			CurrentState.Start();
+			if (CurrentState == null)
+			{
+				return;
+			}
 			if (before_start == CurrentState)
 			{
 				//StartでSetStateされていなければ変更を終わる

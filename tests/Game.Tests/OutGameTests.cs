@@ -141,6 +141,23 @@ public class OutGameTests : ScreenTest
 		Assert.StartsWith("Version ", title.transform.Find("Label Version").GetComponent<UILabel>().text);
 	}
 
+	// A state whose Start ends the machine (sets no state): the Update stops there, without an error.
+	class EndingState : StateBase<MonoBehaviour>
+	{
+		readonly StateContext<MonoBehaviour> m_Context;
+		public EndingState(StateContext<MonoBehaviour> context) : base(null) { m_Context = context; }
+		public override void Start() { m_Context.SetState(null); }
+	}
+
+	[Fact]
+	public void AStateWhoseStartSetsNoStateStopsTheMachine()
+	{
+		var context = new StateContext<MonoBehaviour>();
+		context.SetState(new EndingState(context));
+		context.Update();
+		Assert.Null(context.CurrentState);
+	}
+
 	[Fact]
 	public void ChangeSceneRunsOneChangeAtATimeAndKeepsTheSceneUnlessForced()
 	{
