@@ -186,14 +186,15 @@ public class ExploreCutScene : MonoBehaviour
 
     string GetCutScenePath()
     {
-        // A quest outranks the rank, so a quest result shows the monster scene even on success.
+        // A quest outranks the rank, so a quest result shows the monster scene even on success; a
+        // great success shows the success scene.
         // GetMotionPath and GetMotionName test in the same order, so the loaded clip and the
         // played clip name agree.
         if (m_RetReward.HasQuest)
         {
             return m_CutScene_Monster;
         }
-        if (m_Rank == ExploreCompleteModel.Rank.Success)
+        if (m_Rank == ExploreCompleteModel.Rank.Success || m_Rank == ExploreCompleteModel.Rank.GrateSuccess)
         {
             return m_CutScene_Success;
         }
@@ -208,7 +209,7 @@ public class ExploreCutScene : MonoBehaviour
             // same case.
             return unit.Card.GetMotionPathExplore(5);
         }
-        if (m_Rank == ExploreCompleteModel.Rank.Success)
+        if (m_Rank == ExploreCompleteModel.Rank.Success || m_Rank == ExploreCompleteModel.Rank.GrateSuccess)
         {
             return unit.Card.GetMotionPathExplore(6);
         }
@@ -224,7 +225,7 @@ public class ExploreCutScene : MonoBehaviour
         {
             return Motion.GetAnimationNameByType(5, motionTypeIndex, weaponTypeIndex, CardModel.Param.JobStyleScene.None);
         }
-        if (m_Rank == ExploreCompleteModel.Rank.Success)
+        if (m_Rank == ExploreCompleteModel.Rank.Success || m_Rank == ExploreCompleteModel.Rank.GrateSuccess)
         {
             return Motion.GetAnimationNameByType(6, motionTypeIndex, weaponTypeIndex, CardModel.Param.JobStyleScene.None);
         }

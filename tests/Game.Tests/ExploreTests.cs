@@ -113,6 +113,21 @@ public class ExploreTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// A great success without a quest plays the success cut, not the failure one.
+	[Fact]
+	public void AGreatSuccessPlaysTheSuccessCut()
+	{
+		OutGameTests.OpenTitle();
+		ExploreCutScene cut = (Object.Instantiate(Resources.Load("UI/Prefabs/Explore/ExploreCutScene")) as GameObject).GetComponent<ExploreCutScene>();
+		var complete = new ExploreCompleteModel.Param();
+		complete.retReward.rank = (int)ExploreCompleteModel.Rank.GrateSuccess;
+		bool ready = false;
+		cut.Setup(complete, new UserExploreModel.Param(), () => ready = true, null);
+		Assert.True(OutGameTests.RunUntil(() => ready));
+		cut.Play();
+		Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "Explore_success(Clone)");
+	}
+
 	// In the deck edit, the Knight dragged from the list onto an empty slot joins the deck, which Decide sends; the
 	// party's leader dragged onto the next is refused as a member of the main party.
 	[Fact]
