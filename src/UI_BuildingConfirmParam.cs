@@ -97,8 +97,8 @@ public class UI_BuildingConfirmParam : MonoBehaviour {
 
 	/// <summary>
 	/// Returns true when this level has a gain the section can display. Production counts only when
-	/// both the rate and its cap are positive. Keep these checks in step with the branches in Setup
-	/// and with GetHeight.
+	/// both the rate and its cap are positive; agiUp has no stat row, so it counts for nothing. Keep
+	/// these checks in step with the branches in Setup and with GetHeight.
 	/// </summary>
 	public bool IsValid(BuildingModel.BuildingInfo info) {
 		if (0 < info.costUp) {
@@ -113,7 +113,7 @@ public class UI_BuildingConfirmParam : MonoBehaviour {
 		if (0f < info.addMoney && 0 < info.addMoneyMax || 0f < info.addSoul && 0 < info.addSoulMax) {
 			return true;
 		}
-		if (0f < info.hitUp || 0f < info.defUp || 0f < info.agiUp || 0f < info.atkUp || 0f < info.hpUp || 0f < info.spUp) {
+		if (0f < info.hitUp || 0f < info.defUp || 0f < info.atkUp || 0f < info.hpUp || 0f < info.spUp) {
 			return true;
 		}
 
@@ -157,7 +157,7 @@ public class UI_BuildingConfirmParam : MonoBehaviour {
 			SetupMaxStatus (MaxStatusType.Weapon, prevInfo, info, resourceType);
 		} else if (0f < info.addMoney && 0 < info.addMoneyMax || 0f < info.addSoul && 0 < info.addSoulMax) {
 			SetupMaxStatus (MaxStatusType.Production, prevInfo, info, resourceType);
-		} else if (0f < info.hitUp || 0f < info.defUp || 0f < info.agiUp || 0f < info.atkUp || 0f < info.hpUp || 0f < info.spUp) {
+		} else if (0f < info.hitUp || 0f < info.defUp || 0f < info.atkUp || 0f < info.hpUp || 0f < info.spUp) {
 			SetupWeaponStatus (prevInfo, info);
 		}
 
@@ -588,7 +588,7 @@ public class UI_BuildingConfirmParam : MonoBehaviour {
 		if (0 < info.costUp || 0 < info.followUp || 0 < info.weaponUp || (0f < info.addMoney && 0 < info.addMoneyMax || 0f < info.addSoul && 0 < info.addSoulMax)) {
 			return 45;
 		}
-		if (0f < info.hitUp || 0f < info.defUp || 0f < info.agiUp || 0f < info.atkUp || 0f < info.hpUp || 0f < info.spUp) {
+		if (0f < info.hitUp || 0f < info.defUp || 0f < info.atkUp || 0f < info.hpUp || 0f < info.spUp) {
 			return 85;
 		}
 		return 0;

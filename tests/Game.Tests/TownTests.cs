@@ -285,6 +285,21 @@ public class TownTests : ScreenTest
 		Assert.Equal(2, house.Level);
 	}
 
+	// A next level whose only gain is agility, which has no stat row: the level-up's confirm shows no parameter section.
+	[Fact]
+	public void ALevelUpGainingOnlyAgilityShowsNoParameterSection()
+	{
+		TownManager town = OpenTown();
+		Building house = Place(town, "House", 1);
+		Finish(town, house);
+		BuildingModel.BuildingInfo next = Singleton<GlobalDataManager>.I.townMaster.cityBuildingMasterArr.Find(o => o.bId == 1).cityBuildlingLevelMasterArr.Find(o => o.bLevel == 2);
+		next.costUp = 0;
+		next.agiUp = 5f;
+		TapField(house);
+		Tap(town, "BuildingMenu/Base/Button LevelUp");
+		Assert.False(town.TownPanel.transform.Find("UI_BuildingConfirm/confirmParam").gameObject.activeSelf);
+	}
+
 	// A finger touches the walking citizen and lifts.
 	static void TapCitizen(TownCharacter citizen)
 	{
