@@ -125,6 +125,7 @@ public class UI_PortalQuestMenu : MonoBehaviour
 					errorString = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.PORTAL_FAILED_JOIN);
 					break;
 				}
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, errorString, null);
 			}
 		});
 	}

@@ -517,6 +517,20 @@ public class PortalTests : ScreenTest
 		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
+	// The quest list's random join, at the chosen difficulty, finds no room and tells so.
+	[Fact]
+	public void TheQuestListsRandomJoinTellsWhenNoRoomIsFound()
+	{
+		UI_Portal portal = OpenQuestSelect();
+		Assert.True(UICamera.Click(portal.transform.Find("Select/ButtonBack").gameObject));
+		Assert.True(OutGameTests.RunUntil(() => portal.CurrentPlace == UI_Portal.Place.Quest));
+		portal.transform.Find("Quest").gameObject.SendMessage("OnButton", new GameObject("ButtonRandom"));
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		Assert.True(OutGameTests.RunUntil(() => common.IsOpenDialog()));
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.PORTAL_FAILED_SEARCH), common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text);
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
 	// A room found by its number: from the mission, difficulty and quest rows to the number pad; a wrong number is
 	// refused once, the room's own number joins it.
 	[Fact]
