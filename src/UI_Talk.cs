@@ -2563,8 +2563,9 @@ public class UI_Talk : UIController
 
                 var type = System.Type.GetType("UI_Talk+Command_" + command_name);
                 // An unknown command name, or a line with too few fields for its Setup, throws
-                // here. The catch below then ends parsing at that line: commands already added are
-                // kept and the rest of the file is not read.
+                // here. The catch below then ends parsing at that line and counts the script as
+                // holding an invalid command: commands already added are kept and the rest of the
+                // file is not read.
                 var command = System.Activator.CreateInstance(type) as CommandBase;
                 // The owner must be set before Setup, because BGM and CUTSCENE read
                 // m_OriginalBGMIndex from it while parsing "Original".
@@ -2583,6 +2584,7 @@ public class UI_Talk : UIController
         }
         catch(System.Exception e)
         {
+            hasInvalidCommand = true;
         }
         // A script with invalid commands still runs if it contains an important command such as
         // EVENT. Otherwise the player is shown the update dialog and the scene closes without

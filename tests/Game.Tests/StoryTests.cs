@@ -53,6 +53,21 @@ public class StoryTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// A talk script with a command that this version does not know asks for an update instead of playing the lines
+	// before it.
+	[Fact]
+	public void ATalkScriptWithAnUnknownCommandAsksForAnUpdate()
+	{
+		OutGameTests.OpenTitle();
+		UI_Common common = Singleton<UIManager>.I.CommonUI;
+		bool played = false;
+		typeof(UI_Talk).GetMethod("ParseEventData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.Invoke(common.Talk, new object[] { "FADE,IN,1,BLACK\nNEWCOMMAND,C", (System.Action)(() => played = true) });
+		Assert.False(played);
+		Assert.True(common.IsOpenDialog());
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WARN_SCRIPT_NO_COMPATIBLE), common.CurrentDialog.transform.Find("Anchor/Label Body").GetComponent<UILabel>().text);
+	}
+
 	// With the explore open and its shortcut shown, the area's explore button opens the explore screen: the
 	// server's explores stand in its list, choosing one shows its request over the decks, an empty deck cannot
 	// set out, and the menu's quest button goes back to the area.
