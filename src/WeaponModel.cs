@@ -357,9 +357,9 @@ public class WeaponModel : BaseModel
 				case (int)Refer.WeaponElement.Thunder:
 					return Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_ELEMENT_THUNDER);
 				case (int)Refer.WeaponElement.Dark:
-					return "txt_dark";
+					return Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_ELEMENT_DARK);
 				case (int)Refer.WeaponElement.Light:
-					return "txt_light";
+					return Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_ELEMENT_LIGHT);
 				default:
 					return String.Empty;
 			}

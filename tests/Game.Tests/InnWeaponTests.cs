@@ -104,6 +104,19 @@ public class InnWeaponTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// A dark weapon tapped in the sale list names its element by its message, as fire, water and thunder do.
+	[Fact]
+	public void ADarkWeaponNamesItsElementByItsMessage()
+	{
+		UI_Inn inn = OpenWeaponTop();
+		WeaponModel.Param drawn = Send<GachaWeaponExeSendParam, GachaWeaponExeModel>(GachaWeaponExeModel.URL, new GachaWeaponExeSendParam { gId = 100 }).result.weapons.Single();
+		drawn.elem = (int)Refer.WeaponElement.Dark;
+		Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Add(drawn);
+		UI_WeaponEditList list = OpenListAndTap(inn, "Button (Sell) WeaponTop", UI_Inn.State.WeaponSell, drawn.uwId);
+		var label = (UILabel)typeof(UI_WeaponEditList).GetField("m_LabelElmName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(list);
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_ELEMENT_DARK), label.text);
+	}
+
 	// The starting sword is below its level cap: its evolution detail names what it becomes but offers only the
 	// disabled OK, whose tap warns and sends nothing.
 	[Fact]
