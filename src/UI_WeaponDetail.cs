@@ -670,6 +670,8 @@ public class UI_WeaponDetail : UIController
 				m_WeaponObjectSub = null;
 			}
 			
+			// The callback may come after another weapon is set, so it keeps the type of the weapon it loads.
+			Refer.WeaponType weaponType = m_Weapon.WeaponType;
 			Singleton<ResourceManager>.I.LoadAsyncRequest(pathList, this, (assets) =>
 			{
 				// Unity's overloaded null check catches a component that was destroyed while the
@@ -709,14 +711,14 @@ public class UI_WeaponDetail : UIController
 					// These tables are indexed by (int)WeaponType - 1, so weapon type values start
 					// at 1 and follow the table order, one-handed sword first and one-handed
 					// hammer eighth. A new weapon type needs a row in all six tables.
-					m_WeaponObject.transform.localPosition = WeaponPositionTable[(int)m_Weapon.WeaponType - 1];
-					m_WeaponObject.transform.localScale = WeaponScaleTable[(int)m_Weapon.WeaponType - 1];
-					m_WeaponObject.transform.localRotation = WeaponRotationTable[(int)m_Weapon.WeaponType - 1];
+					m_WeaponObject.transform.localPosition = WeaponPositionTable[(int)weaponType - 1];
+					m_WeaponObject.transform.localScale = WeaponScaleTable[(int)weaponType - 1];
+					m_WeaponObject.transform.localRotation = WeaponRotationTable[(int)weaponType - 1];
 					// The path is recorded only after a model is created. A failed or empty load
 					// is retried on the next assignment.
 					m_LastPathMain = pathMain;
 					
-					switch (m_Weapon.WeaponType)
+					switch (weaponType)
 					{
 						case Refer.WeaponType.DoubleSword:
 							{
@@ -732,9 +734,9 @@ public class UI_WeaponDetail : UIController
 								m_WeaponObjectSub = Instantiate(subAsset) as GameObject;
 								m_WeaponObjectSub.transform.parent = m_WeaponObjectParent.transform;
 								Util.SetLayerInChildren(m_WeaponObjectSub.transform, "SystemGUI");
-								m_WeaponObjectSub.transform.localPosition = SubWeaponPositionTable[(int)m_Weapon.WeaponType - 1];
-								m_WeaponObjectSub.transform.localScale = SubWeaponScaleTable[(int)m_Weapon.WeaponType - 1];
-								m_WeaponObjectSub.transform.localRotation = SubWeaponRotationTable[(int)m_Weapon.WeaponType - 1];
+								m_WeaponObjectSub.transform.localPosition = SubWeaponPositionTable[(int)weaponType - 1];
+								m_WeaponObjectSub.transform.localScale = SubWeaponScaleTable[(int)weaponType - 1];
+								m_WeaponObjectSub.transform.localRotation = SubWeaponRotationTable[(int)weaponType - 1];
 							}
 							break;
 					}
@@ -777,6 +779,8 @@ public class UI_WeaponDetail : UIController
 					m_WeaponEvolveObjectSub = null;
 				}
 				
+				// The callback may come after another weapon is set, so it keeps the type of the weapon it loads.
+				Refer.WeaponType weaponType = m_Weapon.WeaponType;
 				Singleton<ResourceManager>.I.LoadAsyncRequest(pathList, this, (assets) =>
 				                                              {
 					if (this != null)
@@ -817,12 +821,12 @@ public class UI_WeaponDetail : UIController
 					Util.SetLayerInChildren(m_WeaponEvolveObject.transform, "SystemGUI");
 					// The evolved model is placed using the current weapon's type, so this assumes
 					// evolving never changes the weapon type.
-					m_WeaponEvolveObject.transform.localPosition = WeaponPositionTable[(int)m_Weapon.WeaponType - 1];
-					m_WeaponEvolveObject.transform.localScale = WeaponScaleTable[(int)m_Weapon.WeaponType - 1];
-					m_WeaponEvolveObject.transform.localRotation = WeaponRotationTable[(int)m_Weapon.WeaponType - 1];
+					m_WeaponEvolveObject.transform.localPosition = WeaponPositionTable[(int)weaponType - 1];
+					m_WeaponEvolveObject.transform.localScale = WeaponScaleTable[(int)weaponType - 1];
+					m_WeaponEvolveObject.transform.localRotation = WeaponRotationTable[(int)weaponType - 1];
 					m_LastEvolvePathMain = pathMainEvolve;
 					
-					switch (m_Weapon.WeaponType)
+					switch (weaponType)
 					{
 						case Refer.WeaponType.DoubleSword:
 							{
@@ -841,9 +845,9 @@ public class UI_WeaponDetail : UIController
 								
 								m_WeaponEvolveObjectSub.transform.parent = m_WeaponEvolveObjectParent.transform;
 								Util.SetLayerInChildren(m_WeaponEvolveObjectSub.transform, "SystemGUI");
-								m_WeaponEvolveObjectSub.transform.localPosition = SubWeaponPositionTable[(int)m_Weapon.WeaponType - 1];
-								m_WeaponEvolveObjectSub.transform.localScale = SubWeaponScaleTable[(int)m_Weapon.WeaponType - 1];
-								m_WeaponEvolveObjectSub.transform.localRotation = SubWeaponRotationTable[(int)m_Weapon.WeaponType - 1];
+								m_WeaponEvolveObjectSub.transform.localPosition = SubWeaponPositionTable[(int)weaponType - 1];
+								m_WeaponEvolveObjectSub.transform.localScale = SubWeaponScaleTable[(int)weaponType - 1];
+								m_WeaponEvolveObjectSub.transform.localRotation = SubWeaponRotationTable[(int)weaponType - 1];
 							}
 							break;
 					}

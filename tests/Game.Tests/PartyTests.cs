@@ -152,6 +152,19 @@ public class PartyTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// The same for the weapon shop's detail: a sword, then two swords, set before the first model is in.
+	[Fact]
+	public void AWeaponDetailSetAgainWhileItsModelLoadsShowsTheLastWeapon()
+	{
+		OutGameTests.OpenTitle();
+		UI_WeaponDetail detail = ((GameObject)Object.Instantiate(Resources.Load("UI_WeaponDetail"))).GetComponent<UI_WeaponDetail>();
+		detail.m_Weapon = new WeaponModel.Param { wId = 10001 };
+		detail.m_Weapon = new WeaponModel.Param { wId = 70001 };
+		EngineLoop.Run(2);
+		Assert.Equal(2, ((GameObject)typeof(UI_WeaponDetail).GetField("m_WeaponObjectParent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(detail)).transform.childCount);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
 	// The box's accessory is worn by the leader: deck edit, the leader's unit menu, its weapon, then its accessory.
 	[Fact]
 	public void TheLeaderWearsTheAccessoryFromTheBox()
