@@ -214,8 +214,8 @@ public class BuildingInfoMenu : MonoBehaviour
 		if (statusTypeList.Count <= 0)
 		{
 			// パラメータ
+			// agiUp has no stat row, so it opens no section.
 			if ((0 < info.atkUp) ||
-				(0 < info.agiUp) ||
 				(0 < info.defUp) ||
 				(0 < info.hitUp) ||
 				(0 < info.hpUp)  ||

@@ -440,7 +440,10 @@ public class TownTests : ScreenTest
 		Assert.False(Shown("Weapon Status") || Shown("Production Status"));
 		Tap(town, "BuildingInfo/Dialog/Button Close");
 
-		TapField(town.Buildings.Find(o => o.Data.category == (int)Building.BuildType.GATE));
+		// The gate's level gains only agility, which has no stat row: still no section.
+		Building gate = town.Buildings.Find(o => o.Data.category == (int)Building.BuildType.GATE);
+		gate.GetBuildingInfo().agiUp = 5f;
+		TapField(gate);
 		Tap(town, "BuildingMenu/Base/Button Info");
 		Assert.False(Shown("Max Status/Deck") || Shown("Weapon Status") || Shown("Production Status"));
 		Tap(town, "BuildingInfo/Dialog/Button Close");
