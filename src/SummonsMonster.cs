@@ -323,6 +323,7 @@ public class SummonsMonster : MiddleMonster
 		{
 			// Calls base.Death directly, skipping this class's return-instead-of-death override.
 			base.Death();
+			return;
 		}
 
 		//指定スキルを再生
@@ -354,9 +355,9 @@ public class SummonsMonster : MiddleMonster
 	/// <summary>
 	/// スキル_開始
 	/// </summary>
-	public override CharacterStateAction Skill(int skillId, int attackId)
+	public override CharacterStateAction Skill(int skillId)
 	{
-		CharacterStateAction state = base.Skill(skillId, attackId);
+		CharacterStateAction state = base.Skill(skillId);
 
 		// Skills are matched by skill ID, not by slot number.
 		if (skillId == GetEnemySkillId(ReturningActionSkillNo))

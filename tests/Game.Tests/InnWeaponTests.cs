@@ -104,6 +104,19 @@ public class InnWeaponTests : ScreenTest
 		Assert.Equal("", errors.ToString());
 	}
 
+	// A dark weapon tapped in the sale list names its element by its message, as fire, water and thunder do.
+	[Fact]
+	public void ADarkWeaponNamesItsElementByItsMessage()
+	{
+		UI_Inn inn = OpenWeaponTop();
+		WeaponModel.Param drawn = Send<GachaWeaponExeSendParam, GachaWeaponExeModel>(GachaWeaponExeModel.URL, new GachaWeaponExeSendParam { gId = 100 }).result.weapons.Single();
+		drawn.elem = (int)Refer.WeaponElement.Dark;
+		Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Add(drawn);
+		UI_WeaponEditList list = OpenListAndTap(inn, "Button (Sell) WeaponTop", UI_Inn.State.WeaponSell, drawn.uwId);
+		var label = (UILabel)typeof(UI_WeaponEditList).GetField("m_LabelElmName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(list);
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_ELEMENT_DARK), label.text);
+	}
+
 	// The starting sword is below its level cap: its evolution detail names what it becomes but offers only the
 	// disabled OK, whose tap warns and sends nothing.
 	[Fact]
@@ -265,6 +278,17 @@ public class InnWeaponTests : ScreenTest
 		Assert.Empty(player.stockAccessories);
 		Assert.Contains(server.Requests, line => line.StartsWith("ajax/deck/sellaccessory user=1 {\"uaid0\":\"1\",\"uaid1\":\"-1\""));
 		Assert.Equal("", errors.ToString());
+	}
+
+	// Of two rings, the one of rarity 2 hidden by the saved filter: the count shows the one ring listed.
+	[Fact]
+	public void TheAccessoryCountShowsTheRingsThatTheFilterLeaves()
+	{
+		WeaponModel.Param drawn = OpenWeaponTopWithARing(out UI_Inn inn, 2);
+		Singleton<GlobalDataManager>.I.m_Player.stockAccessories[1].rarity = 2;
+		Singleton<GlobalDataManager>.I.m_CommonSaveData.filter.accessoryEditFilterTypes.Add(ConfigModel.Param.FilterTypeAccessory.Rare2);
+		UI_AccessoryEditList accessories = OpenAccessoriesAndTapTheRing(OpenListAndTap(inn, "Button (Sell) WeaponTop", UI_Inn.State.WeaponSell, drawn.uwId));
+		Assert.Equal("1", accessories.transform.Find("Anchor Bottom/Sprite Footer BG 1/Sprite Frame Count/Label Count").GetComponent<UILabel>().text);
 	}
 
 	// The hero's sword at its level cap, with a spare sword and 500 gold, evolves by taps into the Sword+ that the hero

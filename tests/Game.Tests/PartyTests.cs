@@ -139,6 +139,32 @@ public class PartyTests : ScreenTest
 		Assert.Equal(string.Empty, errors.ToString());
 	}
 
+	// A detail opened again before its prize's model is in (a sword, then two swords): the last prize's two models stand.
+	[Fact]
+	public void ATradeDetailOpenedAgainWhileItsModelLoadsShowsTheLastPrize()
+	{
+		OutGameTests.OpenTitle();
+		UI_WeaponTradeDetail detail = ((GameObject)Object.Instantiate(Resources.Load("UI/Prefabs/UI_WeaponTradeDetail_v2"))).GetComponent<UI_WeaponTradeDetail>();
+		detail.Open(new WeaponModel.Param { wId = 10001 }, new System.Collections.Generic.List<WeaponModel.Param>());
+		detail.Open(new WeaponModel.Param { wId = 70001 }, new System.Collections.Generic.List<WeaponModel.Param>());
+		EngineLoop.Run(2);
+		Assert.Equal(2, detail.transform.Find("m_WeaponObjectParent").childCount);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
+	// The same for the weapon shop's detail: a sword, then two swords, set before the first model is in.
+	[Fact]
+	public void AWeaponDetailSetAgainWhileItsModelLoadsShowsTheLastWeapon()
+	{
+		OutGameTests.OpenTitle();
+		UI_WeaponDetail detail = ((GameObject)Object.Instantiate(Resources.Load("UI_WeaponDetail"))).GetComponent<UI_WeaponDetail>();
+		detail.m_Weapon = new WeaponModel.Param { wId = 10001 };
+		detail.m_Weapon = new WeaponModel.Param { wId = 70001 };
+		EngineLoop.Run(2);
+		Assert.Equal(2, ((GameObject)typeof(UI_WeaponDetail).GetField("m_WeaponObjectParent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(detail)).transform.childCount);
+		Assert.Equal(string.Empty, errors.ToString());
+	}
+
 	// The box's accessory is worn by the leader: deck edit, the leader's unit menu, its weapon, then its accessory.
 	[Fact]
 	public void TheLeaderWearsTheAccessoryFromTheBox()
