@@ -2088,14 +2088,6 @@ public class Character : StageObject
 	}
 
 	/// <summary>
-	/// attackId picks one attack of the skill to start with.
-	/// </summary>
-	public virtual CharacterStateAction Skill(int skillId, int attackId)
-	{
-		return Skill(skillId);
-	}
-
-	/// <summary>
 	/// The action's end is the end of the skill that PlaySkill started: the next skill may start.
 	/// </summary>
 	public virtual void OnActionEnd(ActionSkillTable.Data skill)
